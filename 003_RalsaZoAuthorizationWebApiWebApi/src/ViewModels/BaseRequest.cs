@@ -1,0 +1,10 @@
+namespace RalsaZo.Authorization.WebApi.WebApiClient.ViewModels
+{
+	/// <summary>
+	/// Empty base that marks a type as a request body.
+	/// </summary>
+	public class BaseRequest
+	{
+
+	}
+}

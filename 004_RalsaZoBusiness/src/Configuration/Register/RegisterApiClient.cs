@@ -1,0 +1,15 @@
+using System.Net.Http;
+using RalsaZo.Common.Interfaces;
+
+namespace RalsaZo.Business.Configuration.Register
+{
+    public class RegisterApiClient
+    {
+        /// <summary>
+        /// Accepts its dependencies but keeps none of them.
+        /// </summary>
+        public RegisterApiClient(ILoggerFennovio loggerFennovio, IConfigurationFennovio configurationFennovio, HttpClient httpClient)
+        {
+        }
+    }
+}

@@ -1,0 +1,4 @@
+using RalsaZo.Models.Common;
+namespace RalsaZo.Business.Partners.Brinks
+{
+}

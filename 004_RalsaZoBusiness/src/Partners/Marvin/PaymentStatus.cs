@@ -1,0 +1,12 @@
+using RalsaZo.Common;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Partners.Airvend;
+
+namespace RalsaZo.Business.Partners.Marvin
+{
+    /// <summary>
+    /// Payment lifecycle states, from not requested to a final state. UNKNOWN is the remaining
+    /// member.
+    /// </summary>
+    enum PaymentStatus { NOT_REQUESTED, WAITING_PAYMENT, PAYMENT_PROCESSING, PAID, CANCELLED, EXPIRED, UNKNOWN }
+}

@@ -1,0 +1,156 @@
+using RalsaZo.DataAccess.Report.PDV;
+using RalsaZo.Erp.Interfaces.Logging;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Report;
+using System;
+using System.Collections.Generic;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using System.IO;
+using NPOI.XSSF.UserModel;
+
+namespace RalsaZo.Business.Report.PDV
+{
+    /// <summary>
+    /// Point-of-sale audit of cancelled or moved items, filtered by date range, reason kinds and
+    /// operator.
+    /// </summary>
+    public class ReportPDVBusiness
+    {
+        private readonly InstallAttributes installAttributes;
+        private readonly ILogger logger;
+
+        public ReportPDVBusiness(InstallAttributes installAttributes, ILogger logger)
+        {
+            this.installAttributes = installAttributes;
+            this.logger = logger;
+        }
+
+        /// <summary>
+        /// The nullable reason flags and operator id are passed straight to the data access call
+        /// unchanged; the days are widened to midnight through 23:59:59.997.
+        /// </summary>
+        public List<ReportPDVOperationalAudit> ListReportPDVOperationalAudit(DateTime startDate, DateTime endDate, bool? CancellationReasons, bool? TransferReasons, int? operatorId)
+        {
+            startDate = startDate.Date;
+            endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
+
+            var reportReportPersonDataAccess = new ReportPDVDataAccess(installAttributes, logger);
+            return reportReportPersonDataAccess.ListReportPDVOperationalAudit(startDate,endDate,CancellationReasons,TransferReasons,operatorId);
+        }
+
+
+        /// <summary>
+        /// HasTip is accepted but never used in building the sheet or in the query.
+        /// </summary>
+        public byte[] ExportReportPDVOperationalAudit(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate, bool? CancellationReasons, bool? TransferReasons, int? operatorId, bool? HasTip) {
+            // Dates are normalized before the workbook is built, so the query covers whole days,
+            // as in the list method.
+            startDate = startDate.Date;
+            endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
+
+            // Old-format workbook unless the file type is explicitly Excel.
+            IWorkbook wb = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+                wb = new XSSFWorkbook();
+            }
+
+            var sheet = wb.CreateSheet("Plan 1");
+            int row = 0;
+            IRow r = sheet.CreateRow(row);
+
+            IFont style1Font = wb.CreateFont();
+            style1Font.FontHeightInPoints = 12;
+            style1Font.FontName = "Arial";
+            style1Font.IsBold = true;
+
+            var style1 = wb.CreateCellStyle();
+            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            style1.FillPattern = FillPattern.SolidForeground;
+            style1.Alignment = HorizontalAlignment.Center;
+            style1.SetFont(style1Font);
+
+            var style2 = wb.CreateCellStyle();
+            style2.FillForegroundColor = IndexedColors.LightGreen.Index;
+            style2.FillPattern = FillPattern.SolidForeground;
+            style2.Alignment = HorizontalAlignment.Right;
+            style2.SetFont(style1Font);
+
+            var headers = new List<ExportColumnInfo>();
+            headers.Add(new ExportColumnInfo { Name = "Data", Width = 25 });
+            headers.Add(new ExportColumnInfo { Name = "Operador", Width = 25 });
+            headers.Add(new ExportColumnInfo { Name = "Motivo", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "Produto", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "Qtd", Width = 25 });
+            headers.Add(new ExportColumnInfo { Name = "V. Unitário", Width = 25 });
+            headers.Add(new ExportColumnInfo { Name = "V. Total", Width = 25 });
+
+            for (int i = 0; i < headers.Count; i++) {
+                var c = r.CreateCell(i);
+                c.SetCellValue(headers[i].Name);
+                c.CellStyle = style1;
+            }
+
+            var reportReportPersonDataAccess = new ReportPDVDataAccess(installAttributes, logger);
+            var list = reportReportPersonDataAccess.ListReportPDVOperationalAudit(startDate, endDate, CancellationReasons, TransferReasons, operatorId);
+
+
+            double totalGeral = 0;
+            double qtdGeral = 0;
+
+            foreach (var item in list) {
+                row++;
+                r = sheet.CreateRow(row);
+                int colunm = 0;
+                r.CreateCell(colunm++).SetCellValue(item.OrderDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                r.CreateCell(colunm++).SetCellValue(item.Operator);
+                r.CreateCell(colunm++).SetCellValue(item.Reason);
+                r.CreateCell(colunm++).SetCellValue(item.Product);
+                // Quantity and prices are written as numbers here, so these columns can be summed
+                // in the spreadsheet. The totals row below is written as text.
+                r.CreateCell(colunm++).SetCellValue((double)item.Quantity);
+                r.CreateCell(colunm++).SetCellValue((double)item.ItemPrice);
+                r.CreateCell(colunm++).SetCellValue((double)item.Total);
+                // The total quantity adds up quantities across all products and reasons. Example:
+                // 2 + 1.5 gives 3.50 in the total row.
+                qtdGeral += (double)item.Quantity;
+                // The overall total sums each line's Total, not quantity times unit price.
+                totalGeral += (double)item.Total;
+            }
+
+            row++;
+
+            r = sheet.CreateRow(row);
+            r.CreateCell(0).SetCellValue("Total ");
+            r.CreateCell(1).SetCellValue("");
+            r.CreateCell(2).SetCellValue("");
+            r.CreateCell(3).SetCellValue("");
+            // Totals are written as N2 text under the Qtd and V. Total columns, formatted with the
+            // current culture's separators.
+            r.CreateCell(4).SetCellValue(qtdGeral.ToString("N2"));
+            r.CreateCell(5).SetCellValue("");
+            r.CreateCell(6).SetCellValue(totalGeral.ToString("N2"));
+            //ajuste da tabela
+            while (row < 20) {
+                row++;
+                r = sheet.CreateRow(row);
+                r.CreateCell(0).SetCellValue(" ");
+                r.CreateCell(1).SetCellValue(" ");
+            }
+
+            //Defini tamanho das colunas
+            for (int i = 0; i < headers.Count; i++) {
+                // Width units are 1/256 of a character; a width of 25 gives 6400.
+                sheet.SetColumnWidth(i, headers[i].Width * 256);
+            }
+
+            byte[] result;
+            using (var memory = new MemoryStream()) {
+                wb.Write(memory);
+                result = memory.ToArray();
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,339 @@
+using RalsaZo.DataAccess.Report.Person;
+using RalsaZo.Erp.Interfaces.Logging;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Report;
+using System;
+using System.Collections.Generic;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
+using System.IO;
+using System.Data.Common;
+using NPOI.XSSF.UserModel;
+
+namespace RalsaZo.Business.Report.Person
+{
+    /// <summary>
+    /// Builds customer listings and exports: birthdays by month, newsletter subscribers, and
+    /// customers with consigned sales in a date range.
+    /// </summary>
+    public class ReportPersonBusiness
+    {
+        private readonly InstallAttributes installAttributes;
+        private readonly ILogger logger;
+
+        public ReportPersonBusiness(InstallAttributes installAttributes, ILogger logger)
+        {
+            this.installAttributes = installAttributes;
+            this.logger = logger;
+        }
+
+        /// <summary>
+        /// Only when simpleReport is true is the month used. By default it returns the general
+        /// person list and ignores the month.
+        /// </summary>
+        public List<ReportPersonBirthday> ListReportPersonBirthday(int month, bool simpleReport = false)
+        {
+            if (simpleReport) {
+                var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+                return reportDataAccess.ListReportPersonBirthday(month);
+            }
+
+            var reportDataAccess1 = new ReportPersonDataAccess(installAttributes, logger);
+            return reportDataAccess1.ListReportPerson();
+        }
+
+        /// <summary>
+        /// The export always filters by month, unlike the list method's default path, so the two
+        /// can return different people for the same month.
+        /// </summary>
+        public byte[] ExportReportPersonBirthday(DownloadFileInfo downloadFileInfo, int month)
+        {
+            // Old-format workbook unless the file type is explicitly Excel, which selects the new
+            // format.
+            IWorkbook wb = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+                wb = new XSSFWorkbook();
+            }
+
+            var sheet = wb.CreateSheet("Plan 1");
+            int row = 0;
+            IRow r = sheet.CreateRow(row);
+
+            IFont style1Font = wb.CreateFont();
+            style1Font.FontHeightInPoints = 12;
+            style1Font.FontName = "Arial";
+            style1Font.IsBold = true;
+
+            var style1 = wb.CreateCellStyle();
+            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            style1.FillPattern = FillPattern.SolidForeground;
+            style1.Alignment = HorizontalAlignment.Center;
+            style1.SetFont(style1Font);
+
+            var headers = new List<ExportColumnInfo>();
+            headers.Add(new ExportColumnInfo { Name = "Nome", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "E-Mail", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "Telefone", Width = 15 });
+            headers.Add(new ExportColumnInfo { Name = "Data de Nascimento", Width = 25 });
+
+            for (int i = 0; i < headers.Count; i++) {
+                var c = r.CreateCell(i);
+                c.SetCellValue(headers[i].Name);
+                c.CellStyle = style1;
+            }
+
+            var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            var list = reportDataAccess.ListReportPersonBirthday(month);
+
+            foreach (var item in list) {
+                row++;
+                r = sheet.CreateRow(row);
+                int colunm = 0;
+                r.CreateCell(colunm++).SetCellValue(item.Name);
+                r.CreateCell(colunm++).SetCellValue(item.Email);
+                r.CreateCell(colunm++).SetCellValue(item.Phone);
+                // Birthdays are written as dd/MM/yyyy text, so the spreadsheet sorts them as
+                // strings, not dates.
+                r.CreateCell(colunm++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
+            }
+
+            //ajuste da tabela
+            while (row < 20) {
+                row++;
+                r = sheet.CreateRow(row);
+                r.CreateCell(0).SetCellValue(" ");
+                r.CreateCell(1).SetCellValue(" ");
+            }
+
+            //Defini tamanho das colunas
+            for (int i = 0; i < headers.Count; i++) {
+                // Widths are in 1/256 of a character: a width of 40 gives 10240 units.
+                sheet.SetColumnWidth(i, headers[i].Width * 256);
+            }
+
+            byte[] result;
+            using (var memory = new MemoryStream()) {
+                wb.Write(memory);
+                result = memory.ToArray();
+            }
+
+            return result;
+        }
+
+        public List<ReportPersonNewsletter> ListReportPersonNewsletter()
+        {
+            var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            return reportDataAccess.ListReportPersonNewsletter();
+        }
+
+        /// <summary>
+        /// Returns the same row type as the newsletter list but from a separate query.
+        /// </summary>
+        public List<ReportPersonNewsletter> ListByEcommerce()
+        {
+            var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            return reportDataAccess.ListByEcommerce();
+        }
+
+        /// <summary>
+        /// Exports the full newsletter list; there is no filter parameter.
+        /// </summary>
+        public byte[] ExportReportPersonNewsletter(DownloadFileInfo downloadFileInfo)
+        {
+            IWorkbook wb = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+                wb = new XSSFWorkbook();
+            }
+
+            var sheet = wb.CreateSheet("Plan 1");
+            int row = 0;
+            IRow r = sheet.CreateRow(row);
+
+            IFont style1Font = wb.CreateFont();
+            style1Font.FontHeightInPoints = 12;
+            style1Font.FontName = "Arial";
+            style1Font.IsBold = true;
+
+            var style1 = wb.CreateCellStyle();
+            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            style1.FillPattern = FillPattern.SolidForeground;
+            style1.Alignment = HorizontalAlignment.Center;
+            style1.SetFont(style1Font);
+
+            var headers = new List<ExportColumnInfo>();
+            headers.Add(new ExportColumnInfo { Name = "Nome", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "E-Mail", Width = 40 });
+            headers.Add(new ExportColumnInfo { Name = "Gênero", Width = 15 });
+            headers.Add(new ExportColumnInfo { Name = "Data de Nascimento", Width = 25 });
+
+            for (int i = 0; i < headers.Count; i++) {
+                var c = r.CreateCell(i);
+                c.SetCellValue(headers[i].Name);
+                c.CellStyle = style1;
+            }
+
+            var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            var list = reportDataAccess.ListReportPersonNewsletter();
+
+            foreach (var item in list) {
+                row++;
+                r = sheet.CreateRow(row);
+                int colunm = 0;
+                r.CreateCell(colunm++).SetCellValue(item.Name);
+                r.CreateCell(colunm++).SetCellValue(item.Email);
+                r.CreateCell(colunm++).SetCellValue(item.Sex);
+                r.CreateCell(colunm++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
+            }
+
+            //ajuste da tabela
+            while (row < 20) {
+                row++;
+                r = sheet.CreateRow(row);
+                r.CreateCell(0).SetCellValue(" ");
+                r.CreateCell(1).SetCellValue(" ");
+            }
+
+            //Defini tamanho das colunas
+            for (int i = 0; i < headers.Count; i++) {
+                sheet.SetColumnWidth(i, headers[i].Width * 256);
+            }
+
+            byte[] result;
+            using (var memory = new MemoryStream()) {
+                wb.Write(memory);
+                result = memory.ToArray();
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Widens to whole days: from midnight of the start date to 23:59:59.997 of the end date,
+        /// the last millisecond that still rounds into that day on a SQL Server datetime column.
+        /// </summary>
+        public List<ReportPersonSaleConsigned> ListReportPersonSaleConsigned(DateTime startDate, DateTime endDate)
+        {
+            startDate = startDate.Date;
+            // Without this, a caller passing a bare date as the end would exclude everything after
+            // midnight on that day.
+            endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
+
+            var reportReportPersonDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            return reportReportPersonDataAccess.ListReportPersonSaleConsigned(startDate, endDate);
+        }
+
+        /// <summary>
+        /// One row per returned item, then a total row counting them. There is no padding to 20
+        /// rows in this export.
+        /// </summary>
+        public byte[] ExportReportPersonSaleConsigned(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate)
+        {
+            IWorkbook wb = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+                wb = new XSSFWorkbook();
+            }
+
+            var sheet = wb.CreateSheet("Clientes_Consignado");
+            int row = 0;
+            IRow r = sheet.CreateRow(row);
+
+            IFont style1Font = wb.CreateFont();
+            style1Font.FontHeightInPoints = 12;
+            style1Font.FontName = "Arial";
+            style1Font.IsBold = true;
+
+            var style1 = wb.CreateCellStyle();
+            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            style1.FillPattern = FillPattern.SolidForeground;
+            style1.Alignment = HorizontalAlignment.Center;
+            style1.SetFont(style1Font);
+
+            var style2 = wb.CreateCellStyle();
+            style2.FillForegroundColor = IndexedColors.LightGreen.Index;
+            style2.FillPattern = FillPattern.SolidForeground;
+            style2.Alignment = HorizontalAlignment.Right;
+            style2.SetFont(style1Font);
+
+            var headers = new List<ExportColumnInfo> {
+                new ExportColumnInfo { Name = "Id", Width = 10 },
+                new ExportColumnInfo { Name = "Cliente", Width = 40 },
+                new ExportColumnInfo { Name = "Apelido", Width = 40 },
+                new ExportColumnInfo { Name = "Documento", Width = 25 },
+                new ExportColumnInfo { Name = "Aniversário", Width = 15 },
+                new ExportColumnInfo { Name = "Celular", Width = 15 },
+                new ExportColumnInfo { Name = "Telefone", Width = 15 },
+                new ExportColumnInfo { Name = "E-mail", Width = 35 },
+            };
+
+            for (int i = 0; i < headers.Count; i++) {
+                var c = r.CreateCell(i);
+                c.SetCellValue(headers[i].Name);
+                c.CellStyle = style1;
+            }
+
+            // Repeats the list method's whole-day widening so the export matches the listing.
+            startDate = startDate.Date;
+            endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
+
+            var reportReportPersonDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            var list = reportReportPersonDataAccess.ListReportPersonSaleConsigned(startDate, endDate);
+
+            var countClients = 0;
+
+            foreach (var item in list) {
+                var client = item.Client;
+
+                row++;
+                r = sheet.CreateRow(row);
+                int colunm = 0;
+                // Reads ClientID.Value directly, so a record without a client id throws here and
+                // aborts the whole export.
+                r.CreateCell(colunm++).SetCellValue((double)client.ClientID.Value);
+                r.CreateCell(colunm++).SetCellValue(client.OfficialName);
+                r.CreateCell(colunm++).SetCellValue(client.Name);
+                // Shows the CPF when present, falling back to the CNPJ.
+                r.CreateCell(colunm++).SetCellValue(client.Cpf ?? client.Cnpj);
+                // A missing birthday yields a null cell value instead of a formatted date.
+                r.CreateCell(colunm++).SetCellValue(client.Birthday?.ToString("dd/MM/yyyy"));
+                r.CreateCell(colunm++).SetCellValue(client.Mobile);
+                r.CreateCell(colunm++).SetCellValue(client.Phone);
+                r.CreateCell(colunm++).SetCellValue(client.Email);
+
+                // Counts rows, not distinct clients; if the query returns a client twice, the
+                // count includes them twice.
+                countClients++;
+            }
+
+            row++;
+
+            r = sheet.CreateRow(row);
+            r.CreateCell(0).SetCellValue("");
+            r.CreateCell(1).SetCellValue("");
+            r.CreateCell(2).SetCellValue("");
+            r.CreateCell(3).SetCellValue("");
+            r.CreateCell(4).SetCellValue("");
+            r.CreateCell(5).SetCellValue("");
+            r.CreateCell(6).SetCellValue("Total de clientes com venda consignada");
+            // The count is written as a number, unlike the text totals in the other exports.
+            r.CreateCell(7).SetCellValue(countClients);
+
+            // Only the cells created on this row get the green total style.
+            foreach (var c in r.Cells) {
+                c.CellStyle = style2;
+            }
+
+            //Defini tamanho das colunas
+            for (int i = 0; i < headers.Count; i++) {
+                sheet.SetColumnWidth(i, headers[i].Width * 256);
+            }
+
+            byte[] result;
+            using (var memory = new MemoryStream()) {
+                wb.Write(memory);
+                result = memory.ToArray();
+            }
+
+            return result;
+        }
+    }
+}

@@ -1,0 +1,1110 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using RalsaZo.Business.Configuration;
+using RalsaZo.DataAccess.Report.Stock;
+using RalsaZo.Erp.Interfaces.Logging;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Report;
+using RalsaZo.Models.Security;
+using NPOI.HSSF.UserModel;
+using NPOI.HSSF.Util;
+using NPOI.SS.UserModel;
+using NPOI.SS.Util;
+using NPOI.XSSF.UserModel;
+
+namespace RalsaZo.Business.Report.Stock
+{
+    /// <summary>
+    /// Builds the stock report spreadsheets. Each export creates its own data access object and
+    /// workbook, so no state is shared between calls.
+    /// </summary>
+    public class ReportStockBusiness
+    {
+        private readonly RalsaZo.Models.Common.InstallAttributes installAttributes;
+        private readonly ILogger logger;
+
+        public ReportStockBusiness(RalsaZo.Models.Common.InstallAttributes installAttributes, ILogger logger)
+        {
+            this.installAttributes = installAttributes;
+            this.logger = logger;
+        }
+
+        public List<RalsaZo.Models.Report.ReportStockKardex> ListReportStockKardex(System.DateTime startDate, System.DateTime endDate)
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            return cd.ListReportStockKardex(startDate, endDate);
+        }
+
+        public byte[] ExportReportStockKardex(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, System.DateTime startDate, System.DateTime endDate)
+        {
+            // Starts as the binary XLS workbook and is replaced only when XLSX is requested. Any
+            // other file type value therefore produces XLS.
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            // Row index 0 is the header. Each data row increments `a` before `CreateRow`, so data
+            // starts at row 1 and the totals row follows the last item directly.
+            ISheet sheet1 = workbook.CreateSheet("Plan 1");
+            int a = 0;
+            IRow row = sheet1.CreateRow(a);
+
+            IFont fontH = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.Alignment = HorizontalAlignment.Center;
+            styleh.SetFont(fontH);
+
+            ICellStyle styleb = workbook.CreateCellStyle();
+            styleb.FillForegroundColor = HSSFColor.LightGreen.Index;
+            styleb.FillPattern = FillPattern.SolidForeground;
+            styleb.Alignment = HorizontalAlignment.Right;
+            styleb.SetFont(fontH);
+
+
+
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Categoria", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Subcategoria", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Cód.Barras", Width = 30 });
+            collumns.Add(new ExportColumnInfo() { Name = "Inicial", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Compras", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vendas", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Entradas", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Saídas", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Saldo", Width = 25 });
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleh;
+            }
+
+
+
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockKardex> list = cd.ListReportStockKardex(startDate, endDate);
+            // Running sums in the same order as columns 4 to 9 (Inicial through Saldo). The
+            // decimals are converted to double, so very large or very precise values can lose
+            // digits in the totals.
+            double total1 = 0;
+            double total2 = 0;
+            double total3 = 0;
+            double total4 = 0;
+            double total5 = 0;
+            double total6 = 0;
+            foreach (var lista in list)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int b = 0;
+
+                row.CreateCell(b++).SetCellValue(lista.Category);
+                row.CreateCell(b++).SetCellValue(lista.Subcategory);
+                row.CreateCell(b++).SetCellValue(lista.Product);
+                row.CreateCell(b++).SetCellValue(lista.Barcode);
+                row.CreateCell(b++).SetCellValue((double)lista.Initial);
+                row.CreateCell(b++).SetCellValue((double)lista.Purchase);
+                row.CreateCell(b++).SetCellValue((double)lista.Sale);
+                row.CreateCell(b++).SetCellValue((double)lista.Input);
+                row.CreateCell(b++).SetCellValue((double)lista.Output);
+                row.CreateCell(b++).SetCellValue((double)lista.Available);
+
+                total1 += (double)lista.Initial;
+                total2 += (double)lista.Purchase;
+                total3 += (double)lista.Sale;
+                total4 += (double)lista.Input;
+                total5 += (double)lista.Output;
+                total6 += (double)lista.Available;
+            }
+            a++;
+            row = sheet1.CreateRow(a);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("");
+            row.CreateCell(3).SetCellValue("Totais ");
+            // Only the Inicial total stays numeric. The other totals are written as text formatted
+            // with "N2", which follows the current culture's separators and cannot be summed again
+            // inside the spreadsheet.
+            row.CreateCell(4).SetCellValue(total1);
+            row.CreateCell(5).SetCellValue(total2.ToString("N2"));
+            row.CreateCell(6).SetCellValue(total3.ToString("N2"));
+            row.CreateCell(7).SetCellValue(total4.ToString("N2"));
+            row.CreateCell(8).SetCellValue(total5.ToString("N2"));
+            row.CreateCell(9).SetCellValue(total6.ToString("N2"));
+
+            // Only the cells created in the totals row get the highlight. Columns never written
+            // there keep the default style.
+            foreach (var buf in row.Cells)
+            {
+                buf.CellStyle = styleb;
+            }
+
+            // Pads the sheet to at least 21 rows (indexes 0 to 20) with blank cells. When the data
+            // already goes past row 20, nothing is added.
+            while (a < 20)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
+            }
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                // NPOI column widths are in 1/256 of a character width. A Width of 40 becomes
+                // 10240 units, about 40 characters.
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+
+        /// <summary>
+        /// Groups the movement rows by ItemID and builds a running stock balance per item. The row
+        /// order within each item is the order returned by data access, so the running balance is
+        /// only meaningful if that order is chronological.
+        /// </summary>
+        public ReportStockKardexCost ListReportStockKardexCost(System.DateTime startDate, System.DateTime endDate, int? categoryID, int? subcategoryID, int? itemID, int? supplierID, int? stockLocation, bool pdv, bool erp, bool ecommerce)
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            var rows = cd.ListReportStockKardexCost(startDate, endDate, categoryID, subcategoryID, itemID, supplierID, stockLocation, pdv, erp, ecommerce);
+            ReportStockKardexCost list = new ReportStockKardexCost();
+            list.Description = "Relatório Kardex de " + startDate.Date.ToString("dd/MM/yyyy") + " até " + endDate.Date.ToString("dd/MM/yyyy");
+
+            // An item with no rows never forms a group, so only items with at least one movement
+            // appear. `First()` is therefore always safe here.
+            foreach (var item in rows.GroupBy(x => x.ItemID))
+            {
+                var item2 = item.First();
+
+                ReportStockKardexCostItem itemReportStockKardexCostItem = new ReportStockKardexCostItem
+                {
+                    ItemName = item2.ItemName,
+                    ItemID = item2.ItemID,
+                    Barcode = item2.Barcode,
+                    Total = new ReportStockKardexCostTotal()
+                };
+
+                // The starting balance comes from the first row's InitialStock and InitialCost.
+                // Later rows of the same item are assumed to carry the same starting values.
+                decimal lastResultAmount = item2.InitialStock;
+                decimal lastResultUnityValue = item2.InitialCost;
+                decimal lastTotalValue = lastResultAmount * lastResultUnityValue;
+
+                foreach (var row in item)
+                {
+                    // InputOutputFactor is expected to be 1 for entries and -1 for exits. Any
+                    // other value leaves the balance unchanged. For example, with an initial stock
+                    // of 10, an entry of 5 gives 15, and then an exit of 3 gives 12.
+                    lastResultAmount += row.Amount * row.InputOutputFactor;
+
+                    row.ResultAmount = lastResultAmount;
+                    // The unit value shown for the balance is the row's average cost, not a cost
+                    // recomputed here. The total is that balance quantity times the average cost,
+                    // e.g. 12 × 2.50 = 30.00.
+                    row.ResultUnitValue = row.AverageCostValue;
+                    row.ResultTotalValue = row.ResultAmount * row.ResultUnitValue;
+
+                    // Assigned after the balance update, so PreviousAmount holds the same value as
+                    // ResultAmount. PreviousUnitValue always repeats the item's initial cost.
+                    row.PreviousAmount = lastResultAmount;
+                    row.PreviousUnitValue = item2.InitialCost;
+                    row.PreviousTotalValue = lastTotalValue;
+
+                    // Income and outcome totals count quantity and value separately. Rows with any
+                    // factor other than 1 or -1 add to neither.
+                    if (row.InputOutputFactor == 1)
+                    {
+                        itemReportStockKardexCostItem.Total.TotalAmountIncome = itemReportStockKardexCostItem.Total.TotalAmountIncome + row.Amount;
+                        itemReportStockKardexCostItem.Total.TotalIncome = itemReportStockKardexCostItem.Total.TotalIncome + row.TotalValue;
+                    }
+                    else if (row.InputOutputFactor == -1)
+                    {
+                        itemReportStockKardexCostItem.Total.TotalAmountOutcome = itemReportStockKardexCostItem.Total.TotalAmountOutcome + row.Amount;
+                        itemReportStockKardexCostItem.Total.TotalOutcome = itemReportStockKardexCostItem.Total.TotalOutcome + row.TotalValue;
+                    }
+
+                    // The first row of an item keeps the InitialStock from data access. Later rows
+                    // get the balance before their own movement. For example, a result of 12 after
+                    // an exit of 3 gives an InitialStock of 15.
+                    if (itemReportStockKardexCostItem.Rows.Count > 0)
+                    {
+                        if (row.InputOutputFactor == 1)
+                        {
+                            row.InitialStock = row.ResultAmount - row.Amount;
+                        }
+                        else if (row.InputOutputFactor == -1)
+                        {
+                            row.InitialStock = row.ResultAmount + row.Amount;
+                        }
+                    }
+
+
+                    // Rows are added after the check above, so `Rows.Count` is zero only while the
+                    // first row is being processed.
+                    itemReportStockKardexCostItem.Rows.Add(row);
+                }
+
+
+                var rowLast = itemReportStockKardexCostItem.Rows.Last();
+
+                list.Items.Add(itemReportStockKardexCostItem);
+            }
+
+            return list;
+        }
+
+        /// <summary>
+        /// Exports the cost ledger as three column groups: entry (6-8), exit (9-11) and balance
+        /// (12-14). This matches the 15 entries in `collumns`.
+        /// </summary>
+        public byte[] ExportReportStockKardexCost(RalsaZo.Models.Common.DownloadFileInfo downloadFileType, System.DateTime startDate, System.DateTime endDate, int? categoryID, int? subcategoryID, int? itemID, int? supplierID, int? stockLocation, bool pdv, bool erp, bool ecommerce)
+        {
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileType.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            IFont fontH = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+
+            IFont fontC = workbook.CreateFont();
+            fontC.FontHeightInPoints = 11;
+            fontC.FontName = "Arial";
+            fontC.IsBold = false;
+
+            ICellStyle styleBorderAlignment = workbook.CreateCellStyle();
+            styleBorderAlignment.BorderBottom = BorderStyle.Thin;
+            styleBorderAlignment.BorderLeft = BorderStyle.Thin;
+            styleBorderAlignment.BorderRight = BorderStyle.Thin;
+            styleBorderAlignment.BorderTop = BorderStyle.Thin;
+            styleBorderAlignment.Alignment = HorizontalAlignment.Center;
+            styleBorderAlignment.VerticalAlignment = VerticalAlignment.Center;
+            styleBorderAlignment.SetFont(fontH);
+
+            ICellStyle styleBorderAlignmentLeft = workbook.CreateCellStyle();
+            styleBorderAlignmentLeft.BorderBottom = BorderStyle.Thin;
+            styleBorderAlignmentLeft.BorderLeft = BorderStyle.Thin;
+            styleBorderAlignmentLeft.BorderRight = BorderStyle.Thin;
+            styleBorderAlignmentLeft.BorderTop = BorderStyle.Thin;
+            styleBorderAlignmentLeft.Alignment = HorizontalAlignment.Right;
+            styleBorderAlignmentLeft.SetFont(fontC);
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.BorderBottom = BorderStyle.Thin;
+            styleh.BorderLeft = BorderStyle.Thin;
+            styleh.BorderRight = BorderStyle.Thin;
+            styleh.BorderTop = BorderStyle.Thin;
+            styleh.Alignment = HorizontalAlignment.Right;
+            styleh.SetFont(fontH);
+
+            // The Qtd./Vl. Unit./Vl. Total names repeat once per group. The group label comes from
+            // the merged title row above.
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Data Contábil", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Data Consolida", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Tipo Movimentação", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Nº NF", Width = 10 });
+            collumns.Add(new ExportColumnInfo() { Name = "Fornecedor", Width = 30 });
+            collumns.Add(new ExportColumnInfo() { Name = "Qtd.", Width = 10 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Unit.", Width = 15 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Total", Width = 15 });
+            collumns.Add(new ExportColumnInfo() { Name = "Qtd.", Width = 10 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Unit.", Width = 15 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Total", Width = 15 });
+            collumns.Add(new ExportColumnInfo() { Name = "Qtd.", Width = 10 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Unit.", Width = 15 });
+            collumns.Add(new ExportColumnInfo() { Name = "Vl. Total", Width = 15 });
+
+            // Runs the full grouping and running-balance calculation again, so the export always
+            // reflects the same numbers as the listing method.
+            ReportStockKardexCost list = ListReportStockKardexCost(startDate, endDate, categoryID, subcategoryID, itemID, supplierID, stockLocation, pdv, erp, ecommerce);
+            int rowIndex = 0;
+
+            ISheet sheet1 = workbook.CreateSheet("Kardex (Custo)");
+            sheet1.SetMargin(MarginType.TopMargin, 0.25);
+            sheet1.SetMargin(MarginType.RightMargin, 0.25);
+            sheet1.SetMargin(MarginType.BottomMargin, 0.25);
+            sheet1.SetMargin(MarginType.LeftMargin, 0.10);
+            sheet1.PrintSetup.Landscape = true;
+
+            // Title row: group labels sit at the first cell of each merged block. PaintRow then
+            // fills every one of the 15 cells so the borders cover the whole width.
+            IRow row = sheet1.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(6).SetCellValue("Entrada");
+            row.CreateCell(9).SetCellValue("Saída");
+            row.CreateCell(12).SetCellValue("Saldo");
+            PaintRow(row, styleBorderAlignment, collumns.Count);
+
+            // Each title block spans rows 0 and 1. That is why the column header is written at row
+            // 2 after `rowIndex += 2`.
+            sheet1.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + 1, 0, 5));
+            sheet1.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + 1, 6, 8));
+            sheet1.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + 1, 9, 11));
+            sheet1.AddMergedRegion(new CellRangeAddress(rowIndex, rowIndex + 1, 12, 14));
+
+            rowIndex += 2;
+            row = sheet1.CreateRow(rowIndex);
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleBorderAlignment;
+            }
+
+            decimal fimamount = 0;
+            decimal firealvalue = 0;
+            decimal fouamount = 0;
+            decimal founrealvalue = 0;
+
+            foreach (var item in list.Items)
+            {
+                item.Barcode.Replace('/', ' ');
+                foreach (var dataReport in item.Rows)
+                {
+
+                    int i = 0;
+                    // Pre-increment puts the first movement directly under the header row (index
+                    // 3). Rows of all items follow one another with no separator.
+                    row = sheet1.CreateRow(++rowIndex);
+                    row.CreateCell(i++).SetCellValue(dataReport.ItemName);
+                    row.CreateCell(i++).SetCellValue(dataReport.FinancialDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                    row.CreateCell(i++).SetCellValue(dataReport.ConsolidationDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                    row.CreateCell(i++).SetCellValue(dataReport.MovementDescription);
+                    row.CreateCell(i++).SetCellValue(dataReport.InvoiceNumber.ToString());
+                    row.CreateCell(i++).SetCellValue(dataReport.SupplierName);
+
+                    // A movement fills either the entry or the exit group and leaves the other
+                    // blank. Rows with an unexpected factor leave both groups blank but still show
+                    // the balance.
+                    if (dataReport.InputOutputFactor == 1)
+                    {
+                        // Quantities use "N3" and money uses "N2". All of these are written as
+                        // culture-formatted text rather than numbers.
+                        row.CreateCell(i++).SetCellValue(dataReport.Amount.ToString("N3"));
+                        row.CreateCell(i++).SetCellValue(dataReport.UnitValue.ToString("N2"));
+                        row.CreateCell(i++).SetCellValue(dataReport.TotalValue.ToString("N2"));
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                    }
+                    else if (dataReport.InputOutputFactor == -1)
+                    {
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(dataReport.Amount.ToString("N3"));
+                        row.CreateCell(i++).SetCellValue(dataReport.UnitValue.ToString("N2"));
+                        row.CreateCell(i++).SetCellValue(dataReport.TotalValue.ToString("N2"));
+                    }
+                    else
+                    {
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                        row.CreateCell(i++).SetCellValue(string.Empty);
+                    }
+
+                    // Balance columns show the running values computed in
+                    // ListReportStockKardexCost.
+                    row.CreateCell(i++).SetCellValue(dataReport.ResultAmount.ToString("N3"));
+                    row.CreateCell(i++).SetCellValue(dataReport.AverageCostValue.ToString("N2"));
+                    row.CreateCell(i++).SetCellValue(dataReport.ResultTotalValue.ToString("N2"));
+
+                    PaintRow(row, styleBorderAlignmentLeft, collumns.Count);
+                }
+
+                // Grand totals add up each item's income and outcome totals. Factor rows other
+                // than 1 or -1 were never included in them.
+                fimamount += item.Total.TotalAmountIncome;
+                firealvalue += item.Total.TotalIncome;
+                fouamount += item.Total.TotalAmountOutcome;
+                founrealvalue += item.Total.TotalOutcome;
+            }
+
+            // PaintRow must run before the GetCell calls. It creates all 15 cells, otherwise
+            // GetCell would return null for cells not yet created.
+            row = sheet1.CreateRow(++rowIndex);
+            PaintRow(row, styleh, collumns.Count);
+            row.GetCell(1).SetCellValue("Totais:");
+            row.GetCell(6).SetCellValue(fimamount.ToString("N3"));
+            row.GetCell(8).SetCellValue(firealvalue.ToString("N3"));
+            row.GetCell(9).SetCellValue(fouamount.ToString("N3"));
+            row.GetCell(11).SetCellValue(founrealvalue.ToString("N3"));
+
+
+
+            // An empty row after the totals carries a page break, so anything printed after it
+            // starts on a new landscape page.
+            sheet1.CreateRow(++rowIndex);
+            sheet1.SetRowBreak(rowIndex);
+            sheet1.CreateRow(++rowIndex);
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+
+        /// <summary>
+        /// Applies one style to the first columnCount cells of a row. Missing cells are created so
+        /// borders and fills stay continuous. Existing values are kept.
+        /// </summary>
+        public void PaintRow(IRow row, ICellStyle style, int columnCount)
+        {
+            for (int i = 0; i < columnCount; i++)
+            {
+                ICell cell = row.GetCell(i);
+                if (cell == null)
+                {
+                    cell = row.CreateCell(i);
+                }
+                cell.CellStyle = style;
+            }
+        }
+
+        public List<RalsaZo.Models.Report.ReportStockLocationStatus> ListReportStockLocationStatus(int? stockLocationID)
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            return cd.ListReportStockLocationStatus(stockLocationID);
+        }
+
+        /// <summary>
+        /// Cost columns are filled only when the permission lookup for RelatorioLocalizacaoEstoque
+        /// returns a value. Otherwise they show "Protegido", and the cost totals stay at zero.
+        /// </summary>
+        public byte[] ExportReportStockLocationStatus(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, int? stockLocationID, IList<Permission> permissions)
+        {
+            PermissionConfigurationBusiness cpf = new PermissionConfigurationBusiness(installAttributes, logger);
+            var hasViewPermissionEstoque = cpf.GetPermissionValue(permissions, EnumPermissions.RelatorioLocalizacaoEstoque);
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            ISheet sheet1 = workbook.CreateSheet("Plan 1");
+            int a = 0;
+            IRow row = sheet1.CreateRow(a);
+
+            IFont fontH = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.Alignment = HorizontalAlignment.Center;
+            styleh.SetFont(fontH);
+
+            ICellStyle styleb = workbook.CreateCellStyle();
+            styleb.FillForegroundColor = HSSFColor.LightGreen.Index;
+            styleb.FillPattern = FillPattern.SolidForeground;
+            styleb.Alignment = HorizontalAlignment.Right;
+            styleb.SetFont(fontH);
+
+
+
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Cód.Barras", Width = 30 });
+            collumns.Add(new ExportColumnInfo() { Name = "Localização", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Quantidade", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Custo Unitário (R$)", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Custo Total (R$)", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Venda Unitário (R$)", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Venda Total (R$)", Width = 25 });
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleh;
+            }
+
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockLocationStatus> list = cd.ListReportStockLocationStatus(stockLocationID);
+            // These totals include unit values (cost and sale price) summed across rows as well as
+            // the line totals.
+            double total1 = 0; //Quantidade
+            double total2 = 0; //Custo Unitário (R$)
+            double total3 = 0; //Custo Total (R$)
+            double total4 = 0; //Venda Unitário (R$)
+            double total5 = 0; //Venda Total (R$)
+            foreach (var lista in list)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int b = 0;
+
+                row.CreateCell(b++).SetCellValue(lista.Product);
+                row.CreateCell(b++).SetCellValue(lista.Barcode);
+                row.CreateCell(b++).SetCellValue(lista.Location);
+                row.CreateCell(b++).SetCellValue((double)lista.Stock);
+                total1 += (double)lista.Stock;
+                // The check runs for every row, but the permission is resolved once before the
+                // loop, so all rows of one export either show or hide cost.
+                if (hasViewPermissionEstoque != null && !hasViewPermissionEstoque.CanView.Equals(null))
+                {
+                    row.CreateCell(b++).SetCellValue((double)lista.Cost);
+                    row.CreateCell(b++).SetCellValue((double)lista.TotalCost);
+                    total2 += (double)lista.Cost;
+                    total3 += (double)lista.TotalCost;
+                }
+                else
+                {
+                    row.CreateCell(b++).SetCellValue("Protegido");
+                    row.CreateCell(b++).SetCellValue("Protegido");
+                }
+                // Sale values are always written, regardless of permission.
+                row.CreateCell(b++).SetCellValue((double)lista.SaleValue);
+                row.CreateCell(b++).SetCellValue((double)lista.TotalSaleValue);
+
+                total4 += (double)lista.SaleValue;
+                total5 += (double)lista.TotalSaleValue;
+            }
+            a++;
+            row = sheet1.CreateRow(a);
+            int c = 0;
+            // `c` walks columns 0 to 7 to line the totals up with the eight headers.
+            row.CreateCell(c).SetCellValue("");
+            c++;
+            row.CreateCell(c).SetCellValue("");
+            c++;
+            row.CreateCell(c).SetCellValue("Totais ");
+            c++;
+            row.CreateCell(c).SetCellValue(total1.ToString("N2"));
+            c++;
+            row.CreateCell(c).SetCellValue(total2.ToString("N2"));
+            c++;
+            row.CreateCell(c).SetCellValue(total3.ToString("N2"));
+            c++;
+            row.CreateCell(c).SetCellValue(total4.ToString("N2"));
+            c++;
+            row.CreateCell(c).SetCellValue(total5.ToString("N2"));
+
+            foreach (var col in row.Cells)
+            {
+                col.CellStyle = styleb;
+            }
+
+            while (a < 20)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
+            }
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+
+        /// <summary>
+        /// `belowZero` is passed straight to data access. Its meaning is defined there.
+        /// </summary>
+        public List<RalsaZo.Models.Report.ReportStockLowStockItems> ListReportStockLowStockItems(int belowZero)
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            return cd.ListReportStockLowStockItems(belowZero);
+        }
+
+        public byte[] ExportReportStockLowStockItems(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, int belowZero)
+        {
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            ISheet sheet1 = workbook.CreateSheet("Plan 1");
+            int a = 0;
+            IRow row = sheet1.CreateRow(a);
+
+            IFont fontH = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.Alignment = HorizontalAlignment.Center;
+            styleh.SetFont(fontH);
+
+            ICellStyle styleb = workbook.CreateCellStyle();
+            styleb.FillForegroundColor = HSSFColor.LightGreen.Index;
+            styleb.FillPattern = FillPattern.SolidForeground;
+            styleb.Alignment = HorizontalAlignment.Right;
+            styleb.SetFont(fontH);
+
+
+
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Cód.Barras", Width = 30 });
+            collumns.Add(new ExportColumnInfo() { Name = "Custo", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Valor de Venda", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Quantidade", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Qtd.Média Vendida", Width = 25 });
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleh;
+            }
+
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockLowStockItems> list = cd.ListReportStockLowStockItems(belowZero);
+            // The Custo column has no total. Only price, quantity and average sold are summed.
+            double total1 = 0; //Valor de Venda
+            double total2 = 0; //Quantidade
+            double total4 = 0; //Qtd.Média Vendida
+
+            int totalCountAverage = 0;
+            foreach (var lista in list)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int b = 0;
+
+                row.CreateCell(b++).SetCellValue(lista.Product);
+                row.CreateCell(b++).SetCellValue(lista.Barcode);
+                row.CreateCell(b++).SetCellValue((double)lista.Cost);
+                row.CreateCell(b++).SetCellValue((double)lista.Price);
+                row.CreateCell(b++).SetCellValue((double)lista.Stock);
+                row.CreateCell(b++).SetCellValue((double)lista.Average);
+
+                total1 += (double)lista.Price;
+                total2 += (double)lista.Stock;
+                total4 += (double)lista.Average;
+
+                // Counts only items with a positive average. Items that never sold do not pull the
+                // average down.
+                if ((double)lista.Average > 0)
+                {
+                    totalCountAverage++;
+                }
+            }
+            a++;
+            row = sheet1.CreateRow(a);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("Totais ");
+            row.CreateCell(3).SetCellValue(total1.ToString("N2"));
+            // The quantity total is left numeric, unlike the other totals in this row.
+            row.CreateCell(4).SetCellValue(total2);
+            // The average is the sum divided by the count of positive averages, and divides by 1
+            // when there are none. For example, averages of 2, 0 and 4 give 6 / 2 = 3.00, and all
+            // zeros give 0.00.
+            row.CreateCell(5).SetCellValue((total4 / (totalCountAverage == 0 ? 1 : totalCountAverage)).ToString("N2"));
+
+            foreach (var col in row.Cells)
+            {
+                col.CellStyle = styleb;
+            }
+
+            while (a < 20)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
+            }
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+
+        /// <summary>
+        /// The ABC curve data comes precomputed from data access, including proportion and group.
+        /// This class only lays it out.
+        /// </summary>
+        public List<RalsaZo.Models.Report.ReportStockCatalogInStockAbcCurve> ListReportStockCatalogInStockAbcCurve()
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            return cd.ListReportStockCatalogInStockAbcCurve();
+        }
+
+        public byte[] ExportReportStockCatalogInStockAbcCurve(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo)
+        {
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            ISheet sheet1 = workbook.CreateSheet("Plan 1");
+            int a = 0;
+            IRow row = sheet1.CreateRow(a);
+
+            IFont fontH = workbook.CreateFont();
+            IFont fontC = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+            fontC.FontHeightInPoints = 10;
+            fontC.FontName = "Arial";
+            fontC.IsBold = false;
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.Alignment = HorizontalAlignment.Center;
+            styleh.SetFont(fontH);
+
+            ICellStyle styleb = workbook.CreateCellStyle();
+            styleb.FillForegroundColor = HSSFColor.LightGreen.Index;
+            styleb.FillPattern = FillPattern.SolidForeground;
+            styleb.Alignment = HorizontalAlignment.Right;
+            styleb.SetFont(fontH);
+
+            ICellStyle stylec = workbook.CreateCellStyle();
+            stylec.FillForegroundColor = HSSFColor.White.Index;
+            stylec.FillPattern = FillPattern.SolidForeground;
+            stylec.Alignment = HorizontalAlignment.Right;
+            stylec.BorderLeft = BorderStyle.Thin;
+            stylec.BorderTop = BorderStyle.Thin;
+            stylec.BorderRight = BorderStyle.Thin;
+            stylec.BorderBottom = BorderStyle.Thin;
+            stylec.SetFont(fontC);
+
+
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Estoque Atual", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Custo Total", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Valor do Estoque", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "% do Valor Total", Width = 25 });
+            collumns.Add(new ExportColumnInfo() { Name = "Grupo", Width = 15 });
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleh;
+            }
+            
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockCatalogInStockAbcCurve> list = cd.ListReportStockCatalogInStockAbcCurve();
+            double total1 = 0; //Estoque Atual
+            double total2 = 0; //Valor do Estoque
+            double total3 = 0; //% do Valor Total
+            double total4 = 0; //Custo Total
+            foreach (var lista in list)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int b = 0;
+
+                row.CreateCell(b++).SetCellValue(lista.Product);
+                row.CreateCell(b++).SetCellValue((double)lista.CurrentStock);
+                row.CreateCell(b++).SetCellValue((double)lista.StockCost);
+                row.CreateCell(b++).SetCellValue((double)lista.StockValue);
+                row.CreateCell(b++).SetCellValue((double)lista.StockProportion);
+                row.CreateCell(b++).SetCellValue(lista.Group);
+
+                // `CurrentStock` is added without a cast, unlike the other fields.
+                total1 += lista.CurrentStock;
+                total4 += (double)lista.StockCost;
+                total2 += (double)lista.StockValue;
+                total3 += (double)lista.StockProportion;
+            }
+
+            a++;
+            row = sheet1.CreateRow(a);
+            row.CreateCell(0).SetCellValue("Totais ");
+            row.CreateCell(1).SetCellValue(total1.ToString("N2"));
+            row.CreateCell(2).SetCellValue(total4.ToString("N2"));
+            row.CreateCell(3).SetCellValue(total2.ToString("N2"));
+            // Proportions are summed with four decimals. If the proportions are fractions of the
+            // whole, the total should be near 1.0000.
+            row.CreateCell(4).SetCellValue(total3.ToString("N4"));
+            row.CreateCell(5).SetCellValue("");
+            
+            foreach (var col in row.Cells)
+            {
+                col.CellStyle = styleb;
+            }
+
+            // Summarizes stock value and item count per ABC group, in the order in which groups
+            // first appear in the list.
+            var resumoGrupo = list.GroupBy(lista => lista.Group).Select(listaGroup => new
+            {
+                Grupo = listaGroup.Key,
+                Total = listaGroup.Sum(x => x.StockValue),
+                Qtde = listaGroup.Count()
+            }).ToList();
+            
+            // The summary starts three rows below the totals, leaving two empty rows between them.
+            a = a + 3;
+            row = sheet1.CreateRow(a);
+            int c = 0;
+            row.CreateCell(c++).SetCellValue("RESUMO ESTOQUE");
+            foreach (var buf in row.Cells)
+            {
+                buf.CellStyle = styleb;
+            }
+            
+            a++;
+            row = sheet1.CreateRow(a);
+            int d = 0;
+            row.CreateCell(d++).SetCellValue("Grupo");
+            row.CreateCell(d++).SetCellValue("VENDA TOTAL");
+            row.CreateCell(d++).SetCellValue("TOTAL DE ITENS");
+            foreach (var buf in row.Cells)
+            {
+                buf.CellStyle = styleb;
+            }
+            foreach (var item in resumoGrupo)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int e = 0;
+                row.CreateCell(e++).SetCellValue(item.Grupo);
+                row.CreateCell(e++).SetCellValue(item.Total.ToString("N2"));
+                row.CreateCell(e++).SetCellValue(item.Qtde.ToString("N0"));
+                foreach (var buf in row.Cells)
+                {
+                    buf.CellStyle = stylec;
+                }
+            }
+
+            // Padding runs after the summary, so it only fills up to row 20 when both the list and
+            // the summary end before that row.
+            while (a < 20)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
+            }
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+
+        public List<ReportStockDivergence> ListReportStockDivergence(System.DateTime startDate, System.DateTime endDate, int? stockLocationID)
+        {
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+
+            return cd.ListReportStockDivergence(startDate, endDate, stockLocationID);
+        }
+
+        public byte[] ExportReportStockDivergence(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, System.DateTime startDate, System.DateTime endDate, int? stockLocationID)
+        {
+            IWorkbook workbook = new HSSFWorkbook();
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
+            {
+                //XSSFWorkbook é para o formato XLSX.
+                workbook = new XSSFWorkbook();
+            }
+
+            // Unlike the other simple exports, this sheet has a descriptive name instead of "Plan
+            // 1".
+            ISheet sheet1 = workbook.CreateSheet("Divergências de Estoque");
+            int a = 0;
+            IRow row = sheet1.CreateRow(a);
+
+            IFont fontH = workbook.CreateFont();
+            fontH.FontHeightInPoints = 12;
+            fontH.FontName = "Arial";
+            fontH.IsBold = true;
+
+            ICellStyle styleh = workbook.CreateCellStyle();
+            styleh.FillForegroundColor = HSSFColor.Grey25Percent.Index;
+            styleh.FillPattern = FillPattern.SolidForeground;
+            styleh.Alignment = HorizontalAlignment.Center;
+            styleh.SetFont(fontH);
+
+            ICellStyle styleb = workbook.CreateCellStyle();
+            styleb.FillForegroundColor = HSSFColor.LightGreen.Index;
+            styleb.FillPattern = FillPattern.SolidForeground;
+            styleb.Alignment = HorizontalAlignment.Right;
+            styleb.SetFont(fontH);
+
+            List<ExportColumnInfo> collumns = new List<ExportColumnInfo>();
+            collumns.Add(new ExportColumnInfo() { Name = "Produto", Width = 40 });
+            collumns.Add(new ExportColumnInfo() { Name = "Quantidade - Inicial", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Quantidade - Final", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Diferença", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Preço de custo (un.)", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Sobras", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Faltas", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Data", Width = 20 });
+            collumns.Add(new ExportColumnInfo() { Name = "Local de estoque", Width = 30 });
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                ICell cell = row.CreateCell(i);
+                cell.SetCellValue(collumns[i].Name);
+                cell.CellStyle = styleh;
+            }
+
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockDivergence> list = cd.ListReportStockDivergence(startDate, endDate, stockLocationID);
+            // Only surpluses (Sobras) and shortages (Faltas) are totaled. Quantities and the
+            // difference are not.
+            double total1 = 0;
+            double total2 = 0;
+            foreach (var lista in list)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                int b = 0;
+
+                row.CreateCell(b++).SetCellValue(lista.Product);
+                row.CreateCell(b++).SetCellValue((double)lista.Amount);
+                row.CreateCell(b++).SetCellValue((double)lista.CurrentAmount);
+                row.CreateCell(b++).SetCellValue((double)lista.Difference);
+                row.CreateCell(b++).SetCellValue((double)lista.PriceUnit);
+                row.CreateCell(b++).SetCellValue((double)lista.PositiveBalance);
+                row.CreateCell(b++).SetCellValue((double)lista.NegativeBalance);
+                // Only the date part of StartDate is written, as text in dd/MM/yyyy format.
+                row.CreateCell(b++).SetCellValue(lista.StartDate.ToString("dd/MM/yyyy"));
+                row.CreateCell(b++).SetCellValue(lista.StockLocation);
+
+                total1 += (double)lista.PositiveBalance;
+                total2 += (double)lista.NegativeBalance;
+            }
+            a++;
+            row = sheet1.CreateRow(a);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("");
+            row.CreateCell(3).SetCellValue("");
+            // The labels are placed so the two totals land under the Sobras and Faltas columns (5
+            // and 6).
+            row.CreateCell(4).SetCellValue("Totais ");
+            row.CreateCell(5).SetCellValue(total1.ToString("N2"));
+            row.CreateCell(6).SetCellValue(total2.ToString("N2"));
+            row.CreateCell(7).SetCellValue("");
+            row.CreateCell(8).SetCellValue("");
+
+            foreach (var buf in row.Cells)
+            {
+                buf.CellStyle = styleb;
+            }
+
+            while (a < 20)
+            {
+                a++;
+                row = sheet1.CreateRow(a);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
+            }
+
+            for (int i = 0; i < collumns.Count; i++)
+            {
+                sheet1.SetColumnWidth(i, collumns[i].Width * 256);
+            }
+
+            //Escreve o arquivo
+
+            byte[] fileExcelBytesArray;
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                workbook.Write(memoryStream);
+                fileExcelBytesArray = memoryStream.ToArray();
+            }
+
+            return fileExcelBytesArray;
+        }
+    }
+
+
+
+
+}

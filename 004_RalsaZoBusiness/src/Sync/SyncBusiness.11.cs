@@ -1,0 +1,6 @@
+namespace RalsaZo.Business.Sync
+{
+	public partial class SyncBusiness
+	{
+	}
+}

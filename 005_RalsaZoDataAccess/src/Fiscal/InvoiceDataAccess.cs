@@ -1,0 +1,330 @@
+using RalsaZo.Erp.Interfaces.Logging;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Fiscal;
+using Dapper;
+using RalsaZo.Models.Constants;
+using RalsaZo.Models.Financial;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace RalsaZo.DataAccess.Fiscal
+{
+    /// <summary>
+    /// Wraps the invoice stored procedures. Every call is scoped to the install's ClientId, except
+    /// the two S3 listing calls, which send only "top".
+    /// </summary>
+    public class InvoiceDataAccess
+    {
+        private readonly InstallAttributes installAttributes;
+        private readonly ILogger logger;
+
+        public InvoiceDataAccess(InstallAttributes installAttributes, ILogger logger)
+        {
+            this.installAttributes = installAttributes;
+            this.logger = logger;
+        }
+
+        /// <summary>
+        /// Builds the "InvoiceExport" call. Each filter is added only when it has a value, so the
+        /// procedure sees a null or empty argument as a missing parameter, not as a filter on null.
+        /// Empty strings count as absent for searchTerm and companyCnpj.
+        /// </summary>
+        public List<RalsaZo.Models.Fiscal.InvoiceExport> Export(
+          string searchTerm = null,
+          int? status = new int?(),
+          int? invoiceNumberFrom = new int?(),
+          int? invoiceNumberTo = new int?(),
+          DateTime? issueDateFrom = new DateTime?(),
+          DateTime? issueDateTo = new DateTime?(),
+          int? invoiceModelID = new int?(),
+          string companyCnpj = null)
+        {
+            DynamicParameters dynamicParameters = new DynamicParameters();
+            // installID is always sent, so exports never span installs.
+            dynamicParameters.Add("installID", (object)this.installAttributes.ClientId);
+            if (!string.IsNullOrEmpty(searchTerm))
+                dynamicParameters.Add("SearchTerm", (object)searchTerm);
+            int? nullable;
+            if (status.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = status;
+                int num = nullable.Value;
+                dynamicParameters1.Add("Status", (object)num);
+            }
+            nullable = invoiceNumberFrom;
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = invoiceNumberFrom;
+                int num = nullable.Value;
+                dynamicParameters1.Add("InvoiceNumberFrom", (object)num);
+            }
+            nullable = invoiceNumberTo;
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = invoiceNumberTo;
+                int num = nullable.Value;
+                dynamicParameters1.Add("InvoiceNumberTo", (object)num);
+            }
+            // The Year is read only to test for a value; the full nullable date is passed as the
+            // parameter.
+            nullable = issueDateFrom.HasValue ? new int?(issueDateFrom.GetValueOrDefault().Year) : new int?();
+            if (nullable.HasValue)
+                dynamicParameters.Add("IssueDateFrom", (object)issueDateFrom);
+            nullable = issueDateTo.HasValue ? new int?(issueDateTo.GetValueOrDefault().Year) : new int?();
+            if (nullable.HasValue)
+                dynamicParameters.Add("IssueDateTo", (object)issueDateTo);
+            nullable = invoiceModelID;
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = invoiceModelID;
+                int num = nullable.Value;
+                // The invoiceModelID argument is sent under the parameter name "InvoiceModel".
+                dynamicParameters1.Add("InvoiceModel", (object)num);
+            }
+            if (!string.IsNullOrEmpty(companyCnpj))
+                dynamicParameters.Add("CompanyCnpj", (object)companyCnpj);
+            return Utils.Database.Query<InvoiceExport>("InvoiceExport", dynamicParameters, this.logger);
+        }
+
+        /// <summary>
+        /// Lists up to "top" invoices whose XML documents are waiting to be copied to cloud
+        /// storage. No installID is sent, so the selection is left to the procedure.
+        /// </summary>
+        public List<InvoiceSendXmlToS3> ListInvoiceSendXmlToS3(int top)
+        {
+            var dynamicParameters = new DynamicParameters();
+            dynamicParameters.Add("top", top);
+
+            return Utils.Database.Query<InvoiceSendXmlToS3>("InvoiceSendXmlToS3List", dynamicParameters, this.logger);
+        }
+
+        /// <summary>
+        /// Saves the XML bodies and their storage URLs for one invoice in a single call. All twelve
+        /// values are always sent, null included. The procedure therefore receives null for any
+        /// document or URL the caller left unset.
+        /// </summary>
+        public void UpdateInvoiceSendXmlToS3(InvoiceSendXmlToS3 invoice)
+        {
+            var dynamicParameters = new DynamicParameters();
+            dynamicParameters.Add("installID", installAttributes.ClientId);
+            dynamicParameters.Add("invoiceID", invoice.InvoiceID);
+            dynamicParameters.Add("xml", invoice.Xml);
+            dynamicParameters.Add("xmlCancel", invoice.XmlCancel);
+            dynamicParameters.Add("xmlCorrection", invoice.XmlCorrection);
+            dynamicParameters.Add("xmlProtocol", invoice.XmlProtocol);
+            dynamicParameters.Add("xmlProtocolCancel", invoice.XmlProtocolCancel);
+            dynamicParameters.Add("xmlProtocolCorrection", invoice.XmlProtocolCorrection);
+
+            dynamicParameters.Add("xmlUrl", invoice.XmlUrl);
+            dynamicParameters.Add("xmlCancelUrl", invoice.XmlCancelUrl);
+            dynamicParameters.Add("xmlCorrectionUrl", invoice.XmlCorrectionUrl);
+            dynamicParameters.Add("xmlProtocolUrl", invoice.XmlProtocolUrl);
+            dynamicParameters.Add("xmlProtocolCancelUrl", invoice.XmlProtocolCancelUrl);
+            dynamicParameters.Add("xmlProtocolCorrectionUrl", invoice.XmlProtocolCorrectionUrl);
+
+            // Uses a 180-second timeout because the call may carry several full XML documents.
+            Utils.Database.Execute("InvoiceSendXmlToS3Update", dynamicParameters, this.logger, 180);
+        }
+
+        /// <summary>
+        /// Same as ListInvoiceSendXmlToS3, but for invoice control records, which have a single XML
+        /// document each.
+        /// </summary>
+        public List<InvoiceControlSendXmlToS3> ListInvoiceControlSendXmlToS3(int top)
+        {
+            var dynamicParameters = new DynamicParameters();
+            dynamicParameters.Add("top", top);
+
+            return Utils.Database.Query<InvoiceControlSendXmlToS3>("InvoiceControlSendXmlToS3List", dynamicParameters, this.logger);
+        }
+
+        /// <summary>
+        /// Stores one invoice control's XML and its storage URL. Null values are passed through
+        /// unchanged.
+        /// </summary>
+        public void UpdateInvoiceControlSendXmlToS3(InvoiceControlSendXmlToS3 invoiceControl)
+        {
+            var dynamicParameters = new DynamicParameters();
+            dynamicParameters.Add("installID", installAttributes.ClientId);
+            dynamicParameters.Add("invoiceControlID", invoiceControl.InvoiceControlID);
+            dynamicParameters.Add("xml", invoiceControl.Xml);
+            dynamicParameters.Add("xmlUrl", invoiceControl.XmlUrl);
+
+            // Uses a 180-second timeout, matching the invoice update.
+            Utils.Database.Execute("InvoiceControlSendXmlToS3Update", dynamicParameters, this.logger, 180);
+        }
+
+        /// <summary>
+        /// Pages invoices through "InvoicePagedList". page and pageSize go both into the parameters
+        /// and to ExecutePagedList. The result is rebuilt with the same page and pageSize and the
+        /// total from the pager, so counts follow the procedure's filtering.
+        /// </summary>
+        public PagedList<Invoice> GetPagedList(
+          int page = 1,
+          int pageSize = 20,
+          string searchTerm = null,
+          int? model = new int?(),
+          int? status = new int?(),
+          int? invoiceNumberFrom = new int?(),
+          int? invoiceNumberTo = new int?(),
+          DateTime? issueDateFrom = new DateTime?(),
+          DateTime? issueDateTo = new DateTime?(),
+          string companyCnpj = null,
+          string targetIssueCode = null,
+          int? operationTypeID = new int?(),
+          bool? IsExterior = new bool?(),
+          bool? IsImported = new bool?(),
+          bool? InHomologatin = false)
+        {
+            DynamicParameters dynamicParameters = new DynamicParameters();
+            // installID is always sent, so listings never cross installs.
+            dynamicParameters.Add("installID", this.installAttributes.ClientId);
+            dynamicParameters.Add("page", page);
+            dynamicParameters.Add("pageSize", pageSize);
+            if (!string.IsNullOrEmpty(searchTerm))
+                dynamicParameters.Add("SearchTerm", (object)searchTerm);
+            int? nullable;
+            if (model.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = model;
+                int num1 = nullable.Value;
+                dynamicParameters1.Add("InvoiceModel", (object)num1);
+            }
+            nullable = status;
+            // Status 999 is not a real status code. It asks for imported invoices, so it is never
+            // sent as "Status" and becomes the IsImported flag below.
+            int num2 = 999;
+            if (!(nullable.GetValueOrDefault() == num2 & nullable.HasValue))
+            {
+                nullable = status;
+                if (nullable.HasValue)
+                {
+                    DynamicParameters dynamicParameters1 = dynamicParameters;
+                    nullable = status;
+                    int num1 = nullable.Value;
+                    dynamicParameters1.Add("Status", (object)num1);
+                }
+            }
+            // Any status value sets IsImported: true for 999 and false for every other code. A
+            // null status leaves the parameter out, so imported and non-imported invoices are both
+            // listed.
+            nullable = status;
+            if (nullable.HasValue)
+                dynamicParameters.Add("IsImported", (object)(status.Value == 999));
+            nullable = invoiceNumberFrom;
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = invoiceNumberFrom;
+                int num1 = nullable.Value;
+                dynamicParameters1.Add("InvoiceNumberFrom", (object)num1);
+            }
+            nullable = invoiceNumberTo;
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = invoiceNumberTo;
+                int num1 = nullable.Value;
+                dynamicParameters1.Add("InvoiceNumberTo", (object)num1);
+            }
+            // The Year projection only tests whether the date is present; the full date and time
+            // is what gets sent. A value such as 2020-03-01 14:30 is passed unchanged, so any
+            // day-boundary handling happens in the procedure.
+            nullable = issueDateFrom.HasValue ? new int?(issueDateFrom.Value.Year) : new int?();
+            if (nullable.HasValue)
+                dynamicParameters.Add("IssueDateFrom", (object)issueDateFrom.Value);
+            nullable = issueDateTo.HasValue ? new int?(issueDateTo.Value.Year) : new int?();
+            if (nullable.HasValue)
+                dynamicParameters.Add("IssueDateTo", (object)issueDateTo.Value);
+            if (!string.IsNullOrEmpty(companyCnpj))
+                dynamicParameters.Add("CompanyCnpj", (object)companyCnpj);
+            if (!string.IsNullOrEmpty(targetIssueCode))
+                dynamicParameters.Add("TargetIssueCode", (object)targetIssueCode);
+            nullable = operationTypeID;
+
+            if (nullable.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable = operationTypeID;
+                int num1 = nullable.Value;
+                dynamicParameters1.Add("OperationTypeID", (object)num1);
+            }
+
+            bool? nullable1;
+            if (IsExterior.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable1 = IsExterior;
+                bool num1 = nullable1.Value;
+                dynamicParameters1.Add("IsExterior", (object)num1);
+            }
+            // Dapper keys parameters by name, so an explicit IsImported argument replaces the
+            // value derived from status above. For example, status 999 with IsImported false ends
+            // up sending IsImported = false.
+            if (IsImported.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable1 = IsImported;
+                bool num1 = nullable1.Value;
+                dynamicParameters1.Add("IsImported", (object)num1);
+            }
+            // InHomologatin defaults to false rather than null, so the homologation filter is sent
+            // unless a caller passes null explicitly.
+            if (InHomologatin.HasValue)
+            {
+                DynamicParameters dynamicParameters1 = dynamicParameters;
+                nullable1 = InHomologatin;
+                bool num1 = nullable1.Value;
+                dynamicParameters1.Add("InHomologation", (object)num1);
+            }
+            // Records are mapped to Invoice after paging, so the model remapping below does not
+            // change which rows or how many the procedure returns.
+            PagedList<InvoicePagedListRecord> pager = Utils.Database.ExecutePagedList<InvoicePagedListRecord>("InvoicePagedList", page, pageSize, dynamicParameters, this.logger);
+            List<Invoice> invoiceList = new List<Invoice>();
+
+            // The client fields are copied both into PersonInvoice and into PersonInvoiceID, so
+            // either one can be read.
+            invoiceList.AddRange(from s in pager.Items
+                                 select new Invoice()
+                                 {
+                                     InvoiceID = s.InvoiceID,
+                                     InvoiceNumber = s.InvoiceNumber,
+                                     InvoiceSerie = s.InvoiceSerie,
+                                     InvoiceModel = s.InCfe || (s.InvoiceModel == 2 && s.StateCode == 35) ? 4 : s.InvoiceModel,
+                                     OriginID = s.OriginID,
+                                     OriginName = s.OriginName,
+                                     IssueDate = s.IssueDate,
+                                     PersonInvoice = new Models.Person.PersonInvoice { PersonInvoiceID = s.ClientID, OfficialName = s.OfficialName, PersonEntityType = s.ClientPersonType, Cpf = s.Cpf, Cnpj = s.Cnpj },
+                                     PersonInvoiceID = s.ClientID,
+                                     Total = s.Total,
+                                     Issued = s.Issued,
+                                     Canceled = s.Canceled,
+                                     Denied = s.Denied,
+                                     SendStatusID = s.SendStatusID,
+                                     OriginKey = s.OriginKey,
+                                     ContingencyDate = s.ContingencyDate,
+                                     Protocol = s.Protocol,
+                                     ProtocolXml = s.ProtocolXml,
+                                     ProtocolXmlUrl = s.ProtocolXmlUrl,
+                                     CancelProtocol = s.CancelProtocol,
+                                     CancelProtocolXml = s.CancelProtocolXml,
+                                     CancelProtocolXmlUrl = s.CancelProtocolXmlUrl,
+                                     StateCode = s.StateCode,
+                                     Danfe = s.Danfe,
+                                     IsImported = s.IsImported ?? false,
+                                     InHomologation = s.InHomologation ?? false
+                                 });
+
+            // Each item is mapped one to one, so the page holds as many invoices as the pager
+            // returned for the requested page.
+            return new PagedList<Invoice>(page, pageSize, pager.TotalItems, invoiceList);
+        }
+
+    }
+}

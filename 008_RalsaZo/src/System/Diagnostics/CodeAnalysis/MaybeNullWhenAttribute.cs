@@ -1,0 +1,23 @@
+namespace System.Diagnostics.CodeAnalysis
+{
+    /// <summary>
+    /// Specifies that when a method returns <see cref="ReturnValue"/>,
+    /// the parameter may be <see langword="null"/> even if the corresponding type disallows it.
+    /// </summary>
+    [ExcludeFromCodeCoverage]
+    [AttributeUsage(AttributeTargets.Parameter, Inherited = false)]
+    internal sealed class MaybeNullWhenAttribute : Attribute
+    {
+        /// <summary>
+        /// Initializes a new instance of the <see cref="MaybeNullWhenAttribute"/> class.
+        /// </summary>
+        /// <param name="returnValue">
+        /// The return value condition.
+        /// If the method returns this value, the associated parameter may be &lt;see langword="null"/&gt;.
+        /// </param>
+        public MaybeNullWhenAttribute(bool returnValue) => ReturnValue = returnValue;
+
+        /// <summary>Gets the return value condition.</summary>
+        public bool ReturnValue { get; }
+    }
+}

@@ -1,0 +1,15 @@
+using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
+using RalsaZo.InvoiceIssuer.Models.FilterObjects;
+
+namespace RalsaZo.InvoiceIssuer.Models.Fiscal
+{
+    /// <summary>
+    /// Ferry used in the waterway mode.
+    /// </summary>
+    public class InvoiceFerry
+    {
+        public int InvoiceFerryID { get; set; }
+        public string FerryIdentification { get; set; }
+    }
+    
+}

@@ -1,0 +1,15 @@
+namespace RalsaZo.InvoiceIssuer.Models.Fiscal
+{
+	/// <summary>
+	/// No explicit values, so reordering the members changes every stored number.
+	/// </summary>
+	public enum TaxMatrixRuleTypeEnum
+	{
+		Cfop,
+		State,
+		ProductType,
+		NCM,
+		Product,
+		ExceptionType
+	}
+}

@@ -1,0 +1,27 @@
+namespace RalsaZo.Models.Carrier
+{
+    /// <summary>
+    /// Identification of occurrence descriptions
+    /// </summary>
+    public enum OccurrenceDescriptionId
+    {
+        /// <summary>
+        /// These values mirror OccurrenceEventEnum 1 to 3, so both enums must keep the same
+        /// numbers.
+        /// </summary>
+        ColetaSolicitada = 1,
+        Despachado = 2,
+        Entregue = 3,
+    }
+
+    /// <summary>
+    /// This extends the description ids with event 4, which has no matching description.
+    /// </summary>
+    public enum OccurrenceEventEnum
+    {
+        ColetaSolicitada = 1,
+        Despachado = 2,
+        Entregue = 3,
+        EtiquetaSolicitada = 4
+    }
+}

@@ -1,0 +1,197 @@
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Configuration;
+using System;
+using System.Runtime.InteropServices;
+
+namespace RalsaZo.Models.Common
+{
+    public class InstallAttributes
+    {
+        public int ClientId { get; private set; }
+        public string Domain { get; private set; }
+        public DateTime? DeletedDate { get; private set; }
+
+        public int SourceId { get; private set; }
+        public string Source { get; private set; }
+
+        public int SegmentId { get; set; }
+        public string Segment { get; set; }
+
+        public string BankPersonal { get; private set; }
+        public string BankCompany { get; private set; }
+        public bool Confirmed { get; private set; }
+        public int Days { get; private set; }
+
+        public string TimeZoneName { get; private set; }
+        public string Token { get; private set; }
+
+        /// <summary>
+        /// Only the source ids listed here count as white-label; a new white-label source must be
+        /// added to this list.
+        /// </summary>
+        public bool IsWhiteLabel => SourceId == 35 || SourceId == 46 || SourceId == 47 || SourceId == 57 || SourceId == 64 || SourceId == 67 || SourceId == 74 || SourceId == 78 || SourceId == 79 || SourceId == 82 || SourceId == 83 || SourceId == 88 || SourceId == 89 || SourceId == 93 || SourceId == 94 || SourceId == 100 || SourceId == 103;
+
+        /// <summary>
+        /// This System.TimeZoneInfo object was configured by the Admin
+        /// </summary>
+        public TimeZoneInfo ConfiguredTimeZone
+        {
+            get
+            {
+                // With no zone name set, both zone properties return null and GetNow falls back to
+                // the machine's local zone.
+                if (TimeZoneName == null)
+                    return null;
+
+                // This looks up the stored name as it is and skips the daylight-saving override
+                // that TimeZone applies.
+                return TimeZoneInfo.FindSystemTimeZoneById(TimeZoneName);
+            }
+        }
+
+        /// <summary>
+        /// This System.TimeZoneInfo object was configured by the Admin
+        /// </summary>
+        public TimeZoneInfo TimeZone
+        {
+            get
+            {
+                if (TimeZoneName == null)
+                    return null;
+
+                return GetClientTimeZone(TimeZoneName, DayLightSavingTime);
+            }
+        }
+
+        public bool DayLightSavingTime { get; private set; }
+        public object StockLocation { get; set; }
+
+        /// <summary>
+        /// Instances are built only through Create or CreateFake.
+        /// </summary>
+        private InstallAttributes()
+        {
+        }
+
+        public static InstallAttributes Create(InstallSummaryInfo installSummaryInfo, string token)
+        {
+            // A null summary is rejected up front because every field below is read from it.
+            if (installSummaryInfo == null)
+                throw new ArgumentException("installSummaryInfo");
+
+            return new InstallAttributes
+            {
+                ClientId = installSummaryInfo.InstallID,
+                Domain = installSummaryInfo.Domain,
+                DeletedDate = installSummaryInfo.DeletedDate,
+                SourceId = installSummaryInfo.SourceID,
+                Source = installSummaryInfo.SourceName,
+                SegmentId = installSummaryInfo.SegmentID,
+                Segment = installSummaryInfo.SegmentName,
+                BankPersonal = installSummaryInfo.BankPersonal,
+                BankCompany = installSummaryInfo.BankCompany,
+                Confirmed = installSummaryInfo.IsConfirmed,
+                Days = installSummaryInfo.InstallDays,
+                TimeZoneName = GetTimezoneNameByOS(installSummaryInfo.TimeZoneName),
+                DayLightSavingTime = installSummaryInfo.DayLightSavingTime,
+                Token = token
+            };
+        }
+
+        public static InstallAttributes CreateFake(int installID = 0, string domain = "")
+        {
+            return new InstallAttributes
+            {
+                ClientId = installID,
+                Domain = domain,
+                DeletedDate = null,
+                SourceId = 1,
+                Source = "RalsaZo",
+                SegmentId = 12,
+                Segment = "Cafés, Bares e restaurantes",
+                BankPersonal = null,
+                BankCompany = null,
+                Confirmed = true,
+                Days = 200,
+                TimeZoneName = GetTimezoneNameByOS(string.Empty),
+                DayLightSavingTime = true,
+            };
+        }
+
+        public DateTime GetNow()
+        {
+            // The conversion starts from UtcNow, so the result does not depend on the server's own
+            // zone unless no zone is set.
+            var timeZone = this.TimeZone == null ? TimeZoneInfo.Local : this.TimeZone;
+            var result = TimeZoneInfo.ConvertTime(DateTime.UtcNow, timeZone);
+            return result;
+        }
+
+        public override string ToString()
+        {
+            return string.Format("InstallAttributes (ClientId={0}, Domain={1})", this.ClientId, this.Domain);
+        }
+
+        private static TimeZoneInfo GetClientTimeZone(string timeZoneName, bool dayLightSavingTime)
+        {
+            timeZoneName = GetTimezoneNameByOS(timeZoneName);
+
+            var configuredTimeZone = TimeZoneInfo.FindSystemTimeZoneById(timeZoneName);
+
+            // The custom zone is built only when the zone observes DST, the client has switched it
+            // off, and the server clock is in DST right now.
+            if (configuredTimeZone.SupportsDaylightSavingTime)
+                if (!dayLightSavingTime)
+                    if (DateTime.Now.IsDaylightSavingTime()) //Mudar para horario de verao porque nao tem horario de verao este ano
+                    {
+                        var configuredCurrentDate = TimeZoneInfo.ConvertTime(DateTime.Now, configuredTimeZone);
+
+                        // The offset in force now is taken and one hour is removed, so a zone
+                        // currently at -02:00 yields a fixed -03:00 zone with no DST rules.
+                        var dateOffset = new DateTimeOffset(configuredCurrentDate, configuredTimeZone.GetUtcOffset(configuredCurrentDate));
+                        var timeSpan = dateOffset.Offset;
+                        timeSpan = timeSpan.Add(new TimeSpan(-1, 0, 0));
+
+                        var noDaylightSavingTimezone = TimeZoneInfo.CreateCustomTimeZone("NoDaylightSavingTime", timeSpan, "NoDaylightSavingTime", "NoDaylightSavingTime");
+                        configuredTimeZone = noDaylightSavingTimezone;
+                    }
+
+            return configuredTimeZone;
+        }
+
+        public static string GetTimezoneNameByOS(string timezoneName)
+        {
+            // Null or empty names default to "E. South America Standard Time".
+            if (string.IsNullOrEmpty(timezoneName))
+                timezoneName = "E. South America Standard Time";
+
+            // Windows uses the names as given; other systems need IANA ids, so only three names
+            // are mapped and every other name becomes America/Sao_Paulo.
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
+                return timezoneName;
+            else
+            {
+                switch (timezoneName)
+                {
+                    case "Mid-Atlantic Standard Time":
+                        return "America/Noronha";
+                    case "Central Brazilian Standard Time":
+                        return "America/Cuiaba";
+                    case "Eastern Standard Time":
+                        return "America/Rio_Branco";
+                    default:
+                        return "America/Sao_Paulo";
+                }
+            }
+        }
+
+        /// <summary>
+        /// SourceId has a private setter; this is the only way to change it after creation, and it
+        /// changes what IsWhiteLabel returns.
+        /// </summary>
+        public void SetSourceIdWhiteLabel(int sourceId)
+        {
+            this.SourceId = sourceId;
+        }
+    }
+}

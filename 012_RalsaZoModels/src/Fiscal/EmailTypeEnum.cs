@@ -1,0 +1,11 @@
+namespace RalsaZo.Models.Fiscal
+{
+    public enum EmailTypeEnum
+    {
+        /// <summary>
+        /// Send is 0 and so is the default.
+        /// </summary>
+        Send = 0,
+        Cancel = 1
+    }
+}

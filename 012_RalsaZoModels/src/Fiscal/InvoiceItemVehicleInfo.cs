@@ -1,0 +1,36 @@
+namespace RalsaZo.Models.Fiscal
+{
+    public class InvoiceItemVehicleInfo
+    {
+        public int InvoiceItemVehicleInfoID { get; set; }
+        public int InvoiceID { get; set; }
+        public int InvoiceItemID { get; set; }
+        public int VehicleOperationID { get; set; }
+        public int VehicleOperationCode { get; set; }
+        public string Color { get; set; }
+        public string ColorDescription { get; set; }
+        public string VehicleChassis { get; set; }
+        public string VehicleSerialNumber { get; set; }
+        public string MotorNumber { get; set; }
+        /// <summary>
+        /// Both year fields are strings, so no numeric range is enforced on them.
+        /// </summary>
+        public string YearManufacturingModel { get; set; }
+        public string YearManufacturing { get; set; }
+        public string PaintingType { get; set; }
+        /// <summary>
+        /// The vehicle data is stored as ID and code pairs, and callers need to keep both halves of
+        /// each pair consistent.
+        /// </summary>
+        public int VehicleVINID { get; set; }
+        public string VehicleVINCode { get; set; }
+        public int VehicleConditionID { get; set; }
+        public int VehicleConditionCode { get; set; }
+        public string CodeBrandModel { get; set; }
+        public int VehicleColorID { get; set; }
+        public int VehicleColorCode { get; set; }
+        public int VehicleRestrictionID { get; set; }
+        public int VehicleRestrictionCode { get; set; }
+        public int TempID { get; set; }
+    }
+}

@@ -1,0 +1,23 @@
+using System.ComponentModel;
+
+namespace RalsaZo.Models.Fiscal
+{
+    public enum InvoiceModelEnum
+    {
+        /// <summary>
+        /// NFCe to CFe follow NFe as 2 to 4; value 5 is skipped before CTe.
+        /// </summary>
+        [Description("NFe")]
+        NFe = 1,
+        [Description("NFCe")]
+        NFCe,
+        [Description("NFSe")]
+        NFSe,
+        [Description("CFe")]
+        CFe,
+
+        [Description("CTe")] CTe = 6,
+
+        [Description("DFe")] DFe = 7
+    }
+}

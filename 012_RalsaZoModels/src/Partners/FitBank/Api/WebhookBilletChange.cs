@@ -1,0 +1,28 @@
+namespace RalsaZo.Models.Partners.FitBank.Api
+{
+    public class WebhookBilletChange : WebhookRequest
+    {
+        public string DocumentNumber { get; set; }
+
+        public string Identifier { get; set; }
+
+        /// <summary>
+        /// OldValue and NewValue are raw strings; their meaning depends on InstructionType.
+        /// </summary>
+        public string OldValue { get; set; }
+ 
+        public string NewValue { get; set; }
+
+        public int InstructionType { get; set; }
+
+        public int Status { get; set; }
+
+        /// <summary>
+        /// TotalValue is an int here, while WebhookBilletStatus uses decimal?, so a fractional
+        /// amount would not fit this type.
+        /// </summary>
+        public int TotalValue { get; set; }
+
+        public int PartnerId { get; set; }
+    }
+}

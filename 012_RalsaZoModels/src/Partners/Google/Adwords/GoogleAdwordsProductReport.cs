@@ -1,0 +1,11 @@
+using RalsaZo.Models.Sales.Products;
+
+namespace RalsaZo.Models.Partners.Google.Adwords
+{
+    /// <summary>
+    /// Carries no fields, so it serializes as an empty object.
+    /// </summary>
+    public class GoogleAdwordsProductReport
+    {
+    }
+}

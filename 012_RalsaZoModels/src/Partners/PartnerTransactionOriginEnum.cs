@@ -1,0 +1,14 @@
+namespace RalsaZo.Models.Partners
+{
+    public enum PartnerTransactionOriginEnum
+    {
+        /// <summary>
+        /// Implicit values from 0: Pedido is the default.
+        /// </summary>
+        Pedido = 0,
+        Ecommerce,
+        PDV,
+        OS,
+        Banking
+    }
+}

@@ -1,0 +1,3 @@
+namespace RalsaZo.Models.Partners.SuperTroco
+{
+}

@@ -1,0 +1,9 @@
+namespace RalsaZo.Models.Partners.SuperTroco
+{
+    /// <summary>
+    /// Has no members, so it serializes as an empty object.
+    /// </summary>
+    public class Pos
+    {
+    }
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace RalsaZo.Models.Pos
+{
+    /// <summary>
+    /// Flat row for receipt export, with status as display text.
+    /// </summary>
+    public class CouponExport
+    {
+        public int CouponID { get; set; }
+        public int PosID { get; set; }
+        public string Pos { get; set; }
+        public bool IsCanceled { get; set; }
+        public string CouponStatus { get; set; }
+        /// <summary>
+        /// Non-nullable here although the receipt keeps InvoiceID as nullable.
+        /// </summary>
+        public int InvoiceID { get; set; }
+        public string InvoiceStatus { get; set; }
+        public int ClientID { get; set; }
+        public string Client { get; set; }
+        public decimal ValueTotal { get; set; }
+        public DateTime IssueDate { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalsaZo.Models.Pos
+{
+    /// <summary>
+    /// Has no fields yet.
+    /// </summary>
+    public class GetOperationResponse
+    {
+    }
+}

@@ -1,0 +1,13 @@
+namespace RalsaZo.Models.Security
+{
+/// <summary>
+/// There is no zero member, so default(CredentialTypesEnum) is 0 and matches no provider.
+/// </summary>
+public enum CredentialTypesEnum
+{
+    Facebook = 1,
+    Google = 2,
+    Vivo = 3,
+    Brabedor = 4
+}
+}

@@ -1,0 +1,14 @@
+namespace RalsaZo.Models.Sync
+{
+    /// <summary>
+    /// A tag with both a string ID and a numeric TagID.
+    /// </summary>
+    public class Tag
+    {
+        public string ID { get; set; }
+
+        public int TagID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

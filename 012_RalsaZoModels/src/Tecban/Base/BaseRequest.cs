@@ -1,0 +1,11 @@
+using Newtonsoft.Json;
+
+namespace RalsaZo.Models.Tecban.Base
+{
+    /// <summary>
+    /// Common base for requests to the banking partner; it adds no members.
+    /// </summary>
+    public class BaseRequest
+    {
+    }
+}

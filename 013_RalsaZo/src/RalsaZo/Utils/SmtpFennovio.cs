@@ -1,0 +1,6 @@
+namespace RalsaZo.Utils
+{
+    public class SmtpFennovio
+    {
+    }
+}

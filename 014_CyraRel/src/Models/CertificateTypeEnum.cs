@@ -1,0 +1,9 @@
+namespace CyraRel.Models
+{
+    public enum CertificateTypeEnum
+    {
+        None,
+        A1,
+        A3
+    }
+}

@@ -1,0 +1,11 @@
+namespace CyraRel.Models
+{
+    public enum CheckUpdateStatusEnum
+    {
+        Updated,
+        NeedUpdate,
+        NeedUpdateDotNet,
+        WindowsIncompatible,
+        NeedWindowsServicePack
+    }
+}

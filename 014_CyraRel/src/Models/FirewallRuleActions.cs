@@ -1,0 +1,8 @@
+namespace CyraRel.Models
+{
+    public enum FirewallRuleActions
+    {
+        Allow,
+        Block
+    }
+}

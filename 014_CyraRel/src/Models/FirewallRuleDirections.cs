@@ -1,0 +1,9 @@
+namespace CyraRel.Models
+{
+    public enum FirewallRuleDirections
+    {
+        None,
+        In,
+        Out
+    }
+}

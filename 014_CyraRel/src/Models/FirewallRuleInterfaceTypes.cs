@@ -1,0 +1,10 @@
+namespace CyraRel.Models
+{
+    public enum FirewallRuleInterfaceTypes
+    {
+        All,
+        Domain,
+        Private,
+        Public
+    }
+}

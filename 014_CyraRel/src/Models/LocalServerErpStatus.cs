@@ -1,0 +1,9 @@
+namespace CyraRel.Models
+{
+    public enum LocalServerErpStatus
+    {
+        NotChecked,
+        Correct,
+        Invalid
+    }
+}

@@ -1,0 +1,13 @@
+namespace CyraRel.Models
+{
+    public enum LocalServerStatus
+    {
+        NotInitialized,
+        Starting,
+        NotConfigured,
+        ErrorStartService,
+        ErrorCheckService,
+        ErrorIP,
+        Running
+    }
+}

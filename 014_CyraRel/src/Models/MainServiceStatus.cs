@@ -1,0 +1,12 @@
+namespace CyraRel.Models
+{
+    public enum MainServiceStatus
+    {
+        NotInitialized,
+        Starting,
+        NotConfigured,
+        ErrorStartService,
+        ErrorCheckService,
+        Running
+    }
+}

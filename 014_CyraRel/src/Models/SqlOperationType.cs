@@ -1,0 +1,9 @@
+namespace CyraRel.Models
+{
+    public enum SqlOperationType
+    {
+        Insert,
+        InsertOrReplace,
+        Update
+    }
+}
