@@ -45,11 +45,11 @@ namespace RalsaZo.Library.WCF
 
             svcWebHost = new WebServiceHost(serviceType, address.Uri);
 
-            BasicHttpBinding binding;
+            WebHttpBinding binding;
             if (UseSSL)
-                binding = new BasicHttpBinding(BasicHttpSecurityMode.Transport);
+                binding = new WebHttpBinding(WebHttpSecurityMode.Transport);
             else
-                binding = new BasicHttpBinding();
+                binding = new WebHttpBinding();
 
             binding.TransferMode = TransferMode.Streamed;
             binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
@@ -67,7 +67,6 @@ namespace RalsaZo.Library.WCF
             binding.MaxBufferSize = int.MaxValue;
             binding.MaxBufferPoolSize = int.MaxValue;
             binding.MaxReceivedMessageSize = int.MaxValue;
-            binding.MessageEncoding = WSMessageEncoding.Text;
             binding.TransferMode = TransferMode.Streamed;
             binding.UseDefaultWebProxy = true;
 
