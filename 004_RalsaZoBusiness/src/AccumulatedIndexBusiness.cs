@@ -31,7 +31,7 @@ namespace RalsaZo.Business {
         /// Settings come from the logger's dictionary when it has at least one entry, otherwise
         /// from the application configuration; a missing "QueueTestMode" reads as false.
         /// </summary>
-        public static bool IsQueueTestMode(ILogger logger) => (logger?.AppSettings != null && logger.AppSettings.Count >= 1) ? Configuration.GetBoolFromDictionary(logger.AppSettings, "QueueTestMode", false, false) : Configuration.GetBool("QueueTestMode", false, false);
+        public static bool IsQueueTestMode(ILogger logger) => (logger?.AppSettings != null && logger.AppSettings.Count >= 1) ? RalsaZo.Library.Configuration.GetBoolFromDictionary(logger.AppSettings, "QueueTestMode", false, false) : RalsaZo.Library.Configuration.GetBool("QueueTestMode", false, false);
 
         /// <summary>
         /// The operation argument is ignored, so only the default queue URL decides whether the
@@ -55,16 +55,16 @@ namespace RalsaZo.Business {
             if (logger.AppSettings == null || logger.AppSettings.Count < 1) {
                 switch (operation) {
                     case QueueOperationsEnum.Coupon:
-                        queueUrl = Configuration.GetString("AccumulatedIndexSqsQueueUrlCoupon", string.Empty);
+                        queueUrl = RalsaZo.Library.Configuration.GetString("AccumulatedIndexSqsQueueUrlCoupon", string.Empty);
                         break;
-                    case QueueOperationsEnum.Order:
-                        queueUrl = Configuration.GetString("AccumulatedIndexSqsQueueUrlSaleOrder", string.Empty);
+                    case QueueOperationsEnum.SaleOrder:
+                        queueUrl = RalsaZo.Library.Configuration.GetString("AccumulatedIndexSqsQueueUrlSaleOrder", string.Empty);
                         break;
-                    case QueueOperationsEnum.Finance:
-                        queueUrl = Configuration.GetString("AccumulatedIndexSqsQueueUrlFinancial", string.Empty);
+                    case QueueOperationsEnum.Financial:
+                        queueUrl = RalsaZo.Library.Configuration.GetString("AccumulatedIndexSqsQueueUrlFinancial", string.Empty);
                         break;
                     case QueueOperationsEnum.Purchase:
-                        queueUrl = Configuration.GetString("AccumulatedIndexSqsQueueUrlPurchase", string.Empty);
+                        queueUrl = RalsaZo.Library.Configuration.GetString("AccumulatedIndexSqsQueueUrlPurchase", string.Empty);
                         break;
                 }
                 return queueUrl;
@@ -72,16 +72,16 @@ namespace RalsaZo.Business {
 
             switch (operation) {
                 case QueueOperationsEnum.Coupon:
-                    queueUrl = Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlCoupon", string.Empty);
+                    queueUrl = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlCoupon", string.Empty);
                     break;
-                case QueueOperationsEnum.Order:
-                    queueUrl = Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlSaleOrder", string.Empty);
+                case QueueOperationsEnum.SaleOrder:
+                    queueUrl = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlSaleOrder", string.Empty);
                     break;
-                case QueueOperationsEnum.Finance:
-                    queueUrl = Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlFinancial", string.Empty);
+                case QueueOperationsEnum.Financial:
+                    queueUrl = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlFinancial", string.Empty);
                     break;
                 case QueueOperationsEnum.Purchase:
-                    queueUrl = Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlPurchase", string.Empty);
+                    queueUrl = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrlPurchase", string.Empty);
                     break;
             }
 
@@ -92,7 +92,7 @@ namespace RalsaZo.Business {
         /// Passing validate as true makes the configuration read enforce the key; IsSqsEnabled
         /// passes false so an absent URL just reads as disabled.
         /// </summary>
-        private static string GetQueueUrl(ILogger logger, bool validate = false) => (logger?.AppSettings != null && logger.AppSettings.Count >= 1) ? Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrl", null, validate) : Configuration.GetString("AccumulatedIndexSqsQueueUrl", null, validate);
+        private static string GetQueueUrl(ILogger logger, bool validate = false) => (logger?.AppSettings != null && logger.AppSettings.Count >= 1) ? RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "AccumulatedIndexSqsQueueUrl", null, validate) : RalsaZo.Library.Configuration.GetString("AccumulatedIndexSqsQueueUrl", null, validate);
 
         /// <summary>
         /// Test mode is checked before the queue, so with test mode on the request is processed
@@ -301,15 +301,15 @@ namespace RalsaZo.Business {
         private Amazon.SQS.AmazonSQSClient GetSqsClient() {
             if (logger?.AppSettings == null || logger.AppSettings.Count < 1) {
                 // Pegar Configurações do Web.Config
-                string accessKey = Configuration.GetString("Amazon:AccessKey", null, true);
-                string secretKey = Configuration.GetString("Amazon:SecretKey", null, true);
-                Amazon.RegionEndpoint regionEndpoint = Amazon.RegionEndpoint.GetBySystemName(Configuration.GetString("Amazon:Region", null, true));
+                string accessKey = RalsaZo.Library.Configuration.GetString("Amazon:AccessKey", null, true);
+                string secretKey = RalsaZo.Library.Configuration.GetString("Amazon:SecretKey", null, true);
+                Amazon.RegionEndpoint regionEndpoint = Amazon.RegionEndpoint.GetBySystemName(RalsaZo.Library.Configuration.GetString("Amazon:Region", null, true));
                 return new Amazon.SQS.AmazonSQSClient(accessKey, secretKey, regionEndpoint);
             } else {
                 // Pegar Configurações do Dicionário
-                string accessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey", null, true);
-                string secretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey", null, true);
-                Amazon.RegionEndpoint regionEndpoint = Amazon.RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region", null, true));
+                string accessKey = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey", null, true);
+                string secretKey = RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey", null, true);
+                Amazon.RegionEndpoint regionEndpoint = Amazon.RegionEndpoint.GetBySystemName(RalsaZo.Library.Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region", null, true));
                 return new Amazon.SQS.AmazonSQSClient(accessKey, secretKey, regionEndpoint);
             }
         }

@@ -361,17 +361,17 @@ namespace RalsaZo.Business
     private int GetContentSearchId(string contentSearch) {
         switch(contentSearch) {
             case "Catalog":
-                return (int)Models.Enumerators.ContentSearch.Catalog;
+                return (int)Models.Common.Enums.ContentSearchEnum.Catalog;
             case "Sale":
-                return (int)Models.Enumerators.ContentSearch.Sale;
+                return (int)Models.Common.Enums.ContentSearchEnum.Sale;
             case "Purchase":
-                return (int)Models.Enumerators.ContentSearch.Purchase;
+                return (int)Models.Common.Enums.ContentSearchEnum.Purchase;
             case "Bills":
-                return (int)Models.Enumerators.ContentSearch.FinancialRecord;
+                return (int)Models.Common.Enums.ContentSearchEnum.Bills;
             case "Person":
-                return (int)Models.Enumerators.ContentSearch.Contact;
+                return (int)Models.Common.Enums.ContentSearchEnum.Person;
             case "Invoice":
-                return (int)Models.Enumerators.ContentSearch.Invoice;
+                return (int)Models.Common.Enums.ContentSearchEnum.Invoice;
             default:
                 return 0;
         }

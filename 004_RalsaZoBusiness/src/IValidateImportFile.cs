@@ -1,4 +1,3 @@
-using RalsaZo.Business.Library.S3;
 using RalsaZo.DataAccess;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Extensions;

@@ -5,7 +5,6 @@ using System.Net.Mail;
 using RalsaZo.DataAccess;
 using RalsaZo.Models.Common;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
 using RalsaZo.Utils;
 using RalsaZo.Models.RalsaZoMain;
 using RalsaZo.Erp.Interfaces.Logging;

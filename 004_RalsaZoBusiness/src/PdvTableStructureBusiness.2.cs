@@ -8,7 +8,7 @@ namespace RalsaZo.Business
     /// together with every constraint and default for that column, written in SQLite syntax such as
     /// AUTOINCREMENT and COLLATE NOCASE.
     /// </summary>
-    public class PdvTableStructureBusiness
+    public partial class PdvTableStructureBusiness
     {
         /// <summary>
         /// Each call builds a new list and new structure objects, so a caller can change the result

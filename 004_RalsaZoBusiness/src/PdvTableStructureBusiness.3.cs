@@ -7,7 +7,7 @@ namespace RalsaZo.Business
     /// path and index here is what the client creates, so renaming one changes where the client
     /// stores and looks up records.
     /// </summary>
-    public class PdvTableStructureBusiness
+    public partial class PdvTableStructureBusiness
     {
         public IndexedDB GetIndexedDBStructure()
         {

@@ -1,4 +1,3 @@
-using RalsaZo.DataAccess.Prototype;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 

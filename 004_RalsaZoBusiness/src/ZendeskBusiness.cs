@@ -37,10 +37,10 @@ namespace RalsaZo.Business
             this.installAttributes = installAttributes;
             this.logger = logger;
 
-            ApiDomain = Configuration.GetString("ZENDESK_URL");
-            ApiUser = Configuration.GetString("ZENDESK_USER");
-            ApiPass = Configuration.GetString("ZENDESK_PASS");
-            ApiToken = Configuration.GetString("ZENDESK_TOKEN");
+            ApiDomain = RalsaZo.Library.Configuration.GetString("ZENDESK_URL");
+            ApiUser = RalsaZo.Library.Configuration.GetString("ZENDESK_USER");
+            ApiPass = RalsaZo.Library.Configuration.GetString("ZENDESK_PASS");
+            ApiToken = RalsaZo.Library.Configuration.GetString("ZENDESK_TOKEN");
         }
 
         public string GetZendeskUrl(string userName, string userEmail) 
@@ -267,8 +267,7 @@ namespace RalsaZo.Business
 
         public Organization GetOrganization(long organizationId) 
         {
-            var restClient = new RestClient(ApiDomain);
-            restClient.Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass);
+            var restClient = new RestClient(new RestClientOptions(ApiDomain) { Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass) });
 
             var endpoint = String.Format("/organizations/{0}", organizationId.ToString());
 
@@ -306,8 +305,7 @@ namespace RalsaZo.Business
 
         private List<Organization> GetOrganizationsStartingWith(string organizationName)
         {
-            var restClient = new RestClient(ApiDomain);
-            restClient.Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass);
+            var restClient = new RestClient(new RestClientOptions(ApiDomain) { Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass) });
 
             // The query string is built into the resource path itself, so the name is URL-encoded
             // by hand here.
@@ -335,8 +333,7 @@ namespace RalsaZo.Business
 
         private Organization CreateOrUpdateOrganization(Organization organization)
         {
-            var restClient = new RestClient(ApiDomain);
-            restClient.Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass);
+            var restClient = new RestClient(new RestClientOptions(ApiDomain) { Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass) });
 
             var endpoint = String.Format("/organizations/create_or_update.json");
 
@@ -367,8 +364,7 @@ namespace RalsaZo.Business
 
         private List<User> GetUsersSearchByEmail(string userEmail)
         {
-            var restClient = new RestClient(ApiDomain);
-            restClient.Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass);
+            var restClient = new RestClient(new RestClientOptions(ApiDomain) { Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass) });
 
             // Searches by the raw email, encoded by hand into the path. Any user the query matches
             // is returned, which may include more than one user.
@@ -396,8 +392,7 @@ namespace RalsaZo.Business
 
         private User CreateOrUpdateUser(User user)
         {
-            var restClient = new RestClient(ApiDomain);
-            restClient.Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass);
+            var restClient = new RestClient(new RestClientOptions(ApiDomain) { Authenticator = new HttpBasicAuthenticator(ApiUser, ApiPass) });
 
             var endpoint = String.Format("/users/create_or_update.json");
 

@@ -45,16 +45,16 @@ namespace RalsaZo.DataAccess
             //Executa a procedure correspondente ao índice que está na fila.  
             switch (accumulatedIndexQueueOperationID)
             {
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.FinancialIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Financial:
                     storedProceduresName = "AccumulatedIndexFinancialUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.SaleOrderIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.SaleOrder:
                     storedProceduresName = "AccumulatedIndexSaleOrderUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.CouponIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Coupon:
                     storedProceduresName = "AccumulatedIndexCouponUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.PurchaseIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Purchase:
                     storedProceduresName = "AccumulatedIndexPurchaseUpdate";
                     break;
                 default:
@@ -135,16 +135,16 @@ namespace RalsaZo.DataAccess
             //Executa a procedure correspondente ao índice que está na fila.  
             switch (accumulatedIndexQueueOperationID)
             {
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.FinancialIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Financial:
                     storedProceduresName = "AccumulatedIndexFinancialUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.SaleOrderIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.SaleOrder:
                     storedProceduresName = "AccumulatedIndexSaleOrderUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.CouponIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Coupon:
                     storedProceduresName = "AccumulatedIndexCouponUpdate";
                     break;
-                case (int)RalsaZo.Models.AccumulatedIndex.AccumulatedIndexQueueOperationEnum.PurchaseIndex:
+                case (int)RalsaZo.Models.AccumulatedIndex.QueueOperationsEnum.Purchase:
                     storedProceduresName = "AccumulatedIndexPurchaseUpdate";
                     break;
                 default:

@@ -4,6 +4,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Utils;
 using System.Collections.Generic;
+using AddressType = RalsaZo.Models.Person.AddressType;
 
 namespace RalsaZo.DataAccess
 {

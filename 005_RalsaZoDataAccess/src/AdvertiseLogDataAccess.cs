@@ -36,7 +36,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("Zipcode", advertiseLog.Zipcode);
 
             // Uses a 180-second command timeout.
-            Database.Execute("AdvertiseLogSave", parameters, logger, timeout: 180);
+            Database.Execute("AdvertiseLogSave", parameters, logger, commandTimeout: 180);
         }
     }
 }

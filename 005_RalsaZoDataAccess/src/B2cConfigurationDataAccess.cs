@@ -64,7 +64,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("B2CPlatformID", b2CPlatformID);
 
             // Expects four result sets in order: settings, carriers, states, cities.
-            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGet", parameters, logger, timeout: 180);
+            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGet", parameters, logger, commandTimeout: 180);
 
             var config = resultConfiguration.Result1.FirstOrDefault();
 
@@ -103,7 +103,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("AppID", appID);
             parameters.Add("B2CPlatformID", (int)b2CPlatformID);
 
-            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGetAppId", parameters, logger, timeout: 180);
+            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGetAppId", parameters, logger, commandTimeout: 180);
 
             var config = resultConfiguration.Result1.FirstOrDefault();
 
@@ -139,7 +139,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("MarketplaceOrderId", marketplaceOrderId);
             parameters.Add("B2CPlatformID", (int)b2CPlatformID);
 
-            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGetMarketplaceOrderId", parameters, logger, timeout: 180);
+            var resultConfiguration = Database.QueryMultiple<B2cConfiguration, EcommerceCarrierConfiguration, Models.Location.State, Models.Location.City>("B2cConfigurationGetMarketplaceOrderId", parameters, logger, commandTimeout: 180);
 
             var config = resultConfiguration.Result1.FirstOrDefault();
 
@@ -186,7 +186,7 @@ namespace RalsaZo.DataAccess
             // table.
             parameters.Add("Carrier", Database.GetTableValueParameter(CreateEcommerceCarrierParameter(config.EcommerceCarriers), "dbo.B2cCarrierConfigurationTableType"));
 
-            Database.Execute("B2cConfigurationInsert", parameters, logger, timeout: 180);
+            Database.Execute("B2cConfigurationInsert", parameters, logger, commandTimeout: 180);
 
             // Returns the stored row read back by platform, not the object passed in.
             return Get(config.B2cPlatformID);
@@ -208,7 +208,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("JsonObject", config.JsonObject);
             parameters.Add("Carrier", Database.GetTableValueParameter(CreateEcommerceCarrierParameter(config.EcommerceCarriers), "dbo.B2cCarrierConfigurationTableType"));
 
-            Database.Execute("B2cConfigurationUpdate", parameters, logger, timeout: 180);
+            Database.Execute("B2cConfigurationUpdate", parameters, logger, commandTimeout: 180);
 
             // Returns the reloaded settings for the platform; null when no row matches.
             return Get(config.B2cPlatformID);

@@ -6,6 +6,7 @@ using RalsaZo.Utils;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using EcommerceCarrierConfiguration = RalsaZo.Models.B2cIntegration.EcommerceCarrierConfiguration;
 
 namespace RalsaZo.DataAccess
 {
@@ -36,7 +37,7 @@ namespace RalsaZo.DataAccess
             // The order of the six type arguments must match the order of the result sets the
             // stored procedure returns, since each ResultN is read by position.
             var response = Database.QueryMultiple<EcommerceConfiguration, EcommerceCarrierConfiguration, RalsaZo.Models.Location.State, RalsaZo.Models.Location.City,
-                EcommerceConfigurationMiniBanner, EcommerceMainBanner>("EcommerceConfigurationGet", parameters, logger, timeout: 180); ;
+                EcommerceConfigurationMiniBanner, EcommerceMainBanner>("EcommerceConfigurationGet", parameters, logger, commandTimeout: 180); ;
 
             // Only the first row is used if the procedure returns more than one configuration row
             // for the install.
@@ -173,7 +174,7 @@ namespace RalsaZo.DataAccess
             // empty list still sends an empty table, not a null parameter.
             parameters.Add("MiniBannersList", Database.GetTableValueParameter(CreateMiniBannersParameter(config.ecommerceConfigurationMiniBanners), "dbo.ConfigurationMiniBannerTableType"));
 
-            Database.Execute("EcommerceConfigurationInsert", parameters, logger, timeout: 180);
+            Database.Execute("EcommerceConfigurationInsert", parameters, logger, commandTimeout: 180);
 
             // InstallID is set on the caller's object after the procedure runs, and the same
             // instance is returned. No database-generated values are read back.
@@ -240,7 +241,7 @@ namespace RalsaZo.DataAccess
             // path.
             parameters.Add("MiniBannersList", Database.GetTableValueParameter(CreateMiniBannersParameter(config.ecommerceConfigurationMiniBanners), "dbo.ConfigurationMiniBannerTableType"));
 
-            Database.Execute("EcommerceConfigurationUpdate", parameters, logger, timeout: 180);
+            Database.Execute("EcommerceConfigurationUpdate", parameters, logger, commandTimeout: 180);
 
             config.InstallID = installAttributes.ClientId;
 
@@ -287,7 +288,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("RedirectBannerType", mainBanner.RedirectBannerType);
             parameters.Add("RedirectName", mainBanner.RedirectName);
 
-            Database.Execute("EcommerceMainBannerUpdate", parameters, logger, timeout: 180);
+            Database.Execute("EcommerceMainBannerUpdate", parameters, logger, commandTimeout: 180);
 
         }
 
@@ -312,7 +313,7 @@ namespace RalsaZo.DataAccess
             // table.
             parameters.Add("CarrierConfiguration", Database.GetTableValueParameter(CreateEcommerceCarrierParameter(ecommerceCarriers), "dbo.CarrierConfigurationTableType"));
 
-            Database.Execute("CarrierConfigurationInsert", parameters, logger, timeout: 180);
+            Database.Execute("CarrierConfigurationInsert", parameters, logger, commandTimeout: 180);
         }
 
         public List<EcommerceHighlightedItem> ListHighlightedItems()
@@ -419,7 +420,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("HighlightedItems", Database.GetTableValueParameter(CreateHighlightedItemsParameter(highlightedItems), "dbo.EcommerceHighlightedItemsTableType"));
 
-            Database.Execute("EcommerceSaveHighlightedItems", parameters, logger, timeout: 180);
+            Database.Execute("EcommerceSaveHighlightedItems", parameters, logger, commandTimeout: 180);
 
             // Always returns true once Execute returns. A database error surfaces through whatever
             // Execute does, not through this return value.

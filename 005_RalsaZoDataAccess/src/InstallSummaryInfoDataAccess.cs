@@ -131,11 +131,11 @@ namespace RalsaZo.DataAccess
         /// Reads from the Extranet database, not the default one, and returns null when no
         /// consultant is assigned.
         /// </summary>
-        public Models.Person.Consultant GetConsultant()
+        public Models.Configuration.Consultant GetConsultant()
         {
             var dynamicParameters = new DynamicParameters();
             dynamicParameters.Add("InstallID", installAttributes.ClientId);
-            return Database.QuerySingleOrDefault<Models.Person.Consultant>(DatabaseEnum.Extranet, "ConsultantGet", dynamicParameters, logger, 180);
+            return Database.QuerySingleOrDefault<Models.Configuration.Consultant>(DatabaseEnum.Extranet, "ConsultantGet", dynamicParameters, logger, 180);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace RalsaZo.DataAccess
         {
             var dynamicParameters = new DynamicParameters();
             dynamicParameters.Add("InstallID", installAttributes.ClientId);
-            Database.QuerySingleOrDefault<Models.Person.Consultant>(DatabaseEnum.Extranet, "ConsultantDisable", dynamicParameters, logger, 180);
+            Database.QuerySingleOrDefault<Models.Configuration.Consultant>(DatabaseEnum.Extranet, "ConsultantDisable", dynamicParameters, logger, 180);
         }
 
     }

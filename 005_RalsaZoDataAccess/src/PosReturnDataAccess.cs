@@ -40,7 +40,7 @@ namespace RalsaZo.DataAccess
          // The procedure returns two result sets: the page of returns, then the items for those
          // returns.
          var result = Database.QueryPagedList<PosReturn, PosReturnItem>(
-            spName: "PosReturnPagedList",
+            commandText: "PosReturnPagedList",
             page: page,
             pageSize: pageSize,
             parameters: parameters,

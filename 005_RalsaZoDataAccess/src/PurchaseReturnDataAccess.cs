@@ -38,7 +38,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("endDate", endDate.Value.AddDays(1));
 
          var result = Database.QueryPagedList<PurchaseReturn, PurchaseReturnItem>(
-            spName: "PurchaseReturnPagedList",
+            commandText: "PurchaseReturnPagedList",
             page: page,
             pageSize: pageSize,
             parameters: parameters,

@@ -132,7 +132,7 @@ namespace RalsaZo.DataAccess
       /// Takes the next job, of any operation when Undefined is passed. With changeStatus true the
       /// procedure may also move the job's status, so a second call may not see the same job.
       /// </summary>
-      public Queue GetNext(QueueOperationTypes operation = QueueOperationTypes.Undefined, bool changeStatus = true)
+      public Queue GetNext(QueueOperationTypes operation = QueueOperationTypes.None, bool changeStatus = true)
       {
          Queue queue = null;
          using (var con = new SqlConnection(this.GetConnectionString()))
@@ -145,7 +145,7 @@ namespace RalsaZo.DataAccess
                cmd.CommandTimeout = QueueDataAccess.COMMAND_TIMEOUT_SECONDS;
                // The operation parameter is left out rather than sent as null, letting the
                // procedure default it to every operation.
-               if (operation != QueueOperationTypes.Undefined)
+               if (operation != QueueOperationTypes.None)
                {
                   cmd.Parameters.AddWithValue("@queueOperationId", (int)operation);
                }

@@ -7,7 +7,6 @@ namespace RalsaZo.DataAccess
    using RalsaZo.Models.RalsaZoMain;
    using RalsaZo.Models.RalsaZoServiceApp;
    using RalsaZo.Utils;
-   using RalsaZo.Utils.Extensions;
 
    /// <summary>
    /// Registers a customer installation for monitoring through a stored procedure on the
@@ -31,7 +30,7 @@ namespace RalsaZo.DataAccess
       public int? InstallInsertMonitorStatus(Company company, User user, bool active = true)
       {
          var parameters = new DynamicParameters();
-         parameters.Add("installID", ((Person)company).LegacyId);
+         parameters.Add("installID", ((Models.RalsaZoServiceApp.Person)company).LegacyId);
          parameters.Add("email", user.Email);
          parameters.Add("domain", company.Id);
          parameters.Add("sourceID", company.SourceId);
@@ -40,29 +39,29 @@ namespace RalsaZo.DataAccess
          parameters.Add("segmentID", 9);
          parameters.Add("StatusID", 123);
          parameters.Add("confirmed", active);
-         parameters.Add("companyName", ((Person)company).OfficialName);
+         parameters.Add("companyName", ((Models.RalsaZoServiceApp.Person)company).OfficialName);
          parameters.Add("name", user.Name);
          // Only the digits of the CNPJ are sent, so a formatted and an unformatted value store the
          // same.
-         parameters.Add("cnpj", Text.GetNumericCharacters(((Person)company).Cnpj));
-         parameters.Add("phone", ((Person)company).Phone);
+         parameters.Add("cnpj", Text.GetNumericCharacters(((Models.RalsaZoServiceApp.Person)company).Cnpj));
+         parameters.Add("phone", ((Models.RalsaZoServiceApp.Person)company).Phone);
          // Without a billing address the country falls back to "Brasil" and every other address
          // field to an empty string, never null.
-         parameters.Add("country", ((Person)company).BillingAddress?.Country ?? "Brasil");
-         parameters.Add("state", ((Person)company).BillingAddress?.State ?? "");
-         parameters.Add("city", ((Person)company).BillingAddress?.City ?? "");
-         parameters.Add("streetName", ((Person)company).BillingAddress?.Address ?? "");
-         parameters.Add("streetNumber", ((Person)company).BillingAddress?.Number ?? "");
-         parameters.Add("addressComplement", ((Person)company).BillingAddress?.Complement ?? "");
-         parameters.Add("district", ((Person)company).BillingAddress?.District ?? "");
-         parameters.Add("zipCode", ((Person)company).BillingAddress?.Zipcode ?? "");
+         parameters.Add("country", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Country ?? "Brasil");
+         parameters.Add("state", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.State ?? "");
+         parameters.Add("city", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.City ?? "");
+         parameters.Add("streetName", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Address ?? "");
+         parameters.Add("streetNumber", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Number ?? "");
+         parameters.Add("addressComplement", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Complement ?? "");
+         parameters.Add("district", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.District ?? "");
+         parameters.Add("zipCode", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Zipcode ?? "");
 
          return Database.QuerySingleOrDefault<LegacyInstallKeys>(
                         database: DatabaseEnum.RalsaZoMain,
-                        spName: "InstallInsertMonitorStatus",
+                        commandText: "InstallInsertMonitorStatus",
                         parameters: parameters,
                         logger: logger,
-                        commandTimeout: 180)?.InstallID;
+                        commandTimeoutSeconds: 180)?.InstallID;
       }
    }
 }

@@ -10,6 +10,15 @@ using System.Collections.Generic;
 using System.Linq;
 using RalsaZo.Utils;
 using C = RalsaZo.Models.Common;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using Item = RalsaZo.Models.Sync.Item;
+using ItemCategory = RalsaZo.Models.Sync.ItemCategory;
+using ItemCategoryNote = RalsaZo.Models.Sync.ItemCategoryNote;
+using BarTab = RalsaZo.Models.Sync.BarTab;
+using BarTabChangeReason = RalsaZo.Models.Sync.BarTabChangeReason;
+using ComboItem = RalsaZo.Models.Sync.ComboItem;
+using ComboItemTag = RalsaZo.Models.Sync.ComboItemTag;
 
 namespace RalsaZo.DataAccess
 {

@@ -1,3 +1,6 @@
+using TrackingLog = RalsaZo.Models.Partners.BoaVista.TrackingLog;
+using EnumHelper = RalsaZo.Models.Utils.EnumHelper;
+using UpstoreMenuItem = RalsaZo.Models.Partners.Tokeen.TokeenMenuItem;
 namespace RalsaZo.DataAccess
 {
     using System;
@@ -111,6 +114,17 @@ namespace RalsaZo.DataAccess
             });
 
             return upstoreMenuItem;
+        }
+
+        /// <summary>
+        /// The Tokeen menu of the install, one row per item.
+        /// </summary>
+        public List<Models.Partners.Tokeen.TokeenMenuItem> TokeenMenuItemGet()
+        {
+            var parameters = new DynamicParameters();
+            parameters.Add("InstallID", this.installAttributes.ClientId);
+
+            return Database.Query<Models.Partners.Tokeen.TokeenMenuItem>("TokeenMenuItemGet", parameters, this.logger);
         }
 
         /// <summary>
@@ -838,7 +852,7 @@ namespace RalsaZo.DataAccess
             var parameters = new DynamicParameters();
             parameters.Add("NthBusinessDay", nthBusinessDay);
             // Only transactions in the Waiting_payment status are requested.
-            parameters.Add("Status", UpStoreTransactionStatusEnum.Waiting_payment);
+            parameters.Add("Status", UpStoreTransactionStatusEnum.OnGoing);
             return Database.Query<UpStorePaymentTransactionEx>("UpstoreOrderGetPendingPayments", parameters, this.logger);
         }
 
@@ -1242,7 +1256,7 @@ namespace RalsaZo.DataAccess
             var parameters = new DynamicParameters();
             parameters.Add("OrderId", orderId);
             // Only transactions with the Paid status are passed in as the status to consider.
-            parameters.Add("PaidTransactionStatus", UpStoreTransactionStatusEnum.Paid);
+            parameters.Add("PaidTransactionStatus", UpStoreTransactionStatusEnum.Success);
             // The output parameter is typed DbType.Date, so any time part is dropped. The result
             // is null when the procedure leaves it unset.
             parameters.Add("ExpireDate", null, DbType.Date, ParameterDirection.Output);

@@ -19,8 +19,8 @@ public interface ILogger
     /// Elapsed time and status code are nullable, so an end entry can be written without either.
     /// </summary>
     void WriteRequestEndLog(IRequestInfo requestInfo, long? elapsedTime, int? httpStatusCode, string details = null);
-    void WriteMessage(string message, string details, MethodBase method, long? elapsedTime = null);
-    void WriteError(Exception exception, string message, string details, MethodBase method, long? elapsedTime = null);
+    void WriteMessage(string message, string details, MethodBase method = null, long? elapsedTime = null);
+    void WriteError(Exception exception, string message, string details = null, MethodBase method = null, long? elapsedTime = null);
     void WriteEvent(string message, string details = null, MethodBase method = null, long? elapsedTime = null);
     void WriteDbExecution(string message, string details, MethodBase method, long? elapsedTime = null);
     /// <summary>

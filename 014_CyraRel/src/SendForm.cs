@@ -1,5 +1,3 @@
-using CyraRel.Forms;
-using CyraRel.Implementation;
 using CyraRel.Models;
 using CyraRel.ZenvoVoHelper;
 using CyraRel.Utils;
@@ -17,8 +15,6 @@ using RalsaZo.Library.SAT;
 using RalsaZo.Library.SAT.Models;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
-using RalsaZo.InvoiceIssuer.Helper;
-using RalsaZo.InvoiceIssuer.Startup;
 using RalsaZo.InvoiceIssuer.Business;
 
 namespace CyraRel
@@ -101,13 +97,13 @@ namespace CyraRel
 
                 switch (requestInvoice.invoice.InvoiceModel)
                 {
-                    case EnumInvoiceModel.NFE:
+                    case EnumInvoiceModel.NFe:
                         invoiceType = "NF-e (Nota Fiscal Eletrônica)";
                         break;
-                    case EnumInvoiceModel.NFCE:
+                    case EnumInvoiceModel.NFCe:
                         invoiceType = "NFC-e (Nota Fiscal Consumidor)";
                         break;
-                    case EnumInvoiceModel.NFSE:
+                    case EnumInvoiceModel.NFSe:
                         invoiceType = "NFS-e (Nota Fiscal de Serviços)";
                         break;
                     default:
@@ -117,7 +113,7 @@ namespace CyraRel
 
                 // The null-conditionals make a missing invoice or address count as not SAT. Only
                 // state code 35 combined with the NFC-e model takes the device route.
-                isSAT = requestInvoice?.invoice?.CompanyFatAddress?.StateIbgeCode == 35 && requestInvoice?.invoice?.InvoiceModel == EnumInvoiceModel.NFCE;
+                isSAT = requestInvoice?.invoice?.CompanyFatAddress?.StateIbgeCode == 35 && requestInvoice?.invoice?.InvoiceModel == EnumInvoiceModel.NFCe;
                 if (isSAT)
                 {
                     // These checks run before any button is made visible. Missing SAT settings
@@ -196,7 +192,7 @@ namespace CyraRel
             {
                 // A3 is checked by default in the designer. Any state other than A3 checked means
                 // a file (A1) certificate.
-                CyraRel.Models.CertificateTypeEnum certificateType = (radTypeA3.Checked ? CyraRel.Models.CertificateTypeEnum.A3_CertificadoEmToken : CyraRel.Models.CertificateTypeEnum.A1_CertificadoEmArquivo);
+                CyraRel.Models.CertificateTypeEnum certificateType = (radTypeA3.Checked ? CyraRel.Models.CertificateTypeEnum.A3 : CyraRel.Models.CertificateTypeEnum.A1);
                 this.selectedCertificate = UtilsDesktop.SelectCertificate(this, certificateType, false);
 
                 if (this.selectedCertificate == null)
@@ -396,9 +392,9 @@ namespace CyraRel
                 cancellationRequestInvoice.invoice.QRCode = satResponse.QRCode;
                 // The model is switched to NFCE_CANCELLATION only for the receipt generation and
                 // is set back to NFCE right after the call.
-                cancellationRequestInvoice.invoice.InvoiceModel = EnumInvoiceModel.NFCE_CANCELLATION;
-                var danfeCancellationResult = invoiceIssuerBusiness.GenerateDanfe(cancellationRequestInvoice).GetAwaiter().GetResult();
-                cancellationRequestInvoice.invoice.InvoiceModel = EnumInvoiceModel.NFCE;
+                cancellationRequestInvoice.invoice.InvoiceModel = EnumInvoiceModel.CFe;
+                var danfeCancellationResult = invoiceIssuerBusiness.GenerateDanfeAsync(null, cancellationRequestInvoice).GetAwaiter().GetResult();
+                cancellationRequestInvoice.invoice.InvoiceModel = EnumInvoiceModel.NFCe;
 
                 // At this point the device has already accepted the sale. The failure response
                 // still carries the key, number, protocol and QR code set above. Its message stays
@@ -434,7 +430,7 @@ namespace CyraRel
                 // GetAwaiter().GetResult() blocks only the worker thread and rethrows the original
                 // exception, not an AggregateException. That exception then arrives in
                 // RunWorkerCompleted as e.Error.
-                calcAndSendResponse = invoiceIssuerBusiness.CalcAndSend(requestInvoice, requestInvoice.invoice.InvoiceModel == EnumInvoiceModel.NFCE ? 1 : 0).GetAwaiter().GetResult();
+                calcAndSendResponse = invoiceIssuerBusiness.CalcAndSendAsync(null, requestInvoice, requestInvoice.invoice.InvoiceModel == EnumInvoiceModel.NFCe ? 1 : 0).GetAwaiter().GetResult();
                 worker.ReportProgress(75);
 
                 string msgError = string.Empty;
@@ -491,7 +487,7 @@ namespace CyraRel
 
                 // An authorized NFC-e is finished after sending and returns here. Only the other
                 // models go on to the status inquiry below.
-                if (response.Code == 100 && requestInvoice.invoice.InvoiceModel == EnumInvoiceModel.NFCE) //nfe ok caso: 100 - Autorizado o uso da NF-e
+                if (response.Code == 100 && requestInvoice.invoice.InvoiceModel == EnumInvoiceModel.NFCe) //nfe ok caso: 100 - Autorizado o uso da NF-e
                 {
                     //Send inquire response
                     response.InquireResponse = new ZenvoVoHelper.InquireResponse();
@@ -533,7 +529,7 @@ namespace CyraRel
                 requestInvoice.invoice.QRCode = calcAndSendResponse.qrcode;
                 requestInvoice.invoice.Protocol = calcAndSendResponse.protocol;
 
-                inquireResponse = invoiceIssuerBusiness.Inquire(requestInvoice).GetAwaiter().GetResult(); 
+                inquireResponse = invoiceIssuerBusiness.InquireAsync(null, requestInvoice).GetAwaiter().GetResult(); 
 
                 response.InquireResponse = new ZenvoVoHelper.InquireResponse();
 

@@ -22,6 +22,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
+using Button = System.Windows.Forms.Button;
 using IInvoiceIssuerLogger = RalsaZo.Interfaces.Logging.ILogger;
 
 namespace CyraRel
@@ -140,7 +141,7 @@ namespace CyraRel
 
             // The configured file is loaded as an A1 certificate, and the A1 radio is checked to
             // match. A wrong password or unreadable file throws out of Load here.
-            selectedCertificate = new PKCS12Certificate(new System.Security.Cryptography.X509Certificates.X509Certificate2(filepath, password), password, filepath);
+            selectedCertificate = new RalsaZo.InvoiceIssuer.Models.Security.Certificates.PKCS12Certificate { X509Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(filepath, password), Password = password, CertificatePath = filepath };
             radTypeA1.Checked = true;
 
             btnCancel.Visible = true;
@@ -289,7 +290,7 @@ namespace CyraRel
             var contingencyDate = ServiceRequest.ContigencyDate;
             var contingencyReason = ServiceRequest.ContigencyReason;
             var isProduction = ServiceRequest.IsProduction;
-            var modelId = InvoiceModelEnum.NFC_e;
+            var modelId = InvoiceModelEnum.NFCe;
             IList<ITaxCalcInvoice> taxCalcInvoice = business.CastITaxCalculationInvoice(ServiceRequest.ListTaxCalc);
             IList<ITaxIBPTInvoice> taxIBPTInvoice = business.CastITaxIBPTInvoice(ServiceRequest.ListTaxIBPT);
             var tnatInvoice = business.CastITransactionNatureInvoice(ServiceRequest.ListTransactionNature);
@@ -324,7 +325,7 @@ namespace CyraRel
             var taxCalcInvoice2 = JsonConvert.DeserializeObject<List<TaxMatrix>>(JsonConvert.SerializeObject(taxCalcInvoice));
             invoiceRequest.invoice.taxMatrix = taxCalcInvoice2;
 
-            invoiceRequest.invoice.Environment = isProduction ? RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Producao : RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Homologacao;
+            invoiceRequest.invoice.Environment = isProduction ? RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Production : RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Homologation;
 
             invoiceRequest.certificate = selectedCertificate;
 
@@ -333,7 +334,7 @@ namespace CyraRel
             // Blocking on the task is only acceptable because this runs on the worker thread. The
             // counter was saved before this call, so if it throws, that number stays used and a
             // retry takes the next one.
-            var soapResponse = issuerBus.GenerateContingency(invoiceRequest).GetAwaiter().GetResult();
+            var soapResponse = issuerBus.GenerateContingencyAsync(null, invoiceRequest).GetAwaiter().GetResult();
             var response = new GenerateContingencyNfceResponse();
 
             var strXml = soapResponse.invoice.Xml;

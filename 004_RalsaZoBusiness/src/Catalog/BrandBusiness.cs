@@ -1,6 +1,5 @@
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Businesses;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;

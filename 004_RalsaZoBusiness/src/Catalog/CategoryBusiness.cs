@@ -6,6 +6,8 @@ namespace RalsaZo.Business.Catalog
     using RalsaZo.Models.Common;
     using System.Collections.Generic;
     using System.Linq;
+    using Category = RalsaZo.Models.Sync.Category;
+    using Subcategory = RalsaZo.Models.Sync.SubCategory;
 
     /// <summary>
     /// Business facade for categories. Every call builds a fresh data-access object from the

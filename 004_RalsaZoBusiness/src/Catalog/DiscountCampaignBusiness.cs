@@ -5,8 +5,6 @@ namespace RalsaZo.Business.Catalog
     using RalsaZo.Erp.Interfaces.Logging;
     using RalsaZo.Extensions;
     using RalsaZo.Library;
-    using RalsaZo.Library.General;
-    using RalsaZo.Library.Models;
     using RalsaZo.Models.Catalog;
     using RalsaZo.Models.Common;
     using RalsaZo.Models.Person;

@@ -2,7 +2,6 @@ using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Models.Catalog;
 using System.Collections.Generic;
 using System;
-using RalsaZo.Models.ECommerce.Product;
 using System.IO;
 using System.Linq;
 using System.Configuration;
@@ -16,7 +15,6 @@ using NPOI.XSSF.UserModel;
 using NPOI.SS.UserModel;
 using RalsaZo.Models.Security;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Common.Grid;
 using RalsaZo.Models.Purchase;
 using System.Globalization;
 

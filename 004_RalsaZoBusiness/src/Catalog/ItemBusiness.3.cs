@@ -1,31 +1,12 @@
-using RalsaZo.AuthorizationWebApi;
-using RalsaZo.Business.Email;
 using RalsaZo.Business.Fiscal;
-using RalsaZo.Business.Integration;
-using RalsaZo.Business.Integration.Akna.Requests;
-using RalsaZo.Business.Integration.Request;
-using RalsaZo.Business.Integration.Result;
-using RalsaZo.Business.Integration.Whitemart;
 using RalsaZo.DataAccess.Catalog;
-using RalsaZo.DataAccess.Common;
-using RalsaZo.DataAccess.Service;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Erp.Interfaces.Queue;
-using RalsaZo.Erp.Interfaces.Repositories.Service;
 using RalsaZo.Library;
-using RalsaZo.Library.Google;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.DTO;
 using RalsaZo.Models.General;
-using RalsaZo.Models.Grid;
-using RalsaZo.Models.Retail;
-using RalsaZo.Models.Service;
-using RalsaZo.Models.ServicePayment;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Common;
 using Newtonsoft.Json;
-using PagarMe;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -36,13 +17,6 @@ using System.Drawing.Drawing2D;
 using System.Linq;
 using System.Reflection;
 using System.Text;
-using WebApi.Microservice.Message;
-using RalsaZo.Erp.Interfaces.Catalog;
-using ZXing;
-using ZXing.Common;
-using ZXing.Windows.Compatibility;
-using RalsaZo.Models.RalsaZo;
-using RalsaZo.Business.RalsaZo;
 
 namespace RalsaZo.Business.Catalog
 {

@@ -4,7 +4,6 @@ using RalsaZo.DataAccess.Catalog;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Ecommerce;
 using RalsaZo.DataAccess.Tax;
-using RalsaZo.Erp.Interfaces.Fiscal;
 using RalsaZo.Library;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
@@ -18,6 +17,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Category = RalsaZo.Models.Sync.Category;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
+using Tag = RalsaZo.Models.Sync.Tag;
+using EnumHelper = RalsaZo.Models.Utils.EnumHelper;
 
 namespace RalsaZo.Business.Catalog
 {
@@ -38,7 +42,7 @@ namespace RalsaZo.Business.Catalog
             List<ItemXls> recordsList = new List<ItemXls>();
             List<ItemUnit> itemUnitList = new List<ItemUnit>();
             List<Brand> brandList = new List<Brand>();
-            List<RalsaZo.Models.Catalog.Category> categoryList = new List<RalsaZo.Models.Catalog.Category>();
+            List<Category> categoryList = new List<Category>();
             List<Subcategory> subcategoryList = new List<Subcategory>();
             List<EcommerceCategory> ecommerceCategoryList = new List<EcommerceCategory>();
             List<EcommerceSubcategory> ecommerceSubcategoryList = new List<EcommerceSubcategory>();
@@ -887,7 +891,7 @@ namespace RalsaZo.Business.Catalog
                 List<ItemXls> itemExported;
                 List<ItemUnit> itemUnitExported;
                 List<Brand> brandExported;
-                List<RalsaZo.Models.Catalog.Category> categoryExported;
+                List<Category> categoryExported;
                 List<Subcategory> subcategoryExported;
                 List<EcommerceCategory> ecommerceCategoryExported;
                 List<EcommerceSubcategory> ecommerceSubcategoryExported;
@@ -1005,7 +1009,7 @@ namespace RalsaZo.Business.Catalog
                         {
                             lock (thisLock)
                                 if (!categoryList.Any(x => x.Name == itemImport.CategoryName))
-                                    categoryList.Add(new RalsaZo.Models.Catalog.Category { CategoryID = 0, Name = itemImport.CategoryName });
+                                    categoryList.Add(new Category { CategoryID = 0, Name = itemImport.CategoryName });
                         }
 
                         // A subcategory is only considered under a category. Rows with a

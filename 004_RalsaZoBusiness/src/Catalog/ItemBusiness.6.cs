@@ -1,5 +1,4 @@
 using RalsaZo.DataAccess.Catalog;
-using RalsaZo.Models.B2bIntegration;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
@@ -17,7 +16,7 @@ using System.Linq;
 using System.Reflection;
 using RalsaZo.Business.B2cIntegration;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Reports;
+using EnumHelper = RalsaZo.Models.Utils.EnumHelper;
 
 namespace RalsaZo.Business.Catalog
 {

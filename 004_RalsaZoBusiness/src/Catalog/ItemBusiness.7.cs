@@ -1,17 +1,12 @@
 using RalsaZo.Business.B2cIntegration;
 using RalsaZo.Business.Ecommerce;
-using RalsaZo.Business.OrderManager;
 using RalsaZo.Business.Stock;
 using RalsaZo.Business.Tax;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Extensions.Catalog;
-using RalsaZo.Extensions.Utils;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Dto;
-using RalsaZo.Models.Finance;
 using RalsaZo.Models.Report;
 using Microsoft.AspNetCore.Http;
 using NPOI.HSSF.UserModel;

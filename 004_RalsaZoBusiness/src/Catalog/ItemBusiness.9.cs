@@ -3,9 +3,6 @@ using System.Collections.Generic;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
-using RalsaZo.Erp.Interfaces._Base;
-using RalsaZo.Erp.Interfaces._Super;
-using RalsaZo.Erp.Interfaces.Validator;
 
 namespace RalsaZo.Business.Catalog
 {

@@ -15,10 +15,10 @@ using NPOI.HSSF.Util;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Common.Enum;
 using Microsoft.AspNetCore.Http;
 using RalsaZo.Utils;
 using ExportColumnInfo = RalsaZo.Models.Common.ExportColumnInfo;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Catalog
 {

@@ -201,7 +201,7 @@ namespace RalsaZo.Business.Catalog
         {
             StockMovement compositionStockMovement = new StockMovement();
             compositionStockMovement.StockMovementItemList = new List<StockMovementItem>();
-            compositionStockMovement.StockMovementTypeID = (int)StockMovementTypeEnum.Out;
+            compositionStockMovement.StockMovementTypeID = (int)StockMovementTypeEnum.Saida;
             compositionStockMovement.MovementDate = itemProduction.DateStart;
             compositionStockMovement.InputOutputFactor = itemProduction.StockMovement.InputOutputFactor = -1;
 

@@ -5,6 +5,7 @@ using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Utils;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Catalog
 {
@@ -25,20 +26,20 @@ namespace RalsaZo.Business.Catalog
             this.logger = logger;
         }
 
-        public RalsaZo.Models.Catalog.ItemUnit Get(int itemUnitID)
+        public ItemUnit Get(int itemUnitID)
         {
             var itemUnitDataAccess = new ItemUnitDataAccess(installAttributes, logger);
             var itemUnit = itemUnitDataAccess.Get(itemUnitID);
             return itemUnit;
         }
 
-        public List<RalsaZo.Models.Catalog.ItemUnit> List()
+        public List<ItemUnit> List()
         {
             var itemUnitDataAccess = new ItemUnitDataAccess(installAttributes, logger);
             return itemUnitDataAccess.List();
         }
 
-        public RalsaZo.Models.Common.PagedList<RalsaZo.Models.Catalog.ItemUnit> GetPagedList(int page = 1, int pageSize = 20, string name = null, string code = null)
+        public RalsaZo.Models.Common.PagedList<ItemUnit> GetPagedList(int page = 1, int pageSize = 20, string name = null, string code = null)
         {
             var itemUnitDataAccess = new ItemUnitDataAccess(installAttributes, logger);
             return itemUnitDataAccess.GetPagedList(page, pageSize, name, code);

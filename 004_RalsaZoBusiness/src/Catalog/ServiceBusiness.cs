@@ -18,7 +18,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Reflection;
-using B2cIntegrationBusiness = RalsaZo.Business.B2cIntegration.B2cIntegrationBusiness;
 
 namespace RalsaZo.Business.Catalog
 {

@@ -3,6 +3,7 @@ using RalsaZo.Models.Catalog;
 using RalsaZo.Erp.Interfaces.Logging;
 using System.Collections.Generic;
 using RalsaZo.Models.Common;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
 
 namespace RalsaZo.Business.Catalog
 {

@@ -5,6 +5,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Utils;
+using Tag = RalsaZo.Models.Sync.Tag;
 
 namespace RalsaZo.Business.Catalog
 {

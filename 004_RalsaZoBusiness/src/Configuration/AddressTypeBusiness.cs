@@ -3,6 +3,7 @@ using RalsaZo.Models.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using System.Collections.Generic;
 using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Person;
 
 namespace RalsaZo.Business.Configuration
 {

@@ -7,6 +7,7 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Security;
+using User = RalsaZo.Models.Person.User;
 
 namespace RalsaZo.Business.Configuration
 {

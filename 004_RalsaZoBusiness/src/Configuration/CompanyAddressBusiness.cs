@@ -8,6 +8,8 @@ using RalsaZo.Utils;
 using RalsaZo.Library;
 using RalsaZo.DataAccess.Marketplace;
 using RalsaZo.DataAccess;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Configuration
 {

@@ -3,6 +3,7 @@ using RalsaZo.Business.Partners;
 using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Marketplace;
+using RalsaZo.Library;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Marketplace;
@@ -10,6 +11,8 @@ using RalsaZo.Models.RalsaZoMarketplace;
 using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Configuration
 {

@@ -12,6 +12,7 @@ using RalsaZo.Library;
 using System.Security.Cryptography.X509Certificates;
 using System.Reflection;
 using RalsaZo.Business.Location;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Configuration
 {
@@ -41,12 +42,12 @@ namespace RalsaZo.Business.Configuration
             return fiscal;
         }
 
-        public RalsaZo.Models.Configuration.Fiscal GetFiscalConfig()
+        public RalsaZo.Models.Fiscal.Fiscal GetFiscalConfig()
         {
             return new FiscalDataAccess(installAttributes, logger).Get();
         }
 
-        public void SaveFiscalConfig(RalsaZo.Models.Configuration.Fiscal companyConfiguration)
+        public void SaveFiscalConfig(RalsaZo.Models.Fiscal.Fiscal companyConfiguration)
         {
             // The certificate expiry is re-read from the hosted file only when a date is present
             // but equals DateTime.MinValue, hosted use is on and a file name is set; a null date
@@ -77,7 +78,7 @@ namespace RalsaZo.Business.Configuration
         /// Both stages wrap failures in InvalidOperationException with the inner exception kept, so
         /// the caller can tell a download failure from a bad certificate or password.
         /// </summary>
-        private void GetCertificateDate(RalsaZo.Models.Configuration.Fiscal companyConfiguration)
+        private void GetCertificateDate(RalsaZo.Models.Fiscal.Fiscal companyConfiguration)
         {
             byte[] byteArray = null;
             

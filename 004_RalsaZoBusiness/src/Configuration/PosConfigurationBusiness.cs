@@ -6,6 +6,8 @@ using System.Collections.Generic;
 
 namespace RalsaZo.Business.Configuration
 {
+    using Pos = RalsaZo.Models.Pos.Pos;
+
     public class PosConfigurationBusiness
     {
         private readonly InstallAttributes installAttributes;

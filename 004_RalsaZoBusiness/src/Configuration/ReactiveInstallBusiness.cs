@@ -1,6 +1,5 @@
 using RalsaZo.DataAccess;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.RalsaZoMain;

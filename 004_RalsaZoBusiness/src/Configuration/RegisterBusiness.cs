@@ -2,22 +2,17 @@ using RalsaZo.Common.Models;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Location;
-using RalsaZo.DataAccess.Management;
 using RalsaZo.DataAccess.Security;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Integration;
-using RalsaZo.Models.Businesses;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.General;
 using RalsaZo.Models.Location;
-using RalsaZo.Models.Management;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Register;
 using RalsaZo.Models.Security;
-using RalsaZo.Models.Sms;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using RestSharp;
@@ -31,6 +26,7 @@ using System.Text;
 namespace RalsaZo.Business.Configuration
 {
     using Configuration = RalsaZo.Library.Configuration;
+    using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 	    /// <summary>
 	    /// Wraps calls to the external registration service: domain change and check, required
@@ -273,7 +269,7 @@ namespace RalsaZo.Business.Configuration
             body = JsonHelper.Serialize(new RegisterLeadFillRequest() { RegisterLead = lead, IgnoreSource = true }, true, false, true);
             request = new RestRequest("fill", Method.Post);
             // 300000 ms is 5 minutes.
-            request.Timeout = 300000; // Necessário aguardar em até 5 minutos pois o register preenche os demais campos de acordo com os dados preenchidos no Gateway
+            request.Timeout = TimeSpan.FromMilliseconds(300000); // Necessário aguardar em até 5 minutos pois o register preenche os demais campos de acordo com os dados preenchidos no Gateway
             request.AddParameter("text/json", body, ParameterType.RequestBody);
             request.AddHeader("Authorization", $"Bearer {Configuration.GetString("ServiceAuthToken")}");
 

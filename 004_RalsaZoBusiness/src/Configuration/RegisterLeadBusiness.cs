@@ -1,6 +1,5 @@
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Businesses;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.General;

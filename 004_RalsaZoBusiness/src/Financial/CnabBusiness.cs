@@ -5,8 +5,8 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Financial.Cnab;
+using static RalsaZo.Utils.CnabUtils.Cnab240;
 using RalsaZo.Models.Partners;
-using RalsaZo.Utils.CnabUtils.Cnab240;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Person;
@@ -15,6 +15,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
+using Billet = RalsaZo.Models.Financial.Cnab.Billet;
 
 namespace RalsaZo.Business.Financial
 {

@@ -1,6 +1,4 @@
-using RalsaZo.Business.Partners.Mundiale;
 using RalsaZo.Business.Person;
-using RalsaZo.Common.Interfaces;
 using RalsaZo.Utils;
 
 namespace RalsaZo.Business.Financial;

@@ -1,9 +1,7 @@
 using RalsaZo.DataAccess.Financial;
-using RalsaZo.DataAccess.Organization;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
-using RalsaZo.Models.Organization;
 using Microsoft.AspNetCore.Http;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
@@ -1122,12 +1120,12 @@ namespace RalsaZo.Business.Financial
         private XSSFColor[] GetXlsxPalette()
         {
             return new XSSFColor[] {
-                           new XSSFColor(Color.FromArgb(132, 132, 132)),
-                           new XSSFColor(Color.FromArgb(164, 164, 164)),
-                           new XSSFColor(Color.FromArgb(189, 189, 189)),
-                           new XSSFColor(Color.FromArgb(216, 216, 216)),
-                           new XSSFColor(Color.FromArgb(230, 230, 230)),
-                           new XSSFColor(Color.FromArgb(255, 255, 255))
+                           new XSSFColor(new byte[] { 132, 132, 132 }),
+                           new XSSFColor(new byte[] { 164, 164, 164 }),
+                           new XSSFColor(new byte[] { 189, 189, 189 }),
+                           new XSSFColor(new byte[] { 216, 216, 216 }),
+                           new XSSFColor(new byte[] { 230, 230, 230 }),
+                           new XSSFColor(new byte[] { 255, 255, 255 })
                        };
         }
 

@@ -1,7 +1,6 @@
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
-using RalsaZo.Models.Ofx;
 using RalsaZo.DataAccess.Financial;
 
 

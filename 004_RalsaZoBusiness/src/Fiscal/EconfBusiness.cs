@@ -1,8 +1,8 @@
 using RalsaZo.Business.General;
-using RalsaZo.Common.Interfaces;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.Utils;
+using RalsaZo.Interfaces.Logging;
 
 namespace RalsaZo.Business.Fiscal;
 

@@ -27,7 +27,7 @@ namespace RalsaZo.Business.Fiscal
                 // becomes 4.
                 version /= 100;
             }
-            var xsdSchemas = Application.GetXsdFilePath(InvoiceModelEnum.Cte, version, filename);
+            var xsdSchemas = Application.GetXsdFilePath(InvoiceModelEnum.CTe, version, filename);
             Result ret = null;
 
             foreach (var schema in xsdSchemas)

@@ -4,46 +4,26 @@ using System.Data.SqlTypes;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.XPath;
-using RalsaZo.Business.Authorization;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Business.Erp;
 using RalsaZo.Business.Financial;
-using RalsaZo.Business.Insurance;
 using RalsaZo.Business.Person;
-using RalsaZo.Business.Purchases;
 using RalsaZo.Business.Tax;
-using RalsaZo.Business.Tax.Bennat;
-using RalsaZo.Business.Tax.TaxCst;
-using RalsaZo.Common.AccessControl;
-using RalsaZo.Common.ExceptionHandling;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.DataAccess.Fiscal.Danfe;
 using RalsaZo.DataAccess.Person;
-using RalsaZo.DataAccess.Purchases;
 using RalsaZo.DataAccess.Tax;
-using RalsaZo.DataAccess.Tax.Bennat;
-using RalsaZo.Erp.DataAccess.Queueing;
-using RalsaZo.Erp.DataAccess.Report;
-using RalsaZo.Erp.Library;
-using RalsaZo.Fiscal.Library;
 using RalsaZo.Library;
-using RalsaZo.Library.Cypher;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.Reports;
-using RalsaZo.Library.Resources;
-using RalsaZo.Library.Serialization;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Fiscal.Xmls;
-using RalsaZo.Models.Reports;
-using RalsaZo.Models.Tax.TaxCst;
-using RalsaZo.Overlord.RalsaZo.Broadcast.Helper;
 using RalsaZo.Utils;
-using RalsaZo.Utils.XML;
 using Newtonsoft.Json;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
+using RalsaZo.Models.Tax;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -638,7 +618,7 @@ namespace RalsaZo.Business.Fiscal
                     invoiceItem.CstDigit = taxes.ICMS.orig;
                     var icmsTax = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum.ICMS,
+                        TaxTributeID = (int)EnumTaxTribute.ICMS,
                         Cst = taxes.ICMS.CSOSN != 0 ? taxes.ICMS.CSOSN : taxes.ICMS.CST,
                         Name = "ICMS",
                         IcmsTaxModeID = taxes.ICMS.modBC + 1,
@@ -670,7 +650,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         var ipiTax = new InvoiceItemTax()
                         {
-                            TaxTributeID = (int)TaxTributeEnum.IPI,
+                            TaxTributeID = (int)EnumTaxTribute.IPI,
                             Name = "IPI",
                             Cst = taxes.IPI.IPITrib.CST,
                             Bc = taxes.IPI.IPITrib.vBC,
@@ -684,7 +664,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         var ipiTax = new InvoiceItemTax()
                         {
-                            TaxTributeID = (int)TaxTributeEnum.IPI,
+                            TaxTributeID = (int)EnumTaxTribute.IPI,
                             Name = "IPI",
                             Cst = taxes.IPI.IPINT.CST,
                         };
@@ -697,7 +677,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var iiTax = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum.II,
+                        TaxTributeID = (int)EnumTaxTribute.II,
                         Bc = taxes.II.vBC,
                         Name = "II",
                         BasisDestinationCalculation = taxes.II.vBC,
@@ -709,7 +689,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var pisTax = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum.PIS,
+                        TaxTributeID = (int)EnumTaxTribute.PIS,
                         Bc = taxes.PIS.vBC,
                         Cst = taxes.PIS.CST,
                         Name = "PIS",
@@ -724,7 +704,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var cofinsTax = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum.COFINS,
+                        TaxTributeID = (int)EnumTaxTribute.COFINS,
                         Bc = taxes.COFINS.vBC,
                         Cst = taxes.COFINS.CST,
                         Name = "COFINS",
@@ -841,7 +821,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.IsImported = true;
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice);
-            invoice.InvoiceControl.ForEach(x => x.InvoiceId = invoice.InvoiceID);
+            invoice.InvoiceControl.ForEach(x => x.InvoiceID = invoice.InvoiceID);
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID.GetValueOrDefault() == (int)(InvoiceControlStatusEnum.Authorized)).LastOrDefault());
 

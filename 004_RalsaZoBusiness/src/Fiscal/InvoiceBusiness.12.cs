@@ -7,26 +7,17 @@ using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Extensions;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.NFe;
-using RalsaZo.Library.NFe.EntityFramework;
-using RalsaZo.Library.NFe.Extensions;
-using RalsaZo.Library.NFe.Schemas;
-using RalsaZo.Library.NFe.Services;
-using RalsaZo.Library.NFe.Utils;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Fiscal.Invoices;
 using RalsaZo.Models.General;
-using RalsaZo.Models.Structures;
 using RalsaZo.Models.Tax;
-using RalsaZo.Utils.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
-using TinyCsvParser.Mapping;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -383,7 +374,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         Name = item.xProd,
                         BarCode = item.cProd,
-                        IsService = invoice.InvoiceModel == (int)RalsaZo.Models.Fiscal.InvoiceModelEnum.NFSE
+                        IsService = invoice.InvoiceModel == (int)RalsaZo.Models.Fiscal.InvoiceModelEnum.NFSe
                     },
                     ItemUnit = new ItemUnit()
                     {
@@ -583,7 +574,7 @@ namespace RalsaZo.Business.Fiscal
                     // On an NFC-e with change, the payment is replaced by one holding only the
                     // negated change. Example: vPag 50 with vTroco 10 yields a single payment of
                     // -10, typed by the same tPag.
-                    if (detPag.vTroco > 0 && invoice.InvoiceModel == (int) RalsaZo.Models.Fiscal.InvoiceModelEnum.NFCE)
+                    if (detPag.vTroco > 0 && invoice.InvoiceModel == (int) RalsaZo.Models.Fiscal.InvoiceModelEnum.NFCe)
                     {
                         pay = new InvoicePayment();
                         pay.Value = detPag.vTroco * -1;

@@ -1,15 +1,12 @@
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Business.Finance;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Tax;
 using RalsaZo.Library;
-using RalsaZo.Library.Auxiliary;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Interfaces.ApiCenter.Erp;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
 using System;
@@ -18,6 +15,9 @@ using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Xml;
 using System.Xml.Linq;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -674,7 +674,7 @@ namespace RalsaZo.Business.Fiscal
                 Email = cte?.dest?.email,
                 PersonInvoiceAddressList = new List<PersonInvoiceAddress>() { RecipientPersonInvoiceAddress },
                 IsClient = true,
-                IcmsContributorTypeID = cte.Ide.indIEToma != (int)IcmsContributorType.Exempt ? cte.Ide.indIEToma : (int)IcmsContributorType.NotTaxpayer,
+                IcmsContributorTypeID = cte.Ide.indIEToma != (int)IcmsContributorType.ContributorExemptIe ? cte.Ide.indIEToma : (int)IcmsContributorType.NotContributor,
             };
             buildPersonInvoice(invoice);
 

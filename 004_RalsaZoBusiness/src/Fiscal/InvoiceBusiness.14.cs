@@ -8,29 +8,21 @@ using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.General;
-using RalsaZo.DataAccess.Maps.Fiscal;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Security;
 using RalsaZo.DataAccess.Tax;
-using RalsaZo.Erp.Interfaces.Models.Person;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Notification;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.ProductStock;
 using RalsaZo.Models.Security;
 using RalsaZo.Models.Tax;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.EmailSubscriber;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Validation;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Business.General;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Tax;
-using RalsaZo.DataAccess.Products;
-using RalsaZo.Erp.Interfaces.Models.Product;
 using FluentResults;
 using System.Net.Mail;
 using System.IO;
@@ -39,6 +31,7 @@ using System.Reflection;
 using System.Web;
 using System.Text;
 using System.Globalization;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -197,7 +190,7 @@ namespace RalsaZo.Business.Fiscal
 
             // Save exceptions are turned into a failed Result. Parsing and lookup failures above
             // still throw.
-            return Result.Try(() => Save(invoice, false)).ToResult();
+            return Result.Try(() => SaveInvoice(invoice, false)).ToResult();
         }
 
         /// <summary>
@@ -467,13 +460,13 @@ namespace RalsaZo.Business.Fiscal
 
             switch (invoiceFilter.Type)
             {
-                case (int)InvoiceExportFileTypesEnum.XML:
+                case (int)InvoiceExportFileTypesEnum.Xml:
                     fileExports = ListInvoiceFileExport(fileExports);
                     break;
-                case (int)InvoiceExportFileTypesEnum.XMLCancel:
+                case (int)InvoiceExportFileTypesEnum.XmlCancel:
                     fileExports = GetFilesXmlCancel(fileExports);
                     break;
-                case (int)InvoiceExportFileTypesEnum.TXT:
+                case (int)InvoiceExportFileTypesEnum.Txt:
                     fileExports = GetFilesTxt(fileExports);
                     break;
                 case (int)InvoiceExportFileTypesEnum.XMLSATFULL:
@@ -583,7 +576,7 @@ namespace RalsaZo.Business.Fiscal
                 if (AccountantToProcess.HasNFe)
                 {
                     invoiceFilter.InvoiceModel = (int)InvoiceModelEnum.Model1;
-                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.XML;
+                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.Xml;
                     hasNFe = toUse.ExportXMLs(invoiceFilter);
 
                     if (hasNFe != null && hasNFe.Length > 0)
@@ -592,7 +585,7 @@ namespace RalsaZo.Business.Fiscal
                 if (AccountantToProcess.HasNFCe)
                 {
                     invoiceFilter.InvoiceModel = (int)InvoiceModelEnum.Model2;
-                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.XML;
+                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.Xml;
                     hasNFCe = toUse.ExportXMLs(invoiceFilter);
 
                     if (hasNFCe != null && hasNFCe.Length > 0)
@@ -609,8 +602,8 @@ namespace RalsaZo.Business.Fiscal
                 }
                 if (AccountantToProcess.HasNFSe)
                 {
-                    invoiceFilter.InvoiceModel = (int)InvoiceModelEnum.NFSE;
-                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.XML;
+                    invoiceFilter.InvoiceModel = (int)InvoiceModelEnum.NFSe;
+                    invoiceFilter.Type = (int)InvoiceExportFileTypesEnum.Xml;
                     hasNFSe = toUse.ExportXMLs(invoiceFilter);
 
                     if (hasNFSe != null && hasNFSe.Length > 0)

@@ -3,26 +3,15 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text;
 using System.Xml;
-using RalsaZo.Authorization.WebApiClient;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models;
-using RalsaZo.Models.Api.Enums;
-using RalsaZo.Models.Api;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Utils;
 using System.Linq;
 using RalsaZo.Library;
-using RalsaZo.Models.DataAccess.Content;
 using System.Xml.XPath;
-using RalsaZo.Business.SQS;
-using RalsaZo.Models.SQS;
-using RalsaZo.Models.SQS.Enums;
-using RalsaZo.Business.S3File;
-using RalsaZo.Bucket;
-using RalsaZo.DocGenerator;
 using RalsaZo.Erp.Interfaces.Logging;
-using UnidadeMedidaEnum = RalsaZo.Models.UnidadeMedidaEnum;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -185,7 +174,7 @@ namespace RalsaZo.Business.Fiscal
             // Duplicates are only resolved by the caller.
             response = new InvoiceFileExport()
             {
-                FileName = GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModel, InvoiceExportFileTypesEnum.XML, invoice.InvoiceID,
+                FileName = GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModel, InvoiceExportFileTypesEnum.Xml, invoice.InvoiceID,
                         invoice.IssueDate.ToString("yyyyMMdd"),
                         invoice.InvoiceNumber,
                         invoice.InvoiceSerie),
@@ -409,7 +398,7 @@ namespace RalsaZo.Business.Fiscal
                             // is empty.
                             atual = new InvoiceFileExport()
                             {
-                                FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XML, inv.InvoiceID,
+                                FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.Xml, inv.InvoiceID,
                                     inv.CancelDate.HasValue ? inv.CancelDate.Value.ToString("yyyyMMdd") : string.Empty,
                                     inv.InvoiceNumber,
                                     inv.InvoiceSerie),
@@ -584,7 +573,7 @@ namespace RalsaZo.Business.Fiscal
                             {
                                 atual = new InvoiceFileExport()
                                 {
-                                    FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XML, inv.InvoiceID,
+                                    FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.Xml, inv.InvoiceID,
                                         inv.IssueDate.ToString("yyyyMMdd"),
                                         inv.InvoiceNumber,
                                         inv.InvoiceSerie),
@@ -601,7 +590,7 @@ namespace RalsaZo.Business.Fiscal
                                 if (!string.IsNullOrEmpty(inv.CancelXml))
                                 {
                                     atual.CancelXml = inv.CancelXml;
-                                    atual.FileCancelName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XMLCancel, inv.InvoiceID,
+                                    atual.FileCancelName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XmlCancel, inv.InvoiceID,
                                         inv.IssueDate.ToString("yyyyMMdd"),
                                         inv.InvoiceNumber,
                                         inv.InvoiceSerie);
@@ -679,7 +668,7 @@ namespace RalsaZo.Business.Fiscal
                                 {
                                     atual = new InvoiceFileExport()
                                     {
-                                        FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XML, inv.InvoiceID,
+                                        FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.Xml, inv.InvoiceID,
                                             inv.IssueDate.ToString("yyyyMMdd"),
                                             inv.InvoiceNumber,
                                             inv.InvoiceSerie),
@@ -753,7 +742,7 @@ namespace RalsaZo.Business.Fiscal
                             {
                                 atual = new InvoiceFileExport()
                                 {
-                                    FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XML, inv.InvoiceID,
+                                    FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.Xml, inv.InvoiceID,
                                         inv.IssueDate.ToString("yyyyMMdd"),
                                         inv.InvoiceNumber,
                                         inv.InvoiceSerie),
@@ -824,7 +813,7 @@ namespace RalsaZo.Business.Fiscal
 
                             atual = new InvoiceFileExport()
                             {
-                                FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.XML, inv.InvoiceID,
+                                FileName = GetFileNameXml((InvoiceModelEnum)inv.InvoiceModel, InvoiceExportFileTypesEnum.Xml, inv.InvoiceID,
                                         inv.IssueDate.ToString("yyyyMMdd"),
                                         inv.InvoiceNumber,
                                         inv.InvoiceSerie),

@@ -16,6 +16,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Xml;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -88,7 +89,7 @@ namespace RalsaZo.Business.Fiscal
                 }
                 catch (Exception ex)
                 {
-                    logger.WriteError(ex: ex, message: $"Erro no processo de exportação de nota -- {ex.Message}", additionalInfo: null, callerMethod:  MethodBase.GetCurrentMethod());
+                    logger.WriteError(exception: ex, message: $"Erro no processo de exportação de nota -- {ex.Message}", details: null, method:  MethodBase.GetCurrentMethod());
                     erros.Add($"Erro no processo de exportação de nota, entre em contado com o suporte -- {ex.Message}");
                 }
             }
@@ -356,10 +357,10 @@ namespace RalsaZo.Business.Fiscal
                 }
                 catch (Exception ex)
                 {
-                    logger.WriteError(ex: ex, 
+                    logger.WriteError(exception: ex, 
                                       message: $"Erro no processo de exportação de nota -- {ex.Message}", 
-                                      additionalInfo: $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}", 
-                                      callerMethod:  MethodBase.GetCurrentMethod());
+                                      details: $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}", 
+                                      method:  MethodBase.GetCurrentMethod());
                     erros.Add($"Erro no processo de exportação de nota, entre em contado com o suporte -- {ex.Message}");
                 }
             }
@@ -463,10 +464,10 @@ namespace RalsaZo.Business.Fiscal
                 }
                 catch (Exception ex)
                 {
-                    logger.WriteError(ex: ex, 
+                    logger.WriteError(exception: ex, 
                                       message: $"Erro no processo de exportação de nota -- {ex.Message}",
-                                      additionalInfo: $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}",
-                                      callerMethod:  MethodBase.GetCurrentMethod());
+                                      details: $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}",
+                                      method:  MethodBase.GetCurrentMethod());
                     erros.Add($"Erro no processo de exportação de nota, entre em contado com o suporte -- {ex.Message}");
                 }
             }
@@ -520,10 +521,10 @@ namespace RalsaZo.Business.Fiscal
                         if (!invoice.InvoiceNumber.HasValue)
                         {
                             erros.Add($"Encontrada uma nota sem o número, será ignorada. (id_invoice={id})");
-                            logger.WriteError(ex: null, 
+                            logger.WriteError(exception: null, 
                                               message: $"Erro na exportação de txt da nota. Nota inválida, não possui o número de nota.", 
-                                              additionalInfo: $"invoice={id}", 
-                                              callerMethod:  MethodBase.GetCurrentMethod());
+                                              details: $"invoice={id}", 
+                                              method:  MethodBase.GetCurrentMethod());
                             continue;
                         }
 
@@ -553,10 +554,10 @@ namespace RalsaZo.Business.Fiscal
                 }
                 catch (Exception ex)
                 {
-                    logger.WriteError(ex: ex, 
+                    logger.WriteError(exception: ex, 
                                       message: $"Erro no processo de exportação de nota -- {ex.Message}", 
-                                      additionalInfo:  $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}", 
-                                      callerMethod:  MethodBase.GetCurrentMethod());
+                                      details:  $"StartDate={startDate.ToString("dd/MM/yyyy")}, EndDate={endDate.ToString("dd/MM/yyyy")}", 
+                                      method:  MethodBase.GetCurrentMethod());
                     erros.Add($"Erro no processo de exportação de nota, entre em contado com o suporte -- {ex.Message}");
                 }
             }
@@ -609,10 +610,10 @@ namespace RalsaZo.Business.Fiscal
             catch (Exception ex)
             {
                 var errorMessage = $"Erro ao processar Exportação de XML em background -- {ex.Message}";
-                logger.WriteError(ex: ex, 
+                logger.WriteError(exception: ex, 
                                   message: errorMessage, 
-                                  additionalInfo: $"QueueID={queueID}", 
-                                  callerMethod:  MethodBase.GetCurrentMethod());
+                                  details: $"QueueID={queueID}", 
+                                  method:  MethodBase.GetCurrentMethod());
                 rv.IsSuccess = false;
                 rv.ResponseMessage = errorMessage;
                 return rv;
@@ -644,10 +645,10 @@ namespace RalsaZo.Business.Fiscal
             catch (Exception ex)
             {
                 var errorMessage = $"Erro ao processar Exportação de XML via monitor -- {ex.Message}";
-                logger.WriteError(ex: ex, 
+                logger.WriteError(exception: ex, 
                                   message: errorMessage, 
-                                  additionalInfo: $"InstallID={installAttributes.ClientId}", 
-                                  callerMethod: MethodBase.GetCurrentMethod());
+                                  details: $"InstallID={installAttributes.ClientId}", 
+                                  method: MethodBase.GetCurrentMethod());
                 rv.IsSuccess = false;
                 rv.ResponseMessage = errorMessage;
                 return rv;

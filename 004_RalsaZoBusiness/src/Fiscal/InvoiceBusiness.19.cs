@@ -1,30 +1,16 @@
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Financial;
-using RalsaZo.Business.Jobs;
 using RalsaZo.Business.Tax;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Filter;
-using RalsaZo.Library.Log;
-using RalsaZo.Models.Audit;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Exception;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Fiscal.Nfe;
-using RalsaZo.Models.Fiscal.Nfe.Client;
-using RalsaZo.Models.Fiscal.Nfe.Service;
-using RalsaZo.Models.Fiscal.Nfse;
-using RalsaZo.Models.Fiscal.Nfse.Client;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.General;
-using RalsaZo.Models.ItemDashboardStockStatus;
-using RalsaZo.Models.Job;
-using RalsaZo.Models.Misc;
-using RalsaZo.Models.StoreOrder;
 using RalsaZo.Models.Tax;
 using Microsoft.AspNetCore.Http;
 using System;
@@ -33,7 +19,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Linq;
-using static RalsaZo.Business.Fiscal.Nfe.NfePlusNetHelper;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {

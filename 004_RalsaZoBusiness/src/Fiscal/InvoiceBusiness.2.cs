@@ -1,29 +1,14 @@
-using RalsaZo.Business.Exceptions;
-using RalsaZo.Business.Helping.Packaging;
-using RalsaZo.Business.Provisory;
-using RalsaZo.DataAccess.Accreditation.RecMarketPlace;
 using RalsaZo.DataAccess.Location;
 using RalsaZo.DataAccess.Person;
-using RalsaZo.DataAccess.Provisory;
 using RalsaZo.Extensions;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.Extensions.WebRequest;
-using RalsaZo.Library.Tax;
-using RalsaZo.Models.Accreditation;
-using RalsaZo.Models.Codes;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.CustomEntities;
-using RalsaZo.Models.CustomEntities.FiscalDocuments;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Location;
-using RalsaZo.Models.Misc;
 using RalsaZo.Models.ZenvoVo;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.Product;
-using RalsaZo.Models.Provisory;
 using RalsaZo.Models.Tax;
-using RalsaZo.Models.Tokes;
 using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
@@ -31,6 +16,9 @@ using System.Dynamic;
 using System.Linq;
 using System.Reflection;
 using System.Security.Claims;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using RalsaZo.Models.Common;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -78,7 +66,7 @@ namespace RalsaZo.Business.Fiscal
 
 			// NFC-e and SAT may be issued without a client or a delivery address, so the client
 			// and delivery-address checks apply only to the other models.
-			if (invoiceModel != InvoiceModelEnum.NFCe && invoiceModel != InvoiceModelEnum.SAT)
+			if (invoiceModel != InvoiceModelEnum.NFCe && invoiceModel != InvoiceModelEnum.CFe)
 			{
 				if (client == null && order.IsGlobalizedCTe != true)
 				{
@@ -269,7 +257,7 @@ namespace RalsaZo.Business.Fiscal
 					invoice.CompanyActivityCode = taxNFSE.ActivityCode;
 				}
 
-				if (company.IdTaxRegime == (int)TaxRegime.Simple)
+				if (company.IdTaxRegime == (int)EnumTaxRegime.SimplesNacional)
 				{
 					// Reads attribute with id 1. int.Parse throws if the stored value is not an
 					// integer.
@@ -421,7 +409,7 @@ namespace RalsaZo.Business.Fiscal
 			}
 
 			// Any entity type other than 0 is treated as a legal entity.
-			invoice.PersonInvoice.PersonEntityType = order.PersonEntityType == 0 ? PersonEntityTypesEnum.Physical : PersonEntityTypesEnum.Legal;
+			invoice.PersonInvoice.PersonEntityType = order.PersonEntityType == 0 ? PersonEntityTypesEnum.Individual : PersonEntityTypesEnum.Legal;
 
 			if (client != null)
 			{
@@ -813,7 +801,7 @@ namespace RalsaZo.Business.Fiscal
 			// so that removal does not modify the list during enumeration.
 			if (invoiceModel == InvoiceModelEnum.NFCe)
 			{
-				taxMatrix.Where(x => x.TaxTributeID == (int)TaxTributeEnum.ValorIcms && Parser.ToInt32(x.TaxCstCode) != 00
+				taxMatrix.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS && Parser.ToInt32(x.TaxCstCode) != 00
 					&& Parser.ToInt32(x.TaxCstCode) != 20 && Parser.ToInt32(x.TaxCstCode) != 90 && Parser.ToInt32(x.TaxCstCode) != 40
 					&& Parser.ToInt32(x.TaxCstCode) != 41 && Parser.ToInt32(x.TaxCstCode) != 60
 					&& Parser.ToInt32(x.TaxCstCode) != 102 && Parser.ToInt32(x.TaxCstCode) != 103
@@ -822,7 +810,7 @@ namespace RalsaZo.Business.Fiscal
 						taxMatrix.Remove(x);
 					});
 
-				taxMatrix.Where(x => x.TaxTributeID == (int)TaxTributeEnum.ValorIpi || x.TaxTributeID == (int)TaxTributeEnum.IssAliquota || x.TaxTributeID == (int)TaxTributeEnum.IssRetido).ToList().ForEach(x =>
+				taxMatrix.Where(x => x.TaxTributeID == (int)EnumTaxTribute.IPI || x.TaxTributeID == (int)EnumTaxTribute.ISSQN || x.TaxTributeID == (int)EnumTaxTribute.ISSQN).ToList().ForEach(x =>
 				{
 					taxMatrix.Remove(x);
 				});
@@ -831,9 +819,9 @@ namespace RalsaZo.Business.Fiscal
 			// Same filter, with 900 also allowed, applied to legal entities, non-contributors and
 			// physical consumers. Since the legal-entity branch alone qualifies, most invoices
 			// pass through it.
-			if (invoice.PersonInvoice.PersonEntityType == PersonEntityTypesEnum.Legal || (invoice.IcmsContributorTypeID ?? 3) == 3 || (invoice.PersonInvoice.PersonEntityType == PersonEntityTypesEnum.Physical && invoice.IsConsumer == 1))
+			if (invoice.PersonInvoice.PersonEntityType == PersonEntityTypesEnum.Legal || (invoice.IcmsContributorTypeID ?? 3) == 3 || (invoice.PersonInvoice.PersonEntityType == PersonEntityTypesEnum.Individual && invoice.IsConsumer == 1))
 			{
-				taxMatrix.Where(x => x.TaxTributeID == (int)TaxTributeEnum.ValorIcms && Parser.ToInt32(x.TaxCstCode) != 00
+				taxMatrix.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS && Parser.ToInt32(x.TaxCstCode) != 00
 					&& Parser.ToInt32(x.TaxCstCode) != 20 && Parser.ToInt32(x.TaxCstCode) != 90 && Parser.ToInt32(x.TaxCstCode) != 40
 					&& Parser.ToInt32(x.TaxCstCode) != 41 && Parser.ToInt32(x.TaxCstCode) != 60
 					&& Parser.ToInt32(x.TaxCstCode) != 102 && Parser.ToInt32(x.TaxCstCode) != 103
@@ -940,7 +928,7 @@ namespace RalsaZo.Business.Fiscal
 				//regra para identificar caso a nota seja: interna e Não contribuinte, localiza se existe a mesma na Matrix.
 				if (invoice.IcmsContributorTypeID != null && invoice.IcmsContributorTypeID == 3 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1 && !invoice.IsExterior)
 				{
-					if (taxMatrix.Any(x => x.NotTaxPayer != null && x.NotTaxPayer == 1 && x.StateName == invoice.BillingAddress.State && x.TaxTributeID == (int)TaxTributeEnum.ValorIcms
+					if (taxMatrix.Any(x => x.NotTaxPayer != null && x.NotTaxPayer == 1 && x.StateName == invoice.BillingAddress.State && x.TaxTributeID == (int)EnumTaxTribute.ICMS
 											   && (x.InHomologation.GetValueOrDefault() == invoice.InHomologation.GetValueOrDefault())) == false)
 					{
 						throw new InvalidOperationException("Para operações interestaduais com consumidor final não contribuinte do ICMS é necessário criar uma regra fiscal com as informações específicas" + (invoice.InHomologation.GetValueOrDefault() ? " em Homologação.<br><br>" : ".<br><br>"));
@@ -949,9 +937,9 @@ namespace RalsaZo.Business.Fiscal
 					//removendo todas as combinaçoes que não possuem, is tax payer = 1 e tributo = 1
 					for (int i = taxMatrix.Count; i > 0; i--)
 					{
-						if (taxMatrix[i - 1].TaxTributeID == (int)TaxTributeEnum.ValorIcms)
+						if (taxMatrix[i - 1].TaxTributeID == (int)EnumTaxTribute.ICMS)
 						{
-							if (taxMatrix[i - 1].NotTaxPayer != null && taxMatrix[i - 1].NotTaxPayer == 1 && taxMatrix[i - 1].StateName == invoice.BillingAddress.State && taxMatrix[i - 1].TaxTributeID == (int)TaxTributeEnum.ValorIcms)
+							if (taxMatrix[i - 1].NotTaxPayer != null && taxMatrix[i - 1].NotTaxPayer == 1 && taxMatrix[i - 1].StateName == invoice.BillingAddress.State && taxMatrix[i - 1].TaxTributeID == (int)EnumTaxTribute.ICMS)
 							{
 								continue;
 							}

@@ -11,6 +11,9 @@ using System;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -146,7 +149,7 @@ namespace RalsaZo.Business.Fiscal
 
             switch ((InvoiceModelEnum)invoice.InvoiceModel)
             {
-                case InvoiceModelEnum.Nfce:
+                case InvoiceModelEnum.NFCe:
                     invoiceModel = "65"; // Código de uma nfce
                     cnpjCpf = invoice.Company.Cnpj.GetNumericCharacters().ToString().PadLeft(14, '0');
                     break;
@@ -213,7 +216,7 @@ namespace RalsaZo.Business.Fiscal
         /// </summary>
         public bool TaxPayerIndividual(PersonInvoice personInvoice)
         {
-            return personInvoice.IsRuralProducer && !string.IsNullOrEmpty(personInvoice.Ie) && personInvoice.PersonEntityType == PersonEntityTypesEnum.Physical;
+            return personInvoice.IsRuralProducer && !string.IsNullOrEmpty(personInvoice.Ie) && personInvoice.PersonEntityType == PersonEntityTypesEnum.Individual;
         }
 
         /// <summary>

@@ -6,30 +6,19 @@ using System.Xml.Serialization;
 using System.Xml;
 using System.Xml.Linq;
 using RalsaZo.Models;
-using RalsaZo.Models.Builders.Fiscal;
 using RalsaZo.Utils;
-using RalsaZo.Models.Service;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Exchange;
 using System.Reflection;
 using RalsaZo.DataAccess;
-using RalsaZo.Models.Business;
-using RalsaZo.Business.Fiscal.Import;
-using RalsaZo.DataAccess.Common;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.Billing;
-using RalsaZo.Models.Mapper.Business;
 using RalsaZo.Models.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Models.Hal.Fiscal;
-using RalsaZo.Billing.Enumerables.Fiscal;
-using RalsaZo.Models.Builders.Fiscal.Models;
 using RalsaZo.Library.TEF;
 using RalsaZo.Extensions;
 using RalsaZo.Library;
-using static RalsaZo.Utils.AmazonHelper;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {

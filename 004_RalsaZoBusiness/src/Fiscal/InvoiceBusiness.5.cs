@@ -11,26 +11,10 @@ using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Sped.SpedFiscal.RegistroC.RegistroC190;
-using RalsaZo.Models.Entity;
 using RalsaZo.Models.RalsaZoQueue;
 using RalsaZo.Models.Queue;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Amazon;
 using Newtonsoft.Json;
-using RalsaZo.Erp.Interfaces.Managers.Fiscal;
-using RalsaZo.Models.ERP.Base.Transaction;
-using RalsaZo.DataAccess.Fiscal.Enums;
-using RalsaZo.Business.ERP.Base;
-using RalsaZo.Models.Cms;
-using RalsaZo.Business.Documentation;
-using RalsaZo.Erp.Interfaces.Managers.Documentation;
-using RalsaZo.Models.ERP.Base.Transaction.FiscalDocuments.Destinatario;
-using RalsaZo.DataAccess.Base.Enums;
-using RalsaZo.Business.RalsaZoAPIs;
-using RalsaZo.Business.ERP.Base.Transaction;
-using RalsaZo.Business.ERP.Accounting;
-using RalsaZo.Business.Account;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -90,7 +74,7 @@ namespace RalsaZo.Business.Fiscal
                     string model = invoiceKey.Substring(20, 2);
                     // Only "65" and "57" are recognised; every other model code is imported as a
                     // goods invoice.
-                    InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCE : (model == "57" ? InvoiceModelEnum.CTE : InvoiceModelEnum.NFE);
+                    InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCe : (model == "57" ? InvoiceModelEnum.CTe : InvoiceModelEnum.NFe);
 
                     var importedInvoice = ImportInvoiceByXml(xml, invoiceModel, false);
 
@@ -148,17 +132,17 @@ namespace RalsaZo.Business.Fiscal
 
             try
             {
-                if (invoiceModel == InvoiceModelEnum.NFE)
+                if (invoiceModel == InvoiceModelEnum.NFe)
                 {
                     invoice = RecoveryBrabedorInvoiceNFe(xml, InvoiceOriginEnum.Autenticacao, @ignoreForBrabedor: ignoreForBrabedor);
                 }
 
-                if (invoiceModel == InvoiceModelEnum.CTE)
+                if (invoiceModel == InvoiceModelEnum.CTe)
                 {
                     invoice = RecoveryBrabedorInvoiceCTe(xml);
                 }
 
-                if (invoiceModel == InvoiceModelEnum.NFCE)
+                if (invoiceModel == InvoiceModelEnum.NFCe)
                 {
                     invoice = RecoveryBrabedorInvoiceNFCe(xml, ignoreForBrabedor);
                 }
@@ -249,7 +233,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.OriginID = (int)InvoiceOriginEnum.Autenticacao;
 
             string model = invoice.Danfe.Substring(20, 2);
-            InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCE : (model == "57" ? InvoiceModelEnum.CTE : InvoiceModelEnum.NFE);
+            InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCe : (model == "57" ? InvoiceModelEnum.CTe : InvoiceModelEnum.NFe);
             invoice.InvoiceModel = (int)invoiceModel;
             invoice.InvoiceID = CheckExists(invoice, false);
 
@@ -325,7 +309,7 @@ namespace RalsaZo.Business.Fiscal
 
             try
             {
-                InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCE : (model == "57" ? InvoiceModelEnum.CTE : InvoiceModelEnum.NFE);
+                InvoiceModelEnum invoiceModel = model == "65" ? InvoiceModelEnum.NFCe : (model == "57" ? InvoiceModelEnum.CTe : InvoiceModelEnum.NFe);
                 importedInvoice = ImportInvoiceByXml(xml, invoiceModel, false);
             }
             catch (Exception e)

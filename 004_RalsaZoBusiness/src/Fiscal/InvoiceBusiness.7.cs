@@ -8,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -280,12 +282,12 @@ namespace RalsaZo.Business.Fiscal
             // CNPJ is present.
             if (!string.IsNullOrEmpty(personInvoice.CPF))
             {
-                client.PersonEntityType = PersonEntityTypesEnum.Fisica;
+                client.PersonEntityType = PersonEntityTypesEnum.Individual;
                 client.Cpf = personInvoice.CPF.FormatCpf();
             }
             else
             {
-                client.PersonEntityType = PersonEntityTypesEnum.Juridica;
+                client.PersonEntityType = PersonEntityTypesEnum.Legal;
 
                 if (!string.IsNullOrEmpty(personInvoice.CNPJ))
                     client.Cnpj = personInvoice.CNPJ.FormatCnpj();

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Newtonsoft.Json;
 using System.Xml.Linq;
-using RalsaZo.DataAccess.Ctx;
 using RalsaZo.DataAccess;
 using static System.Xml.Linq.XObject;
 using RalsaZo.Utils;

@@ -12,32 +12,24 @@ using RalsaZo.DataAccess.Tax;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Constants;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
-using RalsaZo.Models.Sales;
 using RalsaZo.Utils;
-using RalsaZo.Models.Billing;
 using RalsaZo.Library.TEF;
 using RalsaZo.Models.Catalog;
 using System.Xml.Linq;
-using RalsaZo.DataAccess.Sales;
-using RalsaZo.DataAccess.Pdv;
-using RalsaZo.Business.Pdv;
-using RalsaZo.Models.Pdv;
-using RalsaZo.DataAccess.Statistic;
-using RalsaZo.Models.Statistic;
 using ZXing;
 using ZXing.Common;
 using ZXing.QrCode;
 using Newtonsoft.Json;
-using RalsaZo.Models.Person.ViewModels;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
-using RalsaZo.Erp.Interfaces.System;
 using RalsaZo.Library;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -485,7 +477,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.IssueDate = objXml.Ide.dhEmi;
             invoice.InputOutputDate = objXml.Ide.dhSaiEnt;
             // Only model 55 maps to NF-e; any other model code is stored as NFC-e.
-            invoice.InvoiceModel = objXml.Ide.mod == 55 ? (int)InvoiceModelEnum.NFe : (int)InvoiceModelEnum.NFCE;
+            invoice.InvoiceModel = objXml.Ide.mod == 55 ? (int)InvoiceModelEnum.NFe : (int)InvoiceModelEnum.NFCe;
 
 
             invoice.Total = objXml.ICMSTot.vNF;
@@ -720,7 +712,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         Name = item.xProd,
                         BarCode = item.cEAN != "" ? item.cEAN : item.cProd,
-                        IsService = invoice.InvoiceModel == (int)InvoiceModelEnum.NFSE,
+                        IsService = invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe,
                         InternalCode = item.cProd,
                         nItemImported = objXml.det[i].nItem,
                         ItemUnit = unit,
@@ -884,7 +876,7 @@ namespace RalsaZo.Business.Fiscal
                 // fresh payment worth minus the change, and that line's vPag is dropped. For
                 // example, vPag 50 with vTroco 5 is stored as a single payment of -5, not 50. For
                 // NF-e the change is ignored and vPag is kept.
-                if (p.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCE)
+                if (p.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
                 {
                     payment = new InvoicePayment();
                     payment.Value = p.vTroco * -1;

@@ -1,7 +1,6 @@
 using RalsaZo.Library;
 using RalsaZo.Models;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Managementv3.Transport;
 using RalsaZo.Models.ZenvoVo;
 using RalsaZo.Models.Person;
 using System;
@@ -12,6 +11,9 @@ using RalsaZo.Extensions;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Common;
 using RalsaZo.Models.Common;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
+using RalsaZo.Models.Tax;
 
 namespace RalsaZo.Business.Fiscal {
 
@@ -243,7 +245,7 @@ namespace RalsaZo.Business.Fiscal {
         /// </summary>
         public void RecalculateInvoiceTax(Invoice invoice) {
             // Service invoices (NFS-e) are returned untouched, without recalculation or saving.
-            if (invoice.InvoiceModel == (int)InvoiceModelEnum.Nfse) {
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe) {
                 return;
             }
 
@@ -253,7 +255,7 @@ namespace RalsaZo.Business.Fiscal {
                 addressCodeClient = new RalsaZo.DataAccess.Location.LocationDataAccess(this.installAttributes, this.logger).AddressCodeGet(invoice.BillingAddress.City, invoice.BillingAddress.State, invoice.BillingAddress.Country);
             }
 
-            if (invoice.InvoiceModel != (int)InvoiceModelEnum.Nfce) {
+            if (invoice.InvoiceModel != (int)InvoiceModelEnum.NFCe) {
                 // For models other than NFC-e only rules with no state or with the customer's
                 // billing state are kept. addressCodeClient stays null when the billing city or
                 // state is empty, so this filter then throws unless every rule has a null StateID.
@@ -265,12 +267,12 @@ namespace RalsaZo.Business.Fiscal {
             // its start date being checked.
             taxMatrix = taxMatrix.Where(a => (a.StartDate == null || (a.StartDate.Value <= this.installAttributes.GetNow() && a.EndDate == null) || (a.EndDate.HasValue && a.EndDate.Value >= this.installAttributes.GetNow()))).ToList();
 
-            if (invoice.InvoiceModel == (int)InvoiceModelEnum.Nfce) {
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe) {
                 // NFCe NÃO pode ter tributação de IPI, PIS e COFINS - seleciona (compatibilidade/integridade) mas remove da lista
-                taxMatrix.Where(x => x.TaxTributeID == TaxCalcTributeEnum.Icms && Parser.ToInt32(x.TaxCstCode) != 102 && Parser.ToInt32(x.TaxCstCode) != 103 && Parser.ToInt32(x.TaxCstCode) != 300 && Parser.ToInt32(x.TaxCstCode) != 500).ToList().ForEach(x => taxMatrix.Remove(x));
+                taxMatrix.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS && Parser.ToInt32(x.TaxCstCode) != 102 && Parser.ToInt32(x.TaxCstCode) != 103 && Parser.ToInt32(x.TaxCstCode) != 300 && Parser.ToInt32(x.TaxCstCode) != 500).ToList().ForEach(x => taxMatrix.Remove(x));
                 // PIS, COFINS and IPI rules are dropped for NFC-e, as the existing comment above
                 // states.
-                taxMatrix.Where(x => x.TaxTributeID == TaxCalcTributeEnum.Cofins || x.TaxTributeID == TaxCalcTributeEnum.PisPasep || x.TaxTributeID == TaxCalcTributeEnum.Ipi).ToList().ForEach(x => taxMatrix.Remove(x));
+                taxMatrix.Where(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS || x.TaxTributeID == (int)EnumTaxTribute.PIS || x.TaxTributeID == (int)EnumTaxTribute.IPI).ToList().ForEach(x => taxMatrix.Remove(x));
             }
 
             // The filtered taxMatrix is not passed to CalcItemTax, which receives only the
@@ -292,13 +294,13 @@ namespace RalsaZo.Business.Fiscal {
                 // A missing ICMS contributor type defaults to non-contributor; the check below can
                 // then override it to taxpayer, so the order of these two blocks matters.
                 if (!personInvoice.IcmsContributorTypeID.HasValue) {
-                    personInvoice.IcmsContributorTypeID = (int)IcmsContributorTypeEnum.NonContributor;
+                    personInvoice.IcmsContributorTypeID = (int)IcmsContributorType.NotContributor;
                 }
             }
 
             if (personInvoice != null) {
                 if (this.TaxPayerIndividual(personInvoice)) {
-                    personInvoice.IcmsContributorTypeID = (int)IcmsContributorTypeEnum.TaxPayer;
+                    personInvoice.IcmsContributorTypeID = (int)IcmsContributorType.Contributor;
                 }
             }
 
@@ -317,7 +319,7 @@ namespace RalsaZo.Business.Fiscal {
             var transactionNatureTaxCfopItems = CastITransactionNatureTaxCfopItemInvoice(transactionNatureDataAccess.GetCfopItemList());
 
             //Validação CFOP
-            if (invoiceModel != InvoiceModelEnum.Nfse) {
+            if (invoiceModel != InvoiceModelEnum.NFSe) {
                 // Every model except NFS-e requires an emission code that matches a configured
                 // transaction-nature CFOP id, checked before any existing invoice is looked up.
                 if (emissionCode <= 0) {
@@ -396,7 +398,7 @@ namespace RalsaZo.Business.Fiscal {
             if (invoice != null && invoice.Issued && invoice.InvoiceNumber.GetValueOrDefault() != 0) {
                 invoiceNumber = invoice.InvoiceNumber.GetValueOrDefault();
                 invoiceSerie = Parser.ToInt32(invoice.InvoiceSerie);
-            } else if (invoiceModel != InvoiceModelEnum.Sat) {
+            } else if (invoiceModel != InvoiceModelEnum.CFe) {
                 //Se a invoice que veio (gerada nas tabelas) for inválida (ou só atualização da validação), ou apenas geração
                 var nextInvoiceNumber = this.GenerateInvoiceNumber(generationMode == InvoiceGenerationModeEnum.UseExisting, (int)invoiceModel, false, order.InHomologation);
                 invoiceNumber = nextInvoiceNumber.InvoiceNumberToUse;
@@ -422,7 +424,7 @@ namespace RalsaZo.Business.Fiscal {
 
             List<RalsaZo.Models.Configuration.FiscalInvoiceDownloadAllowed> invoiceDownloadAllowed = new Configuration.FiscalBusiness(installAttributes, this.logger).GetInvoiceDownloadAllowed();
             // The download-allowed list is passed only for NF-e and NFC-e; other models get null.
-            if (invoiceModel != InvoiceModelEnum.Nfe && invoiceModel != InvoiceModelEnum.Nfce) {
+            if (invoiceModel != InvoiceModelEnum.NFe && invoiceModel != InvoiceModelEnum.NFCe) {
                 invoiceDownloadAllowed = null;
             }
             Invoice result = this.BuildInvoiceAutonomus(generationMode, invoiceModel, origin, order, invoiceNumber, isNfse ? invoiceSerieNfse : invoiceSerie.ToString(), personInvoice, company, taxMatrix, transactionNatureTaxCFOPs, transactionNatures, transactionNatureTaxCfopItems, ibptTaxes, emissionCode, emissionCodeNFeService, additionalInformation, contingencyDateTime, contingencyReason, invoice, consumerPresenceCode, IntermediaryCode, IntermediaryCNPJ, IntermediaryIdentification, shippingTypeID, skipCalc, returnAccessKey, this.CastIFiscalInvoiceDownloadAllowedInvoice(invoiceDownloadAllowed));

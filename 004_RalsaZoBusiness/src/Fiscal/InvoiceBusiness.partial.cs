@@ -26,7 +26,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 return false;
             }
-            if (invoice.InvoiceModel == (int)InvoiceModelEnum.ModelNFCe)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
             {
                 return false;
             }
@@ -205,7 +205,7 @@ namespace RalsaZo.Business.Fiscal
                 InvoiceItem invoiceItem = new InvoiceItem(orderItem);
                 //O pedido já vem com as propriedades TOTAL e VALUE somadas, mantendo a mesma lógica que o Restaurante
                 //Portanto na nota, devemos corrigir a informação
-                if (invoiceModel == InvoiceModelEnum.ModelNFCe)
+                if (invoiceModel == InvoiceModelEnum.NFCe)
                 {
                     // For NFC-e the order line arrives with Total and Value already summed. The
                     // line is rebuilt as one unit whose Value equals its net Total, and its
@@ -512,7 +512,7 @@ namespace RalsaZo.Business.Fiscal
             // Duplicate numbering is checked only when incrementing a model other than NFC-e and a
             // number has already been issued. The next number must be strictly greater than the
             // last issued one.
-            if (invoiceNumberGet.InvoiceLastIssuedNumber > 0 && invoiceNumberGet.InvoiceNumberToUse <= invoiceNumberGet.InvoiceLastIssuedNumber && invoiceModelID != (int)InvoiceModelEnum.ModelNFCe && incrementInvoiceNumber)
+            if (invoiceNumberGet.InvoiceLastIssuedNumber > 0 && invoiceNumberGet.InvoiceNumberToUse <= invoiceNumberGet.InvoiceLastIssuedNumber && invoiceModelID != (int)InvoiceModelEnum.NFCe && incrementInvoiceNumber)
             {
                 throw new InvalidOperationException($"Duplicidade de número de Nota {invoiceNumberGet.InvoiceNumberToUse}. Nas configurações de Nota Fiscal foi informado o próximo número de Nota {invoiceNumberGet.InvoiceNumberToUse}, porém já existe no sistema uma nota emitida com o número {invoiceNumberGet.InvoiceLastIssuedNumber}. Ajuste a numeração nas Configurações de Nota Fiscal.");
             }

@@ -1,5 +1,5 @@
-using RalsaZo.Common.Interfaces;
 using RalsaZo.DataAccess.Fiscal;
+using RalsaZo.Interfaces.Logging;
 
 namespace RalsaZo.Business.Fiscal;
 

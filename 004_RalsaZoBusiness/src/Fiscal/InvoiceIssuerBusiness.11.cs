@@ -8,26 +8,22 @@ using Amazon.S3.Model;
 using RalsaZo.Business.Partners.Migrate;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Tax;
-using RalsaZo.DataAccess.Bank;
-using RalsaZo.DataAccess.Common;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Stock;
 using RalsaZo.DataAccess.Tax;
 using RalsaZo.Library;
-using RalsaZo.Library.Enums;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models;
-using RalsaZo.Models.Bank;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Fiscal.Enum;
 using RalsaZo.Models.Partners.Migrate;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Stock;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 
 namespace RalsaZo.Business.Fiscal
@@ -201,7 +197,7 @@ namespace RalsaZo.Business.Fiscal
         /// <returns></returns>
         private string GetUserToken(InvoiceModelEnum? invoiceModel = null, bool forceClearCache = false)
         {
-            if (invoiceModel == null && invoiceModel != InvoiceModelEnum.NFSE) return string.Empty;
+            if (invoiceModel == null && invoiceModel != InvoiceModelEnum.NFSe) return string.Empty;
 
             // The cache key is per client, so every invoice model of one client shares the same
             // cached token.

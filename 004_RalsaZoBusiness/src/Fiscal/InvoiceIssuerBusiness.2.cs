@@ -1,4 +1,3 @@
-using RalsaZo.DataAccess.Appointments;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Tax;
@@ -9,8 +8,6 @@ using RalsaZo.Library.Extensions;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Document;
-using RalsaZo.Models.Entities;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
@@ -21,6 +18,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -7,18 +7,17 @@ using System.Text;
 using System.Xml.Linq;
 using RalsaZo.Common;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.DataAccess.Hub;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Library;
-using RalsaZo.Models.Hub;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Purchase;
 using RalsaZo.Utils;
 using RalsaZo.Business.Purchase;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -7,13 +7,8 @@ using System.Security.Cryptography;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Sync;
 using RalsaZo.DataAccess.Configuration;
-using RalsaZo.DataAccess.Customer;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.DataAccess.Integration;
-using RalsaZo.DataAccess.Orders;
-using RalsaZo.DataAccess.Orders.Plp;
 using RalsaZo.DataAccess.Person;
-using RalsaZo.DataAccess.Product;
 using RalsaZo.DataAccess.Stock;
 using RalsaZo.DataAccess.Tax;
 using RalsaZo.Erp.Interfaces.Logging;
@@ -25,17 +20,11 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Integration;
-using RalsaZo.Models.Orders;
-using RalsaZo.Models.Partner;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.Product;
 using RalsaZo.Models.Stock;
-using RalsaZo.Models.System;
 using RalsaZo.Models.Tax;
 using RalsaZo.Models.UpStore;
 using RalsaZo.Utils;
-using RalsaZo.Utils.CloudStorageUtils.Amazon.S3;
 
 using Newtonsoft.Json;
 
@@ -48,18 +37,18 @@ namespace RalsaZo.Business.Fiscal
 			string fileName;
 			switch ((InvoiceModelEnum)invoice.InvoiceModel)
 			{
-				case InvoiceModelEnum.NFS_E:
+				case InvoiceModelEnum.NFSe:
 					// NFS-e and unknown models use the invoice number, since only the other models
 					// carry a DANFE key; a null number gives an empty suffix.
 					fileName = $"{ "NFSe" } {invoice.InvoiceNumber.ToString()}";
 					break;
-				case InvoiceModelEnum.NF_E:
+				case InvoiceModelEnum.NFe:
 					fileName = $"{ "NFe" } {invoice.Danfe}";
 					break;
-				case InvoiceModelEnum.NFC_E:
+				case InvoiceModelEnum.NFCe:
 					fileName = $"{ "NFC-e" } {invoice.Danfe}";
 					break;
-				case InvoiceModelEnum.CF_E:
+				case InvoiceModelEnum.CFe:
 					fileName = $"{ "CF-e" } {invoice.Danfe}";
 					break;
 				default:
@@ -76,8 +65,8 @@ namespace RalsaZo.Business.Fiscal
 			// NFC-e and CF-e in landscape use the paper size from the NFC-e print settings, with
 			// 4-unit margins; in homologation, the PDF is rendered again with the homologation
 			// paper format, and that result replaces the first.
-			if ((invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NFC_E) ||
-				invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.CF_E)
+			if ((invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe) ||
+				invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.CFe)
 			{
 				var fiscalNfce = new FiscalDataAccess(this.installAttributes, this.logger).GetNfce();
 				pdf = PDF.HtmlToPdf(html, fileName, invoice.PrintOrientationID, 4, 0, 4, 0, (PaperSizeEnum)fiscalNfce.NfcePrintFormat, string.Empty);
@@ -87,8 +76,8 @@ namespace RalsaZo.Business.Fiscal
 					pdf = PDF.HtmlToPdf(html, fileName, invoice.PrintOrientationID, 4, 0, 4, 0, (PaperSizeEnum)fiscalNfce.NfcePrintFormatHomolog, string.Empty);
 				}
 			}
-			else if ((invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NF_E) ||
-				(invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NFS_E))
+			else if ((invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NFe) ||
+				(invoice.PrintOrientationID == (int)NfePrintOrientationEnum.Landscape && invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe))
 			{
 				// NF-e and NFS-e in landscape use A4 with 5-unit margins on two sides.
 				pdf = PDF.HtmlToPdf(html, fileName, invoice.PrintOrientationID, 5, 0, 5, 0, PaperSizeEnum.A4, string.Empty);
@@ -134,7 +123,7 @@ namespace RalsaZo.Business.Fiscal
 				var company = this.GetCompany();
 
 				//VALIDA RETORNO qrCodeTokenID, qrCodeTokenCSC PARA NFC-e.
-				if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFC_E)
+				if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
 				{
 					invoice.QRCodeTokenCsc = company.QRCodeNfceTokenCsc;
 					invoice.QRCodeTokenID = company.QRCodeNfceTokenID;
@@ -459,7 +448,7 @@ namespace RalsaZo.Business.Fiscal
 				// with the database record.
 				if (invoiceDatabase != null && invoice.ContingencyDate == null && invoice.ContingencyReason == null)
 				{
-					if (invoiceDatabase.InvoiceModel == (int)InvoiceModelEnum.NFC_E)
+					if (invoiceDatabase.InvoiceModel == (int)InvoiceModelEnum.NFCe)
 					{
 						if (string.IsNullOrEmpty(invoiceDatabase.QRCodeTokenCsc) || string.IsNullOrEmpty(invoiceDatabase.QRCodeTokenID))
 						{

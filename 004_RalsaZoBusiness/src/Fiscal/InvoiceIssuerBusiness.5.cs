@@ -5,9 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using RalsaZo.DataAccess;
-using RalsaZo.DataAccess.Core;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.DataAccess.Fiscal.Tms;
 using RalsaZo.DataAccess.Tax;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
@@ -18,9 +16,7 @@ using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Fiscal.Provider;
 using RalsaZo.Models.Tax;
 using RalsaZo.Models.UpStore;
-using RalsaZo.Models.Users;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Amazon;
 
 namespace RalsaZo.Business.Fiscal
 {

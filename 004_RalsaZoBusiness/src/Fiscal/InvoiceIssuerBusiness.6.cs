@@ -4,7 +4,6 @@ using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.Models;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
@@ -22,6 +21,7 @@ using System.Text;
 using System.Xml;
 using ApplicationEnum = RalsaZo.Models.Common.ApplicationEnum;
 using InvoiceModelEnum = RalsaZo.Models.Fiscal.InvoiceModelEnum;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {

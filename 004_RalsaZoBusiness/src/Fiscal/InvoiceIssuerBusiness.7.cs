@@ -1,7 +1,6 @@
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models;
-using RalsaZo.Models.ApiLog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Utils;
@@ -10,6 +9,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Reflection;
 using System.Xml;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -22,6 +22,8 @@ using System.Reflection;
 using Amazon.S3.Model;
 using System.IO.Compression;
 using Invoice = RalsaZo.Models.Fiscal.Invoice;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -433,7 +435,7 @@ namespace RalsaZo.Business.Fiscal
                         {
                             var invoice = new Invoice();
 
-                            invoice = new InvoiceBusiness(installAttributes, logger).BuildInvoice(InvoiceGenerationModeEnum.FromCoupon, InvoiceModelEnum.Nfce, InvoiceOriginEnum.Pos, (int)coupon.CouponID, (int)SystemUserEnum.Pos);
+                            invoice = new InvoiceBusiness(installAttributes, logger).BuildInvoice(InvoiceGenerationModeEnum.FromCoupon, InvoiceModelEnum.NFCe, InvoiceOriginEnum.Pos, (int)coupon.CouponID, (int)SystemUserEnum.Pos);
 
                             // A coupon built without an offline ID gets a new GUID before it is
                             // issued.
@@ -538,7 +540,7 @@ namespace RalsaZo.Business.Fiscal
             ICompanyInvoice company = GetCompany();
 
 			//Caso seja Nfce pega o NFCeCSC e NFCeCSCID da tabela por responsável fiscal
-			if (invoice.InvoiceModel == (int)InvoiceModelEnum.Nfce)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
 			{
 				// For NFC-e, the CSC and CSC ID on the invoice are replaced by the company's
 				// values before serialization.
@@ -561,7 +563,7 @@ namespace RalsaZo.Business.Fiscal
 			string sendOriginalInvoiceXml = string.Empty;
 			// For CF-e, the company's CfeSignature is sent as the original XML and the Danfe is
 			// cleared. For other models an empty string is sent.
-			if (invoice.InvoiceModel == (int)InvoiceModelEnum.Cfe)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.CFe)
 			{
 				sendOriginalInvoiceXml = company.CfeSignature;
 

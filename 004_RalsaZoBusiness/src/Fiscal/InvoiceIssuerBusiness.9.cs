@@ -27,9 +27,8 @@ using RalsaZo.Models.Queue;
 using RalsaZo.Models.Sale;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Constants;
 using RalsaZo.Utils.ZenvoVoHelper;
-using RalsaZo.Utils.Extensions.ERP;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -118,7 +117,7 @@ namespace RalsaZo.Business.Fiscal
                 // CF-e arrives already authorized. Send and inquire statuses are recorded as
                 // successful from the invoice's own XML, with no outside call, and the record is
                 // forced to authorized.
-                if (invoice.InvoiceModel == (int) InvoiceModelEnum.Cfe)
+                if (invoice.InvoiceModel == (int) InvoiceModelEnum.CFe)
                 {
                     var sendResponse = new SendResponse
                     {
@@ -150,7 +149,7 @@ namespace RalsaZo.Business.Fiscal
 
                 // CF-e is always saved, because its status was just recorded above even without QR
                 // code or XML.
-                if (!string.IsNullOrEmpty(invoice.QRCode) || !string.IsNullOrEmpty(invoice.Xml) || invoice.InvoiceModel == (int) InvoiceModelEnum.Cfe)
+                if (!string.IsNullOrEmpty(invoice.QRCode) || !string.IsNullOrEmpty(invoice.Xml) || invoice.InvoiceModel == (int) InvoiceModelEnum.CFe)
                 {
                     var responseInvoice = new InvoiceBusiness(installAttributes, logger);
                     Stopwatch stopWatch = Stopwatch.StartNew();
@@ -203,7 +202,7 @@ namespace RalsaZo.Business.Fiscal
                 // Only non-CF-e notes are cancelled through the issuer service. For CF-e, the
                 // supplied cancel XML and protocol are recorded as is, and success depends only on
                 // the cancel XML being present.
-                if (invoice.InvoiceModel != (int) InvoiceModelEnum.Cfe)
+                if (invoice.InvoiceModel != (int) InvoiceModelEnum.CFe)
                 {
                     var invoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger);
                     responseInvoiceIssuer = invoiceIssuer.Cancel(invoice);
@@ -281,7 +280,7 @@ namespace RalsaZo.Business.Fiscal
         /// label and status. It throws when emission did not succeed and, on success, queues the
         /// order for B2C. saleOrder and pickingOrderSaleOrder are loaded when not given.
         /// </summary>
-        public Invoice ProcessBySaleOrderId(int saleOrderId, string logMessage, PickingOrderSaleOrder pickingOrderSaleOrder = null, SaleOrder saleOrder = null, InvoiceModelEnum invoiceModelEnum = InvoiceModelEnum.Nfe, int? defaultEmissionCode = null)
+        public Invoice ProcessBySaleOrderId(int saleOrderId, string logMessage, PickingOrderSaleOrder pickingOrderSaleOrder = null, SaleOrder saleOrder = null, InvoiceModelEnum invoiceModelEnum = InvoiceModelEnum.NFe, int? defaultEmissionCode = null)
         {
             var emissionStatus = false;
             Invoice invoice = null;
@@ -416,7 +415,7 @@ namespace RalsaZo.Business.Fiscal
                     invoice.InvoiceCarrier = new InvoiceCarrier
                     {
                         ShippingTypeID = (int)ShippingTypes.RecipientOwn,
-                        CnpjCpf = carrierPerson.PersonEntityType == PersonEntityTypesEnum.Physical
+                        CnpjCpf = carrierPerson.PersonEntityType == PersonEntityTypesEnum.Individual
                                     ? carrierPerson.Cpf.GetNumericCharacters()
                                     : carrierPerson.Cnpj.GetNumericCharacters(),
                         Name = carrierPerson.OfficialName,
@@ -581,7 +580,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 if (userQueue.SourceData.Source == UserQueueSourceEnum.SaleInvoice)
                 {
-                    invoice = ProcessBySaleOrderId(userQueue.SourceData.SourceId, logMessage, invoiceModelEnum: InvoiceModelEnum.Nfe);
+                    invoice = ProcessBySaleOrderId(userQueue.SourceData.SourceId, logMessage, invoiceModelEnum: InvoiceModelEnum.NFe);
 
                     // ProcessBySaleOrderId throws instead of returning null on failure, so a
                     // returned invoice means success.

@@ -2,7 +2,6 @@ using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Sale;
-using RalsaZo.Models.SaleOrders;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +14,7 @@ using RalsaZo.Library;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Library.Extensions;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal {
     /// <summary>
@@ -612,7 +612,7 @@ namespace RalsaZo.Business.Fiscal {
             switch (model) {
                 case InvoiceModelEnum.NFCe:
                     return string.Format("NFCe_{0}_{1}_{2}{3}.xml", dateString, invoiceSerie, invoiceNumber.FormatLength(9), type == InvoiceExportFileTypesEnum.Cancel ? "_Cancelamento" : "");
-                case InvoiceModelEnum.CFeSAT:
+                case InvoiceModelEnum.CFe:
                     return string.Format("CFe_{0}_{1}_{2}{3}.xml", dateString, invoiceSerie, invoiceNumber.FormatLength(9), type == InvoiceExportFileTypesEnum.Cancel ? "_Cancelamento" : "");
                 case InvoiceModelEnum.NFSe:
                     // NFSe and CTe numbers longer than nine digits are used whole. Shorter ones go

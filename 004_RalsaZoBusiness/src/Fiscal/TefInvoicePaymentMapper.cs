@@ -4,6 +4,7 @@ using RalsaZo.Library.Extensions;
 using RalsaZo.Library.TEF;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.ZenvoVo;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -1,4 +1,3 @@
-using RalsaZo.Common.Interfaces;
 
 namespace RalsaZo.Business.General;
 

@@ -1,21 +1,14 @@
 using RalsaZo.Business.Location;
 using RalsaZo.Business.Partners;
-using RalsaZo.DataAccess.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Models.Authorization;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Models.Location;
-using RalsaZo.Models.Meetime;
-using RalsaZo.Models.Parameters;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.CnpJa;
 using RalsaZo.Models.Partners.DirectDigital;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.Sales;
-using RalsaZo.Models.System;
-using RalsaZo.Models.Wallets;
 using RalsaZo.Utils;
 using Newtonsoft.Json.Linq;
 using RestSharp;
@@ -28,6 +21,8 @@ using static RalsaZo.Models.Partners.DirectDigital.DirectDigitalResult;
 
 namespace RalsaZo.Business.General
 {
+    using Configuration = RalsaZo.Library.Configuration;
+
     public class CnpjServiceBusiness
     {
         ILogger logger;

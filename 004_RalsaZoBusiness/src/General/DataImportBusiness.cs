@@ -12,11 +12,11 @@ using RalsaZo.Models.General.DataImport;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
-using Renci.SshNet;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.General
 {

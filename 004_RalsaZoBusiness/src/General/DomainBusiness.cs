@@ -8,6 +8,8 @@ using System;
 
 namespace RalsaZo.Business.General
 {
+    using Configuration = RalsaZo.Library.Configuration;
+
     /// <summary>
     /// Checks and changes the store's domain through the registration API using a service bearer
     /// token. Changing the domain also clears the cached install data.

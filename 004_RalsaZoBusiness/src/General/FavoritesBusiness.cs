@@ -1,6 +1,5 @@
 using RalsaZo.DataAccess.General;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.MarketData;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General.Favorites;
 using System;

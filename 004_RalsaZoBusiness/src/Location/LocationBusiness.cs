@@ -12,6 +12,8 @@ using RestSharp;
 
 namespace RalsaZo.Business.Location
 {
+    using Configuration = RalsaZo.Library.Configuration;
+
     /// <summary>
     /// Location lookups: postal codes are read from the local table first and only fetched from the
     /// public services on a miss, then cached back into the table.

@@ -7,12 +7,12 @@ using RalsaZo.Utils;
 using RestSharp;
 using RalsaZo.Library;
 using RalsaZo.Models.Register;
-using RalsaZo.Models.MySql;
 using RalsaZo.Library;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Common;
 using System.Linq;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners
 {

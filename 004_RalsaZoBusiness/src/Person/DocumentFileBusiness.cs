@@ -43,7 +43,7 @@ namespace RalsaZo.Business.Person
         {
            // The last three URL segments become the storage key, e.g. ".../employee/7/cv.pdf"
            // gives "employee/7/cv.pdf". A URL with fewer than three segments throws.
-           var path = url.Split('/').Reverse().ToArray();
+           var path = Enumerable.Reverse(url.Split('/')).ToArray();
            return AmazonHelper.DownloadByteArray(AmazonHelper.S3Places.Files, installAttributes.ClientId, path[2] + "/" + path[1] + "/" +path[0], null);
         }
     }

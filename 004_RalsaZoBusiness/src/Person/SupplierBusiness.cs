@@ -13,8 +13,6 @@ using NPOI.XSSF.UserModel;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
-using RalsaZo.Models.Message;
-using RalsaZo.Business.Message;
 using RalsaZo.Business.Financial;
 using RalsaZo.Extensions;
 using RalsaZo.Models.Configuration;
@@ -32,7 +30,7 @@ namespace RalsaZo.Business.Person
     /// Business layer for suppliers. Each call creates its own SupplierDataAccess from the install
     /// attributes and logger.
     /// </summary>
-    public class SupplierBusiness : Interfaces.IValidateImportFile
+    public class SupplierBusiness : IValidateImportFile
     {
         private readonly InstallAttributes installAttributes;
         private readonly Erp.Interfaces.Logging.ILogger logger;

@@ -4,6 +4,7 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Person;
 using KellermanSoftware.CompareNetObjects;
+using SupplierItem = RalsaZo.Models.Purchase.SupplierItem;
 
 namespace RalsaZo.Business.Person
 {

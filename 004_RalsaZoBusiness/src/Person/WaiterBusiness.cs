@@ -5,6 +5,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using KellermanSoftware.CompareNetObjects;
+using Employee = RalsaZo.Models.Person.Employee;
 
 namespace RalsaZo.Business.Person
 {

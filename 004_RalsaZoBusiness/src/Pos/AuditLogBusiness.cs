@@ -1,7 +1,7 @@
-using RalsaZo.Common.Interfaces;
 using RalsaZo.Common.Models;
 using RalsaZo.DataAccess.Pos;
 using RalsaZo.Models.Pos;
+using RalsaZo.Interfaces.Logging;
 
 namespace RalsaZo.Business.Pos
 {

@@ -10,7 +10,6 @@ using System.Text;
 using RalsaZo.DataAccess.Purchase;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Person;
@@ -23,6 +22,8 @@ using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Models.Common.Enums;
 using RalsaZo.Extensions;
 using RalsaZo.Models.UpStore;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Purchase
 {
@@ -266,7 +267,7 @@ namespace RalsaZo.Business.Purchase
 			purchaseBudgetPrintable.CompanyPhone = Application.FormatOrEmpty(companyConfiguration.Phone, "");
 			// Only the first company address with InFatAddress > 0 is used. If there is none, both
 			// company address parts stay unset.
-			Models.Configuration.CompanyAddress companyAddress = (from x in new Configuration.CompanyAddressBusiness(this.installAttributes, this.logger).List()
+				RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress companyAddress = (from x in new Configuration.CompanyAddressBusiness(this.installAttributes, this.logger).List()
 											 where x.InFatAddress > 0
 											 select x).FirstOrDefault();
 			if (companyAddress != null)

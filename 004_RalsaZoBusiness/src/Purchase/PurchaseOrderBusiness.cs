@@ -20,7 +20,6 @@ using RalsaZo.Models.Person;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Business.Person;
 using RalsaZo.DataAccess.Person;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Stock;
 using RalsaZo.Business.Stock;
 using RalsaZo.Models.Tax;
@@ -38,7 +37,6 @@ using RalsaZo.DataAccess.Partners;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Models.AccumulatedIndex;
 using RalsaZo.DataAccess.Catalog;
-using RalsaZo.Business.AccumulatedIndex;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Extensions;
 using RalsaZo.Models.B2cIntegration;
@@ -46,6 +44,8 @@ using RalsaZo.Business.B2cIntegration;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.DataAccess.Location;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Purchase
 {
@@ -1946,10 +1946,10 @@ namespace RalsaZo.Business.Purchase
         /// </summary>
         private NPOI.XSSF.UserModel.XSSFColor[] GetXlsxPalette()
         {
-            return new NPOI.XSSF.UserModel.XSSFColor[] { new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(132, 132, 132)),
-                new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(164, 164, 164)), new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(189, 189, 189)),
-                new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(216, 216, 216)), new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(230, 230, 230)),
-                new NPOI.XSSF.UserModel.XSSFColor(Color.FromArgb(255, 255, 255))};
+            return new NPOI.XSSF.UserModel.XSSFColor[] { new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 132, 132, 132 }),
+                new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 164, 164, 164 }), new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 189, 189, 189 }),
+                new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 216, 216, 216 }), new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 230, 230, 230 }),
+                new NPOI.XSSF.UserModel.XSSFColor(new byte[] { 255, 255, 255 })};
         }
 
         #endregion

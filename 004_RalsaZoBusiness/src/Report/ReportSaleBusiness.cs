@@ -1,8 +1,6 @@
-using RalsaZo.Business.Common;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Queue;
 using RalsaZo.Business.UpStore;
-using RalsaZo.Common.Interfaces;
 using RalsaZo.Common.Models;
 using RalsaZo.DataAccess.Report;
 using RalsaZo.Models.Common;

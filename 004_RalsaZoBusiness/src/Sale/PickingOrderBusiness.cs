@@ -1,9 +1,6 @@
-using Google.Apis.Util;
 using RalsaZo.Business.Carrier;
 using RalsaZo.Business.Carrier.Correios;
 using RalsaZo.Business.Carrier.FlashCourier;
-using RalsaZo.Business.Carrier.Loggi;
-using RalsaZo.Business.Carrier.Mandae;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Fiscal;
 using RalsaZo.Business.Queue;
@@ -13,7 +10,6 @@ using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Carrier;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
@@ -260,7 +256,7 @@ namespace RalsaZo.Business.Sale
                 var stockMovement = new StockMovement()
                 {
                     MovementDate = DateTime.Now,
-                    StockMovementTypeID = (int)StockMovementTypeEnum.Output, // Saída
+                    StockMovementTypeID = (int)StockMovementTypeEnum.Saida, // Saída
                     StockLocationOriginID = stockLocationOriginId,
                     StockLocationDestinationID = pickupSectionId,
                     AditionalInformation = comments,

@@ -13,7 +13,6 @@ using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
 using RalsaZo.Models.Configuration;

@@ -15,7 +15,6 @@ using RalsaZo.Models.Person;
 using RalsaZo.Models.Sale;
 using RalsaZo.Models.Stock;
 using RalsaZo.Models.UpStore;
-using RalsaZo.Models.Digitaliza;
 using RalsaZo.Utils;
 using RestSharp;
 using System;
@@ -27,7 +26,7 @@ using System.Net.Mime;
 using System.Reflection;
 using RalsaZo.Business.Marketplace;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Models;
+using ContentType = System.Net.Mime.ContentType;
 
 namespace RalsaZo.Business.Sale
 {

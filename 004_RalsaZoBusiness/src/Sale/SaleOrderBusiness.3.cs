@@ -4,16 +4,12 @@ using RalsaZo.DataAccess.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Exceptions;
-using RalsaZo.Models.FileManip;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.LightweightObject;
 using RalsaZo.Models.RalsaZoQueue;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Purchase;
 using RalsaZo.Models.Queue;
-using RalsaZo.Models.RegisterInterface;
 using RalsaZo.Models.Report;
 using RalsaZo.Models.Sale;
 using RalsaZo.Utils;
@@ -46,7 +42,7 @@ namespace RalsaZo.Business.Sale
 
             saleOrderPrintable.CompanyLogo = RalsaZo.Utils.AmazonHelper.GetUrlCompanyLogo(installAttributes.ClientId, null);
 
-            RalsaZo.Models.Configuration.CompanyConfiguration companyConfiguration = new Configuration.CompanyConfigurationBusiness(installAttributes, logger).Get(1);
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration companyConfiguration = new Configuration.CompanyConfigurationBusiness(installAttributes, logger).Get(1);
 
             saleOrderPrintable.CompanyOfficialName = WebUtility.HtmlEncode(companyConfiguration.OfficialName).FormatOrEmpty();
 
@@ -54,10 +50,10 @@ namespace RalsaZo.Business.Sale
             saleOrderPrintable.CompanyCnpj = WebUtility.HtmlEncode(companyConfiguration.Cnpj).FormatOrEmpty();
             saleOrderPrintable.CompanyPhone = WebUtility.HtmlEncode(companyConfiguration.Phone).FormatOrEmpty();
 
-            List<RalsaZo.Models.Configuration.CompanyAddress> companyaddresses = new RalsaZo.Business.Configuration.CompanyAddressBusiness(installAttributes, logger).List();
+            List<RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress> companyaddresses = new RalsaZo.Business.Configuration.CompanyAddressBusiness(installAttributes, logger).List();
             // The first company address with InFatAddress greater than 0 is used. If there is
             // none, both company address parts are left unset.
-            RalsaZo.Models.Configuration.CompanyAddress companyAddress = companyaddresses.Where(x => x.InFatAddress > 0).FirstOrDefault();
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress companyAddress = companyaddresses.Where(x => x.InFatAddress > 0).FirstOrDefault();
 
             if (companyAddress != null)
             {

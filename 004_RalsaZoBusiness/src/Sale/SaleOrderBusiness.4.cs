@@ -68,7 +68,7 @@ namespace RalsaZo.Business.Sale
 
                 var invoiceKey = getInvoiceKey(lastDocument);
 
-                var invoiceKeyBg = new bg<string>(invoiceKey);
+                var invoiceKeyBg = new { InvoiceKey = invoiceKey };
 
                 var invoiceKeyOrigin = invoiceKeyBg.InvoiceKey;
 
@@ -146,7 +146,7 @@ namespace RalsaZo.Business.Sale
 
             var nfeKey = getNfeKey(lastDocument);
 
-            var nfeKeyBg = new bg<string>(nfeKey);
+            var nfeKeyBg = new { InvoiceKey = nfeKey };
 
             var nfeKeyOrigin = nfeKeyBg.InvoiceKey;
 

@@ -1,50 +1,21 @@
 using KellermanSoftware.CompareNetObjects;
 using RalsaZo.Business.B2cIntegration;
 using RalsaZo.Business.Fiscal;
-using RalsaZo.Business.MarketPlace;
 using RalsaZo.Business.Partners;
 using RalsaZo.Business.Partners.Ecommerce.Moovin;
-using RalsaZo.Business.Partners.ExternalApi;
-using RalsaZo.Business.PosIntegration;
-using RalsaZo.Business.Production;
-using RalsaZo.Business.Product;
-using RalsaZo.Business.Promotion;
 using RalsaZo.Business.Queue;
 using RalsaZo.Business.Sale;
-using RalsaZo.Business.Subscription;
 using RalsaZo.DataAccess;
-using RalsaZo.DataAccess.B2cIntegration;
-using RalsaZo.DataAccess.MarketPlace;
-using RalsaZo.DataAccess.PaymentGateway;
-using RalsaZo.DataAccess.PosIntegration;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Ftp;
-using RalsaZo.Library.PagarMe;
-using RalsaZo.Library.PagarMe.Models;
-using RalsaZo.Library.PagSeguro;
-using RalsaZo.Library.TEF;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.MarketPlace;
-using RalsaZo.Models.PaymentGateway.PagarMe.BusinessModel;
-using RalsaZo.Models.PaymentGateway.PagarMe.PaymentGatewayModel;
 using RalsaZo.Models.Partners.DevApi.BusinessModel;
-using RalsaZo.Models.Partners.ExternalApi.Cielo.ExternalModel.Request;
-using RalsaZo.Models.Partners.ExternalApi.Cielo.ExternalModel.Response;
-using RalsaZo.Models.PosIntegration;
-using RalsaZo.Models.Production;
-using RalsaZo.Models.Product;
-using RalsaZo.Models.ProductMovement;
-using RalsaZo.Models.Promotion;
 using RalsaZo.Models.Queue;
-using RalsaZo.Models.ReverseLog;
 using RalsaZo.Models.Sale;
-using RalsaZo.Models.Shipping;
 using RalsaZo.Models.Stock;
-using RalsaZo.Models.Subscription;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using NPOI.HSSF.UserModel;
@@ -62,23 +33,9 @@ using System.Linq;
 using System.Resources;
 using System.Security.Authentication;
 using DataAccess = RalsaZo.DataAccess;
-using RalsaZo.Models.MediaManager;
-using RalsaZo.Business.MediaManager;
 using Microsoft.AspNetCore.Http;
-using RalsaZo.Library.InvoiceIssuer;
-using RalsaZo.Business.VirtualAttributes;
-using RalsaZo.Models.Integration;
-using RalsaZo.Models.Sale.CypherDa_Models;
-using RalsaZo.Library.PagarMe.Models.ExternalModel;
-using RalsaZo.Models.Erp;
-using RalsaZo.DataAccess.Erp;
-using RalsaZo.Library.ZXingQrCode;
 using ZXing;
 using ZXing.Common;
-using RalsaZo.Library.PniBrazilPayment;
-using RalsaZo.Models.Shipping.Intelipost;
-using RalsaZo.Models.Personalization;
-using RalsaZo.Business.Erp;
 
 namespace RalsaZo.Business.Sale
 {
@@ -341,12 +298,12 @@ namespace RalsaZo.Business.Sale
             // (white) for even ones.
             var palette = new XSSFColor[]
             {
-                new XSSFColor(System.Drawing.Color.FromArgb(132, 132, 132)),
-                new XSSFColor(System.Drawing.Color.FromArgb(164, 164, 164)),
-                new XSSFColor(System.Drawing.Color.FromArgb(189, 189, 189)),
-                new XSSFColor(System.Drawing.Color.FromArgb(216, 216, 216)),
-                new XSSFColor(System.Drawing.Color.FromArgb(230, 230, 230)),
-                new XSSFColor(System.Drawing.Color.FromArgb(255, 255, 255))
+                new XSSFColor(new byte[] { 132, 132, 132 }),
+                new XSSFColor(new byte[] { 164, 164, 164 }),
+                new XSSFColor(new byte[] { 189, 189, 189 }),
+                new XSSFColor(new byte[] { 216, 216, 216 }),
+                new XSSFColor(new byte[] { 230, 230, 230 }),
+                new XSSFColor(new byte[] { 255, 255, 255 })
             };
 
             return palette;

@@ -9,14 +9,12 @@ using RalsaZo.DataAccess.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.AccumulatedIndex;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Financial;
-using RalsaZo.Models.Partner;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Sale;
 using RalsaZo.Models.UpStore;
@@ -29,6 +27,7 @@ using System.Linq;
 using System.Net.Mail;
 using System.Net.Mime;
 using System.Reflection;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Sale
 {

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using CouponSummary = RalsaZo.Models.Pos.CouponSummary;
 
 namespace RalsaZo.Business.Sale
 {

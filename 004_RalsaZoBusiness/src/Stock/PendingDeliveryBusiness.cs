@@ -13,8 +13,6 @@ namespace RalsaZo.Business.Stock
     using NPOI.SS.UserModel;
     using NPOI.XSSF.UserModel;
     using Library;
-    using Library.Resources;
-    using static RalsaZo.Library.Resources.LocalizationEnum;
 
     public class PendingDeliveryBusiness
     {

@@ -303,12 +303,12 @@ namespace RalsaZo.Business.Stock
             //This solution is tempory because the NPOI dependence
             var paleta = new XSSFColor[]
                          {
-                             new XSSFColor(System.Drawing.Color.FromArgb(132,132,132)),
-                             new XSSFColor(System.Drawing.Color.FromArgb(164,164,164)),
-                             new XSSFColor(System.Drawing.Color.FromArgb(189,189,189)),
-                             new XSSFColor(System.Drawing.Color.FromArgb(216,216,216)),
-                             new XSSFColor(System.Drawing.Color.FromArgb(230,230,230)),
-                             new XSSFColor(System.Drawing.Color.FromArgb(255,255,255))
+                             new XSSFColor(new byte[] { 132, 132, 132 }),
+                             new XSSFColor(new byte[] { 164, 164, 164 }),
+                             new XSSFColor(new byte[] { 189, 189, 189 }),
+                             new XSSFColor(new byte[] { 216, 216, 216 }),
+                             new XSSFColor(new byte[] { 230, 230, 230 }),
+                             new XSSFColor(new byte[] { 255, 255, 255 })
                          };
 
             return paleta;

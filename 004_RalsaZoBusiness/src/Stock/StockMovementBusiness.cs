@@ -14,7 +14,6 @@ using RalsaZo.Models.Stock;
 using RalsaZo.Models.Sync;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
-using RalsaZo.Utils.Extensions;
 using NPOI.HSSF.UserModel;
 using NPOI.SS.UserModel;
 using NPOI.XSSF.UserModel;
@@ -24,6 +23,10 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Coupon = RalsaZo.Models.Pos.Coupon;
+using TransactionNature = RalsaZo.Models.Tax.TransactionNature;
+using CouponItem = RalsaZo.Models.Pos.CouponItem;
+using Item = RalsaZo.Models.Catalog.Item;
 
 namespace RalsaZo.Business.Stock
 {
@@ -121,7 +124,7 @@ namespace RalsaZo.Business.Stock
                 // origins reach the data layer without them.
                 if (OriginType == StockMovementOriginTypeEnum.StockMovementTransfer)
                 {
-                    if (stockMovementList.StockMovementTypeID == (int)StockMovementTypeEnum.Transfer)
+                    if (stockMovementList.StockMovementTypeID == (int)StockMovementTypeEnum.Transferencia)
                     {
                         if (stockMovementList.StockLocationOriginID == null)
                         {
@@ -551,7 +554,7 @@ namespace RalsaZo.Business.Stock
             int? invoiceNumber = null,
             string invoiceSerieNumber = null,
             DateTime? invoiceEmissionDate = null,
-            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Output)
+            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Saida)
         {
             #region Validações
             // Null and empty lists both throw ArgumentNullException with the same message.
@@ -660,7 +663,7 @@ namespace RalsaZo.Business.Stock
         /// flagged separately from completed orders after saving.
         /// </summary>
         public void PurchaseOrderReceiveStockMovement(List<PurchaseOrderReceiveItem> purchaseOrderReceiveItemList, int stockLocationID, DateTime date, string observation,
-           string invoiceNumber, string invoiceSerie, DateTime? invoiceIssueDate, bool consign, StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entry)
+           string invoiceNumber, string invoiceSerie, DateTime? invoiceIssueDate, bool consign, StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entrada)
         {
 
             #region validacoes
@@ -775,7 +778,7 @@ namespace RalsaZo.Business.Stock
         /// Records the stock exit for a point-of-sale receipt at the terminal's location, dated
         /// now.
         /// </summary>
-        public void PosCouponStockMovement(Coupon coupon, IPdvInvoice posData, Operation operation, StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Output)
+        public void PosCouponStockMovement(Coupon coupon, IPdvInvoice posData, Operation operation, StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Saida)
         {
             #region Validações
             if (coupon == null)
@@ -1144,7 +1147,7 @@ namespace RalsaZo.Business.Stock
         /// to now.
         /// </summary>
         public void SaleOrderCancelStockMovement(SaleOrder saleOrder, int? stockLocationID, DateTime? movementDate,
-            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entry)
+            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entrada)
         {
             #region Validações
             if (saleOrder == null)
@@ -1224,7 +1227,7 @@ namespace RalsaZo.Business.Stock
         /// same line rules as sale-order cancellation.
         /// </summary>
         public void PurchaseOrderCancelStockMovement(PurchaseOrder purchaseOrderItemList, int? stockLocationID, DateTime? movementDate,
-            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Output)
+            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Saida)
         {
             #region Validações
             if (purchaseOrderItemList == null)
@@ -1300,7 +1303,7 @@ namespace RalsaZo.Business.Stock
         /// quantity, with the returned quantity attached.
         /// </summary>
         public void CouponCancelStockMovement(Coupon couponItemList, int? stockLocationID, DateTime? movementDate,
-            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entry)
+            StockMovementTypeEnum stockMovementType = StockMovementTypeEnum.Entrada)
         {
             #region Validações
             if (couponItemList == null)
@@ -1419,7 +1422,7 @@ namespace RalsaZo.Business.Stock
                 {
                     SaleOrderID = saleOrderId,
                     MovementDate = DateTime.Now,
-                    StockMovementTypeID = (int)StockMovementTypeEnum.Transfer,
+                    StockMovementTypeID = (int)StockMovementTypeEnum.Transferencia,
                     StockLocationOriginID = inputOutputFactor == (int)Movements.Input ? stockLocationIdDestination : stockLocationIdSource,
                     StockLocationDestinationID = inputOutputFactor == (int)Movements.Input ? null : stockLocationIdDestination,
                     AditionalInformation = additionalInformation,
@@ -1461,7 +1464,7 @@ namespace RalsaZo.Business.Stock
             StockMovement stockMovement = new StockMovement();
             stockMovement.StockMovementItemList = new List<StockMovementItem>();
 
-            stockMovement.StockMovementTypeID = (int)StockMovementTypeEnum.Output;
+            stockMovement.StockMovementTypeID = (int)StockMovementTypeEnum.Saida;
             stockMovement.MovementDate = itemProduction.MovementDate;
             stockMovement.InputOutputFactor = (int)Movements.Output;
             stockMovement.IsComposite = true;
@@ -1533,7 +1536,7 @@ namespace RalsaZo.Business.Stock
         public StockMovement StockMovementTransfer(StockMovement stockMovement)
         {
             //Agrega detalhamento para identificar uma movimentação de transferencia.
-            if (stockMovement.StockMovementTypeID == (int)StockMovementTypeEnum.Transfer)
+            if (stockMovement.StockMovementTypeID == (int)StockMovementTypeEnum.Transferencia)
             {
                 // The prefix is added before saving so the outgoing leg is identifiable as a
                 // transfer.
@@ -1544,7 +1547,7 @@ namespace RalsaZo.Business.Stock
             stockMovement = this.Save(stockMovement, StockMovementOriginTypeEnum.StockMovementTransfer);
 
             //A movimentação de transferencia gera duas movimentações de estoque, a de saida (padrão) e entrada (complementar) que ficarão marcadas com os respectivos operadores.
-            if (stockMovement.StockMovementTypeID == (int)StockMovementTypeEnum.Transfer)
+            if (stockMovement.StockMovementTypeID == (int)StockMovementTypeEnum.Transferencia)
             {
                 StockMovement stockMovementChild = new StockMovement();
                 // A JSON round trip gives the incoming leg its own copies of the header and items.
@@ -1593,7 +1596,7 @@ namespace RalsaZo.Business.Stock
                 {
                     StockLocationOriginID = 1, //Geral
                     MovementDate = DateTime.Now,
-                    StockMovementTypeID = transactionNatureInStockMovement.OperationTypeID == (int)Movements.Input ? (int)StockMovementTypeEnum.Entry : (int)StockMovementTypeEnum.Output,
+                    StockMovementTypeID = transactionNatureInStockMovement.OperationTypeID == (int)Movements.Input ? (int)StockMovementTypeEnum.Entrada : (int)StockMovementTypeEnum.Saida,
                     InputOutputFactor = transactionNatureInStockMovement.OperationTypeID == (int)Movements.Input ? (int)Movements.Input : (int)Movements.Output,
                 };
 

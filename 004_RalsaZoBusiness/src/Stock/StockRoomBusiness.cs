@@ -1,4 +1,3 @@
-using RalsaZo.Business.Core;
 using RalsaZo.Business.Fiscal;
 using RalsaZo.DataAccess.Stock;
 using RalsaZo.Erp.Interfaces.Logging;

@@ -1,6 +1,5 @@
 using RalsaZo.Business.Financial;
 using RalsaZo.Business.Fiscal;
-using RalsaZo.Business.Integrations.AccumulatedIndex;
 using RalsaZo.Business.Pos;
 using RalsaZo.Business.Security;
 using RalsaZo.Business.Tax;
@@ -9,14 +8,12 @@ using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Pos;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.AccumulatedIndex;
-using RalsaZo.Models.Business;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Sync;
-using RalsaZo.Models.Sync.External;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 using System;
@@ -24,6 +21,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using System.Reflection;
+using PersonType = RalsaZo.Models.Sync.PersonType;
 
 namespace RalsaZo.Business.Sync
 {
@@ -152,11 +150,11 @@ namespace RalsaZo.Business.Sync
             {
                 if (operation.CouponID.Value > 0)
                 {
-                    return ConvertOperationToCoupon(pdvSyncOperation: operation, pdv: pos);
+                    return ConvertOperationToCoupon(operation: operation, posData: pos);
                 }
             }
 
-            Coupon coupon = SaveOperationCoupon(operation: operation, pdv: pos, client: client);
+            Coupon coupon = SaveOperationCoupon(operation: operation, posData: pos, clientPDV: client);
 
             // A null coupon means the operation had no items, and that case is reported as an
             // error instead of being returned.
@@ -253,16 +251,16 @@ namespace RalsaZo.Business.Sync
                 //Finaliza a contagem de tempo
                 stopWatch.Stop();
 
-                logger.WriteMessage(source: $"PdvBusiness.SaveSyncDeliveryman -- Atualiza cliente",
-                    message: $"deliveryman: {JsonHelper.Serialize(posDeliveryman)} -- syncDeliveryman: {JsonHelper.Serialize(syncDeliveryman)}",
+                logger.WriteMessage(message: $"PdvBusiness.SaveSyncDeliveryman -- Atualiza cliente",
+                    details: $"deliveryman: {JsonHelper.Serialize(posDeliveryman)} -- syncDeliveryman: {JsonHelper.Serialize(syncDeliveryman)}",
                     method: MethodBase.GetCurrentMethod(),
-                    timeExecution: stopWatch.ElapsedMilliseconds);
+                    elapsedTime: stopWatch.ElapsedMilliseconds);
             }
             catch (Exception ex)
             {
                 logger.WriteError(exception: ex,
-                       title: $"Erro ao atualizar deliveryman do ERP com informações alteradas no PDV -- {ex.Message}",
-                       extraInformation: JsonHelper.Serialize(posDeliveryman),
+                       message: $"Erro ao atualizar deliveryman do ERP com informações alteradas no PDV -- {ex.Message}",
+                       details: JsonHelper.Serialize(posDeliveryman),
                        method: MethodBase.GetCurrentMethod());
                 // The failure is logged and then rethrown, so one failing deliveryman aborts the
                 // whole list after the earlier ones are already stored.
@@ -346,7 +344,7 @@ namespace RalsaZo.Business.Sync
             operation.IsTakeOut = coupon.IsTakeOut;
             operation.IsScheduled = coupon.IsScheduled;
             operation.ScheduledDateTime = coupon.ScheduledDateTime;
-            operation.Status = coupon.IsCanceled ? OperationStatus.Canceled : OperationStatus.Active;
+            operation.Status = coupon.IsCanceled ? OperationStatus.Cancelado : OperationStatus.Active;
 
             if (coupon.IsCanceled)
             {
@@ -357,7 +355,7 @@ namespace RalsaZo.Business.Sync
             operation.Client = new Models.Sync.Client();
             // The person type is always set. A missing client or any entity type other than
             // Physical maps to Legal.
-            operation.Client.PersonType = coupon.Client != null && coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Physical ? PersonType.Physical : PersonType.Legal;
+            operation.Client.PersonType = coupon.Client != null && coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Individual ? PersonType.Fisica : PersonType.Juridica;
             operation.ClientIdCode = coupon.ClientIdCode;
 
             // Client details are copied only when at least one of name, CPF, CNPJ or email is
@@ -376,7 +374,7 @@ namespace RalsaZo.Business.Sync
                     operation.Client.CPF = coupon.Client.CPF;
                     operation.Client.CNPJ = coupon.Client.CNPJ;
                     operation.Client.Email = coupon.Client.Email;
-                    operation.Client.PersonType = coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Physical ? PersonType.Physical : PersonType.Legal;
+                    operation.Client.PersonType = coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Individual ? PersonType.Fisica : PersonType.Juridica;
                 }
             }
 

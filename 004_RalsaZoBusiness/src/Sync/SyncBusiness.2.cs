@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data.SqlClient;
 using System.Linq;
 using System.Reflection;
-using RalsaZo.Business.Common;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Financial;
 using RalsaZo.Business.Fiscal;
@@ -13,52 +12,34 @@ using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Pos;
 using RalsaZo.DataAccess.Tax;
-using RalsaZo.DataAccess.Warehouse;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.SqlMetadata;
 using RalsaZo.Models;
-using RalsaZo.Models.Comparison;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Mail;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Report;
 using RalsaZo.Models.Sync;
 using RalsaZo.Models.Tax;
-using RalsaZo.Models.Warehouse;
-using RalsaZo.Sales.WebApi.WebApiClient.Standard.Controllers;
-using RalsaZo.Sales.WebApi.WebApiClient.Standard.Models;
 using RalsaZo.Utils;
-using RalsaZo.WebApiClient.Standard.Models;
-using RalsaZo.WebApiClient.Standard.Models.Common;
-using RalsaZo.WebApiClient.Standard.Models.Financial;
-using Sales.WebApiClient.Standard.Controllers;
-using Sales.WebApiClient.Standard.Models;
-using Wallet.WebApiClient.Standard.Exceptions;
 using TransactionNature = RalsaZo.Models.Sync.TransactionNature;
 using TransactionNatureTaxCfop = RalsaZo.Models.Sync.TransactionNatureTaxCfop;
 using TransactionNatureTaxCfopItem = RalsaZo.Models.Sync.TransactionNatureTaxCfopItem;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Extensions;
-using WebApiClient.Standard.ApiException;
 using RalsaZo.Business.Person;
 using RalsaZo.Models.Financial;
-using RalsaZo.Business.Mail;
 using RalsaZo.Models.CyraRel;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Business.Fiscal;
-using RalsaZo.Models.NFe.SimpleInvoices;
-using RalsaZo.Library.Directory;
-using Swagger.ApiClient.Standard.Models;
+using CompanyAddress = RalsaZo.Models.Sync.CompanyAddress;
+using PersonType = RalsaZo.Models.Sync.PersonType;
 
 namespace RalsaZo.Business.Sync
 {
-    public class SyncBusiness
+    public partial class SyncBusiness
     {
-        private readonly InstallAttributes installAttributes;
-        private readonly ILogger logger;
 
         /// <summary>
         /// Builds the single company record for the terminal from the company row, company
@@ -385,7 +366,7 @@ namespace RalsaZo.Business.Sync
                 // replaces the CFOP ids assigned a few lines earlier.
                 if (lastSync.HasValue)
                 {
-                    syncData.TransactionNaturesIdsList = syncData.TransactionNatures.Select(a => a.ID).ToList();
+                    syncData.TransactionNaturesIdsList = syncData.TransactionNatures.Select(a => (long)a.ID).ToList();
                 }
 
                 // The CFOP items are not narrowed to the CFOPs sent. Items whose conversion yields
@@ -509,7 +490,7 @@ namespace RalsaZo.Business.Sync
                     CPF = "",
                     CNPJ = "",
                     Email = "",
-                    PersonType = PersonType.Natural,
+                    PersonType = PersonType.Fisica,
                     Address = null,
                     CityID = 0
                 });

@@ -4,18 +4,12 @@ using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Pos;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Cache;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Franchisee;
 using RalsaZo.Models.Sync;
-using RalsaZo.Business.DynamicInformations;
 using RalsaZo.Business;
 using RalsaZo.Utils;
 using RalsaZo.Business.Fiscal;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Business.ComplementaryInformation;
-using RalsaZo.Business.Transportation;
-using RalsaZo.Business.Pw;
 using RalsaZo.Models.AccumulatedIndex;
 
 using System;
@@ -23,24 +17,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using RalsaZo.Models.Financial;
-using RalsaZo.Business.SubsidiaryInformations;
-using Utils;
-using RalsaZo.Models.Vouchers;
 
-using RalsaZo.Models.Inventory;
 using RalsaZo.Models.Stock;
 using RalsaZo.Models.Person;
 using System.Data.Sql;
-using RalsaZo.Models.Accounting;
-using RalsaZo.Models.MarketplaceAccounts;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Partners;
 
 using RalsaZo.Business.Partners;
 using RalsaZo.Business.Person;
-using RalsaZo.Utils.PwFacil;
-using RalsaZo.Models.SubsidiaryInformations;
-using RalsaZo.Business.Addresses;
 using RalsaZo.Models.Partners.FidelityProgram.Partners.ScannTech;
 using RalsaZo.Business.Partners.ScannTech;
 using RalsaZo.Models.Partners.ScannTech.Api;
@@ -48,17 +33,9 @@ using RalsaZo.Business.Financial;
 using System.Diagnostics;
 using RalsaZo.Authorization;
 using StackExchange.Redis;
-using RalsaZo.Library.Tef;
-using RalsaZo.Models.Erp;
 using RalsaZo.Erp.Interfaces;
-using RalsaZo.Models.Partners.Positivator;
-using RalsaZo.Models.Partners.Positivator.Api;
-using RalsaZo.Models.Enums;
-using RalsaZo.Business.Partners.Positivator;
 
 using Timer = System.Diagnostics.Stopwatch;
-using RalsaZo.Models.Partners.Positivator.Api.PartnerObjects;
-using RalsaZo.Models.Partners.ScannTech.PartnerObjects;
 
 using PaymentType = RalsaZo.Models.Sync.PaymentType;
 using PaymentCondition = RalsaZo.Models.Sync.PaymentCondition;
@@ -513,7 +490,7 @@ namespace RalsaZo.Business.Sync
                         new FourRealBusiness(installAttributes, logger).SendOperationSyncToPartner(syncData.Operations);
                     }
 
-                    CompanyPartnerConfig config = list.FirstOrDefault(x => x.Active && x.PartnerID == PartnersEnum.ScannTech);
+                    CompanyPartnerConfig config = list.FirstOrDefault(x => x.Active && x.PartnerID == PartnersEnum.Scanntech);
                     if (config != null)
                     {
                         ScanntechAccount scanntechAccount = JsonHelper.Deserialize<ScanntechAccount>(config.ConfigJson);
@@ -589,7 +566,7 @@ namespace RalsaZo.Business.Sync
             {
                 EmployeeID = int.Parse(syncSeller.ID),
                 OfficialName = syncSeller.Name,
-                PersonEntityType = PersonEntityTypesEnum.Physica,
+                PersonEntityType = PersonEntityTypesEnum.Individual,
                 User = new RalsaZo.Models.Person.User
                 {
                     IsActive = true,

@@ -9,18 +9,12 @@ using RalsaZo.Library;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Sync;
-using RalsaZo.Models.Sync.Operation;
-using RalsaZo.Models.Sync.Report;
-using RalsaZo.Models.Sync.Setting;
 using RalsaZo.Utils;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Pos;
-using RalsaZo.Library.File;
 using RalsaZo.Models.Fiscal;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using RalsaZo.Models.Sync.ExternalCatalog;
-using RalsaZo.Library.Picture;
 
 namespace RalsaZo.Business.Sync
 {
@@ -540,7 +534,7 @@ namespace RalsaZo.Business.Sync
 								
 						//Caso algum erro no assíncrono seja causado, conseguimos recuperar quais serão os cupons e setar este cupom como cancelado através da variavel
 						//listCanceledCouponIds
-						if(operation.Status == OperationStatus.Cancelled){
+						if(operation.Status == OperationStatus.Cancelado){
 							// Cancelled coupons are still collected so the background CouponReturn
 							// call can mark them. That call runs on Task.Run and is not awaited,
 							// so its errors are not seen here.
@@ -556,7 +550,7 @@ namespace RalsaZo.Business.Sync
 							});
 						}
 
-						posOperation = SavePosOperation(posData, operation, couponId: couponIdRecovery);
+						posOperation = SavePosOperation(posData, operation, couponID: couponIdRecovery);
 						break;
 						
 						// Closing a cash register receives the coupon IDs and other operation IDs

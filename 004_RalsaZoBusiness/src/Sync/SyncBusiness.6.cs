@@ -13,6 +13,9 @@ using RalsaZo.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Business.Person;
+using PaymentType = RalsaZo.Models.Sync.PaymentType;
+using PaymentCondition = RalsaZo.Models.Sync.PaymentCondition;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Sync
 {
@@ -157,10 +160,10 @@ namespace RalsaZo.Business.Sync
         }
 
 
-        private List<RalsaZo.Models.Catalog.ItemUnit> ListItemUnitsWithCache(bool forceReload = false)
+        private List<RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit> ListItemUnitsWithCache(bool forceReload = false)
         {
             if (cachedItemUnitList?.Any() == true && forceReload == false) return cachedItemUnitList;
-            List<RalsaZo.Models.Catalog.ItemUnit> sync = new RalsaZo.DataAccess.SyncDataAccess(this.installAttributes, this.logger).ItemUnitSyncList();
+            List<RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit> sync = new RalsaZo.DataAccess.SyncDataAccess(this.installAttributes, this.logger).ItemUnitSyncList();
 
 
             cachedItemUnitList = sync;
@@ -316,7 +319,7 @@ namespace RalsaZo.Business.Sync
                     stopwatch = Stopwatch.StartNew();
 
                     //ATUALIZA O CLIENTE COM AS INFORMAÇÕES DO PDV
-                    newClient.PersonEntityType = syncClient.PersonType;
+                    newClient.PersonEntityType = (RalsaZo.Models.Person.PersonEntityTypesEnum)syncClient.PersonType;
                     // Blank synced fields never clear stored values; only non-blank values
                     // overwrite. PersonEntityType is the exception and is always copied.
                     if (!string.IsNullOrWhiteSpace(syncClient.CPF))
@@ -367,8 +370,8 @@ namespace RalsaZo.Business.Sync
 
                     stopwatch.Stop();
                     this.logger.WriteMessage(
-                        callerClass: "PdvBusiness.SaveClientPDV -- Atualiza cliente",
-                        message: $"client: {JsonHelper.Serialize(newClient)} -- pdvClient: {JsonHelper.Serialize(syncClient)}",
+                        message: "PdvBusiness.SaveClientPDV -- Atualiza cliente",
+                        details: $"client: {JsonHelper.Serialize(newClient)} -- pdvClient: {JsonHelper.Serialize(syncClient)}",
                         MethodBase.GetCurrentMethod(),
                         stopwatch.ElapsedMilliseconds);
                 }
@@ -469,7 +472,7 @@ namespace RalsaZo.Business.Sync
                     newClientAddress.State = item.StateName;
                     if (string.IsNullOrEmpty(newClientAddress.State)) newClientAddress.State = "ND";
 
-                    newClientAddress.CityIbgeCode = item.CityIbgeCode;
+                    newClientAddress.CityIbgeCode = Parser.ToInt32(item.CityIbgeCode);
 
                     // item.ClientID was set from newClient.ClientID at the top of this loop. That
                     // means it always parses, and every address is tied to the client resolved

@@ -1,20 +1,15 @@
 using RalsaZo.DataAccess;
-using RalsaZo.Erp.Interfaces.DataAccess;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Exceptions;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Money;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.PointOfSale;
 using RalsaZo.Models.Pos;
 using RalsaZo.Models.Stock;
 using RalsaZo.Models.Sync;
 using RalsaZo.Models.Tax;
-using RalsaZo.Models.WebApi;
 using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
@@ -24,13 +19,13 @@ using System.Reflection;
 using System.Transactions;
 using Item = RalsaZo.Models.Sync.Item;
 using OperationItem = RalsaZo.Models.Sync.OperationItem;
-using Payment = RalsaZo.Models.Sync.Payment;
 using Transaction = RalsaZo.Models.Sync.Transaction;
 using Company = RalsaZo.Models.Person.Company;
 using ClientAddress = RalsaZo.Models.Person.ClientAddress;
 using Deliveryman = RalsaZo.Models.Pos.Deliveryman;
 using DeliveryType = RalsaZo.Models.Pos.DeliveryType;
 using User = RalsaZo.Models.Sync.User;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Sync
 {
@@ -148,7 +143,7 @@ namespace RalsaZo.Business.Sync
                 }
 
                 stopwacth.Stop();
-                logger.WriteMessage($"PdvBusiness.SaveCompanyPDV -- Atualiza empresa", $"company: {JsonHelper.Serialize(company)} -- pdvClient: {JsonHelper.Serialize(syncCompany)}", MethodBase.GetCurrentMethod(), elapsedMsTime: stopwacth.ElapsedMilliseconds);
+                logger.WriteMessage($"PdvBusiness.SaveCompanyPDV -- Atualiza empresa", $"company: {JsonHelper.Serialize(company)} -- pdvClient: {JsonHelper.Serialize(syncCompany)}", MethodBase.GetCurrentMethod(), elapsedTime: stopwacth.ElapsedMilliseconds);
 
             }
             catch (Exception ex)
@@ -230,7 +225,7 @@ namespace RalsaZo.Business.Sync
                 CouponID = operation.CouponID == null ? 0 : Convert.ToInt32(operation.CouponID),
                 OfflineID = operation.ID,
                 IssueDate = operation.Date,
-                FinancialOrigin = FinancialOriginsEnum.Pdv,
+                FinancialOrigin = FinancialOriginsEnum.PDV,
                 PdvID = posData.PdvID
             };
 
@@ -285,7 +280,7 @@ namespace RalsaZo.Business.Sync
 
             // IsCanceled is assigned again further down from the same status, and both assignments
             // give the same value.
-            coupon.IsCanceled = operation.Status == OperationStatus.Canceled ? true : false;
+            coupon.IsCanceled = operation.Status == OperationStatus.Cancelado ? true : false;
 
             if (coupon.IsCanceled)
             {
@@ -311,7 +306,7 @@ namespace RalsaZo.Business.Sync
                     coupon.Client.Cpf = operation.Client.CPF;
                     coupon.Client.Cnpj = operation.Client.CNPJ;
                     coupon.Client.Email = operation.Client.Email;
-                    coupon.Client.PersonEntityType = operation.Client.PersonType;
+                    coupon.Client.PersonEntityType = (PersonEntityTypesEnum)operation.Client.PersonType;
                     coupon.Client.Phone = operation.Client.Phone;
                 }
             }
@@ -465,7 +460,7 @@ namespace RalsaZo.Business.Sync
                 }
             }
 
-            coupon.IsCanceled = operation.Status == OperationStatus.Canceled ? true : false;
+            coupon.IsCanceled = operation.Status == OperationStatus.Cancelado ? true : false;
 
             coupon.IsContigency = false;
 

@@ -15,6 +15,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Web;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using PaymentType = RalsaZo.Models.Sync.PaymentType;
 
 namespace RalsaZo.Business.Sync
 {

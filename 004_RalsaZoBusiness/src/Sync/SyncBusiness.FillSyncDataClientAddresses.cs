@@ -23,7 +23,7 @@ namespace RalsaZo.Business.Sync
                 // The id list must be built before filtering, so it holds every current address
                 // and not just the changed ones.
                 if (lastSync.HasValue)
-                    syncData.ClientAddressesIdsList = clientAddresses.Select(a => a.ClientAddressId).ToList();
+                    syncData.ClientAddressesIdsList = clientAddresses.Select(a => (long)a.ClientAddressID).ToList();
 
                 // Strict greater-than, so a record whose LastChange equals lastSync is not sent
                 // again.

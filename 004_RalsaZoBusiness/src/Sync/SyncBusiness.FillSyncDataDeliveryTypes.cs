@@ -21,7 +21,7 @@ namespace RalsaZo.Business.Sync
 
                 // With lastSync the id list matches the sent list, since no filtering follows.
                 if (lastSync.HasValue)
-                    syncData.DeliveryTypesIdsList = deliveryTypes.Select(a => a.DeliveryTypeId).ToList();
+                    syncData.DeliveryTypesIdsList = deliveryTypes.Select(a => (long)a.DeliveryTypeID).ToList();
 
                 syncData.DeliveryTypes = deliveryTypes;
             }

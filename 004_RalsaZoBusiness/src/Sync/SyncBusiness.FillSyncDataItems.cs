@@ -3,6 +3,7 @@ using System.Linq;
 using System.Reflection;
 using RalsaZo.Library;
 using RalsaZo.Models.Sync;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Sync
 {

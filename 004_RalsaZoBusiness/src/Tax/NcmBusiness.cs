@@ -2,9 +2,7 @@ using System;
 using System.Collections.Generic;
 using RalsaZo.DataAccess.Tax;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.BI;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Erp;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 

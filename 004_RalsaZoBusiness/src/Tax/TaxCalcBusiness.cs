@@ -18,8 +18,8 @@ using System.Reflection;
 using RalsaZo.Erp.Interfaces.Logging;
 using System.Configuration;
 using System.Diagnostics;
-using static RalsaZo.Utils.AmazonHelper;
 using RalsaZo.Models.RalsaZoQueue;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Tax
 {

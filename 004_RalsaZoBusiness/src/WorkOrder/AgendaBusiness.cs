@@ -3,7 +3,6 @@ using RalsaZo.Business.Stock;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.WorkOrder;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners.Google;
@@ -150,7 +149,7 @@ namespace RalsaZo.Business.WorkOrder
         {
             var list = new List<ScheduleEvent>();
             // Page 1 with int.MaxValue as the page size fetches every matching bill in one page.
-            var page = new FinancialEventBusiness(installAttributes, logger).GetPayablePagedList(1, int.MaxValue, startDate: start, endDate: end, onlyLink: false);
+            var page = new FinancialEventBusiness(installAttributes, logger).GetPayablePagedList(1, int.MaxValue, dueDateFrom: start, dueDateTo: end);
 
             if (!page.Items.Any())
             {
@@ -169,7 +168,7 @@ namespace RalsaZo.Business.WorkOrder
         List<ScheduleEvent> GetReceivableEventList(DateTime? start = null, DateTime? end = null)
         {
             var list = new List<ScheduleEvent>();
-            var page = new FinancialEventBusiness(installAttributes, logger).GetReceivablePagedList(1, int.MaxValue, startDate: start, endDate: end, onlyLink: false);
+            var page = new FinancialEventBusiness(installAttributes, logger).GetReceivablePagedList(1, int.MaxValue, dueDateFrom: start, dueDateTo: end);
 
             if (!page.Items.Any())
             {
@@ -184,7 +183,7 @@ namespace RalsaZo.Business.WorkOrder
         List<ScheduleEvent> GetSaleOrderQueryEventList(DateTime? start = null, DateTime? end = null)
         {
             var list = new List<ScheduleEvent>();
-            var page = new SaleOrderQueryBusiness(installAttributes, logger).GetPagedList(1, int.MaxValue, deliveryStartDate: start, deliveryEndDate: end);
+            var page = new SaleOrderQueryBusiness(installAttributes, logger).GetPagedList(1, int.MaxValue, deliveryDateFrom: start, deliveryDateTo: end);
 
             if (!page.Items.Any())
             {
@@ -199,7 +198,7 @@ namespace RalsaZo.Business.WorkOrder
         List<ScheduleEvent> GetPurchaseOrderQueryEventList(DateTime? start = null, DateTime? end = null)
         {
             var list = new List<ScheduleEvent>();
-            var page = new PurchaseOrderQueryBusiness(installAttributes, logger).GetPagedList(1, int.MaxValue, deliveryStartDate: start, deliveryEndDate: end);
+            var page = new PurchaseOrderQueryBusiness(installAttributes, logger).GetPagedList(1, int.MaxValue, deliveryDateFrom: start, deliveryDateTo: end);
 
             if (!page.Items.Any())
             {

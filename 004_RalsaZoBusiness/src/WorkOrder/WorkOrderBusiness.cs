@@ -8,7 +8,6 @@ using RalsaZo.DataAccess.WorkOrder;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Library.Models;
 using RalsaZo.Models.AccumulatedIndex;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
@@ -32,6 +31,7 @@ using System.Net.Mail;
 using System.Net.Mime;
 using System.Reflection;
 using System.Text;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.WorkOrder
 {
@@ -268,7 +268,7 @@ namespace RalsaZo.Business.WorkOrder
             }
             catch (Exception ex)
             {
-                logger.WriteError(ex, $"Erro no envio do e-mail do recibo da ordem de serviço -- {ex.Message}", methodBase: MethodInfo.GetCurrentMethod());
+                logger.WriteError(ex, $"Erro no envio do e-mail do recibo da ordem de serviço -- {ex.Message}", method: MethodInfo.GetCurrentMethod());
                 throw new InvalidOperationException($"Erro no envio do e-mail do recibo da ordem de serviço -- {ex.Message}");
             }
             finally
@@ -423,7 +423,7 @@ namespace RalsaZo.Business.WorkOrder
             }
             catch (Exception ex)
             {
-                logger.WriteError(ex, $"Erro ao enviar e-mail do recibo da ordem de serviço -- {ex.Message}", methodBase: MethodInfo.GetCurrentMethod());
+                logger.WriteError(ex, $"Erro ao enviar e-mail do recibo da ordem de serviço -- {ex.Message}", method: MethodInfo.GetCurrentMethod());
                 throw new InvalidOperationException($"Erro ao enviar e-mail do recibo da ordem de serviço -- {ex.Message}");
             }
             finally
@@ -446,7 +446,7 @@ namespace RalsaZo.Business.WorkOrder
             docket.CompanyCnpj = !string.IsNullOrEmpty(config.Cnpj) ? "CNPJ: " + config.Cnpj : string.Empty;
             docket.CompanyPhone = !string.IsNullOrEmpty(config.Phone) ? config.Phone : string.Empty;
 
-            RalsaZo.Models.Configuration.CompanyAddress address = new CompanyAddressBusiness(installAttributes, logger).List().Where(x => x.InFatAddress > 0).FirstOrDefault();
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress address = new CompanyAddressBusiness(installAttributes, logger).List().Where(x => x.InFatAddress > 0).FirstOrDefault();
             if (address != null)
             {
                 docket.CompanyAddressFirstPart = !string.IsNullOrEmpty(address.StreetName) ? address.StreetName + ", " + address.StreetNumber : string.Empty;
@@ -615,7 +615,7 @@ namespace RalsaZo.Business.WorkOrder
             }
             catch (Exception ex)
             {
-                logger.WriteError(ex, $"Erro ao enviar e-mail do pedido de venda -- {ex.Message}", methodBase: MethodInfo.GetCurrentMethod());
+                logger.WriteError(ex, $"Erro ao enviar e-mail do pedido de venda -- {ex.Message}", method: MethodInfo.GetCurrentMethod());
                 throw new InvalidOperationException($"Erro ao enviar e-mail do pedido de venda -- {ex.Message}");
             }
             finally
@@ -728,7 +728,7 @@ namespace RalsaZo.Business.WorkOrder
             workOrderPrintable.CompanyCnpj = Application.FormatOrEmpty(config.Cnpj, "");
             workOrderPrintable.CompanyPhone = Application.FormatOrEmpty(config.Phone, "");
 
-            RalsaZo.Models.Configuration.CompanyAddress address = new CompanyAddressBusiness(installAttributes, logger).List().Where(x => x.InFatAddress > 0).FirstOrDefault();
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress address = new CompanyAddressBusiness(installAttributes, logger).List().Where(x => x.InFatAddress > 0).FirstOrDefault();
             if (address != null)
             {
                 workOrderPrintable.CompanyAddressFirstPart = !string.IsNullOrEmpty(address.StreetName) ? address.StreetName + ", " + address.StreetNumber : string.Empty;
@@ -1155,12 +1155,12 @@ namespace RalsaZo.Business.WorkOrder
         private XSSFColor[] GetXlsxPalette()
         {
             return new XSSFColor[]{
-                new XSSFColor(System.Drawing.Color.FromArgb(132, 132, 132)),
-                new XSSFColor(System.Drawing.Color.FromArgb(164, 164, 164)),
-                new XSSFColor(System.Drawing.Color.FromArgb(189, 189, 189)),
-                new XSSFColor(System.Drawing.Color.FromArgb(216, 216, 216)),
-                new XSSFColor(System.Drawing.Color.FromArgb(230, 230, 230)),
-                new XSSFColor(System.Drawing.Color.FromArgb(255, 255, 255))
+                new XSSFColor(new byte[] { 132, 132, 132 }),
+                new XSSFColor(new byte[] { 164, 164, 164 }),
+                new XSSFColor(new byte[] { 189, 189, 189 }),
+                new XSSFColor(new byte[] { 216, 216, 216 }),
+                new XSSFColor(new byte[] { 230, 230, 230 }),
+                new XSSFColor(new byte[] { 255, 255, 255 })
             };
         }
         #endregion

@@ -7,6 +7,8 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Utils;
+using Category = RalsaZo.Models.Sync.Category;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
 
 namespace RalsaZo.DataAccess.Catalog
 {

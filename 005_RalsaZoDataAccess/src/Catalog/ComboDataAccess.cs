@@ -8,6 +8,7 @@ using RalsaZo.Utils;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Catalog
 {

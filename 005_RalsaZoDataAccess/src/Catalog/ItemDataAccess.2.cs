@@ -2,7 +2,6 @@ using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Erp.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Utils;
 using System.Collections.Generic;

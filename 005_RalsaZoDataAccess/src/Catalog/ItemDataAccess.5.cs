@@ -1,8 +1,5 @@
 using Dapper;
-using RalsaZo.Models._Enums;
 using RalsaZo.Models.Catalog;
-using RalsaZo.Models.Delivery;
-using RalsaZo.Models.Filter;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Pos;
 using RalsaZo.Utils;

@@ -9,6 +9,8 @@ using System.Data;
 using System.Linq;
 using RalsaZo.Models.Tax;
 using RalsaZo.Models.Fiscal;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Tag = RalsaZo.Models.Sync.Tag;
 
 namespace RalsaZo.DataAccess.Catalog
 {

@@ -1,6 +1,5 @@
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Erp.Interfaces.UnitOfWork;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
@@ -208,7 +207,7 @@ namespace RalsaZo.DataAccess.Catalog
             return itemPosButtonTable;
         }
 
-        private DataTable CreateItemTagsParameter(List<Models.Catalog.Tag> tags)
+        private DataTable CreateItemTagsParameter(List<Models.Sync.Tag> tags)
         {
             //object
             DataTable dataTable = new DataTable();
@@ -219,7 +218,7 @@ namespace RalsaZo.DataAccess.Catalog
             //rows
             if (tags != null)
             {
-                foreach (Models.Catalog.Tag tag in tags)
+                foreach (Models.Sync.Tag tag in tags)
                 {
                     dataTable.Rows.Add(tag.ItemTagID, tag.TagID, tag.Name);
                 }

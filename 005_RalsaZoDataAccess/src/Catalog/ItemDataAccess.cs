@@ -10,6 +10,10 @@ using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Ecommerce;
 using RalsaZo.Models.Stock;
 using RalsaZo.Models.Fiscal;
+using Category = RalsaZo.Models.Sync.Category;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
+using Tag = RalsaZo.Models.Sync.Tag;
 
 namespace RalsaZo.DataAccess.Catalog
 {

@@ -1,8 +1,6 @@
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Erp.Interfaces.UnitOfWork;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Company;
 using RalsaZo.Utils;
 using System.Collections.Generic;
 

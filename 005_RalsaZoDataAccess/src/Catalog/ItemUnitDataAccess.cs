@@ -6,6 +6,7 @@ using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Utils;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Catalog
 {

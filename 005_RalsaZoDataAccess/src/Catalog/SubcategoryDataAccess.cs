@@ -9,6 +9,8 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using System.Linq;
+using Category = RalsaZo.Models.Sync.Category;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
 
 namespace RalsaZo.DataAccess.Catalog
 {

@@ -7,6 +7,7 @@ using RalsaZo.Models.General;
 using RalsaZo.Utils;
 using System.Collections.Generic;
 using System.Data.SqlClient;
+using Tag = RalsaZo.Models.Sync.Tag;
 
 namespace RalsaZo.DataAccess.Catalog
 {

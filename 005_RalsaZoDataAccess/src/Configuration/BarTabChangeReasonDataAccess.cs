@@ -3,7 +3,6 @@ using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Entity;
 using RalsaZo.Models.General;
 using RalsaZo.Utils;
 

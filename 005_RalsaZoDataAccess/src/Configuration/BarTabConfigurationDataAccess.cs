@@ -5,8 +5,8 @@ using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Entity;
 using RalsaZo.Utils;
+using Employee = RalsaZo.Models.Person.Employee;
 
 namespace RalsaZo.DataAccess.Configuration
 {

@@ -8,7 +8,6 @@ using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Security;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
-using RalsaZo.Erp.Interfaces.Security;
 
 namespace RalsaZo.DataAccess.Configuration
 {

@@ -4,6 +4,7 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Utils;
 using System.Collections.Generic;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.DataAccess.Configuration
 {

@@ -13,6 +13,8 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.DataAccess.Configuration
 {
+    using Fiscal = RalsaZo.Models.Fiscal.Fiscal;
+
     public class FiscalDataAccess
     {
         private readonly InstallAttributes installAttributes;
@@ -424,7 +426,7 @@ namespace RalsaZo.DataAccess.Configuration
             // A missing configuration row leaves fiscalNfse null, and the next line throws.
             var fiscalNfse = result.Result1.FirstOrDefault();
             fiscalNfse.Activities = result.Result2.ToList();
-            var addres = new CompanyAddressDataAccess(installAttributes, logger).Get(null, true);
+            var addres = new CompanyAddressDataAccess(installAttributes, logger).Get(null, true, false, false);
 
             // The city lookup runs only when a company address exists with a positive IBGE city
             // code; otherwise City keeps its default value.

@@ -9,6 +9,8 @@ using System.Linq;
 
 namespace RalsaZo.DataAccess.Configuration
 {
+    using Pos = RalsaZo.Models.Pos.Pos;
+
     /// <summary>
     /// Data access for tills, scoped to one client installation; single tills are cached for an
     /// hour under a key of client id and till id.

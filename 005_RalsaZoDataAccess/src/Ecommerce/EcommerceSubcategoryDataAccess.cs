@@ -8,6 +8,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using EcommerceCategory = RalsaZo.Models.Catalog.EcommerceCategory;
+using EcommerceSubcategory = RalsaZo.Models.Catalog.EcommerceSubcategory;
 
 namespace RalsaZo.DataAccess.Ecommerce
 {

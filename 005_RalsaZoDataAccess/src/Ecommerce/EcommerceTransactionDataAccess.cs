@@ -4,11 +4,6 @@ using RalsaZo.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Ecommerce;
-using RalsaZo.Models.Link;
-using RalsaZo.Models.Query;
-using RalsaZo.Models.Tef;
-using RalsaZo.Models.Tef.Enumerator;
-using RalsaZo.Models.Tef.Sitef;
 using RalsaZo.Utils;
 
 namespace RalsaZo.DataAccess.Ecommerce

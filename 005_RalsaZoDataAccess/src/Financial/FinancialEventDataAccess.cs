@@ -11,6 +11,8 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.DataAccess.Financial
 {
+    using Person = RalsaZo.Models.Person.Person;
+
     public class FinancialEventDataAccess
     {
         private readonly Models.Common.InstallAttributes installAttributes;
@@ -28,7 +30,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("EventID", eventID);
 
-            var result = Database.QueryMultiple<FinancialEvent, FinancialEntryEvent, FinancialAccount, PaymentType, FinancialEntry, Person>("EventGet", parameters, logger, pCommandTimeout: 180);
+            var result = Database.QueryMultiple<FinancialEvent, FinancialEntryEvent, FinancialAccount, PaymentType, FinancialEntry, Person>("EventGet", parameters, logger, commandTimeout: 180);
 
             // Throws NullReferenceException on the next line when no event matches, because the
             // first result set is empty and FirstOrDefault yields null.
@@ -60,7 +62,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("document_number", number);
 
             var result = Database.QueryMultiple<FinancialEvent, FinancialEntryEvent, FinancialAccount, PaymentType, FinancialEntry, Person>(
-                "fi_fin_sp_Get_Cnab_Events", parameters, logger, pCommandTimeout: 180);
+                "fi_fin_sp_Get_Cnab_Events", parameters, logger, commandTimeout: 180);
 
             // Unlike Get, a missing document number yields an empty FinancialEvent (EventID left
             // at its default) instead of null, so callers cannot test for null to detect "not
@@ -347,7 +349,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("BeneficiaryName", beneficiaryName);
             }
 
-            var result = Database.QueryPagedList<FinancialEvent, Person>("EventPagedList", page, pageSize, parameters, logger, pCommandTimeout: 180);
+            var result = Database.QueryPagedList<FinancialEvent, Person>("EventPagedList", page, pageSize, parameters, logger, commandTimeout: 180);
 
             var queryResult = result.Result1;
             var personList = result.Result2;
@@ -397,7 +399,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("Query", query);
             }
 
-            var result = Database.QueryMultiple<FinancialEvent, PaymentType>("OfxListReconciliationEvents", parameters, logger, pCommandTimeout: 180);
+            var result = Database.QueryMultiple<FinancialEvent, PaymentType>("OfxListReconciliationEvents", parameters, logger, commandTimeout: 180);
             var eventList = result.Result1;
             var paymentTypes = result.Result2;
 
@@ -418,7 +420,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("IsCredit", isCredit);
             parameters.Add("EventIDList", eventIDList);
 
-            var queryResult = Database.QueryMultiple<FinancialEvent, FinancialManagementAccount>("EventGetByIDList", parameters, logger, pCommandTimeout: 180);
+            var queryResult = Database.QueryMultiple<FinancialEvent, FinancialManagementAccount>("EventGetByIDList", parameters, logger, commandTimeout: 180);
 
             var financialEventList = queryResult.Result1;
             var managementAccounts = queryResult.Result2;
@@ -437,7 +439,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("eventID", eventID);
 
-            Database.Execute("EventDelete", parameters, logger, pCommandTimeout: 180);
+            Database.Execute("EventDelete", parameters, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -467,7 +469,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("EventIDList", eventIDList);
 
-            var result = Database.QueryMultiple<FinancialEvent, RalsaZo.Models.Person.Client, RalsaZo.Models.Person.ClientAddress>("GetEventAndClientByIDList", parameters, logger, pCommandTimeout: 180);
+            var result = Database.QueryMultiple<FinancialEvent, RalsaZo.Models.Person.Client, RalsaZo.Models.Person.ClientAddress>("GetEventAndClientByIDList", parameters, logger, commandTimeout: 180);
 
             var eventList = result.Result1.ToList();
             var clientList = result.Result2.ToList();
@@ -526,7 +528,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("paymentTypeID", paymentTypeID);
             }
 
-            var result = Database.QueryPagedList<FinancialEvent, Person>("EventOverduePagedList", page, pageSize, parameters, logger, pCommandTimeout: 180);
+            var result = Database.QueryPagedList<FinancialEvent, Person>("EventOverduePagedList", page, pageSize, parameters, logger, commandTimeout: 180);
             var queryResult = result.Result1;
             var personList = result.Result2;
 
@@ -560,7 +562,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("EventIDList", String.Join(",", eventIDList.Select(x => x.EventID.ToString()).ToArray()));
 
             var result = Database.QueryMultiple<FinancialEvent, FinancialEntryEvent, FinancialEntry, Person>(
-                "CnabList", parameters, logger, pCommandTimeout: 180);
+                "CnabList", parameters, logger, commandTimeout: 180);
 
             var financialEventList = result.Result1;
             var financialEntryEvents = result.Result2;
@@ -594,7 +596,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("EventID", eventID);
             parameters.Add("DateExtend", extendDate);
 
-            Database.Execute("ExtendEventDateUpdate", parameters, logger, pCommandTimeout: 180);
+            Database.Execute("ExtendEventDateUpdate", parameters, logger, commandTimeout: 180);
         }
 
         /// <summary>

@@ -1,7 +1,6 @@
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Errors;
 using RalsaZo.Models.Fiscal;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalsaZo.DataAccess.Configuration;
-using RalsaZo.Erp.Interfaces.DataAccess;
 using RalsaZo.Library;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
@@ -10,20 +9,17 @@ using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
-using RalsaZo.Models.User;
 using RalsaZo.Utils;
 using Dapper;
 using RalsaZo.Common;
 using RalsaZo.DataAccess.Fiscal;
-using RalsaZo.DataAccess.Element;
 using RalsaZo.Models.General;
-using RalsaZo.Library.Erp;
-using RalsaZo.DataAccess.User;
-using RalsaZo.Models.Element;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.DataAccess.Tax;
-using RalsaZo.Models.InstallAttributes;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Fiscal
 {
@@ -43,7 +39,7 @@ namespace RalsaZo.DataAccess.Fiscal
             // The 180 passed after the logger is handed to the query helper as its timeout value.
             var queryMultiple = Database.QueryMultiple<Invoice, PersonInvoice, PersonInvoiceAddress, PersonInvoiceAddress, PersonInvoiceAddress,
                 InvoiceItem, InvoiceCarrier, InvoiceControl, PersonInvoiceAddress, CompanyConfiguration,
-                RalsaZo.Models.Configuration.CompanyAddress, Item, ItemGrid, Color, Size,
+                RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress, Item, ItemGrid, Color, Size,
                 ItemUnit, TransactionNature, TransactionNatureCfop, InvoicePayment, InvoiceItemTax,
                 InvoiceDuplicate, ItemFiscalCode, InvoiceItemBatchInfo, InvoiceItemWeaponInfo, InvoiceItemImport, 
                 InvoiceItemImportAddition, CollectionOrder, InvoiceDangerousItem, InvoiceHandlingInformation, RailwayInvolved, 
@@ -269,7 +265,7 @@ namespace RalsaZo.DataAccess.Fiscal
                     // data stay unset.
                     var itemDataAccess = new ItemDataAccess(installAttributes, logger);
                     var itemParam = invIt.GTIN != null ? invIt.GTIN : invIt.Name;
-                    List<Item> itemFind = itemDataAccess.Autocomplete(itemParam, ItemAutocompleteOriginEnum.FiscalCode, false, null);
+                    List<Item> itemFind = itemDataAccess.Autocomplete(itemParam, ItemAutocompleteOriginEnum.Invoice, false, null);
 
                     if (itemFind == null || itemFind.Count <= 0)
                     {

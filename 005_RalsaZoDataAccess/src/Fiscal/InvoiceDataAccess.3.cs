@@ -3,23 +3,19 @@ using System.Collections.Generic;
 using System.Linq;
 using Dapper;
 using RalsaZo.Common;
-using RalsaZo.Common.Enums;
-using RalsaZo.Common.Enums.Configuration;
-using RalsaZo.Common.Enums.Fiscal;
-using RalsaZo.Common.Enums.Person;
-using RalsaZo.Common.Utils;
 using RalsaZo.DataAccess.Configuration;
-using RalsaZo.DataAccess.Erp.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Fiscal.Sefaz;
-using RalsaZo.Models.Fiscal.Sefaz.Result;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.DataAccess.Fiscal
 {

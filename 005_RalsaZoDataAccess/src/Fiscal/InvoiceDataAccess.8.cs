@@ -2,13 +2,12 @@ using Dapper;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Email;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.Orders;
 using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.DataAccess.Fiscal
 {

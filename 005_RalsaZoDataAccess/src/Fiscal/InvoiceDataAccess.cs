@@ -2,7 +2,6 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using Dapper;
-using RalsaZo.Models.Constants;
 using RalsaZo.Models.Financial;
 using System;
 using System.Collections.Generic;
@@ -14,7 +13,7 @@ namespace RalsaZo.DataAccess.Fiscal
     /// Wraps the invoice stored procedures. Every call is scoped to the install's ClientId, except
     /// the two S3 listing calls, which send only "top".
     /// </summary>
-    public class InvoiceDataAccess
+    public partial class InvoiceDataAccess
     {
         private readonly InstallAttributes installAttributes;
         private readonly ILogger logger;

@@ -13,6 +13,7 @@ using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using Coupon = RalsaZo.Models.Pos.Coupon;
 
 #endregion
 

@@ -6,8 +6,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using RalsaZo.Erp.Interfaces.Logging;
+using CashFlow = RalsaZo.Models.Financial.CashFlow;
 namespace RalsaZo.DataAccess.General
 {
+    using Financial = RalsaZo.Models.General.Dashboard.Financial;
+    using Stock = RalsaZo.Models.General.Dashboard.Stock;
+
     /// <summary>
     /// Every query is scoped to installAttributes.ClientId, so one instance only ever reads and
     /// writes data for a single installation.

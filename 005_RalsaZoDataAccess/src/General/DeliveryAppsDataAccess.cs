@@ -1,5 +1,4 @@
 using Dapper;
-using RalsaZo.Models.Enum;
 using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
@@ -11,8 +10,6 @@ using RalsaZo.Models.Partners.DeliveryApps;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Catalog;
 using static RalsaZo.Models.Partners.DeliveryApps.DeliveryAppsItemOptionGroup;
-using RalsaZo.Models.Erp.DataIntegration;
-using RalsaZo.Models.Erp.DataIntegration.Implantation;
 
 namespace RalsaZo.DataAccess.General
 {
@@ -909,7 +906,7 @@ namespace RalsaZo.DataAccess.General
             parameters.Add("InstallID", installAttributes.ClientId);
             switch (partner)
             {
-                case PartnersEnum.Ifood:
+                case PartnersEnum.IFood:
                     Database.Execute("DeliveryAppsPaymentTypeIFoodLoad", parameters, this.logger, 180);
                     break;
 
@@ -917,7 +914,7 @@ namespace RalsaZo.DataAccess.General
                     Database.Execute("DeliveryAppsPaymentTypeRappiLoad", parameters, this.logger, 180);
                     break;
 
-                case PartnersEnum.PedeAqui:
+                case PartnersEnum.PedePronto:
                     // The PedeAqui case calls the procedure with this name.
                     Database.Execute("DeliveryAppsPaymentTypePedeProntoLoad", parameters, this.logger, 180);
                     break;
@@ -930,7 +927,7 @@ namespace RalsaZo.DataAccess.General
                     Database.Execute("DeliveryAppsPaymentTypeAppJustoLoad", parameters, this.logger, 180);
                     break;
 
-                case PartnersEnum.James:
+                case PartnersEnum.JamesDelivery:
                     Database.Execute("DeliveryAppsPaymentTypeJamesDeliveryLoad", parameters, this.logger, 180);
                     break;
 
@@ -938,7 +935,7 @@ namespace RalsaZo.DataAccess.General
                     Database.Execute("DeliveryAppsPaymentTypeUberEatsLoad", parameters, this.logger, 180);
                     break;
 
-                case PartnersEnum.AnotaAi:
+                case PartnersEnum.AnotaAI:
                     Database.Execute("DeliveryAppsPaymentTypeAnotaAILoad", parameters, this.logger, 180);
                     break;
             }

@@ -29,7 +29,7 @@ namespace RalsaZo.DataAccess.General
         {
             var dynamicParameters = new DynamicParameters();
             dynamicParameters.Add("InstallID", installAttributes.ClientId);
-            dynamicParameters.Add("AttributeTypeID", (int)AttributeTypeEnum.OnBoarding);
+            dynamicParameters.Add("AttributeTypeID", (int)AttributeTypeEnum.OnBoardingHome);
 
             return Database.ExecuteScalar("OnBoardingGetCurrentStep", dynamicParameters, logger);
         }
@@ -43,7 +43,7 @@ namespace RalsaZo.DataAccess.General
             var dynamicParameters = new DynamicParameters();
             dynamicParameters.Add("InstallID", installAttributes.ClientId);
             dynamicParameters.Add("CurrentStep", currentStep);
-            dynamicParameters.Add("AttributeTypeID",(int)AttributeTypeEnum.OnBoarding);
+            dynamicParameters.Add("AttributeTypeID",(int)AttributeTypeEnum.OnBoardingHome);
 
             Database.Execute("OnBoardingUpdateStep", dynamicParameters, logger);
         }

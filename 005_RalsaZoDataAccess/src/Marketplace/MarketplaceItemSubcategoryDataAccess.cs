@@ -44,7 +44,7 @@ namespace RalsaZo.DataAccess.Marketplace
             else
             {
                 marketplaceitemsubcategoryList = Database.Query<MarketplaceItemSubcategory>
-                    (DatabaseEnum.Marketplace, "MarketplaceSubcategoryList", null, logger, commandTimeout: 180);
+                    (DatabaseEnum.Marketplace, "MarketplaceSubcategoryList", null, logger, commandTimeoutSeconds: 180);
 
                 // Changes to subcategories in the database show up only after this one-day entry
                 // expires.

@@ -84,10 +84,10 @@ namespace RalsaZo.DataAccess.Partners
             // Get data from the store procedure
             ResultMultiple<Header, Cadastro, Contrato, Parcela, ParcelaFutura, Contestacao> results =
                 Database.QueryMultiple<Header, Cadastro, Contrato, Parcela, ParcelaFutura, Contestacao>(
-                    query: "BoaVistaProcessInstallData",
-                    param: parameter,
+                    commandText: "BoaVistaProcessInstallData",
+                    parameters: parameter,
                     logger: logger,
-                    queryExecutionTimeout: queryExecutionTimeout);
+                    commandTimeout: queryExecutionTimeout);
 
             // Return header content.
             response.Header = results.Result1.FirstOrDefault();
@@ -171,7 +171,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("FileDate", fileDate);
             parameter.Add("FileName", fileName);
 
-            Database.Execute("BoaVistaRemittanceFileInsert", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaRemittanceFileInsert", parameter, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -192,9 +192,9 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("StartedAt", startedAt);
             // Only Success and SuccessWithoutTransactions count as non-errors; any other enum
             // value is logged with IsError set.
-            parameter.Add("IsError", processInstallDataResult != ProcessInstallDataResultEnum.Success && processInstallDataResult != ProcessInstallDataResultEnum.SuccessWithoutTransactions);
+            parameter.Add("IsError", processInstallDataResult != ProcessInstallDataResultEnum.OK && processInstallDataResult != ProcessInstallDataResultEnum.NO_DATA);
 
-            Database.Execute("BoaVistaExecutionLogInsert", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaExecutionLogInsert", parameter, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -210,10 +210,10 @@ namespace RalsaZo.DataAccess.Partners
 
             ResultMultiple<CompanyPartnerConfig, PartnerConfig, RemittanceContestation, RemittanceFile> results =
                 Database.QueryMultiple<CompanyPartnerConfig, PartnerConfig, RemittanceContestation, RemittanceFile>(
-                    query: "BoaVistaLoadBaseData",
-                    param: parameter,
+                    commandText: "BoaVistaLoadBaseData",
+                    parameters: parameter,
                     logger: logger,
-                    queryExecutionTimeout: 180);
+                    commandTimeout: 180);
 
             // A default Account is used when no company config row exists or its JSON is empty, so
             // callers never get a null Account.
@@ -297,7 +297,7 @@ namespace RalsaZo.DataAccess.Partners
                 parameter.Add("Justification", justification);
             }
 
-            Database.Execute("BoaVistaRemittanceContestationInsert", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaRemittanceContestationInsert", parameter, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("ContestationCode", contestation.ContestationCode);
             parameter.Add("Justification", contestation.Justification);
 
-            Database.Execute("BoaVistaRemittanceContestationUpdate", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaRemittanceContestationUpdate", parameter, logger, commandTimeout: 180);
             // The row is read back after the update so the caller gets values as stored, including
             // any the procedure sets.
             RemittanceContestation updatedContestation = RemittanceContestationGet(contestation.ContestationID);
@@ -352,7 +352,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("OperationalSystem", trackingLog.OperationalSystem);
             parameter.Add("Log", trackingLog.Log);
 
-            Database.Execute("BoaVistaTrackingLogInsert", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaTrackingLogInsert", parameter, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace RalsaZo.DataAccess.Partners
             var parameter = new DynamicParameters();
             parameter.Add("InstallIDList", ids);
 
-            Database.Execute("BoaVistaTrackingLogUpdate", parameter, logger, queryExecutionTimeout: 180);
+            Database.Execute("BoaVistaTrackingLogUpdate", parameter, logger, commandTimeout: 180);
         }
     }
 }

@@ -1,9 +1,8 @@
 using Dapper;
 using RalsaZo.Common.Models;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Business.Brabedor.RightPrice;
+using RalsaZo.Models.Partners.Brabedor.RightPrice;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Entities;
 using RalsaZo.Models.Partners.Brabedor;
 using RalsaZo.Models.Partners.Brabedor.Focus;
 using RalsaZo.Models.Queue;

@@ -13,6 +13,8 @@ using static RalsaZo.Models.Partners.Brarito.Informata.SaleRequest;
 
 namespace RalsaZo.DataAccess.Partners
 {
+	using Sale = RalsaZo.Models.Partners.Brarito.Informata.SaleRequest.Sale;
+
 	/// <summary>
 	/// Data access for the partner integration. Every query except the by-external-code lookup is
 	/// scoped to the current install through installAttributes.ClientId.

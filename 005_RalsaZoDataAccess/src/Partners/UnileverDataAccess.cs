@@ -1,7 +1,6 @@
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Entities;
 using RalsaZo.Models.Partners.Unilever;
 using RalsaZo.Utils;
 using System;

@@ -197,7 +197,7 @@ namespace RalsaZo.DataAccess.Person
             // Only the fields for the current entity type are sent. CPF, identity document, gender
             // and birthday go for natural persons, and CNPJ, IE, IM and ICMS contributor type go
             // otherwise. Values of the other type on the model are never passed.
-            if (client.PersonEntityType == PersonEntityTypesEnum.Natural)
+            if (client.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!String.IsNullOrEmpty(client.Cpf))
                     param.Add("Cpf", client.Cpf);
@@ -316,7 +316,7 @@ namespace RalsaZo.DataAccess.Person
             if (!String.IsNullOrEmpty(client.FiscalRecipientEmail))
                 param.Add("FiscalRecipientEmail", client.FiscalRecipientEmail);
 
-            if (client.PersonEntityType == PersonEntityTypesEnum.Natural)
+            if (client.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!String.IsNullOrEmpty(client.Cpf))
                     param.Add("Cpf", client.Cpf);
@@ -831,7 +831,7 @@ namespace RalsaZo.DataAccess.Person
             if (!String.IsNullOrWhiteSpace(client.FiscalRecipientEmail))
                 param.Add("FiscalRecepientEmail", client.FiscalRecipientEmail);
 
-            if (client.PersonEntityType == PersonEntityTypesEnum.Natural)
+            if (client.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 // In the sale paths, a document value of "0" is treated like a missing value and
                 // is not sent.

@@ -4,6 +4,7 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Utils;
 using System.Collections.Generic;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.DataAccess.Person
 {

@@ -157,7 +157,7 @@ namespace RalsaZo.DataAccess.Person
 
             // Only the tax fields for the entity type are sent: a natural person sends Cpf and
             // DocumentNumber, any other type sends Cnpj and Ie.
-            if (personInvoice.PersonEntityType == PersonEntityTypesEnum.NaturalPerson)
+            if (personInvoice.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 // Blank values and the literal "0" are left out so the procedure receives no
                 // parameter for them.

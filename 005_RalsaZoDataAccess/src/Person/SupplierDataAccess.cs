@@ -176,7 +176,7 @@ namespace RalsaZo.DataAccess.Person
             // Only the document fields that match the entity type are sent. A physical person
             // sends CPF, ID document, gender and birthday; any other type sends CNPJ, IE and IM.
             // Fields that do not match are dropped even if they are filled in.
-            if (supplier.PersonEntityType == PersonEntityTypesEnum.PhysicalPerson)
+            if (supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(supplier.Cpf))
                 {
@@ -300,7 +300,7 @@ namespace RalsaZo.DataAccess.Person
                 parameters.Add("FiscalRecipientEmail", supplier.FiscalRecipientEmail);
             }
 
-            if (supplier.PersonEntityType == PersonEntityTypesEnum.PhysicalPerson)
+            if (supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(supplier.Cpf))
                 {
@@ -628,7 +628,7 @@ namespace RalsaZo.DataAccess.Person
                 // mapped by position. The column order in the import template therefore has to
                 // match the staging table, or the bulk copy fails or loads values into the wrong
                 // columns.
-                using (var table = ExcelReader.Read2(stream, hasHeader: false, skipFirstRow: true))
+                using (var table = ExcelReader.Read2(stream))
                 {
 
                     #region ProcessID
@@ -799,7 +799,7 @@ namespace RalsaZo.DataAccess.Person
                 parameters.Add("Email", supplier.Email);
             }
 
-            if (supplier.PersonEntityType == PersonEntityTypesEnum.PhysicalPerson)
+            if (supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(supplier.Cpf))
                 {
@@ -847,7 +847,7 @@ namespace RalsaZo.DataAccess.Person
                 parameters.Add("Email", supplier.Email);
             }
 
-            if (supplier.PersonEntityType == PersonEntityTypesEnum.PhysicalPerson)
+            if (supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(supplier.Cpf))
                 {

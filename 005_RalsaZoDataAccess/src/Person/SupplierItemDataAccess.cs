@@ -7,6 +7,7 @@ using RalsaZo.Utils;
 using RalsaZo.Models.Common;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Person;
+using SupplierItem = RalsaZo.Models.Purchase.SupplierItem;
 
 namespace RalsaZo.DataAccess.Person
 {

@@ -4,6 +4,7 @@ using RalsaZo.Utils;
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Configuration;
+using Employee = RalsaZo.Models.Person.Employee;
 
 namespace RalsaZo.DataAccess.Person
 {

@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Pos
 {
@@ -921,7 +922,7 @@ namespace RalsaZo.DataAccess.Pos
             // Only the document fields that match the entity type are sent: CPF and document
             // number for a natural person, and CNPJ and IE for any other type. Empty strings are
             // left out, the same as null.
-            if (coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.NaturalPerson)
+            if (coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(coupon.Client.Cpf))
                 {
@@ -1072,7 +1073,7 @@ namespace RalsaZo.DataAccess.Pos
             dp.Add("ClientID", coupon.Client.ClientID);
             dp.Add("OfficialName", coupon.Client.OfficialName);
             dp.Add("PersonEntityType", (int)coupon.Client.PersonEntityType);
-            if (coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.NaturalPerson)
+            if (coupon.Client.PersonEntityType == Models.Person.PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(coupon.Client.Cpf))
                 {

@@ -9,6 +9,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Purchase
 {
@@ -298,7 +299,7 @@ namespace RalsaZo.DataAccess.Purchase
             // Only the documents that belong to the supplier's person type are sent: CPF and
             // document number for an individual, CNPJ and IE otherwise. Empty strings are left
             // out, so the procedure's default value for that parameter applies.
-            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.PessoaFisica)
+            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(purchase.Supplier.Cpf))
                 {
@@ -401,7 +402,7 @@ namespace RalsaZo.DataAccess.Purchase
             Params.Add("OfficialName", purchase.Supplier.OfficialName);
             Params.Add("PersonEntityType", purchase.Supplier.PersonEntityType);
             Params.Add("BuyerID", purchase.BuyerID);
-            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.PessoaFisica)
+            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!string.IsNullOrEmpty(purchase.Supplier.Cpf))
                 {

@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Purchase
 {
@@ -128,7 +129,7 @@ namespace RalsaZo.DataAccess.Purchase
 
             // Only pending orders get item warnings. Once the order leaves Pending, HasWarnings is
             // always false.
-            var userCantSee = purchaseOrder.Status == PurchaseOrderStatusEnum.Pending;
+            var userCantSee = purchaseOrder.Status == PurchaseOrderStatusEnum.Novo;
 
             foreach (var soit in purchaseOrder.Items)
             {
@@ -362,7 +363,7 @@ namespace RalsaZo.DataAccess.Purchase
             // Only the document fields that match the entity type are sent: CPF and document
             // number for a physical person, CNPJ and IE otherwise. Values of the other type are
             // dropped even when present.
-            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Physical)
+            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!String.IsNullOrEmpty(purchase.Supplier.Cpf))
                 {
@@ -492,7 +493,7 @@ namespace RalsaZo.DataAccess.Purchase
             query.Add("PersonEntityType", purchase.Supplier.PersonEntityType);
             query.Add("BuyerID", purchase.BuyerID);
 
-            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Physical)
+            if (purchase.Supplier.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (!String.IsNullOrEmpty(purchase.Supplier.Cpf))
                 {
@@ -703,7 +704,7 @@ namespace RalsaZo.DataAccess.Purchase
             query.Add("PersonEntityType", personEntityType);
 
             // Here the entity type is a raw int, and 1 selects the physical-person documents, as
-            // PersonEntityTypesEnum.Physical does in Insert. Any other value is treated as a
+            // PersonEntityTypesEnum.Individual does in Insert. Any other value is treated as a
             // company.
             if (personEntityType == 1)
             {

@@ -333,7 +333,7 @@ namespace RalsaZo.DataAccess.Sale
 
             // PrintOrderList only stamps the printing date and sends no StatusId, so printing the
             // list never changes the stored status.
-            if (pickingOrderStatusId != PickingOrderStatusEnum.PrintOrderList)
+            if (pickingOrderStatusId != PickingOrderStatusEnum.Impresso)
                 parameters.Add("StatusId", pickingOrderStatusId);
 
             // Only InProcess, Paused, Done, PrintOrderList and Completed add a date parameter; any
@@ -341,20 +341,20 @@ namespace RalsaZo.DataAccess.Sale
             // process info and checkpoint methods use installAttributes.GetNow().
             switch (pickingOrderStatusId)
             {
-                case PickingOrderStatusEnum.InProcess:
-                case PickingOrderStatusEnum.Paused:
+                case PickingOrderStatusEnum.EmSeparacao:
+                case PickingOrderStatusEnum.SeparadoParcial:
                     parameters.Add("PickingDate", DateTime.Now);
                     break;
 
-                case PickingOrderStatusEnum.Done:
+                case PickingOrderStatusEnum.Checkpoint:
                     parameters.Add("CheckpointDate", DateTime.Now);
                     break;
 
-                case PickingOrderStatusEnum.PrintOrderList:
+                case PickingOrderStatusEnum.Impresso:
                     parameters.Add("PrintingDate", DateTime.Now);
                     break;
 
-                case PickingOrderStatusEnum.Completed:
+                case PickingOrderStatusEnum.Finalizado:
                     parameters.Add("CompletedDate", DateTime.Now);
                     break;
             }
@@ -448,7 +448,7 @@ namespace RalsaZo.DataAccess.Sale
 
             parameters.Add("InstallId", installAttributes.ClientId);
             parameters.Add("PickingOrderId", pickingOrderId);
-            parameters.Add("CheckPointStatusId", PickingOrderStatusEnum.Done);
+            parameters.Add("CheckPointStatusId", PickingOrderStatusEnum.Checkpoint);
             parameters.Add("CheckpointDate", installAttributes.GetNow());
 
             return Database.QuerySingleOrDefault<bool>("PickingOrderCheckPoint", parameters, logger);

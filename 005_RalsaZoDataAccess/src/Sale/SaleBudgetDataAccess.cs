@@ -7,12 +7,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Catalog = RalsaZo.Models.Catalog;
-using Financial = RalsaZo.Models.Financial;
-using Person = RalsaZo.Models.Person;
 
 namespace RalsaZo.DataAccess.Sale
 {
+	using Catalog = RalsaZo.Models.Catalog;
+	using Financial = RalsaZo.Models.Financial;
+	using Person = RalsaZo.Models.Person;
+
 	/// <summary>
 	/// Data access for sales quotes. Every call runs a stored procedure and scopes it to this
 	/// install by passing installAttributes.ClientId as "installID".
@@ -55,7 +56,7 @@ namespace RalsaZo.DataAccess.Sale
 				Catalog.ItemGrid,
 				Catalog.Color,
 				Catalog.Size,
-				Catalog.ItemUnit,
+				RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit,
 				SaleBudgetInstallment,
 				Person.ClientAddress,
 				Catalog.ItemImage>
@@ -117,7 +118,7 @@ namespace RalsaZo.DataAccess.Sale
 			// Line warnings are computed only for a quote that has no sale order (SaleOrderID 0)
 			// and is not Closed. Otherwise every HasWarnings stays false.
 			var canWarning = saleBudget.SaleOrderID == 0
-				&& saleBudget.Status != SaleBudgetStatusEnum.Closed;
+				&& saleBudget.Status != SaleBudgetStatusEnum.Finalizado;
 
 			foreach (var soit in saleBudget.Items)
 			{
@@ -313,7 +314,7 @@ namespace RalsaZo.DataAccess.Sale
 
 			// The else branch covers every non-Physical type and also a null Client. The inner
 			// null checks keep that second case from adding anything.
-			if (sale.Client != null && sale.Client.PersonEntityType == Person.PersonEntityTypesEnum.Physical)
+			if (sale.Client != null && sale.Client.PersonEntityType == Person.PersonEntityTypesEnum.Individual)
 			{
 				if (sale.Client != null && !string.IsNullOrEmpty(sale.Client.Cpf))
 					parameters.Add("Cpf", sale.Client.Cpf);
@@ -421,7 +422,7 @@ namespace RalsaZo.DataAccess.Sale
 			if (sale.Client != null)
 				parameters.Add("PersonEntityType", (int)sale.Client.PersonEntityType);
 
-			if (sale.Client != null && sale.Client.PersonEntityType == Person.PersonEntityTypesEnum.Physical)
+			if (sale.Client != null && sale.Client.PersonEntityType == Person.PersonEntityTypesEnum.Individual)
 			{
 				if (sale.Client != null && !string.IsNullOrEmpty(sale.Client.Cpf))
 					parameters.Add("Cpf", sale.Client.Cpf);

@@ -16,6 +16,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.Sale
 {
@@ -41,7 +42,7 @@ namespace RalsaZo.DataAccess.Sale
 			// Every call is scoped by installID, which is the current installation's ClientId.
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("saleOrderID", saleOrderID, null, null, null, null, null);
-			return Database.QuerySingleOrDefault<SaleOrderSummary>("SaleOrderSummaryGet", dynamicParameters, logger, null, default(CommandType));
+			return Database.QuerySingleOrDefault<SaleOrderSummary>("SaleOrderSummaryGet", dynamicParameters, logger, null);
 		}
 
 		public List<SaleOrderSummary> ListSaleOrderSummary(string searchTerm)
@@ -49,7 +50,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("searchTerm", searchTerm, null, null, null, null, null);
-			return Database.Query<SaleOrderSummary>("SaleOrderListSummary", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrderSummary>("SaleOrderListSummary", dynamicParameters, logger, null);
 		}
 
 		public List<SaleOrderSummary> ListSummaryByClientInvoice(string clientName, DateTime issueDate, int invoiceNumber, string invoiceSerie, string clientCpfCnpj)
@@ -61,7 +62,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("InvoiceNumber", invoiceNumber, null, null, null, null, null);
 			dynamicParameters.Add("InvoiceSerie", invoiceSerie, null, null, null, null, null);
 			dynamicParameters.Add("ClientCpfCnpj", clientCpfCnpj, null, null, null, null, null);
-			return Database.Query<SaleOrderSummary>("SaleOrderSummaryListByClientInvoice", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrderSummary>("SaleOrderSummaryListByClientInvoice", dynamicParameters, logger, null);
 		}
 
 		public SaleOrder Get(int saleOrderID)
@@ -110,7 +111,7 @@ namespace RalsaZo.DataAccess.Sale
 			}
 			// This is computed once, before the loop, because the order status is the same for
 			// every line.
-			bool hasWarnings = saleOrder.Status == SaleOrderStatusEnum.Closed;
+			bool hasWarnings = saleOrder.Status == SaleOrderStatusEnum.Finalizado;
 			foreach (SaleOrderItem soit in saleOrder.Items)
 			{
 				soit.Item = items.Where((Item x) => x.ItemID == soit.ItemID).FirstOrDefault();
@@ -192,7 +193,7 @@ namespace RalsaZo.DataAccess.Sale
 		{
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
-			return Database.Query<SaleOrder>("SaleOrderList", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrder>("SaleOrderList", dynamicParameters, logger, null);
 		}
 
 		/// <summary>
@@ -431,7 +432,7 @@ namespace RalsaZo.DataAccess.Sale
 			// Only one document pair is sent. Individuals (Person) send Cpf and DocumentNumber;
 			// any other entity type, and also a missing client, falls to the Cnpj and Ie branch,
 			// and each value is sent only when it is non-empty.
-			if (sale.Client != null && sale.Client.PersonEntityType == PersonEntityTypesEnum.Person)
+			if (sale.Client != null && sale.Client.PersonEntityType == PersonEntityTypesEnum.Individual)
 			{
 				if (sale.Client != null && !string.IsNullOrEmpty(sale.Client.Cpf))
 				{
@@ -518,7 +519,7 @@ namespace RalsaZo.DataAccess.Sale
 			}
 			// The procedure's scalar result is the new order ID, and it is written back onto the
 			// passed object.
-			int saleOrderID = Database.ExecuteScalar("SaleOrderInsert", dynamicParameters, logger, null, default(CommandType));
+			int saleOrderID = Database.ExecuteScalar("SaleOrderInsert", dynamicParameters, logger, null);
 			sale.SaleOrderID = saleOrderID;
 		}
 
@@ -574,7 +575,7 @@ namespace RalsaZo.DataAccess.Sale
 				dynamicParameters.Add("PersonEntityType", (int)sale.Client.PersonEntityType, null, null, null, null, null);
 			}
 			dynamicParameters.Add("InvoiceIssuerInstallID", sale.InvoiceIssuerInstallID, null, null, null, null, null);
-			if (sale.Client != null && sale.Client.PersonEntityType == PersonEntityTypesEnum.Person)
+			if (sale.Client != null && sale.Client.PersonEntityType == PersonEntityTypesEnum.Individual)
 			{
 				if (sale.Client != null && !string.IsNullOrEmpty(sale.Client.Cpf))
 				{
@@ -653,7 +654,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
-			Database.Execute("SaleOrderDelete", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderDelete", dynamicParameters, logger, 180);
 		}
 
 		public void UpdateObservation(int saleOrderID, string observation)
@@ -662,7 +663,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
 			dynamicParameters.Add("Observation", observation, null, null, null, null, null);
-			Database.Execute("SaleOrderUpdateObservation", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateObservation", dynamicParameters, logger, 180);
 		}
 
 		public void UpdateTrackingCode(int saleOrderID, string trackingCode)
@@ -671,7 +672,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
 			dynamicParameters.Add("TrackingCode", trackingCode, null, null, null, null, null);
-			Database.Execute("SaleOrderUpdateTrackingCode", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateTrackingCode", dynamicParameters, logger, 180);
 		}
 
 		/// <summary>
@@ -688,7 +689,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
 			dynamicParameters.Add("BillingDate", billingDate, null, null, null, null, null);
-			return Database.Query<Billet>("SaleOrderBill", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<Billet>("SaleOrderBill", dynamicParameters, logger, null);
 		}
 
 		public List<Billet> GetBillets(int saleOrderID)
@@ -696,7 +697,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
-			return Database.Query<Billet>("SaleOrderGetBillets", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<Billet>("SaleOrderGetBillets", dynamicParameters, logger, null);
 		}
 
 		public List<UnavailableSaleOrderItem> BillChecStockAvailability(int saleOrderID)
@@ -704,7 +705,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
-			return Database.Query<UnavailableSaleOrderItem>("SaleOrderBillCheckStockAvailability", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<UnavailableSaleOrderItem>("SaleOrderBillCheckStockAvailability", dynamicParameters, logger, null);
 		}
 
 		public void Cancel(int saleOrderID, decimal? cancelValue, bool? payed, int? paymentTypeID, DateTime? eventDate)
@@ -732,7 +733,7 @@ namespace RalsaZo.DataAccess.Sale
 			{
 				dynamicParameters.Add("PaymentTypeID", paymentTypeID, null, null, null, null, null);
 			}
-			Database.Execute("SaleOrderCancel", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderCancel", dynamicParameters, logger, 180);
 		}
 
 		public int Delivery(List<SaleOrderDeliveryItem> saleOrderDeliveryItemList, int stockLocationID, string observation, DateTime deliveryDate, int? deliveryInvoiceNumber = null, string deliveryInvoiceSerieNumber = null, DateTime? deliveryInvoiceEmissionDate = null)
@@ -776,7 +777,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("PaymentTypeID", paymentTypeID, null, null, null, null, null);
 			dynamicParameters.Add("Payed", payed, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderReturnItemList", Database.GetTableValueParameter(table, "dbo.SaleOrderReturnItemTableType"), null, null, null, null, null);
-			Database.Execute("SaleOrderReturn", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderReturn", dynamicParameters, logger, 180);
 		}
 
 		public void CheckIsDone(int saleOrderID)
@@ -784,7 +785,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
-			Database.Execute("SaleOrderCheckIsDone", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderCheckIsDone", dynamicParameters, logger, 180);
 		}
 
 		public void UpdateClientInfo(int saleOrderID, int clientID, string officialName, int personEntityType, string cpf, string documentNumber, string cnpj, string ie, string suframa)
@@ -823,7 +824,7 @@ namespace RalsaZo.DataAccess.Sale
 			{
 				dynamicParameters.Add("Suframa", suframa, null, null, null, null, null);
 			}
-			Database.Execute("SaleOrderUpdateClientInfo", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateClientInfo", dynamicParameters, logger, 180);
 		}
 
 		public void UpdateBillingAddress(int saleOrderID, ClientAddress billingAddress)
@@ -844,7 +845,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("BillingZipcode", billingAddress.Zipcode, null, null, null, null, null);
 			dynamicParameters.Add("BillingCityIbgeCode", billingAddress.CityIbgeCode, null, null, null, null, null);
 			dynamicParameters.Add("BillingStateIbgeCode", billingAddress.StateIbgeCode, null, null, null, null, null);
-			Database.Execute("SaleOrderUpdateBillingAddress", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateBillingAddress", dynamicParameters, logger, 180);
 		}
 
 		public void UpdateDeliveryAddress(int saleOrderID, ClientAddress deliveryAddress)
@@ -865,7 +866,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("DeliveryZipcode", deliveryAddress.Zipcode, null, null, null, null, null);
 			dynamicParameters.Add("DeliveryCityIbgeCode", deliveryAddress.CityIbgeCode, null, null, null, null, null);
 			dynamicParameters.Add("DeliveryStateIbgeCode", deliveryAddress.StateIbgeCode, null, null, null, null, null);
-			Database.Execute("SaleOrderUpdateDeliveryAddress", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateDeliveryAddress", dynamicParameters, logger, 180);
 		}
 
 		private DataTable CreateSaleOrderItemListParameter(List<SaleOrderItem> Items)
@@ -1073,7 +1074,7 @@ namespace RalsaZo.DataAccess.Sale
 			{
 				dynamicParameters.Add("sellerID", sellerID, null, null, null, null, null);
 			}
-			return Database.Query<SaleOrderExport>("SaleOrderExport", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrderExport>("SaleOrderExport", dynamicParameters, logger, null);
 		}
 
 		public List<SaleOrderDeliveryItem> GetItemsToDelivery(int saleOrderID, int? stockLocationID)
@@ -1083,7 +1084,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("SaleOrderID", saleOrderID, null, null, null, null, null);
 			// StockLocationID is always sent, even when null.
 			dynamicParameters.Add("StockLocationID", stockLocationID, null, null, null, null, null);
-			return Database.Query<SaleOrderDeliveryItem>("SaleOrderGetItemsToDelivery", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrderDeliveryItem>("SaleOrderGetItemsToDelivery", dynamicParameters, logger, null);
 		}
 
 		public SaleOrderSummary GetSummaryByClientCode(string clientCode, string clientDocument = null, string orderID = null)
@@ -1100,7 +1101,7 @@ namespace RalsaZo.DataAccess.Sale
 			{
 				dynamicParameters.Add("orderID", orderID, null, null, null, null, null);
 			}
-			return Database.QuerySingleOrDefault<SaleOrderSummary>("SaleOrderSummaryGetByClientCode", dynamicParameters, logger, null, default(CommandType));
+			return Database.QuerySingleOrDefault<SaleOrderSummary>("SaleOrderSummaryGetByClientCode", dynamicParameters, logger, null);
 		}
 
 		public int? GetPaymentTransationIdOrder(int saleOrderId)
@@ -1109,7 +1110,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("installID", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderId", saleOrderId, null, null, null, null, null);
 			// Returns null when the order has no transaction, or when no order matches.
-			return Database.QuerySingleOrDefault<int?>("GetPaymentTransationIdOrder", dynamicParameters, logger, null, default(CommandType));
+			return Database.QuerySingleOrDefault<int?>("GetPaymentTransationIdOrder", dynamicParameters, logger, null);
 		}
 
 		public void UpdateStatus(int saleOrderId, SaleOrderStatusEnum statusId)
@@ -1121,7 +1122,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("SaleOrderId", saleOrderId, null, null, null, null, null);
 			// The enum is passed as it stands, not cast to int as Insert does with Origin.
 			dynamicParameters.Add("SaleOrderStatusId", statusId, null, null, null, null, null);
-			Database.Execute("SaleOrderUpdateStatus", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderUpdateStatus", dynamicParameters, logger, 180);
 		}
 
 		public int ConsignedDelivery(int saleOrderId, List<SaleOrderItem> saleOrderItemList)
@@ -1144,7 +1145,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("SaleOrderId", saleOrderId, null, null, null, null, null);
 			// The table parameter name keeps its '@' prefix, like the consigned delivery call.
 			dynamicParameters.Add("@SaleOrderConsignedReturnItem", Database.GetTableValueParameter(table, "dbo.SaleOrderConsignedReturnItemTableType"), null, null, null, null, null);
-			Database.Execute("SaleOrderConsignedReturn", dynamicParameters, logger, 180, default(CommandType));
+			Database.Execute("SaleOrderConsignedReturn", dynamicParameters, logger, 180);
 		}
 
 		public List<SaleOrderDeliveryItem> GetConsignedItemsToBill(int saleOrderId, int? stockLocationId)
@@ -1153,7 +1154,7 @@ namespace RalsaZo.DataAccess.Sale
 			dynamicParameters.Add("InstallId", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("SaleOrderId", saleOrderId, null, null, null, null, null);
 			dynamicParameters.Add("StockLocationId", stockLocationId, null, null, null, null, null);
-			return Database.Query<SaleOrderDeliveryItem>("SaleOrderConsignedGetItemsToBill", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<SaleOrderDeliveryItem>("SaleOrderConsignedGetItemsToBill", dynamicParameters, logger, null);
 		}
 
 		public List<CouponSummary> GetCouponSummaryList(DateTime date)
@@ -1161,7 +1162,7 @@ namespace RalsaZo.DataAccess.Sale
 			DynamicParameters dynamicParameters = new DynamicParameters();
 			dynamicParameters.Add("InstallId", installAttributes.ClientId, null, null, null, null, null);
 			dynamicParameters.Add("Date", date, null, null, null, null, null);
-			return Database.Query<CouponSummary>("CouponSummaryGetByDate", dynamicParameters, logger, null, default(CommandType));
+			return Database.Query<CouponSummary>("CouponSummaryGetByDate", dynamicParameters, logger, null);
 		}
 	}
 }

@@ -110,7 +110,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("isBuyer", user.IsBuyer);
             parameters.Add("comissionPercentage", user.ComissionPercentage);
             parameters.Add("InGuest", user.InGuest);
-            Database.Execute("UserUpdate", parameters, logger, timeout: 180);
+            Database.Execute("UserUpdate", parameters, logger, commandTimeout: 180);
             return Get(user.UserID);
         }
 
@@ -121,7 +121,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("userID", userID);
             parameters.Add("imageUrl", imageUrl);
 
-            Database.Execute("UserUpdateImageUrl", parameters, logger, timeout: 180);
+            Database.Execute("UserUpdateImageUrl", parameters, logger, commandTimeout: 180);
         }
 
         public void ChangeUsersProfile(int currentProfileID, int newProfileID)
@@ -131,7 +131,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("currentProfileID", currentProfileID);
             parameters.Add("newProfileID", newProfileID);
 
-            Database.Execute("UsersChangeProfile", parameters, logger, timeout: 180);
+            Database.Execute("UsersChangeProfile", parameters, logger, commandTimeout: 180);
         }
 
         public List<User> List()
@@ -167,7 +167,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("login", user.Login);
             parameters.Add("image", user.Image);
 
-            Database.Execute("UserUpdateImage", parameters, logger, timeout: 180);
+            Database.Execute("UserUpdateImage", parameters, logger, commandTimeout: 180);
         }
 
         public void UpdateBasicInformation(Models.Security.User user)
@@ -181,7 +181,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("password", CryptographyHelper.GetHashedPassword(user.Email, user.Password));
             parameters.Add("image", user.Image);
 
-            Database.Execute("UserUpdateBasicInformation", parameters, logger, timeout: 180);
+            Database.Execute("UserUpdateBasicInformation", parameters, logger, commandTimeout: 180);
         }
 
         public void UserVerificationCodeSet(int userID, string verificationCode)
@@ -191,7 +191,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("userID", userID);
             parameters.Add("verificationCode", verificationCode);
 
-            Database.Execute("UserVerificationCodeSet", parameters, logger, timeout: 180);
+            Database.Execute("UserVerificationCodeSet", parameters, logger, commandTimeout: 180);
         }
 
         public bool UserVerificationCodeGet(int userID, string verificationCode)
@@ -212,7 +212,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("userID", userID);
             parameters.Add("hashCode", hashCode);
 
-            Database.Execute("UserHashCodeSet", parameters, logger, timeout: 180);
+            Database.Execute("UserHashCodeSet", parameters, logger, commandTimeout: 180);
         }
 
         public User UserGetByEmail(string email)

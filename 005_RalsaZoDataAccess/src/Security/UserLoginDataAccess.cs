@@ -27,7 +27,7 @@ namespace RalsaZo.DataAccess.Security
             DynamicParameters parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("userID", userLogin.UserID);
-            Database.Execute("UserLoginInsertIfNotDuplicated", parameters, logger, timeout: 180);
+            Database.Execute("UserLoginInsertIfNotDuplicated", parameters, logger, commandTimeout: 180);
         }
 
         public List<UserLoginInfo> List(int? userID, string loginEncrypted = "", string passwordEncrypted = "", string email = "", string facebookCredential = "")

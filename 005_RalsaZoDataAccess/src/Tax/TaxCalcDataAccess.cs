@@ -85,7 +85,7 @@ namespace RalsaZo.DataAccess.Tax
             // Result sets are read positionally, so the procedure must return them in exactly this
             // order: the rule first, then tribute, class, regime, state, CFOP, item type, item,
             // NCM and CST. Reordering either side silently maps rows onto the wrong properties.
-            var result = Database.QueryMultiple<TaxCalc, TaxCalcTribute, TaxClass, TaxRegime, State, TaxCfop, TaxItemType, Item, Ncm, TaxCst>("TaxCalcGet", parameters, logger, timeout: 180);
+            var result = Database.QueryMultiple<TaxCalc, TaxCalcTribute, TaxClass, TaxRegime, State, TaxCfop, TaxItemType, Item, Ncm, TaxCst>("TaxCalcGet", parameters, logger, commandTimeout: 180);
             var taxCalc = result.Result1?.FirstOrDefault();
             // An unknown id or one belonging to another install returns null, and the related sets
             // are ignored.
@@ -154,7 +154,7 @@ namespace RalsaZo.DataAccess.Tax
             var parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("PartnerLegacyCode", partnerLegacyCode);
-            var result = Database.QueryMultiple<TaxCalc, TaxCalcTribute, TaxClass, TaxRegime, State, TaxCfop, TaxItemType, Item, Ncm, TaxCst>("TaxCalcGetByPartnerLegacyCode", parameters, logger, timeout: 180);
+            var result = Database.QueryMultiple<TaxCalc, TaxCalcTribute, TaxClass, TaxRegime, State, TaxCfop, TaxItemType, Item, Ncm, TaxCst>("TaxCalcGetByPartnerLegacyCode", parameters, logger, commandTimeout: 180);
             // Unlike Get, these result sets are dereferenced without a null check, so each set
             // must be present even when empty.
             var taxCalc = result.Result1.FirstOrDefault();
@@ -286,7 +286,7 @@ namespace RalsaZo.DataAccess.Tax
 
             // The rule is reloaded after the update for the same reason as in Insert; the
             // passed-in object is replaced, not modified.
-            Database.Execute("TaxCalcUpdate", parameters, logger, timeout: 180);
+            Database.Execute("TaxCalcUpdate", parameters, logger, commandTimeout: 180);
             taxCalc = Get(taxCalc.TaxCalcID);
             return taxCalc;
         }
@@ -297,7 +297,7 @@ namespace RalsaZo.DataAccess.Tax
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("TaxCalcID", taxCalcID);
 
-            Database.Execute("TaxCalcDelete", parameters, logger, timeout: 180);
+            Database.Execute("TaxCalcDelete", parameters, logger, commandTimeout: 180);
         }
 
         /// <summary>
@@ -397,7 +397,7 @@ namespace RalsaZo.DataAccess.Tax
             // The type name must match a user-defined table type in the database whose columns
             // have the same order and compatible types as the DataTable built below.
             parameters.Add("items", Database.GetTableValueParameter(paramTable, "dbo.TaxCalcSimpleUpdateMultipleTableType"));
-            Database.Execute("TaxCalcSimpleUpdateMultiple", parameters, logger, timeout: 600);
+            Database.Execute("TaxCalcSimpleUpdateMultiple", parameters, logger, commandTimeout: 600);
         }
 
         /// <summary>

@@ -48,7 +48,7 @@ namespace RalsaZo.DataAccess.Tax
             var meiCfopList = new string[] { "5101", "5102", "5103", "5104", "5115", "6101", "6102", "6103", "6104", "6115" };
             // The reduction applies only to service provision for a micro-entrepreneur; any other
             // origin returns the full list.
-            if (isMEI && financialOrigin == FinancialOriginsEnum.ServiceProvision)
+            if (isMEI && financialOrigin == FinancialOriginsEnum.OS)
             {
                 taxCfopList = taxCfopList.Where(x => meiCfopList.Contains(x.Code)).ToList();
             }
@@ -69,7 +69,7 @@ namespace RalsaZo.DataAccess.Tax
             }
             var meiCfopList = new string[] { "5101", "5102", "5103", "5104", "5115", "6101", "6102", "6103", "6104", "6115" };
             // Here the reduction applies only to outgoing operations for a micro-entrepreneur.
-            if (isMEI && cfopOperationType == CfopOperationTypeEnum.Outgoing)
+            if (isMEI && cfopOperationType == CfopOperationTypeEnum.Sale)
             {
                 taxCfopList = taxCfopList.Where(x => meiCfopList.Contains(x.Code)).ToList();
             }
@@ -98,7 +98,7 @@ namespace RalsaZo.DataAccess.Tax
         /// isPurchase defaults to false, not null, so it is sent unless a caller passes null
         /// explicitly. The other filters are sent only when they have a value.
         /// </summary>
-        public List<TaxCfop> List(bool? isNfce, bool? isCfe, int? cfopGroupID, bool? isPurchase = false)
+        public List<TaxCfop> List(bool? isNfce = null, bool? isCfe = null, int? cfopGroupID = null, bool? isPurchase = false)
         {
             var queryParameters = new DynamicParameters();
             queryParameters.Add("installID", this.installAttributes.ClientId);

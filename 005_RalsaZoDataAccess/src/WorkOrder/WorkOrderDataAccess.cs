@@ -12,6 +12,7 @@ using RalsaZo.Models.Partners;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.WorkOrder;
 using RalsaZo.Utils;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.DataAccess.WorkOrder
 {
@@ -377,7 +378,7 @@ namespace RalsaZo.DataAccess.WorkOrder
             // Only one identity set is sent. Natural persons send Cpf and DocumentNumber; any
             // other entity type, or no client at all, takes the else branch and sends Cnpj, Ie and
             // Im. Switching entity type therefore drops the other set from the call.
-            if (workOrder.Client != null && workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Natural)
+            if (workOrder.Client != null && workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (workOrder.Client != null && !string.IsNullOrEmpty(workOrder.Client.Cpf))
                     param.Add("Cpf", workOrder.Client.Cpf);
@@ -486,7 +487,7 @@ namespace RalsaZo.DataAccess.WorkOrder
             if (workOrder.Client != null)
                 param.Add("PersonEntityType", (int)workOrder.Client.PersonEntityType);
 
-            if (workOrder.Client != null && workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Natural)
+            if (workOrder.Client != null && workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Individual)
             {
                 if (workOrder.Client != null && !string.IsNullOrEmpty(workOrder.Client.Cpf))
                     param.Add("Cpf", workOrder.Client.Cpf);

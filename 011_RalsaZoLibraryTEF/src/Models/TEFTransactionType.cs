@@ -7,6 +7,7 @@ namespace RalsaZo.Library.TEF.Models
     {
         Sale,
         Cancel,
-        ManagementMenu
+        ManagementMenu,
+        CreditCardRefound
     }
 }

@@ -3,6 +3,7 @@ namespace RalsaZo.Models.Carrier
 	using System.Collections.Generic;
 	using RalsaZo.Library;
 	using RalsaZo.Models.Common;
+	using RalsaZo.Models.Fiscal;
 	public class SaleOrderShipment
 	{
 		public int SaleOrderId { get; set; }

@@ -1,3 +1,7 @@
+using Category = RalsaZo.Models.Sync.Category;
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
+using Tag = RalsaZo.Models.Sync.Tag;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 namespace RalsaZo.Models.Catalog
 {
     #region Usings

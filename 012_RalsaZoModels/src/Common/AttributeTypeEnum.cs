@@ -123,6 +123,7 @@ namespace RalsaZo.Models.Common
         ModalOfferComboEssential = 159,
         ModalOfferArquivoMais = 160,
         ModalUpdatePhoneBrinks = 163,
+        AccountantMail = 164,
 
         /// <summary>
         /// Listed last but valued 151, below the members just above it; order in the file says

@@ -28,6 +28,26 @@ namespace RalsaZo.Models.Common
 
         Extranet = 7,
         Franchising = 8,
-        Monitor = 9
+        Monitor = 9,
+
+        // Other spellings the callers use for the databases above.
+        ERP = Erp,
+        Default = Erp,
+        CEP = Cep,
+        MarketPlace = Marketplace,
+        FRANCHISING = Franchising,
+        RalsaZoMain = Main,
+        RalsaZo_Main = Main,
+
+        // Databases that only single callers name.
+        RalsaZo = 10,
+        Base = 11,
+        FrontOffice = 12,
+        JSON = 13,
+        Sale = 14,
+        Write = 15,
+        Unilever = 16,
+        FENNOVIOMarketMaster = 17,
+        FranchisingExtranet_RO = 18
     }
 }

@@ -11,7 +11,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
-using CompanyAddress = RalsaZo.Models.Configuration.CompanyAddress;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Models.Fiscal
 {

@@ -1,3 +1,5 @@
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 #region Usings
 
 

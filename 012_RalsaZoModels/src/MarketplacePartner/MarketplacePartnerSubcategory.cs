@@ -1,3 +1,4 @@
+using Subcategory = RalsaZo.Models.Sync.SubCategory;
 using RalsaZo.Models.Catalog;
 
 namespace RalsaZo.Models.MarketplacePartner

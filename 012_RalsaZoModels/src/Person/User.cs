@@ -1,9 +1,5 @@
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Financial;
-using RalsaZo.Models.Health;
-using RalsaZo.Models.Logistics;
-using RalsaZo.Models.Message;
-using RalsaZo.Models.Sell;
 using RalsaZo.Models.WorkOrder;
 
 namespace RalsaZo.Models.Person

@@ -1,3 +1,5 @@
+using Client = RalsaZo.Models.Sync.Client;
+using ClientAddress = RalsaZo.Models.Sync.ClientAddress;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Sync;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Account;
 using System;
 
 namespace RalsaZo.Models.Purchase

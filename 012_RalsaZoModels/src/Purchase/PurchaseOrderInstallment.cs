@@ -1,4 +1,3 @@
-using RalsaZo.Models.Account;
 using RalsaZo.Models.Financial;
 using System;
 

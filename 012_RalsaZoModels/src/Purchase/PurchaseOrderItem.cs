@@ -1,3 +1,4 @@
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Person;
 using System;

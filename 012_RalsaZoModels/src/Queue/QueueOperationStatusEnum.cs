@@ -36,6 +36,8 @@ namespace RalsaZo.Models.Queue
         /// Fila de informação
         /// </summary>
         [Description("Informação")]
-        Information
+        Information,
+
+        Emty
     }
 }

@@ -1,5 +1,4 @@
 using RalsaZo.Common.Models;
-using RalsaZo.Models.Erp;
 using System;
 
 namespace RalsaZo.Models.Register

@@ -65,7 +65,7 @@ namespace RalsaZo.Models.Sale
 
         public RalsaZo.Models.Catalog.ItemGrid ItemGrid { get; set; }
 
-        public RalsaZo.Models.Catalog.ItemUnit ItemUnit { get; set; }
+        public RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit ItemUnit { get; set; }
 
         public bool InFragmentation { get; set; }
 

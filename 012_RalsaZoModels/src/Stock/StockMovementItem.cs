@@ -1,3 +1,4 @@
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using System;
 using System.Collections.Generic;
 using RalsaZo.Models.Catalog;

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RalsaZo.Common.Extensions;
 using RalsaZo.Library;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.FidelityProgram;

@@ -1,5 +1,3 @@
-using RalsaZo.Library.Core;
-
 namespace RalsaZo.Models.Tax
 {
     /// <summary>

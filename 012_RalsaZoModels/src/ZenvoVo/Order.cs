@@ -2,7 +2,6 @@ using RalsaZo.Models.Common;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RalsaZo.Models.Extensions;
 
 namespace RalsaZo.Models.ZenvoVo
 {

@@ -1,3 +1,4 @@
+using ItemGrid = RalsaZo.Models.Catalog.ItemGrid;
 namespace RalsaZo.Models.ZenvoVo
 {
     using System.Collections.Generic;

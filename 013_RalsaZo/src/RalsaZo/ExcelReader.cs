@@ -146,7 +146,7 @@ namespace RalsaZo
                     // validadDate set to false keeps every number as plain text.
                     if (validadDate && ExcelReader.IsDateFormatted(cell))
                     {
-                        result = cell.DateCellValue.ToString("dd/MM/yyyy");
+                        result = cell.DateCellValue?.ToString("dd/MM/yyyy");
                     }
                     else
                     {

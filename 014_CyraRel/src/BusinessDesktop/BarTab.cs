@@ -698,7 +698,7 @@ namespace CyraRel.BusinessDesktop
                 {
                     consumption = new DataAccess.Consumption(transaction).GetConsumptionByID(barTab.ConsumptionID.Value);
 
-                    if (request.OperationID == null)
+                    if (request.OperationID == null && consumption != null)
                         consumption.OperationID = null;
 
 

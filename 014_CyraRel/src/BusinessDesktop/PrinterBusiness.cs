@@ -953,6 +953,9 @@ namespace CyraRel.BusinessDesktop
             // shortened 5 characters at a time, so a line can end up to 4 characters short of the
             // edge, and the split can fall in the middle of a word.
             int width = (int)e.PageSettings.PrintableArea.Width;
+            // Mono's System.Drawing.Printing leaves PrintableArea empty; the page width stands in for it there.
+            if (width == 0)
+                width = e.PageBounds.Width;
 
 
             int beginIndex = 0;

@@ -103,7 +103,7 @@ namespace CyraRel.BusinessDesktop
                     }
                 }
 
-                response.AffectedRecords = new Database(transaction).SaveSyncData(syncData, request.IsSyncFull, changeTablesStructure);
+                response.AffectedRecords = new DataAccess.Database(transaction).SaveSyncData(syncData, request.IsSyncFull, changeTablesStructure);
                 transaction.Commit();
                 return response;
             }

@@ -16,7 +16,7 @@ namespace CyraRel.BusinessDesktop
         {
             using (var transaction = new DatabaseTransaction(databaseConfig))
             {
-                var result = new Database(transaction).ExecuteNonQuery(transaction, sql);
+                var result = new DataAccess.Database(transaction).ExecuteNonQuery(transaction, sql);
                 transaction.Commit();
                 return result;
             }

@@ -23,10 +23,7 @@ using RalsaZo.Models.ZenvoVo;
 using RalsaZo.Models.Configuration;
 using RalsaZo.InvoiceIssuer.Business;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.Responses;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
-using RalsaZo.InvoiceIssuer.Business.Invoice.Cancel;
-using RalsaZo.InvoiceIssuer.Models.Requests;
 using RalsaZo.Library.Peripherals.Scales;
 using RalsaZo.Library.Peripherals.Models.Responses;
 using RalsaZo.Library.Security;
@@ -34,8 +31,8 @@ using RalsaZo.Library;
 using System.Web;
 using System.Net;
 using System.Windows.Forms;
+using Application = System.Windows.Forms.Application;
 using Newtonsoft.Json;
-using RalsaZo.InvoiceIssuer.Utility.Http.Responses;
 
 namespace CyraRel.Service
 {
@@ -488,7 +485,7 @@ namespace CyraRel.Service
                 var providerService = new RalsaZo.InvoiceIssuer.Business.ProviderService(soapClient);
                 var invoiceIssuerBusiness = new RalsaZo.InvoiceIssuer.Business.InvoiceIssuerBusiness(providerService, Log.GetLoggerInvoiceIssuer(0), null);
 
-                var generateCancelXmlForContingency = System.Threading.Tasks.Task.Run(async () => await invoiceIssuerBusiness.GenerateContingencyCancel(parsedRequest)).GetAwaiter().GetResult();
+                var generateCancelXmlForContingency = System.Threading.Tasks.Task.Run(async () => await invoiceIssuerBusiness.GenerateContingencyCancelAsync(null, parsedRequest)).GetAwaiter().GetResult();
 
                 generateCancelXmlForContingency.invoice.CancelXml = response.CancelXml = System.Web.HttpUtility.UrlEncode(generateCancelXmlForContingency.invoice.CancelXml);
                 response.InvoiceJson = Newtonsoft.Json.JsonConvert.SerializeObject(generateCancelXmlForContingency.invoice);
@@ -933,9 +930,9 @@ namespace CyraRel.Service
                 invoiceIssuerGenerateDanfeRequest.invoice.Environment = enumEnvironment;
                 invoiceIssuerGenerateDanfeRequest.invoice.Xml = sendResponse.Xml;
                 invoiceIssuerGenerateDanfeRequest.invoice.QRCode = sendResponse.QRCode;
-                invoiceIssuerGenerateDanfeRequest.invoice.InvoiceModel = RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal.EnumInvoiceModel.SAT;
+                invoiceIssuerGenerateDanfeRequest.invoice.InvoiceModel = RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal.EnumInvoiceModel.CFe;
 
-                var generateDanfe = System.Threading.Tasks.Task.Run(async () => await invoiceIssuerBusiness.GenerateDanfe(invoiceIssuerGenerateXmlRequest)).GetAwaiter().GetResult();
+                var generateDanfe = System.Threading.Tasks.Task.Run(async () => await invoiceIssuerBusiness.GenerateDanfeAsync(null, invoiceIssuerGenerateXmlRequest)).GetAwaiter().GetResult();
                 invoiceIssuerGenerateDanfeRequest.invoice.InvoiceModel = RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal.EnumInvoiceModel.NFCe;
                 if (!generateDanfe.success)
                 {
@@ -1815,7 +1812,7 @@ namespace CyraRel.Service
 
                 Log.WriteInformation("WCF ReadWeight()", System.Reflection.MethodBase.GetCurrentMethod(), null);
 
-                if (UtilsConfiguration.ScaleModel == RalsaZo.Library.Peripherals.Enumeration.EnumScaleModel.Unknown)
+                if (UtilsConfiguration.ScaleModel == RalsaZo.Library.Peripherals.Models.ScaleModelsEnum.Null)
                     return new BasePeripheralResponse<ScaleReadWeightResponse>(false, "Balança não configurada!", null);
 
                 var scale = BaseScale.Create(UtilsConfiguration.ScaleModel);

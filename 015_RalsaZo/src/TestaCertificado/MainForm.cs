@@ -1,6 +1,8 @@
 using RalsaZo.Library.Extensions;
 using RalsaZo.ZenvoVo.Exceptions;
 using RalsaZo.TestaCertificado.Models;
+using RalsaZo.Models.Fiscal;
+using CyraRel.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -273,7 +275,7 @@ namespace RalsaZo.TestaCertificado
                         }
                         catch (Exception ex)
                         {
-                            if (ex.Message.Contains("password") == true || ex.Message.Contains("senha") == true)
+                            if (ex.Message.Contains("password") == true || ex.Message.Contains("senha") == true || (ex.InnerException != null && ex.InnerException.Message.Contains("Pkcs12.Import") == true))
                             {
                                 UtilsTestaCertificado.ShowMessageBoxError(owner, "Senha do certificado inválida", ex, MethodBase.GetCurrentMethod());
                                 continue;

@@ -1,4 +1,5 @@
 using System;
+using System.Windows.Forms;
 
 namespace RalsaZo.TestaCertificado
 {
@@ -7,6 +8,7 @@ namespace RalsaZo.TestaCertificado
         [STAThread]
         static void Main(string[] args)
         {
+            Application.Run(new MainForm());
         }
     }
 }

@@ -1,7 +1,6 @@
 using RalsaZo.Business;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Sync;
-using CyraRel.Exceptions;
 using CyraRel.Logging;
 using CyraRel.Models;
 using CyraRel.Utils;
@@ -461,7 +460,7 @@ namespace CyraRel.DataAccess
 
             // Plain INSERT is only used when the sync is full and the database is empty, because
             // no existing rows can conflict; every other case must update rows already present.
-            var sqlOperationType = isSyncFull & emptyDatabase ? SqlOperationType.INSERT : SqlOperationType.INSERT_OR_UPDATE;
+            var sqlOperationType = isSyncFull & emptyDatabase ? SqlOperationType.Insert : SqlOperationType.InsertOrReplace;
 
             result = SyncDataInsertOperations(tableStructureList, syncData, sqlOperationType);
             totalAffectedRows += result;

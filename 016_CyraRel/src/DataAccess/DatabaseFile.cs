@@ -14,7 +14,7 @@ namespace CyraRel.DataAccess
         #region PROPERTIES
 
         DatabaseConfig databaseConfig;
-        AppGlobalConfiguration appGlobalConfiguration = Utils.UtilsDesktop.GetAppGlobalConfiguration();
+        AppGlobalConfiguration appGlobalConfiguration = UtilsDesktop.GetAppGlobalConfiguration();
 
         #endregion
 

@@ -18,7 +18,7 @@ namespace CyraRel.DataAccess
 
         public List<RalsaZo.Models.Sync.Grid> ListGrids()
         {
-            var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.Grid);
+            var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.Grids);
 
             var list = ExecuteList<RalsaZo.Models.Sync.Grid>(transaction, sqlStatement);
             return list;

@@ -18,7 +18,7 @@ namespace CyraRel.DataAccess
 
         public List<RalsaZo.Models.Sync.ItemCategory> ListItemCategories()
         {
-            var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.ItemCategory);
+            var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.ItemCategories);
             var list = ExecuteList<RalsaZo.Models.Sync.ItemCategory>(transaction, sqlStatement);
             return list;
         }

@@ -147,8 +147,19 @@ namespace CyraRel.Logging
     /// namespace. A single class would have to implement both interfaces. Keep the behaviour of the
     /// two classes in step when one changes.
     /// </summary>
-    public class LoggerInvoiceIssuer : RalsaZo.Interfaces.Logging.ILogger
+    public class LoggerInvoiceIssuer : RalsaZo.Interfaces.Logging.ILogger, RalsaZo.Interfaces.Logging.ILoggerFennovio
     {
+        // The invoice issuer (010) logs through ILoggerFennovio: the same entries, the request context aside.
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteRequestLog(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string details) { }
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteRequestEndLog(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, long? elapsedTime, int? httpStatusCode, string details) { }
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteMessage(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) => WriteMessage(message, details, method, elapsedTime);
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteError(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, Exception exception, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) => WriteError(exception, message, details, method, elapsedTime);
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteEvent(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) => WriteEvent(message, details, method, elapsedTime);
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteDbExecution(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) { }
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteBugReport(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details) { }
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteCacheGet(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) { }
+        void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteCacheSet(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) { }
+
         /// <summary>
         /// Gets or sets the name of the application.
         /// </summary>

@@ -1,4 +1,3 @@
-using RalsaZo.Library.Sat;
 using System;
 using System.Drawing;
 using System.Net.NetworkInformation;

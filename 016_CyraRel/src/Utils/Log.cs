@@ -1,21 +1,16 @@
 using CyraRel.Logging;
 using CyraRel.Models;
-using CyraRel.UI;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
-using RalsaZo.Models.InvoiceIssuer;
-using RalsaZo.Models.EndPoints.InvoiceIssuer;
 using RalsaZo.Models.CyraRel;
 using SharpCompress.Common;
-using SharpCompress.Writer.Zip;
+using SharpCompress.Writers.Zip;
 using System;
 using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Web;
-using RalsaZo.Models.EndPoints.Queue;
 using RalsaZo.Interoperability;
-using RalsaZo.Models.EndPoints.Erp;
 
 namespace CyraRel.Utils
 {
@@ -154,8 +149,8 @@ namespace CyraRel.Utils
             // the UTF8 encoding never touches the zip bytes.
             using (var stream = new StreamWriter(GetLogFolder() + "\\log.zip", false, Encoding.UTF8))
             {
-                var compressionInfo = new CompressionInfo() { Type = CompressionType.Deflate };
-                using (var writer = new ZipWriter(stream.BaseStream, compressionInfo, null))
+                var compressionInfo = new ZipWriterOptions(CompressionType.Deflate);
+                using (var writer = new ZipWriter(stream.BaseStream, compressionInfo))
                 {
 
                     foreach (var file in logFiles)
@@ -165,7 +160,7 @@ namespace CyraRel.Utils
                         if (file.Extension.ToLower() == ".zip") { continue; }
 
                         using (var fileStream = file.OpenText().BaseStream)
-                            writer.Write(file.Name, fileStream, null);
+                            writer.Write(file.Name, fileStream, (DateTime?)null);
                     }
                 }
                 stream.Flush();

@@ -1,5 +1,4 @@
 using System.Net.Http;
-using RalsaZo.Common.Interfaces;
 
 namespace RalsaZo.Business.Configuration.Register
 {

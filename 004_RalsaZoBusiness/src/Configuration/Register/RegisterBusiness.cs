@@ -3,7 +3,6 @@ using RalsaZo.Authorization.WebApi.WebApiClient;
 using RalsaZo.Business.General;
 using RalsaZo.Business.Partners.Zendesk;
 using RalsaZo.Business.Security;
-using RalsaZo.Common.Interfaces;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Utils;
 

@@ -968,7 +968,7 @@ namespace RalsaZo.Business.Report.Financial
                 bytes = stream.ToArray();
             }
             stopWatch.Stop();
-            logger.WriteEvent($"exportação arquivo - {nameof(ReportFinancialTEFTransactions)}", methodBase: System.Reflection.MethodBase.GetCurrentMethod(), milleseconds: stopWatch.ElapsedMilliseconds);
+            logger.WriteEvent($"exportação arquivo - {nameof(ReportFinancialTEFTransactions)}", method: System.Reflection.MethodBase.GetCurrentMethod(), milleseconds: stopWatch.ElapsedMilliseconds);
             return bytes;
 
             #endregion

@@ -1,6 +1,5 @@
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.TecBan;
-using RalsaZo.Models.Sales;
 using RalsaZo.Utils;
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;

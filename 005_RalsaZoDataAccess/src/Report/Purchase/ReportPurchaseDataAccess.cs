@@ -4,7 +4,6 @@ namespace RalsaZo.DataAccess.Report.Purchase
     using System.Collections.Generic;
     using RalsaZo.Erp.Interfaces.Logging;
     using RalsaZo.Models.Common;
-    using RalsaZo.Models.Products;
     using RalsaZo.Models.Report;
     using RalsaZo.Utils;
     using static RalsaZo.Utils.Database;

@@ -37,7 +37,7 @@ namespace RalsaZo.DataAccess.Report.Supplier
             // own, which costs one extra query per id; for example, 50 suppliers means 51 round
             // trips.
             var supplierIdList = Database.Query<int>("SupplierPurchaseConsignedIdList", parameters, logger);
-            var supplierDataAccess = new Person.SupplierDataAccess(installAttributes, logger);
+            var supplierDataAccess = new DataAccess.Person.SupplierDataAccess(installAttributes, logger);
             var reportSupplierPurchaseConsignedList = new List<ReportSupplierPurchaseConsigned>();
             // The result keeps the order of the id list. An empty id list returns an empty list,
             // not null.

@@ -1,4 +1,3 @@
-using Amazon.DynamoDBv2.Model;
 using RalsaZo.InvoiceIssuer.Interfaces.Business;
 using RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
@@ -357,9 +356,9 @@ namespace RalsaZo.InvoiceIssuer.Business
                 var text = itens[i].ToString();
                 // The FCP and product text are cut from the item's ToString form by field labels
                 // and fixed offsets, so any change to that format breaks the extraction.
-                var fcp = text.ToString().Substring(text.ToString().IndexOf("infFCP") + 9, text.ToString().Substring(text.ToString().IndexOf("infFCP") + 9).IndexOf(", NCM ="));
-                var texto = string.IsNullOrEmpty(fcp) ? text.ToString().Substring(text.ToString().IndexOf("xProd") + 8, text.ToString().Substring(text.ToString().IndexOf("xProd") + 8).IndexOf(", infAdProd =")) :
-                    text.ToString().Substring(text.ToString().IndexOf("xProd") + 8, text.ToString().Substring(text.ToString().IndexOf("xProd") + 8).IndexOf(", infAdProd =")) + fcp;
+                var fcp = text.ToString().Substring(text.ToString().IndexOf("vInfAdProdFCP") + 16, text.ToString().Substring(text.ToString().IndexOf("vInfAdProdFCP") + 16).IndexOf(", vNCM ="));
+                var texto = string.IsNullOrEmpty(fcp) ? text.ToString().Substring(text.ToString().IndexOf("vPProd") + 9, text.ToString().Substring(text.ToString().IndexOf("vPProd") + 9).IndexOf(", vInfAdProd =")) :
+                    text.ToString().Substring(text.ToString().IndexOf("vPProd") + 9, text.ToString().Substring(text.ToString().IndexOf("vPProd") + 9).IndexOf(", vInfAdProd =")) + fcp;
 
                 var bitmap = new SkiaSharp.SKBitmap(2200, 2200, false);
                 var canvas = new SkiaSharp.SKCanvas(bitmap);

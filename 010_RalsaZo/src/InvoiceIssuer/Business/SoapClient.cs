@@ -237,7 +237,7 @@ namespace RalsaZo.InvoiceIssuer.Business
         /// </summary>
         public Request buildRequest(RequestInfoFennovio requestInfoFennovio, Provider provider, string bodyRequest, string bodyCompressedRequest, ICertificate certificate, XmlDocument documentRequest, HttpClients? httpClient)
         {
-            var request = global::RalsaZo.InvoiceIssuer.Business.Request.GetHttpClient(provider.config.url, httpClient, _loggerFennovio);
+            var request = global::RalsaZo.InvoiceIssuer.Models.ViewModel.Request.GetHttpClient(provider.config.url, httpClient, _loggerFennovio);
 
             request.Timeout = RequestTimeouts.ResponseMilliseconds;
             request.addCertificate(certificate);

@@ -1,6 +1,7 @@
 using RalsaZo.Library.TEF.Models;
 using RalsaZo.Library.TEF.Models.Cielo;
 using Newtonsoft.Json;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -41,6 +42,14 @@ namespace RalsaZo.Library.TEF.Providers.Cielo
                 }
             }
         }
+
+        public override TEFResponse SetConfig(TEFConfig tefConfig) { throw new NotImplementedException(); }
+        public override TEFResponse GetManagementMenu(TEFRequest tefRequest) { throw new NotImplementedException(); }
+        public override TEFResponse StartTransaction(TEFRequest tefRequest, DateTime tefDate) { throw new NotImplementedException(); }
+        public override TEFResponse ContinueTransaction(string returnValue) { throw new NotImplementedException(); }
+        public override TEFResponse ConfirmTransaction(TEFRequest tefRequest, DateTime tefDate) { throw new NotImplementedException(); }
+        public override TEFResponse CancelTransaction(TEFRequest tefRequest, DateTime tefDate) { throw new NotImplementedException(); }
+        public override TEFResponse GetPendentTransactions(TEFRequest tefRequest) { throw new NotImplementedException(); }
 
         #endregion
 

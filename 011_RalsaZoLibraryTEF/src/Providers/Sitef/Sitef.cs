@@ -759,7 +759,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                             this.HasRequestedCancel = true;
                             InternalRequireUserSelectedData(null, message, response);
 
-                            this.CurrentCancelResponse = TEFUtils.CloneObject(response);
+                            this.CurrentCancelResponse = TEFUtils.CloneObject<SitefResponse>(response);
                         }
                         else
                         {

@@ -1,3 +1,4 @@
+using Address_Components = RalsaZo.Models.Location.ZipCodePartner.Address_Components;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;

@@ -1,3 +1,4 @@
+using Recipient = RalsaZo.Models.Carrier.Loggi.Recipient;
 using System.Collections.Generic;
 
 

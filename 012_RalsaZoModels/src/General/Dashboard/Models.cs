@@ -1,3 +1,5 @@
+using CashFlow = RalsaZo.Models.Financial.CashFlow;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -531,8 +533,8 @@ public class Invoice
     public RalsaZo.Models.Person.PersonInvoiceAddress ConsignorAddress { get; set; }
 
     public InvoiceCarrier InvoiceCarrier { get; set; }
-    public RalsaZo.Models.Configuration.CompanyConfiguration Company { get; set; }
-    public RalsaZo.Models.Configuration.CompanyAddress CompanyFatAddress { get; set; }
+    public RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration Company { get; set; }
+    public RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress CompanyFatAddress { get; set; }
     public RalsaZo.Models.Tax.TransactionNature TransactionNature { get; set; }
     public List<InvoiceItem> Items { get; set; }
     public List<InvoicePayment> Payments { get; set; }

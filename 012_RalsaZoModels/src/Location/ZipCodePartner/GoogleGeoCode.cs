@@ -1,4 +1,3 @@
-using RalsaZo.Common.Web;
 using System.Collections.Generic;
 
 namespace RalsaZo.Models.Location.ZipCodePartner

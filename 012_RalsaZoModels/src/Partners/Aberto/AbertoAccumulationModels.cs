@@ -1,4 +1,3 @@
-using RalsaZo.Models.Erp;
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Sales;
 using System;
 using System.Collections.Generic;
 

@@ -22,5 +22,7 @@ namespace RalsaZo.Models.Partners.BoaVista
         /// Marks whether this log has already been sent.
         /// </summary>
         public bool Sended { get; set; }
+        public string Type { get; set; }
+        public string Message { get; set; }
     }
 }

@@ -1,8 +1,5 @@
 using RalsaZo.Models.General;
-using RalsaZo.Models.Pdv;
-using RalsaZo.Models.Registration;
 using RalsaZo.Models.Sale;
-using RalsaZo.Models.Brabedor;
 using System.Collections.Generic;
 
 namespace RalsaZo.Models.Partners.Brabedor

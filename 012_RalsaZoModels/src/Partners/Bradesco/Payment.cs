@@ -1,5 +1,4 @@
 using Ardalis.SmartEnum;
-using RalsaZo.Payment.Enumerators;
 
 namespace RalsaZo.Models.Partners.Bradesco
 {

@@ -1,4 +1,3 @@
-using RalsaZo.Util;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 

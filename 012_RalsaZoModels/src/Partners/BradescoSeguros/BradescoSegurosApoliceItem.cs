@@ -1,4 +1,3 @@
-using RalsaZo.Util;
 using Newtonsoft.Json;
 
 namespace RalsaZo.Models.Partners.BradescoSeguros

@@ -1,4 +1,3 @@
-using RalsaZo.Authorization.Domain.Response;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.Brivato.Response;
 using Newtonsoft.Json;

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Partners.Shipping.Packaging;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Orders;
 using System;
 
 namespace RalsaZo.Models.Partners.DeliveryApps

@@ -1,3 +1,7 @@
+using PaymentTypeView = RalsaZo.Models.Partners.SuperTroco.PaymentTypeView;
+using PaymentType = RalsaZo.Models.Partners.SuperTroco.PaymentType;
+using EPurchaseStatus = RalsaZo.Models.Partners.SuperTroco.EPurchaseStatus;
+using BillingFileStatus = RalsaZo.Models.Partners.SuperTroco.BillingFileStatus;
 using System.Collections.Generic;
 
 namespace RalsaZo.Models.Partners.Dotz

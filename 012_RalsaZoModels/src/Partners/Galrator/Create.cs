@@ -20,7 +20,7 @@ namespace RalsaZo.Models.Partners.Galrator
         /// Wraps the entries, expiry and system name into the ticket request. TicketRequest stays
         /// null when the parameterless constructor is used.
         /// </summary>
-        public Create(List<entry> entryData, int expiracao, string sistema)
+        public Create(List<Entry> entryData, int expiracao, string sistema)
         {
             TicketRequest = new TicketRequest
             {

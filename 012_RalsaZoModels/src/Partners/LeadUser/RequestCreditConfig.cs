@@ -1,4 +1,3 @@
-using RalsaZo.Library.Standard.RelationalCommand;
 
 namespace RalsaZo.Models.Partners.LeadUser
 {

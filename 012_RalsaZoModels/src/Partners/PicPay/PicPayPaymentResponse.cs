@@ -1,5 +1,4 @@
 using System;
-using RalsaZo.Models.Payment;
 
 namespace RalsaZo.Models.Partners.PicPay
 {

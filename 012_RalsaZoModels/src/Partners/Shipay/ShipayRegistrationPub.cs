@@ -1,4 +1,3 @@
-using RalsaZo.Models.Utils;
 
 namespace RalsaZo.Models.Partners.Shipay
 {

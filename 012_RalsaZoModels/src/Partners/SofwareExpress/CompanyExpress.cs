@@ -1,3 +1,4 @@
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 using RalsaZo.Models.Configuration;
 using System.Security.Cryptography;
 

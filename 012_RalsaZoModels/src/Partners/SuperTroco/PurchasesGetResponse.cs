@@ -1,4 +1,3 @@
-using RalsaZo.Models.Partners.Drogaven.Api;
 using System;
 using System.Collections.Generic;
 

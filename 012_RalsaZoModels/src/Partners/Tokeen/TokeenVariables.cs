@@ -1,7 +1,3 @@
-using RalsaZo.Financial;
-using RalsaZo.Models.DAL;
-using RalsaZo.Models.Generic;
-using RalsaZo.Models.Provu;
 using RalsaZo.Models.UpStore;
 using Newtonsoft.Json;
 using System;

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Order;
 
 namespace RalsaZo.Models.Partners.Welvanor
 {

@@ -181,7 +181,7 @@ namespace RalsaZo.Utils
 			AmazonDynamoDBClient dynamoClient = AmazonHelper.DynamoGetClient(logger);
 			try
 			{
-				Table dynamoTable = Table.LoadTable(dynamoClient, tableName);
+				ITable dynamoTable = Table.LoadTable(dynamoClient, tableName);
 				Document dynamoDoc = new Document();
 				// Every attribute is stored as a string. A null becomes an empty string, and any
 				// other non-DateTime value goes through ToString, which uses the current culture

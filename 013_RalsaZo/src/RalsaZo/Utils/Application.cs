@@ -1,7 +1,7 @@
 using Dapper;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Models;
+using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Http.Extensions;
@@ -229,9 +229,9 @@ namespace RalsaZo.Utils
             // An unparseable value is mapped to Undefined, so parse failures and an explicit
             // Undefined both end in the same exception.
             if (!Enum.TryParse(environment, true, out environmentValue))
-                environmentValue = ApplicationEnvironmentEnum.Undefined;
+                environmentValue = ApplicationEnvironmentEnum.None;
 
-            if (environmentValue == ApplicationEnvironmentEnum.Undefined)
+            if (environmentValue == ApplicationEnvironmentEnum.None)
                 throw new InvalidOperationException("Chave \"Environment\" configurada incorretamente no config. Os valores possíveis são: (Development, Homologation ou Production). Para aplicações que não são iniciadas pela web (não possuem HttpContext) é necessário preencher esse parâmetro no config");
 
             return environmentValue;

@@ -4,6 +4,7 @@ using System.Data.Common;
 using System.Linq;
 using Dapper;
 using RalsaZo.Library;
+using RalsaZo.Models.Common;
 
 namespace RalsaZo.Utils
 {

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using ZXing;
 using ZXing.Common;
-using ZXing.Windows.Compatibility;
 
 namespace RalsaZo.Utils
 {

@@ -328,7 +328,7 @@ namespace RalsaZo.Utils
         /// </summary>
         /// <param name="currentValue">Value to be checked</param>
         /// <returns></returns>
-        public static int? ForeignKeyValue(int? currentValue)
+        public static int? ForeignKeyValue(this int? currentValue)
         {
             // Only zero becomes null. Null stays null, and any other value, including a negative
             // one, is returned unchanged. For example, 0 gives null and 5 gives 5.
@@ -346,7 +346,7 @@ namespace RalsaZo.Utils
         /// <param name="dt"></param>
         /// <param name="type"></param>
         /// <returns></returns>
-        public static SqlMapper.ICustomQueryParameter GetTableValueParameter(DataTable dt, string type)
+        public static SqlMapper.ICustomQueryParameter GetTableValueParameter(this DataTable dt, string type)
         {
             // The type is the name of a user-defined table type in the database. The table's
             // columns must match it in order and type.
@@ -656,7 +656,7 @@ namespace RalsaZo.Utils
                     connectionName = "erp";
                     break;
 
-                case DatabaseEnum.CEP:
+                case DatabaseEnum.Cep:
                     connectionName = "cep";
                     break;
 
@@ -672,7 +672,7 @@ namespace RalsaZo.Utils
                     connectionName = "queue";
                     break;
 
-                case DatabaseEnum.MarketPlace:
+                case DatabaseEnum.Marketplace:
                     connectionName = "marketplace";
                     break;
 
@@ -686,6 +686,19 @@ namespace RalsaZo.Utils
 
                 case DatabaseEnum.Monitor:
                     connectionName = "monitor";
+                    break;
+
+                // Databases named by single data access calls; each reads its own connection.
+                case DatabaseEnum.RalsaZo:
+                case DatabaseEnum.Base:
+                case DatabaseEnum.FrontOffice:
+                case DatabaseEnum.JSON:
+                case DatabaseEnum.Sale:
+                case DatabaseEnum.Write:
+                case DatabaseEnum.Unilever:
+                case DatabaseEnum.FENNOVIOMarketMaster:
+                case DatabaseEnum.FranchisingExtranet_RO:
+                    connectionName = database.ToString().ToLowerInvariant();
                     break;
             }
 

@@ -13,12 +13,9 @@ using RalsaZo.Models.Common.Enums;
 using System.IO;
 using System.Linq;
 using System.Net;
-using iText.Kernel.Pdf;
-using iText.Kernel.Geom;
-using iText.Layout;
-using iText.Layout.Element;
-using Image = iText.Layout.Element.Image;
-using iText.IO.Image;
+using PdfSharpCore.Drawing;
+using PdfSharpCore.Pdf;
+using PdfSharpCore.Pdf.IO;
 
 namespace RalsaZo.Utils
 {
@@ -30,14 +27,14 @@ namespace RalsaZo.Utils
         /// <returns>arrays de bytes</returns>
         public static byte[] HtmlToPdf(String html, string title, int? printOrientation = null, double topMargin = 1.5,
             double bottomMargin = 1.5, double leftMargin = 0, double rightMargin = 0,
-            PaperSizeEnum pageSize = PaperSizeEnum.Sat, string headerLeft = "")
+            PaperSizeEnum pageSize = PaperSizeEnum.A4, string headerLeft = "")
         {
-            if (pageSize == PaperSizeEnum.SatMax80)
+            if (pageSize == PaperSizeEnum.Custom80mm)
             {
                 html = html.Replace("class=\"areaSat", "class=\"areaSat satMax");
             }
 
-            if (pageSize == PaperSizeEnum.SatMin54)
+            if (pageSize == PaperSizeEnum.Custom58mm)
             {
                 html = html.Replace("class=\"areaSat", "class=\"areaSat satMin");
             }
@@ -477,29 +474,29 @@ namespace RalsaZo.Utils
         {
             // The footer always shows page x of y and the issue date; the site credit is left out
             // for the listed sourceID values.
-            return RalsaZo.Utils.PDF.HtmlToPdfApi(template, BildOptionsHtmlToPdfApi(String.Empty, printOrientation: orientation == "landscape" ? 1 : 0, leftMargin: 10, rightMargin: 10, topMargin: 10, bottomMargin: 10, pageSize: PaperSizeEnum.Sat, enableSmartShrinking: fitToPage, footerFontSize: 8, footerText: String.Format("Pagina [page] de [topage] - Emissao: {0}" + (sourceID != 78 && sourceID != 57 && sourceID != 64 && sourceID != 74 && sourceID != 93 && sourceID != 94 && sourceID != 46 && sourceID != 100 && sourceID != 103 ? " - Criado por: www.RalsaZo.example" : ""), date)));
+            return RalsaZo.Utils.PDF.HtmlToPdfApi(template, BildOptionsHtmlToPdfApi(String.Empty, printOrientation: orientation == "landscape" ? 1 : 0, leftMargin: 10, rightMargin: 10, topMargin: 10, bottomMargin: 10, pageSize: PaperSizeEnum.A4, enableSmartShrinking: fitToPage, footerFontSize: 8, footerText: String.Format("Pagina [page] de [topage] - Emissao: {0}" + (sourceID != 78 && sourceID != 57 && sourceID != 64 && sourceID != 74 && sourceID != 93 && sourceID != 94 && sourceID != 46 && sourceID != 100 && sourceID != 103 ? " - Criado por: www.RalsaZo.example" : ""), date)));
         }
 
         /// <summary>
         /// Builds the options object sent to the rendering function; page sizes are in millimetres,
         /// and an unlisted PaperSizeEnum leaves width and height at 0.
         /// </summary>
-        private static object BildOptionsHtmlToPdfApi(string title, int? printOrientation = null, double topMargin = 1.5, double bottomMargin = 1.5, double leftMargin = 0, double rightMargin = 0, PaperSizeEnum pageSize = PaperSizeEnum.Sat, bool enableSmartShrinking = false, int footerFontSize = 12, string footerText = "", string headerLeft = "")
+        private static object BildOptionsHtmlToPdfApi(string title, int? printOrientation = null, double topMargin = 1.5, double bottomMargin = 1.5, double leftMargin = 0, double rightMargin = 0, PaperSizeEnum pageSize = PaperSizeEnum.A4, bool enableSmartShrinking = false, int footerFontSize = 12, string footerText = "", string headerLeft = "")
         {
             double pageWidth = 0;
             double pageHeight = 0;
 
             switch (pageSize)
             {
-                case PaperSizeEnum.Sat:
+                case PaperSizeEnum.A4:
                     pageWidth = 297;
                     pageHeight = 210;
                     break;
-                case PaperSizeEnum.SatMin54:
+                case PaperSizeEnum.Custom58mm:
                     pageWidth = 297;
                     pageHeight = 54;
                     break;
-                case PaperSizeEnum.SatMax80:
+                case PaperSizeEnum.Custom80mm:
                     pageWidth = 297;
                     pageHeight = 80;
                     break;
@@ -555,48 +552,23 @@ namespace RalsaZo.Utils
         {
             using (var memoryStream = new MemoryStream())
             {
-                using (var document = new iTextSharp.text.Document())
+                using (var document = new PdfDocument())
                 {
-                    using (var copy = new iTextSharp.text.pdf.PdfCopy(document, memoryStream))
+                    foreach (var file in pdfFiles)
                     {
-                        // Keeps the memory stream open after the document closes so its bytes can
-                        // still be read.
-                        copy.CloseStream = false;
-
-                        try
+                        using (var reader1 = PdfReader.Open(new MemoryStream(Convert.FromBase64String(file)), PdfDocumentOpenMode.Import))
                         {
-                            document.Open();
-
-                            foreach (var file in pdfFiles)
+                            for (int i = 0; i < reader1.PageCount; i++)
                             {
-                                using (var reader1 = new iTextSharp.text.pdf.PdfReader(Convert.FromBase64String(file)))
-                                {
-                                    // Resolves named destinations so links inside each source
-                                    // still point to valid targets after copying.
-                                    reader1.ConsolidateNamedDestinations();
-                                    for (int i = 1; i <= reader1.NumberOfPages; i++)
-                                    {
-                                        iTextSharp.text.pdf.PdfImportedPage page = copy.GetImportedPage(reader1, i);
-                                        copy.AddPage(page);
-                                    }
-
-                                    reader1.Close();
-                                }
+                                document.AddPage(reader1.Pages[i]);
                             }
                         }
-                        finally
-                        {
-                            if (document != null)
-                            {
-                                document.Close();
-                            }
-                        }
-
-                        // Read after document.Close in the finally block, which flushes the merged
-                        // PDF into the stream.
-                        return memoryStream.ToArray();
                     }
+
+                    document.Save(memoryStream, false);
                 }
+
+                return memoryStream.ToArray();
             }
         }
 
@@ -638,44 +610,38 @@ namespace RalsaZo.Utils
                 using (var inStream = new MemoryStream(pdfData))
                 using (var outPutStream = new MemoryStream())
                 {
-                    PdfReader iTextReader = new PdfReader(inStream);
-                    PdfWriter iTextWriter = new PdfWriter(outPutStream);
-                    PdfDocument PdfDocument = new PdfDocument(iTextReader, iTextWriter);
+                    PdfDocument pdfDocument = PdfReader.Open(inStream, PdfDocumentOpenMode.Modify);
 
-                    int totalPages = PdfDocument.GetNumberOfPages();
-
-                    for (var counter = 1; counter <= totalPages; ++counter)
+                    foreach (PdfPage page in pdfDocument.Pages)
                     {
-                        PdfDictionary pageDic = PdfDocument.GetPage(counter).GetPdfObject().GetAsDictionary(PdfName.Resources);
+                        PdfDictionary pageDic = page.Elements.GetDictionary("/Resources");
                         if (pageDic != null)
                         {
-                            PdfDictionary xObject = pageDic.GetAsDictionary(PdfName.XObject);
+                            PdfDictionary xObject = pageDic.Elements.GetDictionary("/XObject");
 
                             if (xObject != null)
                             {
                                 // Copies the keys first because entries are removed from the
                                 // dictionary while iterating.
-                                List<PdfName> imageRemoveList = new List<PdfName>(xObject.KeySet());
+                                List<string> imageRemoveList = new List<string>(xObject.Elements.Keys);
 
-                                foreach (PdfName imageName in imageRemoveList)
+                                foreach (string imageName in imageRemoveList)
                                 {
-                                    PdfObject imageObj = xObject.Get(imageName);
-
                                     // Only indirect stream objects are examined; image XObjects
                                     // and form XObjects (canvas) are removed independently by
                                     // their flags.
-                                    if (imageObj is PdfStream && ((PdfDictionary)imageObj).IsIndirect())
+                                    if (xObject.Elements[imageName] is PdfSharpCore.Pdf.Advanced.PdfReference reference && reference.Value is PdfDictionary imageObj && imageObj.Stream != null)
                                     {
-                                        PdfName type = ((PdfDictionary)imageObj).GetAsName(PdfName.Subtype);
+                                        string type = imageObj.Elements.GetName("/Subtype");
 
-                                        if (removeImage && PdfName.Image.Equals(type))
+                                        if (removeImage && type == "/Image")
                                         {
-                                            xObject.Remove(imageName);
+                                            xObject.Elements.Remove(imageName);
                                         }
 
-                                        if (removeCanvas && PdfName.Form.Equals(type))
+                                        if (removeCanvas && type == "/Form")
                                         {
-                                            xObject.Remove(imageName);
+                                            xObject.Elements.Remove(imageName);
                                         }
                                     }
                                 }
@@ -683,7 +649,7 @@ namespace RalsaZo.Utils
                         }
                     }
 
-                    PdfDocument.Close();
+                    pdfDocument.Save(outPutStream, false);
                     returnValue = outPutStream.ToArray();
                 }
 
@@ -701,34 +667,38 @@ namespace RalsaZo.Utils
             {
                 byte[] returnValue = null;
 
+                PdfSharpCoreImageSourceFix.Install();
+
                 using (var inStream = new MemoryStream(pdfData))
                 using (var outPutStream = new MemoryStream())
                 {
-                    PdfReader pdfReader = new PdfReader(inStream);
-                    PdfWriter pdfWriter = new PdfWriter(outPutStream);
-                    PdfDocument pdfDocument = new PdfDocument(pdfReader, pdfWriter);
-                    Document document = new Document(pdfDocument);
+                    PdfDocument pdfDocument = PdfReader.Open(inStream, PdfDocumentOpenMode.Modify);
 
                     if (!string.IsNullOrEmpty(receiptType))
                     {
-                        pdfDocument.GetDocumentInfo().SetTitle($"RalsaZo Banking : {receiptType} ");
+                        pdfDocument.Info.Title = $"RalsaZo Banking : {receiptType} ";
                     }
-                    Image replaceImage = new Image(ImageDataFactory.Create(imageBytes)).ScaleToFit(fitWidth, fitHeight);
-                    replaceImage.SetFixedPosition(positionX, positionY);
 
-                    int numberOfPages = pdfDocument.GetNumberOfPages();
-                    for (var pageCount = 1; pageCount <= numberOfPages; ++pageCount)
+                    using (XImage replaceImage = XImage.FromStream(() => new MemoryStream(imageBytes)))
                     {
-                        PdfPage page = pdfDocument.GetPage(pageCount);
-                        // Adds the same fixed-position image once per page; the image is placed at
-                        // positionX and positionY after scaling to fit fitWidth by fitHeight while
-                        // keeping its aspect ratio.
-                        document.Add(replaceImage);
+                        // Scaled to fit fitWidth by fitHeight keeping its aspect ratio; positionX
+                        // and positionY place its lower left corner, measured from the page's
+                        // lower left corner.
+                        double scale = Math.Min(fitWidth / replaceImage.PixelWidth, fitHeight / replaceImage.PixelHeight);
+                        double width = replaceImage.PixelWidth * scale;
+                        double height = replaceImage.PixelHeight * scale;
+
+                        foreach (PdfPage page in pdfDocument.Pages)
+                        {
+                            // Adds the same fixed-position image once per page.
+                            using (XGraphics graphics = XGraphics.FromPdfPage(page, XGraphicsPdfPageOptions.Append))
+                            {
+                                graphics.DrawImage(replaceImage, positionX, page.Height.Point - positionY - height, width, height);
+                            }
+                        }
                     }
 
-                    document.Close();
-
-                    pdfDocument.Close();
+                    pdfDocument.Save(outPutStream, false);
                     returnValue = outPutStream.ToArray();
                 }
 

@@ -41,7 +41,7 @@ namespace RalsaZo.Utils
             var result = redisClient.GetObject<T>(key, newExpiry);
 
             logger.WriteCacheGet("Redis Get -- databaseID=" + redisClient.DatabaseID + ", key=" + key,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
         }
@@ -57,7 +57,7 @@ namespace RalsaZo.Utils
             var result = redisClient.GetValue(key, newExpiry);
 
             logger.WriteCacheGet("Redis Get -- databaseID=" + redisClient.DatabaseID + ", key=" + key,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
         }
@@ -77,7 +77,7 @@ namespace RalsaZo.Utils
 
             logger.WriteCacheGet(
                 "Redis GetUsingScript -- databaseID=" + redisClient.DatabaseID + ", script=" + script,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
         }
@@ -94,7 +94,7 @@ namespace RalsaZo.Utils
 
             logger.WriteCacheGet(
                 "Redis GetUsingScript -- databaseID=" + redisClient.DatabaseID + ", script=" + script,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
         }
@@ -115,7 +115,7 @@ namespace RalsaZo.Utils
             redisClient.SetObject(key, obj, expiry);
 
             logger.WriteCacheSet("Redis Set -- databaseID=" + redisClient.DatabaseID + ", key=" + key,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
         }
 
         public static void SetCacheString(ILogger logger, string key, string value, TimeSpan expiry)
@@ -130,7 +130,7 @@ namespace RalsaZo.Utils
             redisClient.SetValue(key, value, expiry);
 
             logger.WriteCacheSet("Redis Set -- databaseID=" + redisClient.DatabaseID + ", key=" + key,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace RalsaZo.Utils
             redisClient?.DeleteKey(key);
 
             logger.WriteMessage("Redis Delete Key -- databaseID=" + redisClient?.DatabaseID + ", key=" + key,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
         }
 
         /// <summary>
@@ -163,7 +163,7 @@ namespace RalsaZo.Utils
             redisClient.ClearAllCache();
 
             logger.WriteMessage("Redis clear all cache -- databaseID=" + redisClient.DatabaseID,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
         }
 
         public static List<string> ListKeys(ILogger logger)
@@ -175,7 +175,7 @@ namespace RalsaZo.Utils
             var result = redisClient.ListKeys();
 
             logger.WriteCacheGet("Redis ListKeys -- databaseID=" + redisClient.DatabaseID,
-                "connectionTime=" + timeConnection + "ms", limiteExcedido: sw.ElapsedMilliseconds);
+                "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
         }

@@ -1,3 +1,4 @@
+using RalsaZo.Models.Fiscal;
 using System.Collections.Generic;
 
 namespace RalsaZo.TestaCertificado.Models

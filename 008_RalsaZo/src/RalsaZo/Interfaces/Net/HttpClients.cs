@@ -6,6 +6,7 @@ namespace RalsaZo.Interfaces.Net
     public enum HttpClients
     {
         RestSharp=0,
-        CURL=1
+        CURL=1,
+        Redundant=2
     }
 }

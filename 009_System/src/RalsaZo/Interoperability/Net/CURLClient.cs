@@ -38,7 +38,7 @@ namespace RalsaZo.Interoperability.Net
         {
             CURLLibrary.SetOption(_curlClientHandle, CURLOption.URL, absoluteUrl);
             
-            CURLLibrary.SetOption(_curlClientHandle, CURLOption.POSTFIELDSIZE, Encoding.ASCII.GetByteCount(data));
+            CURLLibrary.SetOption(_curlClientHandle, CURLOption.POSTFIELDSIZE, Encoding.Default.GetByteCount(data));
             CURLLibrary.SetOption(_curlClientHandle, CURLOption.COPYPOSTFIELDS, data);
             
             return PerformInsecure();
@@ -67,7 +67,7 @@ namespace RalsaZo.Interoperability.Net
         {
             switch (certificate.Type)
             {
-                case CertificateType.A3:
+                case CertificateType.PKCS11:
                     {
                         if (certificate is IPKCS11Certificate pkcs11Certificate)
                         {
@@ -75,7 +75,7 @@ namespace RalsaZo.Interoperability.Net
                         }
                     }
                     break;
-                case CertificateType.Store:
+                case CertificateType.Windows:
                     {
                         IWindowsCertificate windowsCertificate = certificate as IWindowsCertificate;
 
@@ -85,7 +85,7 @@ namespace RalsaZo.Interoperability.Net
                         }
                     }
                     break;
-                case CertificateType.PFX:
+                case CertificateType.PKCS12:
                     {
                         _pkcs12ClientCertificate = certificate as IPKCS12Certificate;
                     }

@@ -1,4 +1,3 @@
-using RalsaZo.InvoiceIssuer.Utility.Attributes;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

@@ -1,5 +1,3 @@
-using RalsaZo.InvoiceIssuer.Models.FilterObjects;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
 using System;
 using System.Collections.Generic;
 

@@ -1,5 +1,3 @@
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

@@ -1,7 +1,5 @@
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using System;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

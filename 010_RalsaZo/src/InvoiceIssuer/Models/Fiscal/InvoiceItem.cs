@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
-using RalsaZo.InvoiceIssuer.Functions;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

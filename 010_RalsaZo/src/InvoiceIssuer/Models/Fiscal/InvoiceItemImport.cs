@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.FilterObjects;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

@@ -1,4 +1,3 @@
-using RalsaZo.InvoiceIssuer.Models.FilterObjects.Fiscal;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

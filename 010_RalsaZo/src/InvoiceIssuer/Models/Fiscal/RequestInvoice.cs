@@ -16,7 +16,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         /// request arrives with this null.
         /// </summary>
         [JsonIgnore]
-        public Interfaces.Security.Certificates.ICertificate certificate { get; set; }
+        public RalsaZo.Interfaces.Security.Certificates.ICertificate certificate { get; set; }
 
         public Config config { get; set; }
         public Fiscal.Invoice invoice { get; set; }

@@ -299,7 +299,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
             }
             // The event line and date are appended even when empty, so the description always ends
             // with a period and two line breaks.
-            description = $"{description}.{Environment.NewLine}{eventMessage}{Environment.NewLine}{eventDate}";
+            description = $"{description}.{System.Environment.NewLine}{eventMessage}{System.Environment.NewLine}{eventDate}";
             // On DFe templates, code 656 still records ultNSU in nsuMax. The whole owner document
             // is reparsed, so ultNSU may come from anywhere in it.
             if (provider.config.template.Contains("DFe") && code == "656")

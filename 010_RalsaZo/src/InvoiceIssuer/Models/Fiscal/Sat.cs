@@ -250,9 +250,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 det.Add(prod);
 
                 // imposto - Informações relacionadas a cobranças de imposto.
-                var icmsTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)EnumInvoiceItemTaxTribute.Icms));
-                var pisTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)EnumInvoiceItemTaxTribute.Pis));
-                var cofinsTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)EnumInvoiceItemTaxTribute.Cofins));
+                var icmsTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)Enumeration.Fiscal.EnumTaxTribute.ICMS));
+                var pisTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)Enumeration.Fiscal.EnumTaxTribute.PIS));
+                var cofinsTaxes = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID.Equals((int)Enumeration.Fiscal.EnumTaxTribute.COFINS));
 
                 var imposto = new XElement("imposto");
                 imposto.Add(new XElement("vItem12741", item.TotalTax.FormatDecimalEN(15)));

@@ -1,8 +1,5 @@
-using RalsaZo.Common;
-using RalsaZo.Factories;
 using RalsaZo.InvoiceIssuer.Exceptions;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
-using RalsaZo.InvoiceIssuer.Service;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.InvoiceIssuer.Utility.Validation;
 using System;

@@ -1,5 +1,4 @@
 using System;
-using RalsaZo.InvoiceIssuer.Models.Enumeration.Logistic;
 
 namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 {

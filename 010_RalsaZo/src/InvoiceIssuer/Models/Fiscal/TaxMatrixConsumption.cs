@@ -1,4 +1,3 @@
-using RalsaZo.InvoiceIssuer.Utility.Services;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -1,4 +1,4 @@
-namespace RalsaZo.InvoiceIssuer.Models.Fiscal
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
 {
 	/// <summary>
 	/// No explicit values, so reordering the members changes every stored number.

@@ -3,6 +3,7 @@ using RalsaZo.InvoiceIssuer.Models.Enumeration.Net;
 using RalsaZo.Interfaces.Net;
 using RalsaZo.Interfaces.Logging;
 using System;
+using HttpClients = RalsaZo.InvoiceIssuer.Models.Enumeration.Net.HttpClients;
 
 namespace RalsaZo.InvoiceIssuer.Models.ViewModel
 {
@@ -12,7 +13,7 @@ namespace RalsaZo.InvoiceIssuer.Models.ViewModel
         protected readonly ILoggerFennovio _loggerFennovio;
         public abstract int Timeout { get; set; }
 
-        public abstract void addCertificate(Interfaces.Security.Certificates.ICertificate certificate);
+        public abstract void addCertificate(RalsaZo.Interfaces.Security.Certificates.ICertificate certificate);
 
         public abstract void addHeader(string key, string value);
         

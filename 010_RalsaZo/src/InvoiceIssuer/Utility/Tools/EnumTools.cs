@@ -31,7 +31,7 @@ namespace RalsaZo.InvoiceIssuer.Utility.Tools
         /// <summary>
         /// Get value from Description of Enum
         /// </summary>
-        public static T GetValueFromDescription<T>(string description)
+        public static T GetValueFromDescription<T>(this string description)
         {
             var type = typeof(T);
 

@@ -25,7 +25,7 @@ namespace RalsaZo.Models.Partners.Brabedor.BrabedorBR
             tipo = "REGISTRO_FERRAMENTA";
             // A fixed placeholder CPF is sent whenever the caller does not overwrite cpfCliente.
             cpfCliente = "99999999999";
-            codDisponibilizacao = Configuration.GetString("BrabedorBR:CodeAvailability", null, true);
+            codDisponibilizacao = RalsaZo.Library.Configuration.GetString("BrabedorBR:CodeAvailability", null, true);
             tipoRealizacao = "SCN";
         }
 

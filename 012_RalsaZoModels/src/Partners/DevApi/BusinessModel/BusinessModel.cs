@@ -1,4 +1,3 @@
-using RalsaZo.Authorization.WebApi.Client;
 using System;
 
 namespace RalsaZo.Models.Partners.DevApi.BusinessModel

@@ -1,4 +1,3 @@
-using RalsaZo.Models.Sales.Products;
 
 namespace RalsaZo.Models.Partners.Google.Adwords
 {

@@ -23,7 +23,7 @@ namespace RalsaZo.Library.Peripherals.Scales
         {
             switch (model)
             {
-                case ScaleModelsEnum.ToledoPOP:
+                case ScaleModelsEnum.ToledoPrix:
                     return new ToledoSerialScale();
                 case ScaleModelsEnum.UranoPOP:
                     return new UranoSerialScale();

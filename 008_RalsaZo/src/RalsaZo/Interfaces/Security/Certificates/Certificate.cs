@@ -8,7 +8,7 @@ namespace RalsaZo.Interfaces.Security.Certificates
     /// Only PKCS12 certificates are represented; the type is fixed and ignores the loaded
     /// certificate.
     /// </summary>
-    public class Certificate : ICertificate
+    public class Certificate : IPKCS12Certificate
     {
         #region Properties
         //Calculated
@@ -20,6 +20,7 @@ namespace RalsaZo.Interfaces.Security.Certificates
         /// </summary>
         public string Password { get; set; }
         public X509Certificate2 X509Certificate { get; set; }
+        public X509Certificate2Collection CertificateChain { get { return X509Certificate == null ? new X509Certificate2Collection() : new X509Certificate2Collection(X509Certificate); } }
         /// <summary>
         /// Null when no certificate is loaded. Otherwise it is whatever GetRSAPrivateKey returns,
         /// which is null when there is no RSA private key.

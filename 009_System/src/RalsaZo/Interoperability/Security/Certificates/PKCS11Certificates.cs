@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Security.Cryptography;
 using RalsaZo.Interfaces.Security.Certificates;
-using RalsaZo.Interfaces.Sign;
 using RalsaZo.Interoperability.Wrappers.PKCS11;
 
 namespace RalsaZo.Interoperability.Security.Certificates

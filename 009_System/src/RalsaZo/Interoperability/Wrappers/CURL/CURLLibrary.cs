@@ -210,7 +210,7 @@ namespace RalsaZo.Interoperability.Wrappers.CURL
                 // The getinfo call is only a probe: cleanup runs only when it answers OK. The URL
                 // pointer belongs to libcurl and is neither used nor freed.
                 IntPtr used_url;
-                if (CURLLibrary.curl_easy_getinfo(clientHandle, CURLInformation.EFFECTIVE_URL, out used_url) == CURLCode.OK) // Not Empty/Invalid handle ?
+                if (CURLLibrary.curl_easy_getinfo(clientHandle, CURLInformation.EFFECTIVE_URL, out used_url) == CURLCode.CURLE_OK) // Not Empty/Invalid handle ?
                 {
                     CURLLibrary.curl_easy_cleanup(clientHandle);
                 }

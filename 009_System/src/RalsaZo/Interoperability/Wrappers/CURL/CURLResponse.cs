@@ -123,7 +123,7 @@ namespace RalsaZo.Interoperability.Wrappers.CURL
             _verboseRawData = curlMemoryStreamDebug.RawData;
             // On failure only the debug stream is read. The response and header arrays stay null,
             // so Response and Headers throw unless Code is OK.
-            if (this.Code == CURLCode.OK)
+            if (this.Code == CURLCode.CURLE_OK)
             {
                 var curlMemoryStreamResponse = new CURLMemoryStream(Marshal.PtrToStructure<CURLNativeMemoryStream>(nativeResponse.ResponseStreamPtr));
                 _responseRawData = curlMemoryStreamResponse.RawData;

@@ -1426,7 +1426,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 // digits. The largest 32-bit value, 4294967295, gives 99882960. This must stay
                 // identical to the code computed in generateNewInvoiceKey, otherwise the key and
                 // InvoiceKey disagree.
-                var invoiceKey = Utility.Security.Crc32.Compute(Encoding.UTF8.GetBytes(this.InvoiceSerie + this.InvoiceNumber));
+                var invoiceKey = CRC32.Compute(Encoding.UTF8.GetBytes(this.InvoiceSerie + this.InvoiceNumber));
                 this.InvoiceKey = (invoiceKey / 43).ToString().PadLeft(8, '0');
             }
         }

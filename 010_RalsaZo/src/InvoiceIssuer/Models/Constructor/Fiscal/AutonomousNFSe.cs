@@ -381,7 +381,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             EmptyMunicipalTaxCodeMigrate = _invoice.CompanyFatAddress.CityIbgeCode == CITY_CURITIBA ? "true" : "false";
             this.CancelReason = !String.IsNullOrWhiteSpace(_invoice.CancelReason) ? _invoice.CancelReason.RemoveSpecialCharacters(removeAccents: false, removeLineEnter: false, removeDash: true, removeDotComa: true, neverRemove: ".,;:()/\\-").FormatMaxLength(CANCEL_REASON_MAX_LENGTH, true) : DEFAULT_CANCEL_REASON;
 
-            string s3CDN = ConfigurationTools.GetString(configuration, "S3_CDN_Url", throwIfEmpty: true);
+            string s3CDN = ConfigurationTools.GetString(configuration, "S3_CDN_Url", validate: true);
             urlCompanyLogo = $"{s3CDN}/files/{_invoice.InstallID}/profile/logo.png";
         } 
 

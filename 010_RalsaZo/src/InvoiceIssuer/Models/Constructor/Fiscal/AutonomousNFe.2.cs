@@ -76,8 +76,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.IssueHourReadable = this._invoice.IssueDate.GetValueOrDefault().ToString("HH:mm:ss");
 
             // Once a protocol exists, the readable emission date and hour are left blank.
-            this.EmissionDateReadable = this.HasProtocol(this._invoice.Protocol) ? string.Empty : this.IssueDateReadable;
-            this.EmissionHourReadable = this.HasProtocol(this._invoice.Protocol) ? string.Empty : this.IssueHourReadable;
+            this.EmissionDateReadable = HasProtocol(this._invoice.Protocol) ? string.Empty : this.IssueDateReadable;
+            this.EmissionHourReadable = HasProtocol(this._invoice.Protocol) ? string.Empty : this.IssueHourReadable;
 
             // When the entry/exit date falls on the issue day and no separate hour is used, the
             // full issue timestamp replaces it. This keeps the entry/exit time from sitting before
@@ -107,7 +107,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 this.PrintTypeID = (int)EnumInvoicePrintType.DanfeSimplificadoType2AC;
             else
             {
-                if (_invoice.PrintOrientationID == (int)EnumInvoicePrintOrientation.Retrato)
+                if (_invoice.PrintOrientationID == (int)EnumPrintOrientation.Retrato)
                     this.PrintTypeID = (int)EnumInvoicePrintType.DanfeRetrato;
                 else
                     this.PrintTypeID = (int)EnumInvoicePrintType.DanfePaisagem;

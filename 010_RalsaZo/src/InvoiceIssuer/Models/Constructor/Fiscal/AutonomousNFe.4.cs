@@ -1,10 +1,7 @@
-using RalsaZo.InoviceIssuer.Resources;
 using RalsaZo.InvoiceIssuer.Models.Constructor.Base;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
-using RalsaZo.InvoiceIssuer.Resources;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
-using RalsaZo.InvoiceIssuer.Utility.Xml;
 using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
@@ -315,12 +312,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     IcmsTotvDesc = NumericTools.FormatDecimalEN(_invoice.Discount, 15, 2);
 
                     List<InvoiceItemTax> ii = new List<InvoiceItemTax>();
-                    _invoice.Items.ForEach(x => ii.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(TaxEnum.II))));
+                    _invoice.Items.ForEach(x => ii.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(EnumTaxTribute.II))));
                     icmsTotvII = ii.Sum(c => c.Tax ?? 0.0);
                     IcmsTotvII = NumericTools.FormatDecimalEN(icmsTotvII, 15, 2);
 
                     List<InvoiceItemTax> ipi = new List<InvoiceItemTax>();
-                    _invoice.Items.ForEach(x => ipi.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(TaxEnum.IPI))));
+                    _invoice.Items.ForEach(x => ipi.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(EnumTaxTribute.IPI))));
 
                     // On a devolution the IPI sum is not recomputed here, so icmsTotvIPI keeps
                     // whatever value it already held. That value flows into both the IPI total and
@@ -333,11 +330,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     IcmsTotvIPI = NumericTools.FormatDecimalEN(icmsTotvIPI, 15, 2);
 
                     List<InvoiceItemTax> pis = new List<InvoiceItemTax>();
-                    _invoice.Items.ForEach(x => pis.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(TaxEnum.PIS))));
+                    _invoice.Items.ForEach(x => pis.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(EnumTaxTribute.PIS))));
                     IcmsTotvPIS = NumericTools.FormatDecimalEN(pis.Sum(c => c.Tax ?? 0.0), 15, 2);
 
                     List<InvoiceItemTax> cofins = new List<InvoiceItemTax>();
-                    _invoice.Items.ForEach(x => cofins.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(TaxEnum.COFINS))));
+                    _invoice.Items.ForEach(x => cofins.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == Convert.ToInt32(EnumTaxTribute.COFINS))));
                     IcmsTotvCOFINS = NumericTools.FormatDecimalEN(cofins.Sum(c => c.Tax ?? 0.0), 15, 2);
 
                     IcmsTotvOutro = NumericTools.FormatDecimalEN(_invoice.GeneralTaxes, 15, 2);

@@ -3,7 +3,7 @@ using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
 using RalsaZo.InvoiceIssuer.Utility;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
-using RalsaZo.InvoiceIssuer.Utility.Validation.Fiscal;
+//TMPX using RalsaZo.InvoiceIssuer.Utility.Validation.Fiscal;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -258,12 +258,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // YA01-NT-2023.004
                         idGrupoEstabPagador = idGrupoEstabPagador,
                         PayerEstablishmentCNPJFormatted = estab.Cnpj,
-                        PayerEstablishmentUF = estab.Uf,
+                        PayerEstablishmentUF = estab.UF,
                         PaymentDate = PaymentGroupRules.PaymentDate(grupoYaNt2023004, _invoice.IssueDate, idGrupoEstabPagador, flagPix),
 
                         // YA01-NT-2023.005 — CNPJ da instituição detentora do terminal
                         AcquirerCNPJFormatted = formatAcquirerCnpj(p.AcquirerCnpj),
-                        AuthorizationCode = p.Authorization,
+                        AuthorizationCode = p.PaymentCode,
                     });
                 }
                 else

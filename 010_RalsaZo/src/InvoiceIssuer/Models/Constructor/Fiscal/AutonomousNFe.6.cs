@@ -1,16 +1,6 @@
-using Labelary.Dpl2Png;
-using RalsaZo.InvoiceIssuer.Models.Base;
 using RalsaZo.InvoiceIssuer.Models.Constructor.Base;
-using RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal.Base;
-using RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal.Danfe;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.Nfe;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.Nfe.Standard.Nfe;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.Nfe.Standard.ProcNFe;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.Nfe.Standard.Versions;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.NSe.Standard.Nse;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.Nte;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
 using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
@@ -27,18 +17,8 @@ using ZXing.Rendering;
 
 namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 {
-    public class AutonomousNFe : BaseAutonomous
+    public partial class AutonomousNFe : BaseAutonomous
     {
-        public String Protocol { get; set; }
-        public String ProtocolDate { get; set; }
-        private Double icmsTotvIPI { get; set; }
-        public String AgroPesticidePrescriptionNumber { get; set; }
-        public String AgroTechnicalRepresentativeDocument { get; set; }
-        public String AgroIssueUF { get; set; }
-        public String AgroGuideSerie { get; set; }
-        public String AgroGuideNumber { get; set; }
-        public String AgroGuideTypeID { get; set; }
-        public bool IsAgro { get; set; }
 
         protected virtual void setAdditionalInformation()
         {

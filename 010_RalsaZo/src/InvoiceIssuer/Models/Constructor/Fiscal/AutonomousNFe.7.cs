@@ -1,6 +1,3 @@
-using RalsaZo.InterfacesCommon.Logistic;
-using RalsaZo.InterfacesCommon.NFE;
-using RalsaZo.InvoiceIssuer.Constructor.Utility;
 using RalsaZo.InvoiceIssuer.Models.Constructor.Base;
 using RalsaZo.InvoiceIssuer.Models.Enumeration;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
@@ -17,7 +14,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
     /// whose Type names the tax and whose CST names the schema group. Amounts are passed through
     /// NumericTools with fixed total lengths and decimal places.
     /// </summary>
-    public class AutonomousNFe : BaseAutonomous
+    public partial class AutonomousNFe : BaseAutonomous
     {
         /// <summary>
         /// Returns the groups in a fixed order: ICMS, IPI, II, PIS, COFINS, then at most one

@@ -1,9 +1,6 @@
-using RalsaZo.InvoiceIssuer.Core.Service.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Constructor.Base;
-using RalsaZo.InvoiceIssuer.Models.Constructor.Interface;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
-using RalsaZo.InvoiceIssuer.Models.Fiscal.NFe;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Library;
 using System;

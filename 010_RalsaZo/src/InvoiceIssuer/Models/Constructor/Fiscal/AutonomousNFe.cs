@@ -449,7 +449,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 // Otherwise the key comes from a CRC-32 of series and number, so the same series
                 // and number always yield the same key. An invoice with no series and no number
                 // hashes the empty string.
-                uint crc = Utility.Security.Crc32.Compute(System.Text.Encoding.UTF8.GetBytes(InvoiceSerie + InvoiceNumber));
+                uint crc = CRC32.Compute(System.Text.Encoding.UTF8.GetBytes(InvoiceSerie + InvoiceNumber));
                 // Dividing by 43 keeps the result at or below 99,882,960, so it never has more
                 // than eight digits. PadLeft then fixes the width at eight. For example, a CRC of
                 // 430 gives 10, which becomes "00000010".

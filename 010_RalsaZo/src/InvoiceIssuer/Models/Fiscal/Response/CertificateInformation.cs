@@ -1,4 +1,3 @@
-using RalsaZo.InvoiceIssuer.Utility.Security.Cryptography;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using RalsaZo.Interfaces.Security.Certificates;

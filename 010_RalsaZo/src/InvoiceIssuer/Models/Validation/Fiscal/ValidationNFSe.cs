@@ -138,6 +138,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
         /// Realiza a validação da invoice a ser consultada para cancelamento
         /// </summary>
         /// <returns>Resultado da validação</returns>
+        public override ValidationResult SkipNumber() { throw new NotSupportedException(); }
+
+        public override ValidationResult Event() { throw new NotSupportedException(); }
+
         public override ValidationResult Cancel()
         {
             this.ValidateInvoice();

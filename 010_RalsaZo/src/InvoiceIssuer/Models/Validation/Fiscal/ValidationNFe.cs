@@ -141,6 +141,25 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
             return _validationResult;
         }
 
+        public override ValidationResult InquireSituation() {
+            ValidateInvoice();
+            if (!_validationResult.isValid)
+                return _validationResult;
+
+            ValidateEnvironment();
+            ValidateModel();
+            ValidateLocation();
+            return _validationResult;
+        }
+
+        public override ValidationResult SkipNumber() {
+            return InquireSituation();
+        }
+
+        public override ValidationResult Event() {
+            return Cancel();
+        }
+
         protected virtual void ValidateInvoice() {
             _validationResult.AssertArgumentNotNull(_invoice, "Objeto invoice obrigatório");
         }
@@ -565,12 +584,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
                     // The parsed value is not used further.
                     _validationResult.AssertArgumentTrue(Double.TryParse(valor.ToString(), out value), $"Impossível calcular o valor do produto. Item={itemCounter}");
 
-                    var icms = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)TaxTributeEnum.ICMS);
+                    var icms = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
                     // For NFCe, ipi is always null, so the IPI CST check below never runs for that
                     // model.
-                    var ipi = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)TaxTributeEnum.IPI && _invoice.InvoiceModel != EnumInvoiceModel.NFCe);
-                    var pis = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)TaxTributeEnum.PIS);
-                    var cofins = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)TaxTributeEnum.COFINS);
+                    var ipi = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.IPI && _invoice.InvoiceModel != EnumInvoiceModel.NFCe);
+                    var pis = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.PIS);
+                    var cofins = invoiceItem.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS);
 
                     _validationResult.AssertArgumentNotNull(icms, $"ICMS do item obrigatório. Item={itemCounter}");
                     // ST base-mode checks apply only to ICMS CSTs Tributada201, 202 and 203.
@@ -636,7 +655,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
             var itemCounter = 1;
             foreach (InvoiceItem invoiceItem in _invoice.Items) {
                 if (invoiceItem.TaxCfopCode == "5949") {
-                    var icms = invoiceItem.InvoiceItemTaxList?.FirstOrDefault(x => x.TaxTributeID == (int)TaxTributeEnum.ICMS);
+                    var icms = invoiceItem.InvoiceItemTaxList?.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
                     _validationResult.AssertArgumentTrue(
                         Cfop5949ExceptionRule.IsAllowed(stateUF, icms?.Cst),
                         $"CFOP 5949 não é permitido para a UF/CST-CSOSN informado em NFC-e. Item={itemCounter}");
@@ -835,13 +854,13 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
             List<InvoiceItemTax> icms = new List<InvoiceItemTax>();
             // Items are split by IsCfopST. A null IsCfopST matches neither filter and is left out
             // of both sums. A null InvoiceItemTaxList on a selected item throws here.
-            _invoice.Items.Where(x => x.IsCfopST == false).ToList().ForEach(x => icms.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)TaxTributeEnum.ICMS)));
+            _invoice.Items.Where(x => x.IsCfopST == false).ToList().ForEach(x => icms.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS)));
 
             // Null Tax values count as zero, and an empty list sums to zero, which passes.
             _validationResult.AssertArgumentTrue(icms.Sum(c => c.Tax.GetValueOrDefault()) >= 0, "Alíquota informada na matriz fiscal incorreta. Os valores de impostos calculados na nota estão incorretos");
 
             List<InvoiceItemTax> icmsSt = new List<InvoiceItemTax>();
-            _invoice.Items.Where(x => x.IsCfopST == true).ToList().ForEach(x => icmsSt.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)TaxTributeEnum.ICMS)));
+            _invoice.Items.Where(x => x.IsCfopST == true).ToList().ForEach(x => icmsSt.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS)));
 
             _validationResult.AssertArgumentTrue(icmsSt.Sum(c => c.Tax.GetValueOrDefault()) >= 0, "Alíquota informada na matriz fiscal incorreta. Os valores de impostos calculados na nota estão incorretos");
 

@@ -124,7 +124,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
                 // checked for them.
                 if ((int)(item.IsService ?? 0) == 1)
                 {
-                    var issMatrizFiscal = matrizFiscal.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ISS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                    var issMatrizFiscal = matrizFiscal.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                     _validationResult.AssertArgumentNotNull(issMatrizFiscal, "Não existe registro ISS na matriz fiscal.");
                     continue;
                 }

@@ -38,6 +38,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal.NFSe
             return _validationResult;
         }
 
+        public override ValidationResult SkipNumber() { throw new System.NotSupportedException(); }
+
+        public override ValidationResult Event() { throw new System.NotSupportedException(); }
+
+        public override ValidationResult InquireSituation() { throw new System.NotSupportedException(); }
+
         public override ValidationResult Cancel()
         {
             ValidateCompany();

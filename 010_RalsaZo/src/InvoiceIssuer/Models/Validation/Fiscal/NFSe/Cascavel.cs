@@ -8,7 +8,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal.NFSe {
 	/// _validationResult, so a second call on the same instance adds the same messages again.
 	/// </summary>
 	public class Cascavel : BaseValidation {
-		public Cascavel(Fiscal.Invoice invoice) : base(invoice) { }
+		public Cascavel(Models.Fiscal.Invoice invoice) : base(invoice) { }
 
 		public override Utility.Validation.ValidationResult Invoice() {
 			ValidateCompany();

@@ -4,6 +4,7 @@ namespace CyraRel.Models
     {
         None,
         A1,
-        A3
+        A3,
+        CerFile
     }
 }

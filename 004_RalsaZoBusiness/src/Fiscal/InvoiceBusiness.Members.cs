@@ -1,0 +1,45 @@
+using RalsaZo.DataAccess.Fiscal;
+using RalsaZo.Models.Fiscal;
+
+namespace RalsaZo.Business.Fiscal
+{
+    public partial class InvoiceBusiness
+    {
+        private const string _MSG_invalid_xml = "XML inválido.";
+        private const string _MSG_diff_company = "O XML pertence a outra empresa.";
+        private const string _MSG_already_imported = "Nota fiscal já importada.";
+        private const string _MSG_invoice_not_found = "Nota fiscal não encontrada.";
+
+        /// <summary>
+        /// The invoice as stored, without its XMLs (see GetWithXmls).
+        /// </summary>
+        public Invoice Get(int invoiceID)
+        {
+            return new InvoiceDataAccess(this.installAttributes, this.logger).Get(invoiceID);
+        }
+
+        /// <summary>
+        /// ID of a stored invoice with the same key as this one, or 0.
+        /// </summary>
+        public int CheckExists(Invoice invoice, bool notOnlyIssued = false)
+        {
+            return new InvoiceDataAccess(this.installAttributes, this.logger).CheckExists(invoice, notOnlyIssued);
+        }
+
+        /// <summary>
+        /// Saves the invoice: an InvoiceID of zero inserts it, any other updates it. Unless
+        /// beforeSave is false, its XMLs are first stored (BeforeSaveInvoice).
+        /// </summary>
+        public void SaveInvoice(Invoice invoice, bool beforeSave = true)
+        {
+            if (beforeSave)
+                this.BeforeSaveInvoice(invoice);
+
+            var invoiceDataAccess = new InvoiceDataAccess(this.installAttributes, this.logger);
+            if (invoice.InvoiceID == 0)
+                invoiceDataAccess.Insert(invoice);
+            else
+                invoiceDataAccess.Update(invoice);
+        }
+    }
+}

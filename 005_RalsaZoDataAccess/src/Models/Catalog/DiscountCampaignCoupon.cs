@@ -1,0 +1,9 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class DiscountCampaignCoupon
+    {
+        public string Code { get; set; }
+        public int DiscountCampaignCouponID { get; set; }
+        public int UserID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class DiscountCampaignType
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class OfferPage
+    {
+        public int ItemID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.ContentSearch
+{
+    public class PurchaseRecord
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Ecommerce
+{
+    public class EcommerceUrl
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.General.Dashboard
+{
+    public class BartabDashboardFinancialGraph
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.General.Favorites
+{
+    public class FavoritePage
+    {
+    }
+}

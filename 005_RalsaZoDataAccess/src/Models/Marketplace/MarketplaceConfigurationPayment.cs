@@ -1,0 +1,11 @@
+namespace RalsaZo.Models.Marketplace
+{
+    public class MarketplaceConfigurationPayment
+    {
+        public bool Active { get; set; }
+        public string Email { get; set; }
+        public int MarketplaceConfigurationPaymentID { get; set; }
+        public int MarketplaceConfigurationPaymentTypeID { get; set; }
+        public string Token { get; set; }
+    }
+}

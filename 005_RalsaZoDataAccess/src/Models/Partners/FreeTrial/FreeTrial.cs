@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.FreeTrial
+{
+    public class FreeTrial
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.VivoTerra
+{
+    public class ClientInfo
+    {
+    }
+}

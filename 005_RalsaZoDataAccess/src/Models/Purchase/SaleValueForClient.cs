@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Purchase
+{
+    public class SaleValueForClient
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.RalsaZoMain
+{
+    public class Install
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.RalsaZoMain
+{
+    public class LegacyInstallKeys
+    {
+        public int InstallID { get; set; }
+    }
+}

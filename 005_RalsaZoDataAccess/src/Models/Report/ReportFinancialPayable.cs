@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Report
+{
+    public class ReportFinancialPayable
+    {
+    }
+}

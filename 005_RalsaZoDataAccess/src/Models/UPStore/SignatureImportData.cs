@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.UPStore
+{
+    public class SignatureImportData
+    {
+    }
+}

@@ -1,0 +1,10 @@
+using RalsaZo.Models.Partners.BCash;
+
+namespace RalsaZo.Models.UpStore
+{
+    public class UpStore
+    {
+        public BcashConfiguration BCashConfiguration { get; set; }
+        public int UpStoreID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.UpStore
+{
+    public class UpStoreAppOrder
+    {
+    }
+}

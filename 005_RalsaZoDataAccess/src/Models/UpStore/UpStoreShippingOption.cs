@@ -1,0 +1,8 @@
+namespace RalsaZo.Models.UpStore
+{
+    public class UpStoreShippingOption
+    {
+        public UpStoreShippingMethodsEnum Method { get; set; }
+        public int Value { get; set; }
+    }
+}

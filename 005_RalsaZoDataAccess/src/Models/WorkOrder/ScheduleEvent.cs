@@ -1,0 +1,18 @@
+using System.Collections.Generic;
+using System;
+
+namespace RalsaZo.Models.WorkOrder
+{
+    public class ScheduleEvent
+    {
+        public bool allDay { get; set; }
+        public DateTime? end { get; set; }
+        public List<ScheduleEventGuestClient> guestClients { get; set; }
+        public List<ScheduleEventGuest> guests { get; set; }
+        public string id { get; set; }
+        public bool isCanceled { get; set; }
+        public DateTime? start { get; set; }
+        public string title { get; set; }
+        public int? userID { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.WorkOrder
+{
+    public class WorkOrderExport
+    {
+    }
+}

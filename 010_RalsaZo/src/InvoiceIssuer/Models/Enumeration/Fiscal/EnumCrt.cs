@@ -1,0 +1,7 @@
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
+{
+	public enum EnumCrt
+	{
+		SimplesNacional = 1,
+	}
+}

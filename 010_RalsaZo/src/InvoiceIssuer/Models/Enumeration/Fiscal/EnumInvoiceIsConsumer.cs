@@ -1,0 +1,8 @@
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
+{
+	public enum EnumInvoiceIsConsumer
+	{
+		No = 0,
+		Yes = 1,
+	}
+}

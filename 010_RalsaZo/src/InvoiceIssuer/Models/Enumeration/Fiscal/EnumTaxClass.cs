@@ -1,0 +1,7 @@
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
+{
+	public enum EnumTaxClass
+	{
+		Service = 2,
+	}
+}

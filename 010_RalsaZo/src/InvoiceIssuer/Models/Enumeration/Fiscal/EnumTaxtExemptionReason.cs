@@ -1,0 +1,7 @@
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
+{
+	public enum EnumTaxtExemptionReason
+	{
+		MonofasicoRecolhidoAnteriormente = 1,
+	}
+}

@@ -1,0 +1,8 @@
+namespace RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal
+{
+	public enum IcmsContributorTypeEnum
+	{
+		Taxpayer = 1,
+		None = 9,
+	}
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Attributes
+{
+    public interface ICustomAttribute
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Carrier.Loggi
+{
+    public class Status1
+    {
+    }
+}

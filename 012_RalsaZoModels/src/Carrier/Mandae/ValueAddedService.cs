@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Carrier.Mandae
+{
+    public class ValueAddedService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Carrier
+{
+    public class ReceiverAddress
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Carrier.TotalExpress
+{
+    public class Encomenda
+    {
+    }
+}

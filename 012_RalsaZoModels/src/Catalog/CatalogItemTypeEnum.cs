@@ -1,0 +1,10 @@
+namespace RalsaZo.Models.Catalog
+{
+    public enum CatalogItemTypeEnum
+    {
+        Item,
+        DeliveryAppsItem,
+        DeliveryAppsItemOption,
+        DeliveryAppsItemOptionGroup
+    }
+}

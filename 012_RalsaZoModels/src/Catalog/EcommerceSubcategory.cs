@@ -1,0 +1,10 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class EcommerceSubcategory
+    {
+        public int EcommerceSubcategoryID { get; set; }
+        public int EcommerceCategoryID { get; set; }
+        public string Name { get; set; }
+        public bool Visible { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class ItemFiscalCodeType
+    {
+        public int ItemFiscalCodeTypeID { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace RalsaZo.Common.Models
+{
+    public enum InstallSources
+    {
+        Brabedor,
+        Claro,
+        Copiloto,
+        GestaoMei,
+        GestaoSampa,
+        Terra,
+        TerraBrasil,
+        Vivo
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Configuration
+{
+    public class Consultant
+    {
+    }
+}

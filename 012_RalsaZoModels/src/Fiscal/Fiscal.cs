@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Fiscal
+{
+    public class Fiscal
+    {
+    }
+}

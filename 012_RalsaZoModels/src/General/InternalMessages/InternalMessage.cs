@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.General.InternalMessages
+{
+    public class InternalMessage
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.General.Zendesk
+{
+    public class Ticket
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Location.ZipCodePartner
+{
+    public class Geometry
+    {
+        public Location location { get; set; }
+    }
+}

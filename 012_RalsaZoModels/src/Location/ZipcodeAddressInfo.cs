@@ -1,0 +1,13 @@
+namespace RalsaZo.Models.Location
+{
+    public class ZipcodeAddressInfo
+    {
+        public string Address { get; set; }
+        public string Neighborhood { get; set; }
+        public string City { get; set; }
+        public string State { get; set; }
+        public string Zipcode { get; set; }
+        public float Latitude { get; set; }
+        public float Longitude { get; set; }
+    }
+}

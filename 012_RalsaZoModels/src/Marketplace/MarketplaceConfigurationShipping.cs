@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Marketplace
+{
+    public class MarketplaceConfigurationShipping
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Apple.Subscription
+{
+    public class Key
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.BCash
+{
+    public class BcashBuyer
+    {
+    }
+}

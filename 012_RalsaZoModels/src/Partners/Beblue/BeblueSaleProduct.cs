@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Beblue
+{
+    public class BeblueSaleProduct
+    {
+    }
+}

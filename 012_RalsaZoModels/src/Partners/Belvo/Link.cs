@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Belvo
+{
+    public class Link
+    {
+    }
+}

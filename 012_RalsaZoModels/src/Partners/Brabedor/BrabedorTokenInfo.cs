@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Brabedor
+{
+    public class BrabedorTokenInfo
+    {
+    }
+}

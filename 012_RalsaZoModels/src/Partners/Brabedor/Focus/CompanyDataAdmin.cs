@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Brabedor.Focus
+{
+    public class CompanyDataAdmin
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.BradescoSeguros
+{
+    public enum PlanoEnum
+    {
+    }
+}

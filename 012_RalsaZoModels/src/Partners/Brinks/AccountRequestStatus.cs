@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.Brinks
+{
+    public enum AccountRequestStatus
+    {
+        Approved
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.CnpJa
+{
+    public class Address
+    {
+    }
+}

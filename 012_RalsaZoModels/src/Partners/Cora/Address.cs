@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Cora
+{
+    public class Address
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.DeliveryApps.IFood
+{
+    public class Category
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.DeliveryApps.OpenDelivery
+{
+    public class Menu
+    {
+    }
+}

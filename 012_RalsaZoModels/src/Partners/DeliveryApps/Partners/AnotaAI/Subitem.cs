@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.DeliveryApps.Partners.AnotaAI
+{
+    public class Subitem
+    {
+    }
+}

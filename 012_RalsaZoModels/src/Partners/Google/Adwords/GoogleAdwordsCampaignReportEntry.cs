@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Google.Adwords
+{
+    public class GoogleAdwordsCampaignReportEntry
+    {
+    }
+}

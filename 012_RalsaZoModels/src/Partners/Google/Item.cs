@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Google
+{
+    public class Item
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.InvoiceIssuer
+{
+    public class PartnerPersonAddress
+    {
+    }
+}

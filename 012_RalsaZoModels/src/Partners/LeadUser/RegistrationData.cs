@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.LeadUser
+{
+    public class RegistrationData
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.MelhorEnvio.Purchase
+{
+    public class From
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Onipay
+{
+    public class Product
+    {
+    }
+}

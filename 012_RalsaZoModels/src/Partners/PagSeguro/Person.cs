@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.PagSeguro
+{
+    public class Person
+    {
+    }
+}

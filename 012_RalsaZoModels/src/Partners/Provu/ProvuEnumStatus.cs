@@ -1,0 +1,9 @@
+namespace RalsaZo.Models.Partners.Provu
+{
+    public enum ProvuEnumStatus
+    {
+        undefined,
+        approved,
+        denied
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Provu
+{
+    public class ProvuSimpleCustomer
+    {
+    }
+}

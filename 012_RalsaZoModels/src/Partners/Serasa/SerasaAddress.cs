@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Serasa
+{
+    public class SerasaAddress
+    {
+    }
+}

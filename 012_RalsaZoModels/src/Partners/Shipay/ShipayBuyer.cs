@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Shipay
+{
+    public class ShipayBuyer
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Tokeen
+{
+    public class TokeenUsuario
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Vindi
+{
+    public class Message
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.Vindi
+{
+    public class PaymentMethod
+    {
+        public string code { get; set; }
+    }
+}

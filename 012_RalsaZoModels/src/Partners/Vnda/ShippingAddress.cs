@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Vnda
+{
+    public class ShippingAddress
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners
+{
+    public enum ZenviaStatusCodeEnum
+    {
+        Generic_Error
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.PayFaster
+{
+    public class CreateTransactionItem
+    {
+    }
+}

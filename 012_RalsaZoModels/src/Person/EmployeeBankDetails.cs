@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Person
+{
+    public class EmployeeBankDetails
+    {
+    }
+}

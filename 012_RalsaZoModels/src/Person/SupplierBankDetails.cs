@@ -1,0 +1,13 @@
+namespace RalsaZo.Models.Person
+{
+    public class SupplierBankDetails
+    {
+        public int SupplierBankDetailsID { get; set; }
+        public int SupplierID { get; set; }
+        public int BankID { get; set; }
+        public string AgencyNumber { get; set; }
+        public string AgencyDigit { get; set; }
+        public string AccountNumber { get; set; }
+        public string AccountDigit { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Pos
+{
+    public class AuditTypeLog
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Sale
+{
+    public class EcommerceShippingMethod
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Security
+{
+    public class CompanyRelated
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Stock
+{
+    public class SaleOrderQueryProduct
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Sync
+{
+    public class Movement
+    {
+    }
+}

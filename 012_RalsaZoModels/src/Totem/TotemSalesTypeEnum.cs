@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Totem
+{
+    public enum TotemSalesTypeEnum
+    {
+    }
+}

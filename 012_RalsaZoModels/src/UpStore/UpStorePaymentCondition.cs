@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.UpStore
+{
+    public class UpStorePaymentCondition
+    {
+        public int ProductID { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.UpStore
+{
+    public class UpstoreMenuCategory
+    {
+        public int UpstoreMenuCategoryID { get; set; }
+    }
+}

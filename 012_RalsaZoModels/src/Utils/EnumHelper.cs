@@ -1,0 +1,18 @@
+using System;
+using System.ComponentModel;
+using System.Reflection;
+
+namespace RalsaZo.Models.Utils
+{
+    public static class EnumHelper
+    {
+        /// <summary>
+        /// Returns the DescriptionAttribute text of the member, or the member name when it has none.
+        /// </summary>
+        public static string GetEnumDescription(this Enum value)
+        {
+            var attribute = value.GetType().GetField(value.ToString())?.GetCustomAttribute<DescriptionAttribute>();
+            return attribute == null ? value.ToString() : attribute.Description;
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class CheckAttendantShortPasswordRequest : BaseRequest
+    {
+        public string ShortPassword { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class CheckCouponSentSatRequest : BaseRequest
+    {
+        public string CouponID { get; set; }
+    }
+}

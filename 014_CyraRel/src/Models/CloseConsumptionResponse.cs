@@ -1,0 +1,11 @@
+namespace CyraRel.Models
+{
+    public class CloseConsumptionResponse : BaseResponse
+    {
+        public bool ErrorInvalidOperation { get; set; }
+
+        public bool ErrorInvalidUser { get; set; }
+
+        public string OperationID { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace RalsaZo.Models.CyraRel
+{
+    /// <summary>
+    /// Configuração do CyraRel devolvida pelo ERP (/CyraRel/GetServerConfig)
+    /// </summary>
+    public class ServerConfig
+    {
+    }
+}

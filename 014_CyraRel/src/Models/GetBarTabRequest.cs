@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class GetBarTabRequest : BaseRequest
+    {
+        public int BarTabNumber { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class GetConsumptionRequest : BaseRequest
+    {
+        public long ConsumptionID { get; set; }
+    }
+}

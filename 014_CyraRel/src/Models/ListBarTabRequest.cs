@@ -1,0 +1,6 @@
+namespace CyraRel.Models
+{
+    public class ListBarTabRequest : BaseRequest
+    {
+    }
+}

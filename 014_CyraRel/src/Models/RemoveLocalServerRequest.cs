@@ -1,0 +1,6 @@
+namespace CyraRel.Models
+{
+    public class RemoveLocalServerRequest : BaseRequest
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class SatStatusResponse : BaseResponse
+    {
+        public string ConteudoRetorno { get; set; }
+    }
+}

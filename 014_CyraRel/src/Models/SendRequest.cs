@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class SendRequest : BaseRequest
+    {
+        public string ZenvoVoSendRequest { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class SyncDesktopResponse : BaseResponse
+    {
+        public long AffectedRecords { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace CyraRel.Models
+{
+    public class TestRequest : BaseRequest
+    {
+        public string message { get; set; }
+    }
+}

@@ -1,0 +1,39 @@
+using System;
+using System.IO;
+using RalsaZo.Library.Peripherals.Models;
+using RalsaZo.Library.Peripherals.Scales;
+using Xunit;
+
+namespace RalsaZo.Tests.Peripherals
+{
+    // Reads the P05.DLL and LePeso.dll stand-ins (stubs/P05, stubs/LePeso), whose pan load is a file per port.
+    public class ScaleTests
+    {
+        static readonly string Folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "scale-stub-tests")).FullName;
+
+        static BaseScale Scale(ScaleModelsEnum model, string port)
+        {
+            Environment.SetEnvironmentVariable("SCALE_STUB_DIR", Folder);
+            var scale = BaseScale.Create(model);
+            scale.Configure(new ScaleConfiguration { SerialPort = port });
+            return scale;
+        }
+
+        [Fact]
+        public void ReadWeightReadsTheLoadOfEachModel()
+        {
+            File.WriteAllText(Path.Combine(Folder, "COM7"), "1.250 12.90");
+            var urano = Scale(ScaleModelsEnum.UranoPOP, "COM7").ReadWeight();
+            Assert.Equal(new[] { 1.25m, 12.90m, 16.13m }, new[] { urano.Weight, urano.PricePerKilogram, urano.TotalPrice });
+            File.WriteAllText(Path.Combine(Folder, "COM8"), "0,875");
+            Assert.Equal(0.875m, Scale(ScaleModelsEnum.ToledoPrix, "COM8").ReadWeight().Weight);
+        }
+
+        [Fact]
+        public void ReadWeightFailsOnAPortWithNoScale()
+        {
+            var ex = Assert.Throws<Exception>(() => Scale(ScaleModelsEnum.UranoPOP, "COM99").ReadWeight());
+            Assert.Contains("Não foi possível abrir a porta serial", ex.Message);
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.Collections.Generic;
+using RalsaZo.Extensions;
+using Xunit;
+
+namespace RalsaZo.Tests.Extensions
+{
+    public class ExtensionsTests
+    {
+        public class Sale
+        {
+            public string Name { get; set; }
+            public DateTime Date { get; set; }
+        }
+
+        [Fact]
+        public void ToJsonWrapsAndReadsBack()
+        {
+            var sale = new Sale { Name = "A", Date = new DateTime(2024, 3, 7, 10, 30, 0) };
+            Assert.Equal("{ \"d\": {\"name\":\"A\",\"date\":\"03-07-2024\"}}", sale.ToJSON(true));
+            Assert.Equal("{\"Name\":\"A\",\"Date\":\"03-07-2024\"}", sale.ConvertToJSON());
+            Sale back = sale.ToJSONDateTime().JSON2Class<Sale>();
+            Assert.Equal("A", back.Name);
+            Assert.Equal(new DateTime(2024, 3, 7, 10, 30, 0), back.Date);
+            List<Sale> list = new[] { sale }.ToJSONDateTime().JSON2List<Sale>();
+            Assert.Equal(new DateTime(2024, 3, 7, 10, 30, 0), list[0].Date);
+        }
+    }
+}

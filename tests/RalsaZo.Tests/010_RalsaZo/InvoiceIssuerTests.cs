@@ -1,0 +1,219 @@
+using RalsaZo.InvoiceIssuer.Business;
+using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
+using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
+using RalsaZo.InvoiceIssuer.Models.Fiscal;
+using RalsaZo.InvoiceIssuer.Models.Security.Certificates;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography.X509Certificates;
+using System.Security.Cryptography.Xml;
+using System.Text.RegularExpressions;
+using System.Xml;
+using Xunit;
+
+namespace RalsaZo.Tests.InvoiceIssuer
+{
+    public class InvoiceIssuerTests
+    {
+        static readonly SefazStub.SefazServer Sefaz = Start();
+        static readonly PKCS12Certificate Certificate = new PKCS12Certificate
+        {
+            X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-010-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false), "1234", X509KeyStorageFlags.Exportable)
+        };
+        static long number = DateTime.Now.Ticks % 100000000;
+
+        static SefazStub.SefazServer Start()
+        {
+            var server = new SefazStub.SefazServer();
+            server.Start();
+            return server;
+        }
+
+        // As the desktop creates it (SendForm, Message).
+        static InvoiceIssuerBusiness Business() => new InvoiceIssuerBusiness(new ProviderService(new SoapClient(null)), null, null);
+
+        static RequestInvoice Request(Invoice invoice) => new RequestInvoice { invoice = invoice, certificate = Certificate };
+
+        static Invoice NewInvoice(EnumInvoiceModel model)
+        {
+            Func<string, int, double, InvoiceItem> item = (name, id, value) => new InvoiceItem
+            {
+                ItemID = id, Name = name, Amount = 2, Value = value, Total = 2 * value, NcmID = 1, NcmCode = "21069090", TaxCfopCode = "5102", CstDigit = 0,
+                Item = new Item { ItemID = id, Name = name, BarCode = id.ToString() }, ItemUnit = new ItemUnit { Code = "UN" }, InternalCode = id.ToString(),
+            };
+            return new Invoice
+            {
+                InvoiceModel = model, Environment = EnumEnvironment.Homologation, IssueDate = DateTime.Now, InvoiceNumber = ++number, InvoiceSerie = "1",
+                CompanyCrt = 1, IsConsumer = 1, InvoiceConsumerPresenceCode = 1, OperationTypeID = 2, TargetIssueCode = "1", PrintOrientationID = 21,
+                Company = new CompanyConfiguration { OfficialName = "EMPRESA TESTE LTDA", Cnpj = "11.222.333/0001-81", Ie = "111111111111", Phone = "1133334444" },
+                CompanyFatAddress = new CompanyAddress { StreetName = "RUA DAS FLORES", StreetNumber = "100", Quarter = "CENTRO", City = "SAO PAULO", CityIbgeCode = 3550308, StateUF = "SP", StateIbgeCode = 35, ZipCode = "01001000", CountryBacenCode = 1058 },
+                PersonInvoice = new PersonInvoice { OfficialName = "CLIENTE TESTE", Cpf = "52998224725", IcmsContributorTypeID = 9 },
+                BillingAddress = new PersonInvoiceAddress { Address = "RUA B", Number = "2", District = "CENTRO", City = "SAO PAULO", CityIbgeCode = 3550308, State = "SP", StateIbgeCode = 35, Zipcode = "01001000", CountryBacenCode = 1058 },
+                InvoiceCarrier = new InvoiceCarrier { ShippingTypeID = 82 },
+                TransactionNature = new TransactionNature { Name = "Venda de mercadoria" },
+                Items = new List<InvoiceItem> { item("CAFE EXPRESSO", 1, 5.5), item("PAO DE QUEIJO", 2, 4.25) },
+                Total = 19.5, ProductTotal = 19.5,
+                Payments = new List<InvoicePayment> { new InvoicePayment { PaymentTypeID = 1, Value = 19.5, Name = "Dinheiro" } },
+                taxMatrix = new[] { EnumTaxTribute.ICMS, EnumTaxTribute.PIS, EnumTaxTribute.COFINS }.Select(x => new TaxMatrix { InvoiceModelID = (int)(model == EnumInvoiceModel.CFe ? EnumInvoiceModel.NFCe : model), TaxTributeID = (int)x, TaxCstCode = x == EnumTaxTribute.ICMS ? "102" : "49" }).ToList(),
+                QRCodeTokenID = "000001", QRCodeTokenCsc = "CSC-TESTE-0001",
+            };
+        }
+
+        static void AssertSigned(string xml, string node = null)
+        {
+            var document = new XmlDocument { PreserveWhitespace = true };
+            document.LoadXml(xml);
+            var signature = new SignedXml(document);
+            signature.LoadXml((XmlElement)document.GetElementsByTagName("Signature", SignedXml.XmlDsigNamespaceUrl)[0]);
+            Assert.True(signature.CheckSignature());
+            Assert.Equal(node == null ? "" : "#" + ((XmlElement)document.SelectSingleNode($"//*[local-name()='{node}']")).GetAttribute("Id"), ((Reference)signature.SignedInfo.References[0]).Uri);
+        }
+
+        [Fact]
+        public void Calc_fills_each_item_tax_list_from_the_matrix()
+        {
+            var invoice = Business().Calc(Request(NewInvoice(EnumInvoiceModel.NFe))).invoice;
+
+            Assert.All(invoice.Items, x => Assert.Equal(new[] { 1, 2, 3 }, x.InvoiceItemTaxList.Select(t => t.TaxTributeID).Where(t => t <= 3).OrderBy(t => t)));
+            Assert.Equal(102, invoice.Items[0].InvoiceItemTaxList.First(t => t.TaxTributeID == 1).Cst);
+        }
+
+        [Fact]
+        public void NFCe_is_built_signed_authorized_with_QR_code_and_DANFE()
+        {
+            var response = Business().CalcAndSendAsync(null, Request(NewInvoice(EnumInvoiceModel.NFCe)), 1).Result;
+
+            Assert.True(response.success, response.description + string.Join(";", response.errors?.Select(x => x.message) ?? new string[0]));
+            Assert.Equal("100", response.code);
+            Assert.Matches("^135[0-9]{12}$", response.protocol);
+            Assert.Contains("|2|2|1|", response.qrcode);
+            AssertSigned(response.invoice.Xml, "infNFe");
+            Assert.Equal(2, Regex.Matches(response.invoice.Xml, "<det ").Count);
+            Assert.Contains("<td>4.25</td><td>8.50</td>", response.danfe);
+            Assert.Contains("data:image/png;base64,", response.danfe);
+        }
+
+        [Fact]
+        public void NFe_is_sent_inquired_cancelled_and_its_number_range_voided()
+        {
+            var business = Business();
+            var request = Request(NewInvoice(EnumInvoiceModel.NFe));
+
+            var sent = business.CalcAndSendAsync(null, request, 0).Result;
+            Assert.Equal("103", sent.code);
+            AssertSigned(sent.invoice.Xml, "infNFe");
+
+            var inquired = business.InquireAsync(null, request).Result;
+            Assert.Equal("100", inquired.code);
+            Assert.True(request.invoice.Issued);
+            Assert.Contains("<td>PAO DE QUEIJO</td>", business.GenerateDanfeAsync(null, request).Result.danfe);
+
+            request.invoice.CancelReason = "Pedido cancelado pelo cliente";
+            var cancelled = business.CancelAsync(null, request).Result;
+            Assert.True(cancelled.success, cancelled.description);
+            Assert.Equal("101", cancelled.code);
+            AssertSigned(request.invoice.CancelXml, "infEvento");
+
+            var skipped = business.SkipNumberAsync(null, new RequestInvoice
+            {
+                certificate = Certificate,
+                skipNumber = new SkipNumber { InvoiceModel = EnumInvoiceModel.NFe, Environment = EnumEnvironment.Homologation, StateCode = EnumState.SP, Year = DateTime.Now.ToString("yyyy"), Cnpj = "11222333000181", CityCode = 3550308, InvoiceSerie = "1", StartNumber = "10", EndNumber = "12", Justification = "Falha no sistema de emissao" }
+            }).Result;
+            Assert.True("102" == skipped.code, skipped.description + string.Join(";", skipped.errors?.Select(x => x.message) ?? new string[0]));
+        }
+
+        [Fact]
+        public void Invalid_NFe_is_rejected_with_validation_message()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFe);
+            invoice.Company.OfficialName = "X";
+
+            var response = Business().CalcAndSendAsync(null, Request(invoice), 0).Result;
+
+            Assert.False(response.success);
+            Assert.Contains(response.errors, x => x.message == "Nome do emitente inválido");
+        }
+
+        [Fact]
+        public void Expired_certificate_is_refused_before_sending()
+        {
+            var request = Request(NewInvoice(EnumInvoiceModel.NFCe));
+            request.certificate = new PKCS12Certificate { X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-010-ca").Issue("EMPRESA VENCIDA:11222333000181", "1234", -10, false), "1234") };
+
+            var response = Business().CalcAndSendAsync(null, request, 1).Result;
+
+            Assert.False(response.success);
+            Assert.StartsWith("O certificado digital utilizado está vencido", response.description);
+        }
+
+        [Fact]
+        public void Offline_NFCe_and_its_cancel_are_generated_without_sending()
+        {
+            var business = Business();
+            var request = Request(NewInvoice(EnumInvoiceModel.NFCe));
+            request.invoice.ContingencyReason = "Sem acesso a internet no estabelecimento";
+
+            var contingency = business.GenerateContingencyAsync(null, request).Result;
+            Assert.True(contingency.success, contingency.description);
+            Assert.Contains("<tpEmis>9</tpEmis>", contingency.invoice.Xml);
+            Assert.Matches(@"\|2\|2\|[0-9]{2}\|19\.50\|[0-9A-F]{40}\|1\|[0-9A-F]{40}$", contingency.invoice.QRCode);
+            AssertSigned(contingency.invoice.Xml, "infNFe");
+
+            request.invoice.Protocol = "135000000000001";
+            request.invoice.CancelReason = "Venda nao concluida pelo cliente";
+            var cancel = business.GenerateContingencyCancelAsync(null, request).Result;
+            Assert.Contains("<tpEvento>110111</tpEvento>", cancel.invoice.CancelXml);
+        }
+
+        [Fact]
+        public void NFSe_of_Sao_Paulo_is_built_signed_and_sent()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFSe);
+            invoice.taxMatrix = null;
+            invoice.Company.Im = "12345678";
+            invoice.Items.ForEach(x => x.InvoiceItemTaxList = new List<InvoiceItemTax> { new InvoiceItemTax { TaxTributeID = 6, ActivityCode = "02919", Aliq = 2, Bc = x.Total, Tax = x.Total * 0.02 } });
+
+            var response = Business().CalcAndSendAsync(null, Request(invoice), 0).Result;
+
+            Assert.True(response.success, response.description);
+            Assert.Matches("^[0-9]+$", response.protocol);
+            Assert.Contains("<CodigoServico>02919</CodigoServico>", response.invoice.Xml);
+            AssertSigned(response.invoice.Xml);
+        }
+
+        [Fact]
+        public void CTe_is_built_and_signed()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.CTe);
+            invoice.DefaultCfopCode = "5353";
+            invoice.InvoiceCarrier = new InvoiceCarrier { ShippingTypeID = 82, CnpjCpf = "11222333000181", Name = "TRANSPORTADORA TESTE", State = "SP", Ie = "111111111111", CarrierAddress = invoice.CompanyFatAddress };
+            invoice.StartCityIbgeCode = invoice.EndCityIbgeCode = "3550308";
+            invoice.StartCity = invoice.EndCity = "SAO PAULO";
+            invoice.ReturnAccessKey = "35261211222333000181550010000000011000000010";
+            invoice.Items.ForEach(x => x.InvoiceItemTaxList = new List<InvoiceItemTax> { new InvoiceItemTax { TaxTributeID = 1, Cst = 0, Bc = x.Total, Aliq = 12, Tax = x.Total * 0.12 } });
+            invoice.StartStateUF = invoice.EndStateUF = "SP";
+
+            var response = Business().GenerateXmlAsync(null, Request(invoice)).Result;
+
+            Assert.True(response.success, response.description);
+            Assert.Contains("<mod>57</mod>", response.file.request.xml);
+            AssertSigned(response.file.request.xml, "infCte");
+        }
+
+        [Fact]
+        public void SAT_sale_and_cancel_XML_are_generated()
+        {
+            var request = Request(NewInvoice(EnumInvoiceModel.CFe));
+            request.satIssuerCNPJ = "11222333000181"; request.satIssuerIE = "111111111111"; request.satSoftwareHouseCNPJ = "16716114000172"; request.satLayoutVersion = "0.08"; request.satCashierNumber = 1;
+
+            var sale = Business().GenerateSatXml(request);
+            Assert.True(sale.success, sale.description);
+            Assert.Equal(2, Regex.Matches(sale.file.request.xml, "<det ").Count);
+
+            request.invoice.Danfe = "35230111222333000181590000000000010000000001";
+            var cancel = Business().GenerateSatXmlCancel(request);
+            Assert.Contains("chCanc=\"CFe35230111222333000181590000000000010000000001\"", cancel.file.request.xml);
+        }
+    }
+}

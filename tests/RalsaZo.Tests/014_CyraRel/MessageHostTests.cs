@@ -1,0 +1,166 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows.Forms;
+using CyraRel;
+using Xunit;
+
+namespace RalsaZo.Tests.CyraRel
+{
+    /// <summary>
+    /// The program as Program.Main starts it: MainForm in the tray hosting CyraRel.Service.Message on the service port
+    /// </summary>
+    public class CyraRelHostFixture : IDisposable
+    {
+        public const int Port = 19202;
+        private MainForm mainForm;
+        private int savedPort;
+
+        public MainForm MainForm
+        {
+            get
+            {
+                if (mainForm == null)
+                    Start();
+                return mainForm;
+            }
+        }
+
+        private void Start()
+        {
+            savedPort = UtilsConfiguration.ServicePort;
+            UtilsConfiguration.ServicePort = Port;
+            var started = new ManualResetEventSlim();
+            var thread = new Thread(() => { mainForm = new MainForm(false, false); started.Set(); Application.Run(mainForm); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            started.Wait();
+            for (int i = 0; i < 100 && MessageHostTests.Call("GET", "Test", null).Item1 != HttpStatusCode.OK; i++)
+                Thread.Sleep(100);
+        }
+
+        public void Dispose()
+        {
+            if (mainForm == null)
+                return;
+            UtilsConfiguration.ServicePort = savedPort;
+            mainForm.Invoke(new Action(Application.ExitThread));
+        }
+    }
+
+    public class MessageHostTests : IClassFixture<CyraRelHostFixture>
+    {
+        const string Blocked = "CyraRel.Service.Message and MainForm.Service.cs are not in the build yet (see 014_CyraRel/CyraRel.csproj)";
+        const string Install = "\"installId\":4242,\"installationDomain\":\"loja\",\"fullInstallationDomain\":\"loja.example\"";
+        readonly CyraRelHostFixture host;
+
+        public MessageHostTests(CyraRelHostFixture host) { this.host = host; }
+
+        MainForm Started => host.MainForm;
+
+        public static Tuple<HttpStatusCode, string> Call(string method, string job, string json)
+        {
+            var request = (HttpWebRequest)WebRequest.Create($"http://localhost:{CyraRelHostFixture.Port}/Message/{job}");
+            request.Method = method;
+            request.Timeout = 20000;
+            if (json != null)
+            {
+                request.ContentType = "application/json";
+                var body = Encoding.UTF8.GetBytes(json);
+                using (var stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
+            }
+            try
+            {
+                using (var response = (HttpWebResponse)request.GetResponse())
+                using (var reader = new StreamReader(response.GetResponseStream()))
+                    return Tuple.Create(response.StatusCode, reader.ReadToEnd());
+            }
+            catch (WebException ex) when (ex.Response is HttpWebResponse error)
+            {
+                using (var reader = new StreamReader(error.GetResponseStream()))
+                    return Tuple.Create(error.StatusCode, reader.ReadToEnd());
+            }
+            catch (WebException) { return Tuple.Create((HttpStatusCode)0, string.Empty); }
+        }
+
+        /// <summary>
+        /// Calls a job that opens a dialog, presses the dialog's OK button and returns the job's answer
+        /// </summary>
+        static string CallConfirmingDialog<TForm>(string job, string json) where TForm : Form
+        {
+            var call = Task.Run(() => Call("POST", job, json).Item2);
+            TForm form = null;
+            for (int i = 0; i < 100 && (form = Application.OpenForms.OfType<TForm>().FirstOrDefault()) == null; i++)
+                Thread.Sleep(100);
+            Assert.NotNull(form);
+            form.Invoke(new Action(() => ((Button)form.AcceptButton).PerformClick()));
+            return call.Result;
+        }
+
+        [Fact(Skip = Blocked)]
+        public void TestTestPostAndCors()
+        {
+            Assert.NotNull(Started);
+            Assert.Contains("OK!", Call("GET", "Test", null).Item2);
+            Assert.Contains("Mensagem recebida: hi", Call("POST", "TestPost", "{\"message\":\"hi\"}").Item2);
+            Assert.Contains("CORS", Call("OPTIONS", "Ping", null).Item2);
+        }
+
+        [Fact(Skip = Blocked)]
+        public void TestError400AnswersBadRequest()
+        {
+            Assert.NotNull(Started);
+            var answer = Call("GET", "TestError400", null);
+            Assert.Equal(HttpStatusCode.BadRequest, answer.Item1);
+            Assert.Contains("Formato inválido", answer.Item2);
+        }
+
+        [Fact(Skip = Blocked)]
+        public void PingStoresTheInstallInfo()
+        {
+            Assert.NotNull(Started);
+            Assert.Contains("Pong", Call("POST", "Ping", "{" + Install + "}").Item2);
+            Assert.Equal(4242, UtilsConfiguration.InstallID);
+            Assert.Equal("loja.example", UtilsConfiguration.FullInstallationDomain);
+        }
+
+        [Fact(Skip = Blocked)]
+        public void ClientInfoAndRemoveLocalServer()
+        {
+            Assert.NotNull(Started);
+            UtilsConfiguration.LocalServerIp = "127.0.0.1";
+            Assert.Contains("127.0.0.1", Call("POST", "ClientInfo", "{" + Install + "}").Item2);
+            Assert.Contains("OK", Call("POST", "RemoveLocalServer", "{" + Install + "}").Item2);
+            Assert.Null(UtilsConfiguration.LocalServerIp);
+            Assert.Equal(global::CyraRel.Models.LocalServerStatus.NotConfigured, Started.GetLocalServerSituation().Status);
+        }
+
+        [Fact(Skip = Blocked)]
+        public void ShowConfigAndConfigureLocalServerSaveOnOK()
+        {
+            Assert.NotNull(Started);
+            UtilsConfiguration.LocalServerPort = 19203;
+            Assert.Contains("OK", CallConfirmingDialog<ConfigForm>("ShowConfig", "{" + Install + "}"));
+            Assert.Equal(CyraRelHostFixture.Port, UtilsConfiguration.ServicePort);
+            Assert.Contains("OK", CallConfirmingDialog<ConfigLocalServerServiceForm>("ConfigureLocalServer", "{" + Install + "}"));
+            Assert.False(string.IsNullOrEmpty(UtilsConfiguration.LocalServerIp));
+            Started.DisableLocalServer(true);
+        }
+
+        [Fact(Skip = Blocked)]
+        public void NeedUpdateFormBlocksTheDialogs()
+        {
+            NeedUpdateForm needUpdate = null;
+            Started.Invoke(new Action(() => { needUpdate = new NeedUpdateForm(); needUpdate.Show(); }));
+            try
+            {
+                Assert.Contains("precisa ser atualizado", Call("POST", "ShowConfig", "{" + Install + "}").Item2);
+            }
+            finally { Started.Invoke(new Action(needUpdate.Close)); }
+        }
+    }
+}
