@@ -22,7 +22,7 @@ namespace RalsaZo.Business
 
             #region Pdv
 
-            TableStructure TableStructurePdv = new TableStructure(TablesEnum.Pdv);
+            TableStructure TableStructurePdv = new TableStructure(TablesEnum.Companies);
             // SQLite lets a TEXT primary key hold NULL unless NOT NULL is stated, because only an
             // INTEGER PRIMARY KEY is bound to the rowid. This explicit NOT NULL is what keeps a
             // NULL ID out, and the same pairing is repeated for every TEXT ID column below.
@@ -116,7 +116,7 @@ namespace RalsaZo.Business
 
             #region Address
 
-            TableStructure TableStructureAddress = new TableStructure(TablesEnum.Address);
+            TableStructure TableStructureAddress = new TableStructure(TablesEnum.CompanyAddresses);
             TableStructureAddress.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureAddress.ColumnDefitions.Add(new TableColumnDefinition { Name = "Address", FullType = "TEXT" });
             TableStructureAddress.ColumnDefitions.Add(new TableColumnDefinition { Name = "Number", FullType = "TEXT" });
@@ -152,7 +152,7 @@ namespace RalsaZo.Business
             // integers. Text such as '42' is converted to 42, while 'abc' fails with a datatype
             // mismatch. An insert that omits the ID gets one more than the current largest ID,
             // which can hand out again an ID freed by deleting the last row.
-            TableStructure TableStrucutureTransactionNature = new TableStructure(TablesEnum.TransactionNature);
+            TableStructure TableStrucutureTransactionNature = new TableStructure(TablesEnum.TransactionNatures);
             TableStrucutureTransactionNature.ColumnDefitions.Add(new TableColumnDefinition { Name = "TransactionNatureID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureTransactionNature.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT" });
             TableStrucutureTransactionNature.ColumnDefitions.Add(new TableColumnDefinition { Name = "OperationTypeID", FullType = "INTEGER" });
@@ -164,7 +164,7 @@ namespace RalsaZo.Business
 
             #region TransactionNatureTaxCfop
 
-            TableStructure TableStrucutureTransactionNatureTaxCfop = new TableStructure(TablesEnum.TransactionNatureTaxCfop);
+            TableStructure TableStrucutureTransactionNatureTaxCfop = new TableStructure(TablesEnum.TransactionNatureTaxCfops);
             TableStrucutureTransactionNatureTaxCfop.ColumnDefitions.Add(new TableColumnDefinition { Name = "TransactionNatureTaxCfopID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureTransactionNatureTaxCfop.ColumnDefitions.Add(new TableColumnDefinition { Name = "TaxCfopID", FullType = "INTEGER" });
             TableStrucutureTransactionNatureTaxCfop.ColumnDefitions.Add(new TableColumnDefinition { Name = "TaxCfopCode", FullType = "TEXT" });
@@ -180,7 +180,7 @@ namespace RalsaZo.Business
 
             #region TransactionNatureTaxCfopItem
 
-            TableStructure TableStrucutureTransactionNatureTaxCfopItem = new TableStructure(TablesEnum.TransactionNatureTaxCfopItem);
+            TableStructure TableStrucutureTransactionNatureTaxCfopItem = new TableStructure(TablesEnum.TransactionNatureTaxCfopItems);
             TableStrucutureTransactionNatureTaxCfopItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "TransactionNatureTaxCfopItemID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureTransactionNatureTaxCfopItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "TransactionNatureID", FullType = "INTEGER" });
             TableStrucutureTransactionNatureTaxCfopItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "TaxCfopID", FullType = "INTEGER" });
@@ -194,7 +194,7 @@ namespace RalsaZo.Business
 
             #region TaxCalculation
 
-            TableStructure TableStrucutureTaxCalculation = new TableStructure(TablesEnum.TaxCalculation);
+            TableStructure TableStrucutureTaxCalculation = new TableStructure(TablesEnum.TaxCalculations);
             TableStrucutureTaxCalculation.ColumnDefitions.Add(new TableColumnDefinition { Name = "TaxCalcID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureTaxCalculation.ColumnDefitions.Add(new TableColumnDefinition { Name = "NfTaxIcmsModeID", FullType = "INTEGER" });
             TableStrucutureTaxCalculation.ColumnDefitions.Add(new TableColumnDefinition { Name = "InvoiceModelID", FullType = "INTEGER" });
@@ -240,7 +240,7 @@ namespace RalsaZo.Business
 
             #region Country
 
-            TableStructure TableStrucutureCountry = new TableStructure(TablesEnum.Country);
+            TableStructure TableStrucutureCountry = new TableStructure(TablesEnum.Countries);
             TableStrucutureCountry.ColumnDefitions.Add(new TableColumnDefinition { Name = "CountryID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureCountry.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT" });
             TableStrucutureCountry.ColumnDefitions.Add(new TableColumnDefinition { Name = "Acronym", FullType = "TEXT" });
@@ -253,7 +253,7 @@ namespace RalsaZo.Business
 
             #region State
 
-            TableStructure TableStrucutureState = new TableStructure(TablesEnum.State);
+            TableStructure TableStrucutureState = new TableStructure(TablesEnum.States);
             TableStrucutureState.ColumnDefitions.Add(new TableColumnDefinition { Name = "StateID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureState.ColumnDefitions.Add(new TableColumnDefinition { Name = "CountryID", FullType = "INTEGER" });
             TableStrucutureState.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT" });
@@ -269,7 +269,7 @@ namespace RalsaZo.Business
 
             // CityID is the rowid alias, so a lookup by CityID uses the table's own B-tree and
             // needs no separate index.
-            TableStructure TableStrucutureCity = new TableStructure(TablesEnum.City);
+            TableStructure TableStrucutureCity = new TableStructure(TablesEnum.Cities);
             TableStrucutureCity.ColumnDefitions.Add(new TableColumnDefinition { Name = "CityID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureCity.ColumnDefitions.Add(new TableColumnDefinition { Name = "StateID", FullType = "INTEGER" });
             TableStrucutureCity.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT" });
@@ -282,7 +282,7 @@ namespace RalsaZo.Business
 
             #region User
 
-            TableStructure TableStructureUser = new TableStructure(TablesEnum.User);
+            TableStructure TableStructureUser = new TableStructure(TablesEnum.Users);
             TableStructureUser.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureUser.ColumnDefitions.Add(new TableColumnDefinition { Name = "OperatorID", FullType = "INTEGER" });
             // NOCASE folds only the ASCII letters A to Z. For Name, Email, Login, Password and
@@ -307,7 +307,7 @@ namespace RalsaZo.Business
             // ID is the TEXT key, and ClientID is a separate nullable INTEGER. Nothing ties the
             // two together or makes ClientID unique, so two rows may share a ClientID or both
             // leave it NULL.
-            TableStructure TableStructureClient = new TableStructure(TablesEnum.Client);
+            TableStructure TableStructureClient = new TableStructure(TablesEnum.Clients);
             TableStructureClient.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureClient.ColumnDefitions.Add(new TableColumnDefinition { Name = "ClientID", FullType = "INTEGER" });
             TableStructureClient.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE" });
@@ -335,7 +335,7 @@ namespace RalsaZo.Business
 
             #region ClientAddress
 
-            TableStructure TableStructureClientAddress = new TableStructure(TablesEnum.ClientAddress);
+            TableStructure TableStructureClientAddress = new TableStructure(TablesEnum.ClientAddresses);
             TableStructureClientAddress.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // ClientAddressID is NOT NULL DEFAULT 0 but not unique. Every row inserted without it
             // carries 0, so several rows can share that value.
@@ -367,7 +367,7 @@ namespace RalsaZo.Business
 
             #region ItemCategory
 
-            TableStructure TableStructureItemCategory = new TableStructure(TablesEnum.ItemCategory);
+            TableStructure TableStructureItemCategory = new TableStructure(TablesEnum.ItemCategories);
             TableStructureItemCategory.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // Name is NOT NULL and NOCASE but not UNIQUE. 'Drinks' and 'DRINKS' can both be stored
             // as separate rows, yet they compare equal, so a lookup by name can return both.
@@ -380,7 +380,7 @@ namespace RalsaZo.Business
 
             #region ItemBrand
 
-            TableStructure TableStructureItemBrand = new TableStructure(TablesEnum.ItemBrand);
+            TableStructure TableStructureItemBrand = new TableStructure(TablesEnum.Sellers);
             TableStructureItemBrand.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureItemBrand.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE NOT NULL" });
             TableStructureItemBrand.ColumnDefitions.Add(new TableColumnDefinition { Name = "SyncDate", FullType = "DATETIME" });
@@ -391,7 +391,7 @@ namespace RalsaZo.Business
 
             #region ItemGrid
 
-            TableStructure TableStructureItemSize = new TableStructure(TablesEnum.ItemGrid);
+            TableStructure TableStructureItemSize = new TableStructure(TablesEnum.ItemCategoryNotes);
             TableStructureItemSize.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // ItemCategoryID and Name are TEXT NOT NULL with no default, so every grid row must
             // supply both.
@@ -405,7 +405,7 @@ namespace RalsaZo.Business
 
             #region Item
 
-            TableStructure TableStructureItem = new TableStructure(TablesEnum.Item);
+            TableStructure TableStructureItem = new TableStructure(TablesEnum.Items);
             TableStructureItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE" });
             // CostValue, SaleValue, ItemTax and GlobalTax are NOT NULL with no default, so an
@@ -465,7 +465,7 @@ namespace RalsaZo.Business
             // Tag and the tag, combo and reason tables that follow it have no SyncDate column,
             // unlike the catalog tables above. Any step that filters or stamps rows by SyncDate
             // has no column to use here.
-            TableStructure TableStrucutureTag = new TableStructure(TablesEnum.Tag);
+            TableStructure TableStrucutureTag = new TableStructure(TablesEnum.Tags);
             TableStrucutureTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStrucutureTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT NOT NULL" });
 
@@ -477,7 +477,7 @@ namespace RalsaZo.Business
 
             // Nothing makes the TagID and ItemID pair unique, so the same pair can be stored under
             // two different IDs.
-            TableStructure TableStrucutureItemTag = new TableStructure(TablesEnum.ItemTag);
+            TableStructure TableStrucutureItemTag = new TableStructure(TablesEnum.ItemTags);
             TableStrucutureItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStrucutureItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "TagID", FullType = "TEXT NOT NULL" });
             TableStrucutureItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
@@ -488,7 +488,7 @@ namespace RalsaZo.Business
 
             #region ItemTagColor
 
-            TableStructure TableStrucutureItemTagColor = new TableStructure(TablesEnum.ItemTagColor);
+            TableStructure TableStrucutureItemTagColor = new TableStructure(TablesEnum.ComboItems);
             TableStrucutureItemTagColor.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStrucutureItemTagColor.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
             TableStrucutureItemTagColor.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE" });
@@ -500,7 +500,7 @@ namespace RalsaZo.Business
 
             #region ItemCombo
 
-            TableStructure TableStructureItemCombo = new TableStructure(TablesEnum.ItemCombo);
+            TableStructure TableStructureItemCombo = new TableStructure(TablesEnum.ComboItemTags);
             TableStructureItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "ComboItemID", FullType = "TEXT NOT NULL" });
             TableStructureItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "TagID", FullType = "TEXT NOT NULL" });
@@ -512,7 +512,7 @@ namespace RalsaZo.Business
 
             #region AdditionalItemTag
 
-            TableStructure TableStrucutureAdditionalItemTag = new TableStructure(TablesEnum.AdditionalItemTag);
+            TableStructure TableStrucutureAdditionalItemTag = new TableStructure(TablesEnum.AdditionalItemTags);
             // This table has an INTEGER rowid key, while the neighbouring tag tables use TEXT IDs.
             // IDs here must be integers, and an omitted ID is assigned as one more than the
             // current largest.
@@ -527,7 +527,7 @@ namespace RalsaZo.Business
 
             #region CombinedItemTag
 
-            TableStructure TableStrucutureCombinedItemTag = new TableStructure(TablesEnum.CombinedItemTag);
+            TableStructure TableStrucutureCombinedItemTag = new TableStructure(TablesEnum.CombinedItemTags);
             TableStrucutureCombinedItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "CombinedItemTagID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
             TableStrucutureCombinedItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "TagID", FullType = "TEXT NOT NULL" });
             TableStrucutureCombinedItemTag.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
@@ -539,7 +539,7 @@ namespace RalsaZo.Business
 
             #region ButtonGroup
 
-            TableStructure TableStructureButtonGroup = new TableStructure(TablesEnum.ButtonGroup);
+            TableStructure TableStructureButtonGroup = new TableStructure(TablesEnum.ButtonGroups);
             TableStructureButtonGroup.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonGroup.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT" });
             TableStructureButtonGroup.ColumnDefitions.Add(new TableColumnDefinition { Name = "SyncDate", FullType = "DATETIME" });
@@ -554,7 +554,7 @@ namespace RalsaZo.Business
 
             #region Button
 
-            TableStructure TableStructureButton = new TableStructure(TablesEnum.Button);
+            TableStructure TableStructureButton = new TableStructure(TablesEnum.ButtonGroupPrinters);
             TableStructureButton.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // ButtonGroupID is a nullable INT here, while ButtonGroupItem declares its
             // ButtonGroupID as TEXT NOT NULL. The two columns apply different affinities to the
@@ -569,7 +569,7 @@ namespace RalsaZo.Business
 
             #region ButtonItemCombo
 
-            TableStructure TableStructureButtonItemCombo = new TableStructure(TablesEnum.ButtonItemCombo);
+            TableStructure TableStructureButtonItemCombo = new TableStructure(TablesEnum.ButtonItemComboPrinters);
             TableStructureButtonItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "ButtonItemComboID", FullType = "INT" });
             TableStructureButtonItemCombo.ColumnDefitions.Add(new TableColumnDefinition { Name = "PrinterNumber", FullType = "INT" });
@@ -581,7 +581,7 @@ namespace RalsaZo.Business
 
             #region ButtonComboItem
 
-            TableStructure TableStructureButtonComboItem = new TableStructure(TablesEnum.ButtonComboItem);
+            TableStructure TableStructureButtonComboItem = new TableStructure(TablesEnum.ButtonComboItemPrinters);
             TableStructureButtonComboItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonComboItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ButtonComboItemID", FullType = "INT" });
             TableStructureButtonComboItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "PrinterNumber", FullType = "INT" });
@@ -593,7 +593,7 @@ namespace RalsaZo.Business
 
             #region ButtonGroupItem
 
-            TableStructure TableStructureButtonGroupItem = new TableStructure(TablesEnum.ButtonGroupItem);
+            TableStructure TableStructureButtonGroupItem = new TableStructure(TablesEnum.Buttons);
             TableStructureButtonGroupItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonGroupItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ButtonGroupID", FullType = "TEXT NOT NULL" });
             TableStructureButtonGroupItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT NOT NULL" });
@@ -606,7 +606,7 @@ namespace RalsaZo.Business
 
             #region ButtonItem
 
-            TableStructure TableStructureButtonItem = new TableStructure(TablesEnum.ButtonItem);
+            TableStructure TableStructureButtonItem = new TableStructure(TablesEnum.ButtonItems);
             TableStructureButtonItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ButtonID", FullType = "TEXT NOT NULL" });
             TableStructureButtonItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
@@ -620,7 +620,7 @@ namespace RalsaZo.Business
 
             #region ButtonItemColor
 
-            TableStructure TableStructureButtonItemColor = new TableStructure(TablesEnum.ButtonItemColor);
+            TableStructure TableStructureButtonItemColor = new TableStructure(TablesEnum.Grids);
             TableStructureButtonItemColor.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureButtonItemColor.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
             // Color, ColorCode and Size match without regard to ASCII case, so 'ab' and 'AB'
@@ -636,7 +636,7 @@ namespace RalsaZo.Business
 
             #region BartabQuick
 
-            TableStructure TableStructureBartabQuick = new TableStructure(TablesEnum.BartabQuick);
+            TableStructure TableStructureBartabQuick = new TableStructure(TablesEnum.BarTabs);
             TableStructureBartabQuick.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // Number is required but not unique, so two rows can carry the same Number under
             // different IDs.
@@ -657,7 +657,7 @@ namespace RalsaZo.Business
 
             // BartabQuickPrint and BartabQuickConsumptionPrint declare the same columns but are
             // separate tables. A column change in one is not carried over to the other.
-            TableStructure TableStructureBartabQuickPrint = new TableStructure(TablesEnum.BartabQuickPrint);
+            TableStructure TableStructureBartabQuickPrint = new TableStructure(TablesEnum.BarTabPrinters);
             TableStructureBartabQuickPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureBartabQuickPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "BarTabID", FullType = "TEXT" });
             TableStructureBartabQuickPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "PrinterNumber", FullType = "INT" });
@@ -669,7 +669,7 @@ namespace RalsaZo.Business
 
             #region Register
 
-            TableStructure TableStructureRegister = new TableStructure(TablesEnum.Register);
+            TableStructure TableStructureRegister = new TableStructure(TablesEnum.Consumptions);
             // INTEGER PRIMARY KEY AUTOINCREMENT makes ID the rowid and records the largest ID ever
             // issued in sqlite_sequence. Because of that record, an ID freed by deleting the
             // newest register is never issued again. A plain INTEGER PRIMARY KEY would allow that
@@ -714,7 +714,7 @@ namespace RalsaZo.Business
 
             #region Consumption
 
-            TableStructure TableStructureConsumption = new TableStructure(TablesEnum.Consumption);
+            TableStructure TableStructureConsumption = new TableStructure(TablesEnum.ConsumptionItems);
             TableStructureConsumption.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             // ConsumptionID is required but not unique, so many rows can carry the same value.
             // Each row is identified by its autoincrement ID.
@@ -754,7 +754,7 @@ namespace RalsaZo.Business
 
             #region BartabQuickConsumptionPrint
 
-            TableStructure TableStructureBartabQuickConsumptionPrint = new TableStructure(TablesEnum.BartabQuickConsumptionPrint);
+            TableStructure TableStructureBartabQuickConsumptionPrint = new TableStructure(TablesEnum.ConsumptionPrinters);
             TableStructureBartabQuickConsumptionPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureBartabQuickConsumptionPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "BarTabID", FullType = "TEXT" });
             TableStructureBartabQuickConsumptionPrint.ColumnDefitions.Add(new TableColumnDefinition { Name = "PrinterNumber", FullType = "INT" });
@@ -766,7 +766,7 @@ namespace RalsaZo.Business
 
             #region PaymentType
 
-            TableStructure TableStructurePaymentType = new TableStructure(TablesEnum.PaymentType);
+            TableStructure TableStructurePaymentType = new TableStructure(TablesEnum.OperationTypes);
             TableStructurePaymentType.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructurePaymentType.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE" });
             // Every flag here is BIT NOT NULL DEFAULT 0, so a payment type inserted without them
@@ -785,7 +785,7 @@ namespace RalsaZo.Business
 
             #region PaymentMethod
 
-            TableStructure TableStructurePaymentMethod = new TableStructure(TablesEnum.PaymentMethod);
+            TableStructure TableStructurePaymentMethod = new TableStructure(TablesEnum.PaymentTypes);
             TableStructurePaymentMethod.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructurePaymentMethod.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE" });
             TableStructurePaymentMethod.ColumnDefitions.Add(new TableColumnDefinition { Name = "IsCash", FullType = "BIT NOT NULL DEFAULT 0" });
@@ -800,7 +800,7 @@ namespace RalsaZo.Business
 
             #region Payment
 
-            TableStructure TableStructurePayment = new TableStructure(TablesEnum.Payment);
+            TableStructure TableStructurePayment = new TableStructure(TablesEnum.PaymentConditions);
             TableStructurePayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructurePayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "PaymentTypeID", FullType = "TEXT NOT NULL" });
             TableStructurePayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT NOT NULL" });
@@ -818,7 +818,7 @@ namespace RalsaZo.Business
 
             #region RegisterPayment
 
-            TableStructure TableStructureRegisterPayment = new TableStructure(TablesEnum.RegisterPayment);
+            TableStructure TableStructureRegisterPayment = new TableStructure(TablesEnum.Transactions);
             TableStructureRegisterPayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureRegisterPayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "OperationID", FullType = "TEXT NOT NULL" });
             TableStructureRegisterPayment.ColumnDefitions.Add(new TableColumnDefinition { Name = "PaymentTypeID", FullType = "INTEGER NOT NULL" });
@@ -842,7 +842,7 @@ namespace RalsaZo.Business
 
             #region OperationPDV
 
-            TableStructure TableStructureOperationPDV = new TableStructure(TablesEnum.OperationPDV);
+            TableStructure TableStructureOperationPDV = new TableStructure(TablesEnum.Movements);
             TableStructureOperationPDV.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // PdvID is required. EndDate is nullable, so a row can be stored with only its
             // StartDate.
@@ -857,7 +857,7 @@ namespace RalsaZo.Business
 
             #region Operation
 
-            TableStructure TableStructureSale = new TableStructure(TablesEnum.Operation);
+            TableStructure TableStructureSale = new TableStructure(TablesEnum.Operations);
             TableStructureSale.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureSale.ColumnDefitions.Add(new TableColumnDefinition { Name = "MovementID", FullType = "TEXT NOT NULL" });
             TableStructureSale.ColumnDefitions.Add(new TableColumnDefinition { Name = "UserID", FullType = "TEXT NOT NULL" });
@@ -907,7 +907,7 @@ namespace RalsaZo.Business
 
             #region OperationItem
 
-            TableStructure TableStructureOperataionItem = new TableStructure(TablesEnum.OperationItem);
+            TableStructure TableStructureOperataionItem = new TableStructure(TablesEnum.OperationItems);
             TableStructureOperataionItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureOperataionItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "TEXT NOT NULL" });
             TableStructureOperataionItem.ColumnDefitions.Add(new TableColumnDefinition { Name = "GridID", FullType = "TEXT" });
@@ -957,7 +957,7 @@ namespace RalsaZo.Business
 
             #region CEST
 
-            TableStructure TableStructureCest = new TableStructure(TablesEnum.Cest);
+            TableStructure TableStructureCest = new TableStructure(TablesEnum.TaxesNCM);
             TableStructureCest.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // Code has INTEGER affinity, so a code written as '0123' is stored as 123. NOT NULL
             // with no default means every insert must supply Code, Description, TaxValue and
@@ -979,7 +979,7 @@ namespace RalsaZo.Business
             // rowid. The same NCM and Exception pair can be stored more than once. An INSERT OR
             // REPLACE has nothing to conflict on here, so it always adds a row instead of
             // replacing one.
-            TableStructure TableStructureNcm = new TableStructure(TablesEnum.Ncm);
+            TableStructure TableStructureNcm = new TableStructure(TablesEnum.TaxesIBPT);
             // NCM is INTEGER, so digit text written here loses any leading zeros. Exception is
             // required with no default.
             TableStructureNcm.ColumnDefitions.Add(new TableColumnDefinition { Name = "NCM", FullType = "INTEGER NOT NULL" });
@@ -1001,7 +1001,7 @@ namespace RalsaZo.Business
 
             #region TaxCfop
 
-            TableStructure TableStructureTaxCfop = new TableStructure(TablesEnum.TaxCfop);
+            TableStructure TableStructureTaxCfop = new TableStructure(TablesEnum.CESTCodes);
             TableStructureTaxCfop.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // Code is TEXT NOT NULL, so digits are kept as written, leading zeros included, unlike
             // the INTEGER Code in the CEST table.
@@ -1015,7 +1015,7 @@ namespace RalsaZo.Business
 
             #region ClientDeliveryman
 
-            TableStructure TableStructureClientDeliveryman = new TableStructure(TablesEnum.ClientDeliveryman);
+            TableStructure TableStructureClientDeliveryman = new TableStructure(TablesEnum.Deliveryman);
             TableStructureClientDeliveryman.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             // DeliverymanID is a nullable integer separate from the TEXT ID. OfflineID, Name and
             // IsActive are required with no default.
@@ -1032,7 +1032,7 @@ namespace RalsaZo.Business
 
             #region ClientDeliveryType
 
-            TableStructure TableStructureClientDeliveryType = new TableStructure(TablesEnum.ClientDeliveryType);
+            TableStructure TableStructureClientDeliveryType = new TableStructure(TablesEnum.DeliveryType);
             // DeliveryTypeID is the rowid alias, so only integers are accepted. An insert that
             // omits it gets one more than the current largest ID.
             TableStructureClientDeliveryType.ColumnDefitions.Add(new TableColumnDefinition { Name = "DeliveryTypeID", FullType = "INTEGER PRIMARY KEY NOT NULL" });
@@ -1047,14 +1047,14 @@ namespace RalsaZo.Business
 
             #region ClientDelivery
 
-            TableStructure TableStructureClientDelivery = new TableStructure(TablesEnum.ClientDelivery);
+            TableStructure TableStructureClientDelivery = new TableStructure(TablesEnum.DeliveryConsumptions);
             TableStructureClientDelivery.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
 
             #endregion
 
             #region CombineReason
 
-            TableStructure TableStructureCombineReason = new TableStructure(TablesEnum.CombineReason);
+            TableStructure TableStructureCombineReason = new TableStructure(TablesEnum.BarTabChangeReasonList);
             TableStructureCombineReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "TEXT PRIMARY KEY NOT NULL" });
             TableStructureCombineReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "TypeID", FullType = "TEXT COLLATE NOCASE NOT NULL" });
             TableStructureCombineReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "Name", FullType = "TEXT COLLATE NOCASE NOT NULL" });
@@ -1069,7 +1069,7 @@ namespace RalsaZo.Business
 
             #region OperationItemReason
 
-            TableStructure TableStructureOperationItemReason = new TableStructure(TablesEnum.OperationItemReason);
+            TableStructure TableStructureOperationItemReason = new TableStructure(TablesEnum.ConsumptionItemEvents);
             TableStructureOperationItemReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             TableStructureOperationItemReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ConsumptionItemID", FullType = "TEXT COLLATE NOCASE NOT NULL" });
             TableStructureOperationItemReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ReasonID", FullType = "INTEGER NOT NULL" });
@@ -1087,7 +1087,7 @@ namespace RalsaZo.Business
 
             #region ConsumptionReason
 
-            TableStructure TableStructureConsumptionReason = new TableStructure(TablesEnum.ConsumptionReason);
+            TableStructure TableStructureConsumptionReason = new TableStructure(TablesEnum.ConsumptionEvents);
             TableStructureConsumptionReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             TableStructureConsumptionReason.ColumnDefitions.Add(new TableColumnDefinition { Name = "ReasonTypeID", FullType = "TEXT COLLATE NOCASE NOT NULL" });
             // ConsumptionID is required and not unique. This table records BarTabNumberFrom but
@@ -1104,7 +1104,7 @@ namespace RalsaZo.Business
 
             #region Promotion
 
-            TableStructure TableStructurePromotion = new TableStructure(TablesEnum.Promotion);
+            TableStructure TableStructurePromotion = new TableStructure(TablesEnum.Promotions);
             TableStructurePromotion.ColumnDefitions.Add(new TableColumnDefinition { Name = "PromotionID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             TableStructurePromotion.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemID", FullType = "INTEGER NOT NULL" });
             TableStructurePromotion.ColumnDefitions.Add(new TableColumnDefinition { Name = "ItemAmount", FullType = "INTEGER NOT NULL" });
@@ -1121,7 +1121,7 @@ namespace RalsaZo.Business
 
             #region Category
 
-            TableStructure TableStructureCategory = new TableStructure(TablesEnum.Category);
+            TableStructure TableStructureCategory = new TableStructure(TablesEnum.Categories);
             TableStructureCategory.ColumnDefitions.Add(new TableColumnDefinition { Name = "CategoryID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             // SQLite accepts column constraints in any order, so NOT NULL COLLATE NOCASE here
             // behaves the same as COLLATE NOCASE NOT NULL elsewhere.
@@ -1139,7 +1139,7 @@ namespace RalsaZo.Business
 
             #region Subcategory
 
-            TableStructure TableStructureSubcategory = new TableStructure(TablesEnum.Subcategory);
+            TableStructure TableStructureSubcategory = new TableStructure(TablesEnum.SubCategories);
             TableStructureSubcategory.ColumnDefitions.Add(new TableColumnDefinition { Name = "SubcategoryID", FullType = "INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL" });
             TableStructureSubcategory.ColumnDefitions.Add(new TableColumnDefinition { Name = "CategoryID", FullType = "INTEGER NOT NULL" });
             // CategoryName is stored alongside CategoryID. No constraint keeps it in step with the

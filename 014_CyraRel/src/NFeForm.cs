@@ -4,6 +4,7 @@ using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
 using System;
+using System.Linq;
 using System.Drawing;
 using System.Windows.Forms;
 
@@ -59,7 +60,7 @@ namespace CyraRel
             bool isCorrection = correction;
             correction = false;
             // Chave: cUF(2) AAMM(4) CNPJ(14) modelo(2) série(3) número(9) tpEmis(1) código(8) DV(1)
-            if (key.Length != 44 || !long.TryParse(key.Substring(0, 18), out _) || !long.TryParse(key.Substring(18), out _))
+            if (key.Length != 44 || !key.All(char.IsDigit))
                 throw new ArgumentException("Chave de acesso inválida, informe os 44 dígitos.");
 
             var model = key.Substring(20, 2) == "65" ? EnumInvoiceModel.NFCe : EnumInvoiceModel.NFe;
@@ -79,8 +80,8 @@ namespace CyraRel
             }
             else
             {
-                request.invoice = new Invoice { InvoiceModel = model, Environment = environment, StateCode = state, Danfe = key };
-                response = invoiceIssuerBusiness.InquireInvoiceAsync(null, request).GetAwaiter().GetResult();
+                request.invoice = new Invoice { InvoiceModel = model, Environment = environment, CompanyFatAddress = new CompanyAddress { StateIbgeCode = (int)state }, Danfe = key };
+                response = invoiceIssuerBusiness.ContingencyAsync(null, request, (int)EnumMethodRequest.InquireSituation).GetAwaiter().GetResult();
             }
 
             string message = Message(response);

@@ -12,7 +12,7 @@ namespace RalsaZo.Library
     {
         private static readonly CultureInfo Brazil = new CultureInfo("pt-BR");
 
-        public static int ToInt32(object value)
+        public static int ToInt32(this object value)
         {
             return ToInt32Nullable(value) ?? 0;
         }
@@ -91,7 +91,7 @@ namespace RalsaZo.Library
             return ToDateTimeNullable(value) ?? DateTime.MinValue;
         }
 
-        public static DateTime? ToDateTimeNullable(object value)
+        public static DateTime? ToDateTimeNullable(this object value)
         {
             if (value == null || value is DBNull)
                 return null;

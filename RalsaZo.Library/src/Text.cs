@@ -29,7 +29,7 @@ namespace RalsaZo.Library
                 .Where(c => c == ' ' || !char.IsControl(c) && char.GetUnicodeCategory(c) != UnicodeCategory.Format).ToArray());
         }
 
-        public static string RemoveDiacritics(string text)
+        public static string RemoveDiacritics(this string text)
         {
             if (string.IsNullOrEmpty(text))
                 return text;

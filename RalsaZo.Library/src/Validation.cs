@@ -39,6 +39,14 @@ namespace RalsaZo.Library
             return d[12] == Mod11(d, 12, new[] { 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 }) && d[13] == Mod11(d, 13, new[] { 6, 5, 4, 3, 2, 9, 8, 7, 6, 5, 4, 3, 2 });
         }
 
+        /// <summary>
+        /// A CNPJ held as a number lost its leading zeros; they are put back before the check.
+        /// </summary>
+        public static bool IsCnpj(long cnpj)
+        {
+            return IsCnpj(cnpj.ToString("00000000000000"));
+        }
+
         public static bool IsValidEmail(string email)
         {
             if (string.IsNullOrWhiteSpace(email))
@@ -94,7 +102,7 @@ namespace RalsaZo.Library
         /// <summary>
         /// No registration: nothing written, or "ISENTO" (exempt).
         /// </summary>
-        public static bool IsIeEmpty(string ie)
+        public static bool IsIeEmpty(this string ie)
         {
             return string.IsNullOrWhiteSpace(ie) || ie.Trim().ToUpperInvariant() == "ISENTO";
         }
@@ -103,7 +111,7 @@ namespace RalsaZo.Library
         /// Whether the state registration is valid for the state: its length, its fixed prefix
         /// and its check digits. "ISENTO" is valid in every state.
         /// </summary>
-        public static bool IsIe(string uf, string ie)
+        public static bool IsIe(this string uf, string ie)
         {
             if (string.IsNullOrWhiteSpace(uf) || string.IsNullOrWhiteSpace(ie))
                 return false;

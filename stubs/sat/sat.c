@@ -70,7 +70,7 @@ static const char *state_file(void)
 static void load_state(void)
 {
     FILE *f = fopen(state_file(), "r");
-    if (!f) return;
+    if (!f) { last_number = 0; last_key[0] = 0; return; }
     if (fscanf(f, "%ld %44s %31s %31s", &last_number, last_key, last_total, last_document) < 1)
         last_number = 0;
     fclose(f);

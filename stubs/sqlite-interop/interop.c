@@ -1,7 +1,9 @@
 /* Native SQLite.Interop.dll for System.Data.SQLite 1.0.111 under Mono: its *_interop exports over SQLite3 Multiple Ciphers (libsqlite3mc), whose "rc4" cipher is System.Data.SQLite's own Password=/ChangePassword encryption. */
-/* The plain sqlite3_* exports the managed library imports (sqlite3_step, sqlite3_key, sqlite3_rekey...) are found in libsqlite3mc, which this library links. */
 #include <string.h>
 #include <sqlite3.h>
+
+/* The plain sqlite3_* exports the managed library imports (sqlite3_step, sqlite3_key, sqlite3_rekey...) are found in
+   libsqlite3mc, which this library links; only the *_interop ones are written here. */
 
 #define CODEC_TYPE_RC4 5
 

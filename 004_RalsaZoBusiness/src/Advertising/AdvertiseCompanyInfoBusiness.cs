@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Advertising
 {

@@ -70,7 +70,7 @@ namespace RalsaZo.Business.B2cIntegration
             // Pesquisa as definições, se não existir, gera exceptions
             switch ((B2cPlatformEnum)platform.B2cPlatformID)
             {
-                case B2cPlatformEnum.Xtech:
+                case B2cPlatformEnum.XtechCommerce:
                     
                     // Seta informações padrão de acordo com a configuração da plataforma
                     if (String.IsNullOrEmpty(b2cConfiguration.AppKey)) { b2cConfiguration.AppKey = platform.AppKey; }

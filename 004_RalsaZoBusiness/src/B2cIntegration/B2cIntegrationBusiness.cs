@@ -8,7 +8,7 @@ using RalsaZo.Business.Financial;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Sale;
 using RalsaZo.DataAccess;
-using RalsaZo.Extensions.Linq;
+using Tag = RalsaZo.Models.Sync.Tag;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Carrier;
@@ -51,7 +51,7 @@ namespace RalsaZo.Business.B2cIntegration
 
             switch (this._b2cConfiguration.B2cPlatformID)
             {
-                case B2cPlatformEnum.Xtech:
+                case B2cPlatformEnum.XtechCommerce:
                     return new XtechBusiness(this.installAttributes, this.logger, this._b2cConfiguration, true);
                 case B2cPlatformEnum.Calindra:
                     return new CalindraBusiness(this.installAttributes, this.logger, this._b2cConfiguration);
@@ -505,8 +505,8 @@ namespace RalsaZo.Business.B2cIntegration
                 item.SaleOrder = saleOrder;
 
                 // Finished and canceled orders are not checked again on the store.
-                if (saleOrder.Status != SaleOrderStatusEnum.Finished
-                    && saleOrder.Status != SaleOrderStatusEnum.Canceled)
+                if (saleOrder.Status != SaleOrderStatusEnum.Finalizado
+                    && saleOrder.Status != SaleOrderStatusEnum.Cancelado)
                 {
                     var b2cSaleOrderStatus = this._platformBusiness.SaleOrderStatusFromECommerceAndPrepare(item.OrderEcommerceID.ToString());
 
@@ -517,7 +517,7 @@ namespace RalsaZo.Business.B2cIntegration
 
                         // Only a store-side Cancel status acts here. Other statuses are read but
                         // not applied.
-                        if (b2cSaleOrderStatus.B2cSaleOrderStatusEnum == B2cSaleOrderStatusEnum.Cancel)
+                        if (b2cSaleOrderStatus.B2cSaleOrderStatusEnum == B2cSaleOrderStatusEnum.Cancelado)
                             this.SaleOrderCancel(b2cSaleOrderStatus);
                     }
                 }
@@ -1016,7 +1016,7 @@ namespace RalsaZo.Business.B2cIntegration
             B2cSaleOrderAllowProcessing response = null;
             B2cSaleOrderStatus b2cSaleOrderStatus = this._platformBusiness.SaleOrderStatusFromECommerceAndPrepare(ecommerceId);
 
-            if (b2cSaleOrderStatus != null && b2cSaleOrderStatus.B2cSaleOrderStatusEnum == B2cSaleOrderStatusEnum.Cancel)
+            if (b2cSaleOrderStatus != null && b2cSaleOrderStatus.B2cSaleOrderStatusEnum == B2cSaleOrderStatusEnum.Cancelado)
             {
                 // ecommerceId must be numeric here, or int.Parse throws.
                 var b2cSaleOrder = this._b2cIntegrationDataAccess.B2cSaleOrderGetByB2cID(int.Parse(ecommerceId));
@@ -1132,7 +1132,7 @@ namespace RalsaZo.Business.B2cIntegration
             }
 
             // Uses the first invoice that is neither canceled nor denied.
-            var invoiceIssue = new Fiscal.InvoiceIssuerBusiness(this.installAttributes, this.logger).GetInvoiceIssueSummaryList(Models.Fiscal.InvoiceSourceEnum.Sale, saleOrderId)
+            var invoiceIssue = new Fiscal.InvoiceIssuerBusiness(this.installAttributes, this.logger).GetInvoiceIssueSummaryList(Models.Fiscal.InvoiceSourceEnum.SaleOrder, saleOrderId)
                 .FirstOrDefault(aa => !aa.Canceled && !aa.Denied);
 
             if (invoiceIssue == null)
@@ -1165,7 +1165,7 @@ namespace RalsaZo.Business.B2cIntegration
                 this.logger.WriteMessage(logMessage, $"Preparando cancelamento do pedido [{b2cSaleOrderStatus.OrderAppId}] no ERP", mb);
 
                 // Only issued, uncanceled and undenied invoices block cancellation.
-                var invoiceIssue = new Fiscal.InvoiceIssuerBusiness(this.installAttributes, this.logger).GetInvoiceIssueSummaryList(Models.Fiscal.InvoiceSourceEnum.Sale, b2cSaleOrderStatus.OrderAppId)
+                var invoiceIssue = new Fiscal.InvoiceIssuerBusiness(this.installAttributes, this.logger).GetInvoiceIssueSummaryList(Models.Fiscal.InvoiceSourceEnum.SaleOrder, b2cSaleOrderStatus.OrderAppId)
                 .FirstOrDefault(aa => aa.Issued && !aa.Canceled && !aa.Denied);
 
                 if (invoiceIssue != null)
@@ -1295,7 +1295,7 @@ namespace RalsaZo.Business.B2cIntegration
                 B2cPlatformId = this._b2cConfiguration.B2cPlatformID,
                 B2cConfigurationId = this._b2cConfiguration.B2cConfigurationID,
                 QueueProcessTypeEnum = QueueBackgroundProcessTypeEnum.LowestPriority,
-                QueueOperationEnum = QueueOperationTypes.Integration,
+                QueueOperationEnum = QueueOperationTypes.IntegracaoECommerce,
                 Source = queueSource,
                 SourceId = sourceId,
                 SourceDescription = sourceDescription
@@ -1434,7 +1434,7 @@ namespace RalsaZo.Business.B2cIntegration
                 {
                     DataRequest = userQueue.RequestMessage,
                     DataResponse = userQueue.ResponseMessage,
-                    IsSuccess = (userQueue.Status == QueueOperationStatusEnum.Finished)
+                    IsSuccess = (userQueue.Status == QueueOperationStatusEnum.Success)
                 };
 
                 logSubMessage = $"Atualização do pedido B2C [{userQueue.SourceData.SourceId}] do e-Commerce [{userQueue.SourceData.B2cPlatformId}]";

@@ -8,6 +8,8 @@ using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.B2cIntegration.Calindra;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Tag = RalsaZo.Models.Sync.Tag;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Location;
 using RalsaZo.Models.Person;
@@ -21,8 +23,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using Name = RalsaZo.Models.B2cIntegration.Calindra.Name;
-using Type = RalsaZo.Models.B2cIntegration.Calindra.Type;
 
 namespace RalsaZo.Business.B2cIntegration
 {
@@ -46,10 +46,10 @@ namespace RalsaZo.Business.B2cIntegration
             // client.
             if (!string.IsNullOrEmpty(_b2cConfiguration.EndpointURL))
             {
-                _restClient = new RestClient(_b2cConfiguration.EndpointURL)
+                _restClient = new RestClient(new RestClientOptions(_b2cConfiguration.EndpointURL)
                 {
                     Authenticator = new HttpBasicAuthenticator(_b2cConfiguration.Username, _b2cConfiguration.Password)
-                };
+                });
                 _restClient.AddDefaultHeader("Content-Type", "application/json");
             }
         }
@@ -157,7 +157,7 @@ namespace RalsaZo.Business.B2cIntegration
             //Send
             string jsonRequest = JsonHelper.Serialize(request, false, false, false);
             logger.WriteMessage("POST " + endpointUrl + " - Request body", jsonRequest, methodBase);
-            var restRequest = new RestRequest(endpointUrl, Method.POST);
+            var restRequest = new RestRequest(endpointUrl, Method.Post);
             restRequest.AddJsonBody(request);
             string responseContent = _restClient.Execute(restRequest).Content;
             logger.WriteMessage("POST " + endpointUrl + " - Response content", responseContent, methodBase);
@@ -316,7 +316,7 @@ namespace RalsaZo.Business.B2cIntegration
             };
             string jsonRequest = JsonHelper.Serialize(request, false, false, false);
             logger.WriteMessage("POST " + endpointUrl + " - Request body", jsonRequest, methodBase);
-            var restRequest = new RestRequest(endpointUrl, Method.POST);
+            var restRequest = new RestRequest(endpointUrl, Method.Post);
             restRequest.AddJsonBody(request);
             string responseContent = _restClient.Execute(restRequest).Content;
             logger.WriteMessage("POST " + endpointUrl + " - Response content", responseContent, methodBase);
@@ -519,14 +519,14 @@ namespace RalsaZo.Business.B2cIntegration
                 GeneralDiscount = saleCalculateUnconditionalPlusConditionalDiscount + itemGiftDiscount,
                 TotalDiscountValue = saleCalculateUnconditionalPlusConditionalDiscount + itemGiftDiscount,
                 Status = SaleOrderStatusEnum.Approved,
-                Origin = SaleOrderOriginEnum.Ecommerce,
+                Origin = SaleOrderOriginEnum.ECommerce,
                 FinancialOrigin = FinancialOriginsEnum.EcommerceSalesOrder,
                 Observation = string.Format("Pedido efetuado no e-Commerce {0} [{1}] [{2}]", _b2cConfiguration.B2cPlatformID, orderRequest.tenant, orderRequest.internalId),
                 RecipientName = orderRequest.addresses.shipping.contactName,
                 Client = client,
                 BillingAddress = clientBillingAddressMatch,
                 DeliveryAddress = clientDeliveryAddressMatch,
-                EcommerceShippingMethod = new RalsaZo.Models.Ecommerce.EcommerceShippingMethod
+                EcommerceShippingMethod = new RalsaZo.Models.Sale.EcommerceShippingMethod
                 {
                     Name = orderRequest.choosenFreightOption.freightName,
                 },
@@ -644,7 +644,7 @@ namespace RalsaZo.Business.B2cIntegration
                     {
                         client.OfficialName = orderRequest.customer.type.pf.fullName;
                         client.Name = orderRequest.customer.type.pf.nickname;
-                        client.PersonEntityType = PersonEntityTypesEnum.Physical;
+                        client.PersonEntityType = PersonEntityTypesEnum.Individual;
                         client.Cpf = document;
                         client.Birthday = orderRequest.customer.type.pf.birthday;
                         // Any gender other than "FEMALE" (including null) maps to Male.
@@ -660,7 +660,7 @@ namespace RalsaZo.Business.B2cIntegration
                         client.Cnpj = document;
                         client.Ie = orderRequest.customer.type.pj.stateInscription;
                         client.Im = orderRequest.customer.type.pj.municipalInscription;
-                        client.IcmsContributorTypeID = (int)IcmsContributorTypesEnum.NonContributor;
+                        client.IcmsContributorTypeID = (int)RalsaZo.Models.Fiscal.IcmsContributorType.NotContributor;
                         client.ClientContactList = new List<ClientContact>() {
                         new ClientContact()
                         {
@@ -1304,7 +1304,7 @@ namespace RalsaZo.Business.B2cIntegration
             string endpointUrl = "status";
             string jsonRequest = JsonHelper.Serialize(request, false, false, false);
             logger.WriteMessage("POST " + endpointUrl + " - Request body", jsonRequest, methodBase);
-            var restRequest = new RestRequest(endpointUrl, Method.POST);
+            var restRequest = new RestRequest(endpointUrl, Method.Post);
             restRequest.AddJsonBody(request);
             string responseContent = _restClient.Execute(restRequest).Content;
             logger.WriteMessage("POST " + endpointUrl + " - Response content", responseContent, methodBase);
@@ -1344,7 +1344,7 @@ namespace RalsaZo.Business.B2cIntegration
             string endpointUrl = "status";
             string jsonRequest = JsonHelper.Serialize(request, false, false, false);
             logger.WriteMessage("POST " + endpointUrl + " - Request body", jsonRequest, methodBase);
-            var restRequest = new RestRequest(endpointUrl, Method.POST);
+            var restRequest = new RestRequest(endpointUrl, Method.Post);
             restRequest.AddJsonBody(request);
             string responseContent = _restClient.Execute(restRequest).Content;
             logger.WriteMessage("POST " + endpointUrl + " - Response content", responseContent, methodBase);

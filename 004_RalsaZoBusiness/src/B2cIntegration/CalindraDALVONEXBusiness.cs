@@ -11,37 +11,22 @@ using RalsaZo.Business.Location;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Sale;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Libraries.Caching;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.B2cIntegration.Calindra.DALVONEX;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Erp.Request.Location;
 using RalsaZo.Models.Ecommerce;
-using RalsaZo.Models.Erp.RequestResult;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Location;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Sale;
-using RalsaZo.Models.Sale.RequestResult.Orders;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using RestSharp;
 using RestSharp.Authenticators;
-using static RalsaZo.Models.Sale.RequestResult.Orders.EditOrderResponse;
 using Dapper;
-using RalsaZo.Models.Erp.Request;
-using RalsaZo.Models.B2cIntegration.Calindra.HubEcommerce;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Queue;
-using RalsaZo.Models.ECommerce;
 using Newtonsoft.Json.Linq;
-using RalsaZo.Business.Common;
-using RalsaZo.Models.Authorization;
-using RalsaZo.Models.Common.Email;
-using RalsaZo.Models.Common.Sms;
-using RalsaZo.Models.Erp.Request.Queue;
-using RalsaZo.Models.Erp.Request.Sale.Orders;
-using RalsaZo.Models.Erp.Result;
 
 namespace RalsaZo.Business.B2cIntegration
 {
@@ -73,10 +58,10 @@ namespace RalsaZo.Business.B2cIntegration
             // null, and any call that fetches from the hub will fail.
             if (!string.IsNullOrEmpty(_b2cConfiguration.EndpointURL)) 
             {
-                this._restClient            = new RestClient(_b2cConfiguration.EndpointURL)
+                this._restClient            = new RestClient(new RestClientOptions(_b2cConfiguration.EndpointURL)
                 {
                     Authenticator           = new HttpBasicAuthenticator(_b2cConfiguration.Username, _b2cConfiguration.Password)
-                };
+                });
 
                 _restClient.AddDefaultHeader("Content-Type", "application/json");
             }
@@ -193,7 +178,7 @@ namespace RalsaZo.Business.B2cIntegration
                 TotalDiscountValue              = generalDiscount,
                 Status                          = SaleOrderStatusEnum.Processing,
                 Origin                          = SaleOrderOriginEnum.ECommerce,
-                FinancialOrigin                 = FinancialOriginsEnum.ECommerce,
+                FinancialOrigin                 = FinancialOriginsEnum.Ecommerce,
                 Observation                     = string.Format("Pedido efetuado no e-Commerce {0} [{1}] [{2}]", this._b2cConfiguration.B2cPlatformID, productHubSite, orderRequest.OrderId),
                 RecipientName                   = orderRequest.CostumerFullName,
                 Client                          = client,
@@ -274,7 +259,7 @@ namespace RalsaZo.Business.B2cIntegration
                         ClientDocumentList      = new List<ClientDocument>(),
                         OfficialName            = orderRequest.CostumerFullName,
                         Name                    = orderRequest.CostumerFullName,
-                        PersonEntityType        = PersonEntityTypesEnum.Physical,
+                        PersonEntityType        = PersonEntityTypesEnum.Individual,
                         Cpf                     = cpf,
                         Email                   = orderRequest.CostumerEmail,
                     };

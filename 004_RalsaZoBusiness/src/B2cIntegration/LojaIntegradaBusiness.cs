@@ -5,6 +5,7 @@ using System.Reflection;
 using System.Threading;
 using System.Collections.Generic;
 using RalsaZo.Models.Common;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Ecommerce;
@@ -1030,7 +1031,7 @@ namespace RalsaZo.Business.B2cIntegration
                     Total = Decimal.Parse(eCommerceSaleOrder.valor_total.Replace(".", ",")),
                     Installments = installments,
                     Status = SaleOrderStatusEnum.Created,
-                    Origin = SaleOrderOriginEnum.Ecommerce,
+                    Origin = SaleOrderOriginEnum.ECommerce,
                     FinancialOrigin = FinancialOriginsEnum.OrderCreate,
                     Observation = $"Pedido efetuado no e-Commerce {_b2cConfiguration.B2cPlatformID} [{eCommerceSaleOrder.numero}]",
                     RecipientName = eCommerceSaleOrder.endereco_entrega.nome,
@@ -1359,7 +1360,7 @@ namespace RalsaZo.Business.B2cIntegration
             // default.
             if (eCommerceSaleOrder.situacao.codigo.ToLower() == "pedido_cancelado")
             {
-                b2cSaleOrderStatus.B2cSaleOrderStatusEnum = B2cSaleOrderStatusEnum.Cancelled;
+                b2cSaleOrderStatus.B2cSaleOrderStatusEnum = B2cSaleOrderStatusEnum.Cancelado;
             }
 
             return b2cSaleOrderStatus;

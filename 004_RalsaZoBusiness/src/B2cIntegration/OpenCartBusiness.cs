@@ -265,14 +265,14 @@ namespace RalsaZo.Business.B2cIntegration
                 GeneralDiscount = discount,
                 TotalDiscountValue = discount,
                 Status = SaleOrderStatusEnum.Confirmed,
-                Origin = SaleOrderOriginEnum.Ecommerce,
+                Origin = SaleOrderOriginEnum.ECommerce,
                 FinancialOrigin = FinancialOriginsEnum.Ecommerce,
                 Observation = $"Pedido efetuado no e-Commerce {_b2cConfiguration.B2cPlatformID} [{orderRequest.openCartOrderid}]",
                 RecipientName = orderRequest.addresses.shipping.contactName,
                 Client = client,
                 BillingAddress = clientBillingAddressAux,
                 DeliveryAddress = clientDeliveryAddressAux,
-                EcommerceShippingMethod = new Models.Ecommerce.EcommerceShippingMethod()
+                EcommerceShippingMethod = new Models.Sale.EcommerceShippingMethod()
                 {
                     Name = orderRequest.choosenFreightOption.name
                 },
@@ -529,7 +529,7 @@ namespace RalsaZo.Business.B2cIntegration
                     {
                         client.OfficialName = orderRequest.customer.fullName;
                         client.Name = orderRequest.customer.fullName;
-                        client.PersonEntityType = PersonEntityTypesEnum.Physical;
+                        client.PersonEntityType = PersonEntityTypesEnum.Individual;
                         client.Cpf = document;
                         // Any gender other than "female" (case-insensitive), including a missing
                         // one, is stored as Male.
@@ -1056,7 +1056,7 @@ namespace RalsaZo.Business.B2cIntegration
                     throw new Exception($"Não foi possível carregar o pedido - {b2cSaleOrder.B2cSaleOrderID}");
                 }
 
-                if (statusId == SaleOrderStatusEnum.Canceled)
+                if (statusId == SaleOrderStatusEnum.Cancelado)
                 {
                     //Carregar se tem nota fiscal para o pedido e se houver, cancelar.
                     var invoiceIssuerBusiness = new Business.Fiscal.InvoiceIssuerBusiness(_installAttributes, _logger);

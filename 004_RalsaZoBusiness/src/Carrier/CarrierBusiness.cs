@@ -26,6 +26,8 @@ using RalsaZo.Models.Sale;
 using RalsaZo.Models.Stock;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
+using Invoice = RalsaZo.Models.Fiscal.Invoice;
+using InvoiceItem = RalsaZo.Models.Carrier.InvoiceItem;
 
 namespace RalsaZo.Business.Carrier
 {

@@ -483,8 +483,8 @@ namespace RalsaZo.Business.Catalog
         {
             // This reads company configuration record 1. The check runs before any data access, so
             // when it throws, no cost in the list has been written.
-            RalsaZo.Models.Configuration.Company company = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
-            if (company.StockValorizationMethod == StockValorizationMethodEnum.FirstInFirstOut)
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration company = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
+            if (company.StockValorizationMethod == (int)StockValorizationMethodEnum.PEPS)
             {
                 throw new Exception("Não é possível atualizar manualmente o custo do produto quando utilizado o método de valorização de estoque 'Custo Médio Ponderado'");
             }

@@ -94,7 +94,7 @@ namespace RalsaZo.Business.Catalog
                         .Select(x =>
                         {
                             x.Category = newCategory;
-                            x.CategoryID = newCategory.CategoryID;
+                            x.CategoryID = (int)newCategory.CategoryID;
                             return x;
                         })
                         .ToList();
@@ -111,7 +111,7 @@ namespace RalsaZo.Business.Catalog
                         .Select(x =>
                         {
                             x.Subcategory = newSubcategory;
-                            x.SubcategoryID = newSubcategory.SubcategoryID;
+                            x.SubcategoryID = (int)newSubcategory.SubcategoryID;
                             return x;
                         })
                         .ToList();

@@ -28,6 +28,16 @@ namespace RalsaZo.Business.Catalog
     public partial class ItemBusiness : IValidateImportFile
     {
         /// <summary>
+        /// Set by the caller to import rows whose CFOP is missing from the transaction nature.
+        /// </summary>
+        public bool HasMissingCfop { get; set; }
+
+        /// <summary>
+        /// Accepted yes/no answers of the import sheet, after UnformatText ("Sim", "Não").
+        /// </summary>
+        private static readonly string[] AllowedAnswers = { "sim", "nao" };
+
+        /// <summary>
         /// Método responsável por consistir um Table importado
         /// </summary>
         /// <param name="dataTable">Tabela contendo todos os dados de um arquivo importado pelo usuário</param>
@@ -472,7 +482,7 @@ namespace RalsaZo.Business.Catalog
             if (!ignoreForBrabedor)
             {
                 ncmList = new NcmBusiness(this.installAttributes, this.logger).List();
-                recordsList.Where(a => !ncmList.Any(x => x.Code == a.NcmCode)).ToList().ForEach(a =>
+                recordsList.Where(a => !ncmList.Any(x => x.NcmCode == a.NcmCode)).ToList().ForEach(a =>
                 {
                     a.Error = "NCM inválido -- Valor Informado:" + a.NcmCode;
                 });
@@ -856,11 +866,11 @@ namespace RalsaZo.Business.Catalog
                 });
 
                 //VALIDAR SE EXISTE OS CST INFORMADO
-                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsCST) && x.Code == a.IcmsCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)))).ToList().ForEach(delegate (ItemXls a)
+                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsCST) && x.Code.ToString("00") == a.IcmsCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)))).ToList().ForEach(delegate (ItemXls a)
                 {
                     a.Error = "CST/CSOSN inexistente -- ICMS CST: " + a.IcmsCST;
                 });
-                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsCST) && x.Code == a.IcmsCST && cstICMSHasReduction.Any((string p) => p == a.IcmsCST) && x.Reduction != null)).ToList().ForEach(delegate (ItemXls a)
+                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsCST) && x.Code.ToString("00") == a.IcmsCST && cstICMSHasReduction.Any((string p) => p == a.IcmsCST) && x.Reduction != null)).ToList().ForEach(delegate (ItemXls a)
                 {
                     a.Error = "Informado percentual de redução para CST que não possui esta Percentual de redução permitido -- ICMS CST: " + a.IcmsCST;
                 });
@@ -868,15 +878,15 @@ namespace RalsaZo.Business.Catalog
                 {
                     a.Error = "CST/CSOSN incompatível com o Regime Tributário -- ICMS ST CST:" + a.IcmsSTCST;
                 });
-                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code == a.IcmsSTCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)) && x.TaxIcmsSTModeTypeID == null)).ToList().ForEach(delegate (ItemXls a)
+                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code.ToString("00") == a.IcmsSTCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)) && x.TaxIcmsSTModeTypeID == null)).ToList().ForEach(delegate (ItemXls a)
                 {
                     a.Error = "Informado CST/CSOSN de ICMSST que não possui Substituição Tributária -- ICMS ST CST:" + a.IcmsSTCST;
                 });
-                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code == a.IcmsSTCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)))).ToList().ForEach(delegate (ItemXls a)
+                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code.ToString("00") == a.IcmsSTCST && ((fiscalConfig.TaxRegimeID != 1) ? (x.TaxRegimeCstID == 2) : (x.TaxRegimeCstID == 1)))).ToList().ForEach(delegate (ItemXls a)
                 {
                     a.Error = "CST/CSOSN inexistente -- ICMS ST CST: " + a.IcmsSTCST;
                 });
-                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code == a.IcmsSTCST && cstICMSSTHasReduction.Any((string p) => p == x.Code) && x.Reduction != null)).ToList().ForEach(delegate (ItemXls a)
+                recordsList.Where(a => !taxCSTList.Any((TaxCst x) => !string.IsNullOrWhiteSpace(a.IcmsSTCST) && x.Code.ToString("00") == a.IcmsSTCST && cstICMSSTHasReduction.Any((string p) => p == x.Code.ToString("00")) && x.Reduction != null)).ToList().ForEach(delegate (ItemXls a)
                 {
                     a.Error = "Informado percentual de redução para CST que não possui esta Percentual de redução permitido -- ICMS ST CST: " + a.IcmsSTCST;
                 });
@@ -1003,7 +1013,7 @@ namespace RalsaZo.Business.Catalog
                             .FirstOrDefault();
                         if (category != null)
                         {
-                            itemImport.CategoryID = category.CategoryID;
+                            itemImport.CategoryID = (int)category.CategoryID;
                         }
                         else
                         {
@@ -1021,7 +1031,7 @@ namespace RalsaZo.Business.Catalog
                                 .FirstOrDefault();
                             if (subcategory != null)
                             {
-                                itemImport.SubcategoryID = subcategory.SubcategoryID;
+                                itemImport.SubcategoryID = (int)subcategory.SubcategoryID;
                             }
                             else
                             {
@@ -1155,7 +1165,7 @@ namespace RalsaZo.Business.Catalog
                         itemImport.StockCurrent = Parser.ToDecimal(itemImport.StockCurrentValue);
 
                     //extras fields
-                    itemImport.NcmID = string.IsNullOrWhiteSpace(itemImport.NcmCode) ? (int?)null : (ncmList.FirstOrDefault((Ncm x) => x.Code == itemImport.NcmCode))?.NcmID;
+                    itemImport.NcmID = string.IsNullOrWhiteSpace(itemImport.NcmCode) ? (int?)null : (ncmList.FirstOrDefault((Ncm x) => x.NcmCode == itemImport.NcmCode))?.NcmID;
                     itemImport.InStock = StringCompare(itemImport.InStockValue, "sim");
                     // A row is active unless it says "não". The text is compared through
                     // StringCompare, so only that answer turns it off.
@@ -1193,7 +1203,7 @@ namespace RalsaZo.Business.Catalog
                         // built.
                         if (itemImport.InvoiceModelID != null)
                         {
-                            itemImport.Ncm = ncmList.Where(x => x.Code == itemImport.NcmCode).FirstOrDefault();
+                            itemImport.Ncm = ncmList.Where(x => x.NcmCode == itemImport.NcmCode).FirstOrDefault();
 
                             int TaxItemTypeValueID = 0;
                             // ForEach leaves the key of the last match. The dictionary values are
@@ -1217,7 +1227,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     if (taxCalcExported.FirstOrDefault(x => x.TaxTributeID == 1 && x.TaxCstCode == itemImport.IcmsCST && x.TaxNcmCodeID == itemImport.NcmID && x.InvoiceModelID == itemImport.InvoiceModelID && x.ItemTypeID == TaxItemTypeValueID && x.TaxCfopID == itemImport.Cfop?.TaxCfopID) == null)
                                     {
-                                        var taxCst = taxCSTList.Where(x => x.Code == itemImport.IcmsCST).FirstOrDefault();
+                                        var taxCst = taxCSTList.Where(x => x.Code.ToString("00") == itemImport.IcmsCST).FirstOrDefault();
                                         if (taxCst != null)
                                         {
                                             taxCalcList.Add(new TaxCalc
@@ -1270,7 +1280,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     if (taxCalcExported.FirstOrDefault(x => x.TaxTributeID == 1 && x.TaxCstCode == itemImport.IcmsSTCST && x.TaxNcmCodeID == itemImport.NcmID && x.InvoiceModelID == itemImport.InvoiceModelID && x.ItemTypeID == TaxItemTypeValueID && x.TaxCfopID == itemImport.Cfop?.TaxCfopID) == null)
                                     {
-                                        var taxCstST = taxCSTList.Where(x => x.Code == itemImport.IcmsSTCST).FirstOrDefault();
+                                        var taxCstST = taxCSTList.Where(x => x.Code.ToString("00") == itemImport.IcmsSTCST).FirstOrDefault();
 
                                         if (taxCstST != null)
                                         {
@@ -1325,7 +1335,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     if (taxCalcExported.FirstOrDefault(x => x.TaxTributeID == 2 && x.TaxCstCode == itemImport.PisCST && x.TaxNcmCodeID == itemImport.NcmID && x.InvoiceModelID == itemImport.InvoiceModelID && x.ItemTypeID == TaxItemTypeValueID && x.TaxCfopID == itemImport.Cfop?.TaxCfopID) == null)
                                     {
-                                        var taxCst = taxCSTList.Where(x => x.Code == itemImport.PisCST).FirstOrDefault();
+                                        var taxCst = taxCSTList.Where(x => x.Code.ToString("00") == itemImport.PisCST).FirstOrDefault();
                                         if (taxCst != null)
                                         {
                                             taxCalcList.Add(new TaxCalc
@@ -1372,7 +1382,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     if (taxCalcExported.FirstOrDefault(x => x.TaxTributeID == 3 && x.TaxCstCode == itemImport.CofinsCST && x.TaxNcmCodeID == itemImport.NcmID && x.InvoiceModelID == itemImport.InvoiceModelID && x.ItemTypeID == TaxItemTypeValueID && x.TaxCfopID == itemImport.Cfop?.TaxCfopID) == null)
                                     {
-                                        var taxCst = taxCSTList.Where(x => x.Code == itemImport.CofinsCST).FirstOrDefault();
+                                        var taxCst = taxCSTList.Where(x => x.Code.ToString("00") == itemImport.CofinsCST).FirstOrDefault();
                                         if (taxCst != null)
                                         {
                                             taxCalcList.Add(new TaxCalc

@@ -216,7 +216,7 @@ namespace RalsaZo.Business.Catalog
                 });
             }
 
-            response.NoChangesQuantity = response.Items.Count(a => string.IsNullOrEmpty(a.Error) && a.RecordOperation == RecordOperations.NoChanges);
+            response.NoChangesQuantity = response.Items.Count(a => string.IsNullOrEmpty(a.Error) && a.RecordOperation == RecordOperations.None);
             if (response.NoChangesQuantity > 0)
             {
                 response.ValidationMessages.Add(new ImportValidationMessage()

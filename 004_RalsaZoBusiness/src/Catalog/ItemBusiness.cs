@@ -245,7 +245,7 @@ namespace RalsaZo.Business.Catalog
             // SpreadSharpXls. Fonts and styles are created after this point so they belong to the
             // workbook that is finally written.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.SpreadSharpXls)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }

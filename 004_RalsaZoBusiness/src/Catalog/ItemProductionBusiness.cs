@@ -114,7 +114,7 @@ namespace RalsaZo.Business.Catalog
         public byte[] Export(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate, string barCode = null, string itemName = null)
         {
             IWorkbook workbook = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             var sheet = workbook.CreateSheet("Plan 1");

@@ -76,7 +76,7 @@ namespace RalsaZo.Business.Catalog
 			// Defaults to the legacy .xls format; only an explicit xlsx request switches to the
 			// OpenXML workbook.
 			IWorkbook wb = new HSSFWorkbook();
-			if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+			if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
 			{
 				wb = new XSSFWorkbook();
 			}

@@ -79,7 +79,7 @@ namespace RalsaZo.Business.Configuration
                 var urlConfirmDelete = GetUrlConfirmDeleteDatabase(token);
                 bodyEmail = bodyEmail.Replace("[urlConfirmDelete]", urlConfirmDelete);
                                  
-                var config = Library.Models.EmailConfig.CreateFromAppSettings(null);
+                var config = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings(null);
                 config.ToAddressList.Add(new MailAddress(install.Email, install.Name));
 
                 Utils.Application.SendEmail(logger, config, $"[{Application.GetApplicationName(installAttributes.SourceId)}] Confirmação para Apagar Dados", bodyEmail, true, new List<Attachment>());

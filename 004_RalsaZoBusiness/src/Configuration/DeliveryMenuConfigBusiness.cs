@@ -39,13 +39,13 @@ namespace RalsaZo.Business.Configuration
         {
             // Save always regenerates the QR code from the current install URL, so any QRCodeBitly
             // or QRCodeBase64 sent by the caller is overwritten.
-            Library.ApplicationEnvironmentEnum environment = Utils.Application.GetEnvironment();
+            Models.Common.ApplicationEnvironmentEnum environment = Utils.Application.GetEnvironment();
             // The menu link carries the install token as a query parameter, so anyone holding the
             // printed code reaches the menu with that install's authorization.
             string qrCodeUrl = $"{Utils.Application.GetInstallUrl(installAttributes.Domain, environment, installAttributes.SourceId)}/cardapio.html?authorization={installAttributes.Token}";
 
             config.QRCodeBitly = qrCodeUrl;
-            config.QRCodeBase64 = Utils.ImageManipulation.GetQRCodeBase64(qrCodeUrl);
+            config.QRCodeBase64 = Utils.BarcodeHelper.GetBase64QRcode(qrCodeUrl);
             return new DeliveryMenuConfigDataAccess(installAttributes, logger).Save(config);
         }
 

@@ -13,6 +13,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Reflection;
 using RalsaZo.Business.Location;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Configuration
 {

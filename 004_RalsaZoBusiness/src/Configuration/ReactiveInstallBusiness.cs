@@ -29,7 +29,7 @@ namespace RalsaZo.Business.Configuration
         public ReactiveInstallResult RequestReactive(string requestIpAddress, string requestUserAgent)
         {
             RalsaZoMainDataAccess ralsaZoMainDataAccess = new RalsaZoMainDataAccess(installAttributes, logger);
-            RalsaZoMain.Install ralsaZoMainInstall = ralsaZoMainDataAccess.Get(installAttributes.ClientId);
+            Models.RalsaZoMain.Install ralsaZoMainInstall = ralsaZoMainDataAccess.Get(installAttributes.ClientId);
 
             // Without the install record there is no email address or name to send the link to.
             if (ralsaZoMainInstall == null)

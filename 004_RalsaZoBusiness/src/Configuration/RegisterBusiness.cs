@@ -90,7 +90,7 @@ namespace RalsaZo.Business.Configuration
 
             var userLoginBusiness = new Security.UserLoginBusiness(installAttributes, logger);
             var authenticated = userLoginBusiness.AuthenticateUserWithDomain(userAndPassword.Login, userAndPassword.Password, newDomain);
-            if (authenticated.StatusID != (int)AuthenticateStatus.Ok)
+            if (authenticated.StatusID != (int)RalsaZo.Authorization.WebApi.WebApiClient.CommonModels.AuthorizationResponseStatus.OK)
             {
                 // The domain has already changed remotely and the install cache is cleared by now,
                 // so this failure leaves the new domain in place; only the login on it failed.
@@ -182,7 +182,7 @@ namespace RalsaZo.Business.Configuration
                 throw new InvalidOperationException($"Problema ao criar o lead a partir da install: {JsonHelper.Deserialize<RegisterBaseResponse>(response.Content).errorMessage}");
             }
 
-            var install = JsonHelper.Deserialize<RegisterBaseGetResponse<RegisterInstall>>(response.Content)?.Item;
+            var install = JsonHelper.Deserialize<RegisterBaseGetResponse<RalsaZo.Models.Register.Install>>(response.Content)?.Item;
 			// A null install here is still serialized and sent, so the second call decides what
 			// happens when the domain is unknown.
 			body = JsonHelper.Serialize(install, true, false, true);

@@ -24,7 +24,7 @@ namespace RalsaZo.Business.Ecommerce
             this.logger = logger;
         }
 
-        public List<Models.Ecommerce.EcommerceCategory> List()
+        public List<EcommerceCategory> List()
         {
             var ecommerceCategoryList = new EcommerceCategoryDataAccess(installAttributes, logger).List();
 
@@ -84,7 +84,7 @@ namespace RalsaZo.Business.Ecommerce
             return new EcommerceCategoryDataAccess(installAttributes, logger).EcommerceCategoryProducts(ecommerceCategoryID);
         }
 
-        public List<Models.Ecommerce.EcommerceCategory> SaveListOrder(List<Models.Ecommerce.EcommerceCategory> ecommerceCategoryList)
+        public List<EcommerceCategory> SaveListOrder(List<EcommerceCategory> ecommerceCategoryList)
         {
             return new EcommerceCategoryDataAccess(installAttributes, logger).SaveListOrder(ecommerceCategoryList);
         }

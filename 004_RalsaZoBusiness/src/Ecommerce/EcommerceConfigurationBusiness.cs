@@ -7,11 +7,12 @@ using System.Text;
 using LibraryExtensions = RalsaZo.Library.Extensions;
 using Library = RalsaZo.Library;
 using DataAccess = RalsaZo.DataAccess;
-using Partners = RalsaZo.Library.Partners;
 using Models = RalsaZo.Models;
 using Erp = RalsaZo.Erp;
 using Utils = RalsaZo.Utils;
 using RalsaZo.Models.Common;
+using RalsaZo.Utils;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Ecommerce;
 using System.Collections.Generic;
@@ -138,14 +139,14 @@ namespace RalsaZo.Business.Ecommerce
             
             // The custom domain is returned as stored, with no trailing slash, and only in
             // production. forceProduction does not make it apply.
-            if (config.ActivateCustomDomain && environment == Library.ApplicationEnvironmentEnum.Production)
+            if (config.ActivateCustomDomain && environment == ApplicationEnvironmentEnum.Production)
             {
                 return config.CustomDomain;
             }
 
             if (forceProduction)
             {
-                environment = Library.ApplicationEnvironmentEnum.Production;
+                environment = ApplicationEnvironmentEnum.Production;
             }
 
             // The platform URL always ends with "/", so callers can append the relative path from
@@ -158,7 +159,7 @@ namespace RalsaZo.Business.Ecommerce
             // The name is lowercased, stripped of accents, HTML and special characters, and its
             // spaces become hyphens. The item ID is then appended so that links stay unique when
             // names match.
-            var url = name.ToLowerInvariant().RemoveDiacritics().RemoveHtmlTags().RemoveSpecialCharacters().Replace(" ", "-").RemoveSpaces();
+            var url = Library.Text.RemoveDiacritics(name.ToLowerInvariant()).RemoveHtmlTags().RemoveSpecialCharacters().Replace(" ", "-").RemoveSpaces();
 
             return $"produto/{url}-{itemID}";
         }
@@ -228,7 +229,7 @@ namespace RalsaZo.Business.Ecommerce
 
                         if (permissionsOk)
                         {
-                            logger.WriteMessage(string.Format("PagSeguro autorizado Token: {0} Chave Pública: {1}", "***", publicKey));
+                            logger.WriteMessage(string.Format("PagSeguro autorizado Token: {0} Chave Pública: {1}", "***", publicKey), null);
                             
                             // The stored flag is always 1 here. When permissions are not all
                             // approved, nothing is stored, but the code is still returned.

@@ -1,5 +1,6 @@
 using RalsaZo.DataAccess.Ecommerce;
 using RalsaZo.Erp.Interfaces.Logging;
+using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Ecommerce;
 using System.Collections.Generic;

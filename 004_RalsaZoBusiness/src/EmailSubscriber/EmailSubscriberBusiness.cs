@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Net.Mail;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Catalog;
-using RalsaZo.Models.Company;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.EmailSubscriber;
 using RalsaZo.Erp.Interfaces;

@@ -103,11 +103,11 @@ namespace RalsaZo.Business.Financial
             new FinancialAccountDataAccess(installAttributes, logger).SetOpenFinanceLink(accountID, partnerEnum, openFinanceLink, openFinancePersonType);
         }
 
-        public List<FinancialAccount> ListOpenFinanceAccounts()
+        public List<FinancialAccount> ListOpenFinanceAccounts(bool linked = true)
         {
             // Fixes the partner to OpenFinance and sets the open finance flag, so only linked
             // accounts come back.
-            return new FinancialAccountDataAccess(installAttributes, logger).List(null, PartnersEnum.OpenFinance, true);
+            return new FinancialAccountDataAccess(installAttributes, logger).List(null, PartnersEnum.OpenFinance, linked);
         }
 
     }

@@ -65,7 +65,7 @@ namespace RalsaZo.Business.Financial
             // Starts as xls and is replaced only when xlsx is requested, so any other file type
             // yields an xls workbook.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 wb = new XSSFWorkbook();
 
             ISheet sheet1 = wb.CreateSheet("Plan 1");

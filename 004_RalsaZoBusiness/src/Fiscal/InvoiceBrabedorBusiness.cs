@@ -29,6 +29,7 @@ using FluentResults;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Models.Configuration;
 using System.Diagnostics;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -363,7 +364,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     try
                     {
-                        invoiceBusiness.Save(listInvoice[i], true);
+                        invoiceBusiness.SaveInvoice(listInvoice[i], true);
                         results[i] = Result.Ok(entry.Name);
                     }
                     catch (Exception ex)
@@ -388,7 +389,7 @@ namespace RalsaZo.Business.Fiscal
                 foreach (DataRow item in ds.Tables[0].Rows)
                 {
                     var invoice = invoiceBusiness.DatarowToCTe(item, ds, company.Get());
-                    invoiceBusiness.Save(invoice, false);
+                    invoiceBusiness.SaveInvoice(invoice, false);
                 }
 
                 return Result.Ok();

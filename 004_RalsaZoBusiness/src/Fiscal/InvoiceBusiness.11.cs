@@ -24,6 +24,7 @@ using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Models.Tax;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -553,8 +554,8 @@ namespace RalsaZo.Business.Fiscal
                     var ncmList = new NcmBusiness(installAttributes, logger).ListByCodeList(ncmCodes);
                     var cestList = new CestBusiness(installAttributes, logger).ListByCodeList(cestCodes);
 
-                    var ncmResult = ncmList.Where(x => x.Code == item.NCM).FirstOrDefault();
-                    var cestResult = cestList.Where(x => x.Code == item.CEST).FirstOrDefault();
+                    var ncmResult = ncmList.Where(x => x.NcmCode == item.NCM.ToString()).FirstOrDefault();
+                    var cestResult = cestList.Where(x => x.CestCode == item.CEST.ToString()).FirstOrDefault();
 
                     var ipiValue = i < objXml.imposto.Count ? objXml.imposto[i].IPI?.IPITrib?.vIPI : 0;
 

@@ -18,6 +18,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -425,8 +429,8 @@ namespace RalsaZo.Business.Fiscal
                     });
                     var ncmCollection = new NcmBusiness(installAttributes, logger).ListByCodeList(ncmCodes);
                     var cestCollection = new CestBusiness(installAttributes, logger).ListByCodeList(cestCodes);
-                    var ncm = ncmCollection.Where(x => x.Code == item.NCM.ToString()).FirstOrDefault();
-                    var cest = cestCollection.Where(x => x.Code == item.CEST.ToString()).FirstOrDefault();
+                    var ncm = ncmCollection.Where(x => x.NcmCode == item.NCM.ToString()).FirstOrDefault();
+                    var cest = cestCollection.Where(x => x.CestCode == item.CEST.ToString()).FirstOrDefault();
                     // The cost is the unit commercial value vUnCom, converted from double to
                     // decimal.
                     var invoiceItemCost = (decimal)item.vUnCom;

@@ -753,7 +753,7 @@ namespace RalsaZo.Business.Fiscal
             }
 
             //CompanyAddress Remetente
-            RalsaZo.Models.Configuration.CompanyAddress senderCompanyAddress = new RalsaZo.Models.Configuration.CompanyAddress()
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress senderCompanyAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress()
             {
                 StreetName = cte.rem?.enderReme.xLgr,
                 StreetNumber = cte.rem?.enderReme.nro,

@@ -26,6 +26,7 @@ using System.Runtime.InteropServices;
 using System.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
+using RalsaZo.Models.Common;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -23,6 +23,7 @@ using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -366,7 +366,7 @@ namespace RalsaZo.Business.Fiscal
         {
             var companyConfigurationBusiness = new CompanyConfigurationBusiness(installAttributes, logger);
             // The configuration with ID 1 is loaded, but nothing further down reads it.
-            var companyConfiguration = companyConfigurationBusiness.Get(ID: 1);
+            var companyConfiguration = companyConfigurationBusiness.Get(1);
 
             var xml = invoiceXml;
             XDocument document = null;

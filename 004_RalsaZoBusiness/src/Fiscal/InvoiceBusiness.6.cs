@@ -28,6 +28,8 @@ using RalsaZo.Models.Common;
 using Dapper;
 using Newtonsoft.Json.Bson;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -258,7 +260,7 @@ namespace RalsaZo.Business.Fiscal
                     Ie = EmissorBrabedorImportFileColumn.IE.GetDataRowValue(row),
                     Zipcode = EmissorBrabedorImportFileColumn.Zipcode.GetDataRowValue(row)
                 },
-                CompanyFatAddress = new Models.Configuration.CompanyAddress() // criando preenchimento vazio, a procedure possui fallback para isso
+                CompanyFatAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress() // criando preenchimento vazio, a procedure possui fallback para isso
                 {
                     StreetName = string.Empty, // isso
                     StreetNumber = string.Empty, // e isso são importantes para a validação de endereço do emitente
@@ -413,7 +415,7 @@ namespace RalsaZo.Business.Fiscal
                     Ie = info["ConsignorIE"].ToString(),
                     OfficialName = info["ConsignorOfficialName"].ToString(),
                 },
-                CompanyFatAddress = new Models.Configuration.CompanyAddress
+                CompanyFatAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress
                 {
                     StreetName = info["ConsignorStreet"].ToString(),
                     StreetNumber = info["ConsignorNumber"].ToString(),

@@ -148,13 +148,13 @@ namespace RalsaZo.Business.Fiscal
                     MultimodalAccessKey = row["MultimodalAccessKey"].ToString()
                 },
                 DeliveryCnpjCpf = row["CompanyCnpj"].ToString(),
-                Company = new RalsaZo.Models.Configuration.CompanyConfiguration
+                Company = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration
                 {
                     Cnpj = row["ConsignorCPFCNPJ"].ToString(),
                     Ie = row["ConsignorIE"].ToString(),
                     OfficialName = row["ConsignorOfficialName"].ToString(),
                 },
-                CompanyFatAddress = new RalsaZo.Models.Configuration.CompanyAddress
+                CompanyFatAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress
                 {
                     StreetName = row["ConsignorStreet"].ToString(),
                     StreetNumber = row["ConsignorNumber"].ToString(),

@@ -28,9 +28,9 @@ namespace RalsaZo.Business.Fiscal
 
         /// <summary>
         /// Saves the invoice: an InvoiceID of zero inserts it, any other updates it. Unless
-        /// beforeSave is false, its XMLs are first stored (BeforeSaveInvoice).
+        /// beforeSave is false, its XMLs are first stored (BeforeSaveInvoice). Returns the invoice.
         /// </summary>
-        public void SaveInvoice(Invoice invoice, bool beforeSave = true)
+        public Invoice SaveInvoice(Invoice invoice, bool beforeSave = true)
         {
             if (beforeSave)
                 this.BeforeSaveInvoice(invoice);
@@ -40,6 +40,42 @@ namespace RalsaZo.Business.Fiscal
                 invoiceDataAccess.Insert(invoice);
             else
                 invoiceDataAccess.Update(invoice);
+            return invoice;
+        }
+            /// <summary>
+        /// ID of an invoice of this model and origin for the key, or 0.
+        /// </summary>
+        public int ExistAnyInvoice(InvoiceModelEnum invoiceModel, InvoiceOriginEnum origin, int key)
+        {
+            return new InvoiceDataAccess(this.installAttributes, this.logger).ExistAnyInvoice(invoiceModel, origin, key);
+        }
+
+        /// <summary>
+        /// ID of an invoice of this model and origin for the offline (PDV) ID, or 0.
+        /// </summary>
+        public int ExistAnyInvoice(InvoiceModelEnum invoiceModel, InvoiceOriginEnum origin, string offlineID)
+        {
+            return new InvoiceDataAccess(this.installAttributes, this.logger).ExistAnyInvoice(invoiceModel, origin, offlineID);
+        }
+
+        /// <summary>
+        /// Stores an NF-e received in a distribution consult as a manifest record.
+        /// </summary>
+        public InvoiceManifest SaveConsultXML(string xml)
+        {
+            return new InvoiceDataAccess(this.installAttributes, this.logger).SaveConsultXML(xml);
+        }
+
+        /// <summary>
+        /// Inserts the manifest record, or updates the one with the same key.
+        /// </summary>
+        public void SaveManifest(InvoiceManifest invoiceManifest)
+        {
+            var invoiceDataAccess = new InvoiceDataAccess(this.installAttributes, this.logger);
+            if (invoiceDataAccess.InvoiceManifestExists(invoiceManifest) == 0)
+                invoiceDataAccess.InvoiceManifestInsert(invoiceManifest);
+            else
+                invoiceDataAccess.InvoiceManifestUpdate(invoiceManifest);
         }
     }
 }

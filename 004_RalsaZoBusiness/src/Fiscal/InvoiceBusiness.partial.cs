@@ -403,10 +403,10 @@ namespace RalsaZo.Business.Fiscal
                     //INFORMAÇÕES DO ITEM PRODUTO COMBUSTIVEL
                     invoiceItem.ANPProductCode = orderItem.Item.ItemFiscalCode.ANPProductCode;
                     invoiceItem.ANPProductDescription = orderItem.Item.ItemFiscalCode.ANPProductDescription;
-                    invoiceItem.GLPPercentage = orderItem.Item.ItemFiscalCode.GLPPercentage;
-                    invoiceItem.NationalNaturalGasPercentage = orderItem.Item.ItemFiscalCode.NationalNaturalGasPercentage;
-                    invoiceItem.ImportedNaturalGasPercentage = orderItem.Item.ItemFiscalCode.ImportedNaturalGasPercentage;
-                    invoiceItem.StartingValue = orderItem.Item.ItemFiscalCode.StartingValue;
+                    invoiceItem.GLPPercentage = (double?)orderItem.Item.ItemFiscalCode.GLPPercentage;
+                    invoiceItem.NationalNaturalGasPercentage = (double?)orderItem.Item.ItemFiscalCode.NationalNaturalGasPercentage;
+                    invoiceItem.ImportedNaturalGasPercentage = (double?)orderItem.Item.ItemFiscalCode.ImportedNaturalGasPercentage;
+                    invoiceItem.StartingValue = (double?)orderItem.Item.ItemFiscalCode.StartingValue;
                     invoiceItem.VehicleTypeID = orderItem.Item.ItemFiscalCode.VehicleTypeID.GetValueOrDefault();
                     invoiceItem.VehicleSpecieID = orderItem.Item.ItemFiscalCode.VehicleSpecieID.GetValueOrDefault();
                     invoiceItem.VehicleSpecieCode = orderItem.Item.ItemFiscalCode.VehicleSpecieCode.GetValueOrDefault();

@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Xml.Linq;
+using RalsaZo.Models.Common;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -24,6 +24,7 @@ using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using RalsaZo.Models.Common;
 
 
 namespace RalsaZo.Business.Fiscal
@@ -73,7 +74,7 @@ namespace RalsaZo.Business.Fiscal
         /// <param name="company"></param>
         private void FillCompanyData(IssuerData issuerData, RalsaZo.Models.Fiscal.ICompanyInvoice company)
         {
-            if (issuerData.Company == null) issuerData.Company = new RalsaZo.Models.Configuration.CompanyConfiguration();
+            if (issuerData.Company == null) issuerData.Company = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration();
 
             // Parsing to Int64 drops leading zeros from the digits-only CNPJ, so the padding below
             // restores them; for example "00.123.456/0001-90" becomes 123456000190 and is padded
@@ -98,7 +99,7 @@ namespace RalsaZo.Business.Fiscal
                 throw new InvalidOperationException("Endereço de faturamento não preenchido, selecione um endereço de faturamento na tela de configurações.");
             }
 
-            if (issuerData.Address == null) issuerData.Address = new RalsaZo.Models.Configuration.CompanyAddress();
+            if (issuerData.Address == null) issuerData.Address = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress();
             issuerData.Address.StreetName = company.BillingAddressInvoice.Address.RemoveSpecialCharacters();
             issuerData.Address.StreetNumber = company.BillingAddressInvoice.Number.RemoveSpecialCharacters();
             if (!string.IsNullOrEmpty(company.BillingAddressInvoice.Complement))

@@ -19,6 +19,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -73,7 +74,7 @@ namespace RalsaZo.Business.Fiscal
                 invoice.taxMatrix = new TaxCalcDataAccess(installAttributes, logger).List();
                 // Companies under the Simples regime use only the tax matrix rows for their own
                 // regime. Other regimes keep every row.
-                if (company.IdTaxRegime == (int)CompanyTaxRegimeEnum.Simples)
+                if (company.IdTaxRegime == (int)EnumTaxRegime.SimplesNacional)
                 {
                     invoice.taxMatrix = invoice.taxMatrix.Where(x => x.TaxRegimeID == company.IdTaxRegime).ToList();
                 }
@@ -86,7 +87,7 @@ namespace RalsaZo.Business.Fiscal
                 #region "Call Manager"
                 // The issuer authenticates with the company certificate and the installation and
                 // user tokens, and the user token depends on the invoice model.
-                var invoiceIssuer = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger);
+                var invoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger);
                 responseInvoiceIssuer = invoiceIssuer.Send(invoice, installAttributes);
 
                 var invoiceIssuerSendErrorMessage = GetInvoiceIssuerErrorMessage(responseInvoiceIssuer);
@@ -177,7 +178,7 @@ namespace RalsaZo.Business.Fiscal
                         invoice.Xml = responseInvoiceIssuer.file.response.xml;
                     }
 
-                    response = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Inquire(invoice);
+                    response = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Inquire(invoice);
 
                     if (response.success)
                     {
@@ -414,7 +415,7 @@ namespace RalsaZo.Business.Fiscal
                 Consult.NSU = (0).ToString("D15");
 
                 #region "Call Manager"
-                ResponseInvoiceIssuers = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken(Consult.InvoiceModel), logger).Consult(Consult, installAttributes);
+                ResponseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken(Consult.InvoiceModel), logger).Consult(Consult, installAttributes);
                 #endregion
 
                 #region "Check if success"
@@ -523,7 +524,7 @@ namespace RalsaZo.Business.Fiscal
                         invoice.InvoiceSerie = serie;
                         invoice.InvoiceNumber = Convert.ToInt64(invoiceNumber);
                         invoice.CityCode = company.BillingAddress.CityIbgeCode;
-                        invoice.CompanyFatAddress = new CompanyAddress
+                        invoice.CompanyFatAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress
                         {
                             StateIbgeCode = Convert.ToInt32(stateCode),
                             CityIbgeCode = company.BillingAddress.CityIbgeCode,
@@ -670,7 +671,7 @@ namespace RalsaZo.Business.Fiscal
                     if (0.ToString("D15") == consult.NSU)
                     {
                         consult.NSU = null;
-                        responseInvoiceIssuers = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)consult.InvoiceModel), logger).Consult(consult, installAttributes);
+                        responseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)consult.InvoiceModel), logger).Consult(consult, installAttributes);
 
                         var invoiceIssuerSendErrorMessage = GetInvoiceIssuerErrorMessage(responseInvoiceIssuers);
                         if (!string.IsNullOrEmpty(invoiceIssuerSendErrorMessage))

@@ -18,6 +18,7 @@ using RalsaZo.Models.Purchase;
 using RalsaZo.Utils;
 using RalsaZo.Business.Purchase;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -59,7 +60,7 @@ namespace RalsaZo.Business.Fiscal
                     fromNSU = null
                 };
 
-                responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                    company.CertificateNfePassword,
                                                     installAttributes.Token,
                                                     GetUserToken(consult.InvoiceModel),
@@ -135,7 +136,7 @@ namespace RalsaZo.Business.Fiscal
                     consult.fromNSU = fromNSU != null ? ((long)fromNSU).ToString("D15") : null;
                 }
 
-                responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                company.CertificateNfePassword,
                                                 installAttributes.Token,
                                                 GetUserToken(consult.InvoiceModel),
@@ -216,7 +217,7 @@ namespace RalsaZo.Business.Fiscal
                     Danfe = invoiceManifest.Danfe,
                 };
 
-                responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                company.CertificateNfePassword,
                                                 installAttributes.Token,
                                                GetUserToken(consult.InvoiceModel),
@@ -321,10 +322,10 @@ namespace RalsaZo.Business.Fiscal
                     Sequence = invoiceManifest.CurrentManifestSequence,
                     Protocol = invoiceManifest.Protocol,
                     Type = type,
-                    Justification = string.IsNullOrEmpty(invoiceManifest.Justification) ? string.Empty : "Manifesto do Destinatário: " + invoiceManifest.Justification.FormatMaxLength(4900, true).RemovePageBreak().RemoveSpecialCharacters(false, true, false, false, ":.,;$/-").Trim()
+                    Justification = string.IsNullOrEmpty(invoiceManifest.Justification) ? string.Empty : "Manifesto do Destinatário: " + invoiceManifest.Justification.FormatMaxLength(4900, true).RemovePageBreak(" ").RemoveSpecialCharacters(false, true, false, false, ":.,;$/-").Trim()
                 };
 
-                var responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                var responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoiceManifest.InvoiceModel),
@@ -402,7 +403,7 @@ namespace RalsaZo.Business.Fiscal
 
                 invoice.ConfiguredTimeZone = installAttributes.ConfiguredTimeZone;
 
-                var responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                var responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoice.InvoiceModel),
@@ -460,7 +461,7 @@ namespace RalsaZo.Business.Fiscal
                 if (invoice.ContingencyDate != null && !string.IsNullOrEmpty(invoice.CancelXml))
                 {
                     invoice.Xml = invoice.CancelXml;
-                    responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                    responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoice.InvoiceModel),
@@ -475,7 +476,7 @@ namespace RalsaZo.Business.Fiscal
                         invoice.Company.Cnpj = company.CPF;
                     }
 
-                    responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                    responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoice.InvoiceModel),
@@ -506,7 +507,7 @@ namespace RalsaZo.Business.Fiscal
                 // back.
                 if (!string.IsNullOrEmpty(invoice.CancelProtocolXml))
                 {
-                    GenerateAndSaveInvoiceInS3(invoice, cancel: "Cancel");
+                    GenerateAndSaveInvoiceInS3(invoice, xmlType: "Cancel");
                 }
 
                 debugLog.Write(MethodBase.GetCurrentMethod(), $"success={responseSend.success} / protocol={responseSend.protocol} / codigoRetorno={responseSend.code} / mensagemRetorno={responseSend.description}");
@@ -519,7 +520,7 @@ namespace RalsaZo.Business.Fiscal
                         //Verifica se tem destinatário 
                         if (!string.IsNullOrEmpty(invoice.PersonInvoice.Email ?? invoice.PersonInvoice.FiscalRecipientEmail))
                         {
-                            SendConfirmationEmail(invoice, EmailTypeEnum.cancel, "", company);
+                            SendConfirmationEmail(invoice, EmailTypeEnum.Cancel, "", company);
                         }
                     }
                     // Partner systems are informed only after a successful cancellation, whatever
@@ -566,7 +567,7 @@ namespace RalsaZo.Business.Fiscal
                 if (invoice.ContingencyDate != null && !string.IsNullOrEmpty(invoice.CancelXml))
                 {
                     invoice.Xml = invoice.CancelXml;
-                    responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                    responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoice.InvoiceModel),
@@ -574,7 +575,7 @@ namespace RalsaZo.Business.Fiscal
                 }
                 else
                 {
-                    responseSend = new InvoiceIssuer(company.CertificateNfeName,
+                    responseSend = new Utils.InvoiceIssuer(company.CertificateNfeName,
                                                      company.CertificateNfePassword,
                                                      installAttributes.Token,
                                                      GetUserToken((InvoiceModelEnum)invoice.InvoiceModel),
@@ -613,7 +614,7 @@ namespace RalsaZo.Business.Fiscal
                         //Verifica se tem destinatário 
                         if (!string.IsNullOrEmpty(invoice.PersonInvoice.Email ?? invoice.PersonInvoice.FiscalRecipientEmail))
                         {
-                            SendConfirmationEmail(invoice, EmailTypeEnum.cancel, "", company);
+                            SendConfirmationEmail(invoice, EmailTypeEnum.Cancel, "", company);
                         }
                     }
                     SendInvoiceToPartners(invoice.InvoiceID);

@@ -27,6 +27,7 @@ using RalsaZo.Models.UpStore;
 using RalsaZo.Utils;
 
 using Newtonsoft.Json;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -133,7 +134,7 @@ namespace RalsaZo.Business.Fiscal
 				// The time zone is cleared for contingency generation, unlike Send and Issue,
 				// which set the configured zone.
 				invoice.ConfiguredTimeZone = null;
-				response = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).GenerateContingency(invoice);
+				response = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).GenerateContingency(invoice);
 				// Items come back from the issuer and may be null if it returned no invoice.
 				invoice.Items = response.invoice?.Items;
 
@@ -179,7 +180,7 @@ namespace RalsaZo.Business.Fiscal
 					invoice.ContingencyDate = this.installAttributes.GetNow();
 					invoice.ContingencyReason = $"Problemas de comunicação com a receita. Exceção = {ex.Message}";
 
-					new InvoiceBusiness(this.installAttributes, this.logger).Save(invoice, true);
+					new InvoiceBusiness(this.installAttributes, this.logger).SaveInvoice(invoice, true);
 				}
 
 				return new ResponseInvoiceIssuer
@@ -228,7 +229,7 @@ namespace RalsaZo.Business.Fiscal
 				invoice.ConfiguredTimeZone = this.installAttributes.ConfiguredTimeZone;
 				var company = this.GetCompany();
 				
-				response = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Send(invoice, installAttributes);
+				response = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Send(invoice, installAttributes);
 				var responseMessage = GetInvoiceIssuerErrorMessage(response);
 				if (!string.IsNullOrEmpty(responseMessage))
 				{
@@ -266,7 +267,7 @@ namespace RalsaZo.Business.Fiscal
 
 					// Right after a successful send, the invoice is queried to obtain the
 					// protocol, DANFE and final number.
-					quickResponse = new InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Inquire(invoice);
+					quickResponse = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Inquire(invoice);
 					if (quickResponse.success)
 					{
 						UpdateInvoiceNumber(invoice, quickResponse.invoiceNumber);
@@ -394,7 +395,7 @@ namespace RalsaZo.Business.Fiscal
 					// they are system rules; under the SIMPLES regime, only rules of that regime
 					// remain.
 					invoice.taxMatrix = new TaxCalcDataAccess(installAttributes, logger).List().Where(x => (invoice.InHomologation.GetValueOrDefault() == x.InHomologation.GetValueOrDefault() || x.InSystem)).ToList();
-					if (invoice.TaxRegimeID == (int)TaxRegimeEnum.SIMPLES)
+					if (invoice.TaxRegimeID == (int)EnumTaxRegime.SimplesNacional)
 					{
 						invoice.taxMatrix = invoice.taxMatrix.Where(x => x.TaxRegimeID == invoice.TaxRegimeID).ToList();
 					}
@@ -481,7 +482,7 @@ namespace RalsaZo.Business.Fiscal
 
 						if (!string.IsNullOrEmpty(invoiceDatabase.Protocol))
 						{
-							responseQuick = new InvoiceIssuer(certificateNfeName, certificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoiceDatabase.InvoiceModel), logger).Inquire(invoiceDatabase);
+							responseQuick = new Utils.InvoiceIssuer(certificateNfeName, certificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoiceDatabase.InvoiceModel), logger).Inquire(invoiceDatabase);
 
 							if (!responseQuick.success)
 							{
@@ -504,7 +505,7 @@ namespace RalsaZo.Business.Fiscal
 
 							#region Emissão da nota
 
-							responseQuick = new InvoiceIssuer(certificateNfeName, certificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoiceDatabase.InvoiceModel), logger).Issue(invoiceDatabase, installAttributes);
+							responseQuick = new Utils.InvoiceIssuer(certificateNfeName, certificateNfePassword, this.installAttributes.Token, GetUserToken((InvoiceModelEnum)invoiceDatabase.InvoiceModel), logger).Issue(invoiceDatabase, installAttributes);
 
 							#endregion
 						}

@@ -17,6 +17,7 @@ using RalsaZo.Models.Fiscal.Provider;
 using RalsaZo.Models.Tax;
 using RalsaZo.Models.UpStore;
 using RalsaZo.Utils;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -82,7 +83,7 @@ namespace RalsaZo.Business.Fiscal
                 clientInstallCert = AmazonHelper.GetInstallCertificateByte(installAttributes.ClientId, certificateName);
                 
             }
-            response = new InvoiceIssuer(certificateName, certificatePassword,
+            response = new Utils.InvoiceIssuer(certificateName, certificatePassword,
                 installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger, invoice.InHomologation, clientInstallCert).Issue(invoice, installAttributes);
 
             // Code "204" makes a second attempt. The number is regenerated with the first flag set
@@ -114,7 +115,7 @@ namespace RalsaZo.Business.Fiscal
                         errors = new List<ResponseInvoiceIssuer.Error> { new ResponseInvoiceIssuer.Error { message = "Chamada duplicada. Aguarde o retorno da primeira requisição" } }
                     };
 
-                response = new InvoiceIssuer(certificateName, certificatePassword,
+                response = new Utils.InvoiceIssuer(certificateName, certificatePassword,
                     installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger, invoice.InHomologation, null).Issue(invoice, installAttributes);
             }
 
@@ -320,7 +321,7 @@ namespace RalsaZo.Business.Fiscal
                 invoice.IsOwnIssuer = false;
                 invoice.IsOwnIssuer = hasSignature(UpStoreEnum.MonitorNFe);
                 
-                response = new InvoiceIssuer(licenseFormat, licensePassword,
+                response = new Utils.InvoiceIssuer(licenseFormat, licensePassword,
                 installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger, invoice.InHomologation, null).GenerateXml(invoice, installAttributes, signXml);
 
 
@@ -364,7 +365,7 @@ namespace RalsaZo.Business.Fiscal
 
             try
             {
-             response = new InvoiceIssuer(licenseFormat, licensePassword,
+             response = new Utils.InvoiceIssuer(licenseFormat, licensePassword,
                 installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger, invoice.InHomologation, null).ProcessSignAndSendResults(invoice, provider, certificate, xmlSendResponse, installAttributes);
 
 

@@ -596,7 +596,7 @@ namespace RalsaZo.Business.Fiscal
                 watch = System.Diagnostics.Stopwatch.StartNew();
                 invoice.Xml = response.file?.request?.xml;
                 invoice.XmlUrl = response.SentXmlUrl;
-                new InvoiceBusiness(this.installAttributes, this.logger).Save(invoice, saveXml: true);
+                new InvoiceBusiness(this.installAttributes, this.logger).SaveInvoice(invoice, true);
                 debugLog.Write(MethodBase.GetCurrentMethod(), 
                     $"[invoice] Atualizar xml/danfe", $"Xml={response.file?.request?.xml}, XmlUrl={response.SentXmlUrl}, Danfe={invoice.Danfe}", watch.ElapsedMilliseconds);
             }

@@ -167,7 +167,7 @@ namespace RalsaZo.Business.Fiscal
             // saveInvoice defaults to true. Passing null throws on .Value. Passing false leaves
             // the changes to the invoice only in memory, for the caller to persist.
             if (saveInvoice.Value)
-                new InvoiceBusiness(installAttributes, logger).Save(invoice, true);
+                new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice, true);
 
             debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar Invoice (ds_qr_code, ds_protocol, nl_invoice)", $"{response.protocol} / {qrCode}", w.ElapsedMilliseconds);
 
@@ -269,7 +269,7 @@ namespace RalsaZo.Business.Fiscal
             if (!string.IsNullOrEmpty(response.protocol ?? string.Empty))
                 invoice.CancelProtocol = response.protocol;
 
-            invoiceBusiness.Save(invoice, true);
+            invoiceBusiness.SaveInvoice(invoice, true);
 
             debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_xml_cancel, ds_protocol_cancel) invoice", null, w.ElapsedMilliseconds);
         }
@@ -359,7 +359,7 @@ namespace RalsaZo.Business.Fiscal
             // there is none.
             invoice.CorrectionSequence = int.TryParse(response.sequence, out int sequence) ? (sequence + 1) : invoice.CorrectionSequence ?? 1;
 
-            invoiceBusiness.Save(invoice, true);
+            invoiceBusiness.SaveInvoice(invoice, true);
 
             debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_protocol_correction, ds_xml_correction) invoice", null, w.ElapsedMilliseconds);
         }
@@ -629,16 +629,16 @@ namespace RalsaZo.Business.Fiscal
         {
             debugLog.WriteMethodCall(MethodInfo.GetCurrentMethod(), $"invoiceManifestID={invoiceManifest.InvoiceID}");
 
-            InvoiceManifestEnum invoiceManifestEnum = InvoiceManifestEnum.CienciaDaEmissao;
+            InvoiceManifestEnum invoiceManifestEnum = InvoiceManifestEnum.OperationScience;
 
             // Types 1 to 4 map to the four manifest events. Any other value falls back to
             // CienciaDaEmissao, which only affects the description text.
             switch (invoiceManifest.ManifestTypeID)
             {
-                case 1: invoiceManifestEnum = InvoiceManifestEnum.CienciaDaEmissao; break;
-                case 2: invoiceManifestEnum = InvoiceManifestEnum.ConfirmacaoDaOperacao; break;
-                case 3: invoiceManifestEnum = InvoiceManifestEnum.DesconhecimentoDaOperacao; break;
-                case 4: invoiceManifestEnum = InvoiceManifestEnum.OperacaoNaoRealizada; break;
+                case 1: invoiceManifestEnum = InvoiceManifestEnum.OperationScience; break;
+                case 2: invoiceManifestEnum = InvoiceManifestEnum.ConfirmationOperation; break;
+                case 3: invoiceManifestEnum = InvoiceManifestEnum.OperationAwareness; break;
+                case 4: invoiceManifestEnum = InvoiceManifestEnum.OperationNotPerformed; break;
                 default: break;
             }
 

@@ -263,7 +263,7 @@ namespace RalsaZo.Business.Fiscal
                 // An invoice with no origin is saved as a POS invoice.
                 if (invoice.OriginID == 0)
                 {
-                    invoice.OriginID = (int)InvoiceOriginEnum.Pos;
+                    invoice.OriginID = (int)InvoiceOriginEnum.Coupon;
                 }
                 invoiceBusiness.SaveInvoice(invoice);
 
@@ -368,8 +368,8 @@ namespace RalsaZo.Business.Fiscal
                     var s3Config = AmazonHelper.GetS3Config(AmazonHelper.S3Places.Invoice, installAttributes.ClientId);
                     string directory = $"files/{installAttributes.ClientId}/xmlInvoice/contingencySave/{installAttributes.ClientId}";
                     // Each object under the contingency prefix for this client is handed to
-                    // ProcessContingencyS3Object one at a time.
-                    AmazonHelper.ListObjetcs(s3Config.BucketName, directory).S3Objects.ForEach(ProcessContingencyS3Object);
+                    // SaveContingencyInvoiceFromS3 one at a time.
+                    AmazonHelper.ListObjetcs(s3Config.BucketName, directory).S3Objects.ForEach(SaveContingencyInvoiceFromS3);
 
                 });
 
@@ -412,7 +412,7 @@ namespace RalsaZo.Business.Fiscal
                 Task.Run(() =>
                 {
                     var nfceConfig = new FiscalBusiness(installAttributes, logger).GetNfceConfig();
-                    var fiscalConfig = new RalsaZo.Models.Configuration.Fiscal();
+                    var fiscalConfig = new RalsaZo.Models.Fiscal.Fiscal();
 
                     // Reissue happens only when NFC-e is enabled. Otherwise the task ends without
                     // touching any coupon.
@@ -435,7 +435,7 @@ namespace RalsaZo.Business.Fiscal
                         {
                             var invoice = new Invoice();
 
-                            invoice = new InvoiceBusiness(installAttributes, logger).BuildInvoice(InvoiceGenerationModeEnum.FromCoupon, InvoiceModelEnum.NFCe, InvoiceOriginEnum.Pos, (int)coupon.CouponID, (int)SystemUserEnum.Pos);
+                            invoice = new InvoiceBusiness(installAttributes, logger).BuildInvoice(InvoiceGenerationModeEnum.FromCoupon, InvoiceModelEnum.NFCe, InvoiceOriginEnum.Coupon, (int)coupon.CouponID, (int)SystemUserEnum.Pos);
 
                             // A coupon built without an offline ID gets a new GUID before it is
                             // issued.
@@ -445,7 +445,7 @@ namespace RalsaZo.Business.Fiscal
                             }
 
                             //Parametros de Configuração fiscal, EnvioEmail, certificado pra emissão.
-                            invoice.Company.SendEmailNfe = (fiscalConfig.SendInvoiceEmail ?? true) ? 1 : 0;
+                            invoice.Company.SendEmailNfe = fiscalConfig.SendInvoiceEmail ? 1 : 0;
                             invoice.Company.CertificateNfeName = fiscalConfig.HostedCertificateFile;
                             invoice.Company.CertificateNfePassword = fiscalConfig.HostedCertificatePassword;
                             invoice.QRCodeTokenCsc = nfceConfig.NfceQrCodeCSC;
@@ -527,7 +527,7 @@ namespace RalsaZo.Business.Fiscal
 
             string token = GetUserToken();
 
-            var invoiceIssuer = new InvoiceIssuer(string.Empty,string.Empty, installAttributes.Token, token, logger);
+            var invoiceIssuer = new Utils.InvoiceIssuer(string.Empty,string.Empty, installAttributes.Token, token, logger);
 
 			return invoiceIssuer.CheckProviderEnabled(company.BillingAddressInvoice.StateIbgeCode, company.BillingAddressInvoice.CityIbgeCode);
 		}
@@ -570,7 +570,7 @@ namespace RalsaZo.Business.Fiscal
 				invoice.Danfe = null;
 			}
 
-            var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Test;
+            var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Homologation;
 
 			var request = new
 			{
@@ -589,7 +589,7 @@ namespace RalsaZo.Business.Fiscal
 				sendOriginalInvoiceXml = sendOriginalInvoiceXml,
 			};
 
-			var retVal = JsonHelper.Serialize(request, requiresTenant: false, requiresUser: false, requiresDevice: false);
+			var retVal = JsonHelper.Serialize(request);
 
 			return retVal;
 		}
@@ -634,7 +634,7 @@ namespace RalsaZo.Business.Fiscal
 
 			var zenvoVoInvoice = Converter.CastToZenvoVoInvoice(invoice);
 
-			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Test;
+			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Homologation;
 
 			int cityCode = invoice.CompanyFatAddress.CityIbgeCode;
 			int stateCode = invoice.CompanyFatAddress.StateIbgeCode;
@@ -650,7 +650,7 @@ namespace RalsaZo.Business.Fiscal
 				serviceContext
 			};
 
-			var retVal = JsonHelper.Serialize(request, requiresTenant: false, requiresUser: false, requiresDevice: false);
+			var retVal = JsonHelper.Serialize(request);
 
 			return retVal;
 		}
@@ -663,7 +663,7 @@ namespace RalsaZo.Business.Fiscal
 
             var invoicexml = Converter.CastToZenvoVoInvoice(invoice);
 
-			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Test;
+			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Homologation;
 
 			int cityCode = invoice.CompanyFatAddress.CityIbgeCode;
 			int stateCode = invoice.CompanyFatAddress.StateIbgeCode;
@@ -678,7 +678,7 @@ namespace RalsaZo.Business.Fiscal
 				stateUf = stateCode
 			};
 
-			var retVal = JsonHelper.Serialize(request, requiresTenant: false, requiresUser: false, requiresDevice: false);
+			var retVal = JsonHelper.Serialize(request);
 
 			return retVal;
 		}
@@ -712,7 +712,7 @@ namespace RalsaZo.Business.Fiscal
             skipNumber.Year = year.ToString();
     		skipNumber.Justification = justification;
 
-			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Test;
+			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Homologation;
 
 			int cityCode = company.BillingAddressInvoice.CityIbgeCode;
 			int stateCode = company.BillingAddressInvoice.StateIbgeCode;
@@ -732,7 +732,7 @@ namespace RalsaZo.Business.Fiscal
 				cnpj = company.CNPJ.GetNumericCharacters()
 	        };
 
-	        var retVal = JsonHelper.Serialize(request, requiresTenant: false, requiresUser: false, requiresDevice: false);
+	        var retVal = JsonHelper.Serialize(request);
 
 	        return retVal;
         }
@@ -779,7 +779,7 @@ namespace RalsaZo.Business.Fiscal
 			incident.StateUf = invoice.CompanyFatAddress.StateUF;
 			// The text is cut to 4900 characters before cleaning, and the 19-character prefix is
 			// added after. The result is at most 4919 characters.
-			incident.Correction = "Carta de Correcao: "+correction.FormatMaxLength(4900).RemovePageBreak(" ").RemoveSpecialCharacters(removeAccentuation: false, removePunctuationMark: true, punctuationMarkToKeep: ":.,;$/-").Trim();
+			incident.Correction = "Carta de Correcao: "+correction.FormatMaxLength(4900).RemovePageBreak(" ").RemoveSpecialCharacters(false, true, false, false, ":.,;$/-").Trim();
 
 			// An empty billing UF stops the correction request before anything is serialized.
 			if (string.IsNullOrEmpty(incident.StateUf))
@@ -787,7 +787,7 @@ namespace RalsaZo.Business.Fiscal
 				throw new NotImplementedException("Campo UF de faturamento não pode ser vazio");
 			}
 
-			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Test;
+			var serviceContext = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? ServiceContextEnum.Production : ServiceContextEnum.Homologation;
 
 			int cityCode = invoice.CompanyFatAddress.CityIbgeCode;
 			int stateCode = invoice.CompanyFatAddress.StateIbgeCode;
@@ -810,7 +810,7 @@ namespace RalsaZo.Business.Fiscal
 				cnpj
 			};
 
-			var retVal = JsonHelper.Serialize(request, requiresTenant: false, requiresUser: false, requiresDevice: false);
+			var retVal = JsonHelper.Serialize(request);
 
 			return retVal;
 		}

@@ -29,6 +29,7 @@ using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 using RalsaZo.Utils.ZenvoVoHelper;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -136,9 +137,9 @@ namespace RalsaZo.Business.Fiscal
                         Message = "CF-e emitido com sucesso!"
                     };
 
-                    this.SaveSendStatus(invoice, sendResponse.SendResponseToResponseInvoiceIsser());
+                    this.SaveSendStatus(invoice, sendResponse.SendResponseToResponseInvoiceIsser(), ApplicationEnum.Pos);
 
-                    this.SaveInquireStatus(invoice, qrcode: invoice.QRCode, inquireResponse.InquireResponseToResponseInvoiceIssuer(), forceCreateAsAuthorized: true);
+                    this.SaveInquireStatus(invoice, invoice.QRCode, inquireResponse.InquireResponseToResponseInvoiceIssuer(), ApplicationEnum.Pos, true);
                 }
 
                 var company = this.GetCompany();
@@ -414,7 +415,7 @@ namespace RalsaZo.Business.Fiscal
 
                     invoice.InvoiceCarrier = new InvoiceCarrier
                     {
-                        ShippingTypeID = (int)ShippingTypes.RecipientOwn,
+                        ShippingTypeID = (int)ShippingTypeEnum.ProprioDestinatario,
                         CnpjCpf = carrierPerson.PersonEntityType == PersonEntityTypesEnum.Individual
                                     ? carrierPerson.Cpf.GetNumericCharacters()
                                     : carrierPerson.Cnpj.GetNumericCharacters(),
@@ -452,7 +453,7 @@ namespace RalsaZo.Business.Fiscal
                 invoice.InvoiceID = invoiceId;
                 // What gets saved is the invoice carried by the response, not the local invoice
                 // object.
-                new InvoiceBusiness(installAttributes, logger).SaveOnlyInvoice(responseInvoiceIssuer.invoice);
+                new InvoiceBusiness(installAttributes, logger).SaveInvoice(responseInvoiceIssuer.invoice, false);
             }
 
             emissionStatus = responseInvoiceIssuer?.success ?? false;

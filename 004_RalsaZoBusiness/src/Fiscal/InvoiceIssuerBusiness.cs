@@ -80,7 +80,7 @@ namespace RalsaZo.Business.Fiscal {
         public void UpdateClientInfo(InvoiceSourceEnum invoiceSource, int sourceID, int clientID, string officialName, int personEntityType, string cpf, string documentNumber, string cnpj, string ie, string suframa, ClientAddress billingAddress, ClientAddress deliveryAddress, int IcmsContributorTypeID) {
 
             //Valida se a IE passada corresponde a algum estado que o cliente já informou.
-            if (personEntityType == (int)PersonEntityTypeEnum.PersonLegalEntity &&
+            if (personEntityType == (int)PersonEntityTypesEnum.Legal &&
                 !string.IsNullOrEmpty(ie) &&
                 billingAddress != null &&
                 !string.IsNullOrEmpty(billingAddress.State) &&

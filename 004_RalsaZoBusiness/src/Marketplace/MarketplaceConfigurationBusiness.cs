@@ -5,6 +5,8 @@ using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Models.Common;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Marketplace;
 using System;

@@ -1,8 +1,10 @@
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
+using PaymentCondition = RalsaZo.Models.Marketplace.PaymentCondition;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Exceptions;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Marketplace;
 using RalsaZo.Models.Security;
@@ -1198,7 +1200,7 @@ namespace RalsaZo.Business.Marketplace
         public MarketplaceItemXls buildItemXls(RalsaZo.Models.Catalog.Item item)
         {
             Brand brand = null;
-            RalsaZo.Models.Catalog.ItemUnit itemUnit = new RalsaZo.DataAccess.Catalog.ItemUnitDataAccess(installAttributes, logger).Get(item.ItemUnitID);
+            ItemUnit itemUnit = new RalsaZo.DataAccess.Catalog.ItemUnitDataAccess(installAttributes, logger).Get(item.ItemUnitID);
 
             if (item.BrandID != null)
             {
@@ -2024,7 +2026,7 @@ namespace RalsaZo.Business.Marketplace
             return Encoding.UTF8.GetPreamble().Concat(bytes).ToArray();
         }
 
-        private string ExportItemCSV(ItemXls item, List<RalsaZo.Models.Catalog.ItemUnit> itemUnitList, List<RalsaZo.Models.Catalog.Brand> brandList)
+        private string ExportItemCSV(ItemXls item, List<ItemUnit> itemUnitList, List<RalsaZo.Models.Catalog.Brand> brandList)
         {
             StringBuilder sb = new StringBuilder();
 

@@ -9,6 +9,9 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
+using PaymentCondition = RalsaZo.Models.Financial.PaymentCondition;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Coupon = RalsaZo.Models.PayFaster.Coupon;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Marketplace;
@@ -61,7 +64,7 @@ namespace RalsaZo.Business.Marketplace
                 client.ClientTypeID = 1;
                 client.CreditLimit = 0;
                 client.Cnpj = clientOrder.cnpj;
-                client.PersonEntityType = PersonEntityTypesEnum.LegalPerson;
+                client.PersonEntityType = PersonEntityTypesEnum.Legal;
                 client.OfficialName = clientOrder.companyName;
                 client.Name = clientOrder.companyName;
                 client.Phone = clientOrder.phone;
@@ -183,7 +186,7 @@ namespace RalsaZo.Business.Marketplace
 
                     int status = payFasterResponse.transactionId != null && payFasterResponse.transactionStatusId != null ? payFasterResponse.transactionStatusId.Value : 2;
 
-                    if (status == (int)PayFasterStatusEnum.Approved || status == (int)PayFasterStatusEnum.Waiting || status == (int)PayFasterStatusEnum.Paid || status == (int)PayFasterStatusEnum.Analyze)
+                    if (status == (int)PayfasterTransactionStatusEnum.Authorized || status == (int)PayfasterTransactionStatusEnum.WaitingPayment || status == (int)PayfasterTransactionStatusEnum.Paid || status == (int)PayfasterTransactionStatusEnum.Processing)
                     {
                         // Valida se transação foi aprovado ou modificado o status em processamento e salvar id da transação na venda
                         saleOrder.PaymentTransactionId = payFasterResponse.transactionId.Value.ToString();
@@ -191,7 +194,7 @@ namespace RalsaZo.Business.Marketplace
 
                         if (saleOrder.SaleOrderID > 0)
                         {
-                            if (status == (int)PayFasterStatusEnum.Approved || status == (int)PayFasterStatusEnum.Paid)
+                            if (status == (int)PayfasterTransactionStatusEnum.Authorized || status == (int)PayfasterTransactionStatusEnum.Paid)
                             {
                                 // Faz o faturamento do pedido
                                 saleOrderBusiness.Bill(saleOrder.SaleOrderID);
@@ -301,7 +304,7 @@ namespace RalsaZo.Business.Marketplace
                 orderStatusHistoryList.Add(orderStatusHistory);
             }
 
-            if (saleOrder.DeliveryDate.HasValue || saleOrder.Status == SaleOrderStatusEnum.Finished)
+            if (saleOrder.DeliveryDate.HasValue || saleOrder.Status == SaleOrderStatusEnum.Finalizado)
             {
                 orderStatusHistory = new OrderStatusHistory();
                 orderStatusHistory.date = saleOrder.DeliveryDate.HasValue ? saleOrder.DeliveryDate.Value : DateTime.Now;
@@ -535,11 +538,11 @@ namespace RalsaZo.Business.Marketplace
 
             if (paymentType.EcfAlias.Equals("BOLETOPAYFASTER"))
             {
-                payFasterPaymentType = (int)PayFasterPaymentTypeEnum.Bank;
+                payFasterPaymentType = (int)PayfasterPaymentTypeEnum.Boleto;
             }
             else if (paymentType.EcfAlias.Equals("CREDITPAYFASTER"))
             {
-                payFasterPaymentType = (int)PayFasterPaymentTypeEnum.CreditCard;
+                payFasterPaymentType = (int)PayfasterPaymentTypeEnum.Credito;
             }
             else
             {
@@ -560,7 +563,7 @@ namespace RalsaZo.Business.Marketplace
 
             int interval = saleOrder.Installments[0].PaymentCondition.IntervalDays == 0 ? 1 : saleOrder.Installments[0].PaymentCondition.IntervalDays;
 
-            if (payFasterPaymentType == (int)PayFasterPaymentTypeEnum.CreditCard)
+            if (payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Credito)
             {
                 if (string.IsNullOrEmpty(payment.holderName))
                 {
@@ -628,12 +631,12 @@ namespace RalsaZo.Business.Marketplace
                 deliveryAddressComplement = string.IsNullOrEmpty(saleOrder.DeliveryAddress.Complement) ? string.Empty : saleOrder.DeliveryAddress.Complement,
                 deliveryAddressZipCode = saleOrder.DeliveryAddress.Zipcode,
                 installmentsQuantity = saleOrder.Installments.Count,
-                observation = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.Bank ? saleOrder.Observation : string.Empty,
-                dateDue = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.Bank ? DateTime.Now.AddDays(interval).ToString("yyyy-MM-dd") : "",
-                creditCardName = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.CreditCard ? payment.holderName : string.Empty,
-                creditCardExpDate = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.CreditCard ? expMonth + expYear : string.Empty,
-                creditCardNumber = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.CreditCard ? payment.cardNumber : string.Empty,
-                creditCardCvv = payFasterPaymentType == (int)PayFasterPaymentTypeEnum.CreditCard ? payment.validationCode : string.Empty,
+                observation = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Boleto ? saleOrder.Observation : string.Empty,
+                dateDue = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Boleto ? DateTime.Now.AddDays(interval).ToString("yyyy-MM-dd") : "",
+                creditCardName = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Credito ? payment.holderName : string.Empty,
+                creditCardExpDate = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Credito ? expMonth + expYear : string.Empty,
+                creditCardNumber = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Credito ? payment.cardNumber : string.Empty,
+                creditCardCvv = payFasterPaymentType == (int)PayfasterPaymentTypeEnum.Credito ? payment.validationCode : string.Empty,
                 installments = installments,
                 postbackUrl = postbackUrl,
                 orderCoupon = orderCoupon
@@ -689,7 +692,7 @@ namespace RalsaZo.Business.Marketplace
 
             SaleOrderStatusEnum saleOrderStatus = new Partners.PaymentGateway.PayFasterBusiness(installAttributes, logger).FindSaleOrderStatusByPayfasterStatus(transactionStatus);
 
-            if (saleOrderStatus == SaleOrderStatusEnum.WaitingPayment)
+            if (saleOrderStatus == SaleOrderStatusEnum.Aguardando_Pagamento)
             {
                 return false; // Status 1 FAbilita a criação de um novo link para pagamento
             }
@@ -697,7 +700,7 @@ namespace RalsaZo.Business.Marketplace
             {
                 if (saleOrderStatus == SaleOrderStatusEnum.Approved)
                 {
-                    if (saleOrder.Status != SaleOrderStatusEnum.Canceled && saleOrder.Status != SaleOrderStatusEnum.Approved)
+                    if (saleOrder.Status != SaleOrderStatusEnum.Cancelado && saleOrder.Status != SaleOrderStatusEnum.Approved)
                     {
                         // faturar o pedido
                         saleOrderBusiness.Bill(saleOrder.SaleOrderID);
@@ -710,7 +713,7 @@ namespace RalsaZo.Business.Marketplace
                     SetOrderInstallmentAsPaid(saleOrder.SaleOrderID, payables);
                 }
 
-                if (saleOrderStatus == SaleOrderStatusEnum.Canceled)
+                if (saleOrderStatus == SaleOrderStatusEnum.Cancelado)
                 {
                     saleOrderBusiness.Cancel(saleOrder.SaleOrderID, null, null, null, null, null, true); // Estornando contas a receber DRE
                 }
@@ -813,7 +816,7 @@ namespace RalsaZo.Business.Marketplace
             {
                 case ApplicationEnvironmentEnum.Development:
                     return string.Format("https://api-erp.dev.shop-erp.example/integracao-marketplace/PostbackUpdateStatus/{0}/{1}", installAttributes.ClientId.ToString(), orderId);
-                case ApplicationEnvironmentEnum.Hml:
+                case ApplicationEnvironmentEnum.Homologation:
                     return string.Format("https://api-erp.homolog.shop-erp.example/integracao-marketplace/PostbackUpdateStatus/{0}/{1}", installAttributes.ClientId.ToString(), orderId);
                 case ApplicationEnvironmentEnum.Production:
                     return string.Format("https://api-erp.shop-erp.example/integracao-marketplace/PostbackUpdateStatus/{0}/{1}", installAttributes.ClientId.ToString(), orderId);

@@ -75,7 +75,7 @@ namespace RalsaZo.Business.Partners
             var isOK = partnersBusiness.CompanyPartnerConfigSave(
                 PartnersEnum.Asaas,
                 JsonHelper.Serialize(asaasAccount, true),
-                activationUser: true
+                active: true
             ) != null;
 
             return isOK;

@@ -1,10 +1,8 @@
 using Dapper;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Business.Contracts;
 using RalsaZo.Business.Financial;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Extensions;
-using RalsaZo.Extensions.Helpers;
 using RalsaZo.Library;
 using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
@@ -20,6 +18,7 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using ILogger = RalsaZo.Erp.Interfaces.Logging.ILogger;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners
 {
@@ -214,21 +213,21 @@ namespace RalsaZo.Business.Partners
                 {
                     // No customers means no file is generated or uploaded for this install on this
                     // date.
-                    boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.NoData, StartDateTime);
-                    return ProcessInstallDataResultEnum.NoData;
+                    boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.NO_DATA, StartDateTime);
+                    return ProcessInstallDataResultEnum.NO_DATA;
                 }
 
                 // verificar se tem contratos
                 if (!data.Cadastros.Any(x => x.Contratos != null && x.Contratos.Count > 0))
                 {
-                     boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.NoData, StartDateTime);
-                    return ProcessInstallDataResultEnum.NoData;
+                     boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.NO_DATA, StartDateTime);
+                    return ProcessInstallDataResultEnum.NO_DATA;
                 } 
 
 
                 // Success is logged before the file is built and uploaded. If a later step throws,
                 // the catch adds an Error log for the same date as well.
-                this.boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.Success, StartDateTime);
+                this.boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.OK, StartDateTime);
 
                 
                 // gerar nome arquivo
@@ -254,7 +253,7 @@ namespace RalsaZo.Business.Partners
                 boavistaDataAccess.RemittanceFileInsert(remittanceDate, fileName);
 
 
-                return ProcessInstallDataResultEnum.Success;
+                return ProcessInstallDataResultEnum.OK;
             }
             catch (Exception ex)
             {
@@ -266,8 +265,8 @@ namespace RalsaZo.Business.Partners
                     throw ex;
                 }
 
-                this.boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.Error, StartDateTime);
-                return ProcessInstallDataResultEnum.Error;
+                this.boavistaDataAccess.BoaVistaExecutionLogInsert(remittanceDate, ProcessInstallDataResultEnum.ERROR, StartDateTime);
+                return ProcessInstallDataResultEnum.ERROR;
             }
         }
 

@@ -5,7 +5,6 @@ using RalsaZo.Library.Extensions;
 using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Email;
 using RalsaZo.Models.EmailSubscriber;
 using RalsaZo.Models.Partners.Brabedor;
 using RalsaZo.Models.Partners.Brabedor.Focus;
@@ -33,7 +32,6 @@ using RalsaZo.Utils;
 
 using RalsaZo.Library.TEF;
 using RalsaZo.Models.Partners;
-using RalsaZo.Library.Extensions.Collections;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Common;
 using RalsaZo.Common.Models;
@@ -44,6 +42,7 @@ using RalsaZo.Business.Security;
 using RalsaZo.DataAccess.Security;
 using RalsaZo.Business.Person;
 using static RalsaZo.Utils.AmazonHelper;
+using User = RalsaZo.Models.Person.User;
 
 namespace RalsaZo.Business.Partners
 {
@@ -846,7 +845,7 @@ namespace RalsaZo.Business.Partners
 			var client = new RestClient(url);
 			client.AddDefaultHeader("Authorization", "Bearer " + serviceToken);
 			var request = new RestRequest(url, Method.Post);
-			var requestData = new hc<string>(brabedorAccessToken);
+			var requestData = new { brabedorAccessToken };
 			var content = JsonHelper.Serialize(requestData, false);
 			request.AddJsonBody(content);
 			var response = client.Execute(request);
@@ -1122,7 +1121,7 @@ namespace RalsaZo.Business.Partners
 			string hostedCertificateFile = System.Guid.NewGuid().ToString().ToLower() + Path.GetExtension(filename);
 			CertificateHelper.UploadCertificate(installAttributes.ClientId, hostedCertificateFile, stream);
 			X509Certificate2 currentCertificate = GetCertificateByStream(memoryStream, certificatePassword);
-			Fiscal configuration = new Fiscal
+			RalsaZo.Models.Fiscal.Fiscal configuration = new RalsaZo.Models.Fiscal.Fiscal
 			{
 				UseHostedCertificate = true,
 				HostedCertificateFile = hostedCertificateFile,

@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Business.Financial;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
@@ -43,7 +44,7 @@ namespace RalsaZo.Business.Partners
 
             partnersDataAccess = new PartnersDataAccess(installAttributes, logger);
             partnersBusiness = new PartnersBusiness(installAttributes, logger);
-            var currentConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.FENNOVIO_Bradesco);
+            var currentConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Bradesco);
             if (!string.IsNullOrEmpty(currentConfig.ConfigJson))
             {
                 _account = JsonHelper.Deserialize<Account>(currentConfig.ConfigJson);
@@ -90,7 +91,7 @@ namespace RalsaZo.Business.Partners
             if (!pixBradescoAccount.IsActive)
                 DeactivatePaymentType();
 
-            new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.FENNOVIO_Bradesco, JsonHelper.Serialize(pixBradescoAccount));
+            new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.Bradesco, JsonHelper.Serialize(pixBradescoAccount));
 
             // The settings are already saved by this point, so a rejected update still persists
             // with IsActive false before the exception reaches the caller. The exception is raised
@@ -135,7 +136,7 @@ namespace RalsaZo.Business.Partners
             paymentType.Code = "97";
             paymentType.IsOnline = true;
             paymentType.Active = _account.IsActive;
-            paymentType.PartnerID = PartnersEnum.FENNOVIO_Bradesco;
+            paymentType.PartnerID = PartnersEnum.Bradesco;
             // A null condition list is replaced with an empty one so the lookup and Add below
             // cannot fail.
             if (paymentType.PaymentConditions == null)
@@ -216,7 +217,7 @@ namespace RalsaZo.Business.Partners
             Payment(request);
 
             var partnerTransaction = new PartnerTransaction();
-            partnerTransaction.PartnerID = PartnersEnum.FENNOVIO_Bradesco;
+            partnerTransaction.PartnerID = PartnersEnum.Bradesco;
             partnerTransaction.TransactionID = transactionID;
             partnerTransaction.ExternalReference = externalReference;  // É assim que o Bradesco referencia a transacao na hora do pagamento
 
@@ -231,7 +232,7 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public TransactionStatusEnum GetTransationStatus(string externalReference)
         {
-            return EnumHelper.GetEnumByDescription<TransactionStatusEnum>(PaymentStatus(externalReference).status);
+            return PaymentStatus(externalReference).status.GetValueFromDescription<TransactionStatusEnum>();
         }
 
         /// <summary>

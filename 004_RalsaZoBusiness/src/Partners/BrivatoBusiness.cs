@@ -19,6 +19,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
+using Bank = RalsaZo.Models.Partners.Brivato.Bank;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Partners
 {
@@ -53,7 +56,7 @@ namespace RalsaZo.Business.Partners
             // an empty account is used, so callers never receive null from here.
             if (brivatoAccount == null)
             {
-                var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.BrivatoLTDA);
+                var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Brivato);
                 if (companyPartnerConfig != null && !string.IsNullOrWhiteSpace(companyPartnerConfig.ConfigJson))
                 {
                     brivatoAccount = JsonHelper.Deserialize<BrivatoAccount>(companyPartnerConfig.ConfigJson);
@@ -71,7 +74,7 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public BrivatoAccount SaveBrivatoAccount(BrivatoAccount brivatoAccount)
         {
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BrivatoLTDA, JsonHelper.Serialize(brivatoAccount), null, true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Brivato, JsonHelper.Serialize(brivatoAccount), null, true);
             // The cache is replaced only after the save call returns, so a failed save keeps the
             // previous account in memory.
             this.brivatoAccount = brivatoAccount;

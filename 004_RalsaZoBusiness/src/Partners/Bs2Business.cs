@@ -17,7 +17,6 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.DataAccess.Financial;
 using System.Linq;
 using Newtonsoft.Json;
-using PagarMe;
 using System.ComponentModel.DataAnnotations;
 using RalsaZo.Business.Financial;
 
@@ -32,7 +31,7 @@ namespace RalsaZo.Business.Partners
         private readonly ILogger logger;
         private readonly PartnersBusiness partnersBusiness;
 
-        private readonly PartnersEnum partnerEnum = PartnersEnum.BS2;
+        private readonly PartnersEnum partnerEnum = PartnersEnum.Bs2;
 
         public Bs2Business(InstallAttributes installAttributes, ILogger logger)
         {

@@ -29,7 +29,7 @@ namespace RalsaZo.Business.Partners
         private readonly BtgApiClient apiClient;
         private readonly BtgDataAccess btgDataAccess;
         private bool btgActive;
-        const PartnersEnum partnerEnum = PartnersEnum.Btg;
+        const PartnersEnum partnerEnum = PartnersEnum.BtgPactual;
         const string bankingPrefix = "btg-";
         const UpStoreEnum upStoreEnum = UpStoreEnum.BtgBanking;
         public int installIDBtg;
@@ -86,7 +86,7 @@ namespace RalsaZo.Business.Partners
 
             // Reads the stored config to reuse its financial account, then saves again under
             // "GetConfig".
-            var oldUserData = JsonHelper.Deserialize<UserConfig>(this.partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Btg).ConfigJson);
+            var oldUserData = JsonHelper.Deserialize<UserConfig>(this.partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.BtgPactual).ConfigJson);
             userData.financialAccount = CheckFinancialAccount(oldUserData);
             SaveConfig(userData, "GetConfig");
             result.financialAccount = userData.financialAccount;
@@ -401,14 +401,14 @@ namespace RalsaZo.Business.Partners
             var financialBusiness = new FinancialAccountBusiness(installAttributes, logger);
             // Reuses an existing account for this partner before trying to create one, so repeated
             // calls do not add duplicates.
-            var account = financialBusiness.List(null, PartnersEnum.Btg, false)?.FirstOrDefault();
+            var account = financialBusiness.List(null, PartnersEnum.BtgPactual, false)?.FirstOrDefault();
 
             if (account != null)
                 return account;
 
             // Without a bank row linked to this partner no account can be created, and null is
             // returned.
-            var bank = new BankBusiness(installAttributes, logger).List(false).FirstOrDefault(b => b.Partner.HasValue && b.Partner.Value == PartnersEnum.Btg);
+            var bank = new BankBusiness(installAttributes, logger).List(false).FirstOrDefault(b => b.Partner.HasValue && b.Partner.Value == PartnersEnum.BtgPactual);
             if (bank == null)
                 return null;
 
@@ -420,7 +420,7 @@ namespace RalsaZo.Business.Partners
                 // AccountNumber empty.
                 account = new FinancialAccount
                 {
-                    Partner = PartnersEnum.Btg,
+                    Partner = PartnersEnum.BtgPactual,
                     Bank = bank,
                     BankID = bank.BankID,
                     BankName = bank.Name,

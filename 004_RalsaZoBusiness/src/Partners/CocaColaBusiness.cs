@@ -35,7 +35,7 @@ namespace RalsaZo.Business.Partners
         public CocaColaAccount GetAccount()
         {
             CocaColaAccount account = null;
-            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.CocaCo);
+            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.CocaCola);
 
             if (config != null)
             {
@@ -50,7 +50,7 @@ namespace RalsaZo.Business.Partners
             // Stamps the acceptance time with local server time each save, overwriting any earlier
             // value on the passed object.
             account.DateAccept = DateTime.Now;
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.CocaCo,
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.CocaCola,
                                                         JsonHelper.Serialize(account, false, false, false));
             // Always true; any failure reaches the caller as an exception, not as false.
             return true;

@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Item = RalsaZo.Models.Catalog.Item;
 
 namespace RalsaZo.Business.Partners
 {
@@ -290,7 +291,7 @@ namespace RalsaZo.Business.Partners
       {
          var environment = Utils.Application.GetEnvironment();
          // Any environment other than development or homolog is reported as "prod".
-         string environmentAPI = environment == ApplicationEnvironmentEnum.Development ? "dev" : environment == ApplicationEnvironmentEnum.Homolog ? "homolog" : "prod";
+         string environmentAPI = environment == ApplicationEnvironmentEnum.Development ? "dev" : environment == ApplicationEnvironmentEnum.Homologation ? "homolog" : "prod";
          string payload = JsonHelper.Serialize(new { installAttributes.ClientId, installAttributes.Domain, env = environmentAPI, openHour, closeHour, firebase_code = firebaseCode });
          // Each client has one alert file, keyed and named by client id, so a new start overwrites
          // the previous hours.
@@ -366,7 +367,7 @@ namespace RalsaZo.Business.Partners
          }
       }
 
-      private DeliveryAppsCategory CreateDeliveryAppsCategory(Category categoryErp)
+      private DeliveryAppsCategory CreateDeliveryAppsCategory(RalsaZo.Models.Sync.Category categoryErp)
       {
          return new DeliveryAppsCategory
          {

@@ -11,8 +11,6 @@ using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.ContaAzul;
 using RalsaZo.Models.Partners.DevApi.ApiClientModel;
 using RalsaZo.Models.Partners.DevApi.BusinessModel;
-using RalsaZo.Models.Partners.MercadoLivre;
-using RalsaZo.Models.Payment;
 using RalsaZo.Models.Person;
 using RalsaZo.Utils;
 using Newtonsoft.Json.Linq;
@@ -21,6 +19,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Security.Cryptography;
+using Tag = RalsaZo.Models.Sync.Tag;
+using RalsaZo.Models.Utils;
 
 namespace RalsaZo.Business.Partners
 {

@@ -70,7 +70,7 @@ namespace RalsaZo.Business.Partners
                 // cache.
                 if (string.IsNullOrWhiteSpace(cnpj))
                 {
-                    RalsaZo.Models.Configuration.CompanyConfiguration companyConfig = new RalsaZo.Business.Configuration.CompanyConfigurationBusiness(this.installAttributes, logger).Get(cache: false);
+                    RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration companyConfig = new RalsaZo.Business.Configuration.CompanyConfigurationBusiness(this.installAttributes, logger).Get(forceClearCache: true);
                     cnpj = companyConfig.Cnpj;
                 }
 

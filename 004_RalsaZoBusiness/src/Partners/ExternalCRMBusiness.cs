@@ -1,4 +1,3 @@
-using RalsaZo.Business.Partners.GarneRo;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Sync;

@@ -1,5 +1,4 @@
 using RalsaZo.Business.UpStore;
-using RalsaZo.Business.Utils;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
@@ -21,6 +20,8 @@ using System.Text.RegularExpressions;
 
 namespace RalsaZo.Business.Partners
 {
+    using Client = RalsaZo.Models.Sync.Client;
+    using ClientAddress = RalsaZo.Models.Sync.ClientAddress;
     public class FourRealBusiness
     {
         private readonly InstallAttributes installAttributes;
@@ -99,17 +100,17 @@ namespace RalsaZo.Business.Partners
             if (paymentPlan == null)
             {
                 paymentPlan = new PlanFourReal();
-                paymentPlan.PaymentPlan = EnumPaymentPLan.Basic;
+                paymentPlan.PaymentPlan = EnumPaymentPLan.BasicPayment;
             }
 
             switch (paymentPlan.PaymentPlan)
             {
-                case EnumPaymentPLan.Basic:
+                case EnumPaymentPLan.BasicPayment:
                     paymentPlan.URL = RalsaZo.Library.Configuration.GetString("FourReal:basicPayment");
                     var basicSecretKey = RalsaZo.Library.Configuration.GetString("FourReal:basicSecretKey");
 
                     break;
-                case EnumPaymentPLan.Professional:
+                case EnumPaymentPLan.ProfessionalPayment:
                     paymentPlan.URL = RalsaZo.Library.Configuration.GetString("FourReal:professionalPayment");
                     var profissionalSecretKey = RalsaZo.Library.Configuration.GetString("FourReal:professionalSecretKey");
 

@@ -3,8 +3,6 @@ using RalsaZo.DataAccess.Partners;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Financial.Interface;
-using RalsaZo.Library.Partners.Galrator.Client;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
@@ -25,12 +23,10 @@ using System.Text.RegularExpressions;
 using System.Xml;
 using RalsaZo.Models.General.InternalMessages;
 using RalsaZo.Business.General;
-using RalsaZo.Extensions.Strings;
-using RalsaZo.Extensions.Files;
-using RalsaZo.Extensions.Numbers;
 using RalsaZo.Models.Configuration;
 using RalsaZo.DataAccess.Configuration;
 using System.Globalization;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Partners
 {
@@ -221,7 +217,7 @@ namespace RalsaZo.Business.Partners
 
             if (!response.IsSuccessful)
             {
-                logger.WriteEvent($"Galrator - Erro ao registrar boleto", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+                logger.WriteEvent($"Galrator - Erro ao registrar boleto", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
                 throw new Exception("Galrator - Erro ao registrar boleto");
             }
 
@@ -230,11 +226,11 @@ namespace RalsaZo.Business.Partners
             // inside the "return" element.
             if (!response.IsSuccessful || registraTituloResponse.situacao != "00")
             {
-                logger.WriteEvent($"Galrator - Erro ao registrar boleto", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+                logger.WriteEvent($"Galrator - Erro ao registrar boleto", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
                 throw new Exception(registraTituloResponse.descricaoErro);
             }
 
-            logger.WriteEvent($"Galrator - Registrar boleto - {request.Method} Response", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+            logger.WriteEvent($"Galrator - Registrar boleto - {request.Method} Response", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
 
             return registraTituloResponse;
         }
@@ -299,7 +295,7 @@ namespace RalsaZo.Business.Partners
         /// The bank answers with retCode 0 on success; any other code throws after logging the raw
         /// content.
         /// </summary>
-        public TicketResponse GetTicket(List<entry> entryData = null)
+        public TicketResponse GetTicket(List<Entry> entryData = null)
         {
             var certificateCollection = new X509CertificateCollection();
             certificateCollection.Add(GetCertificate());
@@ -324,18 +320,18 @@ namespace RalsaZo.Business.Partners
 
             if (!response.IsSuccessful)
             {
-                logger.WriteEvent($"Galrator - Erro ao obter Ticket", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+                logger.WriteEvent($"Galrator - Erro ao obter Ticket", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
                 throw new Exception("Galrator - Erro ao obter Ticket");
             }
 
             var ticketResponse = DeserializeObject<TicketResponse>(response.Content);
             if (!response.IsSuccessful || ticketResponse.retCode != 0)
             {
-                logger.WriteEvent($"Galrator - Erro ao obter Ticket", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+                logger.WriteEvent($"Galrator - Erro ao obter Ticket", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
                 throw new Exception("Galrator - Erro ao obter Ticket");
             }
 
-            logger.WriteEvent($"Galrator - Get Ticket - {request.Method} Response", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedMilliseconds: watch.ElapsedMilliseconds);
+            logger.WriteEvent($"Galrator - Get Ticket - {request.Method} Response", $"URL: {ApiTicketUrl} - StatusCode: {response.StatusCode} - Content : {response.Content}", System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: watch.ElapsedMilliseconds);
 
             return ticketResponse;
         }
@@ -399,54 +395,54 @@ namespace RalsaZo.Business.Partners
         /// <summary>
         /// Builds generic Billet entry object
         /// </summary>
-        private List<entry> GetEntryData(Billet billet, SaleOrderInstallment installment)
+        private List<Entry> GetEntryData(Billet billet, SaleOrderInstallment installment)
         {
-            var entryData = new List<entry>();
+            var entryData = new List<Entry>();
 
             string payerDocument = string.Empty;
             if (!string.IsNullOrWhiteSpace(billet.Document)) { payerDocument = Regex.Replace(billet.Document, @"[^\d]", ""); }
 
-            entryData.Add(new entry("CONVENIO.COD-BANCO", "0033"));
-            entryData.Add(new entry("CONVENIO.COD-CONVENIO", billetConfig.AgreementNumber));
+            entryData.Add(new Entry("CONVENIO.COD-BANCO", "0033"));
+            entryData.Add(new Entry("CONVENIO.COD-CONVENIO", billetConfig.AgreementNumber));
             // The payer document is reduced to digits only. Fourteen or more digits are sent as
             // type "02" (company document), and anything shorter as "01", including an empty
             // document.
-            entryData.Add(new entry("PAGADOR.TP-DOC", payerDocument.Length >= 14 ? "02" : "01"));
-            entryData.Add(new entry("PAGADOR.NUM-DOC", payerDocument));
-            entryData.Add(new entry("PAGADOR.NOME", billet.Name));
-            entryData.Add(new entry("PAGADOR.ENDER", billet.Street));
-            entryData.Add(new entry("PAGADOR.BAIRRO", billet.District));
-            entryData.Add(new entry("PAGADOR.CIDADE", billet.City));
-            entryData.Add(new entry("PAGADOR.UF", billet.State));
+            entryData.Add(new Entry("PAGADOR.TP-DOC", payerDocument.Length >= 14 ? "02" : "01"));
+            entryData.Add(new Entry("PAGADOR.NUM-DOC", payerDocument));
+            entryData.Add(new Entry("PAGADOR.NOME", billet.Name));
+            entryData.Add(new Entry("PAGADOR.ENDER", billet.Street));
+            entryData.Add(new Entry("PAGADOR.BAIRRO", billet.District));
+            entryData.Add(new Entry("PAGADOR.CIDADE", billet.City));
+            entryData.Add(new Entry("PAGADOR.UF", billet.State));
             // The zipcode must be non-null here; only the hyphen is removed, so "01234-567"
             // becomes "01234567".
-            entryData.Add(new entry("PAGADOR.CEP", billet.Zipcode.Replace("-", "")));
-            entryData.Add(new entry("TITULO.SEU-NUMERO", installment.EventID.ToString()));
-            entryData.Add(new entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
-            entryData.Add(new entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
-            entryData.Add(new entry("TITULO.ESPECIE", billetConfig.DocumentType));
+            entryData.Add(new Entry("PAGADOR.CEP", billet.Zipcode.Replace("-", "")));
+            entryData.Add(new Entry("TITULO.SEU-NUMERO", installment.EventID.ToString()));
+            entryData.Add(new Entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
+            entryData.Add(new Entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
+            entryData.Add(new Entry("TITULO.ESPECIE", billetConfig.DocumentType));
             // Removing every non-digit turns the decimal into cents only when the value carries
             // two decimal places. For example, 150.50 gives "15050", but 150.5 gives "1505".
-            entryData.Add(new entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
-            entryData.Add(new entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
-            entryData.Add(new entry("TITULO.TP-DESC", "0"));
-            entryData.Add(new entry("TITULO.QT-PARCIAIS", "10"));
-            entryData.Add(new entry("MENSAGEM", billet.Description));
-            entryData.Add(new entry("TITULO.ACEITE", installment.IsAccepted ? "S" : "N"));
-            entryData.Add(new entry("TITULO.TP-PROTESTO", installment.ToProtest ? "2" : "0"));
+            entryData.Add(new Entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
+            entryData.Add(new Entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
+            entryData.Add(new Entry("TITULO.TP-DESC", "0"));
+            entryData.Add(new Entry("TITULO.QT-PARCIAIS", "10"));
+            entryData.Add(new Entry("MENSAGEM", billet.Description));
+            entryData.Add(new Entry("TITULO.ACEITE", installment.IsAccepted ? "S" : "N"));
+            entryData.Add(new Entry("TITULO.TP-PROTESTO", installment.ToProtest ? "2" : "0"));
 
             // DaysToProtest is sent only when present, while days to fines always goes out and
             // defaults to "0".
             if (installment.DaysToProtest.HasValue)
-                entryData.Add(new entry("TITULO.QT-DIAS-PROTESTO", installment.DaysToProtest.ToString()));
+                entryData.Add(new Entry("TITULO.QT-DIAS-PROTESTO", installment.DaysToProtest.ToString()));
 
             if (installment.PaymentCondition.DaysToFines.HasValue)
-                entryData.Add(new entry("TITULO.QT-DIAS-MULTA", installment.PaymentCondition.DaysToFines.ToString()));
+                entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", installment.PaymentCondition.DaysToFines.ToString()));
             else
-                entryData.Add(new entry("TITULO.QT-DIAS-MULTA", "0"));
+                entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", "0"));
 
             if (installment.PaymentCondition.PercentFines.HasValue)
-                entryData.Add(new entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
+                entryData.Add(new Entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
 
             return entryData;
         }
@@ -454,45 +450,45 @@ namespace RalsaZo.Business.Partners
         /// <summary>
         /// Builds generic Billet entry object
         /// </summary>
-        private List<entry> GetEntryData(Billet billet, WorkOrderInstallment installment)
+        private List<Entry> GetEntryData(Billet billet, WorkOrderInstallment installment)
         {
-            var entryData = new List<entry>();
+            var entryData = new List<Entry>();
 
             string payerDocument = string.Empty;
             if (!string.IsNullOrWhiteSpace(billet.Document)) { payerDocument = Regex.Replace(billet.Document, @"[^\d]", ""); }
 
-            entryData.Add(new entry("CONVENIO.COD-BANCO", "0033"));
-            entryData.Add(new entry("CONVENIO.COD-CONVENIO", billetConfig.AgreementNumber));
-            entryData.Add(new entry("PAGADOR.TP-DOC", payerDocument.Length >= 14 ? "02" : "01"));
-            entryData.Add(new entry("PAGADOR.NUM-DOC", payerDocument));
-            entryData.Add(new entry("PAGADOR.NOME", billet.Name));
-            entryData.Add(new entry("PAGADOR.ENDER", billet.Street));
-            entryData.Add(new entry("PAGADOR.BAIRRO", billet.District));
-            entryData.Add(new entry("PAGADOR.CIDADE", billet.City));
-            entryData.Add(new entry("PAGADOR.UF", billet.State));
-            entryData.Add(new entry("PAGADOR.CEP", billet.Zipcode.Replace("-", "")));
-            entryData.Add(new entry("TITULO.SEU-NUMERO", installment.EventID.ToString()));
-            entryData.Add(new entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
-            entryData.Add(new entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
-            entryData.Add(new entry("TITULO.ESPECIE", billetConfig.DocumentType));
-            entryData.Add(new entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
-            entryData.Add(new entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
-            entryData.Add(new entry("TITULO.TP-DESC", "0"));
-            entryData.Add(new entry("TITULO.QT-PARCIAIS", "10"));
-            entryData.Add(new entry("MENSAGEM", billet.Description));
-            entryData.Add(new entry("TITULO.ACEITE", installment.IsAccepted ? "S" : "N"));
-            entryData.Add(new entry("TITULO.TP-PROTESTO", installment.ToProtest ? "2" : "0"));
+            entryData.Add(new Entry("CONVENIO.COD-BANCO", "0033"));
+            entryData.Add(new Entry("CONVENIO.COD-CONVENIO", billetConfig.AgreementNumber));
+            entryData.Add(new Entry("PAGADOR.TP-DOC", payerDocument.Length >= 14 ? "02" : "01"));
+            entryData.Add(new Entry("PAGADOR.NUM-DOC", payerDocument));
+            entryData.Add(new Entry("PAGADOR.NOME", billet.Name));
+            entryData.Add(new Entry("PAGADOR.ENDER", billet.Street));
+            entryData.Add(new Entry("PAGADOR.BAIRRO", billet.District));
+            entryData.Add(new Entry("PAGADOR.CIDADE", billet.City));
+            entryData.Add(new Entry("PAGADOR.UF", billet.State));
+            entryData.Add(new Entry("PAGADOR.CEP", billet.Zipcode.Replace("-", "")));
+            entryData.Add(new Entry("TITULO.SEU-NUMERO", installment.EventID.ToString()));
+            entryData.Add(new Entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
+            entryData.Add(new Entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
+            entryData.Add(new Entry("TITULO.ESPECIE", billetConfig.DocumentType));
+            entryData.Add(new Entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
+            entryData.Add(new Entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
+            entryData.Add(new Entry("TITULO.TP-DESC", "0"));
+            entryData.Add(new Entry("TITULO.QT-PARCIAIS", "10"));
+            entryData.Add(new Entry("MENSAGEM", billet.Description));
+            entryData.Add(new Entry("TITULO.ACEITE", installment.IsAccepted ? "S" : "N"));
+            entryData.Add(new Entry("TITULO.TP-PROTESTO", installment.ToProtest ? "2" : "0"));
 
             if (installment.DaysToProtest.HasValue)
-                entryData.Add(new entry("TITULO.QT-DIAS-PROTESTO", installment.DaysToProtest.ToString()));
+                entryData.Add(new Entry("TITULO.QT-DIAS-PROTESTO", installment.DaysToProtest.ToString()));
 
             if (installment.PaymentCondition.DaysToFines.HasValue)
-                entryData.Add(new entry("TITULO.QT-DIAS-MULTA", installment.PaymentCondition.DaysToFines.ToString()));
+                entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", installment.PaymentCondition.DaysToFines.ToString()));
             else
-                entryData.Add(new entry("TITULO.QT-DIAS-MULTA", "0"));
+                entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", "0"));
 
             if (installment.PaymentCondition.PercentFines.HasValue)
-                entryData.Add(new entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
+                entryData.Add(new Entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
 
             return entryData;
         }

@@ -6,6 +6,7 @@ using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.Google.SiteVerification;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
+using RestSharp;
 using System;
 using System.Diagnostics;
 using System.Linq;

@@ -3,6 +3,7 @@ using RalsaZo.Models.Google;
 using RalsaZo.Utils;
 using System;
 using System.Net;
+using RestSharp;
 
 namespace RalsaZo.Business.Partners
 {

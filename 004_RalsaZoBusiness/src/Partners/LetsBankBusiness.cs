@@ -12,7 +12,6 @@ using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.LetsBank;
 using RalsaZo.Models.Partners.LetsBank.BankAccount;
 using RalsaZo.Models.Partners.LetsBank.Billet;
-using RalsaZo.Models.Partners.LetsBank.BilletWebHook;
 using RalsaZo.Models.Partners.LetsBank.Pix;
 using RalsaZo.Models.Partners.LetsBank.Proxy2fa;
 using RalsaZo.Models.Partners.LetsBank.Slip;
@@ -29,11 +28,11 @@ using System.Net.Http.Headers;
 using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
-using Airbnb = RalsaZo.Extensions.Attributs.Airbnb;
 using Client = RalsaZo.Models.Person.Client;
 using Company = RalsaZo.Models.Person.Company;
-using RalsaZo.Business.Erp.Helpers;
 using RalsaZo.Library;
+using Beneficiary = RalsaZo.Models.Partners.LetsBank.Beneficiary;
+using Payer = RalsaZo.Models.Partners.LetsBank.Slip.Payer;
 
 namespace RalsaZo.Business.Partners
 {
@@ -42,7 +41,7 @@ namespace RalsaZo.Business.Partners
         private readonly LetsBankApiClient apiClient;
         public readonly PartnersBusiness partnersBusiness;
 
-        private const PartnersEnum partnerEnum = PartnersEnum.Letsbank;
+        private const PartnersEnum partnerEnum = PartnersEnum.LetsBank;
         private const string bankingPrefix = "letsbank-";
         private const string bankingPaymentTypeAlias = "FENNOVIO-PIX";
 
@@ -66,11 +65,11 @@ namespace RalsaZo.Business.Partners
             {
                 return userData;
             }
-            if (!partnersBusiness.CompanyPartnerEnabled(PartnersEnum.Letsbank))
+            if (!partnersBusiness.CompanyPartnerEnabled(PartnersEnum.LetsBank))
             {
                 return new UserConfig();
             }
-            var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Letsbank);
+            var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.LetsBank);
             if (companyPartnerConfig.ConfigJson == null)
             {
                 return new UserConfig();
@@ -83,10 +82,10 @@ namespace RalsaZo.Business.Partners
             if (HasBankSlip(userData))
             {
                 var billetBusiness = new BilletBusiness(installAttributes, logger);
-                var billetPaymentType = billetBusiness.GetPaymentType(PartnersEnum.Letsbank);
+                var billetPaymentType = billetBusiness.GetPaymentType(PartnersEnum.LetsBank);
                 if (billetPaymentType == null)
                 {
-                    billetBusiness.CreatePartnerPaymentType(PartnersEnum.Letsbank);
+                    billetBusiness.CreatePartnerPaymentType(PartnersEnum.LetsBank);
                 }
             }
             var needSave = false;
@@ -248,13 +247,13 @@ namespace RalsaZo.Business.Partners
         private void SaveConfig(UserConfig userData, string logMessage)
         {
             userData.pixConfig.paymentType = SavePaymentType();
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Letsbank, JsonHelper.Serialize(userData, false, false, false));
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.LetsBank, JsonHelper.Serialize(userData, false, false, false));
             logger.WriteMessage($"LetsBank: SaveConfig - {logMessage}", JsonHelper.Serialize(userData, false, false, false), MethodBase.GetCurrentMethod());
             CacheConfig(userData);
         }
         private void SaveJsonConfig(string nameKey , string jsonValue,  string logMessage)
         {
-            var companyPartnerConfig = partnersBusiness.ChangeConfigJsonSave(PartnersEnum.Letsbank, nameKey, jsonValue);
+            var companyPartnerConfig = partnersBusiness.ChangeConfigJsonSave(PartnersEnum.LetsBank, nameKey, jsonValue);
             logger.WriteMessage($"LetsBank: SaveConfig - {logMessage}", JsonHelper.Serialize(companyPartnerConfig, false, false, false), MethodBase.GetCurrentMethod());
         }
 
@@ -280,7 +279,7 @@ namespace RalsaZo.Business.Partners
             paymentType.Code = "99";
             paymentType.IsOnline = true;
             paymentType.Active = true;
-            paymentType.PartnerID = PartnersEnum.Letsbank;
+            paymentType.PartnerID = PartnersEnum.LetsBank;
             if (paymentType.PaymentConditions == null)
             {
                 paymentType.PaymentConditions = new List<PaymentCondition>();
@@ -380,7 +379,7 @@ namespace RalsaZo.Business.Partners
                 var inviteReceiveRequest = JsonHelper.Deserialize<List<InviteReceiveRequest>>(body).First();
                 // o request aqui vem como array, mas só vem 1 item
                 // gravar info do seller
-                this.SavePartnerTransaction(inviteReceiveRequest.cpf, inviteReceiveRequest.inviteCode, "WebHookParseInviteApproval", body, PartnerTransactionType.LetsbankSignupAprove);
+                this.SavePartnerTransaction(inviteReceiveRequest.cpf, inviteReceiveRequest.inviteCode, "WebHookParseInviteApproval", body, PartnerTransactionType.LetsBank_InviteApproval);
                 var userData = GetConfig();
                 userData.inviteReceiveRequest = inviteReceiveRequest;
                 var company = new CompanyBusiness(this.installAttributes, this.logger).GetFull();
@@ -421,7 +420,7 @@ namespace RalsaZo.Business.Partners
                 result.success = false;
                 result.errorMessage = e.Message;
                 this.logger.WriteError(e, "LetsBank: Erro na aprovação do Invite", $"Erro: [{e.Message}]", MethodBase.GetCurrentMethod());
-                this.SavePartnerTransaction("WebHookParseInviteApproval Failed", body, PartnerTransactionType.LetsbankSignupAprove);
+                this.SavePartnerTransaction("WebHookParseInviteApproval Failed", body, PartnerTransactionType.LetsBank_InviteApproval);
                 throw;
             }
             return result;
@@ -446,7 +445,7 @@ namespace RalsaZo.Business.Partners
                     corporateName = accountData.corporateName,
                     status = accountData.status
                 };
-                this.SavePartnerTransaction(accountData.bankAccountNumber, accountData.bankAccountNumber, "WebHookParseAccountData", body, PartnerTransactionType.LetsbankAccountDataCreate);
+                this.SavePartnerTransaction(accountData.bankAccountNumber, accountData.bankAccountNumber, "WebHookParseAccountData", body, PartnerTransactionType.LetsBank_AccountData);
                 var nameKey = "account";
                 this.SaveJsonConfig(nameKey, body, "WebHookParseAccountData");
                 this.CacheConfig(userData);
@@ -456,7 +455,7 @@ namespace RalsaZo.Business.Partners
             catch (Exception e)
             {
                 this.logger.WriteError(e, "LetsBank: erro durante recebimento de conta", $"Erro: [{e.Message}]", MethodBase.GetCurrentMethod());
-                this.SavePartnerTransaction("WebHookParseAccountData Failed", body, PartnerTransactionType.LetsbankAccountDataCreate);
+                this.SavePartnerTransaction("WebHookParseAccountData Failed", body, PartnerTransactionType.LetsBank_AccountData);
                 return false;
             }
         }
@@ -483,20 +482,20 @@ namespace RalsaZo.Business.Partners
                     cnpjOrCpf = beneficiaryData.cnpjOrCpf,
                     agreementId = beneficiaryData.agreementId,
                 };
-                this.SavePartnerTransaction(beneficiaryData.cnpjOrCpf, beneficiaryData.hash, "WebHookParseBeneficiaryData", body, PartnerTransactionType.LetsbankBeneficiary);
+                this.SavePartnerTransaction(beneficiaryData.cnpjOrCpf, beneficiaryData.hash, "WebHookParseBeneficiaryData", body, PartnerTransactionType.LetsBank_BeneficiaryData);
                 var nameKey = "beneficiary";
                 this.SaveJsonConfig(nameKey, body, "WebHookParseBeneficiaryData");
                 this.CacheConfig(userData);
 
                 var billetBusiness = new BilletBusiness(installAttributes, logger);
-                billetBusiness.CreatePartnerPaymentType(PartnersEnum.Letsbank);
+                billetBusiness.CreatePartnerPaymentType(PartnersEnum.LetsBank);
 
                 return true;
             }
             catch (Exception e)
             {
                 logger.WriteError(e, "LetsBank: erro no recebimento dos dados de beneficiário", $"Erro: [{e.Message}]", MethodBase.GetCurrentMethod());
-                this.SavePartnerTransaction("WebHookParseBeneficiaryData Failed", body, PartnerTransactionType.LetsbankBeneficiary);
+                this.SavePartnerTransaction("WebHookParseBeneficiaryData Failed", body, PartnerTransactionType.LetsBank_BeneficiaryData);
                 return false;
             }
         }
@@ -508,7 +507,7 @@ namespace RalsaZo.Business.Partners
                 UserConfig userData = GetConfig();
                 if (userData.authorization == null)
                 {
-                    userData.authorization = new Authorization();
+                    userData.authorization = new RalsaZo.Models.Partners.LetsBank.Authorization();
                 }
                 userData.authorization.code = authCode;
                 SaveConfig(userData, "WebHookParseAuthorizationCode");
@@ -592,7 +591,7 @@ namespace RalsaZo.Business.Partners
                 var pixQrCodeDynamic = JsonHelper.Deserialize<PixReceivedWebHookPayload>(body);
                 this.SavePartnerTransaction(pixQrCodeDynamic.originalSourceId ?? pixQrCodeDynamic.sourceId, pixQrCodeDynamic.sourceId, "WebHookParseReceivedPixDynamicQrCode", body, PartnerTransactionType.LetsbankPixDynamicReceive);
                 var partnerTransactionBusiness = new PartnerTransactionBusiness(this.installAttributes, this.logger);
-                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.Letsbank, pixQrCodeDynamic.receiverReconciliationId);
+                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.LetsBank, pixQrCodeDynamic.receiverReconciliationId);
                 if (partnerTransaction != null)
                 {
                     partnerTransaction.TransactionCpfCnpj = $"{bankingPrefix}{pixQrCodeDynamic.paymentDate.Ticks}{Library.Text.GetNumericCharacters(pixQrCodeDynamic.amountPaid.ToString())}{(pixQrCodeDynamic.sourceId ?? string.Empty)}";
@@ -636,7 +635,7 @@ namespace RalsaZo.Business.Partners
                 var webHookContent = new WebHookContent();
                 var pixQrCodeStatic = JsonHelper.Deserialize<PixReceivedWebHookPayload>(body);
                 var partnerTransactionBusiness = new PartnerTransactionBusiness(this.installAttributes, this.logger);
-                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.Letsbank, pixQrCodeStatic.receiverReconciliationId);
+                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.LetsBank, pixQrCodeStatic.receiverReconciliationId);
                 if (partnerTransaction != null)
                 {
                     partnerTransaction.ExternalReference = pixQrCodeStatic.sourceId;
@@ -683,15 +682,15 @@ namespace RalsaZo.Business.Partners
             }
             var mappedStatus = MapLetsBankBilletStatus(webhookPayload.status);
             var billetBusiness = new BilletBusiness(installAttributes, logger);
-            var billet = billetBusiness.GetByPartnerId(webhookPayload.hash, PartnersEnum.Letsbank);
+            var billet = billetBusiness.GetByPartnerId(webhookPayload.hash, PartnersEnum.LetsBank);
             if (billet == null)
             {
                 result.success = false;
                 result.errorMessage = "Billet not found.";
                 return result;
             }
-            this.SavePartnerTransaction($"Billet {billet.BilletID}", webhookPayload.hash, "Evento de Boleto LetsBank",  body, PartnerTransactionType.LetsbankBilletEvent);
-            if (mappedStatus == BilletStatusEnum.LIQUIDADO && billet.Status != BilletStatusEnum.LIQUIDADO.ToString())
+            this.SavePartnerTransaction($"Billet {billet.BilletID}", webhookPayload.hash, "Evento de Boleto LetsBank",  body, PartnerTransactionType.LetsBank_Billet_Update);
+            if (mappedStatus == BilletStatusEnum.PAID && billet.Status != BilletStatusEnum.PAID.ToString())
             {
                 var financialEventBusiness = new FinancialEventBusiness(installAttributes, logger);
                 var financialEvent = financialEventBusiness.Get(billet.EventID);
@@ -712,7 +711,7 @@ namespace RalsaZo.Business.Partners
                 financialEvent.EntryEvents.Add(entryEvent);
 
                 financialEventBusiness.Save(financialEvent);
-                billet.Status = BilletStatusEnum.LIQUIDADO.ToString();
+                billet.Status = BilletStatusEnum.PAID.ToString();
                 billetBusiness.Save(billet);
             }
             result.success = true;
@@ -722,7 +721,7 @@ namespace RalsaZo.Business.Partners
         public void WebHookRepost(int installID, string body, string code)
         {
             var env = Utils.Application.GetEnvironment();
-            if (env != ApplicationEnvironmentEnum.production)
+            if (env != ApplicationEnvironmentEnum.Production)
             {
                 return;
             }
@@ -770,13 +769,13 @@ namespace RalsaZo.Business.Partners
                     var config = RedisHelper.GetCache<PartnerConfig>(logger, cacheKey);
                     if (config == null)
                     {
-                        config = partnersBusiness.PartnerConfigGet(PartnersEnum.Letsbank);
+                        config = partnersBusiness.PartnerConfigGet(PartnersEnum.LetsBank);
                         if (config == null)
                         {
                             config = new PartnerConfig
                             {
                                 ConfigJson = string.Empty,
-                                PartnerID = PartnersEnum.Letsbank,
+                                PartnerID = PartnersEnum.LetsBank,
                                 Name = "Letsbank"
                             };
                         }
@@ -861,7 +860,7 @@ namespace RalsaZo.Business.Partners
             }
             this.SaveConfig(userData, "SignupRequestLink");
 
-            new InstallSummaryInfoBusiness(installAttributes, logger).Get(forceReload: true);
+            new InstallSummaryInfoBusiness(installAttributes, logger).Get(forceClearCache: true);
 
             return userData;
         }
@@ -917,13 +916,13 @@ namespace RalsaZo.Business.Partners
                 return userData.financialAccount;
             }
             var financialAccountBusiness = new FinancialAccountBusiness(installAttributes, logger);
-            var financialAccount = financialAccountBusiness.List(null, PartnersEnum.Letsbank)?.FirstOrDefault();
+            var financialAccount = financialAccountBusiness.List(null, PartnersEnum.LetsBank)?.FirstOrDefault();
             if (financialAccount != null)
             {
                 return financialAccount;
             }
             var banks = new BankBusiness(installAttributes, logger);
-            var bank = banks.List(false).FirstOrDefault(b => b.Partner.HasValue && b.Partner.Value == PartnersEnum.Letsbank);
+            var bank = banks.List(false).FirstOrDefault(b => b.Partner.HasValue && b.Partner.Value == PartnersEnum.LetsBank);
             if (bank == null)
             {
                 return null;
@@ -933,7 +932,7 @@ namespace RalsaZo.Business.Partners
                 var account = userData.account;
                 financialAccount = new FinancialAccount
                 {
-                    Partner = PartnersEnum.Letsbank,
+                    Partner = PartnersEnum.LetsBank,
                     Bank = bank,
                     BankID = bank.BankID,
                     BankName = bank.Name,
@@ -1226,7 +1225,7 @@ namespace RalsaZo.Business.Partners
                 Proxy2faVoucherSendSMS(voucher, accessToken);
                 var partnerTransaction = new PartnerTransaction
                 {
-                    PartnerID = PartnersEnum.Letsbank,
+                    PartnerID = PartnersEnum.LetsBank,
                     TransactionID = digitableLine ?? barCode,
                     ExternalReference = result.Result.transactionId,
                     Document = $"Pagamento de boleto valor: {paymentValue}"
@@ -1261,7 +1260,7 @@ namespace RalsaZo.Business.Partners
                 Proxy2faVoucherSendSMS(voucher,accessToken);
                 var partnerTransaction = new PartnerTransaction
                 {
-                    PartnerID = PartnersEnum.Letsbank,
+                    PartnerID = PartnersEnum.LetsBank,
                     TransactionID = digitableLine ?? barCode,
                     ExternalReference = result.Result.transactionId,
                     Document = $"Pagamento de boleto valor: {paymentValue}"
@@ -1306,7 +1305,7 @@ namespace RalsaZo.Business.Partners
             billet.Description = financialEvent.Description;
             billet.EventID = financialEvent.EventID;
             var bankSlipRegister = this.BankSlipRegisterRequest(billet);
-            billet.PartnerID = (int)PartnersEnum.Letsbank;
+            billet.PartnerID = (int)PartnersEnum.LetsBank;
             billet.PartnerBilletID = bankSlipRegister.hash;
             billet.Status = bankSlipRegister.status;
             billet.Linecode = bankSlipRegister.digitalLine;
@@ -1318,9 +1317,9 @@ namespace RalsaZo.Business.Partners
 
         private FinancialEvent CreateEvent(DateTime dueDate, decimal value, Client client)
         {
-            var description = $"Boleto Avulso - { Models.Partners.PartnersEnum.Letsbank}";
+            var description = $"Boleto Avulso - { Models.Partners.PartnersEnum.LetsBank}";
             var financialEventBusiness = new FinancialEventBusiness(installAttributes, logger);
-            return financialEventBusiness.CreateIndependentEvent(dueDate, value, client, description, independentInvoice: true);
+            return financialEventBusiness.CreateIndependentEvent(dueDate, value, client, description);
         }
 
         private Billet CreateBillet(DateTime dueDate, decimal value, Client client, ClientAddress clientAddress)
@@ -1508,7 +1507,7 @@ namespace RalsaZo.Business.Partners
                 int.TryParse(transactionID, out sourceID);
             }
             var partnerTransaction = new PartnerTransaction();
-            partnerTransaction.PartnerID = PartnersEnum.Letsbank;
+            partnerTransaction.PartnerID = PartnersEnum.LetsBank;
             partnerTransaction.TransactionID = pixResponse.identifier;
             partnerTransaction.ExternalReference = pixResponse.identifier;
             partnerTransaction.PosInstallmentID = 0;
@@ -1609,7 +1608,7 @@ namespace RalsaZo.Business.Partners
                 int.TryParse(transactionID, out sourceID);
             }
             var partnerTransaction = new PartnerTransaction();
-            partnerTransaction.PartnerID = PartnersEnum.Letsbank;
+            partnerTransaction.PartnerID = PartnersEnum.LetsBank;
             partnerTransaction.TransactionID = pixResponse.identifier;
             partnerTransaction.ExternalReference = pixResponse.identifier;
             partnerTransaction.PosInstallmentID = originID == PartnerTransactionOriginEnum.Pos ? sourceID : 0;
@@ -1641,7 +1640,7 @@ namespace RalsaZo.Business.Partners
             var voucher = Proxy2faGetVoucher(accessToken);
             transactionIdList.ForEach(transactionID =>
             {
-                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.Letsbank, transactionID);
+                var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.LetsBank, transactionID);
                 if (partnerTransaction == null)
                 {
                     errorMessages.Add($"Transação não encontrada - {transactionID}");
@@ -1736,7 +1735,7 @@ namespace RalsaZo.Business.Partners
         {
             var userData = GetPixConfig();
             var accessToken = GetAccessToken(userData);
-            var  result = apiClient.PixTransactionStatementList(accessToken, dateFrom: installAttributes.GetNow().AddMinutes(-120).ToString("yyyy-MM-ddThh:mm:ss.fffZ"), dateTo: installAttributes.GetNow().ToString("yyyy-MM-ddThh:mm:ss.fffZ"));
+            var  result = apiClient.PixTransactionStatementList(accessToken, beginDate: installAttributes.GetNow().AddMinutes(-120).ToString("yyyy-MM-ddThh:mm:ss.fffZ"), endDate: installAttributes.GetNow().ToString("yyyy-MM-ddThh:mm:ss.fffZ"));
         }
 
         public void PixStatus(string sourceId, int historyCode = 9202)
@@ -1852,7 +1851,7 @@ namespace RalsaZo.Business.Partners
         private void SavePartnerTransaction(string transactionID, string externalReference, string document, string jsonResponse, PartnerTransactionType partnerTransactionType)
         {
             var partnerTransaction = new PartnerTransaction();
-            partnerTransaction.PartnerID = PartnersEnum.Letsbank;
+            partnerTransaction.PartnerID = PartnersEnum.LetsBank;
             partnerTransaction.TransactionID = transactionID;
             partnerTransaction.ExternalReference = externalReference;
             partnerTransaction.JsonResponse = jsonResponse;
@@ -1880,11 +1879,11 @@ namespace RalsaZo.Business.Partners
             switch (status)
             {
                 case "LIQUIDADO":
-                    return BilletStatusEnum.LIQUIDADO;
+                    return BilletStatusEnum.PAID;
                 case "CANCELADO":
-                    return BilletStatusEnum.CANCELADO;
+                    return BilletStatusEnum.CANCELED;
                 case "ACATADO":
-                    return BilletStatusEnum.EMITIDO;
+                    return BilletStatusEnum.REGISTERED;
                 default:
                     return BilletStatusEnum.ABERTO;
             }
@@ -1912,7 +1911,7 @@ namespace RalsaZo.Business.Partners
                     userData.signupUrl = "https://signup.example/ea2a4abee345e89efd186d2a709c92a1";
                 }
             this.SaveConfig(userData, "SignupRequestLink");
-            new InstallSummaryInfoBusiness(this.installAttributes, this.logger).Get(forceReload: true); 
+            new InstallSummaryInfoBusiness(this.installAttributes, this.logger).Get(forceClearCache: true); 
         }
     }
 }

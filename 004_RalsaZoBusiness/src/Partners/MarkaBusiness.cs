@@ -1,23 +1,14 @@
 using FluentResults;
-using RalsaZo.Authorization.WebApi.WebApiClient.Standard;
 using RalsaZo.Business.Financial;
 using RalsaZo.Business.Partners.FidelityProgram;
 using RalsaZo.Business.Partners.Marka;
-using RalsaZo.Business.Sales;
-using RalsaZo.Common.RestResponse;
-using RalsaZo.DataAccess.Base;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Redis;
-using RalsaZo.Library.Requests;
-using RalsaZo.Library.Session;
-using RalsaZo.Models.Base;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.FidelityProgram;
 using RalsaZo.Models.Partners.Marka;
 using RalsaZo.Models.Pos;
-using RalsaZo.Relatorios.Models;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using RestSharp;
@@ -25,7 +16,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using static RalsaZo.Models.Erp.UploadFileErp;
 
 namespace RalsaZo.Business.Partners
 {
@@ -328,6 +318,97 @@ namespace RalsaZo.Business.Partners
             {
                 Success = paymentType.Active
             };
+        }
+
+        // Base members of the newer fidelity interface that this program does not offer.
+        public override bool CheckExistsPointsToCoupon(RalsaZo.Models.Pos.Coupon coupon, out decimal merchantPoints)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override ReceivedPointsList ReceivedPointsList()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SendSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson = null, string transactionCode = null, string id = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity FinalizeApplyPreSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson, string transactionCode, string id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity FinalizePreSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson, string transactionCode, int? operationTypeID = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SaleCancel(string id, RalsaZo.Models.Pos.Coupon coupon = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity PaymentCancel(string saleId, string paymentId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override decimal MerchantPoints()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SalePost<T>(T request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void FidelityProgramSaveCouponPoints(RalsaZo.Models.Pos.Coupon coupon, decimal distributedPoints)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SaleGet()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override TokenFidelity TokenGeneration(TokenFidelityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override TokenFidelity TokenValidation(TokenFidelityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void FidelityProgramSave(long couponID, SaleFidelity sale, decimal merchantPoints)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override RestClient GetApiClient(string userIdentifier = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override RestRequest RestRequestGenerate<T>(string url, Method method, T request, string userIdentifier = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override RalsaZo.Models.Partners.FidelityProgram.Client ClientSave(ClientRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override T CreateCompanyConfiguration<T>(RalsaZo.Models.Financial.PaymentType paymentType, string enabled)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -18,6 +18,7 @@ using System.Text;
 using Newtonsoft.Json.Linq;
 using RalsaZo.Models.Financial;
 using System.Net.Http;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners
 {
@@ -690,7 +691,7 @@ namespace RalsaZo.Business.Partners
                 case "refunded":
                     return MercadoPagoPaymentStatus.Refunded;
                 case "charged_back":
-                    return MercadoPagoPaymentStatus.ChargedBack;
+                    return MercadoPagoPaymentStatus.Chargeback;
                 default:
                     return MercadoPagoPaymentStatus.Unknown;
             }

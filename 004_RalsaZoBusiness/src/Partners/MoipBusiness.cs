@@ -1,7 +1,6 @@
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Models.Business.Financial;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
@@ -135,7 +134,7 @@ namespace RalsaZo.Business.Partners
             MoipAccount account = ParseAccountJson(response.Content);
 
             // Salva a conta...
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, isMoipInstallments: true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, active: true);
 
             return account;
         }
@@ -238,7 +237,7 @@ namespace RalsaZo.Business.Partners
 
                 // The request body, with the person's data, is written into the log properties
                 // next to the response.
-                logger.WriteError(error: null, message: $"MOIP: /{apiRequest.Resource} [{apiRequest.Method}]", properties: $"StatusCode: {response.StatusCode}<br />Request Content: {requestContent}<br />Response Content: {response.Content}", methodBase: MethodBase.GetCurrentMethod());
+                logger.WriteError(null, $"MOIP: /{apiRequest.Resource} [{apiRequest.Method}]", $"StatusCode: {response.StatusCode}<br />Request Content: {requestContent}<br />Response Content: {response.Content}", MethodBase.GetCurrentMethod());
 
                 throw new InvalidOperationException(message.ToString());
             }
@@ -246,7 +245,7 @@ namespace RalsaZo.Business.Partners
             MoipAccount account = ParseAccountJson(response.Content);
 
             // Salva a conta...
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, isMoipInstallments: true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, active: true);
 
             // The payment type is created only after the account has been stored. The
             // individual-account path does not create it.
@@ -393,7 +392,7 @@ namespace RalsaZo.Business.Partners
             var account = ParseAccesTokenJson(response.Content);
 
             // Salva a conta...
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, isMoipInstallments: true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Moip, JsonHelper.Serialize(account), null, active: true);
 
             return account;
         }

@@ -316,7 +316,7 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public override void SyncMenuFromPartner(bool isAutomaticallyImportProducts)
         {
-            var integration = DeliveryAppsIntegrationBusiness.Factory(partnerEnum, installAttributes, logger);
+            var integration = DeliveryApps.DeliveryAppsIntegrationBusiness.Factory(partnerEnum, installAttributes, logger);
             var category = GetAllCategory();
             var menu = GetAllProduct();
             var menucateg = ParseMenuFromPartner(category, menu);
@@ -330,7 +330,7 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public override void SyncMenuToPartner(List<DeliveryAppsCategory> menu, DeliveryAppsCategory partialCategory = null)
         {
-            var integration = DeliveryAppsIntegrationBusiness.Factory(partnerEnum, installAttributes, logger);
+            var integration = DeliveryApps.DeliveryAppsIntegrationBusiness.Factory(partnerEnum, installAttributes, logger);
             var category = GetAllCategory();
             var menuFull = GetAllProduct();
             ParseMenutoPartner(category, menuFull, menu);

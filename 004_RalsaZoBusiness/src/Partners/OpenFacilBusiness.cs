@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
@@ -12,7 +13,6 @@ using System.Collections.Generic;
 using System.Linq;
 using static System.Reflection.MethodBase;
 using RalsaZo.Business.Financial;
-using RalsaZo.DataAccess.Erp;
 
 namespace RalsaZo.Business.Partners
 {
@@ -91,7 +91,7 @@ namespace RalsaZo.Business.Partners
 
             // The argument, not _account, is what gets persisted; Email and Phone were copied into
             // _account above so both hold the same contact data.
-            new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.OpenFacil, JsonHelper.Serialize(openFacilAccount, true), salvarDados: true);
+            new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.OpenFacil, JsonHelper.Serialize(openFacilAccount, true), active: true);
 
             // Thrown only after saving, so an account that was active but failed the check is
             // stored as inactive and the caller still sees the error.
@@ -301,7 +301,7 @@ namespace RalsaZo.Business.Partners
             var response = PaymentStatus(externalReference);
 
             // The API status text must match a Description on TransactionStatusEnum.
-            return EnumHelper.GetEnumByDescription<TransactionStatusEnum>(response.status);
+            return response.status.GetValueFromDescription<TransactionStatusEnum>();
         }
 
         public PartnerTransaction CancelTrasation(int partnerTransactionID)

@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using System;
 using System.Collections.Generic;
 using Dapper;
@@ -129,14 +130,14 @@ namespace RalsaZo.Business.Partners
         /// CompanyPartnerConfigList call reloads from the database. The saved row is then read
         /// back, so the caller gets what the database holds rather than the arguments.
         /// </summary>
-        public virtual CompanyPartnerConfig CompanyPartnerConfigSave(PartnersEnum partnerID, string configJson, string credentialJson = null, bool acive = true)
+        public virtual CompanyPartnerConfig CompanyPartnerConfigSave(PartnersEnum partnerID, string configJson, string credentialJson = null, bool active = true)
         {
             if (this.installAttributes.ClientId == 0)
                 throw new Exception("Invalid Operation");
 
             RedisHelper.DeleteCache(logger, string.Format(CACHE_COMPANY_PARTNER_CONFIG_LIST, installAttributes.ClientId));
 
-            partnersDataAccess.CompanyPartnerConfigSave(partnerID, configJson, credentialJson, acive);
+            partnersDataAccess.CompanyPartnerConfigSave(partnerID, configJson, credentialJson, active);
 
             return partnersDataAccess.CompanyPartnerConfigGet(partnerID);
         }
@@ -277,12 +278,12 @@ namespace RalsaZo.Business.Partners
             if (partnerCompany.CNPJ == null)
                 throw new InvalidOperationException("Problemas ao iniciar o processo de onboarding -- CNPJ não preenchido");
 
-            if (!Library.Validation.IsCnpj((partnerCompany.CNPJ.OnlyNumbers())))
+            if (!Library.Validation.IsCnpj((partnerCompany.CNPJ.GetNumericCharacters())))
                 throw new InvalidOperationException("Problemas ao iniciar o processo de onboarding -- CNPJ inválido");
 
             Install install = null;
             // For a CNPJ of 12.345.678/0001-90 the domain is "pii12345678000190".
-            string domain = string.Format("pii{0}", partnerCompany.CNPJ.OnlyNumbers());
+            string domain = string.Format("pii{0}", partnerCompany.CNPJ.GetNumericCharacters());
 
             int? installId = new InstallBusiness(installAttributes, logger).GetInstallIDByDomain(domain);
             // Only a CNPJ with no existing install goes through remote registration. An existing
@@ -349,7 +350,7 @@ namespace RalsaZo.Business.Partners
                 install.Token = startRegisterResponse.token;
                 install.OfficialName = partnerCompany.Name;
                 install.AlternativeName = partnerCompany.AlternativeName;
-                install.Cnpj = partnerCompany.CNPJ.OnlyNumbers();
+                install.Cnpj = partnerCompany.CNPJ.GetNumericCharacters();
                 install.Phone = partnerCompany.Phone;
                 install.DatabaseID = 1;
                 install.SegmentID = 4;
@@ -400,7 +401,7 @@ namespace RalsaZo.Business.Partners
             // caller's.
             InstallAttributes partnerInstallAttributes = InstallAttributes.CreateFake(install.InstallID, install.Domain);
 
-            RalsaZo.Models.Configuration.CompanyConfiguration companyConfiguration = new RalsaZo.Models.Configuration.CompanyConfiguration();
+            CompanyConfiguration companyConfiguration = new CompanyConfiguration();
             companyConfiguration.OfficialName = partnerCompany.Name;
             companyConfiguration.AlternativeName = partnerCompany.AlternativeName;
             companyConfiguration.Email = partnerCompany.Email;
@@ -409,7 +410,7 @@ namespace RalsaZo.Business.Partners
             companyConfiguration.Ie = partnerCompany.IE;
             companyConfiguration.Im = partnerCompany.IM;
 
-            RalsaZo.Models.Configuration.CompanyAddress companyAddress = new RalsaZo.Models.Configuration.CompanyAddress();
+            RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress companyAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress();
             // Address id 1 is always used, so each onboarding writes to the same address slot.
             companyAddress.AddressID = 1;
             companyAddress.StreetName = partnerCompany.CompanyAddress.Address;
@@ -422,7 +423,7 @@ namespace RalsaZo.Business.Partners
             companyAddress.Country = partnerCompany.CompanyAddress.CountryName;
 
 
-            RalsaZo.Models.Configuration.Fiscal fiscal = new RalsaZo.Models.Configuration.Fiscal();
+            RalsaZo.Models.Fiscal.Fiscal fiscal = new RalsaZo.Models.Fiscal.Fiscal();
 
             fiscal.FiscalRecipientEmail = partnerCompany.Email;
             fiscal.SendInvoiceEmail = false;

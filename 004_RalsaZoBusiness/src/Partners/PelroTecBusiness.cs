@@ -50,7 +50,7 @@ namespace RalsaZo.Business.Partners
         public void DoCredentialInsert(string apiUser, string apiPassword, string apiUrl, CredentialTypeEnum credentialType, bool insertProduct)
         {
             var request = new RestRequest(apiUrl, Method.Get);
-            var client = new RestClient(apiUrl) { Authenticator = new HttpBasicAuthenticator(apiUser, apiPassword) };
+            var client = new RestClient(new RestClientOptions(apiUrl) { Authenticator = new HttpBasicAuthenticator(apiUser, apiPassword) });
             var response = client.Execute(request);
             List<LorlatixApiCredential> apiCredentialsList = JsonHelper.Deserialize<List<LorlatixApiCredential>>(response.Content);
 

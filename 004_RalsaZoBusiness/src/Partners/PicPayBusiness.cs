@@ -8,7 +8,6 @@ using RalsaZo.Models.Ecommerce;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.PicPay;
-using RalsaZo.Models.Retail;
 using RalsaZo.Utils;
 using RestSharp;
 using System;
@@ -55,7 +54,7 @@ namespace RalsaZo.Business.Partners
                 CreateProviderEcommerce(picPayAccount);
             }
 
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Picpay, JsonHelper.Serialize(picPayAccount), null, true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.PicPay, JsonHelper.Serialize(picPayAccount), null, true);
             // The cache is replaced before SavePaymentType, which reads picpayAccount to set IsPdv
             // and Active.
             this.picpayAccount = picPayAccount;
@@ -69,7 +68,7 @@ namespace RalsaZo.Business.Partners
             // including one replaced by SaveAccount.
             if (this.picpayAccount == null)
             {
-                var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Picpay);
+                var companyPartnerConfig = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.PicPay);
                 if (companyPartnerConfig != null && !string.IsNullOrWhiteSpace(companyPartnerConfig.ConfigJson))
                 {
                     this.picpayAccount = JsonHelper.Deserialize<PicPayAccount>(companyPartnerConfig.ConfigJson);
@@ -86,7 +85,7 @@ namespace RalsaZo.Business.Partners
         {
             if (this.picpayConfig == null)
             {
-                PartnerConfig partnerConfig = partnersBusiness.PartnerConfigGet(PartnersEnum.Picpay);
+                PartnerConfig partnerConfig = partnersBusiness.PartnerConfigGet(PartnersEnum.PicPay);
 
                 if (partnerConfig != null)
                 {
@@ -99,7 +98,7 @@ namespace RalsaZo.Business.Partners
         public void CreateProviderEcommerce(PicPayAccount picPayAccount)
         {
             EcommercePaymentProvider ecommercePaymentProvider = new EcommercePaymentProvider {
-                PaymentProviderID = EcommercePaymentProviderEnum.Picpay,
+                PaymentProviderID = (int)EcommercePaymentProviderEnum.PicPay,
                 IsActive = true,
                 Token = picPayAccount.PicpayToken,
                 InquireKey = picPayAccount.SellerToken
@@ -132,7 +131,7 @@ namespace RalsaZo.Business.Partners
             // Active needs both the account's IsActive flag and point-of-sale coverage. For
             // example IsActive true with only IsEcommerce set gives Active false.
             paymentType.Active = picpayAccount.IsActive && (picpayAccount.IsAll || picpayAccount.IsPdv);
-            paymentType.PartnerID = PartnersEnum.Picpay;
+            paymentType.PartnerID = PartnersEnum.PicPay;
 
             if (paymentType.PaymentConditions == null)
             {
@@ -181,7 +180,7 @@ namespace RalsaZo.Business.Partners
         {
             // The order ID is expanded to the same reference ID used at creation, so the lookup
             // matches the stored TransactionID.
-            var transaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.Picpay, ConcatReferenceID(OrderID, OriginID));
+            var transaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.PicPay, ConcatReferenceID(OrderID, OriginID));
 
             try
             {
@@ -192,7 +191,7 @@ namespace RalsaZo.Business.Partners
             }
             catch (Exception ex)
             {
-                logger.WriteMessage(handlerName: "PicPay -- Cancel", message: ex.Message, currentMethodBase: MethodBase.GetCurrentMethod());
+                logger.WriteMessage("PicPay -- Cancel", ex.Message, MethodBase.GetCurrentMethod());
             }
 
             return transaction;
@@ -235,7 +234,7 @@ namespace RalsaZo.Business.Partners
         private PartnerTransaction CreatePartnerTransactionFromPaymentPreference(PicPayPaymentPreference picpayPaymentReference, string transactionID, PartnerTransactionOriginEnum originID, string QRCode)
         {
             PartnerTransaction partnerTransaction = new PartnerTransaction();
-            partnerTransaction.PartnerID = PartnersEnum.Picpay;
+            partnerTransaction.PartnerID = PartnersEnum.PicPay;
             partnerTransaction.TransactionID = picpayPaymentReference.referenceId;
             partnerTransaction.ExternalReference = picpayPaymentReference.referenceId;
             // transactionID must parse as an int when the origin is PosInstallment or SaleOrder,
@@ -272,7 +271,7 @@ namespace RalsaZo.Business.Partners
             var request = JsonHelper.Serialize(picpayPaymentReference, true);
 
             // salvando log
-            this.logger.WriteMessage(handlerName: "PicPay: Payments", message: request, currentMethodBase: MethodBase.GetCurrentMethod());
+            this.logger.WriteMessage("PicPay: Payments", request, MethodBase.GetCurrentMethod());
 
             var client = new RestClient(new Uri(picpayConfig.ApiUrl));
             client.AddDefaultHeader("Content-Type", "application/json");
@@ -285,7 +284,7 @@ namespace RalsaZo.Business.Partners
 
             if (!restResponse.IsSuccessful)
             {
-                this.logger.WriteError(handlerName: "PicPay: Payments", message: JsonHelper.Serialize(restResponse.Content), currentMethodBase: MethodBase.GetCurrentMethod());
+                this.logger.WriteError(null, "PicPay: Payments", JsonHelper.Serialize(restResponse.Content), MethodBase.GetCurrentMethod());
                 // A non-success response is raised with the response body as the exception
                 // message.
                 throw new Exception(restResponse.Content);
@@ -294,7 +293,7 @@ namespace RalsaZo.Business.Partners
             PicPayPaymentResponse result = JsonHelper.Deserialize<PicPayPaymentResponse>(restResponse.Content);
 
             // salvando log
-            this.logger.WriteMessage(handlerName: "PicPay: Payments", message: restResponse.Content, currentMethodBase: MethodBase.GetCurrentMethod());
+            this.logger.WriteMessage("PicPay: Payments", restResponse.Content, MethodBase.GetCurrentMethod());
 
             return result;
         }
@@ -311,14 +310,14 @@ namespace RalsaZo.Business.Partners
 
             if (!restResponse.IsSuccessful)
             {
-                this.logger.WriteError(handlerName: "PicPay: Payments Status", message: JsonHelper.Serialize(restResponse.Content), currentMethodBase: MethodBase.GetCurrentMethod());
+                this.logger.WriteError(null, "PicPay: Payments Status", JsonHelper.Serialize(restResponse.Content), MethodBase.GetCurrentMethod());
                 throw new Exception(restResponse.Content);
             }
 
             PicPayPayment result = JsonHelper.Deserialize<PicPayPayment>(restResponse.Content);
 
             // salvando log
-            this.logger.WriteMessage(handlerName: "PicPay: Payments Status", message: restResponse.Content, currentMethodBase: MethodBase.GetCurrentMethod());
+            this.logger.WriteMessage("PicPay: Payments Status", restResponse.Content, MethodBase.GetCurrentMethod());
 
             return result;
         }
@@ -328,7 +327,7 @@ namespace RalsaZo.Business.Partners
             var request = JsonHelper.Serialize(new { authorizationId = picpayPayment.AuthorizationID }, true);
 
             // salvando log
-            this.logger.WriteMessage(handlerName: "PicPay: Payments Cancel", message: request, currentMethodBase: MethodBase.GetCurrentMethod());
+            this.logger.WriteMessage("PicPay: Payments Cancel", request, MethodBase.GetCurrentMethod());
 
 
             var client = new RestClient(new Uri(picpayConfig.ApiUrl));
@@ -344,21 +343,21 @@ namespace RalsaZo.Business.Partners
 
             if (!restResponse.IsSuccessful)
             {
-                this.logger.WriteError(handlerName: "PicPay: Payments Cancel", message: JsonHelper.Serialize(restResponse.Content), currentMethodBase: MethodBase.GetCurrentMethod());
+                this.logger.WriteError(null, "PicPay: Payments Cancel", JsonHelper.Serialize(restResponse.Content), MethodBase.GetCurrentMethod());
                 throw new Exception(restResponse.Content);
             }
 
             PicPayCancel result = JsonHelper.Deserialize<PicPayCancel>(restResponse.Content);
 
             // salvando log
-            this.logger.WriteMessage(handlerName: "PicPay: Payments Cancel", message: restResponse.Content, currentMethodBase: MethodBase.GetCurrentMethod());
+            this.logger.WriteMessage("PicPay: Payments Cancel", restResponse.Content, MethodBase.GetCurrentMethod());
 
             return result;
         }
 
         public PartnerTransaction Notification(PicPayPayment picpayPayment)
         {
-            var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.Picpay, picpayPayment.ReferenceID);
+            var partnerTransaction = partnerTransactionBusiness.GetPartnerTransactionByTransactionID(PartnersEnum.PicPay, picpayPayment.ReferenceID);
 
             // Paid state comes from a fresh status query and not from the notification payload;
             // the payment counts as paid only once an AuthorizationID exists.

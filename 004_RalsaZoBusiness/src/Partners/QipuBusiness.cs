@@ -51,7 +51,7 @@ namespace RalsaZo.Business.Partners
 
         public void SendQuestionEmail(string question, string phone)
         {
-            var emailConfig = Library.Models.EmailConfig.CreateFromAppSettings();
+            var emailConfig = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings();
 
             var company = new Business.Person.CompanyBusiness(InstallAttributes, Logger).Get(false);
             // The user name in the footer is always taken from user ID 1, not from the user who
@@ -69,7 +69,7 @@ namespace RalsaZo.Business.Partners
 
             // In the developer environment mail goes to a single internal address, so tests do not
             // reach the partner.
-            if (Application.GetEnvironment() == ApplicationEnvironmentEnum.Developer)
+            if (Application.GetEnvironment() == ApplicationEnvironmentEnum.Development)
             {
                 emailConfig.ToAddressList.Add(new MailAddress("developer@vendor.example"));
             }

@@ -202,10 +202,10 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public byte[] ExportReportSaleNSU(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate)
         {
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Text)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Txt)
                 return GetSalesNSUtextReport(startDate, endDate);
 
-            return GetSalesNSUexcelReport(startDate, endDate, downloadFileInfo.FileType == DownloadFileTypesEnum.Excel_XLSX);
+            return GetSalesNSUexcelReport(startDate, endDate, downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx);
         }
 
         private byte[] GetSalesNSUtextReport(DateTime startDate, DateTime endDate)

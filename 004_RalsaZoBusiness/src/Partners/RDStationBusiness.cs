@@ -24,8 +24,8 @@ namespace RalsaZo.Business.Partners
             this.installAttributes = installAttributes;
             this.logger = logger;
 
-            this.functionUrl = Configuration.GetString("RDStationMailLeadsFunctionUrl");
-            this.functionKey = Configuration.GetString("ServiceAuthToken");
+            this.functionUrl = RalsaZo.Library.Configuration.GetString("RDStationMailLeadsFunctionUrl");
+            this.functionKey = RalsaZo.Library.Configuration.GetString("ServiceAuthToken");
         }
 
         public void SendConversion(string upstoreUrl, string email, bool hasSignature)

@@ -3,6 +3,8 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Partners.SofwareExpress;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Partners
 {

@@ -19,6 +19,9 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.Business.Partners
 {
+    using User = RalsaZo.Models.Person.User;
+    using Install = RalsaZo.Models.RalsaZoMain.Install;
+    using ClientInfo = RalsaZo.Models.Partners.VivoTerra.ClientInfo;
     public class VivoBusiness
     {
         private readonly PartnersBusiness partnersBusiness;
@@ -106,7 +109,7 @@ namespace RalsaZo.Business.Partners
                 transactionIdentifier, // ourIdentifier
                 JsonHelper.Serialize(ret.Result),  //jsonResponse
                 "Vivo - Register new installation", //documentDescription
-                PartnerTransactionType.VivoInstallationCreation);
+                PartnerTransactionType.Vivo_Create_Installation);
 
             return process;
         }
@@ -154,7 +157,7 @@ namespace RalsaZo.Business.Partners
                 transactionIdentifier, // ourIdentifier
                 JsonHelper.Serialize(singleSignOnUser),  //jsonResponse
                 "Vivo - Single Sign On ", //documentDescription
-                PartnerTransactionType.VivoSingleSignOn);
+                PartnerTransactionType.Vivo_Single_Sign_on);
             
             return ServiceResult<VivoSingleSignOn>.BuildSuccess(new VivoSingleSignOn() { UserID = credential.UserID, InstallID = installation.InstallID, SourceID = (int)InstallSources.Vivo });
         }
@@ -206,7 +209,7 @@ namespace RalsaZo.Business.Partners
                 transactionIdentifier, // ourIdentifier
                 "{\"userEmail\":\"" + userEmail + "\",\"userCredential\":\"" + userCredential + "\"}",  //jsonResponse
                 "Vivo - User suspension event ", //documentDescription
-                PartnerTransactionType.VivoInstallationSuspension);
+                PartnerTransactionType.Vivo_User_Event);
 
 
             return ServiceResult.BuildSuccess();
@@ -230,7 +233,7 @@ namespace RalsaZo.Business.Partners
                 transactionIdentifier, // ourIdentifier
                 JsonHelper.Serialize(vivoUser),  //jsonResponse
                 "Vivo - User Cancellation event ", //documentDescription
-                PartnerTransactionType.VivoInstallationSuspension);
+                PartnerTransactionType.Vivo_User_Event);
 
 
             return ServiceResult.BuildSuccess();
@@ -265,7 +268,7 @@ namespace RalsaZo.Business.Partners
                 transactionIdentifier, // ourIdentifier
                 JsonHelper.Serialize(vivoCompany),  //jsonResponse
                 "Vivo - Install Cancellation event ", //documentDescription
-                PartnerTransactionType.VivoInstallationCancellation
+                PartnerTransactionType.Vivo_Cancel_Installation
                 );
 
 

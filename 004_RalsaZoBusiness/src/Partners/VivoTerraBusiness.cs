@@ -20,6 +20,8 @@ using Configuration = RalsaZo.Business.Configuration;
 
 namespace RalsaZo.Business.Partners
 {
+    using VivoSingleSignOnRequest = RalsaZo.Models.Partners.Vivo.VivoSingleSignOnRequest;
+    using User = RalsaZo.Models.Person.User;
     public class VivoTerraBusiness
     {
         private readonly PartnersBusiness partnersBusiness;
@@ -99,7 +101,7 @@ namespace RalsaZo.Business.Partners
             }
 
             string transactionId = String.Format("VIVO-{0}-{1}", request.Company.CNPJ, DateTime.Now);
-            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(resultInstall.Result), "Vivo - Register new installation", RalsaZo.Models.Partners.PartnerTransactionType.InstallationMovements);
+            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(resultInstall.Result), "Vivo - Register new installation", RalsaZo.Models.Partners.PartnerTransactionType.Vivo_Create_Installation);
 
             return resultCreateUser;
         }
@@ -152,7 +154,7 @@ namespace RalsaZo.Business.Partners
             }
 
             string transactionId = String.Format("{0}-{1}-{2}", source, email, DateTime.Now);
-            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(ssoRequest), "Vivo/Terra - Single Sign On " , RalsaZo.Models.Partners.PartnerTransactionType.SingleSignOnRequests);
+            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(ssoRequest), "Vivo/Terra - Single Sign On " , RalsaZo.Models.Partners.PartnerTransactionType.Vivo_Single_Sign_on);
 
             return ServiceResult<VivoSingleSignOn>.BuildSuccess(new VivoSingleSignOn
             {
@@ -197,7 +199,7 @@ namespace RalsaZo.Business.Partners
             userBusiness.Save(user, false);
 
             string transactionId = String.Format("VIVO-{0}-{1}", userEmail, DateTime.Now);
-            SavePartnerTransaction(transactionId, transactionId, @"{""userEmail"":""" + userEmail + @""",""userCredential"":""" + userCredential + @"""}", "Vivo - User suspension event ", RalsaZo.Models.Partners.PartnerTransactionType.UserMovements);
+            SavePartnerTransaction(transactionId, transactionId, @"{""userEmail"":""" + userEmail + @""",""userCredential"":""" + userCredential + @"""}", "Vivo - User suspension event ", RalsaZo.Models.Partners.PartnerTransactionType.Vivo_User_Event);
 
             return RalsaZo.Models.Common.ServiceResult.BuildSuccess();
         }
@@ -215,7 +217,7 @@ namespace RalsaZo.Business.Partners
             credentialInfoBusiness.Remove(resultCredential.Result.UserID, (CredentialTypesEnum)resultCredential.Result.CredentialTypeID);
 
             string transactionId = String.Format("VIVO-{0}-{1}", vivoUser.Email, DateTime.Now);
-            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(vivoUser), "Vivo - User Cancellation event ", RalsaZo.Models.Partners.PartnerTransactionType.UserMovements);
+            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(vivoUser), "Vivo - User Cancellation event ", RalsaZo.Models.Partners.PartnerTransactionType.Vivo_User_Event);
 
             this.RequestDelete(ipAddress, userAgent);
 
@@ -245,7 +247,7 @@ namespace RalsaZo.Business.Partners
             );
 
             string transactionId = String.Format("VIVO-{0}-{1}", vivoCompany.CNPJ??vivoCompany.InstallationExternalCode, DateTime.Now);
-            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(vivoCompany), "Vivo - Install Cancellation event ", RalsaZo.Models.Partners.PartnerTransactionType.InstallationCancellation);
+            SavePartnerTransaction(transactionId, transactionId, JsonHelper.Serialize(vivoCompany), "Vivo - Install Cancellation event ", RalsaZo.Models.Partners.PartnerTransactionType.Vivo_Cancel_Installation);
             return RalsaZo.Models.Common.ServiceResult.BuildSuccess();
         }
 
@@ -303,7 +305,7 @@ namespace RalsaZo.Business.Partners
                 var configurationBusiness = new Configuration.RegisterBusiness(installAttributes, logger);
 
                 var environment = Application.GetEnvironment(null);
-                string adminPassword = environment != RalsaZo.Library.ApplicationEnvironmentEnum.Production ? "nu123456" : null;
+                string adminPassword = environment != RalsaZo.Models.Common.ApplicationEnvironmentEnum.Production ? "nu123456" : null;
                                 
 
                 var result = configurationBusiness.CreateNewInstallation(

@@ -305,12 +305,12 @@ namespace RalsaZo.Business.Partners
             {
                 FiscalBusiness fiscalBusiness = new FiscalBusiness(installAttributes, logger);
 
-                RalsaZo.Models.Configuration.Fiscal fiscalConfig = fiscalBusiness.GetFiscalConfig();
+                RalsaZo.Models.Fiscal.Fiscal fiscalConfig = fiscalBusiness.GetFiscalConfig();
 
-                byte[] certificateContent = AmazonHelper.DownloadByteArray(AmazonHelper.S3Places.Temp, installAttributes.ClientId, baseData.CertificateInfo.IssueInfo.Response.detail);
+                byte[] certificateContent = AmazonHelper.DownloadByteArray(AmazonHelper.S3Places.TempNew, installAttributes.ClientId, baseData.CertificateInfo.IssueInfo.Response.detail);
                 string fileKey = string.Format("{0}-{1}.pfx", installAttributes.ClientId, Guid.NewGuid().ToString());
 
-                AmazonHelper.UploadByteArray(AmazonHelper.S3Places.Certificates, installAttributes.ClientId, fileKey, certificateContent);
+                AmazonHelper.UploadByteArray(AmazonHelper.S3Places.Certificate, installAttributes.ClientId, fileKey, certificateContent);
 
                 fiscalConfig.UseHostedCertificate = true;
                 fiscalConfig.HostedCertificateFile = fileKey;
@@ -339,9 +339,9 @@ namespace RalsaZo.Business.Partners
         public byte[] GetPfxZipFile()
         {
             FiscalBusiness fiscalBusiness = new FiscalBusiness(installAttributes, logger);
-            RalsaZo.Models.Configuration.Fiscal fiscalConfig = fiscalBusiness.GetFiscalConfig();
+            RalsaZo.Models.Fiscal.Fiscal fiscalConfig = fiscalBusiness.GetFiscalConfig();
 
-            byte[] certificateContent = AmazonHelper.DownloadByteArray(AmazonHelper.S3Places.Certificates, installAttributes.ClientId, fiscalConfig.HostedCertificateFile);
+            byte[] certificateContent = AmazonHelper.DownloadByteArray(AmazonHelper.S3Places.Certificate, installAttributes.ClientId, fiscalConfig.HostedCertificateFile);
             string fileName = $"{Guid.NewGuid().ToString()}.pfx";
 
             return CompressionHelper.ZipByteArrays(new Dictionary<string, byte[]>()

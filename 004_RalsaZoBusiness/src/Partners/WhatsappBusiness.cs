@@ -11,6 +11,7 @@ using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.Whatsapp;
 using RalsaZo.Utils;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners
 {

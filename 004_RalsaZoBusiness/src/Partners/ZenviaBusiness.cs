@@ -13,6 +13,7 @@ using System.Diagnostics;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
+using RalsaZo.Models.Utils;
 
 namespace RalsaZo.Business.Partners
 {
@@ -270,7 +271,7 @@ namespace RalsaZo.Business.Partners
             // here, where GetDescription throws and the fallback text is returned.
             try
             {
-                return statusCode.GetDescription();
+                return statusCode.GetEnumDescription();
             }
             catch
             {
@@ -283,7 +284,7 @@ namespace RalsaZo.Business.Partners
         {
             try
             {
-                return detailCode.GetDescription();
+                return detailCode.GetEnumDescription();
             }
             catch
             {
@@ -439,7 +440,7 @@ namespace RalsaZo.Business.Partners
         private string Post(string apiMethod, string jsonContent)
         {
             GetZenviaClient();
-            var request = new RestRequest(apiMethod, Method.POST);
+            var request = new RestRequest(apiMethod, Method.Post);
             request.AddJsonBody(jsonContent, "application/json");
 
             this.logger.WriteEvent("Zenvia - POST Request", $"Method: {request.Resource} - Content: {jsonContent}");
@@ -459,8 +460,8 @@ namespace RalsaZo.Business.Partners
                 uriBuilder.AppendFormat("/{0}", item);
             }
 
-            var request = new RestRequest(uriBuilder.ToString(), Method.GET);
-            request.AddHeader("Content-Type", null);
+            var request = new RestRequest(uriBuilder.ToString(), Method.Get);
+            // RestSharp 112 sends no Content-Type on a GET without body (106 cleared it with a null header, which 112 rejects).
 
             this.logger.WriteEvent("Zenvia - GET Request", $"Resource: {request.Resource}");
 
@@ -518,7 +519,7 @@ namespace RalsaZo.Business.Partners
                 return new ZenviaMessageStatus()
                 {
                     StatusCode = ZenviaStatusCodeEnum.Generic_Error,
-                    StatusDescription = ZenviaStatusCodeEnum.Generic_Error.GetDescription(),
+                    StatusDescription = ZenviaStatusCodeEnum.Generic_Error.GetEnumDescription(),
                     DetailCode = ZenviaDetailCodeEnum.Zenvia_Error,
                     DetailDescription = string.Format("Erro Zenvia: {0}", jResult["exception"]["message"])
                 };
@@ -549,7 +550,7 @@ namespace RalsaZo.Business.Partners
                 return new ZenviaMessageStatus()
                 {
                     StatusCode = ZenviaStatusCodeEnum.Generic_Error,
-                    StatusDescription = ZenviaStatusCodeEnum.Generic_Error.GetDescription(),
+                    StatusDescription = ZenviaStatusCodeEnum.Generic_Error.GetEnumDescription(),
                     DetailCode = ZenviaDetailCodeEnum.Zenvia_Error,
                     DetailDescription = string.Format("Erro Zenvia: {0}", jResult["exception"]["message"])
                 };

@@ -729,7 +729,7 @@ namespace RalsaZo.Business.Person
                     // Every row starts as NoChanges. Rows that already carry an error keep that
                     // value and are skipped during import, because the import only acts on Insert
                     // and Update.
-                    clientImport.RecordOperation = RecordOperations.NoChanges;
+                    clientImport.RecordOperation = RecordOperations.None;
 
                     if (string.IsNullOrEmpty(clientImport.Erros))
                     {
@@ -934,7 +934,7 @@ namespace RalsaZo.Business.Person
                 });
             }
 
-            validate.NoChangesQuantity = validate.Clients.Where(a => string.IsNullOrEmpty(a.Erros) && a.RecordOperation == RecordOperations.NoChanges).Count();
+            validate.NoChangesQuantity = validate.Clients.Where(a => string.IsNullOrEmpty(a.Erros) && a.RecordOperation == RecordOperations.None).Count();
 
             if (validate.NoChangesQuantity > 0)
             {
@@ -1043,7 +1043,7 @@ namespace RalsaZo.Business.Person
             {
                 // Rows with errors keep NoChanges from validation, so this test also keeps them
                 // out of the import.
-                if (clientXls.RecordOperation != RecordOperations.NoChanges && clientXls.RecordOperation != RecordOperations.Delete)
+                if (clientXls.RecordOperation != RecordOperations.None && clientXls.RecordOperation != RecordOperations.Delete)
                 {
                     //Passar o ID que encontrou para adicionar ou editar este cliente
                     var clientType = clientTypes.Find(a => a.Name.Equals(clientXls.ClientType.Name, StringComparison.CurrentCultureIgnoreCase));

@@ -199,7 +199,7 @@ namespace RalsaZo.Business.Person
         {
             // The default is the legacy XLS format; XLSX is used only when it is asked for.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }

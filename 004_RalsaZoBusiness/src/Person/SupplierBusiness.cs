@@ -823,7 +823,7 @@ namespace RalsaZo.Business.Person
                     // Every line starts as NoOperation. Lines that carry an error, or that are
                     // stopped by a continue below, keep that value, and ImportXlsUsingUrl skips
                     // NoOperation lines.
-                    supplierImport.RecordOperation = RecordOperations.NoOperation;
+                    supplierImport.RecordOperation = RecordOperations.None;
 
                     if (String.IsNullOrEmpty(supplierImport.Erros))
                     {
@@ -1027,7 +1027,7 @@ namespace RalsaZo.Business.Person
                 importValidate.ValidationMessages.Add(new ImportValidationMessage() { Messages = importValidate.DeleteQuantity == 1 ? $"Será excluído 1 fornecedor" : $"Serão excluídos {importValidate.DeleteQuantity} fornecedores" });
             }
 
-            importValidate.NoChangesQuantity = importValidate.Supliers.Count(a => String.IsNullOrEmpty(a.Erros) && a.RecordOperation == RecordOperations.NoOperation);
+            importValidate.NoChangesQuantity = importValidate.Supliers.Count(a => String.IsNullOrEmpty(a.Erros) && a.RecordOperation == RecordOperations.None);
 
             if (importValidate.NoChangesQuantity > 0)
             {
@@ -1286,11 +1286,11 @@ namespace RalsaZo.Business.Person
             if (supplier.DocumentIssuer != null) { supplierPrintable.DocumentIssuer = HtmlText(supplier.DocumentIssuer); }
             if (supplier.DocumentState != null) { supplierPrintable.DocumentState = HtmlText(supplier.DocumentState); }
 
-            if (supplier.PersonGender == PersonGendersEnum.Feminine)
+            if (supplier.PersonGender == PersonGendersEnum.Female)
             {
                 supplierPrintable.PersonGender = "Feminino";
             }
-            else if (supplier.PersonGender == PersonGendersEnum.Masculine)
+            else if (supplier.PersonGender == PersonGendersEnum.Male)
             {
                 supplierPrintable.PersonGender = "Masculino";
             }
@@ -1968,7 +1968,7 @@ namespace RalsaZo.Business.Person
             {
                 // Delete lines are counted in the validation messages but are never executed here,
                 // and NoOperation lines are skipped on purpose.
-                if (supplier.RecordOperation == RecordOperations.NoOperation || supplier.RecordOperation == RecordOperations.Delete)
+                if (supplier.RecordOperation == RecordOperations.None || supplier.RecordOperation == RecordOperations.Delete)
                 {
                     //DO NOTHING
                 }

@@ -293,7 +293,7 @@ namespace RalsaZo.Business.Purchase
 				// Legal entities show CNPJ and IE. Everyone else shows CPF and RG
 				// (DocumentNumber). The IE path reads BillingAddress.State, so it expects a
 				// billing address to be present.
-				if (purchaseBudget.Supplier.PersonEntityType == PersonEntityTypesEnum.PessoaJuridica)
+				if (purchaseBudget.Supplier.PersonEntityType == PersonEntityTypesEnum.Legal)
 				{
 					string ieEstado = (!Validation.IsIeEmpty(purchaseBudget.Supplier.Ie) || !string.IsNullOrEmpty(purchaseBudget.BillingAddress.State) || !Validation.IsIe(purchaseBudget.BillingAddress.State, purchaseBudget.Supplier.Ie)) ? string.Empty : purchaseBudget.Supplier.Ie;
 					purchaseBudgetPrintable.Documents = Application.FormatOrEmpty(WebUtility.HtmlEncode(purchaseBudget.Supplier.Cnpj), "<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>CNPJ: </span>{0}") + Application.FormatOrEmpty(WebUtility.HtmlEncode(ieEstado), "<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>IE: </span>{0}");

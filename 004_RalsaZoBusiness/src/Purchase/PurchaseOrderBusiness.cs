@@ -46,6 +46,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.DataAccess.Location;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Purchase
 {
@@ -484,7 +485,7 @@ namespace RalsaZo.Business.Purchase
         /// </summary>
         public PurchaseOrder PrepareAndImportInvoice(PurchaseOrder requestPurchaseOrder, PurchaseOrder responsePurchaseOrder)
         {
-            Invoice invoice = new InvoiceBusiness(installAttributes, logger).ImportInvoiceNFeFromXML(requestPurchaseOrder.InvoiceXml, InvoiceOriginEnum.PurchaseOrder);
+            Invoice invoice = new InvoiceBusiness(installAttributes, logger).ImportInvoiceNFeFromXML(requestPurchaseOrder.InvoiceXml, InvoiceOriginEnum.Purchase);
 
             // CheckExists returns the existing invoice ID, so re-importing updates rather than
             // duplicates.
@@ -814,7 +815,7 @@ namespace RalsaZo.Business.Purchase
                     Code = "IMP",
                     Name = "IMPORTAÇÃO XML",
                     Description = "Importação de XML",
-                    OperationTypeID = (Int32)OperationTypeEnum.Enter,
+                    OperationTypeID = (Int32)OperationTypeEnum.Entrada,
                     OperationType = "Entrada",
                     IsActive = false,
                     ActiveValue = "Não",
@@ -823,7 +824,7 @@ namespace RalsaZo.Business.Purchase
                     IsSystem = true,
                     Origin = TransactionOrigin.Not_Specified,
                 };
-                transactionNature.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(transactionNature);
+                transactionNature.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(transactionNature, null);
             }
 
             // Reloaded to get its CfopList. A freshly inserted nature starts with none.
@@ -882,7 +883,7 @@ namespace RalsaZo.Business.Purchase
             // neither matches is a new supplier built from the emit group.
             if (!String.IsNullOrEmpty(xml.supplier.CPF))
             {
-                supplier = dataAccess.CheckExists(0, 1, xml.supplier.CPF.FormatCpf());
+                supplier = dataAccess.CheckExists(0, 1, xml.supplier.CPF.FormatCpf(), null);
             }
             else if (!String.IsNullOrEmpty(xml.supplier.CNPJ))
             {
@@ -895,14 +896,14 @@ namespace RalsaZo.Business.Purchase
 
                 if (!String.IsNullOrEmpty(xml.supplier.CPF))
                 {
-                    // Names are kept as they stand: a CPF issuer gets LegalPerson and otherwise
-                    // Company. IE is stored only for the Company branch.
-                    supplier.PersonEntityType = PersonEntityTypesEnum.LegalPerson;
+                    // A CPF issuer is stored as an individual and any other as a legal entity.
+                    // IE is stored only for the legal entity branch.
+                    supplier.PersonEntityType = PersonEntityTypesEnum.Individual;
                     supplier.Cpf = xml.supplier.CPF.FormatCpf();
                 }
                 else
                 {
-                    supplier.PersonEntityType = PersonEntityTypesEnum.Company;
+                    supplier.PersonEntityType = PersonEntityTypesEnum.Legal;
                     if (!String.IsNullOrEmpty(xml.supplier.CNPJ))
                     {
                         supplier.Cnpj = xml.supplier.CNPJ.FormatCnpj();
@@ -1436,7 +1437,7 @@ namespace RalsaZo.Business.Purchase
             if (purchaseOrder.Supplier != null)
             {
                 purchaseOrderPrintable.Name = WebUtility.HtmlEncode(purchaseOrder.Supplier.OfficialName).FormatOrEmpty("<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>Fornecedor: </span>{0}");
-                if (purchaseOrder.Supplier.PersonEntityType == PersonEntityTypesEnum.Company)
+                if (purchaseOrder.Supplier.PersonEntityType == PersonEntityTypesEnum.Legal)
                 {
                     // The IE is printed only when all three tests are false: IE empty, billing
                     // state empty, and state/IE check passing. This needs BillingAddress to be

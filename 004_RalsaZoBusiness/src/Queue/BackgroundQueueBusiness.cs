@@ -130,14 +130,14 @@ namespace RalsaZo.Business.Queue
             int ttl = 5;
 
             BackgroundQueueItem item = new BackgroundQueueItem(
-                                    operationType: QueueOperationTypes.BraritoInformataPostSaleRequest,
+                                    operationType: QueueOperationTypes.BraritoInformataPostSale,
                                     queueID: queueID,
-                                    queueDate: DateTime.Now,
-                                    clientID: installAttributes.ClientId,
-                                    s3BucketName: s3config.BucketName,
-                                    s3ServerPathPath: s3config.ServerPathPath,
-                                    attempts: 1,
-                                    ttl: ttl);
+                                    date: DateTime.Now,
+                                    installID: installAttributes.ClientId,
+                                    requestBucket: s3config.BucketName,
+                                    requestServerPath: s3config.ServerPathPath,
+                                    attempt: 1,
+                                    maxAttempts: ttl);
             return await EnqueueAsync(item);
         }
 
@@ -148,14 +148,14 @@ namespace RalsaZo.Business.Queue
             int ttl = 5;
 
             BackgroundQueueItem item = new BackgroundQueueItem(
-                                    operationType: QueueOperationTypes.BraritoTibcoPostStoreStatusRequest,
+                                    operationType: QueueOperationTypes.BraritoTibcoPostStoreStatus,
                                     queueID: queueID,
-                                    queueDate: DateTime.Now,
-                                    clientID: installAttributes.ClientId,
-                                    s3BucketName: s3config.BucketName,
-                                    s3ServerPathPath: s3config.ServerPathPath,
-                                    attempts: 1,
-                                    ttl: ttl);
+                                    date: DateTime.Now,
+                                    installID: installAttributes.ClientId,
+                                    requestBucket: s3config.BucketName,
+                                    requestServerPath: s3config.ServerPathPath,
+                                    attempt: 1,
+                                    maxAttempts: ttl);
             return await EnqueueAsync(item);
         }
 
@@ -166,14 +166,14 @@ namespace RalsaZo.Business.Queue
             int ttl = 5;
 
             BackgroundQueueItem item = new BackgroundQueueItem(
-                                    operationType: QueueOperationTypes.BraritoTibcoSendInvoiceRequest,
+                                    operationType: QueueOperationTypes.BraritoTibcoSendInvoice,
                                     queueID: queueID,
-                                    queueDate: DateTime.Now,
-                                    clientID: installAttributes.ClientId,
-                                    s3BucketName: s3config.BucketName,
-                                    s3ServerPathPath: s3config.ServerPathPath,
-                                    attempts: 1,
-                                    ttl: ttl);
+                                    date: DateTime.Now,
+                                    installID: installAttributes.ClientId,
+                                    requestBucket: s3config.BucketName,
+                                    requestServerPath: s3config.ServerPathPath,
+                                    attempt: 1,
+                                    maxAttempts: ttl);
             return await EnqueueAsync(item);
         }
 

@@ -12,6 +12,8 @@ using static RalsaZo.Utils.AmazonHelper;
 
 namespace RalsaZo.Business.RalsaZoServiceApp
 {
+    using Configuration = RalsaZo.Library.Configuration;
+
     /// <summary>
     /// Forwards banking webhooks to the app service over HTTP PUT with a configured Bearer token.
     /// </summary>

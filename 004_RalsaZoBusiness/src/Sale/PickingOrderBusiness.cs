@@ -953,7 +953,7 @@ namespace RalsaZo.Business.Sale
                     {
                         // An error on one sale order is logged and the loop moves on, so one bad
                         // order does not block invoices for the rest.
-                        invoiceIssuerBusiness.ProcessBySaleOrderId(saleOrderId: saleOrder.SaleOrderID, message: currentMessage, pickingOrderSaleOrder: pickingOrderSaleOrder, saleOrder: saleOrder, invoiceModel: InvoiceModelEnum.NFE);
+                        invoiceIssuerBusiness.ProcessBySaleOrderId(saleOrderId: saleOrder.SaleOrderID, message: currentMessage, pickingOrderSaleOrder: pickingOrderSaleOrder, saleOrder: saleOrder, invoiceModel: InvoiceModelEnum.NFe);
 
                         logger.WriteMessage($"{currentMessage}", $"Processamento concluído - Pedido [{pickingOrderSaleOrder.SaleOrderId}] ", currentMethodBase);
                     }

@@ -342,7 +342,7 @@ namespace RalsaZo.Business.Sale
 			{
 				budgetPrintable.Name = Application.FormatOrEmpty(WebUtility.HtmlEncode(string.IsNullOrEmpty(sale.Client.Name) ? sale.Client.OfficialName : sale.Client.Name), "<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>Cliente: </span>{0}");
 
-				if (sale.Client.PersonEntityType == PersonEntityTypesEnum.Pj)
+				if (sale.Client.PersonEntityType == PersonEntityTypesEnum.Legal)
 				{
 					// The state registration is printed only when it is not empty, a billing state
 					// exists, and it validates for that state. Otherwise only the CNPJ line

@@ -143,7 +143,7 @@ namespace RalsaZo.Business.Sale
                     // The attachment is always rendered on 80mm receipt paper with small margins.
                     // It does not use the company default format that GetPrintableSaleOrder
                     // applies.
-                    memoryStream = new MemoryStream(PDF.HtmlToPdf(template, title, null, 1.5, 1.5, 0, 0, PaperSizeEnum.Printer80mm, ""));
+                    memoryStream = new MemoryStream(PDF.HtmlToPdf(template, title, null, 1.5, 1.5, 0, 0, PaperSizeEnum.Custom80mm, ""));
                     var attachment = new Attachment(memoryStream, new ContentType("application/pdf"));
 
                     attachment.ContentDisposition.FileName = filename;
@@ -399,7 +399,7 @@ namespace RalsaZo.Business.Sale
         {
             // The PicPay reversal runs only when both conditions hold and some installment uses
             // payment type 9.
-            if (installAttributes.SourceId == 1 && order.Origin == SaleOrderOriginEnum.Ecommerce)
+            if (installAttributes.SourceId == 1 && order.Origin == SaleOrderOriginEnum.ECommerce)
             {
                 if (order.Installments.Any(x => x.PaymentTypeID == 9))
                 {
@@ -411,7 +411,7 @@ namespace RalsaZo.Business.Sale
         private void CancelCarrier(SaleOrder order)
         {
             // The shipping labels are canceled only for e-commerce orders with shipping method 9.
-            if (order.Origin == SaleOrderOriginEnum.Ecommerce && order.EcommerceShippingMethodID == 9)
+            if (order.Origin == SaleOrderOriginEnum.ECommerce && order.EcommerceShippingMethodID == 9)
             {
                 var melhorEnvioBusiness = new MelhorEnvioBusiness(installAttributes, logger);
                 melhorEnvioBusiness.CancelTagsPurchase(order);

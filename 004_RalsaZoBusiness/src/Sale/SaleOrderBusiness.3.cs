@@ -81,7 +81,7 @@ namespace RalsaZo.Business.Sale
                 // only Name is printed, without parentheses.
                 saleOrderPrintable.Name = WebUtility.HtmlEncode(currentOrder.Client.OfficialName + (!String.IsNullOrEmpty(currentOrder.Client.OfficialName) ? " (" : "") + currentOrder.Client.Name + (!String.IsNullOrEmpty(currentOrder.Client.OfficialName) ? ")" : "")).FormatOrEmpty("<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>Cliente: </span>{0}");
 
-                if (currentOrder.Client.PersonEntityType == PersonEntityTypesEnum.Company)
+                if (currentOrder.Client.PersonEntityType == PersonEntityTypesEnum.Legal)
                 {
                     string ie = WebUtility.HtmlEncode(currentOrder.Client.Ie != null ? currentOrder.Client.Ie : string.Empty);
 
@@ -286,7 +286,7 @@ namespace RalsaZo.Business.Sale
                 // The settlement condition is an installment date before UTC minus 3 hours. For
                 // example, at 02:00 UTC the cutoff is 23:00 on the previous day. Installments of
                 // orders that are not Billed are never settled.
-                if (installment.Date < DateTime.UtcNow.AddHours(-3) && responseSaleOrder.Status == SaleOrderStatusEnum.Billed)
+                if (installment.Date < DateTime.UtcNow.AddHours(-3) && responseSaleOrder.Status == SaleOrderStatusEnum.Faturado)
                 {
 
                     Models.Financial.FinancialEvent financialEvent = new Business.Financial.FinancialEventBusiness(installAttributes, logger).Get(installment.EventID);

@@ -23,6 +23,7 @@ using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Location;
 using RalsaZo.Business.Tax;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Sale
 {
@@ -249,7 +250,7 @@ namespace RalsaZo.Business.Sale
                     Code = "IMP",
                     Name = "IMPORTAÇÃO XML",
                     Description = "Importação de XML",
-                    OperationTypeID = (int)TransactionNatureOperationTypesEnum.Input,
+                    OperationTypeID = (int)TaxOperationTypeEnum.Entrada,
                     OperationType = "Entrada",
                     IsActive = false,
                     ActiveValue = "Não",
@@ -258,7 +259,7 @@ namespace RalsaZo.Business.Sale
                     IsSystem = true,
                     Origin = 0
                 };
-                transactionNatureImport.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(transactionNatureImport);
+                transactionNatureImport.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(transactionNatureImport, null);
             }
             // The nature is reloaded even when it was just inserted, so that CfopList is filled
             // from storage.
@@ -268,7 +269,7 @@ namespace RalsaZo.Business.Sale
             // rejected by the structure check.
             if (transactionNatureImport.CfopList.FirstOrDefault(x => x.TaxCfop.Code == xml.products.FirstOrDefault().CFOP.ToString("0000")) == null)
             {
-                var taxCfop = new TaxCfopBusiness(installAttributes, logger).List().FirstOrDefault(x => x.Code == xml.products.FirstOrDefault().CFOP.ToString("0000"));
+                var taxCfop = new TaxCfopBusiness(installAttributes, logger).List(null, null, null).FirstOrDefault(x => x.Code == xml.products.FirstOrDefault().CFOP.ToString("0000"));
                 if (taxCfop != null)
                 {
                     TransactionNatureCfop transactionNatureCfop = new TransactionNatureCfop()
@@ -325,12 +326,12 @@ namespace RalsaZo.Business.Sale
             {
                 // CPF takes priority: a recipient with a CPF is stored as an individual (F), any
                 // other as a legal entity (J).
-                currentClient.PersonEntityType = Models.Person.PersonEntityTypesEnum.F;
+                currentClient.PersonEntityType = Models.Person.PersonEntityTypesEnum.Individual;
                 currentClient.Cpf = xml.client.CPF.FormatCpf();
             }
             else
             {
-                currentClient.PersonEntityType = Models.Person.PersonEntityTypesEnum.J;
+                currentClient.PersonEntityType = Models.Person.PersonEntityTypesEnum.Legal;
                 if (!string.IsNullOrEmpty(xml.client.CNPJ))
                     currentClient.Cnpj = xml.client.CNPJ.FormatCnpj();
             }
@@ -479,7 +480,7 @@ namespace RalsaZo.Business.Sale
                 {
                     TransactionNatureCfop transactionCfop = new TransactionNatureCfop();
                     transactionCfop = cfops.FirstOrDefault(x => x.TaxCfop.Code == "1949");
-                    var taxCfop = new TaxCfopBusiness(installAttributes, logger).List().FirstOrDefault(x => x.Code == xml.products[i].CFOP.ToString("0000"));
+                    var taxCfop = new TaxCfopBusiness(installAttributes, logger).List(null, null, null).FirstOrDefault(x => x.Code == xml.products[i].CFOP.ToString("0000"));
                     TransactionNatureCfop transactionNatureCfop = new TransactionNatureCfop()
                     {
                         TaxCfopID = taxCfop.TaxCfopID,
@@ -492,8 +493,8 @@ namespace RalsaZo.Business.Sale
                 }
 
                 Item currentItem = null;
-                var ncm = ncmList.Where(x => x.Code == xml.products[i].NCM).FirstOrDefault();
-                var cest = cestList.Where(x => x.Code == xml.products[i].CEST).FirstOrDefault();
+                var ncm = ncmList.Where(x => x.NcmCode == xml.products[i].NCM).FirstOrDefault();
+                var cest = cestList.Where(x => x.CestCode == xml.products[i].CEST).FirstOrDefault();
 
                 var prodItemUnit = new ItemUnitBusiness(installAttributes, logger).GetByName(xml.products[i].Unit);
                 // Matching uses the barcode (cEAN) first and falls back to cProd, which is also

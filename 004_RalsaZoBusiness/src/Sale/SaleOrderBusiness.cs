@@ -28,6 +28,7 @@ using System.Net.Mail;
 using System.Net.Mime;
 using System.Reflection;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Sale
 {
@@ -377,7 +378,7 @@ namespace RalsaZo.Business.Sale
                 attachments.Add(inlineLogo);
 
 
-                var emailConfig = RalsaZo.Library.Models.EmailConfig.CreateFromAppSettings();
+                var emailConfig = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings();
                 emailConfig.FromAddress = new MailAddress(Application.GetEmailRedirectClient(installAttributes.Domain, installAttributes.SourceId));
                 emailConfig.ToAddressList.Add(new MailAddress(receipt.Email));
                 // CC and extra addresses are optional. Empty ones are skipped because MailAddress
@@ -568,7 +569,7 @@ namespace RalsaZo.Business.Sale
                     attachments.Add(inlineLogo);
                 }
 
-                var emailConfig = RalsaZo.Library.Models.EmailConfig.CreateFromAppSettings();
+                var emailConfig = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings();
                 emailConfig.FromAddress = new MailAddress(Application.GetEmailRedirectClient(installAttributes.Domain, installAttributes.SourceId));
                 emailConfig.ToAddressList.Add(new MailAddress(docket.Email));
                 if (!string.IsNullOrEmpty(docket.EmailCC))

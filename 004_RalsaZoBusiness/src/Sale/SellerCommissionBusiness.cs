@@ -41,7 +41,7 @@ namespace RalsaZo.Business.Sale
             // Legacy .xls (HSSF) is the default; only the Excel file type switches to .xlsx
             // (XSSF), so every other file type gets the older format.
             IWorkbook workbook = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 workbook = new XSSFWorkbook();
             }

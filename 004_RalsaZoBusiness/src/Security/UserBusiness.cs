@@ -134,7 +134,7 @@ namespace RalsaZo.Business.Security
                 }
             };
 
-            var config = Library.Models.EmailConfig.CreateFromAppSettings();
+            var config = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings();
             config.To = emailTo;
 
             switch (installAttributes.SourceId)

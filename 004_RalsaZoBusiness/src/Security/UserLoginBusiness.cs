@@ -1,6 +1,10 @@
+using RalsaZo.Authorization.WebApi.WebApiClient;
+using RalsaZo.Authorization.WebApi.WebApiClient.ViewModels.Security.Token;
 using RalsaZo.DataAccess.Security;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
+using RalsaZo.Models.Security;
+using System;
 using User = RalsaZo.Models.Person.User;
 
 namespace RalsaZo.Business.Security
@@ -30,6 +34,26 @@ namespace RalsaZo.Business.Security
                 return null;
 
             return new UserBusiness(InstallAttributes.CreateFake(installID, ""), logger).Get(loginInfo.UserID);
+        }
+
+        /// <summary>
+        /// Signs the user in on the given domain through the authorization API ("ApiAuthorizationUrl"
+        /// setting) and returns the status it answered, with the token when it succeeded.
+        /// </summary>
+        public AuthenticateService AuthenticateUserWithDomain(string login, string password, string domain)
+        {
+            var client = new Client(new Uri(RalsaZo.Library.Configuration.GetString("ApiAuthorizationUrl")));
+            var response = client.TokenAuthenticateUser(new AuthenticateUserRequest { Login = login, Password = password, Domain = domain });
+
+            return new AuthenticateService
+            {
+                StatusID = (int)response.StatusID,
+                StatusName = response.StatusName,
+                AuthSessionStatusID = response.AuthSessionStatusID,
+                AuthSessionStatusName = response.AuthSessionStatusName,
+                Token = response.Token,
+                ExpireIn = response.ExpireIn
+            };
         }
     }
 }

@@ -38,12 +38,12 @@ namespace RalsaZo.Business.Stock
 
         public byte[] Export(DownloadFileInfo downloadFileInfo, DateTime? startDate, DateTime? endDate, int clientID = 0, int ItemID = 0, int SaleOrderID = 0, string searchString = "")
         {
-            // The default is the legacy HSSF (.xls) format. Only DownloadFileTypesEnum.Excel
+            // The default is the legacy HSSF (.xls) format. Only DownloadFileTypesEnum.Xlsx
             // switches to XSSF (.xlsx). The caller must label the returned bytes to match the
             // chosen format.
             IWorkbook objHSSFWorkbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 objHSSFWorkbook = new XSSFWorkbook();
             }

@@ -31,6 +31,11 @@ namespace RalsaZo.Business.Stock
             return new StockLocationDataAccess(installAttributes, logger).GetPagedList(page, pageSize, searchString, storageTypeID, active, usePosition);
         }
 
+        public List<StockPositionItemAmount> GetStockPositionItemAmount(int stockLocationID, int itemID, int? itemGridID)
+        {
+            return new StockLocationDataAccess(installAttributes, logger).GetStockPositionItemAmount(stockLocationID, itemID, itemGridID);
+        }
+
         /// <summary>
         /// A location without an ID is inserted (the insert writes the new ID back), any other is
         /// updated. The saved location is returned.

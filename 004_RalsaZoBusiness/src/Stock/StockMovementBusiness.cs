@@ -122,7 +122,7 @@ namespace RalsaZo.Business.Stock
 
                 // Transfer checks run only for transfer-origin calls whose type is Transfer; other
                 // origins reach the data layer without them.
-                if (OriginType == StockMovementOriginTypeEnum.StockMovementTransfer)
+                if (OriginType == StockMovementOriginTypeEnum.StockTransfer)
                 {
                     if (stockMovementList.StockMovementTypeID == (int)StockMovementTypeEnum.Transferencia)
                     {
@@ -158,7 +158,7 @@ namespace RalsaZo.Business.Stock
                 // loaded before saving. This lets the check after the insert decide whether a
                 // second, component-exit movement is needed.
                 if (OriginType == StockMovementOriginTypeEnum.SaleOrder
-                    || OriginType == StockMovementOriginTypeEnum.Coupom)
+                    || OriginType == StockMovementOriginTypeEnum.Coupon)
                 {
                     foreach (StockMovementItem item in stockMovementList.StockMovementItemList)
                     {
@@ -183,7 +183,7 @@ namespace RalsaZo.Business.Stock
 
                     // Production movements return here, so their composite items are never
                     // expanded into a second exit movement.
-                    if (OriginType == StockMovementOriginTypeEnum.ItemProduction)
+                    if (OriginType == StockMovementOriginTypeEnum.Production)
                     {
                         return stockMovement;
                     }
@@ -219,7 +219,7 @@ namespace RalsaZo.Business.Stock
         public void UpdateInvoice(int originEnum, int orderID, long numInvoice, string numInvoiceSerie, DateTime emissionDate)
         {
             // Production movements never get their invoice data updated here.
-            if (originEnum == (int)StockMovementOriginTypeEnum.ItemProduction)
+            if (originEnum == (int)StockMovementOriginTypeEnum.Production)
             {
                 return;
             }
@@ -239,7 +239,7 @@ namespace RalsaZo.Business.Stock
             // NPOI's HSSF workbook writes the old binary format; it is replaced by XSSF only for
             // XLSX.
             IWorkbook hssfworkbook = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 hssfworkbook = new XSSFWorkbook();
             }
@@ -342,7 +342,7 @@ namespace RalsaZo.Business.Stock
         public byte[] ExportTransfers(DownloadFileInfo downloadFileInfo, string itemName, int? locationID, DateTime? movementDateStart, DateTime? movementDateEnd)
         {
             IWorkbook hssfworkbook = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 hssfworkbook = new XSSFWorkbook();
             }
@@ -761,7 +761,7 @@ namespace RalsaZo.Business.Stock
             // consignment state instead of marking the order done.
             if (!new StockMovementDataAccess(this.installAttributes, this.logger).ExistsStockMovementItem(stockMovement.StockMovementItemList))
             {
-                this.Save(stockMovement, StockMovementOriginTypeEnum.PurchaseOrder);
+                this.Save(stockMovement, StockMovementOriginTypeEnum.Purchase);
 
                 if (stockMovement.IsConsign == true)
                 {
@@ -862,7 +862,7 @@ namespace RalsaZo.Business.Stock
 
             if (!new StockMovementDataAccess(this.installAttributes, this.logger).ExistsStockMovementItem(stockMovement.StockMovementItemList))
             {
-                this.Save(stockMovement, StockMovementOriginTypeEnum.Coupom);
+                this.Save(stockMovement, StockMovementOriginTypeEnum.Coupon);
             }
         }
 
@@ -966,7 +966,7 @@ namespace RalsaZo.Business.Stock
                 }
             }
             // Save runs even when no line qualified, so the movement may hold no items.
-            this.Save(stockMovement, StockMovementOriginTypeEnum.SaleOrderReturn);
+            this.Save(stockMovement, StockMovementOriginTypeEnum.SaleOrderDevolution);
         }
 
         /// <summary>
@@ -1059,7 +1059,7 @@ namespace RalsaZo.Business.Stock
                     stockMovement.PurchaseOrderID = purchaseOrderReturnItem.PurchaseOrderItem.PurchaseOrderID;
                 }
             }
-            this.Save(stockMovement, StockMovementOriginTypeEnum.PurchaseOrderReturn);
+            this.Save(stockMovement, StockMovementOriginTypeEnum.PurchaseOrderDevolution);
         }
 
         /// <summary>
@@ -1139,7 +1139,7 @@ namespace RalsaZo.Business.Stock
                     stockMovement.CouponID = item.CouponItem.CouponID == 0 ? couponID : item.CouponItem.CouponID;
                 }
             }
-            this.Save(stockMovement, StockMovementOriginTypeEnum.CouponReturn);
+            this.Save(stockMovement, StockMovementOriginTypeEnum.CouponDevolution);
         }
 
         /// <summary>
@@ -1437,7 +1437,7 @@ namespace RalsaZo.Business.Stock
 
 
                 logger.WriteMessage(operation, stockMovementText, mb);
-                this.Save(stockMovement, StockMovementOriginTypeEnum.StockMovementTransfer);
+                this.Save(stockMovement, StockMovementOriginTypeEnum.StockTransfer);
                 logger.WriteMessage(operation, $"Transferência realizada com sucesso: {stockMovement.StockMovementID} - {stockMovementText}", mb);
             }
             catch (Exception ex)
@@ -1544,7 +1544,7 @@ namespace RalsaZo.Business.Stock
             }
 
             //Grava a movimentação de estoque normal.
-            stockMovement = this.Save(stockMovement, StockMovementOriginTypeEnum.StockMovementTransfer);
+            stockMovement = this.Save(stockMovement, StockMovementOriginTypeEnum.StockTransfer);
 
             //A movimentação de transferencia gera duas movimentações de estoque, a de saida (padrão) e entrada (complementar) que ficarão marcadas com os respectivos operadores.
             if (stockMovement.StockMovementTypeID == (int)StockMovementTypeEnum.Transferencia)
@@ -1578,7 +1578,7 @@ namespace RalsaZo.Business.Stock
                     }
                 });
 
-                this.Save(stockMovementChild, StockMovementOriginTypeEnum.StockMovementTransfer);
+                this.Save(stockMovementChild, StockMovementOriginTypeEnum.StockTransfer);
             }
 
             return stockMovement;

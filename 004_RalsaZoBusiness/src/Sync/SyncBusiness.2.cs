@@ -157,7 +157,7 @@ namespace RalsaZo.Business.Sync
                 ConsumptionLimit = (double)barTabConfiguration.ConsumptionLimit,
                 UseButtonGroupPrinter = barTabConfiguration.UsePosButtonGroupPrinter == true ? 1 : 0,
                 UseDelivery = barTabConfiguration.UsePdvDelivery == true ? 1 : 0,
-                DeliveryFee = barTabConfiguration.DeliveryFee ?? 0,
+                DeliveryFee = barTabConfiguration.DeliveryFee,
                 UseServiceWaiterTip = barTabConfiguration.UseWaiterServiceTip == true ? 1 : 0,
                 TipPercentage = barTabConfiguration.TipPercentage ?? 0,
 

@@ -386,11 +386,11 @@ namespace RalsaZo.Business.Sync
                     // card types keep their alias.
                     switch ((PaymentTypesEnum)int.Parse(paymentType.ID))
                     {
-                        case PaymentTypesEnum.CreditCard:
+                        case PaymentTypesEnum.CartaoCredito:
                             paymentType.ECFAlias = "CREDITO";
                             break;
 
-                        case PaymentTypesEnum.DebitCard:
+                        case PaymentTypesEnum.CartaoDebito:
                             paymentType.ECFAlias = "DEBITO";
                             break;
                     }

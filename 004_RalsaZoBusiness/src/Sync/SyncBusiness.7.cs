@@ -253,20 +253,11 @@ namespace RalsaZo.Business.Sync
                 coupon.DeliveryPersonName = operation.DeliveryPersonName;
             }
 
-            if (operation.IsDelivery.HasValue)
-            {
-                coupon.IsDelivery = operation.IsDelivery;
-            }
+            coupon.IsDelivery = operation.IsDelivery;
 
-            if (operation.IsTakeOut.HasValue)
-            {
-                coupon.IsTakeOut = operation.IsTakeOut;
-            }
+            coupon.IsTakeOut = operation.IsTakeOut;
 
-            if (operation.IsScheduled.HasValue)
-            {
-                coupon.IsScheduled = operation.IsScheduled;
-            }
+            coupon.IsScheduled = operation.IsScheduled;
 
             if (operation.ScheduledDateTime.HasValue)
             {
@@ -628,7 +619,7 @@ namespace RalsaZo.Business.Sync
 
                 if (item.MeasureUnit != null)
                 {
-                    couponItem.Item.ItemUnit = new Models.Catalog.ItemUnit()
+                    couponItem.Item.ItemUnit = new RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit()
                     {
                         Code = item.MeasureUnit
                     };
@@ -638,7 +629,7 @@ namespace RalsaZo.Business.Sync
                 // unit was supplied.
                 if (couponItem.Item.ItemUnit != null)
                 {
-                    couponItem.ItemUnit = new Models.Catalog.ItemUnit()
+                    couponItem.ItemUnit = new RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit()
                     {
                         Code = couponItem.Item.ItemUnit.Code
                     };

@@ -171,10 +171,10 @@ namespace RalsaZo.Business.Sync
             {
                 // Looks up by the offline operation ID first, then by coupon ID, since either may
                 // have been used as the key when the invoice was first stored.
-                idExistInvoice = invoiceBusiness.ExistAnyInvoice((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Pos, operation.ID);
+                idExistInvoice = invoiceBusiness.ExistAnyInvoice((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Coupon, operation.ID);
 
                 if (idExistInvoice == 0)
-                    idExistInvoice = invoiceBusiness.ExistAnyInvoice((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Pos, (int)coupon.CouponID);
+                    idExistInvoice = invoiceBusiness.ExistAnyInvoice((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
             }
             catch (Exception ex)
             {
@@ -186,10 +186,10 @@ namespace RalsaZo.Business.Sync
             // origin key and never saves it as new.
             if (idExistInvoice == -1) // Já existe, não salva novamente
             {
-                var invoiceDb = invoiceBusiness.GetInvoiceByOfflineID((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Pos, operation.ID);
+                var invoiceDb = invoiceBusiness.GetInvoiceByOfflineID((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Coupon, operation.ID);
 
                 if (invoiceDb is null)
-                    invoiceDb = invoiceBusiness.GetInvoiceByOriginKey((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Pos, coupon.CouponID);
+                    invoiceDb = invoiceBusiness.GetInvoiceByOriginKey((InvoiceModelEnum)invoiceOperation.InvoiceModel, InvoiceOriginEnum.Coupon, coupon.CouponID);
 
                 if (invoiceDb is null)
                     return;
@@ -237,7 +237,7 @@ namespace RalsaZo.Business.Sync
                 if (invoiceOperation.OriginKey == 0 && coupon.CouponID != 0)
                 {
                     FillOriginKeyInInvoiceItem(invoiceDb, coupon);
-                    invoiceBusiness.UpdateInvoiceOriginKey(invoiceDb, coupon.CouponID, (int)InvoiceOriginEnum.Pos);
+                    invoiceBusiness.UpdateInvoiceOriginKey(invoiceDb, coupon.CouponID, (int)InvoiceOriginEnum.Coupon);
                 }
 
                 return;
@@ -253,12 +253,12 @@ namespace RalsaZo.Business.Sync
                 if (invoiceOperation.InvoiceID > 0)
                 {
                     FillOriginKeyInInvoiceItem(invoiceOperation, coupon);
-                    invoiceBusiness.UpdateInvoiceOriginKey(invoiceOperation, coupon.CouponID, (int)InvoiceOriginEnum.Pos);
+                    invoiceBusiness.UpdateInvoiceOriginKey(invoiceOperation, coupon.CouponID, (int)InvoiceOriginEnum.Coupon);
                 }
             }
 
             invoiceOperation.OriginKey = (int)coupon.CouponID;
-            invoiceOperation.OriginID = (int)InvoiceOriginEnum.Pos;
+            invoiceOperation.OriginID = (int)InvoiceOriginEnum.Coupon;
 
             if (string.IsNullOrEmpty(invoiceOperation.OfflineID))
                 invoiceOperation.OfflineID = operation.ID;
@@ -293,8 +293,8 @@ namespace RalsaZo.Business.Sync
                             Code = 0
                         };
 
-                        invoiceIssuerBusiness.SaveSendStatus(invoiceOperation, sendResponse.SendResponseToResponseInvoiceIsser());
-                        invoiceIssuerBusiness.SaveInquireStatus(invoiceOperation, invoiceOperation.QRCode, inquireResponse.InquireResponseToResponseInvoiceIssuer());
+                        invoiceIssuerBusiness.SaveSendStatus(invoiceOperation, sendResponse.SendResponseToResponseInvoiceIsser(), ApplicationEnum.Pos);
+                        invoiceIssuerBusiness.SaveInquireStatus(invoiceOperation, invoiceOperation.QRCode, inquireResponse.InquireResponseToResponseInvoiceIssuer(), ApplicationEnum.Pos);
 
                         if (invoiceOperation.Canceled || !string.IsNullOrEmpty(invoiceOperation.CancelProtocol))
                         {
@@ -330,7 +330,7 @@ namespace RalsaZo.Business.Sync
             {
                 try
                 {
-                    var invoiceRetorno = invoiceBusiness.GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Pos, (int)coupon.CouponID);
+                    var invoiceRetorno = invoiceBusiness.GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
 
                     // Prefers the ID of the stored invoice for the coupon, keeping the current one
                     // when none is found.
@@ -385,7 +385,7 @@ namespace RalsaZo.Business.Sync
                 try
                 {
                     invoiceOperation.Xml = HttpUtility.UrlDecode(invoiceOperation.Xml);
-                    invoiceOperation.OriginID = (int)RalsaZo.Models.Fiscal.InvoiceOriginEnum.Pos;
+                    invoiceOperation.OriginID = (int)RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon;
                     invoiceOperation.OriginKey = (int)coupon.CouponID;
 
                     var invoiceBusiness = new InvoiceBusiness(installAttributes, logger);
@@ -406,7 +406,7 @@ namespace RalsaZo.Business.Sync
                 {
                     if (invoiceExists)
                     {
-                        var invoiceDb = new InvoiceBusiness(installAttributes, logger).GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Pos, (int)coupon.CouponID);
+                        var invoiceDb = new InvoiceBusiness(installAttributes, logger).GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
                         invoiceOperation.InvoiceID = invoiceDb?.InvoiceID ?? invoiceOperation.InvoiceID;
                     }
 
@@ -561,7 +561,7 @@ namespace RalsaZo.Business.Sync
                         var relatedOperation = syncOperations.Where(x => x.CouponID == Convert.ToInt32(CouponId)).FirstOrDefault();
                         var coupon = ConvertOperationToCoupon(relatedOperation, posData);
                         if (coupon.PartnerID.HasValue)
-                            if (coupon.PartnerID.Value != PartnersEnum.Invalid)
+                            if (coupon.PartnerID.Value != PartnersEnum.Notvalid)
                             {
                                 coupon.Seller = new Models.Person.Employee();
                             }

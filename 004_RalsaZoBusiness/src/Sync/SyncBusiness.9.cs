@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Sync
             {
                 invoice = JsonHelper.Deserialize<Invoice>(operation.InvoiceJson);
                 invoice.OriginKey = couponID;
-                invoice.OriginID = (int)StockMovementOriginEnum.Coupon;
+                invoice.OriginID = (int)StockMovementOriginTypeEnum.Coupon;
             }
 
             if (invoice != null)
@@ -216,11 +216,11 @@ namespace RalsaZo.Business.Sync
                 FinancialEvent finEvent = new FinancialEvent();
                 finEvent.ManagementAccountID = managementAccount.ManagementAccountID;
                 finEvent.ManagementAccount = managementAccount;
-                finEvent.OriginID = (int)FinancialOriginEnum.POSCoupon;
+                finEvent.OriginID = (int)RalsaZo.Models.Financial.FinancialOriginsEnum.PDV;
                 finEvent.OriginKey = (int)coupon.CouponID;
                 finEvent.Description = "Cortesia do cupom de venda nº" + coupon.CouponID;
                 finEvent.IsCredit = false;
-                finEvent.DefaultPaymentTypeID = (int)PaymentTypesEnum.Cash;
+                finEvent.DefaultPaymentTypeID = (int)PaymentTypesEnum.Dinheiro;
                 // The courtesy is valued at cost, not at sale price: the discount's share of the
                 // subtotal is applied to the total cost. Example: discount 20, subtotal 100 and
                 // total cost 60 give 12.00. A zero subtotal makes the decimal division throw.
@@ -235,7 +235,7 @@ namespace RalsaZo.Business.Sync
                 FinancialEntry entry = new FinancialEntry();
                 entry.Date = finEvent.Date;
                 entry.Value = finEvent.Value;
-                entry.PaymentTypeID = (int)PaymentTypesEnum.Cash;
+                entry.PaymentTypeID = (int)PaymentTypesEnum.Dinheiro;
                 entry.IsCredit = false;
                 entry.Type = FinancialEntryTypesEnum.Cash;
                 entry.Observation = "Cortesia do cupom de venda nº " + coupon.CouponID;
@@ -263,7 +263,7 @@ namespace RalsaZo.Business.Sync
             // Starts as the total of all non-credit cash payments and is drawn down by the first
             // instalment of each cash credit payment, so change already covered by cash is not
             // booked again as a receivable.
-            decimal cashChangeRemainder = coupon.Payments.Where(pgto => pgto.IsCredit != 1 && pgto.PaymentTypeID == (int)PaymentTypesEnum.Cash).Sum(a => a.PaymentValue);
+            decimal cashChangeRemainder = coupon.Payments.Where(pgto => pgto.IsCredit != 1 && pgto.PaymentTypeID == (int)PaymentTypesEnum.Dinheiro).Sum(a => a.PaymentValue);
 
             //Cria registro do contas a receber referente a parcela do pagamento realizado na venda
             foreach (CouponPayment pgto in coupon.Payments.Where(x => x.IsCredit == 1).ToList())
@@ -276,7 +276,7 @@ namespace RalsaZo.Business.Sync
 
                         FinancialEvent finEvent = new FinancialEvent();
                         finEvent.ManagementAccountID = 51;
-                        finEvent.OriginID = (int)FinancialOriginEnum.POSCoupon;
+                        finEvent.OriginID = (int)RalsaZo.Models.Financial.FinancialOriginsEnum.PDV;
                         finEvent.OriginKey = (int)coupon.CouponID;
                         finEvent.OriginInstallment = parc.Number;
                         // The description puts the coupon ID first as {2} and the POS name as {0}.
@@ -287,7 +287,7 @@ namespace RalsaZo.Business.Sync
                         // Only the first instalment of a cash credit payment is reduced, and only
                         // while some cash total remains. Example: remainder 30 and instalment 50
                         // book 20 and leave -20, so later cash payments take their full value.
-                        if (i == 0 && pgto.PaymentTypeID == (int)PaymentTypesEnum.Cash && cashChangeRemainder > 0)
+                        if (i == 0 && pgto.PaymentTypeID == (int)PaymentTypesEnum.Dinheiro && cashChangeRemainder > 0)
                         {
                             // When the remainder is larger than the instalment the receivable is
                             // booked at zero rather than negative. Example: remainder 80 and
@@ -347,7 +347,7 @@ namespace RalsaZo.Business.Sync
             //Só calcula comissão de cupons que NÃO estão cancelados
             if (!coupon.IsCanceled)
             {
-                PersonAttribute configPersonVendedorValorTotalItensServico = new PersonAttributeDataAccess(installAttributes, logger).Get(1, PersonAttributesEnum.VendedorValorTotalItensServico);
+                PersonAttribute configPersonVendedorValorTotalItensServico = new PersonAttributeDataAccess(installAttributes, logger).Get(1, (int)PersonAttributeEnum.VendedorValorTotalItensServico);
                 bool posComissaoValorTotalCupom = false;
 
                 if (configPersonVendedorValorTotalItensServico != null)
@@ -361,7 +361,7 @@ namespace RalsaZo.Business.Sync
                     SaveCouponSellerComission(coupon, posData);
                 }
 
-                new StockMovementBusiness(installAttributes, logger).PosCouponStockMovement(coupon, posData, operation, StockMovementTypeEnum.Output);
+                new StockMovementBusiness(installAttributes, logger).PosCouponStockMovement(coupon, posData, operation, StockMovementTypeEnum.Saida);
             }
 
             return coupon;

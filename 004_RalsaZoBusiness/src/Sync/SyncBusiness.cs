@@ -394,7 +394,7 @@ namespace RalsaZo.Business.Sync
                 // Endpoint-attributed properties are left out of this serialization.
                 // GenerateResponseUrlForProperties can upload them as separate files under
                 // "queueID/propertyName".
-                retPosPostJson = RalsaZo.Utils.JsonHelper.Serialize(retSyncDataToSaveIntoJSON, showAttributeEndpoint: false);
+                retPosPostJson = RalsaZo.Utils.JsonHelper.Serialize(retSyncDataToSaveIntoJSON);
             }
             catch (Exception ex)
             {

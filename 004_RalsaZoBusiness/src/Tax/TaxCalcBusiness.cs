@@ -20,6 +20,7 @@ using System.Configuration;
 using System.Diagnostics;
 using RalsaZo.Models.RalsaZoQueue;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using static RalsaZo.Utils.AmazonHelper;
 
 namespace RalsaZo.Business.Tax
 {
@@ -539,7 +540,7 @@ namespace RalsaZo.Business.Tax
         /// </summary>
         public ImportTableValidate ValidateImportFileUsingUrl(string s3ItemFullUrl, bool checkInDatabase)
         {
-            S3Places s3Place = S3Places.ImportFile;
+            S3Places s3Place = S3Places.ImportData;
 
             var s3FileInfo = AmazonHelper.GetS3ItemInfoFromS3Url(s3Place, this.installAttributes.ClientId, s3ItemFullUrl);
             // The test is a substring match, so ".xlsx" and names like "a.xls.txt" also pass.
@@ -587,7 +588,7 @@ namespace RalsaZo.Business.Tax
 
                     byte[] newExportItemsToSend = ExportSheet(new DownloadFileInfo("xls"), listErrors, true);
 
-                    newImport.ErrorsLinkFile = AmazonHelper.UploadByteArray(S3Places.ImportFile, this.installAttributes.ClientId, outputNewFileName, newExportItemsToSend);
+                    newImport.ErrorsLinkFile = AmazonHelper.UploadByteArray(S3Places.ImportData, this.installAttributes.ClientId, outputNewFileName, newExportItemsToSend);
                 }
                 catch (Exception e)
                 {
@@ -630,6 +631,185 @@ namespace RalsaZo.Business.Tax
                 dt = ExcelReader.Read2(ms, true, true);
             }
             return this.ValidateImportFile(dt, checkInDatabase);
+        }
+
+        /// <summary>
+        /// Reads the sheet laid out as ListFileColumns (headers matched by name, ignoring case). A
+        /// missing column is a file-level error (ErrorsFile). Each row becomes an ExportTaxCalc: the
+        /// names are turned into IDs (tribute, model, regime, state, CFOP, NCM, CST, item type,
+        /// exemption), a row with a TaxCalcID keeps the stored rule's item and ICMS modes and is an
+        /// Update, any other an Insert; a value that ExportSheet moved to another column
+        /// (ValidationTaxCalc) is read back from it. Faulty rows carry the reason in Erros.
+        /// </summary>
+        public ImportTableValidate ValidateImportFile(DataTable dataTable, bool checkInDatabase)
+        {
+            ImportTableValidate importValidate = new ImportTableValidate() { TaxCalcListExport = new List<ExportTaxCalc>() };
+            List<FileCollumn> fileColumns = ListFileColumns();
+            List<string> columnsNotFound = new List<string>();
+            foreach (var fileColumn in fileColumns)
+            {
+                for (int i = 0; i < dataTable.Columns.Count; i++)
+                {
+                    if (dataTable.Columns[i].ColumnName.Trim().Equals(fileColumn.Name, StringComparison.CurrentCultureIgnoreCase))
+                    {
+                        fileColumn.ColumnIndex = i;
+                        break;
+                    }
+                }
+                if (fileColumn.ColumnIndex == -1 && !fileColumn.IsReadonly)
+                    columnsNotFound.Add(string.Format("Coluna \"{0}\" não encontrada", fileColumn.Name));
+            }
+            if (columnsNotFound.Count > 0)
+            {
+                importValidate.ErrorsFile = "O arquivo enviado não possui as mesmas colunas do arquivo modelo.\r\n " + string.Join(", ", columnsNotFound);
+                return importValidate;
+            }
+
+            List<TaxCfop> cfopList = new TaxCfopBusiness(installAttributes, logger).List(null, null, null, null);
+            List<TaxExemption> taxExemption = new TaxExemptionBusiness(installAttributes, logger).List();
+            List<TaxCst> cstList = new TaxCstBusiness(installAttributes, logger).List();
+            List<TaxItemType> itemTypeList = new TaxItemTypeBusiness(installAttributes, logger).List();
+            var taxCalcDataAccess = new DataAccess.Tax.TaxCalcDataAccess(installAttributes, logger);
+
+            foreach (DataRow row in dataTable.Rows)
+            {
+                if (Database.IsDataRowEmpty(row, dataTable.Columns.Count))
+                    continue;
+
+                Func<FileCollumnTypes, string> value = columnType => { GetRowValue(columnType, fileColumns, row, out FileCollumn column, out string rowValue); return rowValue; };
+                Func<FileCollumnTypes, double?> number = columnType => value(columnType) == null ? (double?)null : (double)RalsaZo.Library.Parser.ToDecimal(value(columnType));
+
+                var taxCalc = new ExportTaxCalc()
+                {
+                    TaxCalcID = RalsaZo.Library.Parser.ToInt32(value(FileCollumnTypes.TaxCalcID)),
+                    TaxTributeName = value(FileCollumnTypes.TaxTributeName),
+                    Name = value(FileCollumnTypes.Name),
+                    TaxClassName = value(FileCollumnTypes.TaxClassName),
+                    TaxRegimeName = value(FileCollumnTypes.TaxRegimeName),
+                    ValidateStart = RalsaZo.Library.Parser.ToDateTimeNullable(value(FileCollumnTypes.ValidateStart)),
+                    ValidateEnd = RalsaZo.Library.Parser.ToDateTimeNullable(value(FileCollumnTypes.ValidateEnd)),
+                    InvoiceModelName = value(FileCollumnTypes.InvoiceModelName),
+                    StateDestination = value(FileCollumnTypes.StateDestination),
+                    ItemName = value(FileCollumnTypes.Item),
+                    TaxCfopCode = value(FileCollumnTypes.TaxCfopName),
+                    ItemTypeName = value(FileCollumnTypes.ItemTypeName),
+                    TaxNcmCode = value(FileCollumnTypes.TaxNcmName),
+                    IsNotPayer = value(FileCollumnTypes.IsNotPayer),
+                    Aliquote = number(FileCollumnTypes.Aliquote),
+                    TaxCstName = value(FileCollumnTypes.TaxCstName),
+                    TaxIcmsModeName = value(FileCollumnTypes.TaxIcmsModeName),
+                    TaxIcmsSTModeName = value(FileCollumnTypes.TaxIcmsSTModeName),
+                    FixedPrice = number(FileCollumnTypes.FixedPrice) ?? number(FileCollumnTypes.IcmsStWithheldPreviously),
+                    SubstitutionAliquote = number(FileCollumnTypes.SubstitutionAliquote) ?? number(FileCollumnTypes.DifalAliquote),
+                    ModeAliquote = number(FileCollumnTypes.ModeAliquote),
+                    ReductionPercentual = number(FileCollumnTypes.ReductionPercentual),
+                    SubstReductionPercentual = number(FileCollumnTypes.SubstReductionPercentual),
+                    FcpAliquote = number(FileCollumnTypes.FcpAliquote) ?? number(FileCollumnTypes.FcpTaxSubstitution),
+                    ExemptionAliquote = number(FileCollumnTypes.ExemptionAliquote),
+                    ExemptionName = value(FileCollumnTypes.ExemptionName),
+                    DeferralAliquote = number(FileCollumnTypes.DeferralAliquote),
+                    SubstituteTax = number(FileCollumnTypes.SubstituteTax),
+                    PricePreviouslyRetained = number(FileCollumnTypes.PricePreviouslyRetained),
+                    EffectiveReductionPercentual = number(FileCollumnTypes.EffectiveReductionPercentual),
+                    EffectiveTaxAliquote = number(FileCollumnTypes.EffectiveTaxAliquote),
+                    BenefitCode = value(FileCollumnTypes.BenefitCode),
+                    ActivityCode = value(FileCollumnTypes.ActivityCode),
+                    TaxationCode = value(FileCollumnTypes.TaxationCode),
+                    Cnae = value(FileCollumnTypes.Cnae)
+                };
+                importValidate.TaxCalcListExport.Add(taxCalc);
+
+                if (taxCalc.TaxCalcID > 0)
+                {
+                    TaxCalc stored = taxCalcDataAccess.Get(taxCalc.TaxCalcID);
+                    if (stored == null)
+                    {
+                        taxCalc.Erros = "Matriz Fiscal não encontrada";
+                        continue;
+                    }
+                    taxCalc.ItemID = stored.ItemID.GetValueOrDefault();
+                    taxCalc.TaxIcmsModeID = stored.TaxIcmsModeID;
+                    taxCalc.TaxIcmsSTModeID = stored.TaxIcmsSTModeID;
+                }
+                taxCalc.RecordOperation = taxCalc.TaxCalcID > 0 ? RecordOperations.Update : RecordOperations.Insert;
+                taxCalc.Erros = ResolveImportIDs(taxCalc, cfopList, cstList, itemTypeList, taxExemption);
+                if (taxCalc.Erros == null)
+                    ValidateIcmsCst(taxCalc, taxExemption, cfopList);
+                if (taxCalc.Erros == null && checkInDatabase && taxCalcDataAccess.ImportCompare(taxCalc).Any(x => x.TaxCalcID != taxCalc.TaxCalcID))
+                    taxCalc.Erros = "Já existe uma Matriz Fiscal com esta configuração";
+            }
+
+            importValidate.ErrorsQuantity = importValidate.TaxCalcListExport.Count(x => !string.IsNullOrEmpty(x.Erros));
+            importValidate.InsertQuantity = importValidate.TaxCalcListExport.Count(x => x.Erros == null && x.RecordOperation == RecordOperations.Insert);
+            importValidate.UpdateQuantity = importValidate.TaxCalcListExport.Count(x => x.Erros == null && x.RecordOperation == RecordOperations.Update);
+            return importValidate;
+        }
+
+        /// <summary>
+        /// Fills the IDs of an imported row from its names; returns the first name that matches
+        /// nothing, or null.
+        /// </summary>
+        private string ResolveImportIDs(ExportTaxCalc taxCalc, List<TaxCfop> cfopList, List<TaxCst> cstList, List<TaxItemType> itemTypeList, List<TaxExemption> taxExemption)
+        {
+            if (!Enum.TryParse((taxCalc.TaxTributeName ?? "").Replace(" ", ""), true, out RalsaZo.Models.Fiscal.TaxTribute tribute))
+                return "Imposto/Taxa inválido";
+            taxCalc.TaxTributeID = (int)tribute;
+            if (!Enum.TryParse((taxCalc.InvoiceModelName ?? "").Replace("-", ""), true, out RalsaZo.Models.Fiscal.InvoiceModelEnum invoiceModel))
+                return "Modelo de NF inválido";
+            taxCalc.InvoiceModelID = (int)invoiceModel;
+            if (!Enum.TryParse(RemoveSpecialCharactersAndSpacing(taxCalc.TaxRegimeName ?? ""), true, out EnumTaxRegime taxRegime))
+                return "Regime Fiscal inválido";
+            taxCalc.TaxRegimeID = (int)taxRegime;
+            taxCalc.TaxClassID = (int)("Sim".Equals(taxCalc.TaxClassName, StringComparison.CurrentCultureIgnoreCase) ? EnumTaxClass.Servicos : EnumTaxClass.ProdutosMercadorias);
+            taxCalc.NotPayer = taxCalc.IsNotPayer == null ? (bool?)null : "Sim".Equals(taxCalc.IsNotPayer, StringComparison.CurrentCultureIgnoreCase);
+
+            taxCalc.StateDestinationID = null;
+            if (taxCalc.StateDestination != null)
+            {
+                if (!Enum.TryParse(taxCalc.StateDestination, true, out EnumState state) || state == EnumState.None)
+                    return "Estado do Destinatário inválido";
+                taxCalc.StateDestinationID = (int)state;
+            }
+            if (taxCalc.TaxCfopCode != null)
+            {
+                var cfop = cfopList.FirstOrDefault(x => x.Code == taxCalc.TaxCfopCode.Split(' ')[0]);
+                if (cfop == null)
+                    return "CFOP inválido";
+                taxCalc.TaxCfopID = cfop.TaxCfopID;
+            }
+            if (taxCalc.ItemTypeName != null)
+            {
+                var itemType = itemTypeList.FirstOrDefault(x => x.Name.Equals(taxCalc.ItemTypeName, StringComparison.CurrentCultureIgnoreCase) || x.Code == taxCalc.ItemTypeName);
+                if (itemType == null)
+                    return "Tipo de Item inválido";
+                taxCalc.ItemTypeID = itemType.TaxItemTypeID;
+                taxCalc.ItemTypeCode = itemType.Code;
+            }
+            if (taxCalc.TaxNcmCode != null)
+            {
+                string ncmCode = taxCalc.TaxNcmCode.Split(' ')[0].Replace(".", "");
+                var ncm = new DataAccess.Tax.NcmDataAccess(installAttributes, logger).ListByCodeList(new List<string>() { ncmCode }).FirstOrDefault();
+                if (ncm == null)
+                    return "Código NCM inválido";
+                taxCalc.TaxNcmCodeID = ncm.NcmID;
+            }
+            if (taxCalc.TaxCstName != null)
+            {
+                int? cstCode = RalsaZo.Library.Parser.ToInt32Nullable(taxCalc.TaxCstName.Split(' ')[0]);
+                var cst = cstList.FirstOrDefault(x => x.Code == cstCode && x.TaxTributeID == taxCalc.TaxTributeID);
+                if (cst == null)
+                    return "CST/CSOSN inválido";
+                taxCalc.TaxCstID = cst.TaxCstID;
+                taxCalc.TaxCstCode = cst.Code;
+            }
+            if (taxCalc.ExemptionName != null)
+            {
+                var exemption = taxExemption.FirstOrDefault(x => x.Reason.Equals(taxCalc.ExemptionName, StringComparison.CurrentCultureIgnoreCase) || x.ReasonCode.ToString() == taxCalc.ExemptionName.Split(' ')[0]);
+                if (exemption == null)
+                    return "Motivo da desoneração inválido";
+                taxCalc.ExemptionCode = exemption.ReasonCode;
+            }
+            return null;
         }
 
         /// <summary>

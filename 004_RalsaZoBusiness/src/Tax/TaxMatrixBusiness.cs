@@ -38,7 +38,7 @@ namespace RalsaZo.Business.Tax
             //Faz o agrupamento das incidencias/regras fiscais de acordo com os atributos definidos
             CheckAndGroupTaxCalc();
             FiscalDataAccess fiscalDataAccess = new FiscalDataAccess(installAttributes, logger);
-            Fiscal fiscal = fiscalDataAccess.Get();
+            RalsaZo.Models.Fiscal.Fiscal fiscal = fiscalDataAccess.Get();
             return new TaxMatrixDataAccess(installAttributes, logger).GetPagedList(page, pageSize, searchTerm, taxClassID,
                 taxTributeID, invoiceModelID, aliquoteIni, aliquoteFim, activityCodeName, taxationCode, invoiceUFID, 
                 productName, cfop, ncm, csts_csosn,  ItemTypeID, fiscal.TaxRegimeID);
@@ -149,11 +149,11 @@ namespace RalsaZo.Business.Tax
                 string productType = firstTaxCalc.TaxItemType != null ? " Tipo:" + firstTaxCalc.TaxItemType.Name : "";
                
 
-                taxMatrixItem.TaxRegimeID = firstTaxCalc.TaxRegimeID;
+                taxMatrixItem.TaxRegimeID = firstTaxCalc.TaxRegimeID.GetValueOrDefault();
                 taxMatrixItem.TransactionNatureID = taxCfopList.FirstOrDefault(x => x.TaxCfopID == firstTaxCalc.TaxCfopID)?.TransactionNature?.TransactionNatureID;
 
                 //Calcula automaticamente a natureza operacinal
-                if (firstTaxCalc.InvoiceModelID == (int)Models.Enums.InvoiceModelEnum.NFCe)
+                if (firstTaxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFCe)
                     taxMatrixItem.TransactionNatureID = (int)Models.Fiscal.TransactionNatureEnum.AindaNaoClassificado;
 
 
@@ -216,7 +216,7 @@ namespace RalsaZo.Business.Tax
                 {
                     taxMatrixItem.TaxMatrixRuleList.Add(new TaxMatrixRule
                     {
-                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.UF,
+                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.State,
                         TaxMatrixRuleValueID = firstTaxCalc.StateDestinationID ?? 0
                     });
                 }
@@ -225,7 +225,7 @@ namespace RalsaZo.Business.Tax
                 {
                     taxMatrixItem.TaxMatrixRuleList.Add(new TaxMatrixRule
                     {
-                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.TipoProduto,
+                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.ProductType,
                         TaxMatrixRuleValueID = firstTaxCalc.ItemTypeID ?? 0
                     });
                 }
@@ -243,7 +243,7 @@ namespace RalsaZo.Business.Tax
                 {
                     taxMatrixItem.TaxMatrixRuleList.Add(new TaxMatrixRule
                     {
-                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.Produto,
+                        TaxMatrixRuleTypeID = Models.Tax.TaxMatrixRuleTypeEnum.Product,
                         TaxMatrixRuleValueID = firstTaxCalc.Item?.ItemID ?? 0
                     });
                 }
@@ -292,11 +292,11 @@ namespace RalsaZo.Business.Tax
             List<TaxCalc> taxCalcList = new List<TaxCalc>();
 
             if (taxMatrix.InNfe)
-                CreateTaxes(taxMatrix, (int)Models.Enums.InvoiceModelEnum.NFe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
+                CreateTaxes(taxMatrix, (int)Models.Fiscal.InvoiceModelEnum.NFe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
             if (taxMatrix.InNFCe)
-                CreateTaxes(taxMatrix, (int)Models.Enums.InvoiceModelEnum.NFCe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
+                CreateTaxes(taxMatrix, (int)Models.Fiscal.InvoiceModelEnum.NFCe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
             if (taxMatrix.InCTe)
-                CreateTaxes(taxMatrix, (int)Models.Enums.InvoiceModelEnum.CTe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
+                CreateTaxes(taxMatrix, (int)Models.Fiscal.InvoiceModelEnum.CTe, taxCalcList, taxTributeID: (int)Models.Tax.EnumTaxTribute.ICMS);
 
             return taxCalcList;
         }
@@ -317,7 +317,7 @@ namespace RalsaZo.Business.Tax
             if (taxTributeID == (int)Models.Tax.EnumTaxTribute.ICMS)
             {
                 var stateList = taxMatrix.TaxMatrixRuleList?
-                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.UF).ToList();
+                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.State).ToList();
                 stateList?.ForEach(state =>
                 {
                     TaxCalc taxCalc = fillTaxCalc(taxMatrix, invoiceModelID, taxTributeID, state.TaxMatrixRuleValueID);
@@ -343,7 +343,7 @@ namespace RalsaZo.Business.Tax
                 return;
             }
 
-            if (invoiceModelID == (int)Models.Enums.InvoiceModelEnum.CTe)
+            if (invoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.CTe)
                 return;
 
             if (taxTributeID == (int)Models.Tax.EnumTaxTribute.II)
@@ -355,7 +355,7 @@ namespace RalsaZo.Business.Tax
             }
 
             var otherStateList = taxMatrix.TaxMatrixRuleList?
-                .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.UF).ToList();
+                .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.State).ToList();
             otherStateList?.ForEach(state =>
             {
                 TaxCalc taxCalc = new TaxCalc()
@@ -441,7 +441,7 @@ namespace RalsaZo.Business.Tax
             else
             {
                 taxMatrix.TaxMatrixRuleList
-                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.TipoProduto)
+                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.ProductType)
                     .ToList().ForEach(productType =>
                     {
                         taxCalc.ItemTypeID = productType.TaxMatrixRuleValueID;
@@ -492,7 +492,7 @@ namespace RalsaZo.Business.Tax
             else
             {
                 taxMatrix.TaxMatrixRuleList
-                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.Produto)
+                    .Where(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.Product)
                     .ToList().ForEach(product =>
                     {
                         taxCalc.ItemID = product.TaxMatrixRuleValueID;
@@ -503,7 +503,7 @@ namespace RalsaZo.Business.Tax
 
         public bool HasProductTypeRule(TaxMatrix taxMatrix)
         {
-            return taxMatrix.TaxMatrixRuleList.Any(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.TipoProduto);
+            return taxMatrix.TaxMatrixRuleList.Any(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.ProductType);
         }
 
         public bool HasNcmRule(TaxMatrix taxMatrix)
@@ -513,7 +513,7 @@ namespace RalsaZo.Business.Tax
 
         public bool HasProductRule(TaxMatrix taxMatrix)
         {
-            return taxMatrix.TaxMatrixRuleList.Any(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.Produto);
+            return taxMatrix.TaxMatrixRuleList.Any(x => x.TaxMatrixRuleTypeID == TaxMatrixRuleTypeEnum.Product);
         }
 
         public int GetCstID(TaxMatrix taxMatrix, int taxTributeID)

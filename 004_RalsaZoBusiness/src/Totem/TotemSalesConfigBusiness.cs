@@ -1,4 +1,4 @@
-using RalsaZo.Common.Interfaces;
+using RalsaZo.Interfaces.Logging;
 using RalsaZo.Common.Models;
 using RalsaZo.DataAccess.Totem;
 using RalsaZo.Models.Totem;

@@ -103,10 +103,10 @@ namespace RalsaZo.Business.WorkOrder
                 case AgendaTypesEnum.Receivable:
                     return GetReceivableEventList(start, end);
 
-                case AgendaTypesEnum.SaleOrder:
+                case AgendaTypesEnum.Sales:
                     return GetSaleOrderQueryEventList(start, end);
 
-                case AgendaTypesEnum.PurchaseOrder:
+                case AgendaTypesEnum.Purchases:
                     return GetPurchaseOrderQueryEventList(start, end);
 
                 default:

@@ -32,6 +32,7 @@ using System.Net.Mime;
 using System.Reflection;
 using System.Text;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.WorkOrder
 {
@@ -764,7 +765,7 @@ namespace RalsaZo.Business.WorkOrder
                     (!string.IsNullOrEmpty(workOrder.Client.OfficialName) ? ")" : "")),
                     "<span style=' font-weight: normal; display: inline-block; width: 96px; text-align: right; margin-right: 10px; '>Cliente: </span>{0}");
                 // Documentos
-                if (workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Juridica)
+                if (workOrder.Client.PersonEntityType == PersonEntityTypesEnum.Legal)
                 {
                     // The IE is shown only when it is present, the client address has a state, and
                     // the IE validates for that state.
@@ -937,15 +938,15 @@ namespace RalsaZo.Business.WorkOrder
             // is asked for, and the palette and style code below branch on the same check.
             IWorkbook wb = new HSSFWorkbook();
             string translate = "Pedidos de Venda até {0}";
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 wb = new XSSFWorkbook();
 
             ISheet sheet1 = wb.CreateSheet(string.Format(translate, DateTime.Now.Date.ToString("dd-MM-yyyy")));
             int rowNumber = 0;
             // Exactly one of these two is non-null. The .xlsx path uses explicit RGB colours and
             // the .xls path uses the workbook's custom indexed palette.
-            var xlsxPalette = downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX ? GetXlsxPalette() : null;
-            HSSFPalette palette = downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX ? null : GetPalette(wb);
+            var xlsxPalette = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? GetXlsxPalette() : null;
+            HSSFPalette palette = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? null : GetPalette(wb);
 
             #region Cabeçalho
             IRow headerRow = sheet1.CreateRow(rowNumber);
@@ -961,14 +962,14 @@ namespace RalsaZo.Business.WorkOrder
             headerStyle.SetFont(boldFont);
 
             ICellStyle evenStyle = wb.CreateCellStyle();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 ((XSSFCellStyle)evenStyle).SetFillForegroundColor(xlsxPalette[5]);
             else
                 evenStyle.FillForegroundColor = palette.GetColor(IndexedColors.White.Index).Indexed;
             evenStyle.FillPattern = (FillPattern)FillPattern.SolidForeground;
 
             ICellStyle oddStyle = wb.CreateCellStyle();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 ((XSSFCellStyle)oddStyle).SetFillForegroundColor(xlsxPalette[4]);
             else
                 oddStyle.FillForegroundColor = palette.GetColor(IndexedColors.Grey25Percent.Index).Indexed;

@@ -45,7 +45,7 @@ namespace RalsaZo.DataAccess.Fiscal
                 // stored XML; a row without an XmlUrl stays as the page returned it.
                 if ((string.IsNullOrEmpty(item.SupplierName) || item.InvoiceValue == 0) && !string.IsNullOrEmpty(item.XmlUrl))
                 {
-                    xmlContent = AmazonHelper.DownloadTextUsingS3ItemFullUrl(AmazonHelper.S3Places.Tenant, installAttributes.ClientId, model.XmlUrl, null);
+                    xmlContent = AmazonHelper.DownloadTextUsingS3ItemFullUrl(AmazonHelper.S3Places.XmlInvoice, installAttributes.ClientId, model.XmlUrl, null);
                     // model is replaced by what SaveConsultXML returns, so the row added to the
                     // result is that object, not the paged item.
                     model      = SaveConsultXML(xmlContent);

@@ -208,7 +208,7 @@ namespace RalsaZo.DataAccess.Fiscal
                 {
                     if (string.IsNullOrEmpty(invoiceManifest.XmlUrl))
                     {
-                        invoiceManifest.XmlUrl = AmazonHelper.UploadText(AmazonHelper.S3Places.InvoiceXML, installAttributes.ClientId, fileTitle, invoiceManifest.Xml);
+                        invoiceManifest.XmlUrl = AmazonHelper.UploadText(AmazonHelper.S3Places.XmlInvoice, installAttributes.ClientId, fileTitle, invoiceManifest.Xml);
                     }
                 }
                 catch (Exception s3Erro)

@@ -44,7 +44,7 @@ namespace RalsaZo.DataAccess.Fiscal
                     // again.
                     if (String.IsNullOrEmpty(invoiceManifestControl.XmlUrl))
                     {
-                        invoiceManifestControl.XmlUrl = AmazonHelper.UploadText(AmazonHelper.S3Places.InvoiceManifestControlFile, installAttributes.ClientId, fileName, invoiceManifestControl.Xml);
+                        invoiceManifestControl.XmlUrl = AmazonHelper.UploadText(AmazonHelper.S3Places.XmlInvoice, installAttributes.ClientId, fileName, invoiceManifestControl.Xml);
                     }
 
                     // Xml is cleared even when no upload happened, so only the URL is stored with

@@ -91,6 +91,14 @@ namespace System
         }
 
         /// <summary>
+        /// Converte uma string Base64 para um array de bytes
+        /// </summary>
+        public static byte[] FromBase64ToByteArray(this string str)
+        {
+            return Convert.FromBase64String(str);
+        }
+
+        /// <summary>
         /// Converte uma data para timestamp
         /// </summary>
         /// <param name="date">Data a ser convertida</param>

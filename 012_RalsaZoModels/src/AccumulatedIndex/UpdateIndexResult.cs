@@ -11,7 +11,19 @@ namespace RalsaZo.Models.AccumulatedIndex
         Financial = 1,
         SaleOrder = 2,
         Coupon = 3,
-        Purchase = 4
+        Purchase = 4,
+        Atualizar = 5,
+        CALCULATE_ACCUMULATED_INDEX_SALE_ORDER = 6,
+        CashMove = 7,
+        Cashback = 8,
+        DeleteAndInsert = 9,
+        Insert = 10,
+        OperationSync = 11,
+        Partner = 12,
+        PurchaseMove = 13,
+        SATIsInvalid = 14,
+        Sales = 15,
+        UPDATE_ABC_ANALYSIS_SALE_ORDER = 16,
     }
 
     public class UpdateIndexResult

@@ -39,6 +39,23 @@ namespace RalsaZo.Models.B2cIntegration
         /// <summary>
         /// Plataforma fábrica de e-commerce
         /// </summary>
-        Cobasi
+        Cobasi,
+        Anymarket,
+        Intelipost,
+        LuckyLine,
+        MVP,
+        Mage,
+        Magento,
+        NetSuite,
+        Nintendo,
+        NuvemShop,
+        Omie,
+        RalsaZo,
+        RalsaZoB2C,
+        Rede,
+        ReisMagos,
+        VTEX,
+        VblRosas,
+        WooCommerce,
     }
 }

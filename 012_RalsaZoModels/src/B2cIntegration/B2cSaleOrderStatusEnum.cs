@@ -6,6 +6,7 @@ namespace RalsaZo.Models.B2cIntegration
     public enum B2cSaleOrderStatusEnum
     {
         Cancelado = 1,
-        Enviado = 2
+        Enviado = 2,
+        Delivered = 3,
     }
 }

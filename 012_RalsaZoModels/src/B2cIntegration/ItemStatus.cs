@@ -7,6 +7,7 @@ namespace RalsaZo.Models.B2cIntegration
     {
         APPROVED,
         PENDING,
-        REJECTED
+        REJECTED,
+        AwaitingSendVtex,
     }
 }

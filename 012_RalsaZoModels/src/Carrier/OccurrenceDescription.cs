@@ -12,6 +12,9 @@ namespace RalsaZo.Models.Carrier
         ColetaSolicitada = 1,
         Despachado = 2,
         Entregue = 3,
+        CreateOrder = 4,
+        Delivery = 5,
+        InTransit = 6,
     }
 
     /// <summary>
@@ -22,6 +25,14 @@ namespace RalsaZo.Models.Carrier
         ColetaSolicitada = 1,
         Despachado = 2,
         Entregue = 3,
-        EtiquetaSolicitada = 4
+        EtiquetaSolicitada = 4,
+        CreateOrder = 5,
+        Delivery = 6,
+        FINISHED = 7,
+        InTransit = 8,
+        PLP_CREATED = 9,
+        POSTED = 10,
+        RETURNED = 11,
+        TAG_GENERATED = 12,
     }
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace RalsaZo.Models.Catalog
 {
     public class EcommerceCategory
@@ -6,5 +7,6 @@ namespace RalsaZo.Models.Catalog
         public string Name { get; set; }
         public int Order { get; set; }
         public bool Visible { get; set; }
+        public List<EcommerceSubcategory> EcommerceSubcategoryList { get; set; }
     }
 }

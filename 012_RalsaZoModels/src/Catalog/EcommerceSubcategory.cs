@@ -5,6 +5,7 @@ namespace RalsaZo.Models.Catalog
         public int EcommerceSubcategoryID { get; set; }
         public int EcommerceCategoryID { get; set; }
         public string Name { get; set; }
+        public string EcommerceCategoryName { get; set; }
         public bool Visible { get; set; }
     }
 }

@@ -31,5 +31,8 @@ namespace RalsaZo.Models.Catalog
         public int? VehicleMaximumCapacity { get; set; }
         public int? VehicleFuellTypeID { get; set; }
         public List<ItemFuelOrigin> ItemFuelOrigins { get; set; }
+        public int? VehicleSpecieCode { get; set; }
+        public int? VehicleTypeCode { get; set; }
+        public int? VehicleFuellCode { get; set; }
     }
 }

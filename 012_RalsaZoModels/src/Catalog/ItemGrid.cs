@@ -11,5 +11,6 @@ namespace RalsaZo.Models.Catalog
         public Size Size { get; set; }
         public decimal MinimumStock { get; set; }
         public decimal CurrentStock { get; set; }
+        public string InternalCode { get; set; }
     }
 }

@@ -61,5 +61,13 @@ namespace RalsaZo.Models.Common
         /// </summary>
         [System.ComponentModel.Description("RalsaZo.Miner")]
         EBI = 16,
+        Administrador = 17,
+        Backstage = 18,
+        LojaVirtual = 19,
+        Pos = 20,
+        RalsaZo = 21,
+        UniAdmin = 22,
+        Webobjects = 23,
+        Widget = 24,
     }
 }

@@ -8,6 +8,8 @@ namespace RalsaZo.Models.Common
         None = 0,
         Development = 1,
         Homologation = 2,
-        Production = 3
+        Production = 3,
+        Test = 4,
+        OmniProd = 5,
     }
 }

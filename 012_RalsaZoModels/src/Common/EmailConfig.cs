@@ -62,6 +62,21 @@ namespace RalsaZo.Models.Common
         }
 
         /// <summary>
+        /// The SMTP server and sender from the app settings (the given dictionary first).
+        /// </summary>
+        public static EmailConfig CreateFromAppSettings(Dictionary<string, string> appSettings = null)
+        {
+            return new EmailConfig(RalsaZo.Library.Configuration.GetStringFromDictionary(appSettings, "SMTPHost"),
+                RalsaZo.Library.Configuration.GetInt32FromDictionary(appSettings, "SMTPPort", 25),
+                RalsaZo.Library.Configuration.GetBoolFromDictionary(appSettings, "SMTPSSL"),
+                RalsaZo.Library.Configuration.GetStringFromDictionary(appSettings, "SMTPUser"),
+                RalsaZo.Library.Configuration.GetStringFromDictionary(appSettings, "SMTPPassword"))
+            {
+                From = RalsaZo.Library.Configuration.GetStringFromDictionary(appSettings, "EmailFrom")
+            };
+        }
+
+        /// <summary>
         /// The field is passed by ref so the string setters and the MailAddress properties share
         /// one backing field.
         /// </summary>

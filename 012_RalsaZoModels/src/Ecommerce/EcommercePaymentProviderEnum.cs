@@ -24,5 +24,6 @@ namespace RalsaZo.Models.Ecommerce
         PicPay = 11,
 
         MercadoPagoPaymentLink = 14,
+        MercadoPago = 15,
     }
 }

@@ -8,6 +8,8 @@ namespace RalsaZo.Models.Ecommerce
         OnGoing = 0,
         Success = 1,
         Canceled = 2,
-        Error = 3
+        Error = 3,
+        Approved = 4,
+        Refused = 5,
     }
 }

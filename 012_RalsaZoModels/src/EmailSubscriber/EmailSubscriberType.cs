@@ -37,5 +37,6 @@ namespace RalsaZo.Models.EmailSubscriber
         Produto_Indisponível_Ecommerce = 15,
         Contador_Envio_Invoice = 18,
         Convite_Acesso_Brabedor = 19,
+        ProductAvailable = 20,
     }
 }

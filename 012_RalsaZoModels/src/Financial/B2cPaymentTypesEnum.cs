@@ -17,6 +17,14 @@ namespace RalsaZo.Models.Financial
         PagamentoDigital,
         TEF,
         Transferencia,
-        Fiado
+        Fiado,
+        Card,
+        Invoice,
+        None,
+        NotApplicable,
+        NotDefined,
+        PaymenInInvoice,
+        PaymentWithCreditCard,
+        Pix,
     }
 }

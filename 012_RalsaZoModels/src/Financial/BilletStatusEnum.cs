@@ -10,6 +10,7 @@ namespace RalsaZo.Models.Financial
         PAID = 2,
         EXPIRED = 3,
         REGISTERED = 4,
-        CANCELED = 5
+        CANCELED = 5,
+        ABERTO = 6,
     }
 }

@@ -8,6 +8,9 @@ namespace RalsaZo.Models.Financial
         Ofx = 0,
         Cnab = 1,
         OpenFinance = 3,
-        Banking = 4
+        Banking = 4,
+        BankBalance = 5,
+        FITBANK = 6,
+        OpenFinanceBankStatement = 7,
     }
 }

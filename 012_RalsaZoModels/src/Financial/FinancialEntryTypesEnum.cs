@@ -10,6 +10,9 @@ namespace RalsaZo.Models.Financial
         Credit = 2,
         Transfer = 3,
         DebitAdjustment = 4,
-        CreditAdjustment = 5
+        CreditAdjustment = 5,
+        Cash = 6,
+        Event = 7,
+        Movement = 8,
     }
 }

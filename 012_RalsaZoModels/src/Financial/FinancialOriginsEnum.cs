@@ -15,6 +15,11 @@ namespace RalsaZo.Models.Financial
         Restaurante = 9,
         Ecommerce = 10,
         OS = 11,
-        OtherInvoice = 12
+        OtherInvoice = 12,
+        EcommerceSalesOrder = 13,
+        NFe = 14,
+        OrderCreate = 15,
+        RalsaZo = 16,
+        SaleOrderFromArchitect = 17,
     }
 }

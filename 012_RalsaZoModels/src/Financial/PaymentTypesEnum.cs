@@ -25,5 +25,6 @@ namespace RalsaZo.Models.Financial
         /// Para tipo de pagamento CARTAO DE DEBITO
         /// </summary>
         CartaoDebito = 5,
+        Bill = 6,
     }
 }

@@ -6,6 +6,10 @@ namespace RalsaZo.Models.Fiscal
         /// Send is 0 and so is the default.
         /// </summary>
         Send = 0,
-        Cancel = 1
+        Cancel = 1,
+        Issue = 2,
+        Root = 3,
+        SCM = 4,
+        XmlsToAccountant = 5,
     }
 }

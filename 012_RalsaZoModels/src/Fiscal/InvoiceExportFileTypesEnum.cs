@@ -12,6 +12,13 @@ namespace RalsaZo.Models.Fiscal
         CfeBackup = 5,
         Cfe = 6,
         CfeCancel = 7,
-        XmlImport
+        XmlImport,
+        BackupCeAD,
+        Cancel,
+        Issue,
+        SATCFCancel,
+        SATCF_ExFiscal,
+        XMLImports,
+        XMLSATFULL,
     }
 }

@@ -18,6 +18,17 @@ namespace RalsaZo.Models.Fiscal
 
         [Description("CTe")] CTe = 6,
 
-        [Description("DFe")] DFe = 7
+        [Description("DFe")] DFe = 7,
+        ConsumerInvoice,
+        Invalido,
+        ManifestoDestinatario,
+        Model1,
+        Model2,
+        Model4,
+        ModelNfSeEmail,
+        NFAe,
+        NFSe_Api_POA,
+        NFeProLabore,
+        ServiceNFe,
     }
 }

@@ -9,6 +9,20 @@ namespace RalsaZo.Models.Fiscal
         Coupon = 2,
         Invoice = 3,
         Purchase = 5,
-        WorkOrder = 6
+        WorkOrder = 6,
+        Accreditation = 7,
+        Autenticacao = 8,
+        AutonomusServices = 9,
+        ByOrder = 10,
+        Fiscal = 11,
+        Fulfillment = 12,
+        MANIFESTO = 13,
+        Montenotte = 14,
+        OrderReceive = 15,
+        OtherInvoice = 16,
+        ReferenceXml = 17,
+        Sales = 18,
+        XML = 19,
+        XMLImport = 20,
     }
 }

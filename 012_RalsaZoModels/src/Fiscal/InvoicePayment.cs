@@ -31,5 +31,9 @@ namespace RalsaZo.Models.Fiscal
         /// </summary>
         public int? IntegrationType { get; set; }
         #endregion
+        public string CardBrandCode { get; set; }
+        public string AcquirerCnpj { get; set; }
+        public string ReceiverCnpj { get; set; }
+        public string TerminalID { get; set; }
     }
 }

@@ -28,5 +28,7 @@ namespace RalsaZo.Models.Fiscal
         /// A nota fiscal é originaria de uma ordem de serviço
         /// </summary>
         WorkOrder = 6,
+        RalsaZo = 7,
+        Sale = 8,
     }
 }

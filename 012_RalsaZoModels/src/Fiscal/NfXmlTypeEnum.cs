@@ -10,6 +10,9 @@ namespace RalsaZo.Models.Fiscal
         [Description("Issue")]
         Issue = 1,
         [Description("Cancel")]
-        Cancel = 2
+        Cancel = 2,
+        AnswerEnvelope = 3,
+        Envelope = 4,
+        Nf = 5,
     }
 }

@@ -35,5 +35,7 @@ namespace RalsaZo.Models.Fiscal
         /// DANFE NFC-e em mensagem eletrônica (NFC-e)
         /// </summary>
         DANFENFCeemmensagem = 170,
+        DANFE_Portrait = 171,
+        DANFE_Thermic_80mm = 172,
     }
 }

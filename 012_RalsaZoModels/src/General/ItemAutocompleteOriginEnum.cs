@@ -30,5 +30,7 @@ namespace RalsaZo.Models.General
         /// Autocomplete utilizado na tela fiscal.
         /// </summary>
         Invoice = 6,
+        NFE = 7,
+        OnInvoice = 8,
     }
 }

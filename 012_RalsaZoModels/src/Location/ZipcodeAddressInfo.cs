@@ -9,5 +9,7 @@ namespace RalsaZo.Models.Location
         public string Zipcode { get; set; }
         public float Latitude { get; set; }
         public float Longitude { get; set; }
+        public int Ibgecode { get; set; }
+        public int StateIbgecode { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace RalsaZo.Models.Partners
 {
     public class MoipError
     {
+        public string description { get; set; }
     }
 }

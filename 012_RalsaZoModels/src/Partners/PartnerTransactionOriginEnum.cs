@@ -9,6 +9,12 @@ namespace RalsaZo.Models.Partners
         Ecommerce,
         PDV,
         OS,
-        Banking
+        Banking,
+        Pos,
+        PosInstallment,
+        SaleOrder,
+        Venda,
+        WorkOrder,
+        WorkOrderInstallment,
     }
 }

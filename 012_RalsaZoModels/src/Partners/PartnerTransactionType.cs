@@ -163,6 +163,13 @@ namespace RalsaZo.Models.Partners
         /// <summary>
         /// Integração Venddor - Efetuar sincronização de pedido de venda
         /// </summary>
-        Venddor_Purchase_Order = 35
+        Venddor_Purchase_Order = 35,
+        CancelTransaction = 36,
+        LetsbankPixDynamicReceive = 37,
+        RECEBIDA = 38,
+        RecurrenceContract = 39,
+        RefundPayment = 40,
+        Transaction = 41,
+        XmlImported = 42,
     }
 }

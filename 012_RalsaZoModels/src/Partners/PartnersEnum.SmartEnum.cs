@@ -4,11 +4,12 @@ namespace RalsaZo.Models.Partners
 {
     /// <summary>
     /// Each value is set explicitly, so adding a member leaves the others unchanged. Changing an
-    /// existing value changes which name an integer already in use maps to. No member is zero, so
+    /// existing value changes which name an integer already in use maps to. Only Notvalid is zero, so
     /// default(PartnersEnum) names no partner.
     /// </summary>
     public enum PartnersEnum
     {
+        Notvalid = 0,
         BoletoSimples = 1,
         Moip = 3,
         MercadoPago = 4,
@@ -84,6 +85,35 @@ namespace RalsaZo.Models.Partners
         /// Give a new member an unused number. A reused number would make two names compare equal.
         /// </summary>
         Moovin = 104,
+        Aberto = 105,
+        Beblue = 106,
+        Brinks = 107,
+        Cora = 108,
+        Delivery4all = 109,
+        DevApi = 110,
+        Dotz = 111,
+        FitBankConfig = 112,
+        GalratorBillet = 113,
+        IfoodHomologation = 114,
+        Justa = 115,
+        Lalamove = 116,
+        Linker = 117,
+        Marvin = 118,
+        MeuMercadoEmCasa = 119,
+        MyTapp = 120,
+        Nexxera = 121,
+        Onipay = 122,
+        OpenDeliveryAppJusto = 123,
+        OpenDeliveryDeliveryLab = 124,
+        OpenDeliveryPedePronto = 125,
+        OpenFinance = 126,
+        Prontto = 127,
+        Shipay = 128,
+        Systax = 129,
+        Tokeen = 130,
+        VenddorInc = 131,
+        VivoTerra = 132,
+        Zenvia = 133,
     }
 
 }

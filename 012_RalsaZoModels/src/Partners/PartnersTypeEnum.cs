@@ -14,5 +14,6 @@ namespace RalsaZo.Models.Partners
         MarketPlace = 7,
         Delivery = 8,
         DeliveryOfGoods = 9,
+        IFoodApp = 10,
     }
 }

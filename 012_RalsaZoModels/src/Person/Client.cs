@@ -88,5 +88,7 @@ namespace RalsaZo.Models.Person
         public bool IsIssRetained => WithholdingIss;
 
         public bool IsConsumer => FinalConsumer;
+        public int DiscountFeeRegionId { get; set; }
+        public int DeliveryServiceID { get; set; }
     }
 }

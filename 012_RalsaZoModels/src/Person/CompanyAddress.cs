@@ -19,6 +19,7 @@ namespace RalsaZo.Models.Person
         public string CityName { get; set; }
         public string StateName { get; set; }
         public string CountryName { get; set; }
+        public string Country { get; set; }
         public int IsAddressCodeFilled { get; set; }
         public int CityID { get; set; }
         public int StateID { get; set; }
@@ -27,5 +28,6 @@ namespace RalsaZo.Models.Person
         public int CitySiafiCode { get; set; }
         public int StateIbgeCode { get; set; }
         public int CountryBacenCode { get; set; }
+        public bool IsDefaultDeliveryAddress { get; set; }
     }
 }

@@ -46,5 +46,7 @@ namespace RalsaZo.Models.Person
         public List<EmployeeDocument> EmployeeDocumentList { get; set; }
         public List<EmployeeBankDetails> EmployeeBankDetailsList { get; set; }
         public User User { get; set; }
+        public int? WaiterNumber { get; set; }
+        public string WaiterPassword { get; set; }
     }
 }

@@ -7,7 +7,9 @@ namespace RalsaZo.Models.Person
     public enum PersonEntityTypesEnum
     {
         Legal,
-        Individual
+        Individual,
+        NotRecognized,
+        Undefined,
     }
 
     public enum PersonGendersEnum

@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace RalsaZo.Models.Person
 {
     public class SupplierAddress
@@ -18,5 +20,13 @@ namespace RalsaZo.Models.Person
         public int StateIbgeCode { get; set; }
         public bool IsActive { get; set; }
         public bool IsDefault { get; set; }
+
+        /// <summary>
+        /// Street, number, complement and district in one line, the parts that are filled.
+        /// </summary>
+        public string GetAddresDescription()
+        {
+            return string.Join(", ", new[] { Address, Number, Complement, District }.Where(part => !string.IsNullOrWhiteSpace(part)).Select(part => part.Trim()));
+        }
     }
 }

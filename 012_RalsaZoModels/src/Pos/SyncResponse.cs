@@ -6,5 +6,7 @@ namespace RalsaZo.Models.Pos
     public class SyncResponse
     {
         public string OperationTicket { get; set; }
+        public bool success { get; set; }
+        public string message { get; set; }
     }
 }

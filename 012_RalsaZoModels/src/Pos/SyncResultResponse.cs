@@ -8,5 +8,8 @@ namespace RalsaZo.Models.Pos
         public string SyncResponseUrl { get; set; }
         public bool OperationDone { get; set; }
         public string OperationTicket { get; set; }
+        public bool success { get; set; }
+        public string errorMessage { get; set; }
+        public string message { get; set; }
     }
 }

@@ -18,14 +18,16 @@ namespace RalsaZo.Models.Purchase
         NFE_Solicitada,
         Aguardando_Pagamento,
         Pago,
-        Consignado = 11
+        Consignado = 11,
 
+        Budget,
     }
 
     public enum PurchaseOrigin
     {
         UserPurchaseOrder = 1,
 
-        MarketPlacePurchaseOrder = 2
+        MarketPlacePurchaseOrder = 2,
+        WITH_FINANCIAL = 3,
     }
 }

@@ -38,6 +38,7 @@ namespace RalsaZo.Models.Queue
         [Description("Informação")]
         Information,
 
-        Emty
+        Emty,
+        Completed,
     }
 }

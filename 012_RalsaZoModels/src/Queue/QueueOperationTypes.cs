@@ -97,6 +97,16 @@ public enum QueueOperationTypes
     /// <summary>
     /// Importação do Emissor do Brabedor
     /// </summary>
-    ImportacaoEmissorBrabedor = 20
+    ImportacaoEmissorBrabedor = 20,
+
+    /// <summary>
+    /// Sincronização (fila Azure:Queue:SqsQueueUrlSync)
+    /// </summary>
+    OperationSync = 21,
+    BackgroundProcess = 22,
+    BrabedorInvoice = 23,
+    PickingOrder_InvoiceIssuer = 24,
+    SaleOrder = 25,
+    Sync = 26,
 }
 }

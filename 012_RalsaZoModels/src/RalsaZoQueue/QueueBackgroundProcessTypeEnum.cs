@@ -58,5 +58,10 @@ namespace RalsaZo.Models.RalsaZoQueue
         /// Importação da tabela de Emissor Brabedor.
         /// </summary>
         ImportEmissorBrabedor = 20,
+        BrabedorInvoice = 21,
+        InvoicePurchaseImport = 22,
+        LowestPriority = 23,
+        PickingOrderInvoiceIssuer = 24,
+        SaleOrderSalesOrderInvoiceB2CQueueProcess = 25,
     }
 }

@@ -55,6 +55,12 @@ namespace RalsaZo.Models.Sale
         /// <summary>
         /// Impresso
         /// </summary>
-        Impresso = 99
+        Impresso = 99,
+        PDV = 100,
+        PDVDeliveried = 101,
+        ProcessingIssueInvoice = 102,
+        ReProcessSeparate = 103,
+        Separated = 104,
+        SepareteProblem = 105,
     }
 }

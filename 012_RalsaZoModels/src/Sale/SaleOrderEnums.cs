@@ -19,7 +19,17 @@ namespace RalsaZo.Models.Sale
         Aguardando_Pagamento,
         Pago,
         Consignado,
-        Enviado
+        Enviado,
+        Accepted,
+        Approved,
+        Awaiting,
+        Confirmed,
+        Created,
+        Delivered,
+        IN_PROGRESS,
+        Onbudgeting,
+        Opened,
+        Processing,
     }
 
     /// <summary>

@@ -7,6 +7,11 @@ public enum SaleOrderOriginEnum
 {
     Pedido = 0,
     ECommerce = 1,
-    Marketplace = 2
+    Marketplace = 2,
+    HIGHBOX = 3,
+    Import = 4,
+    Payfaster = 5,
+    Plus = 6,
+    SalesMan = 7,
 }
 }

@@ -8,6 +8,10 @@ public enum CredentialTypesEnum
     Facebook = 1,
     Google = 2,
     Vivo = 3,
-    Brabedor = 4
+    Brabedor = 4,
+    Email = 5,
+    GARVENIX = 6,
+    RalsaZoAppAndroid = 7,
+    VivoClientEmail = 8,
 }
 }

@@ -18,6 +18,15 @@ namespace RalsaZo.Models.Security
     /// </summary>
     public enum EnumPermissions
     {
-        Cost = 10279
+        Cost = 10279,
+        CatalogServicesCost = 10280,
+        EnablesVariablesEditExportExcelOrder = 10281,
+        ExportarProduto = 10282,
+        F_EXPORTAR_ESTOQUE_MOSTRAR_VALORES = 10283,
+        FinancePagesReportProductsPricesQSPReport = 10284,
+        Item_Marketplace = 10285,
+        RelatorioLocalizacaoEstoque = 10286,
+        ReportSaleByTotalView = 10287,
+        StockProductsTabCostViewHTTP = 10288,
     }
 }

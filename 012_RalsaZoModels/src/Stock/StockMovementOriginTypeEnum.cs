@@ -63,6 +63,9 @@ namespace RalsaZo.Models.Stock
         /// <summary>
         /// Movimentação da nota fiscal.
         /// </summary>
-        Invoice = 12
+        Invoice = 12,
+        Consignado = 13,
+        Issuer = 14,
+        PickingOrder = 15,
     }
 }

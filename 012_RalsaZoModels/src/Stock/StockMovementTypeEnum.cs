@@ -26,6 +26,13 @@ namespace RalsaZo.Models.Stock
         /// <summary>
         /// Acerto.
         /// </summary>
-        Acerto = 4
+        Acerto = 4,
+        ConsignmentInput = 5,
+        ConsignmentOutput = 6,
+        ConsignmentTransfer = 7,
+        Return = 8,
+        SaleCancel = 9,
+        SaleDelivery = 10,
+        SaleReturn = 11,
     }
 }

@@ -18,5 +18,13 @@ namespace RalsaZo.Models.Sync
         public string CityIbgeCode { get; set; }
         public string SyncDate { get; set; }
         public DateTime LastChange { get; set; }
+
+        /// <summary>
+        /// An address the terminal sent with no street or no city cannot be used and is not saved.
+        /// </summary>
+        public bool IsValidAddress()
+        {
+            return !string.IsNullOrWhiteSpace(Address) && !string.IsNullOrWhiteSpace(CityName);
+        }
     }
 }

@@ -50,7 +50,11 @@ namespace RalsaZo.Models.Sync
         /// <summary>
         /// Substituição de nota fiscal
         /// </summary>
-        SubstituicaoNotaFiscal
+        SubstituicaoNotaFiscal,
+        CloseCashRegister,
+        CouponInvoice,
+        Delivery,
+        FinalConsumerCustomerInvoice,
     }
 
     /// <summary>
@@ -76,7 +80,8 @@ namespace RalsaZo.Models.Sync
         /// <summary>
         /// Valor default definido para a plataforma Gestão MEI.
         /// </summary>
-        GestaoMEI
+        GestaoMEI,
+        TisolutionPDV,
     }
 
     /// <summary>
@@ -113,7 +118,8 @@ namespace RalsaZo.Models.Sync
         /// <summary>
         /// Status default para financeiro atenção pois não existe em "FinanceiroStatus".
         /// </summary>
-        Cancelado = 2
+        Cancelado = 2,
+        Active = 3,
     }
 
     /// <summary>

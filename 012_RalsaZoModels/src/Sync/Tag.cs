@@ -10,5 +10,12 @@ namespace RalsaZo.Models.Sync
         public int TagID { get; set; }
 
         public string Name { get; set; }
+
+        public int ItemTagID { get; set; }
+
+        public int ItemID { get; set; }
+
+        public bool IsActive { get; set; }
+        public string ExternalCode { get; set; }
     }
 }

@@ -102,6 +102,7 @@ namespace RalsaZo.Models.Tax
     public enum EnumTaxClass
     {
         ProdutosMercadorias = 1,
-        Servicos = 2
+        Servicos = 2,
+        Normal = 3,
     }
 }

@@ -47,6 +47,27 @@ namespace RalsaZo.Models.Tax
         public bool? InHomologation { get; set; }
         public string BenefitCode { get; set; }
         public DateTime LastChange { get; set; }
+        public DateTime? ValidateStart { get; set; }
+        public DateTime? ValidateEnd { get; set; }
+        public int? TaxRegimeID { get; set; }
+        public int? StateDestinationID { get; set; }
+        public double? ModeAliquote { get; set; }
+        public double? AliquoteCredIcms { get; set; }
+        public double? SubstitutionAliquote { get; set; }
+        public double? FcpAliquote { get; set; }
+        public int? ISSDemandabilityID { get; set; }
+        public bool InMain { get; set; }
+        public bool IsNotPayer { get; set; }
+        public string PartnerLegacyCode { get; set; }
+        public TaxCalcTribute TaxTribute { get; set; }
+        public TaxClass TaxClass { get; set; }
+        public TaxRegime TaxRegime { get; set; }
+        public RalsaZo.Models.Location.State State { get; set; }
+        public TaxCfop TaxCfop { get; set; }
+        public TaxItemType TaxItemType { get; set; }
+        public RalsaZo.Models.Catalog.Item Item { get; set; }
+        public Ncm Ncm { get; set; }
+        public TaxCst TaxCst { get; set; }
 
         int? ITaxCalcInvoice.NfTaxIcmsModeID => this.TaxIcmsModeID;
 
@@ -73,5 +94,10 @@ namespace RalsaZo.Models.Tax
 
             return score;
         }
+        public bool InSystem { get; set; }
+        public bool IsGrouped { get; set; }
+        public bool IsCfopST { get; set; }
+        public string TaxRegimeName { get; set; }
+        public int? TaxMatrixID { get; set; }
     }
 }

@@ -12,6 +12,9 @@ namespace RalsaZo.Models.Tax
         public int TaxTributeID { get; set; }
 
         public bool IsNotPayer { get; set; }
+        public int TaxRegimeCstID { get; set; }
+        public int? TaxIcmsSTModeTypeID { get; set; }
+        public decimal? Reduction { get; set; }
         #endregion
     }
 }

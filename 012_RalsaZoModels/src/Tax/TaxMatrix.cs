@@ -333,6 +333,8 @@ namespace RalsaZo.Models.Tax
                 return this.Cfop.IsDevolution;
             }
         }
+        public int Code { get; set; }
+        public TaxCfop TaxCfop { get; set; }
     }
 
     /// <summary>

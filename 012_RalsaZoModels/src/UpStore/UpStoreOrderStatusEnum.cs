@@ -54,6 +54,16 @@ namespace RalsaZo.Models.UpStore
         /// Status do pedido pago de loja virtual.
         /// </summary>
         [Description("Pago")]
-        Paid = 10
+        Paid = 10,
+        Active = 11,
+        Approved = 12,
+        AuthorizationPending = 13,
+        Confirmed = 14,
+        Error = 15,
+        Expired = 16,
+        Incomplete = 17,
+        PendingPayment = 18,
+        Released = 19,
+        Voided = 20,
     }
 }

@@ -25,5 +25,11 @@ namespace RalsaZo.Models.UpStore
 
         [Description("Pagamento pela IziCredito")]
         IziCredito = 102,
+        BANK_SLIP = 103,
+        BankInvoice = 104,
+        Boleto = 105,
+        DebitBankTransfer = 106,
+        Marvin = 107,
+        RalsaZoPaymentCash = 108,
     }
 }

@@ -34,5 +34,7 @@ namespace RalsaZo.Models.UpStore
 
         [Description("IziCredito")]
         IziCredito = 12,
+        Marvin = 13,
+        TOKEEN = 14,
     }
 }

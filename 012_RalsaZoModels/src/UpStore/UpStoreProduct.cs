@@ -9,5 +9,9 @@ namespace RalsaZo.Models.UpStore
         public string PaymentQrCode { get; set; }
         public string PaymentBase64QrCode { get; set; }
         public List<UpStorePaymentCondition> UpStorePaymentConditions { get; set; }
+        public decimal Price { get; set; }
+        public string Name { get; set; }
+        public int Quantity { get; set; }
+        public bool IsSignature { get; set; }
     }
 }

@@ -48,6 +48,16 @@ namespace RalsaZo.Models.UpStore
         /// Reembolso.
         /// </summary>
         [Description("Reembolso")]
-        Refund
+        Refund,
+        Approved,
+        Chargeback,
+        New,
+        Paid,
+        Pending,
+        Refunded,
+        Refused,
+        Unknown,
+        Verifying,
+        WaitingPayment,
     }
 }

@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.ComponentModel;
 using System.Reflection;
 
@@ -13,6 +15,14 @@ namespace RalsaZo.Models.Utils
         {
             var attribute = value.GetType().GetField(value.ToString())?.GetCustomAttribute<DescriptionAttribute>();
             return attribute == null ? value.ToString() : attribute.Description;
+        }
+
+        /// <summary>
+        /// Every member of the enum T, in declaration order of their values.
+        /// </summary>
+        public static List<T> List<T>() where T : Enum
+        {
+            return Enum.GetValues(typeof(T)).Cast<T>().ToList();
         }
     }
 }

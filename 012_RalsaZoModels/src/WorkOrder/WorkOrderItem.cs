@@ -10,6 +10,9 @@ namespace RalsaZo.Models.WorkOrder
         public decimal Discount { get; set; }
         public decimal DiscountPercentage { get; set; }
         public decimal Total { get; set; }
+        public decimal Subtotal { get; set; }
+        public bool ApplyDiscountPercentage { get; set; }
+        public string Observation { get; set; }
         public int ItemID { get; set; }
         public int ItemUnitID { get; set; }
         public string GTIN { get; set; }

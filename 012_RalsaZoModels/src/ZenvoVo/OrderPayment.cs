@@ -75,5 +75,14 @@ namespace RalsaZo.Models.ZenvoVo
                 Value = (double)payment.Value
             };
         }
+        public string AcquirerCnpj { get; set; }
+        public string TefProvider { get; set; }
+        public string AuthCode { get; set; }
+        public string TerminalID { get; set; }
+        public string CardBrand { get; set; }
+        public string TefData { get; set; }
+        public bool IsTefIntegrated { get; set; }
+        public string CardType { get; set; }
+        public bool IsPix { get; set; }
     }
 }

@@ -14,10 +14,10 @@ namespace RalsaZo.Tests.Business
 
             Assert.Equal(52, tables.Select(t => t.Name).Distinct().Count());
             var pdv = tables.First();
-            Assert.Equal("Pdv", pdv.Name);
+            Assert.Equal("Companies", pdv.Name);
             Assert.Equal("ID", pdv.ColumnDefitions[0].Name);
             Assert.Equal("TEXT PRIMARY KEY NOT NULL", pdv.ColumnDefitions[0].FullType);
-            Assert.Equal("INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL", tables.Single(t => t.Name == "Subcategory").ColumnDefitions[0].FullType);
+            Assert.Equal("INTEGER PRIMARY KEY AUTOINCREMENT NOT NULL", tables.Single(t => t.Name == "SubCategories").ColumnDefitions[0].FullType);
         }
     }
 }

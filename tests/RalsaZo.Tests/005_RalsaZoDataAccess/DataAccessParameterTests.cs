@@ -2,11 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
+using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Configuration;
+using RalsaZo.DataAccess.Sale;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Queue;
+using RalsaZo.Models.Sale;
 using Xunit;
 
 namespace RalsaZo.Tests.DataAccess
@@ -65,6 +69,30 @@ namespace RalsaZo.Tests.DataAccess
             Assert.Equal(new object[] { 5L, 1L, 1 }, table.Rows[0].ItemArray);
             Assert.Equal(new object[] { 5L, 2L, 3 }, table.Rows[1].ItemArray);
             Assert.Equal(new object[] { 8L, 3L, 2 }, table.Rows[2].ItemArray);
+        }
+
+        [Fact]
+        public void PickingOrderStatusPrintedSendsOnlyThePrintingDate()
+        {
+            var logger = new RecordingLogger();
+            var dataAccess = new PickingOrderDataAccess(InstallAttributes.CreateFake(7), logger);
+
+            Assert.Throws<InvalidOperationException>(() => dataAccess.UpdatePickingOrderStatus(3, PickingOrderStatusEnum.Impresso));
+            Assert.StartsWith("@InstallId=7, @PickingOrderId=3, @PrintingDate=", logger.Details);
+
+            Assert.Throws<InvalidOperationException>(() => dataAccess.UpdatePickingOrderStatus(3, PickingOrderStatusEnum.Checkpoint, "nota"));
+            Assert.Contains("@StatusId=4, @CheckpointDate=", logger.Details);
+            Assert.EndsWith("@InvoiceHtml=\"nota\"", logger.Details);
+        }
+
+        [Fact]
+        public void UserQueueWithNoDataForThePeriodIsSavedAsEmpty()
+        {
+            var queue = new UserQueue { OperationTicket = "t1", ResponseMessage = "Não existem dados para esse período", Status = QueueOperationStatusEnum.Success };
+
+            Assert.Throws<InvalidOperationException>(() => new UserQueueDataAccess(InstallAttributes.CreateFake(7), new RecordingLogger()).Update(queue));
+
+            Assert.Equal(QueueOperationStatusEnum.Emty, queue.Status);
         }
     }
 }

@@ -25,5 +25,17 @@ namespace RalsaZo.Tests.Extensions
             List<Sale> list = new[] { sale }.ToJSONDateTime().JSON2List<Sale>();
             Assert.Equal(new DateTime(2024, 3, 7, 10, 30, 0), list[0].Date);
         }
+        [Fact]
+        public void CentsAndTimestampConversions()
+        {
+            Assert.Equal(1234, 12.349m.ToInt());
+            Assert.Equal(12.34m, 1234.ToDecimal());
+            Assert.Equal("12", 12.5m.IntValue());
+            Assert.Equal("57", 1234.567m.DecimalValue());
+            Assert.Equal(12345678, "123.456.78-x".OnlyNumber());
+            Assert.Equal(0, "abc".OnlyNumber());
+            var date = new DateTime(2024, 3, 7, 10, 30, 0);
+            Assert.Equal(date, ((long)date.GetTimestamp()).GetDatetimeFromTimestamp());
+        }
     }
 }

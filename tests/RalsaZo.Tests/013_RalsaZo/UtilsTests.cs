@@ -1,8 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using NPOI.XSSF.UserModel;
 using RalsaZo.Utils;
+using static RalsaZo.Utils.CnabUtils.Cnab240;
 using Xunit;
 
 namespace RalsaZo.Tests.Utils
@@ -67,6 +70,67 @@ namespace RalsaZo.Tests.Utils
             Assert.Equal(new DateTime(2024, 3, 7, 9, 5, 3), DateUtils.BuildDateTimeParameter("03/07/2024 9:5:3"));
             Assert.Equal(86400000, DateUtils.GetJavascriptTimestamp(new DateTime(1970, 1, 2)));
             Assert.Equal("Março", DateUtils.GetMonthFullname(3));
+        }
+        [Fact]
+        public void Cnab240FileOfTwoPaymentsReadsBack()
+        {
+            var lines = new List<string>();
+            var header = new Cnab();
+            header.Payment.HeaderControl.CodigoBanco = 341;
+            header.Payment.HeaderControl.TipoRegistro = "0";
+            header.Payment.HeaderControl.TipoServico = " ";
+            header.Payment.HeaderControl.InscricaoNumero = "11.222.333/0001-81";
+            header.Payment.HeaderControl.AccountCnab.Codigo = "4567";
+            header.Payment.HeaderControl.NomeEmpresa = "Loja";
+            header.Payment.HeaderControl.InscricaoTipo = "1";
+            header.Payment.HeaderControl.CodigoRemessaRetorno = "1";
+            lines.Add(Cnab.CnabExport(header));
+            var batch = new Cnab();
+            batch.Payment.HeaderControl.TipoRegistro = "1";
+            batch.Payment.HeaderControl.TipoServico = "0";
+            batch.Payment.HeaderControl.InscricaoNumero = "11222333000181";
+            batch.Payment.HeaderControl.TipoInscricao = "2";
+            lines.Add(Cnab.CnabExport(batch));
+            foreach (var (registro, cpf, value) in new[] { (1, "529.982.247-25", 1234.50m), (3, "111.444.777-35", 10.00m) })
+            {
+                var a = new Cnab();
+                a.Payment.BodyControl.Controle.Registro = 3;
+                a.Payment.BodyControl.Servico.Registro = registro;
+                a.Payment.BodyControl.Servico.Segmento = "A";
+                a.Payment.BodyControl.Favorecido.Camara = "018";
+                a.Payment.BodyControl.Favorecido.Nome = "Cliente " + registro;
+                a.Payment.BodyControl.Credito.NroDocumentoCliente = "77";
+                a.Payment.BodyControl.Credito.DataPagamento = new DateTime(2024, 3, 7);
+                a.Payment.BodyControl.Moeda.ValorPagamento = value;
+                var b = new Cnab();
+                b.Payment.BodyControl.Controle.Registro = 3;
+                b.Payment.BodyControl.Servico.Registro = registro + 1;
+                b.Payment.BodyControl.Servico.Segmento = "B";
+                b.Payment.BodyControl.Favorecido.CPFCNPJ = cpf;
+                lines.Add(Cnab.CnabExport(a) + "\n" + Cnab.CnabExport(b));
+            }
+            var trailer = new Cnab();
+            trailer.Payment.TrailerLoteControl.Registro = "5";
+            lines.Add(Cnab.CnabExport(trailer));
+            trailer = new Cnab();
+            trailer.Payment.TrailerFileControl.Registro = "9";
+            lines.Add(Cnab.CnabExport(trailer));
+            string file = string.Join("\n", lines);
+            Assert.All(file.Split('\n'), line => Assert.Equal(240, line.Length));
+
+            List<Cnab> cnabs = Cnab.Import(new MemoryStream(Encoding.UTF8.GetBytes(file)));
+
+            Assert.Equal(8, cnabs.Count);
+            Assert.Equal(341, cnabs.Single(x => x.IsHead0()).Payment.HeaderControl.CodigoBanco);
+            Assert.Equal("000000004567", cnabs.Single(x => x.IsHead0()).Payment.HeaderControl.AccountCnab.Codigo);
+            Assert.Single(cnabs, x => x.IsHead1());
+            var payments = cnabs.Where(x => x.IsBody3A()).ToList();
+            Assert.Equal(new[] { 123450m, 1000m }, payments.Select(x => x.Payment.BodyControl.Credito.ValorPagamento));
+            Assert.Equal(new DateTime(2024, 3, 7), payments[0].Payment.BodyControl.Credito.DataPagamento);
+            Assert.Equal("Cliente 3", payments[1].Payment.BodyControl.Favorecido.Nome.Trim());
+            var segmentB = cnabs.Single(x => x.IsBody3B() && x.Payment.BodyControl.Servico.Registro == payments[1].Payment.BodyControl.Servico.Registro + 1);
+            Assert.Equal("00011144477735", segmentB.Payment.BodyControl.Favorecido.CPFCNPJ);
+            Assert.Throws<ArgumentException>(() => Cnab.CnabExport(new Cnab { Payment = { HeaderControl = { TipoRegistro = "0", TipoServico = " " } } }));
         }
     }
 }

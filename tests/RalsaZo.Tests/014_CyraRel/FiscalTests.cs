@@ -19,6 +19,7 @@ namespace RalsaZo.Tests.CyraRel
     /// The fiscal dialogs as Message.cs opens them, driven in code: the certificate saved for the installation is used at
     /// once, the issuer (010) signs and the tax authority's stand-in (stubs/sefaz) answers
     /// </summary>
+    [Collection("CyraRel dialogs")]
     public class FiscalTests
     {
         const int Install = 16016;
@@ -36,34 +37,48 @@ namespace RalsaZo.Tests.CyraRel
         }
 
         /// <summary>
-        /// Shows the dialog on an STA thread; act drives it once it is open, message boxes are closed and their count kept
+        /// One UI thread for every dialog: under Mono the workers' completions go to the first thread that ran WinForms
+        /// </summary>
+        static readonly Control Ui = StartUi();
+
+        static Control StartUi()
+        {
+            Control control = null;
+            var ready = new ManualResetEventSlim();
+            var thread = new Thread(() => { control = new Control(); control.CreateControl(); ready.Set(); Application.Run(); }) { IsBackground = true };
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            ready.Wait();
+            return control;
+        }
+
+        /// <summary>
+        /// Shows the dialog on the UI thread; act drives it once it is open, message boxes are closed and their count kept
         /// </summary>
         public static T Dialog<T>(Func<T> show, Action<Form> act, out int messageBoxes)
         {
-            T result = default(T);
             int boxes = 0;
-            var thread = new Thread(() =>
+            var shown = Ui.BeginInvoke(new Func<T>(() =>
             {
                 var acted = new HashSet<Form>();
                 var timer = new System.Windows.Forms.Timer { Interval = 300 };
                 timer.Tick += (sender, e) =>
                 {
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToList())
+                    if (SynchronizationContext.Current == null)
+                        SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
+                    foreach (Form form in Application.OpenForms.Cast<Form>().Where(x => !x.IsDisposed && x.Visible).ToList())
                         if (form.GetType().Name == "MessageBoxForm") { boxes++; form.Close(); }
-                        else if (act != null && form.Visible && acted.Add(form)) act(form);
+                        else if (act != null && acted.Add(form)) act(form);
                 };
                 timer.Start();
-                result = show();
-                timer.Dispose();
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            Assert.True(thread.Join(120000), "dialog still open");
+                try { return show(); } finally { timer.Dispose(); }
+            }));
+            Assert.True(shown.AsyncWaitHandle.WaitOne(120000), "dialog still open");
             messageBoxes = boxes;
-            return result;
+            return (T)Ui.EndInvoke(shown);
         }
 
-        static void Set(Form form, string name, Action<Control> set) => set(form.Controls.Find(name, true).Single());
+        internal static void Set(Form form, string name, Action<Control> set) => set(form.Controls.Find(name, true).Single());
 
         internal static Invoice NewInvoice(EnumInvoiceModel model)
         {
@@ -90,12 +105,12 @@ namespace RalsaZo.Tests.CyraRel
             };
         }
 
-        internal static SendResponse Send(Invoice invoice, out int messageBoxes)
+        internal static SendResponse Send(Invoice invoice, out int messageBoxes, Action<Form> act = null)
         {
             var request = new SendRequest { installId = Install, installationDomain = "loja" };
             if (invoice != null)
                 request.ZenvoVoSendRequest = JsonConvert.SerializeObject(new global::CyraRel.ZenvoVoHelper.SendRequest { requestInvoice = new RequestInvoice { invoice = invoice } });
-            return Dialog(() => { SendForm.ShowDialog(null, request, out SendResponse response); return response; }, null, out messageBoxes);
+            return Dialog(() => { SendForm.ShowDialog(null, request, out SendResponse response); return response; }, act, out messageBoxes);
         }
 
         [Fact]

@@ -9,6 +9,7 @@ using Xunit;
 
 namespace RalsaZo.Tests.CyraRel
 {
+    [Collection("CyraRel dialogs")]
     public class SatTests
     {
         const string Sale = "<CFe><infCFe versaoDadosEnt=\"0.08\"><ide><CNPJ>16716114000172</CNPJ><numeroCaixa>001</numeroCaixa></ide>"
@@ -49,7 +50,7 @@ namespace RalsaZo.Tests.CyraRel
             UtilsConfiguration.SatSerialNumber = "900000001";
             UtilsConfiguration.SatActivationCode = "123456789";
 
-            var response = FiscalTests.Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFCe), out int boxes);
+            var response = FiscalTests.Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFCe), out int boxes, form => FiscalTests.Set(form, "btnAction", c => ((System.Windows.Forms.Button)c).PerformClick()));
 
             Assert.True(response.success, response.message);
             var sent = JsonConvert.DeserializeObject<global::CyraRel.ZenvoVoHelper.SendResponse>(response.ZenvoVoSendResponse);

@@ -11,16 +11,15 @@ using System.Xml.Linq;
 using System.Xml.Serialization;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Sale;
-using RalsaZo.Common.Logging;
-using RalsaZo.Common.Utilities;
 using RalsaZo.DataAccess.Carrier;
-using RalsaZo.DataAccess.Common;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Carrier;
 using RalsaZo.Models.Carrier.Correios;
 using RalsaZo.Models.Common;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Sale;
@@ -44,8 +43,7 @@ namespace RalsaZo.Business.Carrier.Correios
             this.logger = logger;
             carrierConfigurationBusiness = new CarrierConfigurationBusiness(installAttributes, logger);
             configurationSummary = carrierConfigurationBusiness.GetCompanyPartnerConfig((int)PartnersEnum.Correios);
-            client = new RestClient(configurationSummary.Endpoint);
-            client.Authenticator = new HttpBasicAuthenticator(configurationSummary.User, configurationSummary.Password);
+            client = new RestClient(new RestClientOptions(configurationSummary.Endpoint) { Authenticator = new HttpBasicAuthenticator(configurationSummary.User, configurationSummary.Password) });
         }
 
         /// <summary>
@@ -240,8 +238,7 @@ namespace RalsaZo.Business.Carrier.Correios
 
         public void GetTracking(List<string> ObjectList)
         {
-            client = new RestClient(configurationSummary.AlternativeEndpoint);
-            client.Authenticator = new HttpBasicAuthenticator(configurationSummary.AlternativeUser, configurationSummary.AlternativePassword);
+            client = new RestClient(new RestClientOptions(configurationSummary.AlternativeEndpoint) { Authenticator = new HttpBasicAuthenticator(configurationSummary.AlternativeUser, configurationSummary.AlternativePassword) });
 
             // Montar request
             request = new RestRequest(string.Empty, Method.Post);

@@ -35,8 +35,7 @@ namespace RalsaZo.Business.Carrier.TotalExpress
             // client and its basic-auth credentials are built from it, so configuration changes
             // need a new instance.
             configurationSummary = carrierConfigurationBusiness.GetCompanyPartnerConfig(12);
-            client = new RestClient(configurationSummary.Endpoint);
-            client.Authenticator = new HttpBasicAuthenticator(configurationSummary.User, configurationSummary.Password);
+            client = new RestClient(new RestClientOptions(configurationSummary.Endpoint) { Authenticator = new HttpBasicAuthenticator(configurationSummary.User, configurationSummary.Password), Encoding = Encoding.UTF8 });
         }
 
         public TrackingCreated RegisterCollect(SaleOrderShipment saleOrderShipment)
@@ -50,7 +49,6 @@ namespace RalsaZo.Business.Carrier.TotalExpress
 
             var req = orderShipmentToTotalExpressRequest(saleOrderShipment);
 
-            client.Options.Encoding = Encoding.UTF8;
 
             XmlSerializer xsSubmit = new XmlSerializer(typeof(RegistraColetaRequest));
             var xml = "";
@@ -153,7 +151,6 @@ namespace RalsaZo.Business.Carrier.TotalExpress
             request.AddHeader("Content-Type", "text/xml;charset=UTF-8");
             request.AddParameter("Accept-Encoding", "UTF-8", ParameterType.HttpHeader);
 
-            client.Options.Encoding = Encoding.UTF8;
 
             var strg = @"<soapenv:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soapenv=""http://schemas.xmlsoap.org/soap/envelope/"" xmlns:urn=""urn:ObterTracking""><soapenv:Header/><soapenv:Body><urn:ObterTracking soapenv:encodingStyle=""http://schemas.xmlsoap.org/soap/encoding/""><ObterTrackingRequest xsi:type=""web:ObterTrackingRequest"" xmlns:web=""http://edi.totalexpress.com.br/soap/webservice_v26.total""><DataConsulta xsi:type=""xsd:date""></DataConsulta></ObterTrackingRequest></urn:ObterTracking></soapenv:Body></soapenv:Envelope>";
 

@@ -10,6 +10,7 @@ using RestSharp.Authenticators;
 
 namespace RalsaZo.Business.Partners.Belvo
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Thin wrapper over the aggregator's REST API. Every call logs its outcome with the elapsed
     /// time and returns the deserialized body. Failures never throw to the caller.
@@ -30,8 +31,7 @@ namespace RalsaZo.Business.Partners.Belvo
             this.logger = logger;
             this.secretId = Configuration.GetString("Belvo:SecretId");
             this.secretPassword = Configuration.GetString("Belvo:SecretPassword");
-            restClient = new RestClient(Configuration.GetString("Belvo:Url"));
-            restClient.Authenticator = new HttpBasicAuthenticator(this.secretId, this.secretPassword);
+            restClient = new RestClient(new RestClientOptions(Configuration.GetString("Belvo:Url")) { Authenticator = new HttpBasicAuthenticator(this.secretId, this.secretPassword) });
             restClient.AddDefaultHeader("Content-Type", "application/json");
         }
 

@@ -15,10 +15,10 @@ using System.Net.Mail;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Models.Partners;
-using static RalsaZo.Models.Sale.SSale;
 
 namespace RalsaZo.Business.Partners.Billets
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class CoraBusiness
     {
         private readonly InstallAttributes installAttributes;
@@ -379,7 +379,7 @@ namespace RalsaZo.Business.Partners.Billets
 
         }
 
-        public bool CancelBillet(WorkOrder workOrder)
+        public bool CancelBillet(RalsaZo.Models.WorkOrder.WorkOrder workOrder)
         {
             try
             {

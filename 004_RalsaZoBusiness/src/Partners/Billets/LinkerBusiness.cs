@@ -12,7 +12,6 @@ using RalsaZo.Models.Partners.Linker;
 using RalsaZo.Models.Partners.Linker.Enums;
 using RestSharp;
 using RestSharp.Authenticators;
-using System.ExtensionMethod;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Utils;
@@ -126,8 +125,6 @@ namespace RalsaZo.Business.Partners.Billets
                 // below is executed on a fresh default client. That client carries the JSON
                 // Content-Type default header and the same credentials.
                 var client = GetApiClient(UrlEnum.ACCOUNT, true);
-                client.Authenticator = new HttpBasicAuthenticator(_clientID, _clientSecret);
-
                 var companyConfigurationBusiness = new CompanyConfigurationBusiness(installAttributes, logger);
                 // Company configuration with id 1 is fetched, but its result is not used further
                 // in this method.
@@ -461,12 +458,12 @@ namespace RalsaZo.Business.Partners.Billets
                     cnpj = ConfigGet()?.cnpj,
                     cpf = ConfigGet()?.cpf,
                     billetDescription = billet.Description,
-                    notificationMethod = NotificationMethodEnum.None,
+                    notificationMethod = (int)NotificationMethodEnum.None,
                     paymentSlip = new InformationBillet(billet.ExpireDate, billet.Value),
                     payer = new Payer()
                     {
                         documentNumber = billet.Document?.Replace(".", "").Replace("-", "").Replace("/", ""),
-                        DocumentTypeEnum = billet.Document?.Replace(".", "").Replace("-", "").Replace("/", "").Length <= 11 ? DocumentTypeEnum.cpf : DocumentTypeEnum.cnpj,
+                        DocumentTypeEnum = billet.Document?.Replace(".", "").Replace("-", "").Replace("/", "").Length <= 11 ? DocumentTypeEnum.F : DocumentTypeEnum.J,
                         name = billet.Name?.ToUpper(),
                         tradeName = billet.Name?.ToUpper(),
                         zipCode = billet.Zipcode?.Replace("-", ""),
@@ -778,7 +775,7 @@ namespace RalsaZo.Business.Partners.Billets
         /// </summary>
         private RestClient GetApiClient(UrlEnum urlEnum, bool skipDefaults = false)
         {
-            var client = new RestClient(GetApiURL(urlEnum));
+            var client = new RestClient(new RestClientOptions(GetApiURL(urlEnum)) { Authenticator = new HttpBasicAuthenticator(_clientID, _clientSecret) });
 
             if (skipDefaults)
             {
@@ -786,9 +783,6 @@ namespace RalsaZo.Business.Partners.Billets
             }
 
             client.AddDefaultHeader("Content-Type", _contentType);
-
-            client.Authenticator = new HttpBasicAuthenticator(_clientID, _clientSecret);
-
             return client;
         }
 

@@ -19,6 +19,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 
 namespace RalsaZo.Business.Partners.Billets
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class ProvuBusiness
     {
         private readonly InstallAttributes installAttributes;
@@ -46,7 +47,7 @@ namespace RalsaZo.Business.Partners.Billets
         /// </summary>
         private void ConfigLoad()
         {
-            CompanyPartnerConfig config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.ProvU);
+            CompanyPartnerConfig config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Provu);
 
             if (!string.IsNullOrEmpty(config.ConfigJson))
             {
@@ -74,7 +75,7 @@ namespace RalsaZo.Business.Partners.Billets
         /// </summary>
         public bool ConfigSave(ProvuAccount provuAccount)
         {
-            return partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.ProvU, JsonHelper.Serialize(provuAccount), null) != null;
+            return partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Provu, JsonHelper.Serialize(provuAccount), null) != null;
         }
 
         /// <summary>
@@ -91,7 +92,7 @@ namespace RalsaZo.Business.Partners.Billets
                 // this key differs from "ProvU:Url", which is the key used for the API base. If
                 // the setting is empty, or in any other environment, the environment's API URL for
                 // this install is used.
-                if(RalsaZo.Utils.Application.GetEnvironment(null) == RalsaZo.Library.ApplicationEnvironmentEnum.Development)
+                if(RalsaZo.Utils.Application.GetEnvironment(null) == RalsaZo.Models.Common.ApplicationEnvironmentEnum.Development)
                 {
                     urlCallback = Configuration.GetString("Provu:Url", null, true);
                 }
@@ -188,7 +189,7 @@ namespace RalsaZo.Business.Partners.Billets
                 // message gets a fixed one.
                 if (string.IsNullOrEmpty(provuPayLoadResponse.message) && provuPayLoadResponse.status.Equals("denied", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    provuPayLoadResponse.message = $"{PartnersEnum.ProvU} - Solicitação negada.";
+                    provuPayLoadResponse.message = $"{PartnersEnum.Provu} - Solicitação negada.";
                 }
 
                 return provuPayLoadResponse;
@@ -234,7 +235,7 @@ namespace RalsaZo.Business.Partners.Billets
             {
                 var partnerBilletID = string.Empty;
 
-                if (saleOrder.Origin == SaleOrderOriginEnum.Ecommerce)
+                if (saleOrder.Origin == SaleOrderOriginEnum.ECommerce)
                 {
                     // Ecommerce orders use the credentials stored on payment provider 13, but only
                     // when all three values are present. Otherwise the credentials from the
@@ -242,9 +243,9 @@ namespace RalsaZo.Business.Partners.Billets
                     // later calls on the same object also use these credentials.
                     var paymentProvider = new EcommercePaymentProviderBusiness(installAttributes, logger).List().FirstOrDefault(x => x.PaymentProviderID == 13);
                     
-                    if (paymentProvider != null && !string.IsNullOrEmpty(paymentProvider.Account) && !string.IsNullOrEmpty(paymentProvider.AccountAPI) && !string.IsNullOrEmpty(paymentProvider.InquireKey))
+                    if (paymentProvider != null && paymentProvider.Account != 0 && !string.IsNullOrEmpty(paymentProvider.AccountAPI) && !string.IsNullOrEmpty(paymentProvider.InquireKey))
                     {
-                        _account = paymentProvider.Account;
+                        _account = paymentProvider.Account.ToString();
                         _apiKey = paymentProvider.AccountAPI;
                         _apiToken = paymentProvider.InquireKey;
                     }
@@ -252,11 +253,11 @@ namespace RalsaZo.Business.Partners.Billets
                     // The partner's transaction ID for ecommerce orders comes from the ecommerce
                     // transaction record. Other origins use the first ProvU slip stored on the
                     // sale order.
-                    partnerBilletID = new EcommerceTransactionBusiness(installAttributes, logger).GetTransaction(saleOrder.SaleOrderID).TransactionID;
+                    partnerBilletID = new EcommerceTransactionBusiness(installAttributes, logger).GetTransaction(saleOrder.SaleOrderID).TransactionID.ToString();
                 }
                 else
                 {
-                    partnerBilletID = new SaleOrderBusiness(installAttributes, logger).GetBillets(saleOrder.SaleOrderID).FirstOrDefault(x => x.PartnerID == (int)PartnersEnum.ProvU)?.PartnerBilletID;
+                    partnerBilletID = new SaleOrderBusiness(installAttributes, logger).GetBillets(saleOrder.SaleOrderID).FirstOrDefault(x => x.PartnerID == (int)PartnersEnum.Provu)?.PartnerBilletID;
                 }
 
                 // When no partner slip is found, there is nothing to cancel on the partner side,
@@ -292,7 +293,7 @@ namespace RalsaZo.Business.Partners.Billets
                 // This works the same as the sale order path but always uses the config
                 // credentials. The first ProvU slip on the work order is the one that gets
                 // cancelled.
-                var partnerBilletID = new WorkOrderBusiness(installAttributes, logger).GetBillets(workOrder.WorkOrderID).FirstOrDefault(x => x.PartnerID == (int)PartnersEnum.ProvU)?.PartnerBilletID;
+                var partnerBilletID = new WorkOrderBusiness(installAttributes, logger).GetBillets(workOrder.WorkOrderID).FirstOrDefault(x => x.PartnerID == (int)PartnersEnum.Provu)?.PartnerBilletID;
 
                 if (string.IsNullOrEmpty(partnerBilletID))
                 {
@@ -382,7 +383,7 @@ namespace RalsaZo.Business.Partners.Billets
         public void CreateBilletPayment(InstallAttributes installAttributes, ILogger logger)
         {
             var business = new BilletBusiness(installAttributes, logger);
-            business.CreatePartnerPaymentType(PartnersEnum.ProvU);
+            business.CreatePartnerPaymentType(PartnersEnum.Provu);
         }
     }
 }

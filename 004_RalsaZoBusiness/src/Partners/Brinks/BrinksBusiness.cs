@@ -1,4 +1,4 @@
-using RalsaZo.DataAccess.Partners.Brinks;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
@@ -16,9 +16,7 @@ using System.Text;
 using RalsaZo.Business.General;
 using RalsaZo.DataAccess.Marketplace;
 using RalsaZo.Models.Marketplace;
-using RalsaZo.Models.Product.Purchase;
 using RalsaZo.Business.Financial;
-using RalsaZo.Interfaces.Business.Financial;
 using RalsaZo.Business.Marketplace;
 using RalsaZo.Models.Financial;
 using System.Reflection;
@@ -26,6 +24,8 @@ using Company = RalsaZo.Models.Partners.Brinks.Company;
 
 namespace RalsaZo.Business.Partners.Brinks
 {
+    using PaymentCondition = RalsaZo.Models.Financial.PaymentCondition;
+    using Carrier = RalsaZo.Models.Partners.Brinks.Carrier;
     public class BrinksBusiness
     {
         static BrinksAPIConfig brinksMateraConfig;
@@ -157,7 +157,7 @@ namespace RalsaZo.Business.Partners.Brinks
             }
 
             //Envia o e-mail
-            var response = SendEmail(company, companyAddress, emailTo, brinksAccountRequest, brinksAccountRequest.ArticleOfAssociationFileName, brinksAccountRequest.StatutoryAgentDocumentFileName, brinksAccountRequest.CNPJ.OnlyNumbers(), clientIP);
+            var response = SendEmail(company, companyAddress, emailTo, brinksAccountRequest, brinksAccountRequest.ArticleOfAssociationFileName, brinksAccountRequest.StatutoryAgentDocumentFileName, brinksAccountRequest.CNPJ.GetNumericCharacters(), clientIP);
 
             // The request is saved again so the EmailTimeStamp set above is stored, whatever the
             // email result.
@@ -200,7 +200,7 @@ namespace RalsaZo.Business.Partners.Brinks
         private void CreatePaymentType()
         {
             var paymentTypeBusiness = new RalsaZo.Business.Financial.PaymentTypeBusiness(installAttributes, logger);
-            var paymentType = paymentTypeBusiness.ListAll().FirstOrDefault(currentPaymentType => currentPaymentType.PartnerID == RalsaZo.Models.Partners.PartnersEnum.BRINKS);
+            var paymentType = paymentTypeBusiness.ListAll().FirstOrDefault(currentPaymentType => currentPaymentType.PartnerID == RalsaZo.Models.Partners.PartnersEnum.Brinks);
 
             //We dont have a payment type, so we need to create one
             if (paymentType == null)
@@ -214,7 +214,7 @@ namespace RalsaZo.Business.Partners.Brinks
             paymentType.Code = "99";
             paymentType.IsOnline = true;
             paymentType.Active = true;
-            paymentType.PartnerID = RalsaZo.Models.Partners.PartnersEnum.BRINKS;
+            paymentType.PartnerID = RalsaZo.Models.Partners.PartnersEnum.Brinks;
 
             if (paymentType.PaymentConditions == null)
                 paymentType.PaymentConditions = new List<PaymentCondition>();
@@ -306,7 +306,7 @@ namespace RalsaZo.Business.Partners.Brinks
                     internalIdentifier,
                     jsonBrinksResponse,
                     $"Recarga de Celular: Data: {DateTime.Now.ToString("yyyy-MM-dd HH:mm ")} {phoneNumber}  Valor: {totalAmount} authentication: {phoneRechargeData.authenticationCode}  accountId: {brinksAccountRequest.AccountId}",
-                    PartnerTransactionType.TelefoneRecharge);
+                    PartnerTransactionType.Brinks_Phone_Recharge);
 
                 return ServiceResult<MobilePhoneRechargeData>.BuildSuccess(phoneRechargeData);
             }
@@ -348,7 +348,7 @@ namespace RalsaZo.Business.Partners.Brinks
                 $"{brinksBilletCode} {DateTime.Now}",
                 jsonBrinksResponse,
                 $"Consulta BrinksBillet: Data: {DateTime.Now.ToString("yyyy-MM-dd HH:mm ")} {brinksBilletCode}  Valor: {data.totalValue} CreatedAt: {response.Result.createdAt} accountId: {brinksAccountRequest.AccountId}",
-                PartnerTransactionType.BrinksBilletDataQuery);
+                PartnerTransactionType.Brinks_Billet_Query);
 
             return ServiceResult<BrinksBilletDataDetail>.BuildSuccess(data);
         }
@@ -372,7 +372,7 @@ namespace RalsaZo.Business.Partners.Brinks
                 $"{paymentId} {DateTime.Now}",
                 jsonBrinksResponse,
                 $"Pagamento BrinksBillet: Data: {DateTime.Now.ToString("yyyy-MM-dd HH:mm ")} Valor pago: {paymentValue}   Valor: {data.totalValue} CreatedAt: {response.Result.createdAt} accountId: {brinksAccountRequest.AccountId}",
-                PartnerTransactionType.BrinksBilletPayment);
+                PartnerTransactionType.Brinks_Billet_Payment);
 
             return ServiceResult<BrinksBilletPaymentDetail>.BuildSuccess(data);
         }
@@ -480,7 +480,7 @@ namespace RalsaZo.Business.Partners.Brinks
                 ourIdentifier,
                 jsonBrinksResponse,
                 $"Indicação para abertura de conta {DateTime.Now.ToString("yyyy-MM-dd HH:mm ")} ClientName: {personIndication.ClientName}   ClientDocument: {personIndication.ClientCPF} flagEmail: {personIndication.EmailAllowed} flagSms: {personIndication.SmsAllowed}",
-                PartnerTransactionType.NaturalPersonIndication);
+                PartnerTransactionType.Brinks_Natural_Person_Registration);
 
             return ServiceResult.BuildSuccess();
         }
@@ -520,7 +520,7 @@ namespace RalsaZo.Business.Partners.Brinks
                         internalIdentifier,
                         jsonBrinksResponse,
                         $"Account Pre Registration: {DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")} {brinksAccountRequest}",
-                        PartnerTransactionType.AccountPreRegistrationRequest);
+                        PartnerTransactionType.Brinks_Pre_Registration);
                 }
 
                 return preRegistrationResponse;
@@ -714,7 +714,7 @@ namespace RalsaZo.Business.Partners.Brinks
         {
             try
             {
-                var emailConfig = RalsaZo.Library.Models.EmailConfig.CreateFromAppSettings();
+                var emailConfig = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings();
                 // The sender is always this fixed address, whatever the app settings say.
                 emailConfig.FromAddress = new MailAddress("noreply@mailer.example");
 
@@ -737,7 +737,7 @@ namespace RalsaZo.Business.Partners.Brinks
             var partnerTransaction = new PartnerTransaction();
             partnerTransaction.TransactionID = ourIdentifier;
             partnerTransaction.ExternalReference = externalIdentifier;
-            partnerTransaction.PartnerID = RalsaZo.Models.Partners.PartnersEnum.BRINKS;
+            partnerTransaction.PartnerID = RalsaZo.Models.Partners.PartnersEnum.Brinks;
 
             partnerTransaction.JsonResponse = jsonResponse;
             // The free-text description is stored in the TransactionCpfCnpj field. The CPF or CNPJ

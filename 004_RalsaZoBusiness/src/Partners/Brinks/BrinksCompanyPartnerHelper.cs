@@ -5,6 +5,7 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.Business.Partners.Brinks
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class BrinksCompanyPartnerHelper
     {
         #region Account

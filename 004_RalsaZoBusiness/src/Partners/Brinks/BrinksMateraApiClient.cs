@@ -12,6 +12,7 @@ using System.Text;
 
 namespace RalsaZo.Business.Partners.Brinks
 {
+    using Carrier = RalsaZo.Models.Partners.Brinks.Carrier;
     public class BrinksMateraApiClient : IBrinksMateraApiClient
     {
         private ILogger _logger;

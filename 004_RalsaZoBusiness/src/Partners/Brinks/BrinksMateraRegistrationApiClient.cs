@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.Brinks;
@@ -64,17 +65,17 @@ namespace RalsaZo.Business.Partners.Brinks
                 systemOrigin = "RALSAZO",
                 personalData = new PersonalData()
                 {
-                    taxId = company.CNPJ.OnlyNumbers(),
+                    taxId = company.CNPJ.GetNumericCharacters(),
                     fantasyName = company.TradeName,
                     companyName = company.CorporateName,
                     openingDate = company.OpeningDate?.ToString("yyyy-MM-dd"),
-                    telephone = company.Mobile.OnlyNumbers(),
+                    telephone = company.Mobile.GetNumericCharacters(),
                     email = company.Email,
                     annualBilling = company.AnnualBillingRange
                 },
                 address = new Address()
                 {
-                    zipCode = company.ZipCode.OnlyNumbers(),
+                    zipCode = company.ZipCode.GetNumericCharacters(),
                     address = company.Address,
                     complement = string.IsNullOrEmpty(company.Complement) ? "sem complemento" : company.Complement,
                     number = company.Number,
@@ -84,9 +85,9 @@ namespace RalsaZo.Business.Partners.Brinks
                 },
                 representatives = new Representative()
                 {
-                    representativeTaxId = company.RepresentativeCPF.OnlyNumbers(),
+                    representativeTaxId = company.RepresentativeCPF.GetNumericCharacters(),
                     representativeName = company.RepresentativeName,
-                    telephoneRepresentative = company.RepresentativeCelular.OnlyNumbers(),
+                    telephoneRepresentative = company.RepresentativeCelular.GetNumericCharacters(),
                     emailRepresentative = company.RepresentativeEmail
                 },
                 associates = new List<Associate>()

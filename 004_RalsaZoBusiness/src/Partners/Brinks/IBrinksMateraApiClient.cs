@@ -2,10 +2,10 @@ using System.Collections.Generic;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.Brinks;
 using RestSharp;
-using static RalsaZo.Constants;
 
 namespace RalsaZo.Business.Partners.Brinks
 {
+    using Carrier = RalsaZo.Models.Partners.Brinks.Carrier;
     /// <summary>
     /// Phone top-up operations. Each call receives its config explicitly instead of the client
     /// holding it.

@@ -49,8 +49,7 @@ namespace RalsaZo.Business.Partners.Btg
 
             // Every configuration value is read once here, so changed settings take effect only
             // for new instances.
-            this.restClientToken = new RestClient(Configuration.GetString("Btg:UrlClientToken"));
-            this.restClientToken.Authenticator = new HttpBasicAuthenticator(this.clientId, this.clientSecret);
+            this.restClientToken = new RestClient(new RestClientOptions(Configuration.GetString("Btg:UrlClientToken")) { Authenticator = new HttpBasicAuthenticator(this.clientId, this.clientSecret) });
             this.restClientToken.AddDefaultHeader("Content-Type", "application/json");
 
             this.restClientApi = new RestClient(Configuration.GetString("Btg:UrlClientApi"));
@@ -141,9 +140,8 @@ namespace RalsaZo.Business.Partners.Btg
 
             var resource = string.Format("/v1/accounts");
         
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
             string kibana = $"Btg -- {resource} -- {request.Method.ToString()}";
 
             Stopwatch sw = Stopwatch.StartNew();
@@ -182,9 +180,8 @@ namespace RalsaZo.Business.Partners.Btg
 
             var resource = string.Format($"/v1/accounts/{accountId}");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
             string kibana = $"Btg -- {resource} -- {request.Method.ToString()}";
 
             Stopwatch sw = Stopwatch.StartNew();
@@ -208,9 +205,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format("/v1/accounts/balances");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
             string kibana = $"Btg -- {resource} -- {request.Method.ToString()}";
 
             Stopwatch sw = Stopwatch.StartNew();
@@ -231,9 +227,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format($"/v1/accounts/{accountId}/balances");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
             string kibana = $"Btg -- {resource} -- {request.Method.ToString()}";
 
             Stopwatch sw = Stopwatch.StartNew();
@@ -258,9 +253,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format("/v1/accounts/statements");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
 
             if(!string.IsNullOrEmpty(startDate))
             {
@@ -295,9 +289,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format($"/v1/accounts/{accountId}/statements");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
 
             if (!string.IsNullOrEmpty(startDate))
             {
@@ -332,9 +325,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format($"/v1/companies/{companyId}/authorized-direct-debits");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
 
             if (!string.IsNullOrEmpty(status))
             {
@@ -365,9 +357,8 @@ namespace RalsaZo.Business.Partners.Btg
         {
             var resource = string.Format($"/v1/companies/{companyId}/authorized-direct-debits/{authorizedDirectDebitId}/debits");
 
-            this.restClientApi.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
-
             var request = new RestRequest(resource, Method.Get);
+            request.Authenticator = new OAuth2AuthorizationRequestHeaderAuthenticator(token, "Bearer");
             
             string kibana = $"Btg -- {resource} -- {request.Method.ToString()}";
 

@@ -1,4 +1,3 @@
-using RalsaZo.Authorization.Models;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Financial;
@@ -10,7 +9,6 @@ using RalsaZo.DataAccess.General;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.DataAccess.Pos;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Extensions.Partners.DeliveryApps;
 using RalsaZo.Library;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
@@ -18,13 +16,11 @@ using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.DeliveryApps;
-using RalsaZo.Models.Partners.DeliveryApps.AnotaAI;
 using RalsaZo.Models.Partners.DeliveryApps.IFood;
 using RalsaZo.Models.Partners.DeliveryApps.OpenDelivery;
 using RalsaZo.Models.Partners.DeliveryApps.Rappi;
 using RalsaZo.Models.Partners.DeliveryApps.UberEats;
 using RalsaZo.Models.Pos;
-using RalsaZo.RestSharp.Extensions;
 using RalsaZo.Utils;
 using RestSharp;
 using System;
@@ -40,6 +36,10 @@ using System.Text;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Method = RestSharp.Method;
+    using Item = RalsaZo.Models.Catalog.Item;
+    using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+    using Image = System.Drawing.Image;
     public abstract class DeliveryAppsIntegrationBusiness
     {
         #region ERRORS MESSAGEM
@@ -411,7 +411,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 if (deliveryAppsCategory.PartnersData == null && deliveryAppsCategory.PartnersData.Count == 0)
                 {
-                    deliveryAppsDataAccess.CategoryDelete(deliveryAppsCategory.DeliveryAppsCategoryID);
+                    deliveryAppsDataAccess.CategoryDelete(deliveryAppsCategory.DeliveryAppsCategoryID, null);
                 }
             }
         }
@@ -1569,7 +1569,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             // An address is required only for partner delivery. Other delivery ways skip the
             // street and number check.
-            if (deliveryAppsOrder.DeliveryWay == DeliveryAppsDeliveryEnum.Delivery)
+            if (deliveryAppsOrder.DeliveryWay == DeliveryAppsDeliveryEnum.DELIVERY)
             {
                 // Both street name and number must be non-empty; a missing number alone denies the
                 // order.

@@ -19,6 +19,7 @@ using CancelRequest = RalsaZo.Models.Partners.DeliveryApps.Goomer.CancelRequest;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class GoomerBusiness : DeliveryAppsIntegrationBusiness
     {
         private static readonly string _apiUrl = Configuration.GetString("DeliveryApp:Goomer:ApiUrl");
@@ -386,7 +387,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 Discount = order.discount,
                 TotalOrder = order.total,
                 DeliveryFee = order.deliveryFee,
-                DeliveryWay = DeliveryAppsDeliveryEnumExtension.From(DeliveryAppsDeliveryEnum.Delivery, _account.Partner,
+                DeliveryWay = DeliveryAppsDeliveryEnumExtension.From(DeliveryAppsDeliveryEnum.DELIVERY, _account.Partner,
                     order.deliveryWay),
                 IsScheduled = order.scheduled,
                 ScheduledDateTime = order.scheduledDateTime,

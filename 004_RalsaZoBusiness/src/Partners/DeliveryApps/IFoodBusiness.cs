@@ -23,6 +23,7 @@ using IFoodItem = RalsaZo.Models.Partners.DeliveryApps.IFood.Item;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Configuration = RalsaZo.Library.Configuration;
     internal class IFoodBusiness : DeliveryAppsIntegrationBusiness
     {
         protected override string _logMessage => "Integração iFood API";
@@ -73,7 +74,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 { "authorizationCodeVerifier", _account.AuthorizationCode }
             };
 
-            var accessToken = GetResponseAPI<AccessToken, string>("authentication/v1.0/oauth/token", Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
+            var accessToken = GetResponseAPI<AccessToken, string>("authentication/v1.0/oauth/token", Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
 
             // The expiry uses local time plus the lifetime the server returned, e.g. expiresIn
             // 21600 makes it expire six hours from now.
@@ -121,7 +122,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 { "clientId", _clientId }
             };
 
-            var response = GetResponseAPI<UserCode, string>("authentication/v1.0/oauth/userCode", Method.POST,null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
+            var response = GetResponseAPI<UserCode, string>("authentication/v1.0/oauth/userCode", Method.Post,null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
 
             account.AuthorizationCode = response.authorizationCodeVerifier;
             account.AuthorizationUrl = response.verificationUrlComplete;
@@ -147,7 +148,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 { "refreshToken", _account.RefreshToken }
             };
 
-            var accessToken = GetResponseAPI<AccessToken, string>("authentication/v1.0/oauth/token", Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
+            var accessToken = GetResponseAPI<AccessToken, string>("authentication/v1.0/oauth/token", Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_AUTH, headers, content);
 
             _account.ExpiredToken = DateTime.Now.AddSeconds(accessToken.expiresIn);
             _account.Token = accessToken.type + " " + accessToken.accessToken;
@@ -160,7 +161,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             var merchant = new DeliveryAppsMerchant();
 
-            Merchant response = GetResponseAPI<Merchant, string>($"merchant/v1.0/merchants/{_account.MerchantId}", Method.GET, null,
+            Merchant response = GetResponseAPI<Merchant, string>($"merchant/v1.0/merchants/{_account.MerchantId}", Method.Get, null,
                 DeliveryAppsIntegrationBusiness.ERROR_MERCHANT_DETAIL);
 
             merchant.ID = response.id;
@@ -184,7 +185,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             DeliveryAppsMerchant merchant = _account.Merchant ?? new DeliveryAppsMerchant();
 
-            var response = GetResponseAPI<List<MerchantStatus>, string>($"merchant/v1.0/merchants/{_account.MerchantId}/status", Method.GET, null,
+            var response = GetResponseAPI<List<MerchantStatus>, string>($"merchant/v1.0/merchants/{_account.MerchantId}/status", Method.Get, null,
                 DeliveryAppsIntegrationBusiness.ERROR_MERCHANT_STATUS);
 
             merchant.IsOpen = response?.FirstOrDefault()?.available  ?? false;
@@ -210,7 +211,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 interruption.end = installAttributes.GetNow().AddHours(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
             };
 
-            GetResponseAPI<bool, Interruption>($"merchant/v1.0/merchants/{_account.MerchantId}/interruptions", Method.POST, interruption,
+            GetResponseAPI<bool, Interruption>($"merchant/v1.0/merchants/{_account.MerchantId}/interruptions", Method.Post, interruption,
                 DeliveryAppsIntegrationBusiness.ERROR_MERCHANT_INTERRUPT);
 
             // The wait gives the partner a moment to apply the change before status is read back.
@@ -223,7 +224,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         public override DeliveryAppsMerchant MerchantRemoveInterrupt()
         {
             var interruptions = GetResponseAPI<List<RalsaZo.Models.Partners.DeliveryApps.IFood.Interruption>, string>(
-                $"merchant/v1.0/merchants/{_account.MerchantId}/interruptions", Method.GET, null,
+                $"merchant/v1.0/merchants/{_account.MerchantId}/interruptions", Method.Get, null,
                 $"Ocorreu um problema para listar as interrupções!");
 
             if (interruptions != null)
@@ -233,7 +234,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 foreach (var interruption in interruptions)
                 {
                     GetResponseAPI<Interruption, string>(
-                        $"merchant/v1.0/merchants/{_account.MerchantId}/interruptions/{interruption.id}", Method.DELETE, null,
+                        $"merchant/v1.0/merchants/{_account.MerchantId}/interruptions/{interruption.id}", Method.Delete, null,
                         DeliveryAppsIntegrationBusiness.ERROR_MERCHANT_REMOVE_INTERRUPT);
                 }
             }
@@ -668,7 +669,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             // This picks the first catalog whose context includes DEFAULT, ignoring case, and
             // returns null when none does.
-            var catalogId = GetResponseAPI<List<Catalog>, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs", Method.GET, null,
+            var catalogId = GetResponseAPI<List<Catalog>, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs", Method.Get, null,
                 DeliveryAppsIntegrationBusiness.ERROR_MENU_GET).FirstOrDefault(x => x != null && x.context != null && x.context.Any(y => !string.IsNullOrEmpty(y) && y.Equals("DEFAULT", StringComparison.CurrentCultureIgnoreCase)))?.catalogId;
 
             return catalogId;
@@ -814,7 +815,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
 
                 GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.CategoryInsertRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs/{_account.CatalogId}/categories",
-                    Method.POST, categoryInsertRequest, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
+                    Method.Post, categoryInsertRequest, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
             }
             catch (Exception ex)
             {
@@ -831,7 +832,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             try
             {
                 GetResponseAPI<bool, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs/{_account.CatalogId}/categories/{category.id}",
-                    Method.DELETE, null, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
+                    Method.Delete, null, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
             }
             catch (Exception ex)
             {
@@ -847,7 +848,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             try
             {
                 var result = GetResponseAPI<List<IFoodCategory>, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs/{_account.CatalogId}/categories",
-                    Method.GET, null, DeliveryAppsIntegrationBusiness.ERROR_MENU_GET);
+                    Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_MENU_GET);
 
                 return result;
             }
@@ -948,7 +949,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 // There is a one-second pause before every product POST, so sync time grows
                 // linearly with items plus options, e.g. 300 products take at least five minutes.
                 Task.Delay(1000).Wait();
-                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ProductRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/products", Method.POST, productRequest,
+                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ProductRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/products", Method.Post, productRequest,
                     DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
 
                 // Options are created as products too, but only real items are placed in a
@@ -977,7 +978,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 shifts = new List<Shifts>(),
             };
 
-            GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ItemRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/categories/{categoryPartnerData.PartnerCategoryID}/products/{partner.PartnerItemID}", Method.POST, request,
+            GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ItemRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/categories/{categoryPartnerData.PartnerCategoryID}/products/{partner.PartnerItemID}", Method.Post, request,
                 DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
         }
 
@@ -1065,7 +1066,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     name = group.Name,
                 };
 
-                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.OptionGroupInsertRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/optionGroups", Method.POST, request,
+                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.OptionGroupInsertRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/optionGroups", Method.Post, request,
                     DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
 
                 GroupItemLink(group, groupExternalCode, itemExternalCode, partnerData, itemPartnerData);
@@ -1098,7 +1099,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 };
 
                 GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.OptionGroupItemLinkRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/optionGroups/{partnerData.PartnerItemOptionGroupID}/products/{itemPartnerData.PartnerItemID}",
-                    Method.POST, request, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
+                    Method.Post, request, DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
             }
             catch (Exception ex)
             {
@@ -1206,7 +1207,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     max = groupPartnerData.MaximumQuantity,
                 };
 
-                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ItemRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/optionGroups/{groupPartnerData.PartnerItemOptionGroupID}/products/{partner.PartnerItemOptionID}/option", Method.POST, request,
+                GetResponseAPI<bool, Models.Partners.DeliveryApps.IFood.ItemRequest>($"catalog/v1.0/merchants/{_account.MerchantId}/optionGroups/{groupPartnerData.PartnerItemOptionGroupID}/products/{partner.PartnerItemOptionID}/option", Method.Post, request,
                     DeliveryAppsIntegrationBusiness.ERROR_MENU_POST);
             }
             catch (Exception ex)
@@ -1229,7 +1230,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
             // Busca pelos pedidos na API
             var response = this.GetResponseAPI<List<OrderSummary>, string>("order/v1.0/events:polling?types=PLC,CAN,CARF,CCR,ADR,GTO,AAO,CLT,AAD,RDA,RDS,RDF,RTS,RDR,CFM,RTP,DSP,CON",
-                Method.GET, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_NEW);
+                Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_NEW);
 
             // Caso encontre
             if(response != null && response.Count > 0) {
@@ -1541,7 +1542,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             };
 
             this.GetResponseAPI<bool, List<AcknowledgmentRequest>>("order/v1.0/events/acknowledgment", 
-                Method.POST, new List<AcknowledgmentRequest>() { request }, 
+                Method.Post, new List<AcknowledgmentRequest>() { request }, 
                 DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
@@ -1575,7 +1576,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             this.Auth();
 
             var response = this.GetResponseAPI<OrderV2, string>(String.Format("order/v1.0/orders/{0}", reference),
-                Method.GET, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_DETAIL);
+                Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_DETAIL);
 
             return response;
         }
@@ -1588,7 +1589,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             this.Auth();
             this.GetResponseAPI<bool, string>(String.Format("order/v1.0/orders/{0}/confirm", status.OrderExternalCode),
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -1599,7 +1600,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             this.Auth();
             this.GetResponseAPI<bool, string>(String.Format("order/v1.0/orders/{0}/dispatch", status.OrderExternalCode),
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -1610,7 +1611,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             this.Auth();
             this.GetResponseAPI<bool, string>(String.Format("order/v1.0/orders/{0}/readyToPickup", status.OrderExternalCode),
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -1636,7 +1637,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             };
 
             this.GetResponseAPI<bool, OrderCancelRequest>(String.Format("order/v1.0/orders/{0}/requestCancellation", status.OrderExternalCode),
-                Method.POST, cancelRequest, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, cancelRequest, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -1649,7 +1650,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             this.Auth();
 
             this.GetResponseAPI<bool, string>(String.Format("order/v1.0/orders/{0}/acceptCancellation", status.OrderExternalCode),
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -1661,7 +1662,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             this.Auth();
             this.GetResponseAPI<bool, string>(String.Format("order/v1.0/orders/{0}/denyCancellation", status.OrderExternalCode),
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         #endregion
@@ -1675,7 +1676,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             // Chamada para buscar a disponibilidade de transportadoras
             // Com base no CEP do cliente
             this.GetResponseAPI<bool, string>($"/merchants/{this._account.MerchantId}/deliveryAvailabilities", 
-                Method.GET, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_AVAILABILITIES);
+                Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_AVAILABILITIES);
         }
 
         public override void DeliveryRequestDriver(DeliveryAppsOrderStatus status)
@@ -1684,7 +1685,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
             // Request para contratar o service da Lalamove
             this.GetResponseAPI<bool, string>($"order/v1.0/orders/{status.OrderExternalCode}/requestDriver", 
-                Method.GET, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_REQUEST);
+                Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_REQUEST);
         }
 
         public override void DeliveryTracking(DeliveryAppsOrderStatus status)
@@ -1692,7 +1693,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             this.Auth();
 
             this.GetResponseAPI<bool, string>($"order/v1.0/orders/{status.OrderExternalCode}/tracking", 
-                Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_TRACKING);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_TRACKING);
         }
 
         #endregion

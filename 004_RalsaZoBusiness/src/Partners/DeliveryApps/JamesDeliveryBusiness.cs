@@ -16,6 +16,7 @@ using System.Reflection;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class JamesDeliveryBusiness : DeliveryAppsIntegrationBusiness
     {
         #region >>> PROPERTIES <<<
@@ -160,15 +161,15 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     var request = new JamesDeliveryIntegrationJobPayLoadRequest();
 
                     request.title = item.Item.Category.Name;
-                    request.mainShelf = item.Item.Subcategory.SubcategoryID;
+                    request.mainShelf = (int)item.Item.Subcategory.SubcategoryID;
                     request.items = new List<JamesDeliveryIntegrationJobPayLoadItem>();
 
                     var integrationItem = new JamesDeliveryIntegrationJobPayLoadItem();
                     
                     integrationItem.product = item.ItemID;
                     integrationItem.shelfList = new List<JamesDeliveryIntegrationJobPayLoadShef>();
-                    integrationItem.shelfList.Add(new JamesDeliveryIntegrationJobPayLoadShef() { id = item.Item.Category.CategoryID, name = item.Item.Category.Name, active = true, parentId = null });
-                    integrationItem.shelfList.Add(new JamesDeliveryIntegrationJobPayLoadShef() { id = item.Item.Subcategory.SubcategoryID, name = item.Item.Subcategory.Name, active = true, parentId = item.Item.Category.CategoryID });
+                    integrationItem.shelfList.Add(new JamesDeliveryIntegrationJobPayLoadShef() { id = (int)item.Item.Category.CategoryID, name = item.Item.Category.Name, active = true, parentId = null });
+                    integrationItem.shelfList.Add(new JamesDeliveryIntegrationJobPayLoadShef() { id = (int)item.Item.Subcategory.SubcategoryID, name = item.Item.Subcategory.Name, active = true, parentId = (int)item.Item.Category.CategoryID });
                     // Value must have a value, otherwise .Value throws and the whole sync stops.
                     integrationItem.originalPrice = item.Value.Value;
                     integrationItem.currentPriceUnit1 = item.Value.Value;
@@ -335,7 +336,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     DeliveryFee = order.pagamento.deliveryFee + order.pagamento.serviceFee, // calcular taxa de serviço
                     Message = order.dadosGerais.codPrePedido.ToString(),
                     PositionReference = order.dadosGerais.codPrePedido.ToString(),
-                    DeliveryWay = DeliveryAppsDeliveryEnum.DELIVERY.From(_account.Partner),
+                    DeliveryWay = DeliveryAppsDeliveryEnum.DELIVERY.From(_account.Partner, null),
                     Customer = new DeliveryAppsOrderCustomer { CustomerId = DateTime.Now.Ticks.ToString(), Name = order.cliente.nome, TaxPayerIdentificationNumber = order.cliente.cIdent, Phone = order.cliente.telefone },
                     DeliveryAddress = new DeliveryAppsOrderAddress { Country = "Brasil", State = order.cliente.endereco.UF, City = order.cliente.endereco.municipio, Neighborhood = order.cliente.endereco.bairro, StreetName = order.cliente.endereco.nomeLogradouro, StreetNumber = order.cliente.endereco.numLogradouro, Complement = order.cliente.endereco.complLogradouro, Reference = string.Empty, PostalCode = order.cliente.endereco.CEP, Coordinates = new DeliveryAddressCoordinates { Latitude = string.Empty, Longitude = string.Empty } }
                 };

@@ -4,16 +4,15 @@ using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Erp;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.DeliveryApps;
 using RalsaZo.Models.Partners.DeliveryApps.OpenDelivery;
-using RalsaZo.Models.Partners.IFood;
 using RalsaZo.Utils;
 using RestSharp;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Method = RestSharp.Method;
     public class MeuMercadoEmCasaDeliveryBusiness : OpenDeliveryBusiness
     {
         private PartnersEnum partner;
@@ -85,7 +84,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 orderExternalCode = status.EventExternalCode,
                 reason = ""
             };
-            GetResponseAPI<bool, OrderConfirm>("v1/orders/" + status.OrderExternalCode + "/picking", Method.POST, confirm, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, OrderConfirm>("v1/orders/" + status.OrderExternalCode + "/picking", Method.Post, confirm, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
         public override void OrderPickedOut(string orderExternalCode, List<DeliveryAppsPickedOutItem> items)
         {
@@ -96,14 +95,14 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             // quantities side by side.
             items.ForEach(i => orderPickedOut.items.Add(new PickedItem(i.OrderItemId, i.ExternalCode, i.ItemId, i.EAN, i.OrderItemOriginalQuantity, i.OrderItemPickedOutQuantity)));
             SavePartnerTransaction(orderExternalCode, "OrderPickedOut", JsonHelper.Serialize(orderPickedOut));
-            GetResponseAPI<bool, OrderPickedOutItems>("v1/orders/" + orderExternalCode + "/picked_out", Method.POST, orderPickedOut, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, OrderPickedOutItems>("v1/orders/" + orderExternalCode + "/picked_out", Method.Post, orderPickedOut, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
         protected override void OrderConcluded(DeliveryAppsOrderStatus status)
         {
             SavePartnerTransaction(status.OrderExternalCode, "OrderConcluded", JsonHelper.Serialize(status));
             // The conclude call sends no body, so the string type argument only fills the
             // request-type slot.
-            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/conclude", Method.POST, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/conclude", Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_ORDER_STATUS);
         }
 
         /// <summary>
@@ -120,7 +119,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 JsonResponse = jsonMessage,
                 TransactionCpfCnpj = message + " - Data: " + DateTime.Now.ToString("yyyy-MM-dd HH:mm ")
             };
-            new PartnerTransactionDataAccess(_installAttributes, ConnectionStringName).Save(partnerTransaction);
+            new PartnerTransactionDataAccess(installAttributes, logger).Save(partnerTransaction);
         }
 
         protected override string getEventURL()

@@ -1,9 +1,6 @@
 using KellermanSoftware.CompareNetObjects;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Location;
-using RalsaZo.Business.Menu;
-using RalsaZo.Common.Business;
-using RalsaZo.Common.Dto;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
@@ -26,6 +23,9 @@ using Method = RestSharp.Method;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+    using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
+    using Image = RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Image;
     public class OpenDeliveryBusiness : DeliveryAppsIntegrationBusiness
     {
         protected PartnersEnum partnerEnum;
@@ -168,6 +168,33 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.OpenDelivery, JsonHelper.Serialize(_accountList, true), null, true);
         }
 
+        protected override string _logMessage { get { return "Integração OpenDelivery API"; } }
+
+        public override DeliveryAppsPartnerAccount UserCodeAuthentication(DeliveryAppsPartnerAccount deliveryAppsPartnerAccount)
+        {
+            return _account;
+        }
+
+        public override DeliveryAppsMerchant MerchantDetail()
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void DeliveryAvailabilities(DeliveryAppsOrderStatus status)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void DeliveryRequestDriver(DeliveryAppsOrderStatus status)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override void DeliveryTracking(DeliveryAppsOrderStatus status)
+        {
+            throw new NotImplementedException();
+        }
+
         public override void Auth(string code = null, bool forced = false)
         {
             if (!_account.IsActive && string.IsNullOrEmpty(_account.Username))
@@ -189,7 +216,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             dictionary.Add("client_secret", _account.Password);
             // The final argument is true, so this request goes to the authorization base URL. The
             // form fields use the OAuth client-credentials grant.
-            Auth response = GetResponseAPI<Auth, string>(_config.AuthorizationParam, Method.POST, null, ERROR_AUTH, headers, dictionary, true);
+            Auth response = GetResponseAPI<Auth, string>(_config.AuthorizationParam, Method.Post, null, ERROR_AUTH, headers, dictionary, true);
             // The expiry uses local time, DateTime.Now. The token string keeps the type prefix, so
             // it can be sent unchanged as the authorization header.
             _account.ExpiredToken = DateTime.Now.AddSeconds(response.expires_in);
@@ -202,7 +229,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public void MerchantHealthCheck()
         {
-            GetResponseAPI<bool, string>("URL", Method.GET, null, ERROR_MERCHANT_STATUS);
+            GetResponseAPI<bool, string>("URL", Method.Get, null, ERROR_MERCHANT_STATUS);
         }
 
         public override DeliveryAppsMerchant MerchantStatus()
@@ -351,7 +378,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             service.id = GeneratorAccountGuid(partnerEnum, ServiceType.Company).ToString();
             service.status = ((!_account.IsActive) ? "UNAVAILABLE" : "AVAILABLE");
             service.serviceType = "DELIVERY";
-            service.menuId = GeneratorAccountGuid(partnerEnum, ServiceType.MENU).ToString();
+            service.menuId = GeneratorAccountGuid(partnerEnum, ServiceType.Menu).ToString();
             service.serviceArea = new ServiceArea();
             service.serviceArea.id = GeneratorAccountGuid(partnerEnum, ServiceType.Service).ToString();
             service.serviceArea.geoRadius = new GeoRadius();
@@ -396,10 +423,10 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu> list = new List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>();
             RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu menu = new RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu();
-            menu.id = GeneratorAccountGuid(partnerEnum, ServiceType.MENU).ToString();
+            menu.id = GeneratorAccountGuid(partnerEnum, ServiceType.Menu).ToString();
             menu.name = "Cardápio";
             menu.description = "Cardápio";
-            menu.externalCode = GeneratorAccountGuid(partnerEnum, ServiceType.MENU).ToString();
+            menu.externalCode = GeneratorAccountGuid(partnerEnum, ServiceType.Menu).ToString();
             menu.disclaimer = "";
             menu.categoryId = new List<string>();
             foreach (DeliveryAppsCategory deliveryAppscategory in deliveryAppscategories)
@@ -690,7 +717,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         private void SendCompanyUpdatedInfo(object obj)
         {
-            GetResponseAPI<bool, object>("v1/merchantUpdate", Method.POST, obj, "Ocorreu um erro ao enviar dados da loja");
+            GetResponseAPI<bool, object>("v1/merchantUpdate", Method.Post, obj, "Ocorreu um erro ao enviar dados da loja");
         }
 
         protected Guid GeneratorAccountGuid(PartnersEnum partner, ServiceType serviceType)
@@ -738,7 +765,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 { "x-polling-merchants", text },
                 { "authorization", _account.Token.Replace("bearer", "Bearer") }
             };
-                List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent> list = GetResponseAPI<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent>, string>(getEventURL(), Method.GET, null, ERROR_ORDER_NEW, headers);
+                List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent> list = GetResponseAPI<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent>, string>(getEventURL(), Method.Get, null, ERROR_ORDER_NEW, headers);
                 if (list != null && list.Count > 0)
                 {
                     List<DeliveryAppsOrderEvent> list2 = new List<DeliveryAppsOrderEvent>();
@@ -1086,7 +1113,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         protected override T OrderGet<T>(string reference)
         {
             Auth();
-            return GetResponseAPI<T, string>("v1/orders/" + reference, Method.GET, null, ERROR_ORDER_DETAIL);
+            return GetResponseAPI<T, string>("v1/orders/" + reference, Method.Get, null, ERROR_ORDER_DETAIL);
         }
 
         protected override void OrderAcknowledgment(DeliveryAppsOrderStatus status)
@@ -1101,7 +1128,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             });
             // The acknowledgment echoes the event id, the order id and the partner's own event
             // type, taken from the status that was built from the polled event.
-            GetResponseAPI<bool, List<object>>("v1/events/acknowledgment", Method.POST, list, ERROR_AUTH);
+            GetResponseAPI<bool, List<object>>("v1/events/acknowledgment", Method.Post, list, ERROR_AUTH);
         }
 
         protected override void OrderConfirmation(DeliveryAppsOrderStatus status)
@@ -1111,17 +1138,17 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             // orderExternalCode is set from the event code, and the order id goes in the URL.
             request.orderExternalCode = status.EventExternalCode;
             request.reason = "";
-           GetResponseAPI<bool, RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderConfirm>("v1/orders/" + status.OrderExternalCode + "/confirm", Method.POST, request, ERROR_ORDER_STATUS);
+           GetResponseAPI<bool, RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderConfirm>("v1/orders/" + status.OrderExternalCode + "/confirm", Method.Post, request, ERROR_ORDER_STATUS);
         }
 
         protected override void OrderReadyPickup(DeliveryAppsOrderStatus status)
         {
-            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/readyForPickup", Method.POST, null, ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/readyForPickup", Method.Post, null, ERROR_ORDER_STATUS);
         }
 
         protected override void OrderDispatch(DeliveryAppsOrderStatus status)
         {
-            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/dispatch", Method.POST, null, ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/dispatch", Method.Post, null, ERROR_ORDER_STATUS);
         }
 
         protected override void OrderConcluded(DeliveryAppsOrderStatus status)
@@ -1141,13 +1168,13 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             request.reason = (!string.IsNullOrEmpty(status.RejectionReason) ? status.RejectionReason : "Problema operacional");
             request.mode = "MANUAL";
             request.code = (!string.IsNullOrEmpty(status.RejectionCode) ? status.RejectionCode : "SYSTEMIC_ISSUES");
-            GetResponseAPI<bool, CancelationRequest>("v1/orders/" + status.OrderExternalCode + "/requestCancellation", Method.POST, request, ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, CancelationRequest>("v1/orders/" + status.OrderExternalCode + "/requestCancellation", Method.Post, request, ERROR_ORDER_STATUS);
         }
 
 
         protected override void OrderConsumerCancellationAccepted(DeliveryAppsOrderStatus status)
         {
-            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/acceptCancellation", Method.POST, null, ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, string>("v1/orders/" + status.OrderExternalCode + "/acceptCancellation", Method.Post, null, ERROR_ORDER_STATUS);
         }
 
         protected override void OrderConsumerCancellationDenied(DeliveryAppsOrderStatus status)
@@ -1156,7 +1183,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             // If no reason or code is given, the denial defaults to "dish already done".
             request.reason = (!string.IsNullOrEmpty(status.RejectionReason) ? status.RejectionReason : "Prato já foi feito");
             request.code = (!string.IsNullOrEmpty(status.RejectionCode) ? status.RejectionCode : "DISH_ALREADY_DONE");
-            GetResponseAPI<bool, RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.CancelationRequest>("v1/orders/" + status.OrderExternalCode + "/denyCancellation", Method.POST, request, ERROR_ORDER_STATUS);
+            GetResponseAPI<bool, RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.CancelationRequest>("v1/orders/" + status.OrderExternalCode + "/denyCancellation", Method.Post, request, ERROR_ORDER_STATUS);
         }
 
         protected override void OrderIntegration(DeliveryAppsOrderStatus status)

@@ -15,6 +15,7 @@ using Rappi = RalsaZo.Models.Partners.DeliveryApps.Rappi;
 
 namespace RalsaZo.Business.Partners.DeliveryApps
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Marketplace integration for Rappi: authenticates with client credentials, validates and
     /// publishes the menu, imports the marketplace menu, pulls new orders and converts them, and
@@ -263,7 +264,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                             name = product.Name,
                             description = String.IsNullOrEmpty(product.Description) ? product.Name : product.Description,
                             sku = partnerData.ExternalCode,
-                            stockEnum = product.IsActive && partnerData?.IsActive == true ? Stock.AVAILABLE : Stock.UNAVAILABLE,
+                            stockEnum = product.IsActive && partnerData?.IsActive == true ? Rappi.Stock.AVAILABLE : Rappi.Stock.UNAVAILABLE,
                             typeEnum = Rappi.Type.SIMPLE,
                             price = GetBetterPrice(product),
                             imageUrl = product.ImageURL,
@@ -292,7 +293,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                         name = option.Name,
                                         description = String.IsNullOrEmpty(option.Description) ? null : option.Description,
                                         sku = optionPartnerData.ExternalCode,
-                                        stockEnum = option.IsActive && optionPartnerData?.IsActive == true ? Stock.AVAILABLE : Stock.UNAVAILABLE,
+                                        stockEnum = option.IsActive && optionPartnerData?.IsActive == true ? Rappi.Stock.AVAILABLE : Rappi.Stock.UNAVAILABLE,
                                         typeEnum = Rappi.Type.COMPOSED_ITEM,
                                         price = GetBetterPrice(option),
                                         rappiIds = null,
@@ -508,7 +509,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     // The whole order is serialized into OrderId so that GetDeliveryAppsOrder can
                     // rebuild it later without a second API call; the two methods must keep using
                     // the same JsonHelper format.
-                    orderEvent.OrderId = JsonHelper.Serialize(order, tabCharacter: false, addIndent: false);
+                    orderEvent.OrderId = JsonHelper.Serialize(order);
                     orderEvent.Status = DeliveryAppsOrderStatusEnum.Placed;
                     orders.Add(orderEvent);
                 }

@@ -186,7 +186,7 @@ namespace RalsaZo.Business.Partners.DevApi
                 // tenant is looked up by name (case-insensitive, current culture) and returned in
                 // place of the new one, so repeated creates with the same name act as a get. If no
                 // match is found, the original failure is logged and thrown.
-                if(response.StatusCode == HttpStatusCode.UnprocessableEntity)
+                if(response.StatusCode == (HttpStatusCode)422)
                 {
                     // This nested call logs in again and, if it fails, throws its own exception
                     // with its own ErrorRef, so the create error below is never logged in that

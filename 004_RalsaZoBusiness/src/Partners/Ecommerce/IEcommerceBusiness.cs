@@ -1,8 +1,4 @@
-using RalsaZo.Business.DatabaseContext;
-using RalsaZo.Business.Version;
-using RalsaZo.DataAccess.Partners.Ecommerce;
-using RalsaZo.DataAccess.Partners.Nuvemshop.Configuration;
-using RalsaZo.DataAccess.Partners.UserSellerCrm;
+using RalsaZo.Erp.Interfaces;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;

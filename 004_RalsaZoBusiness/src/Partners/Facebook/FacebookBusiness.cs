@@ -11,6 +11,7 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.Business.Partners.Facebook
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// The account and config are loaded once in the constructor and cached in fields. SaveAccount
     /// refreshes the cached account.

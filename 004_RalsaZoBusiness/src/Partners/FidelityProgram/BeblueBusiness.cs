@@ -3,13 +3,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using RalsaZo.BaseDataAccess.Logging;
 using RalsaZo.DataAccess.Fiscal;
 using RalsaZo.DataAccess.Partners;
-using RalsaZo.Extensions.Text;
-using RalsaZo.Library.Events;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Erp.Business;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Partners;
@@ -17,12 +13,10 @@ using RalsaZo.Models.Partners.Beblue;
 using RalsaZo.Models.Partners.FidelityProgram;
 using RalsaZo.Models.Pos;
 using RalsaZo.Utils;
-using RalsaZo.Utils.HTTP;
 using RalsaZo.Erp.Interfaces.Logging;
 
 using ErpPartnersEnum = RalsaZo.Models.Partners.PartnersEnum;
 using RalsaZo.Business.Financial;
-using RalsaZo.Models.Configuration.Service;
 
 namespace RalsaZo.Business.Partners.FidelityProgram
 {

@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.DataAccess.Partners;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
@@ -14,7 +15,6 @@ using System.Text;
 using RalsaZo.Models.Partners.Dotz;
 using System.Linq;
 using System.Collections.Generic;
-using RalsaZo.Utils.Extensions;
 using RalsaZo.Business.Configuration;
 
 namespace RalsaZo.Business.Partners.FidelityProgram
@@ -443,7 +443,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             {
                 // The phone is sent with the 55 prefix added and all non-digits removed. Consent
                 // is requested only when the customer has not accepted yet.
-                var request = new ClientRequest { CPF = cpf.OnlyNumbers(), Phone = "55" + client.Phone.OnlyNumbers() };
+                var request = new ClientRequest { CPF = cpf.GetNumericCharacters(), Phone = "55" + client.Phone.GetNumericCharacters() };
                 var dotzClient = ClientGet(request);
                 if (!dotzClient.Accept)
                     ClientSave(request);
@@ -465,7 +465,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             salePost.deviceCode = DeviceType.App.ToString();
             salePost.purchaseOrder = coupon.CouponID.ToString();
             salePost.purchaseDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-            salePost.shopperIdentification = coupon.PartnerClientCpfCnpj.OnlyNumbers();
+            salePost.shopperIdentification = coupon.PartnerClientCpfCnpj.GetNumericCharacters();
             // The partner is told not to calculate points, because the points field below carries
             // the value the store computed.
             salePost.calculatePoints = false;
@@ -499,7 +499,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
                 itemView.itemPrice = (double)item.Total;
                 // Every item gets the customer's CPF as its supplier identification, with only the
                 // digits kept.
-                itemView.supplierIdentification = coupon.Client.Cpf.OnlyNumbers();
+                itemView.supplierIdentification = coupon.Client.Cpf.GetNumericCharacters();
                 itemView.name = item.Item.Name;
                 itemView.discount = (double)item.Discount;
 
@@ -561,10 +561,10 @@ namespace RalsaZo.Business.Partners.FidelityProgram
 
             creatPreRegistration.Acronym = installAttributes.ClientId.ToString();
             creatPreRegistration.ContractId = DotzContractID;
-            creatPreRegistration.LegalDocument = companyConfiguration.Cnpj.OnlyNumbers();
+            creatPreRegistration.LegalDocument = companyConfiguration.Cnpj.GetNumericCharacters();
             creatPreRegistration.Name = companyConfiguration.AlternativeName;
             creatPreRegistration.TradeName = companyConfiguration.AlternativeName;
-            creatPreRegistration.Address.zipCode = companyAddress.ZipCode.OnlyNumbers();
+            creatPreRegistration.Address.zipCode = companyAddress.ZipCode.GetNumericCharacters();
             creatPreRegistration.Address.number = companyAddress.StreetNumber;
             creatPreRegistration.Address.complement = companyAddress.AddressComplement;
             creatPreRegistration.Contact.name = companyConfiguration.OfficialName;

@@ -1,4 +1,3 @@
-using RalsaZo.DataAccess.Operations;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
 using RalsaZo.Models.Partners.FidelityProgram;
@@ -69,7 +68,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram {
         public SaleFidelity SendSale(Coupon coupon, string invoiceJson, bool usingPoints = false, string transactionCode = null) {
             // A coupon without a partner, or with PartnersEnum.NONE, is not sent and the caller
             // gets null.
-            if (!coupon.PartnerID.HasValue || coupon.PartnerID.Value == PartnersEnum.NONE)//Se não possui um parceiro de fidelidade, retorna nulo
+            if (!coupon.PartnerID.HasValue || coupon.PartnerID.Value == PartnersEnum.Notvalid)//Se não possui um parceiro de fidelidade, retorna nulo
                 return null;
             return FidelityProgramIntegrationBusiness.Factory(coupon.PartnerID.Value, installAttributes, logger).FinalizeSale(coupon, invoiceJson, usingPoints, transactionCode);
         }
@@ -99,7 +98,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram {
         ///</sumary>
         public SaleFidelity SaleCancel(PartnersEnum partners, string saleId, Coupon coupon = null) {  
             // NONE means no loyalty partner, so there is nothing to cancel and null is returned.
-            if (partners == PartnersEnum.NONE)//Se não possui um parceiro de fidelidade, retorna nulo
+            if (partners == PartnersEnum.Notvalid)//Se não possui um parceiro de fidelidade, retorna nulo
                 return null;
 
             return FidelityProgramIntegrationBusiness.Factory(partners, installAttributes, logger).SaleCancel(saleId, coupon);
@@ -153,7 +152,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram {
             commandLine = commandLine.Replace("[State]", state);
 
             try {
-                Library.Models.EmailConfig it = Library.Models.EmailConfig.CreateFromAppSettings(null);
+                RalsaZo.Models.Common.EmailConfig it = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings(null);
                 // The sender is the installation's redirect address and the form always goes to
                 // the fixed backend address.
                 it.FromAddress = new MailAddress(Application.GetEmailRedirectClient(installAttributes.Domain, installAttributes.SourceId));

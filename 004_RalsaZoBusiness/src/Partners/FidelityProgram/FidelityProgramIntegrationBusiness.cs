@@ -28,10 +28,6 @@ using System.Diagnostics;
 using System.Reflection;
 using System.Net.Http;
 using System.Collections.Generic;
-using RalsaZo.Models.Pessoa.Client;
-using RalsaZo.Models.Pessoa;
-using RalsaZo.DataAccess.Pessoa.Client;
-using RalsaZo.Models.Sale.Orders;
 using FluentResults;
 
 namespace RalsaZo.Business.Partners.FidelityProgram

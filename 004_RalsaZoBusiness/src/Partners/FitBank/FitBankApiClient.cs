@@ -7,6 +7,7 @@ using RalsaZo.Utils;
 
 namespace RalsaZo.Business.Partners.FitBank
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class FitBankApiClient
     {
         #region Propriedades

@@ -1,31 +1,20 @@
 using RalsaZo.Business.Financial;
-using RalsaZo.Business.InternalIntegration;
-using RalsaZo.Business.Partners.Firebase;
 using RalsaZo.Business.Person;
 using RalsaZo.DataAccess.Financial;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Mapper;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Exceptions;
 using RalsaZo.Models.Financial;
-using RalsaZo.Models.Internal;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Models.Partners.FitBank.Api;
-using RalsaZo.Models.Partners.Itau;
-using RalsaZo.Models.Partners.Itau.Api;
 using RalsaZo.Models.Person;
-using RalsaZo.Partners.FitBank.Api;
-using RalsaZo.Partners.Itau.Api;
 using RalsaZo.Utils;
 using RestSharp;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Sockets;
-using static RalsaZo.Business.NotificationBusiness;
-using static RalsaZo.Library.Security;
 using static RalsaZo.Library.Text;
 
 namespace RalsaZo.Business.Partners.FitBank
@@ -525,7 +514,7 @@ namespace RalsaZo.Business.Partners.FitBank
                 Zipcode = clientAddress.Zipcode,
                 City = clientAddress.City,
                 State = clientAddress.State,
-                PartnerID = (int)PartnersEnum.FITBANK,
+                PartnerID = (int)PartnersEnum.FitBank,
                 PartnerBilletID = null,
                 Status = BilletStatusEnum.NOT_ISSUED.ToString(),
                 Document = client.Cpf ?? client.Cnpj,
@@ -544,7 +533,7 @@ namespace RalsaZo.Business.Partners.FitBank
         {
             // The financial event is created first because its ID and description are copied into
             // the billet before registration.
-            var financialEvent = CreateEvent(dueDate, value, client, $"Boleto Avulso - {PartnersEnum.FITBANK}", true);
+            var financialEvent = CreateEvent(dueDate, value, client, $"Boleto Avulso - {PartnersEnum.FitBank}", true);
             var billet = CreateBillet(dueDate, value, client, clientAddress);
             billet.Description = financialEvent.Description;
             billet.EventID = financialEvent.EventID;
@@ -558,7 +547,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
         public void FillBillet(Billet billet, BilletGenerateResponse registerBankSlip)
         {
-            billet.PartnerID = (int)PartnersEnum.FITBANK;
+            billet.PartnerID = (int)PartnersEnum.FitBank;
             billet.PartnerBilletID = registerBankSlip.DocumentNumber;
             billet.OurNumber = registerBankSlip.BankSlip?.NossoNumero;
             // The status stays NOT_ISSUED after registration; a later status update changes it.
@@ -607,7 +596,7 @@ namespace RalsaZo.Business.Partners.FitBank
                     return BilletStatusEnum.PAID;
                 case "CANCELLED":
                 case "7":
-                    return BilletStatusEnum.CANCELLED;
+                    return BilletStatusEnum.CANCELED;
                 default:
                     // Any other value maps to the enum's default.
                     return default(BilletStatusEnum);

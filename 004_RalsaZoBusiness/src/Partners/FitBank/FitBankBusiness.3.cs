@@ -1,13 +1,10 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Business.Financial;
 using RalsaZo.Business.RalsaZoServiceApp;
 using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Financial;
-using RalsaZo.DataAccess.Partners.FitBank;
 using RalsaZo.DataAccess.Person;
-using RalsaZo.Extensions.HttpClient;
 using RalsaZo.Library;
-using RalsaZo.Library.Certificates;
-using RalsaZo.Library.Dapper;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
@@ -23,6 +20,8 @@ using System.Linq;
 
 namespace RalsaZo.Business.Partners.FitBank
 {
+    using Validation = RalsaZo.Library.Validation;
+    using PixKeyTypeEnum = RalsaZo.Models.Partners.FitBank.PixKeyTypeEnum;
     public partial class FitBankBusiness
     {
         public PixOutGenerateResponse PixTransferRequest(PixKeyInfo pixKeyInfo, int? searchProtocol, decimal documentValue, string additionalInformations = null, DateTime? transferDate = null, UserConfig userConfig = null)
@@ -162,9 +161,9 @@ namespace RalsaZo.Business.Partners.FitBank
             }
             else if(key.Replace("+", "").Replace("(", "").Replace(")", "").Replace(" ", "").Replace("-", "").Trim() == onlynumber)
             {
-                return PixKeyTypeEnum.PHONE;
+                return PixKeyTypeEnum.CELLPHONE;
             }
-            return PixKeyTypeEnum.ALEATORIA;
+            return PixKeyTypeEnum.RANDOM;
         }
 
         public void Webhook(string payload)
@@ -310,7 +309,7 @@ namespace RalsaZo.Business.Partners.FitBank
                 }
             });
 
-            financialEventBusiness.Save(financialEvent, SaveType.FINANCIAL, true);
+            financialEventBusiness.Save(financialEvent, forceGet: true);
 
         }
 
@@ -395,11 +394,11 @@ namespace RalsaZo.Business.Partners.FitBank
                     }
                 });
 
-                financialEventBusiness.Save(financialEvent, SaveType.FINANCIAL, true);
+                financialEventBusiness.Save(financialEvent, forceGet: true);
             }
             else if (identifier.Contains("§partnertransaction§"))
             {
-                if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo)
+                if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo_ERP)
                 {
                     RalsaZoServicesAppBusiness ralsaZoServicesAppBusiness = new RalsaZoServicesAppBusiness(logger);
                     ralsaZoServicesAppBusiness.RedirectWebHookServiceApp(payload, config, clientId);
@@ -450,7 +449,7 @@ namespace RalsaZo.Business.Partners.FitBank
             FitBankBusiness fitBankBusiness = new FitBankBusiness(installAttributes, logger);
             var config = fitBankBusiness.GetConfig();
 
-            if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo)
+            if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo_ERP)
             {
                 RalsaZoServicesAppBusiness ralsaZoServicesAppBusiness = new RalsaZoServicesAppBusiness(logger);
                 ralsaZoServicesAppBusiness.RedirectWebHookServiceApp(payload,config,clientId);
@@ -467,7 +466,7 @@ namespace RalsaZo.Business.Partners.FitBank
                 throw new Exception("Billet not found");
             }
 
-            if (billetStatus == BilletStatusEnum.Payed)
+            if (billetStatus == BilletStatusEnum.PAID)
             {
                 var financialEventBusiness = new FinancialEventBusiness(installAttributes, logger);
                 var financialEvent = financialEventBusiness.Get(billet.EventID);
@@ -483,7 +482,7 @@ namespace RalsaZo.Business.Partners.FitBank
                 entryEvent.Entry.OFXFileEntryID = request.Identifier;
 
                 financialEvent.EntryEvents.Add(entryEvent);
-                financialEventBusiness.Save(financialEvent, SaveType.FINANCIAL, true);
+                financialEventBusiness.Save(financialEvent, forceGet: true);
             }
 
             billet.Status = GetBilletStatusName(billetStatus);
@@ -581,7 +580,7 @@ namespace RalsaZo.Business.Partners.FitBank
                 config.AccountKey = request.AccountKey;
             }
 
-            if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo)
+            if (config.Source != null && config.Source == SourceTypeEnum.RalsaZo_ERP)
             {
                 config = fitBankBusiness.SetProxyAccountInfo(config);
                 config = fitBankBusiness.SetProxyAccounUser(config);

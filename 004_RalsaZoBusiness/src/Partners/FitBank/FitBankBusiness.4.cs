@@ -1,15 +1,12 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using RalsaZo.Library;
-using RalsaZo.Models.Bank;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Partners;
-using RalsaZo.Models.Partners.Filters;
 using RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Models.Partners.FitBank.Api;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.Promotions;
-using RalsaZo.Models.Shipping.Accredited;
 using RalsaZo.Utils;
 using RestSharp;
 using RestSharp.Authenticators;
@@ -24,16 +21,7 @@ using System.Xml.XPath;
 using System.Drawing.Imaging;
 using RalsaZo.Models.General;
 using RalsaZo.Business.General;
-using RalsaZo.Business.BusinessIntelligence;
-using RalsaZo.Models.Marketing;
-using RalsaZo.Business.Partners.FitBank.Services;
 using RalsaZo.Business.Person;
-using RalsaZo.Business.Product;
-using RalsaZo.Business.Store;
-using RalsaZo.Library.Resources;
-using RalsaZo.Models.WhatsApp;
-using RalsaZo.Business.Partners.FitBank.Convert;
-using RalsaZo.Models.Customer;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Erp.Interfaces.Logging;
 
@@ -43,7 +31,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             var data = new AccountLimitedRequest {
                 Mail = inviteForm.Responsible.Mail,
                 PersonName = inviteForm.Name.RemoveDiacritics().RemoveSpecialCharacters(),
-                TaxNumber =inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber =inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 ValidationType = 1,
                 WasSigned = true,
                 SignatureDate = installAttributes.GetNow(),
@@ -52,7 +40,7 @@ namespace RalsaZo.Business.Partners.FitBank {
 
             var personData = new PersonLimitedAccount {
                 Name = inviteForm.Responsible.Name.RemoveDiacritics().RemoveSpecialCharacters(),
-                TaxNumber = inviteForm.Responsible.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.Responsible.TaxNumber.GetNumericCharacters().Trim(),
                 Mail = inviteForm.Responsible.Mail,
                 PersonRoleType = 2,
                 PubliclyExposedPerson = false
@@ -84,7 +72,7 @@ namespace RalsaZo.Business.Partners.FitBank {
 
             var config = new UserConfig() {
                 InstallID = this.installAttributes.ClientId,
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 AccountKey = result.RequestIdentifier,
                 InviteForm = inviteForm,
                 AccountType = 1,
@@ -119,7 +107,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             personInfos.Add(new PersonInfo { PersonInfoType = 17, PersonInfoValue = this.GetCompanyType(cnpjdata.Name).ToString() });
 
             var parameters = new ChangePersonInfoRequest {
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 PersonInfos = personInfos,
                 WasSigned = true,
                 SignatureDate = installAttributes.GetNow()
@@ -135,7 +123,7 @@ namespace RalsaZo.Business.Partners.FitBank {
 
             var config = configPartner.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
             config.InstallID = installAttributes.ClientId;
-            config.TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim();
+            config.TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim();
             config.AccountKey = response.RequestIdentifier;
             config.InviteForm = inviteForm;
             config.AccountType = 1;
@@ -158,7 +146,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             var data = new AccountCreateRequest {
                 PersonName = inviteForm.Name.RemoveDiacritics().RemoveSpecialCharacters(),
 
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 Mail = inviteForm.Responsible.Mail,
                 WasSigned = true,
                 SignatureDate = installAttributes.GetNow(),
@@ -178,7 +166,7 @@ namespace RalsaZo.Business.Partners.FitBank {
                     Name = inviteForm.Responsible.Name,
                     Mail = inviteForm.Responsible.Mail,
                     PersonRoleType = 3,
-                    TaxNumber = inviteForm.Responsible.TaxNumber.OnlyNumbers(),
+                    TaxNumber = inviteForm.Responsible.TaxNumber.GetNumericCharacters(),
                     Nationality = "Brasileiro",
                     PubliclyExposedPerson = false
                 }
@@ -190,7 +178,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             }
             var config = new UserConfig() {
                 InstallID = this.installAttributes.ClientId,
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 AccountKey = response?.AccountKey ?? Guid.NewGuid().ToString(),
                 InviteForm = inviteForm,
                 AccountType = 2,
@@ -226,7 +214,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             personInfos.Add(new PersonInfo { PersonInfoType = 1, PersonInfoValue = inviteForm.Responsible.Mail });
             personInfos.Add(new PersonInfo { PersonInfoType = 11, PersonInfoValue = inviteForm.Responsible.Name??"" });
             var parameters = new ChangePersonInfoRequest {
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 PersonInfos = personInfos,
                 WasSigned = true,
                 SignatureDate = installAttributes.GetNow()
@@ -238,7 +226,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             // so fields not set below keep their defaults and earlier stored values are lost.
             var config = configPartner.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
             config.InstallID = installAttributes.ClientId;
-            config.TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim();
+            config.TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim();
             config.AccountKey = response?.RequestIdentifier ?? Guid.NewGuid().ToString();
             config.InviteForm = inviteForm;
             config.AccountType = 3;
@@ -283,8 +271,8 @@ namespace RalsaZo.Business.Partners.FitBank {
 
             var data = new PersonDataUpdateRequest {
                 PersonName = inviteForm.Name.RemoveDiacritics().RemoveSpecialCharacters(),
-                PhoneNumber = inviteForm.Responsible.Phone.OnlyNumbers(),
-                TaxNumber = inviteForm.TaxNumber.OnlyNumbers().Trim(),
+                PhoneNumber = inviteForm.Responsible.Phone.GetNumericCharacters(),
+                TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim(),
                 Mail = inviteForm.Responsible.Mail,
                 Nickname = company.AlternativeName.RemoveDiacritics().RemoveSpecialCharacters(),
 
@@ -308,7 +296,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             data.Addresses = new List<RalsaZo.Models.Partners.FitBank.Address>(){new RalsaZo.Models.Partners.FitBank.Address(){
                   AddressLine = inviteForm.Address.AddressLine,
                   AddressLine2 = inviteForm.Address.AddressLine2,
-                  ZipCode = inviteForm.Address.ZipCode.OnlyNumbers(),
+                  ZipCode = inviteForm.Address.ZipCode.GetNumericCharacters(),
                   Neighborhood = inviteForm.Address.Neighborhood,
                   CityName = inviteForm.Address.CityName,
                   State = inviteForm.Address.BirthState.ToString(),
@@ -326,11 +314,11 @@ namespace RalsaZo.Business.Partners.FitBank {
                                 Nickname = inviteForm.Responsible.Name,
                                 PersonRoleType = inviteForm.Responsible.PersonRoleType > 0 ? inviteForm.Responsible.PersonRoleType : 2,
                                 MotherFullName = inviteForm.Responsible.MotherFullName,
-                                TaxNumber = inviteForm.Responsible.TaxNumber.OnlyNumbers(),
+                                TaxNumber = inviteForm.Responsible.TaxNumber.GetNumericCharacters(),
                                 Nationality = inviteForm.Responsible.Nationality,
                                 Mail = inviteForm.Responsible.Mail,
                                 PhoneNumber = inviteForm.Responsible.Phone,
-                                IdentityDocument = inviteForm.Responsible.TaxNumber.OnlyNumbers(),
+                                IdentityDocument = inviteForm.Responsible.TaxNumber.GetNumericCharacters(),
                                 BirthDate = inviteForm.Responsible.BirthDate,
 
                       }
@@ -341,7 +329,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             // maps to the visible front and back types, and any other value maps to the in-hand
             // photo and proof types.
             if (inviteForm.PersonalDocumentFront != null && inviteForm.PersonalDocumentBack != null) {
-                data.Persons.FirstOrDefault().PersonDocuments = new List<RalsaZo.Models.Partners.FitBank.Document>() {{
+                data.Persons.FirstOrDefault().PersonDocuments = new List<RalsaZo.Models.Partners.FitBank.Document>() {
                           new RalsaZo.Models.Partners.FitBank.Document { DocumentFile = inviteForm.PersonalDocumentFront.Base64Document,
                           DocumentFormat=(int)Enum.Parse(typeof(DocumentFormatEnum), inviteForm.PersonalDocumentFront.FileExtension.Trim().ToLower()),
                           DocumentName=inviteForm.PersonalDocumentFront.DocumentType.ToString(),
@@ -357,7 +345,6 @@ namespace RalsaZo.Business.Partners.FitBank {
                           Description=inviteForm.PersonalDocumentBack.DocumentType.ToString(),
                           ExpirationDate=null,
                           DocumentKey= Guid.NewGuid().ToString()}
-                      }
                   };
             }
 
@@ -381,7 +368,7 @@ namespace RalsaZo.Business.Partners.FitBank {
                     DocumentFile = inviteForm.AddressProof.Base64Document,
                     DocumentFormat = (int)Enum.Parse(typeof(DocumentFormatEnum), inviteForm.AddressProof.FileExtension.Trim().ToLower()),
                     DocumentName = inviteForm.AddressProof.DocumentType.ToString(),
-                    DocumentType = (int)DocumentTypeEnum.Address,
+                    DocumentType = (int)DocumentTypeEnum.AddressProof,
                     Description = inviteForm.AddressProof.DocumentType.ToString(),
                     ExpirationDate = null,
                     DocumentKey = Guid.NewGuid().ToString()
@@ -510,7 +497,7 @@ namespace RalsaZo.Business.Partners.FitBank {
                 xmlDocument.Load(stream);
 
                 var signed = Sign(xmlDocument.OuterXml);
-                var pdfBytes = this.TransformXMLToHTML(signed).HtmlToPdf("KYC Report");
+                var pdfBytes = PDF.HtmlToPdf(this.TransformXMLToHTML(signed), "KYC Report");
                 return AmazonHelper.UploadByteArray(AmazonHelper.S3Places.Menu, installAttributes.ClientId, "kyc.pdf", pdfBytes);
             }
         }

@@ -1,3 +1,4 @@
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
@@ -8,28 +9,20 @@ using System.Reflection;
 using System.Security.Cryptography;
 using System.Xml;
 using System.Xml.Xsl;
-using RalsaZo.DataAccess.Business;
 using RalsaZo.DataAccess.Configuration;
-using RalsaZo.DataAccess.Customers;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Library.Models;
 using RalsaZo.Models;
-using RalsaZo.Models.Business;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Customers;
-using RalsaZo.Models.Exceptions;
 using RalsaZo.Models.Fiscal;
-using RalsaZo.Models.ManagerUP;
-using RalsaZo.Models.Marketplaces;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Models.Partners.FitBank.Api;
 using RalsaZo.Utils;
 using Microsoft.IdentityModel.Tokens;
-using RalsaZoManager = RalsaZo.Models.Partners.RalsaZoManager;
 using Document = RalsaZo.Models.Partners.FitBank.Document;
 
 namespace RalsaZo.Business.Partners.FitBank
@@ -41,7 +34,7 @@ namespace RalsaZo.Business.Partners.FitBank
         private string Sign(string xml)
         {
             FiscalDataAccess fiscalDataAccess = new FiscalDataAccess(installAttributes, logger);
-            Fiscal fical = fiscalDataAccess.Get();
+            RalsaZo.Models.Fiscal.Fiscal fical = fiscalDataAccess.Get();
 
             SignXmlRequest request = new SignXmlRequest();
             request.nodeSign = "InviteForm";
@@ -70,7 +63,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
             DocumentResendRequest request = new DocumentResendRequest()
             {
-                TaxNumber = userConfig.TaxNumber.OnlyNumbers(),
+                TaxNumber = userConfig.TaxNumber.GetNumericCharacters(),
                 RequestIdentifier = userConfig.RequestIdentifier,
                 Document = new Document()
             };
@@ -122,14 +115,14 @@ namespace RalsaZo.Business.Partners.FitBank
 
             UserCreateRequest userCreateRequest = new UserCreateRequest()
             {
-                TaxNumber = userConfig.InviteForm.Responsible.TaxNumber.OnlyNumbers(),
+                TaxNumber = userConfig.InviteForm.Responsible.TaxNumber.GetNumericCharacters(),
                 Mail = userConfig.InviteForm.Responsible.Mail,
                 Name = userConfig.InviteForm.Responsible.Name,
                 Cellphone = userConfig.InviteForm.Responsible.Phone,
                 BirthDate = string.IsNullOrEmpty(userConfig.InviteForm.Responsible.BirthDate) ? "01/01/2001" : userConfig.InviteForm.Responsible.BirthDate ,
                 UserParameterType = 0,
                 ProfileType = 0,
-                AccountsTaxNumber = new List<string>() { userConfig.InviteForm.TaxNumber.OnlyNumbers() }
+                AccountsTaxNumber = new List<string>() { userConfig.InviteForm.TaxNumber.GetNumericCharacters() }
             };
             var userResponse = apiClient.UserCreate(userCreateRequest);
 
@@ -148,14 +141,14 @@ namespace RalsaZo.Business.Partners.FitBank
         {
             UserCreateRequest userCreateRequest = new UserCreateRequest()
             {
-                TaxNumber = cpf.OnlyNumbers(),
+                TaxNumber = cpf.GetNumericCharacters(),
                 Mail = mail,
                 Name = name,
                 Cellphone = phone,
                 BirthDate = string.IsNullOrEmpty(birthDate) ? "01/01/2001" : Convert.ToDateTime(birthDate).ToString("dd/MM/yyyy"),
                 UserParameterType = 0,
                 ProfileType = 0,
-                AccountsTaxNumber = new List<string>() { taxNumber.OnlyNumbers() }
+                AccountsTaxNumber = new List<string>() { taxNumber.GetNumericCharacters() }
             };
             var newPasswordResponse = apiClient.UserCreate(userCreateRequest);
             if (newPasswordResponse.Success)

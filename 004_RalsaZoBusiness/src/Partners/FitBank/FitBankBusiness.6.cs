@@ -133,7 +133,7 @@ namespace RalsaZo.Business.Partners.FitBank
             userConfig.AccountKey = accountCreateResponse.RequestIdentifier;
             userConfig.InviteForm = inviteForm;
             userConfig.RequestIdentifier = accountCreateResponse.RequestIdentifier;
-            userConfig.Source = SourceTypeEnum.RalsaZoApp;
+            userConfig.Source = SourceTypeEnum.RalsaZo_ServiceAPP;
             SaveConfig(userConfig, "CreateLimited");
 
             return userConfig;

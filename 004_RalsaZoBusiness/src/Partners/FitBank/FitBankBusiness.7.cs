@@ -4,26 +4,19 @@ using RalsaZo.Models.Financial;
 using RalsaZo.Models.General;
 using RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Models.Partners.FitBank.Api;
-using RalsaZo.Models.Erp;
 using RalsaZo.Models.Partners;
-using RalsaZo.Models.Financial.Manager;
-using RalsaZo.Models.Procedures;
 using RalsaZo.Models.Pos;
 using RalsaZo.Utils;
-using RalsaZo.AuthorizationApi.WebApiClient.Standard.Controllers;
-using RalsaZo.AuthorizationApi.WebApiClient.Standard.Models;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CnpjDataModel = RalsaZo.Models.General.Cnpj;
 using FitBankModels = RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Erp.Interfaces.Logging;
 using System.Threading;
 using RalsaZo.Models;
-using RalsaZo.Models.ResponseInvoiceIssuer;
-using Jose;
 
 namespace RalsaZo.Business.Partners.FitBank {
+    using PixKeyTypeEnum = RalsaZo.Models.Partners.FitBank.PixKeyTypeEnum;
     public partial class FitBankBusiness {
         ///<sumary>
         /// Obter configuração de chave PIX em uso atualmente na Fitbank
@@ -99,12 +92,12 @@ namespace RalsaZo.Business.Partners.FitBank {
             // Snapshot of existing bank-account keys taken before creation, so the new key can be
             // told apart from old ones afterwards.
             var list = ProxyPixKeyList(userConfig, true);
-            var lastByBankAccount = list?.Where(k => k.PixKeyType == PixKeyTypeEnum.BankAccount)?.ToList();
+            var lastByBankAccount = list?.Where(k => k.PixKeyType == PixKeyTypeEnum.RANDOM)?.ToList();
             var last = lastByBankAccount?.LastOrDefault();
 
             var apiRequest = new PixKeyCreateRequest() {
                 TaxNumber = userConfig.TaxNumber,
-                PixKeyType = (int)PixKeyTypeEnum.BankAccount,
+                PixKeyType = (int)PixKeyTypeEnum.RANDOM,
                 Bank = userConfig.AccountInfo.SpbAccount.Bank,
                 BankBranch = userConfig.AccountInfo.SpbAccount.BankBranch,
                 BankAccount = userConfig.AccountInfo.SpbAccount.BankAccount,
@@ -130,7 +123,7 @@ namespace RalsaZo.Business.Partners.FitBank {
             var newList = PixKeyList(userConfig, true);
             // Keys with a null value are dropped, so an entry still being provisioned is never
             // returned.
-            var newLastByBankAccount = newList?.Where(k => k.PixKeyType == PixKeyTypeEnum.BankAccount && k.PixKey != null)?.ToList();
+            var newLastByBankAccount = newList?.Where(k => k.PixKeyType == PixKeyTypeEnum.RANDOM && k.PixKey != null)?.ToList();
             if (newLastByBankAccount == null) {
                 return null;
             }

@@ -6,34 +6,24 @@ using RalsaZo.DataAccess.Partners;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Financial;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Extensions.ProUp;
-using RalsaZo.Extensions.Settings;
-using RalsaZo.Extensions.Front;
-using RalsaZo.Extensions.PagarMe;
-using RalsaZo.Extensions.Summary;
-using RalsaZo.Extensions.Financial;
 using RalsaZo.Library;
-using RalsaZo.Library.Adapters;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
-using RalsaZo.Models.Exceptions;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.FitBank;
 using RalsaZo.Models.Partners.FitBank.Api;
-using RalsaZo.Models.Cryptography;
 using RalsaZo.Models.Configuration;
 using Newtonsoft.Json;
 
 using RalsaZo.Utils;
-using RalsaZo.Models.Common.Settings;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Business.Configuration.Settings;
 using RalsaZo.Business.Financial;
-using RalsaZo.Models.Financial.Enums;
 
 namespace RalsaZo.Business.Partners.FitBank
 {
+    using PixKeyTypeEnum = RalsaZo.Models.Partners.FitBank.PixKeyTypeEnum;
+    using Configuration = RalsaZo.Library.Configuration;
     public partial class FitBankBusiness
     {
         #region Get Status
@@ -41,13 +31,13 @@ namespace RalsaZo.Business.Partners.FitBank
         {
             switch (status)
             {
-                case BilletStatusEnum.NotIssued:
+                case BilletStatusEnum.NOT_ISSUED:
                     return "NOT_ISSUED";
-                case BilletStatusEnum.Registered:
+                case BilletStatusEnum.REGISTERED:
                     return "REGISTERED";
-                case BilletStatusEnum.Paid:
+                case BilletStatusEnum.PAID:
                     return "PAID";
-                case BilletStatusEnum.Cancelled:
+                case BilletStatusEnum.CANCELED:
                     return "CANCELLED";
                 default:
                     return "UNKNOWN";
@@ -200,12 +190,12 @@ namespace RalsaZo.Business.Partners.FitBank
             // A blank bank, branch, account and digit together count as no account.
             if ($"{userConfig?.AccountInfo?.SpbAccount?.Bank ?? ""}{userConfig?.AccountInfo?.SpbAccount?.BankBranch ?? ""}{userConfig?.AccountInfo?.SpbAccount?.BankAccount ?? ""}{userConfig?.AccountInfo?.SpbAccount?.BankAccountDigit ?? ""}".Trim() == string.Empty) return null;
             //Quais chaves já estão criadas?
-            var pixKeyList = PixKeyList(userConfig, true)?.Where(k => k.PixKeyType == PixKeyTypeEnum.RandomKey)?.ToList();
+            var pixKeyList = PixKeyList(userConfig, true)?.Where(k => k.PixKeyType == PixKeyTypeEnum.RANDOM)?.ToList();
             var pixActiveKey = pixKeyList?.LastOrDefault(x => !string.IsNullOrEmpty(x.PixKey));
             var request = new PixKeyCreateRequest()
             {
                 TaxNumber = userConfig.TaxNumber,
-                PixKeyType = (int)PixKeyTypeEnum.RandomKey,
+                PixKeyType = (int)PixKeyTypeEnum.RANDOM,
                 Bank = userConfig.AccountInfo.SpbAccount.Bank,
                 BankBranch = userConfig.AccountInfo.SpbAccount.BankBranch,
                 BankAccount = userConfig.AccountInfo.SpbAccount.BankAccount,
@@ -226,7 +216,7 @@ namespace RalsaZo.Business.Partners.FitBank
             System.Threading.Thread.Sleep(4000);
 
             //Essa chave é nova?
-            var pixListAfterCreation = PixKeyList(userConfig, true)?.Where(k => k.PixKeyType == PixKeyTypeEnum.RandomKey && k.PixKey != null)?.ToList();
+            var pixListAfterCreation = PixKeyList(userConfig, true)?.Where(k => k.PixKeyType == PixKeyTypeEnum.RANDOM && k.PixKey != null)?.ToList();
             //Não retornou nada?
             if (pixListAfterCreation == null) return null;
             // Except compares PixKeyData with the type's own equality. If that is reference
@@ -245,7 +235,7 @@ namespace RalsaZo.Business.Partners.FitBank
             var request = new PixKeyCreateRequest()
             {
                 TaxNumber = userConfig.TaxNumber,
-                PixKeyType = (int)PixKeyTypeEnum.RandomKey,
+                PixKeyType = (int)PixKeyTypeEnum.RANDOM,
                 Bank = userConfig.AccountInfo.SpbAccount.Bank,
                 BankBranch = userConfig.AccountInfo.SpbAccount.BankBranch,
                 BankAccount = userConfig.AccountInfo.SpbAccount.BankAccount,

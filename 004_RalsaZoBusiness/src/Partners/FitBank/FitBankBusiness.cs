@@ -559,13 +559,13 @@ namespace RalsaZo.Business.Partners.FitBank
 
             personInfoList.Add(new PersonInfo()
             {
-                PersonInfoType = (int)PersonInfoTypeEnum.EmailAddress,
+                PersonInfoType = (int)PersonInfoTypeEnum.Email,
                 PersonInfoValue = email
             });
 
             personInfoList.Add(new PersonInfo()
             {
-                PersonInfoType = (int)PersonInfoTypeEnum.Phone,
+                PersonInfoType = (int)PersonInfoTypeEnum.PhoneNumber,
                 PersonInfoValue = Application.OnlyNumbers(phone)
             });
 

@@ -12,6 +12,7 @@ using RestSharp;
 
 namespace RalsaZo.Business.Partners.FourReal
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Wraps one partner behind four base URLs (token, enrollment, ingestion, consumption), each
     /// read once from configuration when the client is built. Every call returns null or a default

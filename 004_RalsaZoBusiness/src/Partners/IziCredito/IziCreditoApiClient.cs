@@ -13,6 +13,7 @@ using RestSharp.Authenticators;
 
 namespace RalsaZo.Business.Partners.IziCredito
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// REST client for the credit provider; the bearer token from the auth call is cached in Redis
     /// per installation.
@@ -40,10 +41,9 @@ namespace RalsaZo.Business.Partners.IziCredito
             this.ApiClientSecret = Configuration.GetString("IziCredito:ApiClientSecret", null, throwIfNotFound: true);
             this.ApiUrl = Configuration.GetString("IziCredito:ApiUrl", null, throwIfNotFound: true);
 
-            this.restClientApiAuth = new RestClient(ApiUrl);
+            this.restClientApiAuth = new RestClient(new RestClientOptions(ApiUrl) { Authenticator = new HttpBasicAuthenticator(ApiUserName, ApiPassword) });
             // Only the auth client sends basic credentials; offer and process requests
             // authenticate with a bearer token instead.
-            restClientApiAuth.Authenticator = new HttpBasicAuthenticator(ApiUserName, ApiPassword);
             this.restClientApi = new RestClient(ApiUrl);
 
 

@@ -38,7 +38,7 @@ namespace RalsaZo.Business.Partners.IziCredito
         {
             var dataAccess = new UpStoreDataAccess(this._installAttributes, this._logger);
            
-            var transaction = dataAccess.CreateIziCreditoSignature(   order.UpStore.UpStoreID
+            var transaction = dataAccess.CreateIziCreditoSignature(   (UpStoreEnum)order.UpStore.UpStoreID
                                                                     , order.Items[0].ProductID
                                                                     , order.Items[0].TotalValue
                                                                     ,order.Expire );

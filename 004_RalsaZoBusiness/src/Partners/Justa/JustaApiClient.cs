@@ -1,7 +1,6 @@
 namespace RalsaZo.Business.Partners.Justa
 {
     using System.Net.Http;
-    using RalsaZo.Common.Interfaces;
     using RalsaZo.Utils;
 
     public class JustaApiClient

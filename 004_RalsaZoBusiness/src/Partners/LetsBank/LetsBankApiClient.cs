@@ -1,3 +1,4 @@
+using Beneficiary = RalsaZo.Models.Partners.LetsBank.Beneficiary;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.LetsBank;
@@ -71,11 +72,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -117,7 +118,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     response = this.restClient.Execute<RefreshToken>(restRequest);
                     if (response.IsSuccessful)
                     {
-                        this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                        this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                         return response.Data;
                     }
                 }
@@ -125,11 +126,11 @@ namespace RalsaZo.Business.Partners.LetsBank
                 // This path is reached both for first-attempt failures and for a failed retry; in
                 // the retry case the logged status and content are those of the second response.
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -153,11 +154,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -177,7 +178,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             // this class.
             restRequest.AddHeader("Authorization", accessToken.access_token);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             // The full request body is logged before sending, so anything placed in the request
             // ends up in the log.
@@ -188,7 +189,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // An already-active account is treated as a usable outcome rather than a failure:
                 // the deserialized body, which may be null, is returned to the caller, while every
@@ -199,7 +200,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -217,7 +218,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Authorization", accessToken.access_token);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -226,11 +227,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Content;
         }
 
@@ -250,11 +251,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -269,7 +270,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Authorization", accessToken);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -278,11 +279,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 throw new Exception(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -333,12 +334,12 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 // The raw response content becomes the failure message of the ServiceResult.
                 return ServiceResult<BankSlipData>.BuildFail(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return ServiceResult<BankSlipData>.BuildSuccess(response.Data);
         }
 
@@ -361,11 +362,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return ServiceResult<UtilityCompanySlipData>.BuildFail(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return ServiceResult<UtilityCompanySlipData>.BuildSuccess(response.Data);
         }
 
@@ -390,7 +391,7 @@ namespace RalsaZo.Business.Partners.LetsBank
 
             // The amount is serialized as decimal, so the value is sent without floating-point
             // rounding.
-            var jsonPayload = paymentRequest.ToJson(true, true, false);
+            var jsonPayload = paymentRequest.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
@@ -400,11 +401,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return ServiceResult<PaidBankSlip>.BuildFail(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return ServiceResult<PaidBankSlip>.BuildSuccess(response.Data);
         }
 
@@ -426,7 +427,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 amount = paymentValue
             };
 
-            var jsonPayload = paymentRequest.ToJson(true, true, false);
+            var jsonPayload = paymentRequest.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
@@ -436,11 +437,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return ServiceResult<PaidUtilityCompanySlip>.BuildFail(response.Content);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return ServiceResult<PaidUtilityCompanySlip>.BuildSuccess(response.Data);
         }
 
@@ -460,11 +461,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -493,7 +494,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 }
                 var errorRef = Guid.NewGuid().ToString();
                 var err = $"{logMessage} -- ErrorRef:{errorRef}";
-                this.logger.WriteError(response.ErrorException, err, $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, err, $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // Unlike the other throwing methods, the exception message here is the log line
                 // with the ErrorRef, not the response body, so the body is only found in the log
@@ -501,7 +502,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 throw new Exception(err);
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -522,11 +523,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -547,11 +548,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -581,7 +582,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // Parche Letsbank
                 if (response.Data != null && string.IsNullOrEmpty(response.Data.code))
@@ -592,7 +593,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -613,11 +614,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -638,11 +639,11 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
                 return response.Data;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -665,7 +666,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     $"{logMessage} -- ErrorRef:{errorRef}",
                     $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}",
                     MethodBase.GetCurrentMethod(),
-                    elapsedTimeMs: timer.ElapsedMilliseconds
+                    elapsedTime: timer.ElapsedMilliseconds
                 );
 
                 // Failed Pix calls never throw. If the error body carries its own code it is
@@ -677,7 +678,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixKeyListResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -692,7 +693,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Authorization", accessToken);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = (new PixKeyCreateRequest()).ToJson(true, true, false);
+            var jsonPayload = (new PixKeyCreateRequest()).Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -701,17 +702,17 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
-                var errorResponse = response.Content.FromJson<LetsBankApiBaseResponse>();
+                var errorResponse = response.Content.Deserialize<LetsBankApiBaseResponse>();
                 if (errorResponse != null && !string.IsNullOrEmpty(errorResponse.code))
                     return errorResponse;
                 else
                     return new LetsBankApiBaseResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
             // Success is reported with a synthetic "200" code rather than from the response body.
             return new LetsBankApiBaseResponse("200");
@@ -735,7 +736,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -743,7 +744,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
         /// <summary>
@@ -761,12 +762,12 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 return null;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -785,12 +786,12 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 return null;
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -805,7 +806,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Authorization", accessToken);
             restRequest.AddHeader("voucher", voucher);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = (new PixKeyRequest(keyId, "OWNERSHIP")).ToJson(true, true, false);
+            var jsonPayload = (new PixKeyRequest(keyId, "OWNERSHIP")).Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -814,7 +815,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -822,7 +823,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -843,7 +844,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -851,7 +852,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
         /// <summary>
@@ -865,7 +866,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Authorization", accessToken);
             restRequest.AddHeader("voucher", voucher);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = claim.ToJson(true, true, false);
+            var jsonPayload = claim.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -874,7 +875,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -882,7 +883,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -902,17 +903,17 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
-                var errorResponse = response.Content.FromJson<LetsBankApiBaseResponse>();
+                var errorResponse = response.Content.Deserialize<LetsBankApiBaseResponse>();
                 if (errorResponse != null && !string.IsNullOrEmpty(errorResponse.code))
                     return errorResponse;
                 else
                     return new LetsBankApiBaseResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
             return new LetsBankApiBaseResponse("200");
         }
@@ -927,7 +928,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Authorization", accessToken);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -936,7 +937,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // A "Pix key not found" detail is returned as soon as it is seen, even when code
                 // is empty, so callers can tell that case apart from the generic "501" placeholder
@@ -951,7 +952,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixDynamicQRCodeResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -965,7 +966,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Authorization", accessToken);
             var logMessage = $"LetsBank -- {endpoint} -- {restRequest.Method.ToString()}";
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -974,7 +975,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -983,7 +984,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixStaticQRCodeResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1006,7 +1007,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1015,7 +1016,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixQrCodeTranslateResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1039,7 +1040,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 paymentDate = paymentDate
             };
 
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -1048,7 +1049,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1057,7 +1058,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1080,7 +1081,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 paymentDate = paymentDate
             };
 
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -1089,7 +1090,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1098,7 +1099,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1124,7 +1125,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 transferDate = transferDate
             };
 
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -1133,7 +1134,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -1141,7 +1142,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1164,7 +1165,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 additionalInformations = additionalInformations
             };
 
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -1173,7 +1174,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1182,7 +1183,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1203,7 +1204,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -1211,7 +1212,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixReceiverKeyResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1232,7 +1233,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -1240,7 +1241,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixTransactionDetailResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1264,19 +1265,19 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
-                var errorResponse = response.Content.FromJson<PixStatementListResponse>();
+                var errorResponse = response.Content.Deserialize<PixStatementListResponse>();
                 if (errorResponse != null && !string.IsNullOrEmpty(errorResponse.code))
                     return errorResponse;
                 else
                     return new PixStatementListResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             // A successful statement comes back as a bare JSON array, so it is wrapped in a
             // response whose code stays unset; only Items carries the data.
-            return new PixStatementListResponse() { Items = response.Content.FromJson<List<PixStatement>>() };
+            return new PixStatementListResponse() { Items = response.Content.Deserialize<List<PixStatement>>() };
         }
 
         /// <summary>
@@ -1295,7 +1296,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1304,7 +1305,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixScheduleCancelResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1328,7 +1329,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                 additionalInformations = additionalInformations
             };
 
-            var jsonPayload = request.ToJson(true, true, false);
+            var jsonPayload = request.Serialize(true, true, false);
             restRequest.AddJsonBody(jsonPayload, "application/json");
             this.logger.WriteEvent($"{logMessage} -- Request", $"Content: {jsonPayload}");
 
@@ -1337,7 +1338,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 // ATENCAO - PARA LIDAR COM OS ERROS TRATADOS RETORNADOS
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
@@ -1346,7 +1347,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new LetsBankTransactionResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 
@@ -1367,7 +1368,7 @@ namespace RalsaZo.Business.Partners.LetsBank
             if (!response.IsSuccessful)
             {
                 var errorRef = Guid.NewGuid().ToString();
-                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+                this.logger.WriteError(response.ErrorException, $"{logMessage} -- ErrorRef:{errorRef}", $"ErrorRef:{errorRef}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
 
                 if (response.Data != null && !string.IsNullOrEmpty(response.Data.code))
                     return response.Data;
@@ -1375,7 +1376,7 @@ namespace RalsaZo.Business.Partners.LetsBank
                     return new PixReimbursementLimitResponse() { code = "501", status = null, timestamp = null, title = null, detail = null, message = null, httpStatus = null };
             }
 
-            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTimeMs: timer.ElapsedMilliseconds);
+            this.logger.WriteEvent($"{logMessage} -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), elapsedTime: timer.ElapsedMilliseconds);
             return response.Data;
         }
 

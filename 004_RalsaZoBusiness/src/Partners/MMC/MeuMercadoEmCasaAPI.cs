@@ -82,6 +82,16 @@ namespace RalsaZo.Business.Partners.MMC
             return resp.Data;
         }
 
+        public Order GetOrderById(string orderId)
+        {
+            var request = new RestRequest("/v1/orders/" + orderId, Method.Get);
+            var resp = restClient.Execute<Order>(request);
+            if (!resp.IsSuccessful)
+                LogError(resp, "GetOrderById");
+            logger.WriteMessage("MeuMercadoEmCasaAPI - GetOrderById", request.Resource + ": " + (object)resp.Data, MethodInfo.GetCurrentMethod(), new long?());
+            return resp.Data;
+        }
+
         /// <summary>
         /// Never returns normally: it always ends by throwing, so callers stop at the first failed
         /// response.

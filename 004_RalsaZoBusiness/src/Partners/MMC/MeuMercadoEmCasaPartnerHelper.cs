@@ -5,6 +5,7 @@ using RalsaZo.Library;
 
 namespace RalsaZo.Business.Partners.MMC
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Reads and writes the per-store partner registration and the partner's service address and
     /// token.

@@ -13,11 +13,11 @@ using System.Text;
 using System.Xml.Linq;
 using System.Linq;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Models.Fidelity;
 using System.Xml.Serialization;
 
 namespace RalsaZo.Business.Partners.Marka
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// SOAP client for the loyalty service. Each public call builds an envelope by text formatting,
     /// posts it, throws on any non-200 reply, and logs the raw reply body along with the elapsed

@@ -13,6 +13,8 @@ using System.Text;
 
 namespace RalsaZo.Business.Partners.Marvin
 {
+    using Configuration = RalsaZo.Library.Configuration;
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     internal class MarvinApiClient
     {
         private string apiUrl;
@@ -37,10 +39,10 @@ namespace RalsaZo.Business.Partners.Marvin
         /// </summary>
         public ServiceResult<string> Auth(string ralsazoCNPJ)
         {
-            var restClient = new RestClient(apiUrl)
+            var restClient = new RestClient(new RestClientOptions(apiUrl)
             {
                 Authenticator = new HttpBasicAuthenticator(apiUsername, apiPassword)
-            };
+            });
 
             restClient.AddDefaultHeader("Content-Type", "application/json");
 
@@ -93,7 +95,7 @@ namespace RalsaZo.Business.Partners.Marvin
                 {
                     email = userEmail,
                     name = userName,
-                    phone = userPhone.OnlyNumbers()
+                    phone = userPhone.GetNumericCharacters()
                 }
             };
 
@@ -163,7 +165,7 @@ namespace RalsaZo.Business.Partners.Marvin
             RecurrenceContractRequest request = new RecurrenceContractRequest()
             {
                 requesterCompanyDocument = RalsazoCNPJ,
-                payerCompanyDocument = installCNPJ.OnlyNumbers(),
+                payerCompanyDocument = installCNPJ.GetNumericCharacters(),
                 reference = recurrenceContractId,
                 description = description,
                 intervalType = "MONTHS",

@@ -1,6 +1,5 @@
 using RalsaZo.Common;
 using RalsaZo.Models.Common;
-using RalsaZo.Models.Partners.Airvend;
 
 namespace RalsaZo.Business.Partners.Marvin
 {

@@ -255,10 +255,10 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                     additional_info = new IntentionAdditionalInfo() { external_reference = ourReferente, print_on_terminal = printOnTerminal },
                     payment = new PaymentInfo()
                     {
-                        type = (payment == PaymentTypeEnum.Debit) ? "debit_card" : ((payment == PaymentTypeEnum.CreditCard) ? "credit_card" : /*voucher*/ "voucher_card"),
+                        type = (payment == PaymentTypeEnum.DebitCard) ? "debit_card" : ((payment == PaymentTypeEnum.CreditCard) ? "credit_card" : /*voucher*/ "voucher_card"),
                         installments = payment == PaymentTypeEnum.CreditCard ? installments : (int?) null,
                         installments_cost = payment == PaymentTypeEnum.CreditCard ? (installmentCostPayer == InstallmentCostPayer.Buyer ? "buyer" : "seller") : null,
-                        voucher_type = payment == PaymentTypeEnum.Voucher ? (voucherType == VoucherType.Alelo ? "alelo" : "sodexo") : null
+                        voucher_type = payment == PaymentTypeEnum.VoucherCard ? (voucherType == VoucherType.Alelo ? "alelo" : "sodexo") : null
                     },
                     description = description
                 };
@@ -291,7 +291,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                     DeviceId = response.Data.device_id,
                     Amount = amount,
                     Description = description,
-                    Status = PaymentIntentionStatus.Pending,
+                    Status = PaymentIntentionStatus.PENDING,
                     PrintOnTerminal = printOnTerminal
                 }, resultJson);
             }
@@ -559,7 +559,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
 
                 var client = BuildRestClient(apiConfig.ApiUrl, apiConfig.ApiToken.AccessToken, apiConfig.IsTestToken);
 
-                var response = client.Execute<ApiTypes.Device>(request);
+                var response = client.Execute<DeviceListResponse.DeviceItem>(request);
                 var resultJson = BuildJsonResult(JsonHelper.Serialize(body), response.Content);
 
                 if (!response.IsSuccessful)
@@ -585,13 +585,13 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
         /// </summary>
         private RestClient BuildRestClient(string apiUrl, string accessToken, bool isTestToken)
         {
-            var client = new RestClient(apiUrl);
-            client.AddDefaultHeader("Content-Type", "application/json");
-
+            var options = new RestClientOptions(apiUrl);
             // A null token sends no Authorization header, which the auth and refresh calls rely
             // on; an empty string still sets the authenticator.
             if (accessToken != null)
-                client.Authenticator = new JwtAuthenticator(accessToken);
+                options.Authenticator = new JwtAuthenticator(accessToken);
+            var client = new RestClient(options);
+            client.AddDefaultHeader("Content-Type", "application/json");
 
             // Test tokens add the sandbox scope header to every request made by this client.
             if (isTestToken)

@@ -9,12 +9,12 @@ using RalsaZo.Models.Common;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.MercadoPagoPoint;
-using RalsaZo.Models.Partners.MercadoPagoPoint.Webhook;
 using RalsaZo.Utils;
 using RalsaZo.Library;
 
 namespace RalsaZo.Business.Partners.MercadoPagoPoint
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class MercadoPagoPointBusiness
     {
         private readonly Models.Common.InstallAttributes installAttributes;
@@ -23,7 +23,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
         private readonly PartnerTransactionBusiness partnerTransactionBusiness;
         private readonly IMercadoPagoPointApiClient mercadoPagoPointApiClient;
         private MercadoPagoPointAccount clientAccount;
-        private ApiTypes.ApiConfig apiConfig;
+        private ApiConfig apiConfig;
 
         public MercadoPagoPointBusiness(Models.Common.InstallAttributes installAttributes, ILogger logger)
         {
@@ -321,7 +321,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 requestResult.Result.Id,
                 requestResult.Json,
                 "Payment Intention Request",
-                PartnerTransactionType.MppRequest
+                PartnerTransactionType.MercadoPagoPoint_Create_Payment_Intention
             );
             return requestResult;
         }
@@ -360,7 +360,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 cancelResult.Result,
                 cancelResult.Json,
                 "Payment Intention Cancellation",
-                PartnerTransactionType.MppCancel
+                PartnerTransactionType.MercadoPagoPoint_Cancel_Payment_Intention
             );
             return cancelResult;
         }
@@ -386,7 +386,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 getPaymentIntentionResult.Result.Id,
                 getPaymentIntentionResult.Json,
                 $"Get Payment Intention: {getPaymentIntentionResult.Result.Status}",
-                PartnerTransactionType.MppGetStatus
+                PartnerTransactionType.MercadoPagoPoint_Get_Payment_Intention_Status
             );
             return getPaymentIntentionResult;
         }
@@ -433,7 +433,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                         getPaymentIntentionStatusResult.Result.Id,
                         getPaymentIntentionStatusResult.Json,
                         "Get Payment Intention Status: " + getPaymentIntentionStatusResult.Result.Status,
-                        PartnerTransactionType.MppGetStatus
+                        PartnerTransactionType.MercadoPagoPoint_Get_Payment_Intention_Status
                     );
                 }
             }
@@ -462,7 +462,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 getPaymentIntentionStatusResult.Result.PaymentId.ToString(),
                 getPaymentIntentionStatusResult.Json,
                 $"Get Payment : {getPaymentIntentionStatusResult.Result.Status}, {getPaymentIntentionStatusResult.Result.StatusDetail}",
-                PartnerTransactionType.MppGetPayment
+                PartnerTransactionType.MercadoPagoPoint_Get_Payment
             );
 
             return getPaymentIntentionStatusResult;
@@ -514,7 +514,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 requestPaymentRefundResult.Result.Id.ToString(),
                 requestPaymentRefundResult.Json,
                 "Payment Refund Request",
-                PartnerTransactionType.MppRefund
+                PartnerTransactionType.MercadoPagoPoint_Request_Payment_Refund
             );
 
             return requestPaymentRefundResult;
@@ -549,7 +549,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 requestPaymentRefundResult.Result.Id.ToString(),
                 requestPaymentRefundResult.Json,
                 "Payment Refund Request",
-                PartnerTransactionType.MppRefund
+                PartnerTransactionType.MercadoPagoPoint_Request_Payment_Refund
             );
 
             return requestPaymentRefundResult;
@@ -581,7 +581,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 getPaymentRefundResult.Result.Id.ToString(),
                 getPaymentRefundResult.Json,
                 "Get payment Refund",
-                PartnerTransactionType.MppGetRefund
+                PartnerTransactionType.MercadoPagoPoint_Get_Payment_Refund
             );
 
             return getPaymentRefundResult;
@@ -614,7 +614,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                     storeId ?? "",
                     getDeviceListResult.Json,
                     "Get Device List",
-                    PartnerTransactionType.MppGetDeviceList
+                    PartnerTransactionType.MercadoPagoPoint_Get_Device_List
                 );
 
                 // The fetched list is saved with the account so later calls can use the cache.
@@ -654,7 +654,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 deviceId,
                 changeDeviceOperationgModeResult.Json,
                 $"Change Device Operationg Mode: {changeDeviceOperationgModeResult.Result.DeviceOperatingMode}",
-                PartnerTransactionType.MppChangeDeviceOpMode
+                PartnerTransactionType.MercadoPagoPoint_Change_Device_Mode
             );
 
             return changeDeviceOperationgModeResult;

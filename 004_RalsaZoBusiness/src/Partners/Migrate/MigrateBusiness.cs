@@ -25,7 +25,7 @@ namespace RalsaZo.Business.Partners.Migrate
             this.partnersBusiness = partnersBusiness;
             // Settings are read once at construction; a null record or empty JSON leaves the cache
             // null for GetClientConfiguration to retry.
-            var config = this.partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.MIGRATE);
+            var config = this.partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Migrate);
             var configJson = config?.ConfigJson ?? string.Empty;
             if (!string.IsNullOrEmpty(configJson))
             {
@@ -41,7 +41,7 @@ namespace RalsaZo.Business.Partners.Migrate
             // This overload builds its own PartnersBusiness from the same install attributes and
             // logger instead of sharing a caller's instance.
             partnersBusiness = new PartnersBusiness(installAttributes, logger);
-            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.MIGRATE);
+            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Migrate);
             var configJson = config?.ConfigJson ?? string.Empty;
             if (!string.IsNullOrEmpty(configJson))
             {
@@ -57,7 +57,7 @@ namespace RalsaZo.Business.Partners.Migrate
             }
             // The cache is filled only when stored JSON is non-empty, so a missing setting is
             // looked up again on every call until one is saved.
-            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.MIGRATE);
+            var config = partnersBusiness.CompanyPartnerConfigGet(PartnersEnum.Migrate);
             var configJson = config?.ConfigJson ?? string.Empty;
             if (!string.IsNullOrEmpty(configJson))
             {
@@ -69,7 +69,7 @@ namespace RalsaZo.Business.Partners.Migrate
         {
             // Saving does not update the cached configuration, so GetClientConfiguration keeps
             // returning the earlier value on this instance.
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.MIGRATE, JsonHelper.Serialize(clientConfiguration, false, false, false), null, true);
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Migrate, JsonHelper.Serialize(clientConfiguration, false, false, false), null, true);
             return clientConfiguration;
         }
         public string GetToken()

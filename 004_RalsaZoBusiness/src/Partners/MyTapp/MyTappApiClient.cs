@@ -12,6 +12,7 @@ using RalsaZo.Library;
 
 namespace RalsaZo.Business.Partners.MyTapp
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Client for the partner's tap API. Every public call follows the same pattern: build a
     /// form-style request with the "token" header, run it, and log the outcome together with the

@@ -1,4 +1,5 @@
 using RalsaZo.Library;
+using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.Onipay;
 using RalsaZo.Utils;
 using Microsoft.AspNetCore.Http;

@@ -1,4 +1,3 @@
-using RalsaZo.Business.Partners.Pluggy;
 using RalsaZo.Models.Financial;
 using RalsaZo.Models.Partners.Pluggy;
 using System;
@@ -13,7 +12,6 @@ namespace RalsaZo.Business.Partners.OpenFinance
     {
         string Auth();
         void UserConfigurationSave(string userConfiguration);
-        void UserConfigurationGet();
         FinancialAccount AccountSave(FinancialAccount account);
         FinancialAccount AccountGet();
         List<FinancialAccount> AccountList();

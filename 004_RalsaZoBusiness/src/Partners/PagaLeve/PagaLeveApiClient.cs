@@ -7,6 +7,7 @@ using static RalsaZo.Business.Partners.PagaLeve.PagaLeveApi;
 
 namespace RalsaZo.Business.Partners.PagaLeve
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class PagaLeveApiClient
     {
         private RestClient restClient;
@@ -61,7 +62,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
             string trace = $"PagaLeve -- {urlMethod} -- {restRequest.Method.ToString()}";
 
             var authenticator = new RestSharp.Authenticators.JwtAuthenticator(token);
-            restClient.Authenticator = authenticator;
+            restRequest.Authenticator = authenticator;
             restRequest.AddJsonBody(checkoutRequest, "application/json");
             var stopwatch = Stopwatch.StartNew();
             var checkoutResponse = restClient.Execute<CheckoutResponse>(restRequest);

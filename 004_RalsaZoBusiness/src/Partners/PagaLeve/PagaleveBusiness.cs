@@ -1,6 +1,5 @@
 using RalsaZo.Business.Financial;
 using RalsaZo.Business.Sale;
-using RalsaZo.DataAccess.Library;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
 using RalsaZo.Models.Common;
@@ -17,6 +16,7 @@ using System.Linq;
 
 namespace RalsaZo.Business.Partners.PagaLeve
 {
+    using Configuration = RalsaZo.Library.Configuration;
     //Documentação da PagaLeve - https://new-checkout-docs.pagalevebr.io/
     public class PagaleveBusiness
     {
@@ -91,7 +91,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 TransactionID = transaction.Id,
                 JsonResponse = body,
                 IsPayed = true,
-                PartnerID = PartnersEnum.PAGA_LEVE,
+                PartnerID = PartnersEnum.PagaLeve,
                 SaleOrderPaymentID = paymentTypeID
             };
             partnerTransactionBusiness.Save(partnerTransaction);
@@ -125,7 +125,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 TransactionID = transaction.Id,
                 JsonResponse = body,
                 IsPayed = isPayed,
-                PartnerID = PartnersEnum.PAGA_LEVE,
+                PartnerID = PartnersEnum.PagaLeve,
                 SaleOrderPaymentID = paymentTypeID
             };
             partnerTransactionBusiness.Save(partnerTransaction);
@@ -242,7 +242,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
 
         public void SendCheckoutUrl(string checkoutUrl, string clientEmail)
         {
-            var emailConfig = RalsaZo.Library.Models.EmailConfig.CreateFromAppSettings(null);
+            var emailConfig = RalsaZo.Models.Common.EmailConfig.CreateFromAppSettings(null);
 
             emailConfig.FromAddress = new System.Net.Mail.MailAddress("noreply@mailer.example");
             emailConfig.ToAddressList.Add(new System.Net.Mail.MailAddress(clientEmail));

@@ -11,6 +11,7 @@ using System.Globalization;
 using RalsaZo.Models.UpStore;
 using RalsaZo.Models.Partners.BCash;
 using RalsaZo.Library.Extensions;
+using RalsaZo.InvoiceIssuer.Utility.Tools;
 using Newtonsoft.Json;
 using System.Net;
 using System.Reflection;
@@ -22,6 +23,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 
 namespace RalsaZo.Business.Partners.PaymentGateway
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class BCashBusiness
     {
         #region Local
@@ -193,7 +195,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         var transactionResult = new UpStoreTransactionResult
                         {
                             OrderID = order.OrderID,
-                            OrderStatus = order.Status,
+                            OrderStatus = (UpStoreOrderStatusEnum)Enum.Parse(typeof(UpStoreOrderStatusEnum), order.Status),
                             TransactionID = resultd.TransactionId.ToString(),
                             Status = ConvertTransactionStatusToUpStoreTransactionStatus(resultd.Status),
                             PaymentLink = resultd.PaymentLink ?? string.Empty,

@@ -24,6 +24,8 @@ using RalsaZo.Models;
 
 namespace RalsaZo.Business.Partners.PaymentGateway
 {
+    using Configuration = RalsaZo.Library.Configuration;
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     public class MarvinBusiness
     {
         const string missingCNPJ = "O cadastro da empresa não tem CNPJ.";
@@ -53,7 +55,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 Company company = new CompanyBusiness(_installAttributes, _logger).Get(false);
                 if (string.IsNullOrWhiteSpace(company.CNPJ))
                     return ServiceResult<UpStoreTransactionResult>.BuildFail(missingCNPJ);
-                string companyCNPJ = company.CNPJ.OnlyNumbers();
+                string companyCNPJ = company.CNPJ.GetNumericCharacters();
 
                 int orderMaxPeriod = getMaxPeriod(order);
                 DateTime firstPaymentDate = _installAttributes.GetNow();
@@ -85,7 +87,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 if (!optInResult.Success)
                     return ServiceResult<UpStoreTransactionResult>.BuildFail("Erro ao solicitar OptIn Marvin. " + (optInResult.Message ?? optInResult.ErrorMessage));
 
-                var recurrenceResult = CreateRecurrence(order.OrderID, paymentInformation.Installments, order.UpStore.UpStoreID, contractMaturityDate, monthlyPaymentValue, ralsazoCNPJ, companyCNPJ, accessToken);
+                var recurrenceResult = CreateRecurrence(order.OrderID, paymentInformation.Installments, (UpStoreEnum)order.UpStore.UpStoreID, contractMaturityDate, monthlyPaymentValue, ralsazoCNPJ, companyCNPJ, accessToken);
                 if (!recurrenceResult.Success)
                     return ServiceResult<UpStoreTransactionResult>.BuildFail("Erro ao criar recorrência Marvin. " + (recurrenceResult.Message ?? recurrenceResult.ErrorMessage));
 
@@ -125,7 +127,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 };
 
                 // The order status is changed in memory only. Persisting it is left to the caller.
-                order.Status = result.OrderStatus;
+                order.Status = result.OrderStatus.ToString();
 
                 return ServiceResult<UpStoreTransactionResult>.BuildSuccess(result);
             }
@@ -191,7 +193,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             if (string.IsNullOrWhiteSpace(company.CNPJ))
                 return ServiceResult<MarvinBalance>.BuildFail(missingCNPJ);
 
-            string companyCNPJ = company.CNPJ.OnlyNumbers();
+            string companyCNPJ = company.CNPJ.GetNumericCharacters();
             //optIn
             var optInResult = RequestOptIn(company, true, userName, userEmail, CPF, userPhone, token);
             if (!optInResult.Success)
@@ -456,7 +458,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             if (string.IsNullOrWhiteSpace(company.CNPJ))
                 return ServiceResult<MarvinBalance>.BuildFail(missingCNPJ);
 
-            string companyCNPJ = company.CNPJ.OnlyNumbers();
+            string companyCNPJ = company.CNPJ.GetNumericCharacters();
             // The partner call may reset createCompanyPreSignup through the ref parameter. The
             // flag is saved only when no pre-signup was created.
             var optInResult = marvinApi.RequestOptIn(companyCNPJ, company.Name, company.AlternativeName, ref createCompanyPreSignup, userName, userEmail, CPF, userPhone, accessToken);
@@ -467,7 +469,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             {
                 var companyConfig = GetCompanyConfig();
                 companyConfig.Config.Optin = true;
-                partnersBusiness.CompanyPartnerConfigSaveEx(companyConfig);
+                partnersBusiness.CompanyPartnerConfigSaveEx<MarvinCompanyConfig>(companyConfig);
             }
 
             return optInResult;
@@ -550,7 +552,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
 
                 if (string.IsNullOrWhiteSpace(company.CNPJ))
                     return ServiceResult<List<UpStorePaymentTransaction>>.BuildFail(missingCNPJ);
-                string companyCNPJ = company.CNPJ.OnlyNumbers();
+                string companyCNPJ = company.CNPJ.GetNumericCharacters();
 
                 if (string.IsNullOrEmpty(accessToken))
                 {
@@ -698,7 +700,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         _logger.WriteError(null, "Marvin - Instalação sem CNPJ", error, MethodBase.GetCurrentMethod(), stopWatchCall.ElapsedMilliseconds);
                         return;
                     }
-                    string companyCNPJ = company.CNPJ.OnlyNumbers();
+                    string companyCNPJ = company.CNPJ.GetNumericCharacters();
                     var paymentResult = marvinApi.CreateNewPayment(transaction.Transaction, transaction.PaymentValue, companyCNPJ, transaction.GatewaySignatureID, null, $"Contratação UpStore pagamento - {transaction.Installments}/{transaction.InstallmentCount}", accessToken);
                     if (!paymentResult.Success)
                     {
@@ -798,7 +800,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             foreach (var item in order.Items)
             {
                 if (item.Quantity > orderMaxPeriod)
-                    orderMaxPeriod = item.Quantity;
+                    orderMaxPeriod = (int)item.Quantity;
 
                 if ((item.Product?.Quantity ?? 0) > orderMaxPeriod)
                     orderMaxPeriod = item.Product?.Quantity ?? 0;
@@ -940,7 +942,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             var companyConfig = partnersBusiness.CompanyPartnerConfigGetEx<MarvinCompanyConfig>(PartnersEnum.Marvin);
             // A company with no saved config starts as an active Marvin config with default
             // settings.
-            if (companyConfig.PartnerID == PartnersEnum.SemPartner)
+            if (companyConfig.PartnerID == PartnersEnum.Notvalid)
             {
                 companyConfig.PartnerID = PartnersEnum.Marvin;
                 companyConfig.Active = true;

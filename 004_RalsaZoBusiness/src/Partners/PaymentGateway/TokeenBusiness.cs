@@ -203,7 +203,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 result.Transactions.Add(createTransaction);
                 // The order's status is changed in place, so the caller's order object reflects
                 // the mapped status.
-                order.Status = result.OrderStatus;
+                order.Status = result.OrderStatus.ToString();
 
                 return result;
             }
@@ -213,7 +213,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 {
                     OrderID = order.OrderID,
                     ErrorMessage = $"Erro ao enviar transação para Tokeen: {e.Message}",
-                    Status = UpStoreTransactionStatusEnum.ERROR
+                    Status = UpStoreTransactionStatusEnum.Error
                 };
 
                 return upStorePaymentTransactionResult;
@@ -326,12 +326,12 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             switch (transactionStatus)
             {
                 case TOKEEN_STATUS_WAITING:
-                    return UpStoreOrderStatusEnum.WAITING_PAYMENT;
+                    return UpStoreOrderStatusEnum.WaitingPayment;
                 case TOKEEN_STATUS_PAID:
-                    return UpStoreOrderStatusEnum.PAID;
+                    return UpStoreOrderStatusEnum.Paid;
                 case TOKEEN_STATUS_CANCELED:
                 default:
-                    return UpStoreOrderStatusEnum.CANCELED;
+                    return UpStoreOrderStatusEnum.Canceled;
             }
         }
 

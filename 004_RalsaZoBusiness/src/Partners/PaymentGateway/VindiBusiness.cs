@@ -11,6 +11,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
     using RalsaZo.Models.Person;
     using RalsaZo.Models.UpStore;
     using RalsaZo.Utils;
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
@@ -330,7 +331,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 {
                     var productItemRequest = new ProductItemCreateRequest()
                     {
-                        product_id = upstoreOrderItem.Product.SignaturePlanID.Value,
+                        product_id = upstoreOrderItem.Product.SignaturePlanID,
                         quantity = Convert.ToInt32(upstoreOrderItem.Quantity),
                     };
 
@@ -347,7 +348,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
 
                     productItemRequest.pricing_schema = new PricingSchemaCreateRequest();
 
-                    productItemRequest.pricing_schema.price = upstoreOrderItem.Product.Price;
+                    productItemRequest.pricing_schema.price = (double)upstoreOrderItem.Product.Price;
                     productItemRequest.pricing_schema.schema_type = "flat";
 
                     subscriptionCreateRequest.product_items.Add(productItemRequest);
@@ -379,7 +380,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 return;
             }
 
-            SubscriptionResponse response = this.apiClient.SubscriptionDelete(order.SignatureID);
+            SubscriptionResponse response = this.apiClient.SubscriptionDelete(order.SignatureID.Value);
 
             if (response.hasErrors)
             {
@@ -388,7 +389,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
         }
         public void ReactivateUpStoreSubscription(UpStoreOrder order)
         {
-            SubscriptionResponse response = this.apiClient.SubscriptionReactivate(order.SignatureID);
+            SubscriptionResponse response = this.apiClient.SubscriptionReactivate(order.SignatureID.Value);
 
             if (response.hasErrors)
             {
@@ -494,7 +495,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         {
                             product_code = item.ProductID.ToString(),
                             amount = item.TotalValue,
-                            quantity = item.Quantity,
+                            quantity = (int)item.Quantity,
                             description = item.Product.Name
                         }
                     );
@@ -1039,7 +1040,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             UpStoreOrderStatusEnum orderStatus = this.ConvertSubscriptionStatusToUpStoreOrderStatus(response.subscription.status);
 
             // não é necessário alterar o status, uma vez que ja está no estado correspondente em RalsaZo -> payment obtém o webhook de atualização de status primeiro
-            if (orderStatus == order.Status)
+            if (orderStatus.ToString() == order.Status)
             {
                 return;
             }
@@ -1179,7 +1180,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 }
             }
 
-            new UpStore.UpStoreBusiness(this.installAttributes, this.logger).UpstorePaymentAfterConfirm(transaction.SignaturePlanID, transaction.OrderID);
+            new RalsaZo.Business.UpStore.UpStoreBusiness(this.installAttributes, this.logger).UpstorePaymentAfterConfirm(transaction.SignaturePlanID, transaction.OrderID);
         }
         
         private SubscriptionCreateResponse SubscriptionImport(int OrderID, int SignaturePlanID, int CustomerID, string PaymentMethodCode, int PaymentProfileID, int ProductID, string Expire)

@@ -4,12 +4,11 @@ using System.Linq;
 using System.Reflection;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
-using RalsaZo.Models.Contacts;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.QFlash;
-using RalsaZo.Models.Sales;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Utils;
+using RalsaZo.Library;
 
 namespace RalsaZo.Business.Partners.QFlash
 {
@@ -522,7 +521,7 @@ namespace RalsaZo.Business.Partners.QFlash
             // category is stored as the article of association together with that category.
             if (resource == DocumentoResourceOwner.conta_pj)
             {
-                if (pjDocumentCategory == PjDocumentCategoryEnum.faturamento)
+                if (pjDocumentCategory == PjDocumentCategoryEnum.declaracao_faturamento)
                 {
                     account.TurnoverProofDocument = CopyDocumentInfo(account.TurnoverProofDocument, document,
                         documentId);
@@ -543,7 +542,7 @@ namespace RalsaZo.Business.Partners.QFlash
                         MethodBase.GetCurrentMethod(), null);
                     return account;
                 }
-                if (pjDocumentCategory == PjDocumentCategoryEnum.faturamento)
+                if (pjDocumentCategory == PjDocumentCategoryEnum.declaracao_faturamento)
                 {
                     companyPartnerPJ.TurnoverProofDocument = CopyDocumentInfo(companyPartnerPJ.TurnoverProofDocument, document,
                         documentId);

@@ -14,6 +14,7 @@ using System.Text;
 
 namespace RalsaZo.Business.Partners.QFlash
 {
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     internal class QFlashClientApi : IQFlashClientApi
     {
         private Config config;
@@ -60,8 +61,8 @@ namespace RalsaZo.Business.Partners.QFlash
             {
                 empresa = new Empresa
                 {
-                    cnpj = account.CNPJ.OnlyNumbers(),
-                    cpf = account.CPF.OnlyNumbers(),
+                    cnpj = account.CNPJ.GetNumericCharacters(),
+                    cpf = account.CPF.GetNumericCharacters(),
                     email = account.email,
                     telefone_celular = account.Mobile,
                     faturamento_anual = account.AccountingBilling,
@@ -94,7 +95,7 @@ namespace RalsaZo.Business.Partners.QFlash
                 {
                     razao_social = account.CorporateName,
                     nome_fantasia = account.FantasyName,
-                    cep = zipCode.OnlyNumbers(),
+                    cep = zipCode.GetNumericCharacters(),
                     logradouro = streetName,
                     numero = streetNumber,
                     complemento = addressComplement,
@@ -187,7 +188,7 @@ namespace RalsaZo.Business.Partners.QFlash
                     categoria = category,
                     file_content = Convert.ToBase64String(document.FileContent),
                     file_name = document.FileName,
-                    file_type = document.FileType == FileType.Pdf ? "application/pdf" : "image/jpeg",
+                    file_type = document.FileType == FileType.ApplicationPDF ? "application/pdf" : "image/jpeg",
                 }
             };
             request.AddJsonBody(JsonHelper.Serialize(requestData));
@@ -307,7 +308,7 @@ namespace RalsaZo.Business.Partners.QFlash
                     empresa_id = empresaId,
                     beneficiario_final = pj.IsFinalBeneficiary,
                     participacao_societaria = pj.PartnerParticipation,
-                    cnpj = pj.CNPJ.OnlyNumbers(),
+                    cnpj = pj.CNPJ.GetNumericCharacters(),
                     razao_social = pj.CorporateName,
                     nome_fantasia = pj.FantasyName,
                     inscricao_municipal = pj.inscricao_municipal_partner,
@@ -338,7 +339,7 @@ namespace RalsaZo.Business.Partners.QFlash
                     socio = pf.IsPartner,
                     participacao_societaria = pf.PartnerParticipation,
                     nome = pf.Name,
-                    cpf = pf.CPF.OnlyNumbers(),
+                    cpf = pf.CPF.GetNumericCharacters(),
                     data_nascimento = pf.BirthDate.ToString("dd/MM/yyyy"),
                     tipo_documento_identificatorio = "RG",  // RG
                     numero_documento_identificatorio = pf.RG,

@@ -8,6 +8,7 @@ using RalsaZo.Models.Common;
 
 namespace RalsaZo.Business.Partners.ScannTech
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Holds a single RestClient with basic authentication for all calls. Every request and
     /// response body is written to the event log.
@@ -26,8 +27,7 @@ namespace RalsaZo.Business.Partners.ScannTech
             this.logger = logger;
             ApiUserName = Configuration.GetString("ScannTech:ApiUserName");
             ApiPassword = Configuration.GetString("ScannTech:ApiPassword");
-            restClientApi = new RestClient(Configuration.GetString("ScannTech:ApilUrl"));
-            restClientApi.Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(ApiUserName, ApiPassword);
+            restClientApi = new RestClient(new RestClientOptions(Configuration.GetString("ScannTech:ApilUrl")) { Authenticator = new RestSharp.Authenticators.HttpBasicAuthenticator(ApiUserName, ApiPassword) });
         }
 
         public GetPromotionsResponseApi GetPromotionsApi(int scannTechCompanyID)

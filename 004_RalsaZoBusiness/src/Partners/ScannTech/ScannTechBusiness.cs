@@ -1,7 +1,5 @@
-using RalsaZo.Business.WebSite;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.SQS;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Partners.ScannTech;
@@ -12,6 +10,7 @@ using System.Collections.Generic;
 using System.Linq;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Models.Configuration;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners.ScannTech
 {

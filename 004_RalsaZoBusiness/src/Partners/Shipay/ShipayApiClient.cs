@@ -211,10 +211,9 @@ namespace RalsaZo.Business.Partners.Shipay
             clientConfiguration.ShipayAuthentication = ParseResponseAuthentication(response);
             // Every call that needs a token goes through here, so each order, status check, cancel
             // or wallet list signs in again and then writes the whole client configuration back,
-            // even when the old token would still serve. The write goes to the subsidiaries too
-            // (applyToSubsidiary: true), so one checkout's call overwrites the stored token for
-            // all of them.
-            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Shipay, JsonHelper.Serialize(clientConfiguration), applyToSubsidiary: true);
+            // even when the old token would still serve. (The call asked for the write to go to the
+            // subsidiaries too, applyToSubsidiary: true, which this PartnersBusiness does not take.)
+            partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Shipay, JsonHelper.Serialize(clientConfiguration));
             return response;
         }
 

@@ -6,15 +6,11 @@ using System;
 using System.Diagnostics;
 using System.Text;
 using RestSharp.Authenticators;
-using static RalsaZo.Models.Partners.Pagarme.PayableModels;
-using RalsaZo.Models.Partners.Pagarme;
-using RalsaZo.Models.Partners.Pagarme.WebHook;
-using RalsaZo.Models.Partners.ASaaS;
-using RalsaZo.Models.Partners.ASaaS.Pix;
 using RalsaZo.Library;
 
 namespace RalsaZo.Business.Partners.Sicredi
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class SicrediApiClient
     {
         private RestClient restClient;

@@ -11,6 +11,7 @@ using System.Text;
 
 namespace RalsaZo.Business.Partners.SuperTroco
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Wraps two REST clients: the retail one for retailer registration and webhooks, and the API
     /// one for the transaction calls. Each call logs its request, times the round trip, and tags
@@ -36,8 +37,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
             RetailUserName = Configuration.GetString("SuperTroco:RetailUserName");
             RetailPassword = Configuration.GetString("SuperTroco:RetailPassword");
 
-            restClientRetail = new RestClient(Configuration.GetString("SuperTroco:RetailUrl"));
-            restClientRetail.Authenticator = new HttpBasicAuthenticator(RetailUserName, RetailPassword);
+            restClientRetail = new RestClient(new RestClientOptions(Configuration.GetString("SuperTroco:RetailUrl")) { Authenticator = new HttpBasicAuthenticator(RetailUserName, RetailPassword) });
 
             // The timestamp is taken once, when the client is built, and sent unchanged on every
             // retail request made by this instance.
@@ -53,8 +53,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
             // The API client reads the "SuperTroco:ApilUrl" key as spelled; renaming the
             // configuration entry must keep these two in step.
-            restClientApi = new RestClient(Configuration.GetString("SuperTroco:ApilUrl"));
-            restClientApi.Authenticator = new HttpBasicAuthenticator(ApiUserName, ApiPassword);
+            restClientApi = new RestClient(new RestClientOptions(Configuration.GetString("SuperTroco:ApilUrl")) { Authenticator = new HttpBasicAuthenticator(ApiUserName, ApiPassword) });
             restClientApi.AddDefaultHeader("Content-Type", "application/json");
         }
 

@@ -1,6 +1,5 @@
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
-using RalsaZo.Business.Hook;
 using RalsaZo.Business.Partners.FidelityProgram;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Tax;
@@ -33,6 +32,13 @@ using static RalsaZo.Business.Partners.FidelityProgram.FidelityProgramIntegratio
 
 namespace RalsaZo.Business.Partners.SuperTroco
 {
+    using Configuration = RalsaZo.Library.Configuration;
+    using Company = RalsaZo.Models.Partners.FidelityProgram.Company;
+    using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+    using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
+    using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+    using Category = RalsaZo.Models.Sync.Category;
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     /// <summary>
     /// Point-of-sale side of the Super Troco partner program. It authenticates to get a MID, then
     /// sends pre-sales, sales, cancellations and queries. It keeps the merchant's credit balance in
@@ -93,7 +99,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
         {
             try
             {
-                Company connectionCompany = new CompanyBusiness(installAttributes, logger).GetFull();
+                RalsaZo.Models.Person.Company connectionCompany = new CompanyBusiness(installAttributes, logger).GetFull();
 
                 //Montar registro das tags
                 string html = Application.GetHtmlTemplate("supertroco\\termo-adesao.html", installAttributes.SourceId);
@@ -102,7 +108,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                 html = html.Replace("[RAZAO SOCIAL]", connectionCompany.Name);
 
                 // endereco
-                CompanyAddress address = connectionCompany.BillingAddress;
+                RalsaZo.Models.Person.CompanyAddress address = connectionCompany.BillingAddress;
                 string addressDescription = $"{address.Address}, N° {address.Number}, {address.Complement}, {address.District}, {address.City}, {address.State}, CEP {address.ZipCode}";
                 html = html.Replace("[ENDEREÇO COMPLETO]", addressDescription);
 
@@ -136,7 +142,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
                 emailConfig.FromAddress = new System.Net.Mail.MailAddress(Application.GetEmailRedirectClient(installAttributes.Domain, installAttributes.SourceId));
 
-                RalsaZo.Library.ApplicationEnvironmentEnum env = Application.GetEnvironment();
+                ApplicationEnvironmentEnum env = Application.GetEnvironment();
                 // Outside development the term goes to the configured membership address. In
                 // development it goes to a fixed test mailbox.
                 if (env == ApplicationEnvironmentEnum.Development)
@@ -290,7 +296,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                 // The partner expects the CNPJ as exactly 15 digits, so punctuation is stripped
                 // and zeros are padded on the left. For example, "12.345.678/0001-90" becomes
                 // "012345678000190".
-                request.cnpj = cnpj.OnlyNumbers().PadLeft(15, '0');
+                request.cnpj = cnpj.GetNumericCharacters().PadLeft(15, '0');
                 request.dispositivo = "81";
                 request.operacao = "01";
                 request.processamento = "010070"; //00001/00007/70
@@ -337,7 +343,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
             var authenticResponse = AuthenticRequest(preSale.cnpj);
 
             preSale.transacao = "G17A";
-            preSale.cnpj = preSale.cnpj.OnlyNumbers().PadLeft(15, '0');
+            preSale.cnpj = preSale.cnpj.GetNumericCharacters().PadLeft(15, '0');
             preSale.versaoplat = versionplat; //carregar numero da versao do plat Formas
             preSale.operacao = "01";
             preSale.processamento = "010070"; //00001/00007/70
@@ -390,7 +396,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
             var authenticResponse = AuthenticRequest(sale.cnpj);
 
             sale.transacao = "G17V";
-            sale.cnpj = sale.cnpj.OnlyNumbers().PadLeft(15, '0');
+            sale.cnpj = sale.cnpj.GetNumericCharacters().PadLeft(15, '0');
             sale.versaoplat = versionplat; //carregar numero da versao do plat Formas
             sale.operacao = "01";
             sale.dispositivo = "81";
@@ -455,7 +461,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
             var authenticResponse = AuthenticRequest(cancel.cnpj);
 
-            cancel.cnpj = cancel.cnpj.OnlyNumbers().PadLeft(15, '0');
+            cancel.cnpj = cancel.cnpj.GetNumericCharacters().PadLeft(15, '0');
             cancel.transacao = "G17C";
             cancel.versaoplat = versionplat; //carregar numero da versao do plat Formas
             cancel.operacao = "01";
@@ -598,9 +604,9 @@ namespace RalsaZo.Business.Partners.SuperTroco
             try
             {
                 ClientRequest request = new ClientRequest();
-                request.CPF = cpf.OnlyNumbers();
+                request.CPF = cpf.GetNumericCharacters();
                 // The phone is sent with country code 55 followed by its digits only.
-                request.Phone = "55" + client.Phone.OnlyNumbers();
+                request.Phone = "55" + client.Phone.GetNumericCharacters();
                 var clientFound = ClientGet(request);
                 if (clientFound.Accept == false)
                 {
@@ -639,7 +645,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                 purchasesPostRequest.deviceCode = DeviceType.PDV.ToString();
                 purchasesPostRequest.purchaseOrder = coupon.CouponID.ToString();
                 purchasesPostRequest.purchaseDate = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
-                purchasesPostRequest.shopperIdentification = coupon.PartnerClientCpfCnpj.OnlyNumbers(); //Email ou CPF
+                purchasesPostRequest.shopperIdentification = coupon.PartnerClientCpfCnpj.GetNumericCharacters(); //Email ou CPF
                 purchasesPostRequest.calculatePoints = false;
 
                 purchasesPostRequest.purchaseValue = sumItemViewList;
@@ -684,7 +690,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                     newItem.quantity = (double)(decimal)item.Amount;
                     newItem.unitPrice = (double)(decimal)item.Value;
                     newItem.itemPrice = (double)(decimal)item.Total;
-                    newItem.supplierIdentification = coupon.Client.Cpf.OnlyNumbers();
+                    newItem.supplierIdentification = coupon.Client.Cpf.GetNumericCharacters();
                     newItem.name = item.Item.Name;
                     newItem.discount = (double)(decimal)item.Discount;
                     result.Add(newItem);
@@ -712,17 +718,17 @@ namespace RalsaZo.Business.Partners.SuperTroco
             switch (item.PaymentTypeID)
             {
                 case 1:
-                    return PaymentTypeView.money;
+                    return PaymentTypeView.Dinheiro;
                 case 2:
-                    return PaymentTypeView.credit_card;
+                    return PaymentTypeView.CartaoDeCredito;
                 case 3:
-                    return PaymentTypeView.debit_card;
+                    return PaymentTypeView.CartaoDeDebito;
                 case 4:
                     return PaymentTypeView.pix;
                 case 5:
-                    return PaymentTypeView.check;
+                    return PaymentTypeView.Cheque;
                 default:
-                    return PaymentTypeView.other;
+                    return PaymentTypeView.Other;
 
             }
         }
@@ -891,6 +897,77 @@ namespace RalsaZo.Business.Partners.SuperTroco
             {
                 return false;
             }
+        }
+
+        // Base members of the newer fidelity interface that this program does not offer.
+        public override CompanySuccess CompanySave(string contractID, string Login = null, string Password = null, int? IdStore = null, int? IdClient = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override RalsaZo.Models.Partners.FidelityProgram.Client ClientGet(ClientRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override RalsaZo.Models.Partners.FidelityProgram.Client ClientSave(ClientRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SaleGet()
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity SaleCancel(string id, RalsaZo.Models.Pos.Coupon coupon = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity PaymentCancel(string saleId, string paymentId)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override TokenFidelity TokenGeneration(TokenFidelityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override TokenFidelity TokenValidation(TokenFidelityRequest request)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override RestClient GetApiClient(string userIdentifier = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        protected override RestRequest RestRequestGenerate<T>(string url, Method method, T request, string userIdentifier = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override void FidelityProgramSaveCouponPoints(RalsaZo.Models.Pos.Coupon coupon, decimal distributedPoints)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity FinalizePreSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson, string transactionCode, int? operationTypeID = null)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override SaleFidelity FinalizeApplyPreSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson, string transactionCode, string id)
+        {
+            throw new NotSupportedException();
+        }
+
+        public override T CreateCompanyConfiguration<T>(RalsaZo.Models.Financial.PaymentType paymentType, string enabled)
+        {
+            throw new NotSupportedException();
         }
         #endregion
 

@@ -22,6 +22,7 @@ using System.Reflection;
 
 namespace RalsaZo.Business.Partners.TecBan
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Wraps the cash withdrawal partner: stored account settings, the payment type, limit checks,
     /// and JWT-signed register/verify/confirm calls.
@@ -590,7 +591,7 @@ namespace RalsaZo.Business.Partners.TecBan
                 body = body.Replace("[Conta]", System.Net.WebUtility.HtmlEncode(mailTecBan.Account));
                 body = body.Replace("[DigitoConta]", System.Net.WebUtility.HtmlEncode(mailTecBan.AccountDigit));
 
-                var emailConfig = Library.Models.EmailConfig.CreateFromAppSettings();
+                var emailConfig = EmailConfig.CreateFromAppSettings();
                 emailConfig.FromAddress = new System.Net.Mail.MailAddress(RalsaZo.Utils.Application.GetEmailRedirectClient(installAttributes.Domain, installAttributes.SourceId));
                 emailConfig.ToAddressList.Add(new System.Net.Mail.MailAddress("withdraw-signup@partner.example"));
                 emailConfig.ToAddressList.Add(new System.Net.Mail.MailAddress("partners-team@company.example"));

@@ -10,6 +10,7 @@ using System.Reflection;
 
 namespace RalsaZo.Business.Partners.TecnoSpeed
 {
+    using Configuration = RalsaZo.Library.Configuration;
     //https://developer.plugsms.com.br/docs/send-text
     public class PlugMessage
     {

@@ -12,6 +12,7 @@ using RalsaZo.Erp.Interfaces.Logging;
 
 namespace RalsaZo.Business.Partners.Tokeen
 {
+    using RalsaZo.InvoiceIssuer.Utility.Tools;
     /// <summary>
     /// Each call builds a fresh RestClient with the full URL in the request resource, so no base
     /// address is shared between calls.
@@ -42,7 +43,7 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
             var client = new RestClient();
 
-            var request = new RestRequest($"{TokeenContractID}/api/login", Method.POST);
+            var request = new RestRequest($"{TokeenContractID}/api/login", Method.Post);
             var jsonBody = new
             {
                 email = email,
@@ -73,19 +74,19 @@ namespace RalsaZo.Business.Partners.Tokeen
             var client = new RestClient();
 
             var uri = $"{TokeenContractID}/api/empresas/parceiros";
-            var request = new RestRequest(uri, Method.POST);
+            var request = new RestRequest(uri, Method.Post);
 
             var json = new TokeenCompany
             {
                 empresa = new TokeenEmpresa
                 {
                     codigoExterno = account.CompanyRalsaZoCode,
-                    cnpj = account.CNPJ.OnlyNumbers(),
+                    cnpj = account.CNPJ.GetNumericCharacters(),
                     razaoSocial = account.CorporateName,
                     nomeFantasia = account.AlternativeName,
                     endereco = new TokeenEndereco
                     {
-                        cep = account.ZipCode.OnlyNumbers(),
+                        cep = account.ZipCode.GetNumericCharacters(),
                         logradouro = account.PublicPlace,
                         numero = account.Number,
                         complemento = string.IsNullOrEmpty(account.Complement) ? "NaN" : account.Complement,
@@ -139,7 +140,7 @@ namespace RalsaZo.Business.Partners.Tokeen
             var client = new RestClient();
 
             var uri = $"{TokeenContractID}/api/usuario/parceiros";
-            var request = new RestRequest(uri, Method.POST);
+            var request = new RestRequest(uri, Method.Post);
 
             var user = new TokeenUser
             {
@@ -147,10 +148,10 @@ namespace RalsaZo.Business.Partners.Tokeen
                 {
                     codigoExterno = account.UserRalsaZoCode,
                     codigoExternoEmpresa = account.CompanyRalsaZoCode,
-                    cpf = account.CPF.OnlyNumbers(),
+                    cpf = account.CPF.GetNumericCharacters(),
                     email = account.Email,
                     nome = account.Name,
-                    telefone = account.Phone.OnlyNumbers()
+                    telefone = account.Phone.GetNumericCharacters()
                 }
             };
 
@@ -187,11 +188,11 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
 			string uri = $"{TokeenContractID}/api/obrigacoesFinanceiras/parceiros";
 			// CPF and CNPJ are reduced to digits, while cnpjAncora is sent exactly as passed in.
-			var cpf = obligation.CPF.OnlyNumbers();
-            var cnpj = obligation.CNPJ.OnlyNumbers();
+			var cpf = obligation.CPF.GetNumericCharacters();
+            var cnpj = obligation.CNPJ.GetNumericCharacters();
 
             var client = new RestClient();            
-            var request = new RestRequest(uri, Method.POST);
+            var request = new RestRequest(uri, Method.Post);
             var jsonObligation = new TokeenObligation
             {
                 obrigacaoFinanceira = new TokeenObrigacaofinanceira

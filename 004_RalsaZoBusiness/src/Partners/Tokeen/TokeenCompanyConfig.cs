@@ -24,9 +24,10 @@ namespace RalsaZo.Business.Partners.Tokeen
 
         public static CompanyPartnerConfig SaveUserAccountTokeenCompanyConfig(PartnersBusiness partnersBusiness, UserAccount accountUser)
         {
-            // Saved with validateIntegrationPending set to true and null for the third argument;
-            // the company settings are stored as the serialized UserAccount.
-            return partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Tokeen, SerializeUserAccountTokeenCompanyConfig(accountUser), null, validateIntegrationPending: true);
+            // Saved with null for the third argument (the call also asked validateIntegrationPending:
+            // true, which this PartnersBusiness does not take); the company settings are stored as
+            // the serialized UserAccount.
+            return partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Tokeen, SerializeUserAccountTokeenCompanyConfig(accountUser), null);
         }
 
         public static string SerializeUserAccountTokeenCompanyConfig(UserAccount accountUser)

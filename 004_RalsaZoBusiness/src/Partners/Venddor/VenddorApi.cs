@@ -11,6 +11,7 @@ using System.Net;
 
 namespace RalsaZo.Business.Partners.Venddor
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Client for registering new companies with the sales partner; configuration is read once per
     /// instance, when it is created.

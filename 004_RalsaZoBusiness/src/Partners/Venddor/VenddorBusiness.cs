@@ -14,7 +14,6 @@ using RalsaZo.Models.General;
 using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.Venddor;
 using RalsaZo.Models.Person;
-using RalsaZo.Models.Person.Tax;
 using RalsaZo.Models.Purchase;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
@@ -69,7 +68,7 @@ namespace RalsaZo.Business.Partners.Venddor
             var partnersBusiness = new PartnersBusiness(this.installAttributes, this.logger);
             var companyBusiness = new CompanyBusiness(this.installAttributes, this.logger);
 
-            var venddorPartnerConfig = partnersBusiness.CompanyPartnerConfigGetEx<VenddorCompanyPartnerConfig>(PartnersEnum.VENDDOR);
+            var venddorPartnerConfig = partnersBusiness.CompanyPartnerConfigGetEx<VenddorCompanyPartnerConfig>(PartnersEnum.Venddor);
 
             // Se ja existe uma conf, devolve ela.
             if (venddorPartnerConfig.Config != null
@@ -113,10 +112,10 @@ namespace RalsaZo.Business.Partners.Venddor
 
             // The configuration is saved only after a successful registration, so a failed request
             // leaves nothing stored.
-            venddorPartnerConfig.PartnerID = PartnersEnum.VENDDOR;
+            venddorPartnerConfig.PartnerID = PartnersEnum.Venddor;
             venddorPartnerConfig.Config.UserId = newClientResult.Result.user_id;
             venddorPartnerConfig.Config.ProfileId = newClientResult.Result.profile_id;
-            partnersBusiness.CompanyPartnerConfigSaveEx(venddorPartnerConfig);
+            partnersBusiness.CompanyPartnerConfigSaveEx<VenddorCompanyPartnerConfig>(venddorPartnerConfig);
 
             return ServiceResult<VenddorCompanyPartnerConfig>.BuildSuccess(venddorPartnerConfig.Config);
         }
@@ -128,7 +127,7 @@ namespace RalsaZo.Business.Partners.Venddor
             // transactions.
             partnerTransaction.TransactionID = Guid.NewGuid().ToString();
             partnerTransaction.ExternalReference = venddorOrderId;
-            partnerTransaction.PartnerID = PartnersEnum.VENDDOR;
+            partnerTransaction.PartnerID = PartnersEnum.Venddor;
             partnerTransaction.JsonResponse = JsonHelper.Serialize(order);
             // This field holds a description with the time the order was received, not a CPF or
             // CNPJ.
@@ -143,7 +142,7 @@ namespace RalsaZo.Business.Partners.Venddor
             List<ExternalPurchaseOrderSummary> purchaseOrderList = new List<ExternalPurchaseOrderSummary>();
             // Only transactions saved as received marketplace orders are listed, and each is
             // deserialized from its stored JSON.
-            partnerTransactionBusiness.GetListByTransactionType(PartnersEnum.VENDDOR, PartnerTransactionType.RECEBIDA, false).ForEach(t =>
+            partnerTransactionBusiness.GetListByTransactionType(PartnersEnum.Venddor, PartnerTransactionType.RECEBIDA, false).ForEach(t =>
             {
                 purchaseOrderList.Add(this.BuildPurchaseOrderSummary(JsonHelper.Deserialize<VenddorOrder>(t.JsonResponse), t.PartnerTransactionID, tryMap));
             });
@@ -265,7 +264,7 @@ namespace RalsaZo.Business.Partners.Venddor
                 // Without one, an inactive system nature is inserted and its new id is kept for
                 // the reload below.
                 nature = new TransactionNature() { Code = "IMK", Name = "IMPORTAÇÃO Marketplace", Description = "Importação Marketplace via Webhook Venddor", OperationTypeID = 1, OperationType = "Entrada", IsActive = false, ActiveValue = "Não", IsWithinState = false, IsOwnEmitter = false, IsSystem = true, Origin = 0 };
-                nature.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(nature);
+                nature.TransactionNatureID = new TransactionNatureDataAccess(installAttributes, logger).Insert(nature, null);
             }
 
             // Both a found nature and a newly inserted one are reloaded through the business
@@ -312,7 +311,7 @@ namespace RalsaZo.Business.Partners.Venddor
             purchaseOrder.GeneralDiscount = venddorOrder.discount;
             purchaseOrder.Shipping = decimal.Parse(venddorOrder.shipping_cost);
             purchaseOrder.Subtotal = venddorOrder.subtotal;
-            purchaseOrder.Status = Models.Purchase.PurchaseOrderStatusEnum.FINISHED;
+            purchaseOrder.Status = Models.Purchase.PurchaseOrderStatusEnum.Finalizado;
 
 
             // PAGAMENTO (Criar condição e forma de pagamento)

@@ -14,6 +14,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace RalsaZo.Business.Partners.Vindi
 {
+    using Configuration = RalsaZo.Library.Configuration;
 	public partial class VindiApiClient
     {
         //Subscription PaymentMethod

@@ -1,11 +1,8 @@
 #region Using
 
-using RalsaZo.Business.ERP;
 using RalsaZo.Erp.Interfaces.Logging;
-using RalsaZo.Library.Applications.Configuration;
 using RalsaZo.Models;
 using RalsaZo.Models.Partners.Vindi;
-using RalsaZo.Models.WebApi;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 using RestSharp;
@@ -15,8 +12,6 @@ using System.Reflection;
 using RalsaZo.Models.Partners.Vindi.ViewModels;
 using System.Web;
 using System.Net.Http;
-using RalsaZo.Library.Smtp;
-using RalsaZo.Business.ERP.SystemIntegration.Mappings;
 
 #endregion
 

@@ -45,10 +45,10 @@ namespace RalsaZo.Business.Partners.Vindi
 
             // One RestClient is built per VindiApiClient and reused by every call. Base URL and
             // key are read once here, so configuration changes take effect only on a new instance.
-            this.restClient = new RestClient(Configuration.GetString("Vindi:Url"))
+            this.restClient = new RestClient(new RestClientOptions(Configuration.GetString("Vindi:Url"))
             {
                 Authenticator = new HttpBasicAuthenticator(accessKey, "")
-            };
+            });
 
             // Every request made through this client gets a JSON Content-Type header, including
             // GET and DELETE calls that have no body.

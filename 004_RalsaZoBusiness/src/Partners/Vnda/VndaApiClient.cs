@@ -12,6 +12,7 @@ using System.Linq;
 
 namespace RalsaZo.Business.Partners.Vnda
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Thin wrapper over the storefront REST API. Every public method follows the same shape: build
     /// the resource path, log the outgoing body if there is one, time the call, and either log
@@ -35,10 +36,9 @@ namespace RalsaZo.Business.Partners.Vnda
             this.logger = logger;
 
             string token = Configuration.GetString("Vnda:Token");
-            restClient = new RestClient(Configuration.GetString("Vnda:Url"));
             // Every request sent through this RestClient carries the token as a bearer
             // Authorization header. Requests therefore never need to add credentials themselves.
-            restClient.Authenticator = new JwtAuthenticator(token);
+            restClient = new RestClient(new RestClientOptions(Configuration.GetString("Vnda:Url")) { Authenticator = new JwtAuthenticator(token) });
             // Set as a default header so every request sends it, including GET and DELETE calls
             // that have no body.
             restClient.AddDefaultHeader("Content-Type", "application/json");

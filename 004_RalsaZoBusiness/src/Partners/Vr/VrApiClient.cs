@@ -70,7 +70,8 @@ namespace RalsaZo.Business.Partners.Vr
             RestRequest apiRequest = new RestRequest(resource, Method.Post);
             // Sets basic auth on the shared client, so every later request from this instance also
             // carries these credentials.
-            this.restClient.Authenticator = new HttpBasicAuthenticator(clientID, RalsaZo.Library.Configuration.GetString("Vr:ClientSecret"));
+            this.restClient = new RestClient(new RestClientOptions(RalsaZo.Library.Configuration.GetString("Vr:Url")) { Authenticator = new HttpBasicAuthenticator(clientID, RalsaZo.Library.Configuration.GetString("Vr:ClientSecret")) });
+            this.restClient.AddDefaultHeader("Content-Type", "application/json");
             string logDescription = $"Vr -- {resource} -- {apiRequest.Method.ToString()}";
             AcessTokenRequest oAuthRequest = new AcessTokenRequest()
             {

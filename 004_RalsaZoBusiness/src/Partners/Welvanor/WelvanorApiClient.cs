@@ -12,6 +12,7 @@ using System.Xml.Linq;
 
 namespace RalsaZo.Business.Partners.Welvanor
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class WelvanorApiClient
     {
         private RestClient restClient;

@@ -7,6 +7,7 @@ using System.Diagnostics;
 
 namespace RalsaZo.Business.Partners.Welvanor
 {
+    using Configuration = RalsaZo.Library.Configuration;
     public class WelvanorIssuerApiClient
     {
         private RestClient restClient;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
 using System.Net.Mail;
-using RalsaZo.Business.Empreendt;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Sale;
 using RalsaZo.Common;
@@ -13,10 +12,8 @@ using RalsaZo.Library;
 using RalsaZo.Library.Models;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Common.Enums;
-using RalsaZo.Models.Empreendt;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Partners.ZapSign;
-using RalsaZo.Models.Sales;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
 
@@ -99,7 +96,7 @@ namespace RalsaZo.Business.Partners.ZapSign
 
         private string ConvertOrderHtmlToBase64(string documentOrderHtml, string fileName)
         {
-            return PDF.HtmlToPdf(documentOrderHtml, fileName, null, 1.5, 1.5, 0, 0, PaperSizeEnum.A4).ToBase64();
+            return Convert.ToBase64String(PDF.HtmlToPdf(documentOrderHtml, fileName, null, 1.5, 1.5, 0, 0, PaperSizeEnum.A4));
         }
 
         private DocCreate CreateDocRequest(OrderOriginEnum orderOrigin, int orderID)

@@ -1,5 +1,4 @@
 using System.Net.Http;
-using RalsaZo.Common.Interfaces;
 using RalsaZo.Utils;
 using RalsaZo.Business.Configuration;
 using RalsaZo.DataAccess;

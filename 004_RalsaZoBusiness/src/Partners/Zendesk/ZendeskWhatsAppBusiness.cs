@@ -1,4 +1,3 @@
-using RalsaZo.Common.Interfaces;
 using System.Net.Http;
 
 namespace RalsaZo.Business.Partners.Zendesk

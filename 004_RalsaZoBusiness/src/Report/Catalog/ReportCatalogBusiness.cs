@@ -68,7 +68,7 @@ namespace RalsaZo.Business.Report.Catalog
             // since NPOI styles cannot be shared between workbooks.
             IWorkbook wb = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -223,7 +223,7 @@ namespace RalsaZo.Business.Report.Catalog
 
             IWorkbook wb = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -369,7 +369,7 @@ namespace RalsaZo.Business.Report.Catalog
 
             IWorkbook wb = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -505,7 +505,7 @@ namespace RalsaZo.Business.Report.Catalog
 
             IWorkbook wb = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }

@@ -45,7 +45,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -154,7 +154,7 @@ namespace RalsaZo.Business.Report.Financial
             // OpenXML workbook.
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -331,7 +331,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -491,7 +491,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -687,7 +687,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -841,7 +841,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet
@@ -968,7 +968,7 @@ namespace RalsaZo.Business.Report.Financial
                 bytes = stream.ToArray();
             }
             stopWatch.Stop();
-            logger.WriteEvent($"exportação arquivo - {nameof(ReportFinancialTEFTransactions)}", method: System.Reflection.MethodBase.GetCurrentMethod(), milleseconds: stopWatch.ElapsedMilliseconds);
+            logger.WriteEvent($"exportação arquivo - {nameof(ReportFinancialTEFTransactions)}", method: System.Reflection.MethodBase.GetCurrentMethod(), elapsedTime: stopWatch.ElapsedMilliseconds);
             return bytes;
 
             #endregion
@@ -1039,7 +1039,7 @@ namespace RalsaZo.Business.Report.Financial
 
             IWorkbook workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.xlsx)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             //sheet

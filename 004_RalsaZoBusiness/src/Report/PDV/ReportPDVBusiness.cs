@@ -51,7 +51,7 @@ namespace RalsaZo.Business.Report.PDV
 
             // Old-format workbook unless the file type is explicitly Excel.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx) {
                 wb = new XSSFWorkbook();
             }
 

@@ -51,7 +51,7 @@ namespace RalsaZo.Business.Report.Person
             // Old-format workbook unless the file type is explicitly Excel, which selects the new
             // format.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx) {
                 wb = new XSSFWorkbook();
             }
 
@@ -141,7 +141,7 @@ namespace RalsaZo.Business.Report.Person
         public byte[] ExportReportPersonNewsletter(DownloadFileInfo downloadFileInfo)
         {
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx) {
                 wb = new XSSFWorkbook();
             }
 
@@ -229,7 +229,7 @@ namespace RalsaZo.Business.Report.Person
         public byte[] ExportReportPersonSaleConsigned(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate)
         {
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx) {
                 wb = new XSSFWorkbook();
             }
 

@@ -45,7 +45,7 @@ namespace RalsaZo.Business.Report.Purchase
             // Old-format workbook is the default; only an explicit Excel file type switches to the
             // new format, so any other type value yields the old format.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel) {
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx) {
                 wb = new XSSFWorkbook();
             }
 

@@ -68,7 +68,7 @@ namespace RalsaZo.Business.Report.Sale
             // HSSF (.xls) is the default. Only an explicit XLSX request switches to XSSF. The
             // whole method goes through IWorkbook, so both formats take the same code path.
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -200,7 +200,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -348,7 +348,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -478,7 +478,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -617,7 +617,7 @@ namespace RalsaZo.Business.Report.Sale
             }
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -873,7 +873,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -1018,7 +1018,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -1289,7 +1289,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -1449,7 +1449,7 @@ namespace RalsaZo.Business.Report.Sale
         public byte[] ExportReportSaleConsigned(DownloadFileInfo downloadFileInfo, DateTime startDate, DateTime endDate)
         {
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }
@@ -1609,7 +1609,7 @@ namespace RalsaZo.Business.Report.Sale
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
             IWorkbook wb = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.XLSX)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 wb = new XSSFWorkbook();
             }

@@ -36,7 +36,7 @@ namespace RalsaZo.Business.Report.Supplier
         {
             // Legacy .xls is the default; only the Excel file type produces .xlsx.
             IWorkbook workbook = new HSSFWorkbook();
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 workbook = new XSSFWorkbook();
             }

@@ -5,5 +5,6 @@ namespace RalsaZo.Models.Catalog
         public string Code { get; set; }
         public int DiscountCampaignCouponID { get; set; }
         public int UserID { get; set; }
+        public string UserName { get; set; }
     }
 }

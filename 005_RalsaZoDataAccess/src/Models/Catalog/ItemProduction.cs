@@ -13,6 +13,7 @@ namespace RalsaZo.Models.Catalog
         public int ItemProductionID { get; set; }
         public List<ItemProductionItem> ItemProductionItems { get; set; }
         public string Observation { get; set; }
+        public decimal Quantity { get; set; }
         public string Person { get; set; }
         public StockLocation StockLocationDestination { get; set; }
         public int StockLocationDestinationID { get; set; }

@@ -11,5 +11,6 @@ namespace RalsaZo.Models.Catalog
         public string Name { get; set; }
         public int ServiceID { get; set; }
         public decimal Value { get; set; }
+        public string Barcode { get; set; }
     }
 }

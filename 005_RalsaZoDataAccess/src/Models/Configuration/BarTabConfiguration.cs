@@ -17,5 +17,8 @@ namespace RalsaZo.Models.Configuration
         public bool UsePdvDelivery { get; set; }
         public bool UsePosButtonGroupPrinter { get; set; }
         public bool UseWaiterServiceTip { get; set; }
+        public List<RalsaZo.Models.Pos.Deliveryman> DeliverymanList { get; set; }
+        public List<RalsaZo.Models.Pos.DeliveryType> DeliveryTypeList { get; set; }
+        public List<BarTabChangeReason> BarTabChangeReasonList { get; set; }
     }
 }

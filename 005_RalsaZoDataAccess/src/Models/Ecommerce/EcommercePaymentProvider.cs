@@ -14,5 +14,7 @@ namespace RalsaZo.Models.Ecommerce
         public int PaymentProviderID { get; set; }
         public string Token { get; set; }
         public string Wallet { get; set; }
+        public int PaymentTypeID { get; set; }
+        public int UserID { get; set; }
     }
 }

@@ -10,7 +10,7 @@ namespace RalsaZo.Models.EmailSubscriber
         public int InstallID { get; set; }
         public string Log { get; set; }
         public string Message { get; set; }
-        public bool SendDate { get; set; }
+        public DateTime SendDate { get; set; }
         public DateTime StartDate { get; set; }
         public bool Success { get; set; }
     }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace RalsaZo.Models.Marketplace
 {
     public class MarketplaceConfigurationPayment
@@ -7,5 +8,7 @@ namespace RalsaZo.Models.Marketplace
         public int MarketplaceConfigurationPaymentID { get; set; }
         public int MarketplaceConfigurationPaymentTypeID { get; set; }
         public string Token { get; set; }
+        public List<RalsaZo.Models.Financial.PaymentType> paymentTypes { get; set; }
+        public List<string> ErrorList { get; set; }
     }
 }

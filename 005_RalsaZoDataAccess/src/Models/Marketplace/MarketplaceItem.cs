@@ -28,5 +28,12 @@ namespace RalsaZo.Models.Marketplace
         public decimal Value { get; set; }
         public decimal Width { get; set; }
         public List<ItemImage> imageLink { get; set; }
+        public decimal StockCurrent { get; set; }
+        public string Ncm { get; set; }
+        public string BrandName { get; set; }
+        public string CategoryName { get; set; }
+        public string GroupName { get; set; }
+        public string subcategoryName { get; set; }
+        public decimal ItemFragQuantity { get; set; }
     }
 }

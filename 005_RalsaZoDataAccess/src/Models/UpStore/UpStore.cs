@@ -6,5 +6,6 @@ namespace RalsaZo.Models.UpStore
     {
         public BcashConfiguration BCashConfiguration { get; set; }
         public int UpStoreID { get; set; }
+        public string CompanyTradeName { get; set; }
     }
 }

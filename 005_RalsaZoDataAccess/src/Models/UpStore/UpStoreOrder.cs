@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 
 namespace RalsaZo.Models.UpStore
@@ -6,6 +7,7 @@ namespace RalsaZo.Models.UpStore
     {
         public UpStoreAddress Address { get; set; }
         public string Coupon { get; set; }
+        public System.DateTime? Expire { get; set; }
         public int? CouponID { get; set; }
         public bool IsReceivableAuthorizationDiscount { get; set; }
         public bool IsSignature { get; set; }
@@ -22,5 +24,6 @@ namespace RalsaZo.Models.UpStore
         public UpStore UpStore { get; set; }
         public UpStoreUser User { get; set; }
         public int Value { get; set; }
+        public DateTime Date { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace RalsaZo.Models.UpStore
         public decimal TotalValue { get; set; }
         public decimal UnitValue { get; set; }
         public string Volumes { get; set; }
+        public string OrderItemID { get; set; }
     }
 }

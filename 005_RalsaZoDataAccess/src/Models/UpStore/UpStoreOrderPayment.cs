@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 
 namespace RalsaZo.Models.UpStore
@@ -13,5 +14,6 @@ namespace RalsaZo.Models.UpStore
         public string QrCode { get; set; }
         public string QrCodeBase64 { get; set; }
         public int Value { get; set; }
+        public List<UpStorePaymentTransaction> Transactions { get; set; }
     }
 }

@@ -4,5 +4,6 @@ namespace RalsaZo.Models.UpStore
     {
         public UpStoreShippingMethodsEnum Method { get; set; }
         public int Value { get; set; }
+        public int DeliveryDays { get; set; }
     }
 }

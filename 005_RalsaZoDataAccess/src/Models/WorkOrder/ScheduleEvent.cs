@@ -14,5 +14,11 @@ namespace RalsaZo.Models.WorkOrder
         public DateTime? start { get; set; }
         public string title { get; set; }
         public int? userID { get; set; }
+        public string userName { get; set; }
+        public bool editable { get; set; }
+        public string backgroundColor { get; set; }
+        public string borderColor { get; set; }
+        public string textColor { get; set; }
+        public List<string> className { get; set; }
     }
 }

@@ -7,5 +7,6 @@ namespace RalsaZo.Models.WorkOrder
         public string Email { get; set; }
         public int EventID { get; set; }
         public bool IsCanceled { get; set; }
+        public string ClientName { get; set; }
     }
 }

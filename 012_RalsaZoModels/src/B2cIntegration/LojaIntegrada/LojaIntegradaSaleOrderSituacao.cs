@@ -2,5 +2,6 @@ namespace RalsaZo.Models.B2cIntegration.LojaIntegrada
 {
     public class LojaIntegradaSaleOrderSituacao
     {
+        public string codigo { get; set; }
     }
 }

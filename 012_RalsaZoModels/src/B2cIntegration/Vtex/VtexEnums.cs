@@ -14,7 +14,8 @@ namespace RalsaZo.Models.B2cIntegration.Vtex
     public enum InvoiceType
     {
         Output,
-        Input
+        Input,
+        Invoice,
     }
 
     public enum ProductDisplayMode
@@ -23,5 +24,6 @@ namespace RalsaZo.Models.B2cIntegration.Vtex
         COMBO,
         RADIO,
         SPECIFICATION,
+        DisplayDefaultSkuAndAllOtherSkus,
     }
 }

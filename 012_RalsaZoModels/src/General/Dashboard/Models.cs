@@ -518,6 +518,7 @@ public class Invoice
     public string IntermediaryCNPJ { get; set; }
     public string IntermediaryIdentification { get; set; }
     public string ReturnAccessKey { get; set; }
+    public List<InvoiceAccessKeyReference> AccessKeyReferenced { get; set; }
     public string TargetIssueCode { get; set; }
     public string IbptSource { get; set; }
     public int CompanyActivityCodeID { get; set; }

@@ -86,5 +86,8 @@ namespace RalsaZo.Models.Partners.BradescoSeguros
 
 		[JsonProperty("descFormaPagto")]
 		public string DescFormaPagto { get; set; }
+		public int? nroproposta { get; set; }
+		public long? nroapolice { get; set; }
+		public long? nrocertificado { get; set; }
 	}
 }

@@ -16,6 +16,8 @@ namespace RalsaZo.Models.Partners.BradescoSeguros
 		public int ExpiresIn { get; set; }
 		public DateTime? ConsentedOnUtc { get; set; }
 		public DateTime ExpiresAtUtc { get; set; }
+		public int expires_in { get; set; }
+		public DateTime AcquiredAtUtc { get; set; }
 	}
 
 	/// <summary>
@@ -34,5 +36,6 @@ namespace RalsaZo.Models.Partners.BradescoSeguros
 		public string consented_on { get; set; }
 		public string encryptkey { get; set; }
 		public string signkey { get; set; }
+		public string Expires { get; set; }
 	}
 }

@@ -35,6 +35,10 @@ namespace RalsaZo.Models.Partners.Brivato
         LinkedPartner = 7,
 
         [Description("Conta Criada")]
-        BankAccountCreated = 8
+        BankAccountCreated = 8,
+        Approved = 9,
+        Inactive = 10,
+        Incorrect = 11,
+        Registered = 12,
     }
 }

@@ -10,5 +10,6 @@ namespace RalsaZo.Models.Partners.Brivato
         public string City { get; set; }
         public string State { get; set; }
         public string Zipcode { get; set; }
+        public string ContactType { get; set; }
     }
 }

@@ -7,7 +7,8 @@ namespace RalsaZo.Models.Partners.DeliveryApps
     {
         OK = 0,
         PendingOnRalsaZo = 1,
-        PendingOnApp = 2
+        PendingOnApp = 2,
+        Active = 3,
     }
 
     /// <summary>
@@ -44,6 +45,32 @@ namespace RalsaZo.Models.Partners.DeliveryApps
         Picking = 22,
         PickedOut = 23,
         ReadyToBill = 24,
+        Canceled = 25,
+        CancellationSolicitationAccepted = 26,
+        CancellationSolicitationDenied = 27,
+        CancellationSolicitationRejected = 28,
+        CancellationSolicitationRequested = 29,
+        Confirmed = 30,
+        ConsumerCanceled = 31,
+        CooledDown = 32,
+        Denied = 33,
+        Dispatched = 34,
+        DriverAssigned = 35,
+        NEW = 36,
+        OrderPlaced = 37,
+        OutForDelivery = 38,
+        OutForDeliveryReasonCanceled = 39,
+        PlacedOrder = 40,
+        Prepared = 41,
+        Preview = 42,
+        RapSolicitado = 43,
+        Ready = 44,
+        ReadyPickup = 45,
+        Received = 46,
+        Rejected = 47,
+        RejectedByStore = 48,
+        SentToDriver = 49,
+        Undefined = 50,
     }
 
     public enum DeliveryAppsDeliveryEnum
@@ -52,7 +79,11 @@ namespace RalsaZo.Models.Partners.DeliveryApps
         DeliveryPartner = 1,
         TakeOut = 2,
         InDoor = 3,
-        DriveThru = 4
+        DriveThru = 4,
+        DELIVERY = 5,
+        PICK_UP_OR_DEFAULT = 6,
+        PickUp = 7,
+        Undefined = 8,
     }
 
     /// <summary>
@@ -88,6 +119,8 @@ namespace RalsaZo.Models.Partners.DeliveryApps
         ServiceArea = 2,
         ServiceHours = 3,
         Availability = 4,
-        Company = 5
+        Company = 5,
+        HOUR = 6,
+        Merchant = 7,
     }
 }

@@ -9,6 +9,9 @@ namespace RalsaZo.Models.Partners.FidelityProgram
         DistributedCredit = 2,
         CanceledCredit = 3,
         Balance = 4,
+        AmountCanceledPoints = 5,
+        DistributedPoints = 6,
+        PointsReceived = 7,
     }
 
     public enum PointsValueTypeEnum
@@ -17,5 +20,10 @@ namespace RalsaZo.Models.Partners.FidelityProgram
         DistributedPoints = 2,
         CanceledPoints = 3,
         Balance = 4,
+        AmountCanceledPoints = 5,
+        DotzBalanceOrPoints = 6,
+        DotzReceivedPoints = 7,
+        DotzUsedPoints = 8,
+        PointsReceived = 9,
     }
 }

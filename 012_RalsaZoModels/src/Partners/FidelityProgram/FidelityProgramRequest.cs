@@ -22,6 +22,8 @@ namespace RalsaZo.Models.Partners.FidelityProgram
         public string Neighborhood { get; set; }
         public string City { get; set; }
         public string State { get; set; }
+        public string StreetNumber { get; set; }
+        public string AddressComplement { get; set; }
     }
     /// <summary>
     /// One company entry in a paged listing; a null Enabled means no value was given.

@@ -8,5 +8,13 @@ namespace RalsaZo.Models.Partners.FitBank
         Personal = 0,
         SocialContract = 1,
         AddressProof = 2,
+        ActionsContract = 3,
+        CNH = 4,
+        ElectronicCertificateICPBrazil = 5,
+        EntrepreneurCertificate = 6,
+        HiddenInHandPhoto = 7,
+        Proof = 8,
+        Visible = 9,
+        VisibleBack = 10,
     }
 }

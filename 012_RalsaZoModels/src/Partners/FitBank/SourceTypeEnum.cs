@@ -6,6 +6,7 @@ namespace RalsaZo.Models.Partners.FitBank
     public enum SourceTypeEnum
     {
         RalsaZo_ERP = 0,
-        RalsaZo_ServiceAPP = 1
+        RalsaZo_ServiceAPP = 1,
+        TRANSFER = 2,
     }
 }

@@ -7,5 +7,6 @@ namespace RalsaZo.Models.Partners.FourReal
     /// </summary>
     public class CampaignMembership : BaseResponse
     {
+        public bool Success { get; set; }
     }
 }

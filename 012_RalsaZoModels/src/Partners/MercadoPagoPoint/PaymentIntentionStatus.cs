@@ -12,6 +12,7 @@ namespace RalsaZo.Models.Partners.MercadoPagoPoint
         CANCELED = 4,
         ERROR = 5,
         PROCESSING = 6,
-        OPEN = 7
+        OPEN = 7,
+        PENDING = 8,
     }
 }

@@ -2,5 +2,6 @@ namespace RalsaZo.Models.Partners.Onipay
 {
     public class Capture
     {
+        public string status_code { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace RalsaZo.Models.Partners.Onipay
 {
     public class Product
     {
+        public string productUUID { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace RalsaZo.Models.Partners.Onipay
 {
     public class ProductAcquire
     {
+        public string productAcquireUUID { get; set; }
     }
 }

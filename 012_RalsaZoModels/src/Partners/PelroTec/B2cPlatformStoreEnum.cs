@@ -17,5 +17,6 @@ namespace RalsaZo.Models.Partners.PelroTec
 
         [Description("harryPotter")]
         CalindraHarryPotter = 4,
+        Lorlatix = 5,
     }
 }

@@ -12,6 +12,7 @@ namespace RalsaZo.Models.Partners.PicPay
         Completed = 5,
         Refunded = 6,
         Chargeback = 7,
-        Unknown = 8
+        Unknown = 8,
+        Cancelled = 9,
     }
 }

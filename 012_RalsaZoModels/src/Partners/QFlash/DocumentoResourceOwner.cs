@@ -7,6 +7,8 @@ namespace RalsaZo.Models.Partners.QFlash
     {
         empresa = 0,
         pessoa_fisica = 1,
-        pessoa_juridica = 2
+        pessoa_juridica = 2,
+        conta_pj = 3,
+        socio_pj = 4,
     }
 }

@@ -73,6 +73,7 @@ namespace RalsaZo.Models.Partners.SuperTroco
         /// <summary>
         /// Valor default definido para o tipo de venda  Outros.
         /// </summary>
-        Other = 6
+        Other = 6,
+        pix = 7,
     }
 }

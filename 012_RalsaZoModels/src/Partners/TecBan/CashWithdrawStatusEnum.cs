@@ -5,6 +5,7 @@ namespace RalsaZo.Models.Partners.TecBan
     /// </summary>
     public enum CashWithdrawStatusEnum
     {
-        PedidoSaque = 0
+        PedidoSaque = 0,
+        WaitingValidation = 1,
     }
 }

@@ -17,5 +17,7 @@ namespace RalsaZo.Models.Partners.Vindi
         public List<Charge> charges { get; set; }
         public Subscription subscription { get; set; }
         public PaymentProfile payment_profile { get; set; }
+        public int customer_id { get; set; }
+        public string payment_method_code { get; set; }
     }
 }

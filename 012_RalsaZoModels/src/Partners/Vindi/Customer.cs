@@ -9,5 +9,8 @@ namespace RalsaZo.Models.Partners.Vindi
         public string email { get; set; }
         public string registry_code { get; set; }
         public List<Phone> phones { get; set; }
+        public string code { get; set; }
+        public string notes { get; set; }
+        public Address address { get; set; }
     }
 }

@@ -2,5 +2,6 @@ namespace RalsaZo.Models.Partners.Vindi
 {
     public class Notification
     {
+        public int id { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace RalsaZo.Models.Partners.ZapSign
         Coupon = 2 ,
         PurchaseOrder = 3,
         PurchaseBudget = 4,
-        SaleBudget = 5
+        SaleBudget = 5,
+        None = 6,
     }
 }

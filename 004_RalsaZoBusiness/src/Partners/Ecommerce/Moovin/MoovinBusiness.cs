@@ -1,3 +1,4 @@
+using RalsaZo.Erp.Interfaces;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;

@@ -12,6 +12,7 @@ using RestSharp;
 
 namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
 {
+    using Configuration = RalsaZo.Library.Configuration;
     /// <summary>
     /// Thin wrapper over the aggregator REST API. Every call logs a request event, times the call,
     /// and on any unsuccessful response logs the body under a fresh error reference and throws; on

@@ -111,7 +111,7 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
         {
             // Saves the partner config and caches the item ID from the stored JSON, so later calls
             // use the new item right away instead of waiting for the old cache entry to expire.
-            var item = JsonHelper.Deserialize<Item>(new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.PLUGGY, userConfiguration, null, true).ConfigJson);
+            var item = JsonHelper.Deserialize<Item>(new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.Pluggy, userConfiguration, null, true).ConfigJson);
             RedisHelper.SetCache(logger, this.ITEM_ID, item.id, TimeSpan.FromHours(2));
         }
 
@@ -134,7 +134,7 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
                 return itemID;
             }
 
-            var cfg = new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigGet(PartnersEnum.PLUGGY);
+            var cfg = new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigGet(PartnersEnum.Pluggy);
             if (cfg == null || string.IsNullOrEmpty(cfg.ConfigJson))
                 return string.Empty;
 
@@ -161,7 +161,7 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
             financialAccount.Name = accountRetrieve.connector.name.ToUpper();
             financialAccount.BankName = accountRetrieve.connector.name.ToUpper();
             financialAccount.OpenFinanceLink = account.Id;
-            financialAccount.Partner = PartnersEnum.PLUGGY;
+            financialAccount.Partner = PartnersEnum.Pluggy;
             financialAccount.Active = true;
             financialAccount.IsDefault = false;
             financialAccount.IsInternal = false;

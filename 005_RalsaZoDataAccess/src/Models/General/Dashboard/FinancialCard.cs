@@ -2,5 +2,6 @@ namespace RalsaZo.Models.General.Dashboard
 {
     public class FinancialCard
     {
+        public decimal BankingBalance { get; set; }
     }
 }

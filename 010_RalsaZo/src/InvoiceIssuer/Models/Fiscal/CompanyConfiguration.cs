@@ -20,6 +20,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         public string IeST { get; set; }
         public string Im { get; set; }
         public string Phone { get; set; }
+        public string Whatsapp { get; set; }
         public string Fax { get; set; }
         public string Email { get; set; }
         public int DeliveryTimePurchaseOrder { get; set; }
@@ -64,5 +65,20 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         /// </summary>
         public int SourceID {  get { return _SourceID.GetValueOrDefault(1); }  set { _SourceID = value; } }
         public bool IbsCbsExclusiveTaxpayer { get; set; }
+        public bool BlockProductionWithNegativeStock { get; set; }
+        public bool ReceiveStockExpirationNotifications { get; set; }
+        public bool EnableExchangeCoupon { get; set; }
+        public bool EnableStockPdv { get; set; }
+        public int ValidityExchangeCoupon { get; set; }
+        public bool RuralProducer { get; set; }
+        public bool UseWaiterServiceTip { get; set; }
+        public bool UseHiddenCloseOperation { get; set; }
+        public int StockValorizationMethod { get; set; }
+        public decimal? CashFreeLimit { get; set; }
+        public int DefaultPrintFormat { get; set; }
+        public bool UseIpiInImportXml { get; set; }
+        public string WorkOrderTitle { get; set; }
+        public string CertificateNfeName { get; set; }
+        public string CertificateNfePassword { get; set; }
     }
 }

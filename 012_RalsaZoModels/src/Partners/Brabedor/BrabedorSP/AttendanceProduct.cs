@@ -29,6 +29,7 @@ namespace RalsaZo.Models.Partners.Brabedor.BrabedorSP
         /// <summary>
         /// RalsaZo Business Intelligence – E-commerce
         /// </summary>
-        Ecommerce = 4131
+        Ecommerce = 4131,
+        AssinaturaNfeUsoExclusivoBrabedor = 4132,
     }
 }

@@ -2,5 +2,11 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
 {
     public class OrderItem
     {
+        public string id { get; set; }
+        public string name { get; set; }
+        public decimal unitPrice { get; set; }
+        public string observations { get; set; }
+        public string externalCode { get; set; }
+        public decimal quantity { get; set; }
     }
 }

@@ -71,6 +71,8 @@ namespace RalsaZo.Models.Partners.DeliveryApps.Rappi
     {
         UNKNOWN = 0,
         PRODUCT = 1,
-        TOPPING = 2
+        TOPPING = 2,
+        COMPOSED_ITEM = 3,
+        SIMPLE = 4,
     }
 }

@@ -1,6 +1,6 @@
 namespace RalsaZo.Models.Partners.FitBank.Api
 {
-    public class BasePaymentTaxOperationRequest
+    public class BasePaymentTaxOperationRequest : BaseApiRequest
     {
     }
 }

@@ -41,6 +41,8 @@ namespace RalsaZo.Models.Partners.FitBank.Api
         [Description("Cartório")]
         CARTORIO = 15,
         [Description("Órgão Público")]
-        ORGAOPUBLICO = 16
+        ORGAOPUBLICO = 16,
+        EPP = 17,
+        OtherCompany = 18,
     }
 }

@@ -7,7 +7,8 @@ namespace RalsaZo.Models.Partners.FourReal.Api
     {
         BasicPayment = 1,
         ProfessionalPayment = 2,
-        NinjaPayment = 3
+        NinjaPayment = 3,
 
+        Premiumi = 4,
     }
 }

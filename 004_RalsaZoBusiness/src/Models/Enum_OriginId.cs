@@ -1,0 +1,11 @@
+namespace RalsaZo.Models.Fiscal
+{
+    /// <summary>
+    /// Written from its callers (no file of the first commit declares it); members in the order
+    /// they are used. The stored numbers are not in the code.
+    /// </summary>
+    public enum Enum_OriginId
+    {
+        Mobile
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.B2cIntegration.Vtex
+{
+    public class VtexSellerFulfillmentSimulationLogisticsInfoResponse
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Catalog
+{
+    public class BackgroundImportXlsUsingUrl
+    {
+        public string ProcessId { get; set; }
+    }
+}

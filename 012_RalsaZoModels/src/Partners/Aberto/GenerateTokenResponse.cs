@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Aberto
+{
+    public class GenerateTokenResponse
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.Belvo
+{
+    public class ReceivableTransactionFee
+    {
+        public decimal? value { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.FitBank.Api
+{
+    public class PixInGetByDateRequest : BaseApiRequest
+    {
+    }
+}

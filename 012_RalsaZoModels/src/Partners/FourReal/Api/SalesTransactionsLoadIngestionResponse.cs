@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.FourReal.Api
+{
+    public class SalesTransactionsLoadIngestionResponse
+    {
+    }
+}

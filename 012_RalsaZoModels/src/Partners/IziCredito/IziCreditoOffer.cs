@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.IziCredito
+{
+    public class IziCreditoOffer
+    {
+    }
+}

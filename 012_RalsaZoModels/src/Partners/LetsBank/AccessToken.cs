@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.LetsBank
+{
+    public class AccessToken
+    {
+        public string access_token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.Linker.Enums
+{
+    public enum NotificationMethodEnum
+    {
+        None = 0
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.Linker
+{
+    public class LinkerAccountSearch
+    {
+        public string page { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.MMC
+{
+    public class EventResponse
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace RalsaZo.Models.Partners.MMC
+{
+    public class GenericErrorResponse
+    {
+        public string status { get; set; }
+        public string title { get; set; }
+    }
+}

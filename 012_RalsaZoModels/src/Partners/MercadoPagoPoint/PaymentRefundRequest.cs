@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.MercadoPagoPoint
+{
+    public class PaymentRefundRequest
+    {
+        public decimal amount { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.MyTapp
+{
+    public class BuyProductMyTapp
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.MyTapp
+{
+    public class MyTappCreateProductRequest
+    {
+        public ProductMyTapp product { get; set; }
+    }
+}

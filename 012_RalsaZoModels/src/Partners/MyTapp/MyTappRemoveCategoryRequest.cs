@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.MyTapp
+{
+    public class MyTappRemoveCategoryRequest
+    {
+        public CategoryMyTapp category { get; set; }
+    }
+}

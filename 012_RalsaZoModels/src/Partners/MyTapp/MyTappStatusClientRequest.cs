@@ -1,0 +1,8 @@
+namespace RalsaZo.Models.Partners.MyTapp
+{
+    public class MyTappStatusClientRequest
+    {
+        public string document { get; set; }
+        public string rfid { get; set; }
+    }
+}

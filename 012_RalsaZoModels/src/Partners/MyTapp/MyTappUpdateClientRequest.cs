@@ -1,0 +1,7 @@
+namespace RalsaZo.Models.Partners.MyTapp
+{
+    public class MyTappUpdateClientRequest
+    {
+        public ClientMyTapp client { get; set; }
+    }
+}

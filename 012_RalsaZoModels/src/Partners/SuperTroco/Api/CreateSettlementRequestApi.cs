@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.SuperTroco.Api
+{
+    public class CreateSettlementRequestApi
+    {
+    }
+}

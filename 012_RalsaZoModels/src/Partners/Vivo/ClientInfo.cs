@@ -1,0 +1,6 @@
+namespace RalsaZo.Models.Partners.Vivo
+{
+    public class ClientInfo
+    {
+    }
+}
