@@ -7,13 +7,18 @@ export MONO_IOMAP=all
 dotnet build RalsaZo.sln -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build tests/RalsaZo.Tests/RalsaZo.Tests.csproj -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-out=tests/RalsaZo.Tests/bin/Debug/net48
-run() { if [ -n "${DISPLAY:-}" ]; then "$@"; else xvfb-run -a -s "-screen 0 1280x1024x24" "$@"; fi; }
-run mono "$runner" "$out/RalsaZo.Tests.dll" -noshadow -parallel none 2>&1 | tee /tmp/ralsazo-tests.log
-total=$(grep -oE 'Total: [0-9]+' /tmp/ralsazo-tests.log | tail -1 | grep -oE '[0-9]+')
-failed=$(grep -oE 'Failed: [0-9]+' /tmp/ralsazo-tests.log | tail -1 | grep -oE '[0-9]+')
-errors=$(grep -oE 'Errors: [0-9]+' /tmp/ralsazo-tests.log | tail -1 | grep -oE '[0-9]+')
-skipped=$(grep -oE 'Skipped: [0-9]+' /tmp/ralsazo-tests.log | tail -1 | grep -oE '[0-9]+')
-total=${total:-0}; failed=$(( ${failed:-0} + ${errors:-1} )); skipped=${skipped:-0}
+dll=tests/RalsaZo.Tests/bin/Debug/net48/RalsaZo.Tests.dll
+log=$(mktemp)
+run() { if [ -n "${DISPLAY:-}" ]; then timeout 1200 "$@"; else timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" "$@"; fi; }
+# Under Mono the WinForms workers' completions go to the first thread that ran WinForms, so the tests that
+# drive CyraRel's fiscal dialogs on their own UI thread run in a process of their own.
+dialogs="-class RalsaZo.Tests.CyraRel.FiscalTests -class RalsaZo.Tests.CyraRel.SatTests"
+run mono "$runner" "$dll" -noshadow -parallel none ${dialogs//-class/-noclass} 2>&1 | tee -a "$log"
+run mono "$runner" "$dll" -noshadow -parallel none $dialogs 2>&1 | tee -a "$log"
+sum() { grep -oE "$1: [0-9]+" "$log" | grep -oE '[0-9]+' | awk '{s+=$1} END {print s+0}'; }
+total=$(sum Total); failed=$(( $(sum Failed) + $(sum Errors) )); skipped=$(sum Skipped)
+runs=$(grep -c 'Total: ' "$log")
+[ "$runs" -eq 2 ] || failed=$((failed + 1))
+rm -f "$log"
 echo "$((total - failed - skipped)) passed, $failed failed"
 [ "$failed" -eq 0 ] && [ "$total" -gt 0 ]

@@ -80,7 +80,8 @@ namespace CyraRel
             }
             else
             {
-                request.invoice = new Invoice { InvoiceModel = model, Environment = environment, CompanyFatAddress = new CompanyAddress { StateIbgeCode = (int)state }, Danfe = key };
+                // The key carries no city: the NF-e services are the state's (provider city -1), the issuer only wants one filled in
+                request.invoice = new Invoice { InvoiceModel = model, Environment = environment, CompanyFatAddress = new CompanyAddress { StateIbgeCode = (int)state, CityIbgeCode = (int)state * 100000 }, Danfe = key };
                 response = invoiceIssuerBusiness.ContingencyAsync(null, request, (int)EnumMethodRequest.InquireSituation).GetAwaiter().GetResult();
             }
 

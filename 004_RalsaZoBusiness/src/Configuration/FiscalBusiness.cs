@@ -208,7 +208,7 @@ namespace RalsaZo.Business.Configuration
             new FiscalDataAccess(installAttributes, logger).SaveNfseConfig(config);
 
             // External issuer registration runs only for GISS cities with a hosted certificate.
-            if (config.City != null && config.City.NFSeProviderType == NFSeProviderTypeEnum.GISS && config.UseHostedCertificate)
+            if (config.City != null && config.City.NFSeProviderType == (int)NFSeProviderTypeEnum.GISS && config.UseHostedCertificate)
             {
                 ResponseInvoiceIssuerRegisterNFSeIssuer response = new InvoiceIssuerBusiness(installAttributes, logger).RegisterNFSeIssuer(config);
                 // A null response neither throws nor saves partner credentials.

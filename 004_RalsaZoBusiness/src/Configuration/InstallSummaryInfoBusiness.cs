@@ -192,7 +192,7 @@ namespace RalsaZo.Business.Configuration
                     return installSummaryInfo.ArquivoMais;
                 case UpStoreEnum.DeliveryMais:
                     return installSummaryInfo.DeliveryMais;
-                case UpStoreEnum.SuportePremium:
+                case UpStoreEnum.SupportPremium:
                     return installSummaryInfo.SuportePremium;
                 case UpStoreEnum.RalsaZoMais:
                     return installSummaryInfo.RalsaZoMais;

@@ -126,7 +126,7 @@ namespace RalsaZo.Business.Financial
                 // "12_638000000000000000_billet_group.pdf".
                 string fileName = $"{installAttributes.ClientId.ToString()}_{DateTime.Now.Ticks.ToString()}_billet_group.pdf";
 
-                var fullPath = Utils.AmazonHelper.UploadByteArray(Utils.AmazonHelper.S3Places.Temp, installAttributes.ClientId, fileName, mergedPdf);
+                var fullPath = Utils.AmazonHelper.UploadByteArray(Utils.AmazonHelper.S3Places.TempNew, installAttributes.ClientId, fileName, mergedPdf);
 
                 return fullPath;
             }
@@ -170,7 +170,7 @@ namespace RalsaZo.Business.Financial
         {
             // WireCard gets the fixed spelling "Wirecard" here and in both lookups. The alias must
             // match exactly or lookups miss it, e.g. "FENNOVIO-WIRECARD".
-            var partnerName = partner == PartnersEnum.WireCard ? "Wirecard" : partner.ToString();
+            var partnerName = partner == PartnersEnum.Moip ? "Wirecard" : partner.ToString();
 
             var paymentType = new PaymentType()
             {
@@ -215,13 +215,13 @@ namespace RalsaZo.Business.Financial
             var paymentTypes = new Business.Financial.PaymentTypeBusiness(this.installAttributes, logger).ListAll();
 
             return paymentTypes.
-                    Where(currentPaymentType => currentPaymentType.EcfAlias.Equals($"Fennovio-{(partner == PartnersEnum.WireCard ? "Wirecard" : partner.ToString())}".ToUpper())).
+                    Where(currentPaymentType => currentPaymentType.EcfAlias.Equals($"Fennovio-{(partner == PartnersEnum.Moip ? "Wirecard" : partner.ToString())}".ToUpper())).
                     FirstOrDefault();
         }
 
         public PaymentType GetPaymentTypeByEcfAlias(PartnersEnum partner)
         {
-            var partnerName = partner == PartnersEnum.WireCard ? "Wirecard" : partner.ToString();
+            var partnerName = partner == PartnersEnum.Moip ? "Wirecard" : partner.ToString();
             var searcparam = $"Fennovio-{partnerName}".ToUpper().Trim();
 
             return new DataAccess.Financial.PaymentTypeDataAccess(installAttributes, logger).GetByEcfAlias(searcparam);

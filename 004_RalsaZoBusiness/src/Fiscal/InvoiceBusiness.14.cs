@@ -57,9 +57,9 @@ namespace RalsaZo.Business.Fiscal
             else
             {
                 //then chek if person invoice exists
-                var personInvoice = new PersonInvoiceDataAccess(this.installAttributes, logger).CheckExistsForRecoveryInvoice((int)PersonRecordTypeEnum.Cliente, (int)PersonRecordNatureTypeEnum.Fisica, invoice.PersonInvoice.Cpf, invoice.PersonInvoice.Cnpj);
+                var personInvoice = new PersonInvoiceDataAccess(this.installAttributes, logger).CheckExistsForRecoveryInvoice(1, (int)PersonEntityTypesEnum.Individual, invoice.PersonInvoice.Cpf, invoice.PersonInvoice.Cnpj);
                 if (personInvoice == null)
-                    personInvoice = new PersonInvoiceDataAccess(this.installAttributes, logger).CheckExistsForRecoveryInvoice((int)PersonRecordTypeEnum.Cliente, (int)PersonRecordNatureTypeEnum.Juridica, invoice.PersonInvoice.Cpf, invoice.PersonInvoice.Cnpj);
+                    personInvoice = new PersonInvoiceDataAccess(this.installAttributes, logger).CheckExistsForRecoveryInvoice(1, (int)PersonEntityTypesEnum.Legal, invoice.PersonInvoice.Cpf, invoice.PersonInvoice.Cnpj);
 
                 if (personInvoice == null)
                 {
@@ -245,7 +245,7 @@ namespace RalsaZo.Business.Fiscal
 
             workbook = new HSSFWorkbook();
 
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Excel2007)
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
                 workbook = new XSSFWorkbook();
             }

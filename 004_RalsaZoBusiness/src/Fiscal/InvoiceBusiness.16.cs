@@ -671,7 +671,7 @@ namespace RalsaZo.Business.Fiscal
             Invoice invoice = new Invoice();
             invoice.InvoiceModel = (int)InvoiceModelEnum.CTe;
             invoice.OperationTypeID = 2;
-            invoice.OriginID = (int)InvoiceOriginEnum.Order;
+            invoice.OriginID = (int)InvoiceOriginEnum.SaleOrder;
 
             Item itemFakeCte = new ItemBusiness(installAttributes, logger).CreateFakeItemForCte();
             invoice.Items = new List<InvoiceItem> { new InvoiceItem() { Value = 0, Amount = 1, Item = itemFakeCte, ItemID = itemFakeCte.ItemID } };

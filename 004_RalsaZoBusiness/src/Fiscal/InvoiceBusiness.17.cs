@@ -8,7 +8,6 @@ using System.Xml.Serialization;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Financial;
-using RalsaZo.Business.Fiscal.Município.BH;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Tax;
 using RalsaZo.Common;
@@ -20,11 +19,15 @@ using RalsaZo.Models.Person;
 using RalsaZo.Models.Tax;
 using RalsaZo.Models.Configuration;
 using Newtonsoft.Json;
-using HelperConfiguration = RalsaZo.Business.Configuration.HelperConfiguration;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Financial;
 using RestSharp;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
+using EnumPaymentType = RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal.EnumPaymentType;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -193,7 +196,7 @@ namespace RalsaZo.Business.Fiscal
                         CEST = getString(x.Elements(), "CEST"),
                         BenefitCode = getString(x.Elements(), "cBenef"),
                         CFOP = getInt(x.Elements(), "CFOP"),
-                        EXTIPI = getString(x.Elements(), "EXTIPI"),
+                        EXTIPI = getInt(x.Elements(), "EXTIPI"),
                         uCom = getString(x.Elements(), "uCom"),
                         qCom = getDouble(x.Elements(), "qCom"),
                         vUnCom = getDouble(x.Elements(), "vUnCom"),
@@ -450,7 +453,7 @@ namespace RalsaZo.Business.Fiscal
             String[] removeProtOutXmlArray = xmlDecoded.Split(new[] { removeProtInXML, removeFotXML }, StringSplitOptions.RemoveEmptyEntries);
             invoice.ProtocolXml = string.Concat(removeProtInXML, removeProtOutXmlArray[1], removeFotXML);
             invoice.Protocol = resultXml.infProt.nProt;
-            invoice.OperationTypeID = (resultXml.Ide.tpNF == (int)InvoiceTypeNF._OUTPUT ? (int)InvoiceOperationType._OUTCASH : (int)InvoiceOperationType._INCOME); //in xml out order entry
+            invoice.OperationTypeID = (resultXml.Ide.tpNF == 1 ? (int)OperationTypeEnum.Saida : (int)OperationTypeEnum.Entrada); //in xml out order entry
             invoice.OriginID = (int)orderOrigin;
             invoice.OriginKey = orderOrigin == InvoiceOriginEnum.MANIFESTO && invoiceID > 0 ? invoiceID : orderID;
             invoice.InvoiceID = invoiceID > 0 ? invoiceID : 0;
@@ -461,7 +464,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.InvoiceSerie = resultXml.Ide.serie;
             invoice.IssueDate = resultXml.Ide.dhEmi;
             invoice.InputOutputDate = resultXml.Ide.dhSaiEnt;
-            invoice.InvoiceModel = (resultXml.Ide.mod == (int)HelperConfiguration.FiscalDocumentType.NFE ? (int)FiscalInvoiceModel._NFe : (int)FiscalInvoiceModel._NFCe);
+            invoice.InvoiceModel = (resultXml.Ide.mod == 55 ? (int)InvoiceModelEnum.NFe : (int)InvoiceModelEnum.NFCe);
             invoice.Total = resultXml.ICMSTot.vNF;
             invoice.ProductTotal = resultXml.ICMSTot.vProd;
             invoice.Discount = resultXml.ICMSTot.vDesc;
@@ -603,12 +606,12 @@ namespace RalsaZo.Business.Fiscal
                     CestCode = prod.CEST,
                     BenefitCode = prod.BenefitCode,
                     NcmExCode = prod.EXTIPI,
-                    TaxCfopCode = prod.CFOP,
+                    TaxCfopCode = prod.CFOP.ToString(),
                     Item = new Item()
                     {
                         Name = prod.xProd,
                         BarCode = prod.cProd,
-                        IsService = invoice.InvoiceModel == (int)RalsaZo.Models.Fiscal.FiscalInvoiceModel._NFSe //isService
+                        IsService = invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe //isService
                     },
                     ItemUnit = new ItemUnit()
                     {
@@ -639,7 +642,7 @@ namespace RalsaZo.Business.Fiscal
                     item.CstDigit = imposto.ICMS.orig;
                     InvoiceItemTax itemTaxICMS = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum._ICMS,
+                        TaxTributeID = (int)TaxTribute.ICMS,
                         Cst = imposto.ICMS.CST,
                         Name = "ICMS",
                         IcmsTaxModeID = imposto.ICMS.modBC + 1,
@@ -669,7 +672,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     InvoiceItemTax itemTaxII = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum._II,
+                        TaxTributeID = (int)TaxTribute.II,
                         Bc = imposto.II.vBC,
                         Name = "II",
                         BasisDestinationCalculation = imposto.II.vBC
@@ -681,7 +684,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     InvoiceItemTax itemTaxPIS = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum._PIS,
+                        TaxTributeID = (int)TaxTribute.PIS,
                         Bc = imposto.PIS.vBC,
                         Cst = imposto.PIS.CST,
                         Name = "PIS",
@@ -697,7 +700,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     InvoiceItemTax itemTaxCOFINS = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeEnum._COFINS,
+                        TaxTributeID = (int)TaxTribute.COFINS,
                         Bc = imposto.COFINS.vBC,
                         Cst = imposto.COFINS.CST,
                         Name = "COFINS",
@@ -720,7 +723,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var payment = new InvoicePayment();
                     payment.Value = i.vPag;
-                    if (i.vTroco > 0 && invoice.InvoiceModel == (int)FiscalInvoiceModel._NFCe)
+                    if (i.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
                     {
                         payment = new InvoicePayment();
                         payment.Value = i.vTroco * -1;
@@ -728,26 +731,26 @@ namespace RalsaZo.Business.Fiscal
 
                     switch (int.Parse(i.tPag))
                     {
-                        case (int)PaymentTypeDefaultEnum._CASH:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._CASH;
+                        case (int)EnumPaymentType.Money:
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.Dinheiro;
                             break;
-                        case (int)PaymentTypeDefaultEnum._DEBIT:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._DEBIT;
+                        case (int)EnumPaymentType.DebitCard:
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.CartaoDebito;
                             break;
-                        case (int)PaymentTypeDefaultEnum._CREDIT:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._CREDIT;
+                        case (int)EnumPaymentType.CreditCard:
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.CartaoCredito;
                             break;
-                        case (int)PaymentTypeDefaultEnum._BANKTICKET_BOLETO:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._BOLETO;
+                        case (int)EnumPaymentType.BankBillet:
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.Bill;
                             break;
                         case 10: //vale alimentação
                         case 11://vale refeição
                         case 12:
                         case 13:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._FOOD_COURTEOUSY;
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.Vale;
                             break;
                         default:
-                            payment.PaymentTypeID = (int)FinanceInvoicePaymentType._CASH;
+                            payment.PaymentTypeID = (int)PaymentTypesEnum.Dinheiro;
                             break;
                     }
                     invoice.Payments.Add(payment);
@@ -787,12 +790,12 @@ namespace RalsaZo.Business.Fiscal
             {
                 switch (int.Parse(resultXml.Transp.modFrete))
                 {
-                    case (int)HelperConfiguration.FiscalDeliveriesType._BY_CARRIER: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._BY_CARRIER; break;
-                    case (int)HelperConfiguration.FiscalDeliveriesType._BY_RECIPIENT: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._BY_RECIPIENT; break;
-                    case (int)HelperConfiguration.FiscalDeliveriesType._BY_THIRD_CARRIER_FOR_ACCOUNT_OF_THE_ISSUER: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._BY_THIRD_CARRIER_FOR_ACCOUNT_OF_THE_ISSUER; break;
-                    case (int)HelperConfiguration.FiscalDeliveriesType._WITHOUT_FREIGHT: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._WITHOUT_FREIGHT; break;
-                    case (int)HelperConfiguration.FiscalDeliveriesType._BY_OWN_VEHICLE: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._BY_OWN_VEHICLE; break;
-                    case (int)HelperConfiguration.FiscalDeliveriesType._OTHERS: invoice.InvoiceCarrier.ShippingTypeID = (int)FiscalDeliveriesType._OTHERS; break;
+                    case 0: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Emitente; break;
+                    case 1: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Destinatario; break;
+                    case 2: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Terceiros; break;
+                    case 9: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.NaoTransporte; break;
+                    case 3: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.ProprioRemetentei; break;
+                    case 4: invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.ProprioDestinatario; break;
                 }
             }
 
@@ -817,7 +820,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     item.Item.BarCode = item.Item.BarCode.TrimStart('0');
                 }
-                var itms = new ItemBusiness(installAttributes, logger).Autocomplete(item.Item.BarCode != null ? item.Item.BarCode : item.Item.Name, RalsaZo.Models.General.ItemAutocompleteOriginEnum.INVOICE, item.Item.IsService);
+                var itms = new ItemBusiness(installAttributes, logger).Autocomplete(item.Item.BarCode != null ? item.Item.BarCode : item.Item.Name, RalsaZo.Models.General.ItemAutocompleteOriginEnum.NFE, item.Item.IsService);
                 item.Item = itms.FirstOrDefault();
                 item.ItemID = item.Item.ItemID;
             }

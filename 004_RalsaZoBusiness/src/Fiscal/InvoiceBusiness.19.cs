@@ -148,7 +148,7 @@ new
                     NCM = getString(x.Elements(), "NCM"),
                     CEST = getString(x.Elements(), "CEST"),
                     BenefitCode = getString(x.Elements(), "cBenef"),
-                    EXTIPI = getString(x.Elements(), "EXTIPI"),
+                    EXTIPI = getInt(x.Elements(), "EXTIPI"),
                     CFOP = getInt(x.Elements(), "CFOP"),
                     uCom = getString(x.Elements(), "uCom"),
 
@@ -341,7 +341,7 @@ new
                 {
                 });
             }
-            invoice.TargetIssueCode = objXml.Ide.finNFe;
+            invoice.TargetIssueCode = objXml.Ide.finNFe.ToString();
             invoice.Company = new CompanyConfiguration()
             {
                 OfficialName = objXml.Emit.xNome,
@@ -386,7 +386,7 @@ new
                     CestCode = xItem.CEST,
                     BenefitCode = xItem.BenefitCode,
                     NcmExCode = xItem.EXTIPI,
-                    TaxCfopCode = xItem.CFOP,
+                    TaxCfopCode = xItem.CFOP.ToString(),
                     Item = new Item() { Name = xItem.xProd, BarCode = xItem.cProd, IsService = invoice.InvoiceModel == 3 },
                     ItemUnit = new ItemUnit() { Code = xItem.uCom },
                     Amount = xItem.qCom,

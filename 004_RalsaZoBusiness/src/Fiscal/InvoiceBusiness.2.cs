@@ -18,7 +18,6 @@ using System.Reflection;
 using System.Security.Claims;
 using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 using RalsaZo.Models.Common;
-using RalsaZo.InvoiceIssuer.Utility.Tools;
 
 namespace RalsaZo.Business.Fiscal
 {

@@ -212,7 +212,7 @@ namespace RalsaZo.Business.Fiscal
                 InvoiceSerie = serie,
                 InvoiceNumber = numero,
                 InvoiceModel = modelo,
-                OperationTypeID = (int)FiscalInvoiceOperationType.Sale,
+                OperationTypeID = (int)OperationTypeEnum.Saida,
                 IssueDate = emissaoData,
                 OriginName = EmissorBrabedorImportFileColumn.OriginName.GetDataRowValue(row),
                 BillingAddress = new PersonInvoiceAddress
@@ -332,9 +332,9 @@ namespace RalsaZo.Business.Fiscal
                 // Only the exact text "SAÍDA" counts as a sale. Any other value, including an
                 // empty one, overrides the earlier Sale with Buy.
                 if (EmissorBrabedorImportFileColumn.OperationTypeID.GetDataRowValue(row) == "SAÍDA")
-                    invoice.OperationTypeID = (int)FiscalInvoiceOperationType.Sale;
+                    invoice.OperationTypeID = (int)OperationTypeEnum.Saida;
                 else
-                    invoice.OperationTypeID = (int)FiscalInvoiceOperationType.Buy;
+                    invoice.OperationTypeID = (int)OperationTypeEnum.Entrada;
 
                 // The issuing company's data is filled in last, over an empty company address that
                 // the procedure falls back from.

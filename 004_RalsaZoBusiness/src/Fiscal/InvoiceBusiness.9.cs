@@ -30,6 +30,7 @@ using RalsaZo.Library;
 using InvoiceControl = RalsaZo.InvoiceIssuer.Models.Fiscal.InvoiceControl;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.Fiscal
 {
@@ -467,13 +468,13 @@ namespace RalsaZo.Business.Fiscal
 
             // tpNF 1 is outgoing, and every other value, including a missing one, is treated as
             // incoming.
-            invoice.OperationTypeID = objXml.Ide.tpNF == 1 ? (int)InvoiceOperationTypeEnum.Outgoing : (int)InvoiceOperationTypeEnum.Incoming;
+            invoice.OperationTypeID = objXml.Ide.tpNF == 1 ? (int)OperationTypeEnum.Saida : (int)OperationTypeEnum.Entrada;
             invoice.OriginID = (int)origin;
             invoice.Environment = objXml.Ide.tpAmb;
             invoice.StateCode = objXml.Ide.cUF;
             invoice.CityCode = objXml.Ide.cMunFG;
             invoice.InvoiceNumber = objXml.Ide.nNF;
-            invoice.InvoiceSerie = objXml.Ide.serie;
+            invoice.InvoiceSerie = objXml.Ide.serie.ToString();
             invoice.IssueDate = objXml.Ide.dhEmi;
             invoice.InputOutputDate = objXml.Ide.dhSaiEnt;
             // Only model 55 maps to NF-e; any other model code is stored as NFC-e.
@@ -513,7 +514,7 @@ namespace RalsaZo.Business.Fiscal
                 });
             }
 
-            invoice.TargetIssueCode = objXml.Ide.finNFe;
+            invoice.TargetIssueCode = objXml.Ide.finNFe.ToString();
 
             invoice.PersonInvoice = new PersonInvoice()
             {
@@ -750,7 +751,7 @@ namespace RalsaZo.Business.Fiscal
                     invoiceItem.CstDigit = tax.ICMS.orig;
                     var icms = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeTypeEnum.ICMS,
+                        TaxTributeID = (int)TaxTribute.ICMS,
                         Cst = tax.ICMS.CST,
                         Name = "ICMS",
                         IcmsTaxModeID = tax.ICMS.modBC + 1,
@@ -789,7 +790,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         var ipi = new InvoiceItemTax()
                         {
-                            TaxTributeID = (int)TaxTributeTypeEnum.IPI,
+                            TaxTributeID = (int)TaxTribute.IPI,
                             Name = "IPI",
                             Cst = tax.IPI.IPITrib.CST,
                             Bc = tax.IPI.IPITrib.vBC,
@@ -805,7 +806,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         var ipi = new InvoiceItemTax()
                         {
-                            TaxTributeID = (int)TaxTributeTypeEnum.IPI,
+                            TaxTributeID = (int)TaxTribute.IPI,
                             Name = "IPI",
                             Cst = tax.IPI.IPINT.CST
                         };
@@ -819,7 +820,7 @@ namespace RalsaZo.Business.Fiscal
                     // read are not copied to the entry.
                     var ii = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeTypeEnum.II,
+                        TaxTributeID = (int)TaxTribute.II,
                         Bc = tax.II.vBC,
                         Name = "II",
                         BasisDestinationCalculation = tax.II.vBC
@@ -831,7 +832,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var pis = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeTypeEnum.PIS,
+                        TaxTributeID = (int)TaxTribute.PIS,
                         Bc = tax.PIS.vBC,
                         Cst = tax.PIS.CST,
                         Name = "PIS",
@@ -846,7 +847,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var cofins = new InvoiceItemTax()
                     {
-                        TaxTributeID = (int)TaxTributeTypeEnum.COFINS,
+                        TaxTributeID = (int)TaxTribute.COFINS,
                         Bc = tax.COFINS.vBC,
                         Cst = tax.COFINS.CST,
                         Name = "COFINS",
@@ -946,27 +947,27 @@ namespace RalsaZo.Business.Fiscal
                 switch (int.Parse(objXml.Transp.modFrete))
                 {
                     case 0:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.EmitenteContratacao;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Emitente;
                         break;
 
                     case 1:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.DestinatarioContratacao;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Destinatario;
                         break;
 
                     case 2:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.ContratacaoTerceiro;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.Terceiros;
                         break;
 
                     case 3:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.RemetenteConsignatario;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.ProprioRemetentei;
                         break;
 
                     case 4:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.DestinatarioConsignatario;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.ProprioDestinatario;
                         break;
 
                     case 9:
-                        invoice.InvoiceCarrier.ShippingTypeID = (int)FreightCarrierTypeEnum.SemFrete;
+                        invoice.InvoiceCarrier.ShippingTypeID = (int)Models.Configuration.ShippingTypeEnum.NaoTransporte;
                         break;
                 }
             }
@@ -989,7 +990,7 @@ namespace RalsaZo.Business.Fiscal
 
             // Imported invoices always get the portrait DANFE layout, whatever tpImp was in the
             // XML.
-            invoice.PrintOrientationID = (int)InvoicePrintOrientationEnum.DANFE900122Retrato;
+            invoice.PrintOrientationID = (int)PrintOrientationEnum.Retrato;
 
             return invoice;
         }

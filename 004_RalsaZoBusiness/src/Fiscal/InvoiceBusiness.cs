@@ -281,7 +281,7 @@ namespace RalsaZo.Business.Fiscal {
             this.SaveInvoice(invoice);
         }
 
-        public Invoice BuildInvoice(InvoiceGenerationModeEnum generationMode, InvoiceModelEnum invoiceModel, InvoiceOriginEnum origin, int orderID, int emissionCode, string additionalInformation, DateTime? contingencyDateTime = null, string contingencyReason = null, int? consumerPresenceCode = null, int? IntermediaryCode = null, string IntermediaryCNPJ = null, string IntermediaryIdentification = null, bool skipCalc = false, string returnAccessKey = null, int? shippingTypeID = null, int? emissionCodeNFeService = null) {
+        public Invoice BuildInvoice(InvoiceGenerationModeEnum generationMode, InvoiceModelEnum invoiceModel, InvoiceOriginEnum origin, int orderID, int emissionCode, string additionalInformation = null, DateTime? contingencyDateTime = null, string contingencyReason = null, int? consumerPresenceCode = null, int? IntermediaryCode = null, string IntermediaryCNPJ = null, string IntermediaryIdentification = null, bool skipCalc = false, string returnAccessKey = null, int? shippingTypeID = null, int? emissionCodeNFeService = null) {
             RalsaZo.Models.ZenvoVo.Order order = new RalsaZo.DataAccess.Fiscal.InvoiceIssuerDataAccess(this.installAttributes, this.logger).GetInvoiceOrder(origin, orderID);
             PersonInvoice personInvoice = null;
             // An order without a person has no personInvoice, and the contributor-type defaults

@@ -238,7 +238,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         // Each matching document replaces po, so when several are returned only
                         // the last import is returned, even though every one was imported.
-                        po = new PurchaseOrderBusiness(installAttributes, logger).ImportPurchaseOrder(xmlContent: consultXml, statusID: 0);
+                        po = new PurchaseOrderBusiness(installAttributes, logger).ImportPurchaseOrder(invoiceXML: consultXml);
                         po.IsImported = true;
                     }
                     catch (Exception err)

@@ -360,7 +360,7 @@ namespace RalsaZo.Business.Fiscal
                         attachList.Add(oAttachmentXML);
                     }
 
-                    Application.SendEmail(this.logger, emailConfig, subject, template, attachmentList: attachList);
+                    Application.SendEmail(this.logger, emailConfig, subject, template, attachments: attachList);
                 }
             }
             catch (Exception ex)

@@ -28,7 +28,6 @@ using RalsaZo.Models.Sale;
 using RalsaZo.Models.Tax;
 using RalsaZo.Utils;
 using RalsaZo.Utils.ZenvoVoHelper;
-using RalsaZo.InvoiceIssuer.Utility.Tools;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Fiscal
@@ -361,11 +360,10 @@ namespace RalsaZo.Business.Fiscal
                 invoice = new InvoiceBusiness(installAttributes, logger)
                     .BuildInvoice(
                         generationMode: InvoiceGenerationModeEnum.Issue,
-                        modelIssue: invoiceModelEnum,
+                        invoiceModel: invoiceModelEnum,
                         origin: InvoiceOriginEnum.SaleOrder,
-                        id: saleOrderId,
-                        n_fat_cfop: (int)transactionNatureTaxCfopId,
-                        isReversed: false);
+                        orderID: saleOrderId,
+                        emissionCode: (int)transactionNatureTaxCfopId);
             }
 
             catch (Exception exc)

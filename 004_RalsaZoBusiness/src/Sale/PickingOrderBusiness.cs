@@ -1,6 +1,8 @@
 using RalsaZo.Business.Carrier;
 using RalsaZo.Business.Carrier.Correios;
 using RalsaZo.Business.Carrier.FlashCourier;
+using RalsaZo.Business.Carrier.Loggi;
+using RalsaZo.Business.Carrier.Mandae;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Fiscal;
 using RalsaZo.Business.Queue;
@@ -793,7 +795,7 @@ namespace RalsaZo.Business.Sale
                         case PartnersEnum.Loggi:
                             saleOrderLoggiList.Add(carrierBusiness.BuildOrderShipment(null, carrierConfigurationValidation.Invoice));
                             break;
-                        case PartnersEnum.Flash:
+                        case PartnersEnum.FlashCourier:
                             var saleOrderFlash = carrierBusiness.BuildOrderShipment(null, carrierConfigurationValidation.Invoice);
                             // Only the Flash sheet carries the B2C sale order id.
                             saleOrderFlash.B2cSaleOrderID = pickingOrderSaleOrder.B2cSaleOrderId;
@@ -953,7 +955,7 @@ namespace RalsaZo.Business.Sale
                     {
                         // An error on one sale order is logged and the loop moves on, so one bad
                         // order does not block invoices for the rest.
-                        invoiceIssuerBusiness.ProcessBySaleOrderId(saleOrderId: saleOrder.SaleOrderID, message: currentMessage, pickingOrderSaleOrder: pickingOrderSaleOrder, saleOrder: saleOrder, invoiceModel: InvoiceModelEnum.NFe);
+                        invoiceIssuerBusiness.ProcessBySaleOrderId(saleOrderId: saleOrder.SaleOrderID, logMessage: currentMessage, pickingOrderSaleOrder: pickingOrderSaleOrder, saleOrder: saleOrder, invoiceModelEnum: InvoiceModelEnum.NFe);
 
                         logger.WriteMessage($"{currentMessage}", $"Processamento concluído - Pedido [{pickingOrderSaleOrder.SaleOrderId}] ", currentMethodBase);
                     }

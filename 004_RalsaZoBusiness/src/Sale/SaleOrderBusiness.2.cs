@@ -362,6 +362,15 @@ namespace RalsaZo.Business.Sale
             new AccumulatedIndexBusiness(installAttributes, logger).SendToQueue(QueueOperationsEnum.Insert, date, oldIssueDate, operation);
         }
 
+        /// <summary>
+        /// The form the integrations call (marketplace, e-commerce, gateway webhooks): no value, payment,
+        /// stock location or date given.
+        /// </summary>
+        public void Cancel(int saleOrder)
+        {
+            Cancel(saleOrder, null, null, null, null, null, null);
+        }
+
         private void CancelTransation(SaleOrder order, bool? isWebHookPayFaster)
         {
             CancelPayFaster(order, isWebHookPayFaster);

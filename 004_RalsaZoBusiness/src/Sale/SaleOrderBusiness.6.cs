@@ -456,7 +456,7 @@ namespace RalsaZo.Business.Sale
                     if (!string.IsNullOrEmpty(queueMessage))
                     {
                         var b2cIntegrationBusiness = new Business.B2cIntegration.B2cIntegrationBusiness(installAttributes, logger, b2cConfiguration);
-                        b2cIntegrationBusiness.QueueInsertToB2C(userQueueSource, saleOrderId, queueMessage);
+                        b2cIntegrationBusiness.QueueInsertToB2C(userQueueSource, saleOrderId, queueMessage, null);
                     }
                 });
             }

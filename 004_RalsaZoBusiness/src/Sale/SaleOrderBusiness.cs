@@ -539,7 +539,7 @@ namespace RalsaZo.Business.Sale
             // "recibo---pedido-de-venda-15-638...pdf".
             var fileName = $"{title.ToLower().Replace(' ', '-')}-{DateTime.Now.Ticks}.{fileExtension}";
 
-            return AmazonHelper.UploadByteArray(AmazonHelper.S3Places.Temp, installAttributes.ClientId, fileName, fileAttachment);
+            return AmazonHelper.UploadByteArray(AmazonHelper.S3Places.TempNew, installAttributes.ClientId, fileName, fileAttachment);
         }
 
 

@@ -43,7 +43,7 @@ namespace RalsaZo.Business.Sync
             {
                 if (item.TaxNcmCodeID != null)
                 {
-                    ibpt = new NcmBusiness(this.installAttributes, this.logger).AutocompleteWithIBPT(searchTerm: item.TaxNcmCodeID.ToString(), yearToSearch: yearToSearch);
+                    ibpt = new NcmBusiness(this.installAttributes, this.logger).AutocompleteWithIBPT(searchTerm: item.TaxNcmCodeID.ToString(), top: yearToSearch);
                 }
 
                 // ibpt is declared outside the loop, so an item whose TaxNcmCodeID is null reuses
@@ -109,7 +109,7 @@ namespace RalsaZo.Business.Sync
         {
             PosDataAccess posDataAccess = new PosDataAccess(installAttributes, logger);
 
-            Models.Pos.Pos pos = posDataAccess.Get(id: posID);
+            Models.Pos.Pos pos = posDataAccess.Get(posID: posID);
 
             if (pos == null)
             {
@@ -170,10 +170,10 @@ namespace RalsaZo.Business.Sync
             DateTime operationDate = operation.Date;
             // The sendSalesToPartners parameter is not read; both queues are sent on every new
             // coupon. The trace text labels the operator ID as operationID.
-            new AccumulatedIndexBusiness(installAttributes, logger).SendToQueue(queue: QueueOperationsEnum.Sales, currentDate: currentDate, operationDate: operationDate, OrderByProduct: $"SaveOperation PDV id_pdv={posID}, operationID={operation.OperatorID}");
+            new AccumulatedIndexBusiness(installAttributes, logger).SendToQueue(operation: QueueOperationsEnum.Sales, requestDate: currentDate, indexDate: operationDate, observation: $"SaveOperation PDV id_pdv={posID}, operationID={operation.OperatorID}");
 
             //Enviar as vendas para parceiros de cashback
-            new AccumulatedIndexBusiness(installAttributes, logger).SendToQueue(queue: QueueOperationsEnum.Cashback, currentDate: currentDate, operationDate: operationDate, OrderByProduct: $"SaveOperation PDV id_pdv={posID}, operationID={operation.OperatorID}");
+            new AccumulatedIndexBusiness(installAttributes, logger).SendToQueue(operation: QueueOperationsEnum.Cashback, requestDate: currentDate, indexDate: operationDate, observation: $"SaveOperation PDV id_pdv={posID}, operationID={operation.OperatorID}");
 
             return coupon;
         }
@@ -189,7 +189,7 @@ namespace RalsaZo.Business.Sync
                 return;
             }
 
-            foreach (InvoiceItem item in invoice.Items.Where(a => a.model == "NFCe"))
+            foreach (InvoiceItem item in invoice.Items.Where(a => invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe))
             {
                 if (item.Item != null && (item.InternalCode != null || item.Item.BarCode != null))
                 {
@@ -564,7 +564,7 @@ namespace RalsaZo.Business.Sync
         public List<OrderInvoiceKeysOnly> GetCouponExistingReturnInvoices(long couponID)
         {
             // Keeps only the coupon's invoices that carry a return access key.
-            return new InvoiceDataAccess(installAttributes, logger).OrderInvoiceKeysOnlyList(invoiceOrigin: InvoiceOriginEnum.Coupon, originID: couponID).Where(a => !String.IsNullOrWhiteSpace(a.ReturnAccessKey)).ToList();
+            return new InvoiceDataAccess(installAttributes, logger).OrderInvoiceKeysOnlyList(origin: InvoiceOriginEnum.Coupon, originKey: couponID).Where(a => !String.IsNullOrWhiteSpace(a.ReturnAccessKey)).ToList();
         }
 
         /// <summary>

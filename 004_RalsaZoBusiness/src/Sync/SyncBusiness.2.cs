@@ -159,7 +159,7 @@ namespace RalsaZo.Business.Sync
                 UseDelivery = barTabConfiguration.UsePdvDelivery == true ? 1 : 0,
                 DeliveryFee = barTabConfiguration.DeliveryFee,
                 UseServiceWaiterTip = barTabConfiguration.UseWaiterServiceTip == true ? 1 : 0,
-                TipPercentage = barTabConfiguration.TipPercentage ?? 0,
+                TipPercentage = (int?)barTabConfiguration.TipPercentage,
 
                 EnableExchangeCoupon = objCompanyConfiguration.EnableExchangeCoupon,
                 ValidityExchangeCoupon = objCompanyConfiguration.ValidityExchangeCoupon,
@@ -304,17 +304,17 @@ namespace RalsaZo.Business.Sync
 
                 // Only CFOP rows with no IdTransactionNature are kept, newest Id first. This order
                 // decides which entry comes first in the list.
-                syncData.TransactionNatureTaxCfops = transactionNatureDataAccess.TransactionNatureCfopList().OrderByDescending(t => t.Id).Where(e => !e.IdTransactionNature.HasValue).Select(t => t.ToTransactionNatureTaxCfop()).ToList();
+                syncData.TransactionNatureTaxCfops = transactionNatureDataAccess.TransactionNatureCfopList().OrderByDescending(t => t.TransactionNatureCfopID).Where(e => e.TransactionNatureID == 0).Select(t => t.ToTransactionNatureTaxCfop()).ToList();
 
                 // With the "CFe" NFC-e provider, only CFOPs flagged for CF-e are sent. Otherwise
                 // only those flagged for NFC-e are sent.
                 if (syncData.Companies.First().NfceProviderName == "CFe")
                 {
-                    syncData.TransactionNatureTaxCfops = syncData.TransactionNatureTaxCfops.Where(t => t.UseCfe == 1).ToList();
+                    syncData.TransactionNatureTaxCfops = syncData.TransactionNatureTaxCfops.Where(t => t.CfeShow == 1).ToList();
                 }
                 else
                 {
-                    syncData.TransactionNatureTaxCfops = syncData.TransactionNatureTaxCfops.Where(t => t.UseNfce == 1).ToList();
+                    syncData.TransactionNatureTaxCfops = syncData.TransactionNatureTaxCfops.Where(t => t.NfceShow == 1).ToList();
                 }
 
                 var personAttributeDataAccess = new PersonAttributeDataAccess(installAttributes, logger);
@@ -332,17 +332,17 @@ namespace RalsaZo.Business.Sync
 
                 // At most one entry gets NfceDefault = 1 here. It is the one whose ID equals the
                 // configured default, among the entries left after the provider filter.
-                var transactionNatureTaxCfopDefaultNfceId = syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.ID == cfopDefaultID);
+                var transactionNatureTaxCfopDefaultNfceId = syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.TransactionNatureTaxCfopID == cfopDefaultID);
                 if (transactionNatureTaxCfopDefaultNfceId != null)
                 {
                     transactionNatureTaxCfopDefaultNfceId.NfceDefault = 1;
                 }
                 else if (syncData.TransactionNatureTaxCfops.Count > 0 && personAttributeCfopPadraoNfce != null && !string.IsNullOrEmpty(personAttributeCfopPadraoNfce.Value))
                 {
-                    var TransactionNatureId = syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.ID == cfopDefaultID);
+                    var TransactionNatureId = syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.TransactionNatureTaxCfopID == cfopDefaultID);
                     if (TransactionNatureId != null)
                     {
-                        syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.ID == cfopDefaultID).NfceDefault = 1;
+                        syncData.TransactionNatureTaxCfops.FirstOrDefault(t => t.TransactionNatureTaxCfopID == cfopDefaultID).NfceDefault = 1;
                     }
                     else if (syncData.TransactionNatureTaxCfops.Count > 0)
                     {
@@ -353,14 +353,14 @@ namespace RalsaZo.Business.Sync
                 // The natures sent are those whose ID appears among the CFOP ids kept above. A
                 // nature missing from TransactionNatureDataAccess.List() is simply absent from the
                 // result.
-                var transactionNatureIds = syncData.TransactionNatureTaxCfops.Select(t => t.ID).ToList();
+                var transactionNatureIds = syncData.TransactionNatureTaxCfops.Select(t => (long)t.TransactionNatureTaxCfopID).ToList();
 
                 if (lastSync.HasValue)
                 {
                     syncData.TransactionNaturesIdsList = transactionNatureIds;
                 }
 
-                syncData.TransactionNatures = transactionNatureDataAccess.List().Where(x => transactionNatureIds.Contains(x.ID)).Select(t => t.ToTransactionNature()).ToList();
+                syncData.TransactionNatures = transactionNatureDataAccess.List().Where(x => transactionNatureIds.Contains(x.TransactionNatureID)).Select(t => t.ToTransactionNature()).ToList();
 
                 // On incremental syncs the id list is reset to the natures actually found. This
                 // replaces the CFOP ids assigned a few lines earlier.
@@ -375,7 +375,7 @@ namespace RalsaZo.Business.Sync
 
                 if (lastSync.HasValue)
                 {
-                    syncData.TransactionNatureTaxCfopItemsIdsList = syncData.TransactionNatureTaxCfopItems.Select(a => a.ID).ToList();
+                    syncData.TransactionNatureTaxCfopItemsIdsList = syncData.TransactionNatureTaxCfopItems.Select(a => (long)a.TransactionNatureTaxCfopItemID).ToList();
                 }
             }
             catch (Exception ex)
@@ -401,16 +401,54 @@ namespace RalsaZo.Business.Sync
                     // The id list must be taken from the full list before taskCalculations is
                     // replaced by the filtered query. Otherwise the terminal would see only
                     // changed ids as current.
-                    syncData.TaxCalculationsIdsList = taxesCalculations.Select(a => a.ID).ToList();
+                    syncData.TaxCalculationsIdsList = taxesCalculations.Select(a => (long)a.TaxCalcID).ToList();
                     taxesCalculations = new TaxCalcDataAccess(installAttributes, logger).List(lastSync);
                 }
 
                 syncData.TaxCalculations = taxesCalculations.Select(a => new Models.Sync.TaxCalculation
                 {
-                    ID = a.ID,
-                    Type = a.Type,
-                    Description = a.Description,
-                    Tax = a.Tax
+                    TaxCalcID = a.TaxCalcID,
+                    NfTaxIcmsSTModeID = a.TaxIcmsSTModeID,
+                    NfTaxIcmsModeID = a.TaxIcmsModeID,
+                    InvoiceModelID = a.InvoiceModelID,
+                    OmegaID = a.OmegaID,
+                    StartDate = a.StartDate,
+                    EndDate = a.EndDate,
+                    Aliquote = a.Aliquote,
+                    AliquoteMode = a.AliquoteMode,
+                    FixedPrice = a.FixedPrice,
+                    AliquoteSubstitution = a.AliquoteSubstitution,
+                    Name = a.Name,
+                    ActivityCode = a.ActivityCode,
+                    TaxationCode = a.TaxationCode,
+                    Cnae = a.Cnae,
+                    TaxClassID = a.TaxClassID,
+                    ItemID = a.ItemID,
+                    ItemTypeID = a.ItemTypeID,
+                    StateID = a.StateID,
+                    StateName = a.StateName,
+                    TaxTributeID = a.TaxTributeID,
+                    TaxTributeName = a.TaxTributeName,
+                    TaxCstID = a.TaxCstID,
+                    TaxCstCode = a.TaxCstCode,
+                    TaxNcmCodeID = a.TaxNcmCodeID,
+                    TaxCfopID = a.TaxCfopID,
+                    FcpValue = a.FcpValue,
+                    ReductionPercentual = a.ReductionPercentual,
+                    AliquotModality = a.AliquotModality,
+                    NotTaxPayer = a.NotTaxPayer,
+                    EffectiveReductionPercentual = a.EffectiveReductionPercentual,
+                    EffectiveTaxAliquote = a.EffectiveTaxAliquote,
+                    SubstituteTax = a.SubstituteTax,
+                    ExemptionAliquote = a.ExemptionAliquote,
+                    TaxExemptionValue = a.TaxExemptionValue,
+                    ExemptionCode = a.ExemptionCode,
+                    SubstReductionPercentual = a.SubstReductionPercentual,
+                    DeferralAliquote = a.DeferralAliquote,
+                    PricePreviouslyRetained = a.PricePreviouslyRetained,
+                    InHomologation = a.InHomologation,
+                    BenefitCode = a.BenefitCode,
+                    LastChange = a.LastChange
                 }).ToList();
             }
             catch (Exception ex)

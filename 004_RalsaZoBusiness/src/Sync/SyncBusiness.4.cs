@@ -437,7 +437,7 @@ namespace RalsaZo.Business.Sync
         {
             ResultSyncStepSave resultSyncStepSave = new ResultSyncStepSave();
 
-            Pos pDV = new PosDataAccess(this.installAttributes, logger).Get(syncData.id_pdv);
+            Models.Pos.Pos pDV = new PosDataAccess(this.installAttributes, logger).Get(syncData.id_pdv);
 
             if (pDV == null)
             {

@@ -390,7 +390,7 @@ namespace RalsaZo.Business.Sync
 		/// </summary>
 		private void CouponReturn(List<int> couponIDlist)
 		{
-			new PosCouponDataAccess(this.installAttributes, this.logger).CouponReturn(couponIDlist);
+			new PosCouponDataAccess(this.installAttributes, this.logger).CouponReturn(couponIDlist, (int)Models.Stock.StockMovementOriginTypeEnum.CouponCancel);
 		}
 
 		internal void SaveSyncButtons(IList<Button> listButton, IList<ButtonGroup> listButtonGroup, IList<ButtonItem> listButtonsItem, IList<Item> listItems)
@@ -486,7 +486,7 @@ namespace RalsaZo.Business.Sync
             {
                 foreach (var operationId in foundOfflineIds)
                 {
-                    var found = syncOperations.Where(x => x.OperationID == operationId).FirstOrDefault();
+                    var found = syncOperations.Where(x => x.OperationID.ToString() == operationId).FirstOrDefault();
                     if (found != null)
                     {
                         syncOperations.Remove(found);

@@ -31,7 +31,7 @@ namespace RalsaZo.Business.Sync
             List<Item> itemSync = new List<Item>();
 
             if (EnableStockPdv.HasValue && EnableStockPdv.Value)
-                itemSync = new RalsaZo.DataAccess.SyncDataAccess(this.installAttributes, this.logger).ItemSyncWithStockList(useFiscalDocument: useFiscalDocument, StockLocationID: StockLocationID, isEnableStockPDV: EnableStockPdv);
+                itemSync = new RalsaZo.DataAccess.SyncDataAccess(this.installAttributes, this.logger).ItemSyncWithStockList(useFiscalDocument: useFiscalDocument, StockLocationID: StockLocationID, EnableStockPdv: EnableStockPdv);
             else
                 itemSync = new RalsaZo.DataAccess.SyncDataAccess(this.installAttributes, this.logger).ItemSyncList(useFiscalDocument: useFiscalDocument);
 
@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Sync
 
                     itemSync.AddRange(
                         syncDataAccess.DeliveryAppItemSyncList(
-                                                                itemCompanyPartnerConfigID: partner.PartnerID
+                                                                partnerId: partner.PartnerID
                                                                 )
                                     );
 
@@ -204,7 +204,7 @@ namespace RalsaZo.Business.Sync
             if (cachedFinancialManagementAccountList?.Any() == true && forceReload == false) return cachedFinancialManagementAccountList;
 
             // Inactive accounts are excluded from the cache.
-            List<FinancialManagementAccount> sync = new RalsaZo.DataAccess.Financial.FinancialManagementAccountDataAccess(this.installAttributes, this.logger).List(showInactive: false);
+            List<FinancialManagementAccount> sync = new RalsaZo.DataAccess.Financial.FinancialManagementAccountDataAccess(this.installAttributes, this.logger).List(isCredit: null);
 
 
             cachedFinancialManagementAccountList = sync;

@@ -78,7 +78,7 @@ namespace RalsaZo.Business.Sync
         {
             return new TEFTransaction()
             {
-                TEFProvider = tef.GetTEFProvider(),
+                TEFProvider = Enum.TryParse(tef.GetTEFProvider().ToString(), out Models.Financial.TEFTypeEnum tefType) ? tefType : Models.Financial.TEFTypeEnum.Unconfigured,
                 JsonData = jsonData,
                 Provider = tef.GetProvider(),
                 NSU = tef.GetNSU(),
@@ -329,7 +329,7 @@ namespace RalsaZo.Business.Sync
                             if (pgto.TEFTransaction != null)
                             {
                                 // The amount passed excludes tip items.
-                                tefBus.Insert(pgto.TEFTransaction, coupon.Items.Where(x => !x.IsTip).Sum(x => x.Amount), Models.TEF.OrderOriginEnum.PDV, (int)coupon.CouponID);
+                                tefBus.Insert(pgto.TEFTransaction, coupon.Items.Where(x => !x.IsTip).Sum(x => x.Amount), Models.TEF.OrderOriginEnum.Coupon, (int)coupon.CouponID);
                             }
                         }
                     }

@@ -208,7 +208,7 @@ namespace RalsaZo.Business.Sync
             if ((queueBusiness.IsTestMode() && queue.QueueStatusId == 1) || (Debugger.IsAttached))
             {
                 CancellationTokenSource cancellationTokenSource = new CancellationTokenSource();
-                queueBusiness.ProcessItem(queue, cancellationTokenSource);
+                ProcessSyncQueue(queue.QueueId, cancellationTokenSource);
                 queue = queueBusiness.GetResult(request.OperationTicket, QueueOperationTypes.Sync, true);
             }
 

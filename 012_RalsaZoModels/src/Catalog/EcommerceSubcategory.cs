@@ -7,5 +7,6 @@ namespace RalsaZo.Models.Catalog
         public string Name { get; set; }
         public string EcommerceCategoryName { get; set; }
         public bool Visible { get; set; }
+        public System.Collections.Generic.List<RalsaZo.Models.Ecommerce.EcommerceItemSummary> ItemList { get; set; }
     }
 }

@@ -23,5 +23,6 @@ namespace RalsaZo.Models.Financial
         public string StartDate { get; set; }
         public string EndDate { get; set; }
         public virtual List<OfxFileEntry> Entries { get; set; }
+        public List<ReceivableReconciliationEntry> ReceivableEntries { get; set; }
     }
 }

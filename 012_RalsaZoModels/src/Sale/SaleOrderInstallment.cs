@@ -34,6 +34,8 @@ namespace RalsaZo.Models.Sale
 
         public string Description { get; set; }
 
+        public string InvoiceDocument { get; set; }
+
         // Valor será setado a partir da última transacao .
         public decimal Balance { get; set; }
 

@@ -6,6 +6,7 @@ namespace RalsaZo.Models.Stock
     {
         public int PurchaseOrderQueryID { get; set; }
         public string SupplierName { get; set; }
+        public System.DateTime IssueDate { get; set; }
         public System.DateTime DeliveryDate { get; set; }
         public List<PurchaseOrderQueryProduct> PurchaseOrderQueryProducts { get; set; }
     }

@@ -25,5 +25,7 @@ namespace RalsaZo.Models.Sync
         public DateTime? SyncDate { get; set; }
 
         public DateTime LastChange { get; set; }
+
+        public System.Collections.Generic.List<RalsaZo.Models.Catalog.ItemSummary> ItemList { get; set; }
     }
 }

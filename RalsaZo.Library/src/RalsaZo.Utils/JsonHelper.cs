@@ -17,13 +17,17 @@ namespace RalsaZo.Utils
         /// <param name="ignoreIgnoreAttribute">write also the properties marked [JsonIgnore]</param>
         /// <param name="escapeUnicode">write non-ASCII characters as \uXXXX</param>
         /// <param name="tryConvertNumber">write strings that hold a number as numbers</param>
-        public static string Serialize<T>(T value, bool ignoreNull = false, bool ignoreIgnoreAttribute = false, bool escapeUnicode = false, bool tryConvertNumber = false, bool removeNull = false)
+        /// <param name="serializeDefaultValues">false leaves out properties holding their type's default value</param>
+        /// <param name="minifyOutput">false writes indented JSON</param>
+        public static string Serialize<T>(T value, bool ignoreNull = false, bool ignoreIgnoreAttribute = false, bool escapeUnicode = false, bool tryConvertNumber = false, bool removeNull = false, bool serializeDefaultValues = true, bool minifyOutput = true)
         {
             var settings = new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
                 NullValueHandling = ignoreNull || removeNull ? NullValueHandling.Ignore : NullValueHandling.Include,
                 StringEscapeHandling = escapeUnicode ? StringEscapeHandling.EscapeNonAscii : StringEscapeHandling.Default,
+                DefaultValueHandling = serializeDefaultValues ? DefaultValueHandling.Include : DefaultValueHandling.Ignore,
+                Formatting = minifyOutput ? Formatting.None : Formatting.Indented,
             };
             if (ignoreIgnoreAttribute)
                 settings.ContractResolver = new IncludeIgnoredContractResolver();
@@ -38,7 +42,7 @@ namespace RalsaZo.Utils
                 if (decimal.TryParse((string)text.Value, NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out number))
                     text.Replace(new JValue(number));
             }
-            return token.ToString(Formatting.None);
+            return token.ToString(settings.Formatting);
         }
 
         public static T Deserialize<T>(string json)

@@ -16,7 +16,7 @@ namespace RalsaZo.Tests.InvoiceIssuer
 {
     public class InvoiceIssuerTests
     {
-        static readonly SefazStub.SefazServer Sefaz = Start();
+        internal static readonly SefazStub.SefazServer Sefaz = Start();
         static readonly PKCS12Certificate Certificate = new PKCS12Certificate
         {
             X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-010-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false), "1234", X509KeyStorageFlags.Exportable)

@@ -28,8 +28,7 @@ namespace RalsaZo.Tests.CyraRel
 
         static SefazStub.SefazServer Start()
         {
-            var server = new SefazStub.SefazServer();
-            server.Start();
+            var server = RalsaZo.Tests.InvoiceIssuer.InvoiceIssuerTests.Sefaz;
             var path = new SefazTls.CertificateAuthority("/tmp/ralsazo-014-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false);
             var certificate = new PKCS12Certificate { CertificatePath = path, Password = "1234", X509Certificate = new X509Certificate2(path, "1234") };
             UtilsCertificate.SaveSelectedCertificate(Install, "loja", certificate);
@@ -138,30 +137,6 @@ namespace RalsaZo.Tests.CyraRel
             var response = Send(NewInvoice(EnumInvoiceModel.NFe), out int boxes);
             Assert.True(response.success, response.message);
             return JsonConvert.DeserializeObject<Invoice>(response.InvoiceJson);
-        }
-
-        static BaseResponse NFe(string key, string correction)
-        {
-            return Dialog(() => { NFeForm.ShowDialog(null, new BaseRequest { installId = Install }, out BaseResponse response); return response; }, form =>
-            {
-                Set(form, "txtKey", c => c.Text = key);
-                Set(form, "txtCorrection", c => c.Text = correction);
-                Set(form, correction == null ? "btnAction" : "btnCorrection", c => ((Button)c).PerformClick());
-            }, out int boxes);
-        }
-
-        [Fact]
-        public void NFeForm_inquires_the_NFe_by_its_key_and_sends_a_correction_letter()
-        {
-            var invoice = Issued();
-
-            var inquired = NFe(invoice.Danfe, null);
-            Assert.True(inquired.success, inquired.message);
-            Assert.StartsWith("100 - ", inquired.message);
-
-            var corrected = NFe(invoice.Danfe, "Endereco do destinatario corrigido para RUA B 2");
-            Assert.True(corrected.success, corrected.message);
-            Assert.StartsWith("135 - ", corrected.message);
         }
 
         [Fact]

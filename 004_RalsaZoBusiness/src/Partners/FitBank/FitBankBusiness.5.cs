@@ -12,7 +12,6 @@ using System.Xml.Xsl;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Library;
-using RalsaZo.Library.Extensions;
 using RalsaZo.Library.Models;
 using RalsaZo.Models;
 using RalsaZo.Models.Common;
@@ -42,7 +41,7 @@ namespace RalsaZo.Business.Partners.FitBank
             request.passwordCert = fical.HostedCertificatePassword;
             request.Xml = xml;
 
-            var result = new InvoiceIssuer(fical.HostedCertificateFile, fical.HostedCertificatePassword, installAttributes.Token, string.Empty, logger).SignXml(request);
+            var result = new Utils.InvoiceIssuer(fical.HostedCertificateFile, fical.HostedCertificatePassword, installAttributes.Token, string.Empty, logger).SignXml(request);
 
             if (string.IsNullOrEmpty(result.XML))
             {

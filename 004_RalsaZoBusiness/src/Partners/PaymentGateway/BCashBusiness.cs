@@ -11,7 +11,6 @@ using System.Globalization;
 using RalsaZo.Models.UpStore;
 using RalsaZo.Models.Partners.BCash;
 using RalsaZo.Library.Extensions;
-using RalsaZo.InvoiceIssuer.Utility.Tools;
 using Newtonsoft.Json;
 using System.Net;
 using System.Reflection;

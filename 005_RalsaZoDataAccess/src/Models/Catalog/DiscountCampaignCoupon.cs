@@ -4,7 +4,7 @@ namespace RalsaZo.Models.Catalog
     {
         public string Code { get; set; }
         public int DiscountCampaignCouponID { get; set; }
-        public int UserID { get; set; }
+        public int? UserID { get; set; }
         public string UserName { get; set; }
     }
 }

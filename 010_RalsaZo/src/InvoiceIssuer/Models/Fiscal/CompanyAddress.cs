@@ -50,5 +50,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         public string District { get; set; }
         public string Zipcode { get; set; }
         public bool? IsProvisionStart { get; set; }
+        /// <summary>
+        /// Last change of the address, in ticks.
+        /// </summary>
+        public long ControlDate { get; set; }
     }
 }

@@ -80,5 +80,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         public string WorkOrderTitle { get; set; }
         public string CertificateNfeName { get; set; }
         public string CertificateNfePassword { get; set; }
+        // Issuing companies of the other tenants this company may issue for (omnichannel)
+        public System.Collections.Generic.List<CompanyConfiguration> MultipleInvoiceIssuerList { get; set; }
+        // Comma separated install IDs behind MultipleInvoiceIssuerList
+        public string MultipleInvoiceIssuerInstallIDList { get; set; }
+        public int? FranchisingMainCompanyID { get; set; }
+        // Holds a RalsaZo.Models.Partners.Galrator.GalratorBilletConfig (part 012, which this part can't reference)
+        public object GalratorBilletConfig { get; set; }
     }
 }

@@ -8,6 +8,15 @@ namespace RalsaZo.Utils.ZenvoVoHelper
     /// </summary>
     public static class Converter
     {
+        /// <summary>
+        /// The invoice in ZenvoVo's form; the requests send the ERP invoice beside it, so only its
+        /// model is carried here.
+        /// </summary>
+        public static ZenvoVoInvoice CastToZenvoVoInvoice(RalsaZo.Models.Fiscal.Invoice invoice)
+        {
+            return new ZenvoVoInvoice { id_invoice_model = invoice.InvoiceModel };
+        }
+
         public static ResponseInvoiceIssuer SendResponseToResponseInvoiceIsser(this SendResponse sendResponse)
         {
             return ToResponseInvoiceIssuer(sendResponse.Success, null, null, sendResponse.SentXml, sendResponse.SentXmlUrl, sendResponse.ReceivedXml);
