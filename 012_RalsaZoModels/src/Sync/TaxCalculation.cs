@@ -49,26 +49,6 @@ namespace RalsaZo.Models.Sync
         public DateTime? SyncDate { get; set; }
         public DateTime LastChange { get; set; }
 
-        /// <summary>
-        /// Specificity of the rule: each filled field adds its own power of two, so the item
-        /// outranks NCM, which outranks item type, CFOP and state.
-        /// </summary>
-        public int GetScore()
-        {
-            int score = 0;
-
-            if (this.StateID > 0)
-                score++;
-            if (this.TaxCfopID > 0)
-                score += 2;
-            if (this.ItemTypeID > 0)
-                score += 4;
-            if (this.TaxNcmCodeID > 0)
-                score += 8;
-            if (this.ItemID > 0)
-                score += 16;
-
-            return score;
-        }
+        public int GetScore() => RalsaZo.Models.Fiscal.TaxCalcScore.Of(this);
     }
 }
