@@ -24,6 +24,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Button = System.Windows.Forms.Button;
 using IInvoiceIssuerLogger = RalsaZo.Interfaces.Logging.ILogger;
+using InvoiceIssuerBusiness = RalsaZo.InvoiceIssuer.Business.InvoiceIssuerBusiness;
 
 namespace CyraRel
 {
@@ -304,8 +305,8 @@ namespace CyraRel
             // Cria a nota - com dados da operação recebidos
             var invoice = business.BuildInvoiceAutonomus(InvoiceGenerationModeEnum.New, modelId, InvoiceOriginEnum.Pos, order,
                 invoiceNumber, invoiceSerie.ToString(), client, company, taxCalcInvoice, tnatCfopInvoice,
-                tnatInvoice, tnatCfopItemInvoice, taxIBPTInvoice, emissionCode, additionalInformation: additionalInformation,
-                contingencyDate: contingencyDate, contingencyReason: contingencyReason);
+                tnatInvoice, tnatCfopItemInvoice, taxIBPTInvoice, emissionCode, null, additionalInformation: additionalInformation,
+                contingencyDateTime: contingencyDate, contingencyReason: contingencyReason);
 
             // A nota recebida no contingência recebe a data de emissão igual ao da contingência, dessa forma, vai cair
             // na SEFAZ da contingência mesmo que o link offline tenha queda de energia ou da máquina

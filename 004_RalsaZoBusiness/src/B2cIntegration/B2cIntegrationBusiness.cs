@@ -896,7 +896,7 @@ namespace RalsaZo.Business.B2cIntegration
         {
             string saleOrderStatus = saleOrder.Status.ToString();
 
-            if (saleOrder.Status == SaleOrderStatusEnum.Completed)
+            if (saleOrder.Status == SaleOrderStatusEnum.Finalizado)
             {
                 if (saleOrder.Items.FirstOrDefault(aa => aa.Delivered == aa.Amount) != null)
                 {
@@ -1046,7 +1046,7 @@ namespace RalsaZo.Business.B2cIntegration
 
             // Payment is received only when the order is Completed. Any other status throws before
             // any financial event is touched.
-            if (saleOrder.Status != SaleOrderStatusEnum.Completed)
+            if (saleOrder.Status != SaleOrderStatusEnum.Finalizado)
             {
                 throw new Exception($"Pedido não está apto para pagamento / recebimento - Status atual [{saleOrder.Status}]");
             }

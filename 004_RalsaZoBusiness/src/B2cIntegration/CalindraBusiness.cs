@@ -3,7 +3,6 @@ using RalsaZo.Business.Location;
 using RalsaZo.Business.Person;
 using RalsaZo.Business.Sale;
 using RalsaZo.DataAccess.Sale;
-using RalsaZo.Library.Brazil;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.B2cIntegration.Calindra;
 using RalsaZo.Models.Catalog;

@@ -830,9 +830,9 @@ namespace RalsaZo.Business.B2cIntegration
             {
                 String clientOfficialName = null;
                 var clientEntityType = eCommerceSaleOrder.endereco_entrega.tipo.ToUpper() == "PF" ?
-                    MP.PersonEntityTypesEnum.Physica : MP.PersonEntityTypesEnum.Juridical;
+                    MP.PersonEntityTypesEnum.Individual : MP.PersonEntityTypesEnum.Legal;
 
-                if (clientEntityType == MP.PersonEntityTypesEnum.Physica)
+                if (clientEntityType == MP.PersonEntityTypesEnum.Individual)
                 {
                     // Keeps only digits and formats them as a CPF; for example, "12345678901"
                     // becomes "123.456.789-01". The formatted value is written back onto the

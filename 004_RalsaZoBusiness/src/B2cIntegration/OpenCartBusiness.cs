@@ -901,10 +901,10 @@ namespace RalsaZo.Business.B2cIntegration
         {
             switch (paymentType.Trim().ToUpper())
             {
-                case "CREDIT": return B2cPaymentTypesEnum.CreditCard;
-                case "BILL": return B2cPaymentTypesEnum.Billet;
-                case "DEBIT": return B2cPaymentTypesEnum.DebitCard;
-                default: return B2cPaymentTypesEnum.CreditCard;
+                case "CREDIT": return B2cPaymentTypesEnum.CartaoCredito;
+                case "BILL": return B2cPaymentTypesEnum.Boleto;
+                case "DEBIT": return B2cPaymentTypesEnum.CartaoDebito;
+                default: return B2cPaymentTypesEnum.CartaoCredito;
             }
         }
 

@@ -1,4 +1,3 @@
-using RalsaZo.Business.B2cIntegration.Ecommerces;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Configuration;
 using RalsaZo.Business.Fiscal;
@@ -10,6 +9,7 @@ using RalsaZo.DataAccess;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Extensions;
 using RalsaZo.Library;
+using RalsaZo.Library.Extensions;
 using RalsaZo.Library.Models;
 using RalsaZo.Models.B2cIntegration;
 using RalsaZo.Models.B2cIntegration.Vtex;
@@ -22,7 +22,7 @@ using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Location;
 using RalsaZo.Models.Person;
 using RalsaZo.Models.Queue;
-using RalsaZo.Models.ResponseInvoiceIssuer;
+using static RalsaZo.Models.ResponseInvoiceIssuer;
 using RalsaZo.Models.Sale;
 using RalsaZo.Models.Stock;
 using RalsaZo.Utils;
@@ -35,6 +35,9 @@ using System.Linq;
 using System.Net.Mail;
 using System.Text.RegularExpressions;
 using Item = RalsaZo.Models.Catalog.Item;
+using ItemUnit = RalsaZo.InvoiceIssuer.Models.Fiscal.ItemUnit;
+using Category = RalsaZo.Models.Sync.Category;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
 
 namespace RalsaZo.Business.B2cIntegration
 {
@@ -920,7 +923,7 @@ namespace RalsaZo.Business.B2cIntegration
         {
             return new VtexCategory
             {
-                Id = category.CategoryID,
+                Id = (int)category.CategoryID,
                 Name = category.Name,
                 Title = category.Name,
                 Keywords = category.Name,
@@ -1318,7 +1321,7 @@ namespace RalsaZo.Business.B2cIntegration
                 TotalDiscountValue = discountTotal,
                 Status = SaleOrderStatusEnum.Opened,
                 Origin = SaleOrderOriginEnum.ECommerce,
-                FinancialOrigin = FinancialOriginsEnum.ECommerce,
+                FinancialOrigin = FinancialOriginsEnum.Ecommerce,
                 Observation = string.Format("Pedido efetuado via {0} Pedido[{1}]{2} - {3}", _b2cConfiguration.B2cPlatformID, orderRequest.MarketplaceOrderId, Environment.NewLine, orderRequest.OpenTextField),
                 RecipientName = orderRequest.ShippingData.Address.ReceiverName,
                 Client = client,
@@ -1852,7 +1855,7 @@ namespace RalsaZo.Business.B2cIntegration
                     {
                         client.OfficialName = orderRequest.ClientProfileData.FirstName + " " + orderRequest.ClientProfileData.LastName;
                         client.Name = orderRequest.ClientProfileData.FirstName + " " + orderRequest.ClientProfileData.LastName;
-                        client.PersonEntityType = PersonEntityTypesEnum.Natural;
+                        client.PersonEntityType = PersonEntityTypesEnum.Individual;
                         client.Cpf = cpf;
                         client.Phone = phone;
                         client.Mobile = phone;

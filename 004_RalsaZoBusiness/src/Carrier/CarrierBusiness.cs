@@ -576,7 +576,7 @@ namespace RalsaZo.Business.Carrier
         {
             var profileBusiness = new StockLocationBusiness(installAttributes, logger);
 
-            var locations = profileBusiness.List(companyId: 1, isActive: true).ToList();
+            var locations = profileBusiness.List(active: true).ToList();
 
             int stockIdToDelivery = locations.FirstOrDefault().StockLocationID;
 
@@ -596,7 +596,7 @@ namespace RalsaZo.Business.Carrier
 
             // Efetua a baixa do estoque.
             saleOrderBusiness.Delivery(deliveryItems, stockIdToDelivery, "Efetuado automaticamente via API da transportadora",
-                DateTime.Now, (int?)invoice?.InvoiceNumber, invoice?.InvoiceSerie ?? "0", dateInvoice: invoice?.IssueDate);
+                DateTime.Now, (int?)invoice?.InvoiceNumber, invoice?.InvoiceSerie ?? "0", deliveryInvoiceEmissionDate: invoice?.IssueDate);
 
             // Marks the picking order as delivered only after the stock write-off has succeeded.
             if (pickingOrder != null)

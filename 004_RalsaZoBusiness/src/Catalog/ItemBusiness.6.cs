@@ -357,7 +357,7 @@ namespace RalsaZo.Business.Catalog
 
                     // No shop id is passed, so the queue call is not tied to a specific shop.
                     int? shopId = null;
-                    new B2cIntegrationBusiness(installAttributes, logger, b2cConfig, shopId).QueueInsertToB2C(queueType, item.ItemID, item.Name, item.Tags);
+                    new B2cIntegrationBusiness(installAttributes, logger, b2cConfig).QueueInsertToB2C(queueType, item.ItemID, item.Name, item.Tags);
 
                 }
             }

@@ -1,3 +1,4 @@
+using RalsaZo.Business.B2cIntegration;
 using RalsaZo.Business.Configuration;
 using RalsaZo.DataAccess.Catalog;
 using RalsaZo.Models.B2cIntegration;

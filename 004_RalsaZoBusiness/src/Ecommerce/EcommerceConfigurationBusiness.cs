@@ -159,7 +159,7 @@ namespace RalsaZo.Business.Ecommerce
             // The name is lowercased, stripped of accents, HTML and special characters, and its
             // spaces become hyphens. The item ID is then appended so that links stay unique when
             // names match.
-            var url = Library.Text.RemoveDiacritics(name.ToLowerInvariant()).RemoveHtmlTags().RemoveSpecialCharacters().Replace(" ", "-").RemoveSpaces();
+            var url = LibraryExtensions.StringExtensions.RemoveSpaces(Library.Text.RemoveDiacritics(name.ToLowerInvariant()).RemoveHtmlTags().RemoveSpecialCharacters().Replace(" ", "-"));
 
             return $"produto/{url}-{itemID}";
         }
@@ -167,7 +167,7 @@ namespace RalsaZo.Business.Ecommerce
         public void AcceptAgreement(EcommerceAgreementTypes ecommerceAgrementType)
         {
             // The agreement is stamped with the local server time.
-            EcommerceAgreement ecommerceAgreement = new EcommerceAgreement(installAttributes.ClientId, 0, (int)ecommerceAgrementType, DateTime.Now);
+            EcommerceAgreement ecommerceAgreement = new EcommerceAgreement { InstallID = installAttributes.ClientId, EcommerceAgreementID = 0, EcommerceAgreementTypeID = (int)ecommerceAgrementType };
 
             new EcommerceConfigurationDataAccess(installAttributes, logger).InsertEcommerceAgreement(ecommerceAgreement);
         }

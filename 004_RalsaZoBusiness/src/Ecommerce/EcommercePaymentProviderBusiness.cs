@@ -374,7 +374,7 @@ namespace RalsaZo.Business.Ecommerce
                     continue;
                 }
 
-                switch (item.PaymentProviderID)
+                switch ((EcommercePaymentProviderEnum)item.PaymentProviderID)
                 {
                     case EcommercePaymentProviderEnum.PicPay:
 

@@ -63,7 +63,7 @@ namespace RalsaZo.Business.EmailSubscriber
 
             foreach (var subscriber in subscribers)
             {
-                if (subscriber.EmailTypeID == EmailSubscriberType.ProductAvailable)
+                if (subscriber.EmailTypeID == (int)EmailSubscriberType.ProductAvailable)
                 {
                     SendProductAvaliableEmail(subscriber);
                 }

@@ -68,7 +68,7 @@ namespace RalsaZo.Business.Financial
                     return new Business.Partners.Bs2Business(this.installAttributes, logger).LoadBankingBankStatement(account, dateFrom, dateTo);
                 case PartnersEnum.FitBank:
                     return new Business.Partners.FitBank.FitBankBusiness(this.installAttributes, logger).LoadBankingBankStatement(account, dateFrom, dateTo);
-                case PartnersEnum.BTG:
+                case PartnersEnum.BtgPactual:
                     return new Business.Partners.BtgBusiness(this.installAttributes, logger).LoadBankingBankStatement(account, dateFrom, dateTo);
             }
             throw new Exception("Conta digital não implementada");
@@ -92,7 +92,7 @@ namespace RalsaZo.Business.Financial
                     return new Business.Partners.Bs2Business(this.installAttributes, logger).LoadBankingOfxFile(account, dateFrom, dateTo);
                 case PartnersEnum.FitBank:
                     return new Business.Partners.FitBank.FitBankBusiness(this.installAttributes, logger).LoadBankingOfxFile(account, dateFrom, dateTo);
-                case PartnersEnum.BTG:
+                case PartnersEnum.BtgPactual:
                     return new Business.Partners.BtgBusiness(this.installAttributes, logger).LoadBankingOfxFile(account, dateFrom, dateTo);
             }
             throw new Exception("Conta digital não implementada");

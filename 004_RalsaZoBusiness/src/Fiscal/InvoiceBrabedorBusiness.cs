@@ -250,7 +250,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 // Validation runs outside Result.Try, so its exceptions propagate to ExecuteEntry
                 // instead of becoming a Fail here.
-                var validated = classe.ValidateImportFile(entry.StreamContent, isUpdate: true);
+                var validated = classe.ValidateImportFile(entry.StreamContent, checkInDatabase: true, isStreamFromS3: true, ignoreForBrabedor: true);
                 return Result.Try(
                     () => classe.ImportXls(validated));
             };

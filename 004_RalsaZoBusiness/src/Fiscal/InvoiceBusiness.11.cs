@@ -17,6 +17,7 @@ using RalsaZo.Library;
 using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Utils;
 using Newtonsoft.Json;
@@ -328,11 +329,11 @@ namespace RalsaZo.Business.Fiscal
 
             invoice.CompanyCrt = objXml.Emit.CRT;
             invoice.Protocol = objXml.infProt != null ? objXml.infProt.nProt : null;
-            invoice.OperationTypeID = objXml.Ide.tpNF == 1 ? (int)InvoiceOperationTypeEnum.Output : (int)InvoiceOperationTypeEnum.Input;
+            invoice.OperationTypeID = objXml.Ide.tpNF == 1 ? (int)OperationTypeEnum.Saida : (int)OperationTypeEnum.Entrada;
             invoice.OriginID = (int)origin;
-            invoice.Environment = objXml.Ide.tpAmb;
-            invoice.StateCode = objXml.Ide.cUF;
-            invoice.CityCode = objXml.Ide.cMunFG;
+            invoice.Environment = objXml.Ide.tpAmb.GetValueOrDefault();
+            invoice.StateCode = objXml.Ide.cUF.GetValueOrDefault();
+            invoice.CityCode = objXml.Ide.cMunFG.GetValueOrDefault();
             invoice.InvoiceNumber = objXml.Ide.nNF;
             invoice.InvoiceSerie = objXml.Ide.serie;
             invoice.IssueDate = objXml.Ide.dhEmi;
@@ -344,10 +345,10 @@ namespace RalsaZo.Business.Fiscal
             invoice.Shipping = objXml.ICMSTot.vFrete;
             invoice.GeneralTaxes = objXml.ICMSTot.vOutro;
             invoice.Insurance = objXml.ICMSTot.vSeg;
-            invoice.TotalTax = objXml.ICMSTot.vTotTrib;
+            invoice.TotalTax = objXml.ICMSTot.vTotTrib.GetValueOrDefault();
             invoice.DeliveryCnpjCpf = objXml.Entrega == null ? (objXml.Dest.CPF != null ? objXml.Dest.CPF : objXml.Dest.CNPJ) : (objXml.Entrega.CNPJ ?? objXml.Entrega.CPF);
-            invoice.OperationTypeCode = objXml.Ide.tpNF;
-            invoice.IsConsumer = objXml.Ide.indFinal;
+            invoice.OperationTypeCode = objXml.Ide.tpNF.GetValueOrDefault();
+            invoice.IsConsumer = objXml.Ide.indFinal.GetValueOrDefault();
             invoice.InvoiceConsumerPresenceCode = objXml.Ide.indPres;
             invoice.InHomologation = objXml.Ide.tpAmb == 2;
 
@@ -359,7 +360,7 @@ namespace RalsaZo.Business.Fiscal
             else
                 objXml.Ide.NFref.ForEach(x => invoice.AccessKeyReferenced.Add(new InvoiceAccessKeyReference { ReferencedAccessKey = x.refNFe }));
 
-            invoice.TargetIssueCode = objXml.Ide.finNFe;
+            invoice.TargetIssueCode = objXml.Ide.finNFe?.ToString();
 
             var personAddressInvoice = new Models.Person.PersonInvoiceAddress()
             {
@@ -427,7 +428,7 @@ namespace RalsaZo.Business.Fiscal
                 StateUF = objXml.Emit.enderEmit.UF,
                 CountryBacenCode = objXml.Emit.enderEmit.cPais,
                 ZipCode = objXml.Emit.enderEmit.CEP,
-                StateIbgeCode = objXml.Ide.cUF
+                StateIbgeCode = objXml.Ide.cUF.GetValueOrDefault()
             };
 
             buildInvoiceTransactionNature(invoice);
@@ -436,7 +437,7 @@ namespace RalsaZo.Business.Fiscal
 
             if (cfop == null)
             {
-                var cfopOnDatabase = new TaxCfopBusiness(installAttributes, logger).List().FirstOrDefault(x => x.Code == int.Parse(objXml.Prod.FirstOrDefault()?.CFOP ?? "0"));
+                var cfopOnDatabase = new TaxCfopBusiness(installAttributes, logger).List(null, null, null).FirstOrDefault(x => x.Code == int.Parse(objXml.Prod.FirstOrDefault()?.CFOP ?? "0").ToString());
 
                 if (cfopOnDatabase != null)
                 {
@@ -484,10 +485,10 @@ namespace RalsaZo.Business.Fiscal
                 {
                     Name = item.xProd,
                     GTIN = item.cEAN,
-                    NcmCode = item.NCM,
-                    CestCode = item.CEST,
+                    NcmCode = item.NCM?.ToString(),
+                    CestCode = item.CEST?.ToString(),
                     BenefitCode = item.BenefitCode,
-                    NcmExCode = item.EXTIPI,
+                    NcmExCode = Convert.ToInt32(item.EXTIPI),
                     TaxCfopCode = item.CFOP,
                     Item = new Item()
                     {
@@ -720,7 +721,7 @@ namespace RalsaZo.Business.Fiscal
             }
 
             invoice.Payments = new List<InvoicePayment>();
-            var paymentType = new PaymentTypeBusiness(installAttributes, logger).Get((int)PaymentTypeEnum.Unspecified);
+            var paymentType = new PaymentTypeBusiness(installAttributes, logger).Get((int)PaymentTypeEnum.NoPayment);
 
             foreach (var payment in objXml.detPag)
             {
@@ -754,7 +755,7 @@ namespace RalsaZo.Business.Fiscal
                     new InvoiceControl()
                     {
                         IssueDate = objXml.infProt.dhRecbto,
-                        SendStatusID = objXml.infProt.cStat == 100 ? (int)InvoiceControlStatusEnum.Authorized : (int)InvoiceControlStatusEnum.Rejection,
+                        SendStatusID = objXml.infProt.cStat == 100 ? (int)InvoiceStatusEnum.Authorized : (int)InvoiceStatusEnum.Rejection,
                         Xml = "<protNFe" + strSplitArr[1] + "</protNFe>",
                         Receipt = objXml.infProt.nProt,
                         LastResponse = objXml.infProt.xMotivo,
@@ -769,7 +770,7 @@ namespace RalsaZo.Business.Fiscal
                     new InvoiceControl()
                     {
                         IssueDate = installAttributes.GetNow(),
-                        SendStatusID = (int)InvoiceControlStatusEnum.Authorized,
+                        SendStatusID = (int)InvoiceStatusEnum.Authorized,
                         Receipt = "135210004651940",
                         LastResponse = "Autorizado uso do documento fiscal",
                         LastResponseCode = 100,
@@ -824,7 +825,7 @@ namespace RalsaZo.Business.Fiscal
             new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice);
             invoice.InvoiceControl.ForEach(x => x.InvoiceID = invoice.InvoiceID);
 
-            new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID.GetValueOrDefault() == (int)(InvoiceControlStatusEnum.Authorized)).LastOrDefault());
+            new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID.GetValueOrDefault() == (int)(InvoiceStatusEnum.Authorized)).LastOrDefault());
 
             return Get(invoice.InvoiceID);
         }

@@ -10,6 +10,7 @@ using RalsaZo.Library.Extensions;
 using RalsaZo.Models.Catalog;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Financial;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.General;
 using RalsaZo.Models.Tax;
@@ -100,11 +101,11 @@ namespace RalsaZo.Business.Fiscal
                           nro = getString((IEnumerable<XElement>)y.Elements(), "nro"),
                           xCpl = getString((IEnumerable<XElement>)y.Elements(), "xCpl"),
                           xBairro = getString((IEnumerable<XElement>)y.Elements(), "xBairro"),
-                          cMun = getString((IEnumerable<XElement>)y.Elements(), "cMun"),
+                          cMun = getInt((IEnumerable<XElement>)y.Elements(), "cMun"),
                           xMun = getString((IEnumerable<XElement>)y.Elements(), "xMun"),
                           UF = getString((IEnumerable<XElement>)y.Elements(), "UF"),
                           CEP = getString((IEnumerable<XElement>)y.Elements(), "CEP"),
-                          cPais = getString((IEnumerable<XElement>)y.Elements(), "cPais"),
+                          cPais = getInt((IEnumerable<XElement>)y.Elements(), "cPais"),
                           xPais = getString((IEnumerable<XElement>)y.Elements(), "xPais"),
                           fone = getString((IEnumerable<XElement>)y.Elements(), "fone")
                       })).FirstOrDefault()
@@ -126,7 +127,7 @@ namespace RalsaZo.Business.Fiscal
                       qTrib = getFloat((IEnumerable<XElement>)x.Elements(), "qTrib"),
                       vUnTrib = getFloat((IEnumerable<XElement>)x.Elements(), "vUnTrib"),
                       indTot = getInt((IEnumerable<XElement>)x.Elements(), "indTot"),
-                      EXTIPI = getString((IEnumerable<XElement>)x.Elements(), "EXTIPI"),
+                      EXTIPI = getInt((IEnumerable<XElement>)x.Elements(), "EXTIPI"),
                       BenefitCode = getString((IEnumerable<XElement>)x.Elements(), "cBenef")
                   }).ToList(),
                 imposto = xDoc.Descendants().Where(x => (x.Parent != null && x.Parent.Name.LocalName == "det") && x.Name.LocalName == "imposto").Select(x =>
@@ -297,7 +298,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.StateCode = nfe.Ide.cUF;
             invoice.CityCode = nfe.Ide.cMunFG;
             invoice.InvoiceNumber = nfe.Ide.nNF;
-            invoice.InvoiceSerie = nfe.Ide.serie;
+            invoice.InvoiceSerie = nfe.Ide.serie.ToString();
             invoice.IssueDate = nfe.Ide.dhEmi;
             invoice.InputOutputDate = nfe.Ide.dhSaiEnt;
             // Model 55 maps to InvoiceModel 1. Every other model, such as 65, maps to 2.
@@ -314,11 +315,11 @@ namespace RalsaZo.Business.Fiscal
             invoice.InvoiceConsumerPresenceCode = nfe.Ide.indPres;
             // Requires infNFeSupl to be present. A null there throws NullReferenceException.
             invoice.QRCode = nfe.infNFeSupl.qrCode;
-            invoice.InHomologation = nfe.Ide.tpAmb == (int)Connection.ProjectEnvironmentEnum.Homologacao;
+            invoice.InHomologation = nfe.Ide.tpAmb == (int)RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Homologation;
             // One reference is stored as is. Several are concatenated with a trailing separator:
             // keys A and B give "A, B, ". With none, ReturnAccessKey keeps its prior value.
             if (nfe.Ide.NFref.Count() == 1) invoice.ReturnAccessKey = nfe.Ide.NFref[0].refNFe; else nfe.Ide.NFref.ForEach(x => invoice.ReturnAccessKey += x.refNFe.ToString() + ", ");
-            invoice.TargetIssueCode = nfe.Ide.finNFe;
+            invoice.TargetIssueCode = nfe.Ide.finNFe.ToString();
             invoice.Company = new CompanyConfiguration()
             {
                 OfficialName = nfe.Emit.xNome,
@@ -373,7 +374,7 @@ namespace RalsaZo.Business.Fiscal
                     CestCode = item.CEST,
                     BenefitCode = item.BenefitCode,
                     NcmExCode = item.EXTIPI,
-                    TaxCfopCode = item.CFOP,
+                    TaxCfopCode = item.CFOP.ToString(),
                     Item = new Item()
                     {
                         Name = item.xProd,
@@ -409,7 +410,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         // The SKU match is exact on cProd. The Export filter alone could return
                         // other candidates.
-                        var checkTaxItem = new ItemDataAccess(installAttributes, logger).Export(skuFilter: item.cProd).FirstOrDefault(x => x.Sku == item.cProd);
+                        var checkTaxItem = new ItemDataAccess(installAttributes, logger).Export().FirstOrDefault(x => x.InternalCode == item.cProd);
                         if (checkTaxItem != null)
                             if (checkTaxItem?.ItemID != 0)
                                 invoiceItem.ItemID = invoiceItem.Item.ItemID = checkTaxItem.ItemID;
@@ -442,12 +443,12 @@ namespace RalsaZo.Business.Fiscal
                         Name = item.xProd,
                         Cost = invoiceItemCost,
                         SaleValue = decimal.Zero,
-                        ItemUnitID = unit != null ? unit.ItemUnitID : (int)ItemUnitEnum.UN,
+                        ItemUnitID = unit != null ? unit.ItemUnitID : (int)ItemUnitDefaultEnum.UNIDADE,
                         ItemTypeID = (int)ItemTypeEnum.Simple,
                         InNf = true,
                         IsActive = true,
                         InBalance = false,
-                        TaxItemTypeID = (int) ItemTaxTypeEnum.ICMS,
+                        TaxItemTypeID = (int) TaxTribute.ICMS,
                         CstID = i < nfe.imposto.Count ? nfe.imposto[i].ICMS.orig : 0,
                         NcmID = ncm?.NcmID,
                         CestID = cest?.CestID,
@@ -496,7 +497,7 @@ namespace RalsaZo.Business.Fiscal
                     invoiceItem.CstDigit = nfeImpost.ICMS.orig;
                     var invoiceIcms = new InvoiceItemTax
                     {
-                        TaxTributeID = (int)ItemTaxTypeEnum.ICMS,
+                        TaxTributeID = (int)TaxTribute.ICMS,
                         Cst = nfeImpost.ICMS.CST,
                         Name = "ICMS",
                         IcmsTaxModeID = nfeImpost.ICMS.modBC + 1,
@@ -527,7 +528,7 @@ namespace RalsaZo.Business.Fiscal
                     // copied.
                     var invoiceII = new InvoiceItemTax
                     {
-                        TaxTributeID = (int)ItemTaxTypeEnum.II,
+                        TaxTributeID = (int)TaxTribute.II,
                         Bc = nfeImpost.II.vBC,
                         Name = "II",
                         BasisDestinationCalculation = nfeImpost.II.vBC
@@ -538,7 +539,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var invoicePis = new InvoiceItemTax
                     {
-                        TaxTributeID = (int)ItemTaxTypeEnum.PIS,
+                        TaxTributeID = (int)TaxTribute.PIS,
                         Bc = nfeImpost.PIS.vBC,
                         Cst = nfeImpost.PIS.CST,
                         Name = "PIS",
@@ -552,7 +553,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var invoiceConfins = new InvoiceItemTax
                     {
-                        TaxTributeID = (int)ItemTaxTypeEnum.COFINS,
+                        TaxTributeID = (int)TaxTribute.COFINS,
                         Bc = nfeImpost.COFINS.vBC,
                         Cst = nfeImpost.COFINS.CST,
                         Name = "COFINS",
@@ -643,7 +644,7 @@ namespace RalsaZo.Business.Fiscal
                         Receipt = nfe.infProt.nProt,
                         LastResponse = nfe.infProt.xMotivo,
                         LastResponseCode = nfe.infProt.cStat,
-                        ApplicationID = (int)ApplicationTypeEnum.RalsaZo
+                        ApplicationID = (int)ApplicationEnum.RalsaZo
                     }
                 };
             }

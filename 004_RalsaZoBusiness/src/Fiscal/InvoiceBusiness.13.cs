@@ -621,12 +621,12 @@ namespace RalsaZo.Business.Fiscal
             var invoice = new Invoice();
             invoice.StateCode = cte.Ide.cUF;
             invoice.DefaultCfopCode = cte.Ide.CFOP;
-            invoice.OriginID = (int)InvoiceOrigin.CTE;
-            invoice.InvoiceModel = (int)InvoiceModel.CTE;
+            invoice.OriginID = (int)InvoiceOriginEnum.CTE;
+            invoice.InvoiceModel = (int)InvoiceModelEnum.CTe;
             invoice.InvoiceSerie = cte.Ide.serie;
             invoice.InvoiceNumber = cte.Ide.nCT;
             invoice.IssueDate = cte.Ide.dhEmi;
-            invoice.PrintOrientationID = cte.Ide.tpImp == 1 ? (int)PrintOrientation.Retrato : (int)PrintOrientation.PaisagemLotada;
+            invoice.PrintOrientationID = cte.Ide.tpImp == 1 ? (int)PrintOrientationEnum.Retrato : (int)PrintOrientationEnum.PaisagemLotada;
             invoice.Environment = cte.Ide.tpAmb;
             invoice.InHomologation = cte.Ide.tpAmb == 2;
             invoice.IsGlobalizedCTe = cte.Ide.indGlobalizado == "1";
@@ -659,7 +659,7 @@ namespace RalsaZo.Business.Fiscal
                 Zipcode = cte?.dest?.enderDest?.CEP,
                 CityIbgeCode = cte?.dest?.enderDest?.cMun ?? 0,
                 CountryBacenCode = cte?.dest?.enderDest?.cPais ?? 0,
-                AddressTypeID = (int)PersonInvoiceAddressType.Main,
+                AddressTypeID = (int)PersonInvoiceAddressTypeEnum.Main,
             };
 
 
@@ -1165,7 +1165,7 @@ namespace RalsaZo.Business.Fiscal
 
                                 invoiceInformationListNF.Add(new InvoiceInformation()
                                 {
-                                    InvoiceInformationTypeID = (int)InvoiceInformationType.Nota,
+                                    InvoiceInformationTypeID = (int)InformationType.InvoiceInformation,
                                     Serie = infDocCont.serie,
                                     Number = infDocCont.nDoc,
                                     ProratedUnitMeasure = infDocCont.unidRat,
@@ -1182,7 +1182,7 @@ namespace RalsaZo.Business.Fiscal
 
                                 invoiceInformationListNFe.Add(new InvoiceInformation()
                                 {
-                                    InvoiceInformationTypeID = (int)InvoiceInformationType.NFE,
+                                    InvoiceInformationTypeID = (int)InformationType.EInvoiceInformation,
                                     Danfe = infDocContN.chave,
                                     ProratedUnitMeasure = infDocContN.unidRat,
                                 });
@@ -1286,7 +1286,7 @@ namespace RalsaZo.Business.Fiscal
                 new InvoiceControl()
                 {
                     IssueDate = installAttributes.GetNow(),
-                    SendStatusID = (int)InvoiceApiStatus.Autorizado,
+                    SendStatusID = (int)InvoiceStatusEnum.Authorized,
                     Receipt = "135210004651940",
                     LastResponse = "Autorizado uso do documento fiscal",
                     LastResponseCode = 100,
@@ -1300,15 +1300,15 @@ namespace RalsaZo.Business.Fiscal
             switch (invoice.TakenInvoiceID)
             {
                 case (int)InvoiceTakenType.ByCompany:
-                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingType.EmitenteConta;
+                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingTypeEnum.Emitente;
                     break;
                 case (int)InvoiceTakenType.BySender:
                 case (int)InvoiceTakenType.ByRecipient:
                 case (int)InvoiceTakenType.Other:
-                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingType.TerceirosConta;
+                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingTypeEnum.Terceiros;
                     break;
                 default:
-                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingType.EmitenteConta;
+                    invoice.InvoiceCarrier.ShippingTypeID = (int)ShippingTypeEnum.Emitente;
                     break;
             }
 
@@ -1317,7 +1317,7 @@ namespace RalsaZo.Business.Fiscal
             new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice);
 
             invoice.InvoiceControl.ForEach(x => { x.InvoiceID = invoice.InvoiceID; });
-            new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == (int)InvoiceApiStatus.Autorizado).LastOrDefault());
+            new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == (int)InvoiceStatusEnum.Authorized).LastOrDefault());
 
             return Get(invoice.InvoiceID);
 

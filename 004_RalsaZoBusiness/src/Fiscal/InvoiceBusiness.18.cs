@@ -75,7 +75,7 @@ namespace RalsaZo.Business.Fiscal
                 GetSignedXml(InvoiceExisted);
                 return InvoiceExisted;
             }
-            invoice = BuildInvoice(InvoiceGenerationModeEnum.Online, invoiceModel, invoiceSource, OrderID, emissionCode, additionalInformation, consumerPresenceCode: consumerPresenceCode, intermediaryCode: intermediaryCode, intermediaryCNPJ: intermediaryCNPJ, intermediaryIdentification: intermediaryIdentification, willSendInvoice: true, returnAccessKey: returnAccessKey, shippingTypeID: shippingTypeID, emissionCodeNFeService: emissionCodeNFeService);
+            invoice = BuildInvoice(InvoiceGenerationModeEnum.Online, invoiceModel, invoiceSource, OrderID, emissionCode, additionalInformation, consumerPresenceCode: consumerPresenceCode, IntermediaryCode: intermediaryCode, IntermediaryCNPJ: intermediaryCNPJ, IntermediaryIdentification: intermediaryIdentification, returnAccessKey: returnAccessKey, shippingTypeID: shippingTypeID, emissionCodeNFeService: emissionCodeNFeService);
             // A GUID is set when OfflineID is empty, because the ID lookup further down and the
             // later save find the record through OfflineID.
             if (String.IsNullOrEmpty(invoice.OfflineID)) { invoice.OfflineID = Guid.NewGuid().ToString(); }

@@ -42,7 +42,7 @@ namespace RalsaZo.Business.Fiscal
                     // The unzip attempt only serves as a probe. If the stream opens as a zip of up
                     // to 50 entries, processing falls through to the queue path. Any failure is
                     // taken to mean the upload is a single XML document.
-                    CompressionHelper.UnZipFile(stream, maxFiles: 50, isISO8859_1: false, logOnSuccess: true);
+                    CompressionHelper.UnZipFile(stream, maxCountFiles: 50);
                     //Aqui ele pode continuar o processamento pela fila (Arquivo é um Zip válido)
                 }
                 catch

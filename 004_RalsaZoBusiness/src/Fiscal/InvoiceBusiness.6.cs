@@ -256,7 +256,7 @@ namespace RalsaZo.Business.Fiscal
                 },
                 InvoiceCarrier = new InvoiceCarrier
                 {
-                    CnpjCpf = EmissorBrabedorImportFileColumn.DeliveryCnpjCpf.GetDataRowValue(row).GetNumericCharacters(),
+                    CnpjCpf = StringTools.GetNumericCharacters(EmissorBrabedorImportFileColumn.DeliveryCnpjCpf.GetDataRowValue(row)),
                     Ie = EmissorBrabedorImportFileColumn.IE.GetDataRowValue(row),
                     Zipcode = EmissorBrabedorImportFileColumn.Zipcode.GetDataRowValue(row)
                 },

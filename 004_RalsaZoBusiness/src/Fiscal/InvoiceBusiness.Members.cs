@@ -77,5 +77,13 @@ namespace RalsaZo.Business.Fiscal
             else
                 invoiceDataAccess.InvoiceManifestUpdate(invoiceManifest);
         }
+
+        /// <summary>
+        /// A reference XML is read from the stream and imported as an NF-e of the given origin.
+        /// </summary>
+        private Invoice CreateInvoiceForCte(System.IO.Stream stream, InvoiceOriginEnum origin)
+        {
+            return ImportInvoiceNFeFromXML(ImportStringFromStream(stream), origin);
+        }
     }
 }

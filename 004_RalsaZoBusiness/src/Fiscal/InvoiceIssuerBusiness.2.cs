@@ -407,7 +407,7 @@ namespace RalsaZo.Business.Fiscal
                 Consult.InvoiceModel = InvoiceModelEnum.NFe;
                 // The CNPJ is reduced with RemoveSpecialCharacters and limited to 14 characters by
                 // FormatMaxLength before it is sent.
-                Consult.Cnpj = company.CNPJ.RemoveSpecialCharacters(false, true, false, false).FormatMaxLength(14, true);
+                Consult.Cnpj = StringTools.RemoveSpecialCharacters(company.CNPJ, false, true, false, false).FormatMaxLength(14, true);
                 Consult.CityCode = company.BillingAddress.CityIbgeCode;
                 Consult.StateCode = company.BillingAddress.StateIbgeCode;
                 // The import consult always starts from NSU zero, padded to 15 digits
@@ -451,7 +451,7 @@ namespace RalsaZo.Business.Fiscal
                     var dv = chNfe.Substring(43, 1);
                     #endregion
                     //Somente incluir notas emitidas por terceiros
-                    if (origin != InvoiceOriginEnum.Invoice || cnpj != company.CNPJ.RemoveSpecialCharacters(false, true, false, false).FormatMaxLength(14, true))
+                    if (origin != InvoiceOriginEnum.Invoice || cnpj != StringTools.RemoveSpecialCharacters(company.CNPJ, false, true, false, false).FormatMaxLength(14, true))
                     {
 
                         // Access key model codes are mapped to the InvoiceModel values stored
@@ -638,7 +638,7 @@ namespace RalsaZo.Business.Fiscal
 
                 var consult = new Consult();
                 consult.InvoiceModel = InvoiceModelEnum.NFe;
-                consult.Cnpj = company.CNPJ.RemoveSpecialCharacters(false, true, false, false).FormatMaxLength(14, true);
+                consult.Cnpj = StringTools.RemoveSpecialCharacters(company.CNPJ, false, true, false, false).FormatMaxLength(14, true);
                 consult.CityCode = company.BillingAddress.CityIbgeCode;
                 consult.StateCode = company.BillingAddress.StateIbgeCode;
                 // The stored last NSU is sent padded to 15 digits. For example, 42 becomes

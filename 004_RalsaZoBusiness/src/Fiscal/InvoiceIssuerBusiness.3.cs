@@ -55,7 +55,7 @@ namespace RalsaZo.Business.Fiscal
                     Cnpj = company.CNPJ.RemoveSpecialCharacters().FormatMaxLength(14, true),
                     CityCode = company.BillingAddress.CityIbgeCode,
                     StateCode = company.BillingAddress.StateIbgeCode,
-                    Danfe = invoiceDanfe.RemoveSpaces(),
+                    Danfe = StringTools.RemoveSpaces(invoiceDanfe),
                     NSU = null,
                     fromNSU = null
                 };

@@ -729,7 +729,7 @@ namespace RalsaZo.Business.Fiscal
 				serviceContext,
 				statecode = cityCode,
 				citycode = stateCode,
-				cnpj = company.CNPJ.GetNumericCharacters()
+				cnpj = StringTools.GetNumericCharacters(company.CNPJ)
 	        };
 
 	        var retVal = JsonHelper.Serialize(request);
@@ -794,7 +794,7 @@ namespace RalsaZo.Business.Fiscal
 
 			var invoicexml = Converter.CastToZenvoVoInvoice(invoice);
 
-			var cnpj = company.CNPJ.GetNumericCharacters();
+			var cnpj = StringTools.GetNumericCharacters(company.CNPJ);
 
 			var request = new
 			{

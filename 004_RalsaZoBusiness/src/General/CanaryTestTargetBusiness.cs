@@ -1,4 +1,4 @@
-using RalsaZo.DataAccess.General;
+using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.General;
@@ -22,7 +22,7 @@ namespace RalsaZo.Business.General
 
         public List<CanaryTestTarget> ListCanaryTestTarget(UseFeature feature)
         {
-            return new CanaryTestTargetDataAccess(installAttributes, logger).ListCanaryTestTarget(feature);
+            return new CompanyDataAccess(installAttributes, logger).ListCanaryTestTarget(feature);
         }
     }
 }

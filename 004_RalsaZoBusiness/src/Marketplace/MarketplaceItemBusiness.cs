@@ -182,7 +182,7 @@ namespace RalsaZo.Business.Marketplace
                 shippingTypes = shippingTypes.Where(x =>
                                                     x.StateName.Equals(state) &&
                                                     !String.IsNullOrEmpty(x.CityName) &&
-                                                    x.CityName.ToLower().RemoveSpecialCharacters(false, true, false, false).Equals(city.ToLower().RemoveSpecialCharacters(false, true, false, false))
+                                                    StringExtensions.RemoveSpecialCharacters(x.CityName.ToLower(), false, true, false, false).Equals(StringExtensions.RemoveSpecialCharacters(city.ToLower(), false, true, false, false))
                                                 ).ToList();
             }
                                     
@@ -296,14 +296,14 @@ namespace RalsaZo.Business.Marketplace
             item.Description = marketplaceItem.SiteDescription;
             // Overwritten below. The product counts as active only if the item is active both on
             // the marketplace and in the catalog.
-            item.isActive = marketplaceItem.MarketplaceActive;
+            item.isActive = Convert.ToBoolean(marketplaceItem.MarketplaceActive);
             item.ItemCategory = marketplaceItem.CategoryName;
             item.ItemGroup = marketplaceItem.GroupName;
             item.ItemSubcategory = marketplaceItem.subcategoryName;
             // The site name wins over the catalog name when it is filled.
             item.Name = string.IsNullOrEmpty(marketplaceItem.SiteName) ? marketplaceItem.Name : marketplaceItem.SiteName;
             item.StockQuantity = marketplaceItem.StockCurrent;
-            item.isActive = marketplaceItem.MarketplaceActive && marketplaceItem.Active;
+            item.isActive = Convert.ToBoolean(marketplaceItem.MarketplaceActive) && marketplaceItem.Active;
 
             // Both branches keep box pricing off. A fraction quantity only sets ItemsInPackage,
             // with a single package per box.
@@ -1534,7 +1534,7 @@ namespace RalsaZo.Business.Marketplace
             item.CstID = dictCest.Where(o => o.Value.Equals(itemMktp.Origin, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Key;
             // The catalog CEST code has its special characters removed before comparison, so the
             // sheet must hold the code without them.
-            item.CestID = cestList.Where(o => o.CestCode.RemoveSpecialCharacters(false, true, false, false).Equals(itemMktp.Cest, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault()?.CestID;
+            item.CestID = cestList.Where(o => StringExtensions.RemoveSpecialCharacters(o.CestCode, false, true, false, false).Equals(itemMktp.Cest, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault()?.CestID;
 
             
             //estou considerando o primeiro elemento da lista como principal
@@ -1689,7 +1689,7 @@ namespace RalsaZo.Business.Marketplace
                         item.CstID = dictCest.Where(o => o.Value.Equals(itemMktp.Origin, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault().Key;
                         break;
                     case "CEST":
-                        item.CestID = cestList.Where(o => o.CestCode.RemoveSpecialCharacters(false, true, false, false).Equals(itemMktp.Cest, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault()?.CestID;
+                        item.CestID = cestList.Where(o => StringExtensions.RemoveSpecialCharacters(o.CestCode, false, true, false, false).Equals(itemMktp.Cest, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault()?.CestID;
                         break;
                     case "DESCRIÇÃO DO PRODUTO":
                         item.Description = itemMktp.Description;

@@ -79,7 +79,7 @@ namespace RalsaZo.Business.Partners
         public EcommerceTransactionResult CreateEcommerceTransaction(PaymentInformation paymentInformation, int orderID)
         {
             var saleOrderBusiness = new SaleOrderBusiness(installAttributes: installAttributes, logger: logger);
-            var saleOrder = CastForOnipayOrder(saleOrderBusiness.Get(orderID: orderID));
+            var saleOrder = CastForOnipayOrder(saleOrderBusiness.Get(saleOrderID: orderID));
             var result = new EcommerceTransactionResult();
 
             switch (paymentInformation.PaymentTypeID)
@@ -125,14 +125,14 @@ namespace RalsaZo.Business.Partners
         public EcommerceTransactionResult CancelTransaction(SaleOrder saleOrder)
         {
             var ecommerceTransactionBusiness = new EcommerceTransactionBusiness(installAttributes: installAttributes, logger: logger);
-            var ecommerceTransaction = ecommerceTransactionBusiness.GetTransaction(saleOrderId: saleOrder.SaleOrderID);
+            var ecommerceTransaction = ecommerceTransactionBusiness.GetTransaction(saleOrderID: saleOrder.SaleOrderID);
             if (ecommerceTransaction == null || string.IsNullOrWhiteSpace(ecommerceTransaction.Token))
             {
                 return new EcommerceTransactionResult();
             }
             var status = apiClient.CardReverse(onipayAccount.merchantUUID,
                                                 onipayAccount.gatewayUuid,
-                                                paymentMerchantOrderId: ecommerceTransaction.Token,
+                                                transactionUUID: ecommerceTransaction.Token,
                                                 amount: saleOrder.Total);
             if (status.responseCode == "0")
             {
@@ -153,7 +153,7 @@ namespace RalsaZo.Business.Partners
                         var merchantOrderId = cardPayment.merchantOrderId.Split('-');
                         //Capturado
                         var saleOrderBusiness = new SaleOrderBusiness(installAttributes: installAttributes, logger: logger);
-                        saleOrderBusiness.Bill(saleOrder: Convert.ToInt32(merchantOrderId[1]));
+                        saleOrderBusiness.Bill(saleOrderID: Convert.ToInt32(merchantOrderId[1]));
                     }
                     else if (cardPayment.captures != null && cardPayment.captures.Any(x => Convert.ToInt32(x.status_code) == 9))
                     {
@@ -190,7 +190,7 @@ namespace RalsaZo.Business.Partners
                     var merchantOrderId = billetPayment.invoice.invoiceExternalReference.Split('-');
                     //Pago
                     var saleOrderBusiness = new SaleOrderBusiness(installAttributes: installAttributes, logger: logger);
-                    saleOrderBusiness.Bill(saleOrder: Convert.ToInt32(merchantOrderId[1]));
+                    saleOrderBusiness.Bill(saleOrderID: Convert.ToInt32(merchantOrderId[1]));
                     break;
                 case 2: //Vencido
                 case 3: //Enviada

@@ -64,6 +64,11 @@ namespace RalsaZo.Business.Queue
             userQueue.SourceData = JsonHelper.Deserialize<UserQueueSourceData>(queueRequest.BackgroundProcessRequestJson);
         }
 
+        public UserQueue GetByOperationTicket(string operationTicket)
+        {
+            return new UserQueueDataAccess(installAttributes, logger).GetByOperationTicket(operationTicket);
+        }
+
         /// <summary>
         /// A new entry (no ID) is inserted, any other updated.
         /// </summary>

@@ -82,5 +82,18 @@ namespace RalsaZo.Business.UpStore
         {
             return new UpStoreDataAccess(installAttributes, logger).CertificateSeedGet();
         }
+
+        /// <summary>
+        /// The transaction ID of the install's last order in that e-shop.
+        /// </summary>
+        public string LastOrderTransactionIDGet(int upStoreID)
+        {
+            return new UpStoreDataAccess(installAttributes, logger).LastOrderTransactionIDGet(upStoreID);
+        }
+
+        public enum UpstoreEshop
+        {
+            HealthEshop = 1,
+        }
     }
 }

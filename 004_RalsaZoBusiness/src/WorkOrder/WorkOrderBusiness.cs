@@ -249,7 +249,7 @@ namespace RalsaZo.Business.WorkOrder
                 // placeholder.
                 string attachmentBody = GetWorkOrderReceiptAttachmentTemplate((int)receipt.WorkOrderID, receipt.PaymentValue, receipt.PaymentInFull, receipt.PaymentInFull, receipt.ReceiptObs, receipt.ClientName, receipt.PaymentDate, company);
 
-                ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, marginLeft: 1.5, marginRight: 1.5, marginTop: 0.0, marginBottom: 0.0, paperSize: PaperSizeEnum.A4));
+                ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, leftMargin: 1.5, rightMargin: 1.5, topMargin: 0.0, bottomMargin: 0.0, pageSize: PaperSizeEnum.A4));
                 Attachment attachment = new Attachment(ms, new ContentType("application/pdf"));
                 attachment.ContentDisposition.FileName = attachmentName;
                 attachments.Add(attachment);
@@ -382,7 +382,7 @@ namespace RalsaZo.Business.WorkOrder
                 return pageContent;
 
             string fileName = "Recibo - Ordem de Serviço " + docket.SaleOrderID;
-            byte[] pdf = PDF.HtmlToPdf(pageContent, fileName, marginLeft: 1.4, marginRight: 1.4, marginTop: 0.35, marginBottom: 0.35, paperSize: PaperSizeEnum.A4);
+            byte[] pdf = PDF.HtmlToPdf(pageContent, fileName, leftMargin: 1.4, rightMargin: 1.4, topMargin: 0.35, bottomMargin: 0.35, pageSize: PaperSizeEnum.A4);
             const string extension = "pdf";
             // Produces, for example, "recibo---ordem-de-serviço-12", since each space becomes a
             // hyphen.
@@ -405,7 +405,7 @@ namespace RalsaZo.Business.WorkOrder
                 List<Attachment> attachments = new List<Attachment>();
                 if (!string.IsNullOrEmpty(attachmentBody))
                 {
-                    ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, marginLeft: 1.5, marginRight: 1.5, marginTop: 0.0, marginBottom: 0.0, paperSize: PaperSizeEnum.A4));
+                    ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, leftMargin: 1.5, rightMargin: 1.5, topMargin: 0.0, bottomMargin: 0.0, pageSize: PaperSizeEnum.A4));
                     Attachment attachment = new Attachment(ms, new ContentType("application/pdf"));
                     attachment.ContentDisposition.FileName = attachmentName;
                     attachments.Add(attachment);
@@ -532,8 +532,8 @@ namespace RalsaZo.Business.WorkOrder
                 // from the company configuration.
                 byte[] pdf = PDF.HtmlToPdf(pageContent,
                     fileName,
-                    marginLeft: 14, marginRight: 14, marginTop: 3.5, marginBottom: 3.5,
-                    paperSize: (PaperSizeEnum)configuration.DefaultPrintFormat);
+                    leftMargin: 14, rightMargin: 14, topMargin: 3.5, bottomMargin: 3.5,
+                    pageSize: (PaperSizeEnum)configuration.DefaultPrintFormat);
                 const string extension = "pdf";
                 fileName = fileName.ToLower().Replace(' ', '-');
                 return AmazonHelper.UploadByteArray(AmazonHelper.S3Places.Notas, installAttributes.ClientId, $"{fileName}-{DateTime.Now.Ticks}.{extension}", pdf);
@@ -595,7 +595,7 @@ namespace RalsaZo.Business.WorkOrder
                 List<Attachment> attachments = new List<Attachment>();
                 if (!string.IsNullOrEmpty(attachmentBody))
                 {
-                    ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, printLayoutType: 0, marginLeft: 1.5, marginRight: 1.5, marginTop: 0.0, marginBottom: 0.0, paperSize: PaperSizeEnum.A4));
+                    ms = new MemoryStream(PDF.HtmlToPdf(attachmentBody, subject, leftMargin: 1.5, rightMargin: 1.5, topMargin: 0.0, bottomMargin: 0.0, pageSize: PaperSizeEnum.A4));
                     Attachment attachment = new Attachment(ms, new ContentType("application/pdf"));
                     attachment.ContentDisposition.FileName = attachmentName;
                     attachments.Add(attachment);
@@ -716,8 +716,8 @@ namespace RalsaZo.Business.WorkOrder
 
             WorkOrderPrintable workOrderPrintable = new WorkOrderPrintable()
             {
-                IsBudget = workOrder.Status == WorkOrderStatusEnum.Budget ? "yes" : "",
-                WorkOrderTitle = workOrder.Status == WorkOrderStatusEnum.Budget ? "Orçamento" : workOrderTitle                                                                      
+                IsBudget = workOrder.Status == WorkOrderStatusEnum.Orçamento ? "yes" : "",
+                WorkOrderTitle = workOrder.Status == WorkOrderStatusEnum.Orçamento ? "Orçamento" : workOrderTitle                                                                      
             };
 
             // Empresa

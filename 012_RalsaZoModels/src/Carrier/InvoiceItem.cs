@@ -1,5 +1,3 @@
-using RalsaZo.Models.Carrier.Mandae;
-
 namespace RalsaZo.Models.Carrier
 {
     public class InvoiceItem

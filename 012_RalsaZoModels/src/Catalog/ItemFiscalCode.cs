@@ -5,6 +5,7 @@ namespace RalsaZo.Models.Catalog
 {
     public class ItemFiscalCode
     {
+        public int ItemFiscalCodeID { get; set; }
         public int ItemID { get; set; }
         public int ItemFiscalCodeTypeID { get; set; }
         public ItemFiscalCodeType ItemFiscalCodeType { get; set; }

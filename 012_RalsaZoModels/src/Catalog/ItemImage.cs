@@ -3,7 +3,7 @@ namespace RalsaZo.Models.Catalog
     public class ItemImage
     {
         public int ItemID { get; set; }
-        public string ImageID { get; set; }
+        public int ImageID { get; set; }
         public string Image { get; set; }
         public string Thumb { get; set; }
         public string Zoom { get; set; }

@@ -49,6 +49,10 @@ namespace RalsaZo.Models.Catalog
         public RecordOperations RecordOperation { get; set; }
         public List<string> RecordDifferentFields { get; set; }
         /// <summary>
+        /// Similarity score (0-100) of the exported item, a column of the ItemExport result.
+        /// </summary>
+        public int SimilarityQuantity { get; set; }
+        /// <summary>
         /// Starts with no operation and an empty difference list, so callers can add to it without
         /// a null check.
         /// </summary>

@@ -17,6 +17,7 @@ namespace RalsaZo.Models.Common
 		None = 0,
 		Insert = 1,
 		Update = 2,
-		Delete = 3
+		Delete = 3,
+		NoChange = 4
 	}
 }

@@ -17,5 +17,7 @@ namespace RalsaZo.Models.Fiscal
         Online = 9,
         UseExisting = 10,
         Validation = 11,
+        Immediate = 12,
+        New = 13,
     }
 }

@@ -24,5 +24,11 @@ namespace RalsaZo.Models.Fiscal
         Sales = 18,
         XML = 19,
         XMLImport = 20,
+        /// <summary>
+        /// Imported CT-e (InvoiceBusiness.13); the value is a guess.
+        /// </summary>
+        CTE = 21,
+        SAT = 21,
+        Pos = 22,
     }
 }

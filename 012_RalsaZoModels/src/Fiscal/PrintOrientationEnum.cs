@@ -37,5 +37,9 @@ namespace RalsaZo.Models.Fiscal
         DANFENFCeemmensagem = 170,
         DANFE_Portrait = 171,
         DANFE_Thermic_80mm = 172,
+        /// <summary>
+        /// Landscape CT-e print (tpImp 2); the value is a guess: AutonomousCTe prints every ID but 21 in landscape.
+        /// </summary>
+        PaisagemLotada = 22,
     }
 }

@@ -52,6 +52,7 @@ namespace RalsaZo.Models.Person
         public decimal UsedCredit { get; set; }
         public string OfflineID { get; set; }
         public List<ClientAddress> ClientAddressList { get; set; }
+        public List<ClientAddress> Addresses => ClientAddressList;
         public List<ClientContact> ClientContactList { get; set; }
         public List<ClientDocument> ClientDocumentList { get; set; }
         public List<ClientBankDetails> ClientBankDetailsList { get; set; }

@@ -27,6 +27,9 @@ namespace RalsaZo.Models.Person
         public string OfflineID { get; set; }
         public bool IsActive { get; set; }
         public bool IsDefault { get; set; }
+        public bool IsDefaultDeliveryAddress => IsDefault && AddressTypeID == (int)ClientAddressTypesEnum.Delivery;
+        public bool IsDefaultBillingAddress => IsDefault && AddressTypeID == (int)ClientAddressTypesEnum.Billing;
+        public string Neighborhood => District;
         public string RecipientName { get; set; }
 
         /// <summary>

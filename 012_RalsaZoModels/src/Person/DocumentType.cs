@@ -5,6 +5,11 @@ namespace RalsaZo.Models.Person
     /// </summary>
     public class DocumentType
     {
+        /// <summary>
+        /// DocumentTypeID of the CNPJ (a guess, after the CPF's 1).
+        /// </summary>
+        public const int CNPJ = 2;
+
         public int DocumentTypeID { get; set; }
         public string Name { get; set; }
         public bool IsPreDefined { get; set; }

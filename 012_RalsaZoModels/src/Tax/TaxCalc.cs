@@ -79,5 +79,17 @@ namespace RalsaZo.Models.Tax
         public bool IsCfopST { get; set; }
         public string TaxRegimeName { get; set; }
         public int? TaxMatrixID { get; set; }
+
+        public TaxCalc() { }
+
+        /// <summary>
+        /// Copies every settable property of the given rule (a shallow copy).
+        /// </summary>
+        public TaxCalc(TaxCalc taxCalc)
+        {
+            foreach (var property in typeof(TaxCalc).GetProperties())
+                if (property.CanWrite)
+                    property.SetValue(this, property.GetValue(taxCalc));
+        }
     }
 }

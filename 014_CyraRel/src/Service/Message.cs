@@ -894,7 +894,7 @@ namespace CyraRel.Service
                     satIssuerIE = sat.IssuerIE,
                     satSoftwareHouseCNPJ = sat.SoftwareHouseCNPJ,
                     satLayoutVersion = sat.LayoutVersion,
-                    satSignature = company.SatSignature,
+                    satSignature = company.CfeSignature,
                     satCashierNumber = pdv.PdvID,
                 };
                 invoiceIssuerGenerateXmlRequest.invoice.taxMatrix = taxMatrix;

@@ -9,9 +9,9 @@ namespace RalsaZo.Tests.CyraRel
     /// <summary>
     /// The bar-tab, sync, log-in, payment and print jobs as the ERP's pages call them: JSON posted to the started program
     /// </summary>
-    public class BarTabHostTests : IClassFixture<CyraRelHostFixture>
+    [Collection("CyraRel host")]
+    public class BarTabHostTests
     {
-        const string Blocked = "CyraRel.Service.Message and MainForm.Service.cs are not in the build yet (see 014_CyraRel/CyraRel.csproj)";
         const string Install = "\"installId\":15301,\"installationDomain\":\"loja\",\"fullInstallationDomain\":\"loja.example\"";
         readonly CyraRelHostFixture host;
 
@@ -33,7 +33,7 @@ namespace RalsaZo.Tests.CyraRel
 
         const string TwoItems = ",\"UserID\":10,\"AttendantUserID\":10,\"Items\":[{\"ItemID\":\"100\",\"ItemName\":\"Cerveja\",\"ItemAmount\":1,\"ItemUnitValue\":9.5},{\"ItemID\":\"200\",\"ItemName\":\"Porção\",\"ItemAmount\":2,\"ItemUnitValue\":30}]";
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void SyncDesktopAndLogIn()
         {
             Assert.NotNull(host.MainForm);
@@ -48,7 +48,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.False(Ok(Post("LogIn", ",\"Login\":\"ana\",\"Password\":\"errada\"")));
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void BarTabJobs()
         {
             SyncDesktopAndLogIn();
@@ -73,7 +73,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("<InUseQuantity>0</InUseQuantity>", Post("ListBarTab"));
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void PaymentPagesAndPrintJobs()
         {
             Assert.NotNull(host.MainForm);

@@ -52,9 +52,12 @@ namespace RalsaZo.Tests.CyraRel
         }
     }
 
-    public class MessageHostTests : IClassFixture<CyraRelHostFixture>
+    [CollectionDefinition("CyraRel host")]
+    public class CyraRelHostCollection : ICollectionFixture<CyraRelHostFixture> { }
+
+    [Collection("CyraRel host")]
+    public class MessageHostTests
     {
-        const string Blocked = "CyraRel.Service.Message and MainForm.Service.cs are not in the build yet (see 014_CyraRel/CyraRel.csproj)";
         const string Install = "\"installId\":4242,\"installationDomain\":\"loja\",\"fullInstallationDomain\":\"loja.example\"";
         readonly CyraRelHostFixture host;
 
@@ -101,7 +104,7 @@ namespace RalsaZo.Tests.CyraRel
             return call.Result;
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void TestTestPostAndCors()
         {
             Assert.NotNull(Started);
@@ -110,7 +113,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("CORS", Call("OPTIONS", "Ping", null).Item2);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void TestError400AnswersBadRequest()
         {
             Assert.NotNull(Started);
@@ -119,7 +122,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("Formato inválido", answer.Item2);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void PingStoresTheInstallInfo()
         {
             Assert.NotNull(Started);
@@ -128,7 +131,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Equal("loja.example", UtilsConfiguration.FullInstallationDomain);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void ClientInfoAndRemoveLocalServer()
         {
             Assert.NotNull(Started);
@@ -139,7 +142,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Equal(global::CyraRel.Models.LocalServerStatus.NotConfigured, Started.GetLocalServerSituation().Status);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void ShowConfigAndConfigureLocalServerSaveOnOK()
         {
             Assert.NotNull(Started);
@@ -151,7 +154,7 @@ namespace RalsaZo.Tests.CyraRel
             Started.DisableLocalServer(true);
         }
 
-        [Fact(Skip = Blocked)]
+        [Fact]
         public void NeedUpdateFormBlocksTheDialogs()
         {
             NeedUpdateForm needUpdate = null;

@@ -476,7 +476,7 @@ namespace RalsaZo.Business.Carrier.Correios
             {
                 //####MONTAR CORREIOSLOG
                 SaleOrder order = saleOrderBusiness.Get(saleOrderId);
-                CompanyAddress companyAddress = companyAddressBusiness.Get(MainAddress: true);
+                CompanyAddress companyAddress = companyAddressBusiness.Get(billingAddress: true);
                 CompanyConfiguration companyConfiguration = companyConfigurationBusiness.Get(1);
 
                 correioslog.Tipo_arquivo = "Postagem";

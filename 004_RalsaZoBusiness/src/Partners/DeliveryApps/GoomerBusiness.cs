@@ -82,7 +82,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             catch (Exception ex)
             {
                 var msg = $"Falha ao executar autenticação - [{ex.Message}]";
-                _logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
+                logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
                 throw new Exception(msg);
             }
         }
@@ -382,7 +382,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 Status = DeliveryAppsOrderStatusEnumExtension.From(DeliveryAppsOrderStatusEnum.OrderPlaced,
                     _account.Partner, order.status),
                 OrderExternalCode = order.id.ToString(),
-                CreatedAt = _installAttributes.GetNow(),
+                CreatedAt = installAttributes.GetNow(),
                 SubTotal = order.subtotal,
                 Discount = order.discount,
                 TotalOrder = order.total,
@@ -440,7 +440,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             // Loading the menu cache here has no visible effect on the items below. Each item's
             // fields come straight from the order payload.
-            var business = new DeliveryAppsBusiness(_installAttributes, _logger);
+            var business = new DeliveryAppsBusiness(installAttributes, logger);
             business.MenuGetFromCache();
 
             foreach (var item in items)
@@ -514,7 +514,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 // a payment is not prepaid.
                 if (paymentsType == null)
                 {
-                    var business = new DeliveryAppsBusiness(_installAttributes, _logger);
+                    var business = new DeliveryAppsBusiness(installAttributes, logger);
                     paymentsType = business.PaymentTypeList(_account.Partner);
                 }
 
@@ -789,7 +789,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             catch (Exception ex)
             {
                 var msg = $"Falha ao executar autenticação - [{ex.Message}]";
-                _logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
+                logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
                 throw new Exception(msg);
             }
         }
@@ -825,7 +825,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             catch (Exception ex)
             {
                 var msg = $"Falha ao executar autenticação - [{ex.Message}]";
-                _logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
+                logger.WriteError(ex, _logMessage, msg, MethodBase.GetCurrentMethod());
                 throw new Exception(msg);
             }
         }
@@ -890,13 +890,13 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
                 stopwatch = Stopwatch.StartNew();
 
-                _logger.WriteMessage($"{nameof(DeliveryAppsIntegrationBusiness)} - {_account.Partner} - Request -- GuidRef:{guidRef}",
+                logger.WriteMessage($"{nameof(DeliveryAppsIntegrationBusiness)} - {_account.Partner} - Request -- GuidRef:{guidRef}",
                     $"UrlBase:{client.Options.BaseUrl} - UrlRelative:{url} - Method:{method} - Content:{content}",
                     MethodBase.GetCurrentMethod());
 
                 response = client.Execute(req);
 
-                _logger.WriteMessage($"{nameof(DeliveryAppsIntegrationBusiness)} - {_account.Partner} - Response -- GuidRef:{guidRef}",
+                logger.WriteMessage($"{nameof(DeliveryAppsIntegrationBusiness)} - {_account.Partner} - Response -- GuidRef:{guidRef}",
                     $"UrlBase:{client.Options.BaseUrl} - UrlRelative:{url} - Method:{method} - Content:{response.Content}",
                     MethodBase.GetCurrentMethod());
 
@@ -921,7 +921,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             catch (Exception ex)
             {
                 var msgException = $"{_account.Partner} - {errorMessage} - [{ex.Message}]";
-                _logger.WriteError(response.ErrorException, $"{msgException} -- ErrorRef:{guidRef}",
+                logger.WriteError(response.ErrorException, $"{msgException} -- ErrorRef:{guidRef}",
                     $"ErrorRef:{guidRef}; StatusCode: {response.StatusCode}; Content: {response.Content}",
                     MethodBase.GetCurrentMethod(),
                     stopwatch.ElapsedMilliseconds);
@@ -932,7 +932,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 var msgException =
                     $"{_account.Partner} - {errorMessage} - [{response.StatusCode} - {response.Content}]";
-                _logger.WriteError(response.ErrorException, $"{msgException} -- ErrorRef:{guidRef}",
+                logger.WriteError(response.ErrorException, $"{msgException} -- ErrorRef:{guidRef}",
                    $"ErrorRef:{guidRef}; StatusCode: {response.StatusCode}; Content: {response.Content}",
                    MethodBase.GetCurrentMethod(),
                    stopwatch.ElapsedMilliseconds);

@@ -669,7 +669,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             // This picks the first catalog whose context includes DEFAULT, ignoring case, and
             // returns null when none does.
-            var catalogId = GetResponseAPI<List<Catalog>, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs", Method.Get, null,
+            var catalogId = GetResponseAPI<List<IFood.Catalog>, string>($"catalog/v1.0/merchants/{_account.MerchantId}/catalogs", Method.Get, null,
                 DeliveryAppsIntegrationBusiness.ERROR_MENU_GET).FirstOrDefault(x => x != null && x.context != null && x.context.Any(y => !string.IsNullOrEmpty(y) && y.Equals("DEFAULT", StringComparison.CurrentCultureIgnoreCase)))?.catalogId;
 
             return catalogId;

@@ -46,13 +46,13 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             var paymentType = this.SavePaymentType(this.partnersEnum);
             var enabled = paymentType.Active.ToString();
 
-            new PaymentTypeBusiness(this.bfn, this.bfo).Save(paymentType);
+            new PaymentTypeBusiness(this.installAttributes, this.logger).Save(paymentType);
 
             var beblueCompanyConfig = this.CreateCompanyConfiguration<BeblueCompanyConfiguration>(paymentType, enabled);
             beblueCompanyConfig.StoreKey = contractID;
 
             var configJson = JsonHelper.Serialize(beblueCompanyConfig);
-            new PartnersBusiness(this.bfn, this.bfo).CompanyPartnerConfigSave(this.partnersEnum, configJson, paymentType.Active);
+            new PartnersBusiness(this.installAttributes, this.logger).CompanyPartnerConfigSave(this.partnersEnum, configJson, active: paymentType.Active);
 
             return new CompanySuccess { Success = paymentType.Active, StoreKey = contractID };
         }
@@ -95,7 +95,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             // The cancel is sent only for a sale that has a recorded partner transaction, and null
             // is returned otherwise. The DELETE targets the partner's external reference, not the
             // local id.
-            var partnerTransaction = new PartnerTransactionDataAccess(this.bfn, this.bfo).GetByTransactionID(ErpPartnersEnum.Beblue, id);
+            var partnerTransaction = new PartnerTransactionDataAccess(this.installAttributes, this.logger).GetByTransactionID(ErpPartnersEnum.Beblue, id);
             if (partnerTransaction == null)
             {
                 return null;

@@ -16,6 +16,8 @@ using RalsaZo.Models.Partners.Dotz;
 using System.Linq;
 using System.Collections.Generic;
 using RalsaZo.Business.Configuration;
+using CompanyAddress = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress;
+using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 
 namespace RalsaZo.Business.Partners.FidelityProgram
 {
@@ -772,6 +774,36 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             return receivedPointsList;
         }
 
+        public override SaleFidelity PaymentCancel(string saleId, string paymentId)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override TokenFidelity TokenGeneration(TokenFidelityRequest request)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override TokenFidelity TokenValidation(TokenFidelityRequest request)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override SaleFidelity FinalizePreSale(Coupon coupon, string invoiceJson, string transactionCode, int? operationTypeID = null)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override SaleFidelity FinalizeApplyPreSale(Coupon coupon, string invoiceJson, string transactionCode, string id)
+        {
+            throw new NotImplementedException();
+        }
+
+        public override T CreateCompanyConfiguration<T>(RalsaZo.Models.Financial.PaymentType paymentType, string enabled)
+        {
+            throw new NotImplementedException();
+        }
+
         public override bool SaveSendAcceptEmail(bool acceptForm)
         {
             var json = new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigGet(PartnersEnum.Dotz).ConfigJson;
@@ -787,7 +819,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
 
             // Saving the accept-form choice always stores the integration as disabled, whatever
             // the enabled value in the JSON is.
-            partnersBusiness.CompanyPartnerConfigSave(partnersEnum: PartnersEnum.Dotz, configJson: json, enabled: false);
+            partnersBusiness.CompanyPartnerConfigSave(partnerID: PartnersEnum.Dotz, configJson: json, active: false);
 
             return true;
         }

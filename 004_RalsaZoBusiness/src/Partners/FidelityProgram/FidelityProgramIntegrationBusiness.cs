@@ -41,7 +41,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
     {
         protected readonly InstallAttributes installAttributes;
         protected readonly ILogger logger;
-        private readonly PartnersEnum partnersEnum;
+        protected readonly PartnersEnum partnersEnum;
         protected readonly PartnersDataAccess partnersDataAccess;
         protected readonly PartnersBusiness partnersBusiness;
         protected FidelityProgramConfig fidelityProgramConfig;

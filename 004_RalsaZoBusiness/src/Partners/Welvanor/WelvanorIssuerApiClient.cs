@@ -14,6 +14,14 @@ namespace RalsaZo.Business.Partners.Welvanor
         private RalsaZo.Erp.Interfaces.Logging.ILogger logger;
         private string logPrefix = "WelvanorIssuer";
 
+        /// <summary>
+        /// Result codes of an issuance response (IssueResponse.code); a code of 0 or less means none yet.
+        /// </summary>
+        public enum IssueResposeCode
+        {
+            Success = 1,
+        }
+
         public WelvanorIssuerApiClient(RalsaZo.Erp.Interfaces.Logging.ILogger logger)
         {
             this.logger = logger;

@@ -8,9 +8,9 @@ namespace RalsaZo.Models.Ecommerce
         public string InquireKey { get; set; }
         public string InstallmentsWithInterest { get; set; }
         public string InstallmentsWithNoInterest { get; set; }
-        public decimal? InterestRate { get; set; }
+        public double? InterestRate { get; set; }
         public bool IsActive { get; set; }
-        public decimal? MinimumInstallmentValue { get; set; }
+        public double? MinimumInstallmentValue { get; set; }
         public int PaymentProviderID { get; set; }
         public string Token { get; set; }
         public string Wallet { get; set; }

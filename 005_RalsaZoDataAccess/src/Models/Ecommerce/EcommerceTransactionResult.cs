@@ -4,8 +4,8 @@ namespace RalsaZo.Models.Ecommerce
     {
         public string PaymentLink { get; set; }
         public int SaleOrderID { get; set; }
-        public string Status { get; set; }
+        public EcommerceTransactionStatusEnum Status { get; set; }
         public string Token { get; set; }
-        public int TransactionID { get; set; }
+        public string TransactionID { get; set; }
     }
 }

@@ -1,7 +1,10 @@
+using System.Collections.Generic;
+
 namespace RalsaZo.Models.Carrier.TotalExpress
 {
     public class Encomenda
     {
+        public List<NFe> DocFiscalNFe { get; set; } = new List<NFe>();
         public string Pedido { get; set; }
         public string TipoServico { get; set; }
         public string TipoEntrega { get; set; }

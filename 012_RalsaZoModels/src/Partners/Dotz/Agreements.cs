@@ -1,5 +1,3 @@
-using Plataform = RalsaZo.Models.Partners.SuperTroco.Plataform;
-using DeviceType = RalsaZo.Models.Partners.SuperTroco.DeviceType;
 using System.Collections.Generic;
 
 

@@ -1,4 +1,3 @@
-using PaymentTypeView = RalsaZo.Models.Partners.SuperTroco.PaymentTypeView;
 using PaymentType = RalsaZo.Models.Partners.SuperTroco.PaymentType;
 using EPurchaseStatus = RalsaZo.Models.Partners.SuperTroco.EPurchaseStatus;
 using BillingFileStatus = RalsaZo.Models.Partners.SuperTroco.BillingFileStatus;

@@ -8,5 +8,7 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
         public string street { get; set; }
         public string number { get; set; }
         public string district { get; set; }
+        public double latitude { get; set; }
+        public double longitude { get; set; }
     }
 }

@@ -8,5 +8,6 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
         public int index { get; set; }
         public string id { get; set; }
         public string externalCode { get; set; }
+        public System.Collections.Generic.List<Item> items { get; set; }
     }
 }

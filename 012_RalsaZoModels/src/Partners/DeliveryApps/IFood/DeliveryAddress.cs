@@ -12,5 +12,6 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
         public string complement { get; set; }
         public string reference { get; set; }
         public string postalCode { get; set; }
+        public Coordinates coordinates { get; set; }
     }
 }

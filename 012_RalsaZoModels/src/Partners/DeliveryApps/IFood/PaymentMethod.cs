@@ -4,8 +4,8 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
     {
         public string method { get; set; }
         public string value { get; set; }
-        public string cash { get; set; }
+        public Cash cash { get; set; }
         public bool prepaid { get; set; }
-        public string card { get; set; }
+        public Card card { get; set; }
     }
 }

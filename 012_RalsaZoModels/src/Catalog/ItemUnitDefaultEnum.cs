@@ -1,0 +1,10 @@
+namespace RalsaZo.Models.Catalog
+{
+    /// <summary>
+    /// ItemUnitID of the default unit; 1 is "Unidade" (UN), the fallback InvoiceBusiness.9 and DataImportBusiness use.
+    /// </summary>
+    public enum ItemUnitDefaultEnum
+    {
+        UNIDADE = 1,
+    }
+}

@@ -1,0 +1,10 @@
+namespace RalsaZo.Models.Person
+{
+    /// <summary>
+    /// AddressTypeID of a PersonInvoiceAddress; Main is 1, the type InvoiceBusiness.6/.7 give an invoice person's address.
+    /// </summary>
+    public enum PersonInvoiceAddressTypeEnum
+    {
+        Main = 1,
+    }
+}

@@ -1,0 +1,33 @@
+using System;
+using System.Data;
+using RalsaZo.Business.Ecommerce;
+using RalsaZo.Business.Marketplace;
+using Xunit;
+
+namespace RalsaZo.Tests.Business
+{
+    public class EcommerceMarketplaceItemTests
+    {
+        [Fact]
+        public void ProductUrlIsPlainLowercaseSlugEndingInItemId()
+        {
+            var url = new EcommerceConfigurationBusiness(null, null).GetProductUrl("Café <b>Especial</b> 500g", 12);
+
+            Assert.Equal("produto/cafe-especial-500g-12", url);
+        }
+
+        [Fact]
+        public void ItemSheetLackingATemplateColumnIsRefusedNamingIt()
+        {
+            var business = new MarketplaceItemBusiness(null, null);
+            var table = new DataTable();
+            foreach (var column in business.ListFileColumns())
+                if (column.Name != "NCM" && !column.IsReadonly)
+                    table.Columns.Add(column.Name);
+
+            var ex = Assert.Throws<InvalidOperationException>(() => business.ValidateImportFile(table, false));
+
+            Assert.Contains("Coluna \"NCM\" não encontrada", ex.Message);
+        }
+    }
+}
