@@ -11,17 +11,18 @@ dll=tests/RalsaZo.Tests/bin/Debug/net48/RalsaZo.Tests.dll
 log=$(mktemp)
 run() { if [ -n "${DISPLAY:-}" ]; then timeout 1200 "$@"; else timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" "$@"; fi; }
 # Under Mono the WinForms workers' completions go to the first thread that ran WinForms, so the tests that
-# drive CyraRel's fiscal dialogs on their own UI thread run in a process of their own.
-# The started program (MainForm hosting the service) runs in a third one.
-dialogs="-class RalsaZo.Tests.CyraRel.FiscalTests -class RalsaZo.Tests.CyraRel.SatTests"
-hosts="-class RalsaZo.Tests.CyraRel.MessageHostTests -class RalsaZo.Tests.CyraRel.BarTabHostTests -class RalsaZo.Tests.CyraRel.DeviceHostTests -class RalsaZo.Tests.CyraRel.SatHostTests -class RalsaZo.Tests.CyraRel.FiscalHostTests"
-run mono "$runner" "$dll" -noshadow -parallel none ${dialogs//-class/-noclass} ${hosts//-class/-noclass} 2>&1 | tee -a "$log"
-run mono "$runner" "$dll" -noshadow -parallel none $dialogs 2>&1 | tee -a "$log"
-run mono "$runner" "$dll" -noshadow -parallel none $hosts 2>&1 | tee -a "$log"
+# drive CyraRel's fiscal dialogs on their own UI thread run in a process of their own, and the started
+# program (MainForm hosting the service) in others. HttpUtility swaps the configuration system of the test
+# AppDomain under Mono, so the jobs that call it run after those that read the config or apart.
+C=RalsaZo.Tests.CyraRel
+groups=("-class $C.FiscalTests -class $C.SatTests" "-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests"
+  "-class $C.SatHostTests" "-class $C.BarTabHostTests")
+run mono "$runner" "$dll" -noshadow -parallel none $(for g in "${groups[@]}"; do echo "${g//-class/-noclass}"; done) 2>&1 | tee -a "$log"
+for g in "${groups[@]}"; do run mono "$runner" "$dll" -noshadow -parallel none $g 2>&1 | tee -a "$log"; done
 sum() { grep -oE "$1: [0-9]+" "$log" | grep -oE '[0-9]+' | awk '{s+=$1} END {print s+0}'; }
 total=$(sum Total); failed=$(( $(sum Failed) + $(sum Errors) )); skipped=$(sum Skipped)
 runs=$(grep -c 'Total: ' "$log")
-[ "$runs" -eq 3 ] || failed=$((failed + 1))
+[ "$runs" -eq $((${#groups[@]} + 1)) ] || failed=$((failed + 1))
 rm -f "$log"
 echo "$((total - failed - skipped)) passed, $failed failed"
 [ "$failed" -eq 0 ] && [ "$total" -gt 0 ]

@@ -80,8 +80,13 @@ namespace CyraRel
             }
             else
             {
-                // The key carries no city: the NF-e services are the state's (provider city -1), the issuer only wants one filled in
-                request.invoice = new Invoice { InvoiceModel = model, Environment = environment, CompanyFatAddress = new CompanyAddress { StateIbgeCode = (int)state, CityIbgeCode = (int)state * 100000 }, Danfe = key };
+                // The key carries no city: the NF-e services are the state's (provider city -1), the issuer only wants one filled in.
+                // The issuer builds the whole invoice before the inquiry: an issued one (its key is kept) with empty parts
+                request.invoice = new Invoice
+                {
+                    InvoiceModel = model, Environment = environment, CompanyFatAddress = new CompanyAddress { StateIbgeCode = (int)state, CityIbgeCode = (int)state * 100000, StateUF = state.ToString() }, Danfe = key,
+                    Issued = true, Company = new CompanyConfiguration(), PersonInvoice = new PersonInvoice(), InvoiceCarrier = new InvoiceCarrier(), Items = new System.Collections.Generic.List<InvoiceItem>(),
+                };
                 response = invoiceIssuerBusiness.ContingencyAsync(null, request, (int)EnumMethodRequest.InquireSituation).GetAwaiter().GetResult();
             }
 

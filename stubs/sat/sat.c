@@ -98,12 +98,12 @@ static char *build_cfe(const char *sale, const char *key, long number, const cha
     size_t size = strlen(sale) + 256;
     char *cfe = malloc(size);
     if (!infcfe || !ide_end || ide_end < infcfe) {
-        snprintf(cfe, size, "<CFe><infCFe Id=\"CFe%s\"><ide><nCFe>%06ld</nCFe><dEmi>%.8s</dEmi><hEmi>%s</hEmi></ide></infCFe></CFe>", key, number, stamp, stamp + 8);
+        snprintf(cfe, size, "<CFe><infCFe Id=\"CFe%s\"><ide><nserieSAT>%s</nserieSAT><nCFe>%06ld</nCFe><dEmi>%.8s</dEmi><hEmi>%s</hEmi></ide></infCFe></CFe>", key, SERIAL, number, stamp, stamp + 8);
         return cfe;
     }
     infcfe += strlen("<infCFe");
-    snprintf(cfe, size, "%.*s Id=\"CFe%s\"%.*s<nCFe>%06ld</nCFe><dEmi>%.8s</dEmi><hEmi>%s</hEmi>%s",
-             (int)(infcfe - sale), sale, key, (int)(ide_end - infcfe), infcfe, number, stamp, stamp + 8, ide_end);
+    snprintf(cfe, size, "%.*s Id=\"CFe%s\"%.*s<nserieSAT>%s</nserieSAT><nCFe>%06ld</nCFe><dEmi>%.8s</dEmi><hEmi>%s</hEmi>%s",
+             (int)(infcfe - sale), sale, key, (int)(ide_end - infcfe), infcfe, SERIAL, number, stamp, stamp + 8, ide_end);
     return cfe;
 }
 

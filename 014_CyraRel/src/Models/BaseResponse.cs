@@ -2,6 +2,10 @@ using System.Net;
 
 namespace CyraRel.Models
 {
+    /// <remarks>CancelSat answers a CancelResponse as its BaseResponse, GetCertificateInfo a LoadCertificateInfoResponse (a GenerateContingencyNfceResponse on error)</remarks>
+    [System.Runtime.Serialization.KnownType(typeof(CancelResponse))]
+    [System.Runtime.Serialization.KnownType(typeof(LoadCertificateInfoResponse))]
+    [System.Runtime.Serialization.KnownType(typeof(GenerateContingencyNfceResponse))]
     public class BaseResponse
     {
         public bool success { get; set; }

@@ -7,6 +7,10 @@ namespace CyraRel.Models
     {
         public string certificateCnpj { get; set; }
 
+        public LoadCertificateInfoResponse()
+        {
+        }
+
         /// <summary>
         /// Copies only success and message; certificateCnpj stays null until the caller sets it.
         /// </summary>

@@ -278,10 +278,14 @@ namespace RalsaZo.InvoiceIssuer.Business
             {
                 var invoice = request.invoice;
                 invoice.ContingencyDate = invoice.ContingencyDate ?? invoice.IssueDate ?? DateTime.Now;
+                // A new invoice (the desktop's offline NFC-e) comes with its number reserved in NextInvoiceNumber
+                if (invoice.InvoiceNumber.GetValueOrDefault() == 0)
+                    invoice.InvoiceNumber = invoice.NextInvoiceNumber;
                 CalcWhenMatrix(invoice);
                 var response = await GenerateInvoiceXmlAsync(requestInfoFennovio, request, EnumMethodRequest.Send);
                 if (response.success)
                 {
+                    response.invoiceNumber = invoice.InvoiceNumber;
                     invoice.Xml = response.file.request.xml;
                     invoice.QRCode = ReadQRCode(invoice.Xml);
                     response.qrcode = invoice.QRCode;

@@ -46,7 +46,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
 
                 // Function 200 is started with the NSU in the value slot and the authorization
                 // code (134) passed as nsu.
-                return InternalStartTransaction(200, nsu, amount, date, time, tefRequest.Operator, authorize);
+                return InternalStartTransaction(200, nsu, amount, date, time, tefRequest.Operator, authorize).GetResponse();
             }
             catch (Exception ex)
             {

@@ -1,0 +1,96 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using RalsaZo.Business.Fiscal;
+using RalsaZo.Business.Sync;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Fiscal;
+using RalsaZo.Models.Sync;
+using Xunit;
+using Order = RalsaZo.Models.ZenvoVo.Order;
+
+namespace RalsaZo.Tests.Business
+{
+    /// <summary>
+    /// The 004 steps of CyraRel's SendSat: a PDV sale becomes a coupon, then an NFC-e, as Message.SendSat joins them
+    /// </summary>
+    public class FiscalSyncTests
+    {
+        static OperationItem Line(int id, string name, double value, double total) => new OperationItem
+        {
+            ID = "it-" + id, ItemID = id, Name = name, Amount = 2, SaleValue = value, UnitValue = value, TotalValue = total, Barcode = id.ToString(), MeasureUnit = "UN",
+            TaxNcmCodeID = 1, Item = new Item { ID = id.ToString(), ItemID = id, ItemUnitID = 1, TaxNcmCodeID = 1, TaxNcmCodeNumber = "21069090" }
+        };
+
+        /// <summary>Two lines, the second with 1.00 off; paid in cash</summary>
+        internal static Operation Sale(string id) => new Operation
+        {
+            ID = id, OperationTypeID = 5, Date = new DateTime(2026, 12, 13, 10, 0, 0), SubtotalValue = 19.5, TotalValue = 18.5,
+            OperationItemList = new List<OperationItem> { Line(1, "CAFE EXPRESSO", 5.5, 11), Line(2, "PAO DE QUEIJO", 4.25, 7.5) },
+            TransactionList = new List<Transaction> { new Transaction { ID = "tr-1", PaymentTypeID = 1, Value = 18.5, PaymentType = new PaymentType { ID = "1", Name = "Dinheiro", ECFAlias = "01" }, PaymentCondition = new PaymentCondition { ID = "1", NuInstallments = 1 } } }
+        };
+
+        internal static readonly Pdv Pdv = new Pdv { PdvID = 1, Name = "Caixa 1" };
+
+        internal static Company Company() => new Company
+        {
+            ID = "1", Name = "EMPRESA TESTE LTDA", CNPJ = "11222333000181", IE = "111111111111", Phone = "1133334444", IdTaxRegime = 1, CrtNumber = 1, UseNfce = 1, UseCfe = 1, CfeSignature = "SGR-SAT",
+            BillingAddress = new CompanyAddress { Address = "RUA DAS FLORES", Number = "100", Quarter = "CENTRO", ZipCode = "01001000", CityName = "SAO PAULO", StateName = "SP", CityIbgeCode = 3550308, StateIbgeCode = 35, CountryBacenCode = 1058 }
+        };
+
+        internal static List<TaxCalculation> Taxes() => new[] { 1, 2, 3 }.Select(tribute => new TaxCalculation { TaxCalcID = tribute, InvoiceModelID = (int)InvoiceModelEnum.NFCe, TaxTributeID = tribute, TaxCstCode = tribute == 1 ? "102" : "49" }).ToList();
+        internal static List<TransactionNature> Natures() => new List<TransactionNature> { new TransactionNature { TransactionNatureID = 1, Name = "Venda de mercadoria", OperationTypeID = 2 } };
+        internal static List<TransactionNatureTaxCfop> Cfops() => new List<TransactionNatureTaxCfop> { new TransactionNatureTaxCfop { TransactionNatureTaxCfopID = 1, TaxCfopID = 10, TaxCfopCode = "5102", TransactionNatureID = 1, IsCfopSale = true } };
+        internal static List<TaxIBPT> Ibpt() => new List<TaxIBPT> { new TaxIBPT { NCM = 21069090, Federal = 13.45, Imported = 15.45, State = 18 } };
+
+        static InstallAttributes Install => InstallAttributes.CreateFake(15301, "");
+
+        [Fact]
+        public void ConvertOperationToCouponKeepsEachLineItsDiscountAndThePayment()
+        {
+            var coupon = new SyncBusiness(Install, null).ConvertOperationToCoupon(Sale("op-1"), Pdv);
+
+            Assert.Equal(new[] { 0m, 1m }, coupon.Items.Select(x => x.Discount));
+            Assert.Equal(new[] { 11m, 7.5m }, coupon.Items.Select(x => x.Total));
+            Assert.Equal("21069090", coupon.Items[1].Item.Ncm.NcmCode);
+            Assert.Equal((19.5m, 1m, 18.5m, 18.5m, 1), (coupon.Subtotal, coupon.Discount, coupon.Total, coupon.PaidValue, coupon.PdvID));
+            Assert.Equal(18.5m, coupon.Payments.Single().PaymentValue);
+        }
+
+        [Fact]
+        public void CastInvoiceListsKeepTheirElements()
+        {
+            var business = new InvoiceBusiness(Install, null);
+            List<TaxCalculation> taxes = Taxes(); var natures = Natures(); var cfops = Cfops(); var ibpt = Ibpt();
+            var items = new List<TransactionNatureTaxCfopItem> { new TransactionNatureTaxCfopItem { ItemID = 1 } };
+
+            Assert.Equal(taxes, business.CastITaxCalculationInvoice(taxes));
+            Assert.Equal(natures, business.CastITransactionNatureInvoice(natures));
+            Assert.Equal(cfops, business.CastITransactionNatureTaxCfopInvoice(cfops));
+            Assert.Equal(items, business.CastITransactionNatureTaxCfopItemInvoice(items));
+            Assert.Equal(ibpt, business.CastITaxIBPTInvoice(ibpt));
+        }
+
+        internal static RalsaZo.Models.Fiscal.Invoice BuildNfce(int emissionCode)
+        {
+            var business = new InvoiceBusiness(Install, null);
+            var company = Company();
+            var coupon = new SyncBusiness(Install, null).ConvertOperationToCoupon(Sale("op-1"), Pdv);
+            return business.BuildInvoiceAutonomus(InvoiceGenerationModeEnum.Immediate, InvoiceModelEnum.NFCe, InvoiceOriginEnum.SAT, (Order)coupon, 7, "1", null, company,
+                business.CastITaxCalculationInvoice(Taxes()), business.CastITransactionNatureTaxCfopInvoice(Cfops()), business.CastITransactionNatureInvoice(Natures()),
+                new List<ITransactionNatureTaxCfopItemInvoice>(), business.CastITaxIBPTInvoice(Ibpt()), emissionCode, null, "Volte sempre");
+        }
+
+        [Fact]
+        public void BuildInvoiceAutonomusMakesTheNfceOfTheCouponWithItsCfopAndTaxes()
+        {
+            var invoice = BuildNfce(1);
+
+            Assert.Equal((7L, 2, 1, 2), (invoice.NextInvoiceNumber, invoice.InvoiceModel, invoice.IsSyncEmission, invoice.Environment));
+            Assert.Equal("11222333000181", invoice.Company.Cnpj);
+            Assert.Equal(new[] { ("5102", 11.0), ("5102", 7.5) }, invoice.Items.Select(x => (x.TaxCfopCode, x.Total)));
+            Assert.Equal((18.5, 2.49, 3.33), (invoice.Total, invoice.FederalTax, invoice.StateTax));
+            Assert.Equal("CFOP não informado (id_transaction_nature_tax_cfop=9)", Assert.Throws<InvalidOperationException>(() => BuildNfce(9)).Message);
+        }
+    }
+}
