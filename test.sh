@@ -4,6 +4,8 @@
 set -uo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
+# The tests write CyraRel's settings (Mono's registry): they get a registry of their own.
+export MONO_REGISTRY_PATH=$(mktemp -d)
 dotnet build RalsaZo.sln -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build tests/RalsaZo.Tests/RalsaZo.Tests.csproj -nologo -v q -clp:NoSummary || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
@@ -23,6 +25,6 @@ sum() { grep -oE "$1: [0-9]+" "$log" | grep -oE '[0-9]+' | awk '{s+=$1} END {pri
 total=$(sum Total); failed=$(( $(sum Failed) + $(sum Errors) )); skipped=$(sum Skipped)
 runs=$(grep -c 'Total: ' "$log")
 [ "$runs" -eq $((${#groups[@]} + 1)) ] || failed=$((failed + 1))
-rm -f "$log"
+rm -rf "$log" "$MONO_REGISTRY_PATH"
 echo "$((total - failed - skipped)) passed, $failed failed"
 [ "$failed" -eq 0 ] && [ "$total" -gt 0 ]
