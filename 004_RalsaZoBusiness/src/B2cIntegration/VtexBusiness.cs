@@ -1477,12 +1477,12 @@ namespace RalsaZo.Business.B2cIntegration
             {
                 case "DEBITCARD":
                     {
-                        return B2cPaymentTypesEnum.DebitCard;
+                        return B2cPaymentTypesEnum.CartaoDebito;
                     }
 
                 case "CREDITCARD":
                     {
-                        return B2cPaymentTypesEnum.CreditCard;
+                        return B2cPaymentTypesEnum.CartaoCredito;
 
                     }
                 case "PIX":
@@ -1492,11 +1492,11 @@ namespace RalsaZo.Business.B2cIntegration
                     }
                 case "BANKINVOICE":
                     {
-                        return B2cPaymentTypesEnum.Billet;
+                        return B2cPaymentTypesEnum.Boleto;
                     }
                 default:
                     {
-                        return B2cPaymentTypesEnum.Billet;
+                        return B2cPaymentTypesEnum.Boleto;
                     }
             }
         }
