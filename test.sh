@@ -20,7 +20,13 @@ C=RalsaZo.Tests.CyraRel
 groups=("-class $C.FiscalTests -class $C.SatTests" "-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests"
   "-class $C.SatHostTests" "-class $C.BarTabHostTests")
 run mono "$runner" "$dll" -noshadow -parallel none $(for g in "${groups[@]}"; do echo "${g//-class/-noclass}"; done) 2>&1 | tee -a "$log"
-for g in "${groups[@]}"; do run mono "$runner" "$dll" -noshadow -parallel none $g 2>&1 | tee -a "$log"; done
+# A group whose Mono process dies before its summary (a native crash of Mono's WinForms under Xvfb, seen
+# rarely) is run once more, and says so.
+for g in "${groups[@]}"; do
+  out=$(run mono "$runner" "$dll" -noshadow -parallel none $g 2>&1)
+  grep -q 'Total: ' <<<"$out" || { echo "$out"; echo "(no summary: running this group again)"; out=$(run mono "$runner" "$dll" -noshadow -parallel none $g 2>&1); }
+  echo "$out" | tee -a "$log"
+done
 sum() { grep -oE "$1: [0-9]+" "$log" | grep -oE '[0-9]+' | awk '{s+=$1} END {print s+0}'; }
 total=$(sum Total); failed=$(( $(sum Failed) + $(sum Errors) )); skipped=$(sum Skipped)
 runs=$(grep -c 'Total: ' "$log")

@@ -76,7 +76,7 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void PaymentPagesAndPrintJobs()
         {
-            Assert.NotNull(host.MainForm);
+            SyncDesktopAndLogIn();
             foreach (var job in new[] { "PaymentRequest", "PaymentCancelRequest", "PaymentReturnRequest" })
                 Assert.StartsWith("<!DOCTYPE html>", MessageHostTests.Call("GET", job, null).Item2);
 
