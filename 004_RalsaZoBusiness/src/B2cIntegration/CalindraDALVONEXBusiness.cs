@@ -330,7 +330,7 @@ namespace RalsaZo.Business.B2cIntegration
             return new ClientAddress()
             {
                 B2cSaleOrderAddress     = new B2cSaleOrderAddress(),
-                AddressTypeID           = (int)AddressTypesEnum.DeliveryAddress,
+                AddressTypeID           = (int)ClientAddressTypesEnum.Delivery,
                 Address                 = shippingAddress.AddressStreet,
                 Number                  = shippingAddress.AddressNumber,
                 Complement              = shippingAddress.AddressComplement,

@@ -482,7 +482,7 @@ namespace RalsaZo.Business.B2cIntegration
                     // Example: 1234567890 gives 012.345.678-90. A CPF with no digits makes Convert
                     // throw, and the error is wrapped below.
                     document = Convert.ToUInt64(Application.OnlyNumbers(orderRequest.customer.cpf)).ToString(@"000\.000\.000\-00");
-                    client = clientBusiness.CheckExistsByDocument((int)PersonDocumentTypesEnum.CPF, document, string.Empty);
+                    client = clientBusiness.CheckExistsByDocument((int)PersonEntityTypesEnum.Individual, document, string.Empty);
                 }
 
                 _logger.WriteMessage($"{title}", $"Verificar se o documento [{document}] do cliente existe", med);

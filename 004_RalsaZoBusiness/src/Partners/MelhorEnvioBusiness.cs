@@ -36,13 +36,14 @@ namespace RalsaZo.Business.Partners
                 return;
 
             var client = new RestClient(new Uri(Library.Configuration.GetString("MelhorEnvio:baseUrl")));
+            var token = Library.Configuration.GetString("MelhorEnvio:token");
             foreach (var tag in purchase.orders)
             {
                 var cancel = new CancelOrderResquest();
                 cancel.order.id = tag.id;
                 cancel.order.description = $"Pedido {order.SaleOrderID} cancelado";
                 var request = new RestRequest("api/v2/me/shipment/cancel", Method.Post);
-                request.AddHeader("Authorization", "Bearer " + Library.Configuration.GetString("MelhorEnvio:token"));
+                request.AddHeader("Authorization", "Bearer " + token);
                 request.AddJsonBody(cancel);
                 var response = client.Execute<CancelOrderResponse>(request);
                 if (!response.IsSuccessful)
