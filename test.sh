@@ -12,14 +12,13 @@ runner=$(ls -d "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2
 dll=tests/RalsaZo.Tests/bin/Debug/net48/RalsaZo.Tests.dll
 log=$(mktemp)
 run() { if [ -n "${DISPLAY:-}" ]; then timeout 1200 "$@"; else timeout 1200 xvfb-run -a -s "-screen 0 1280x1024x24" "$@"; fi; }
-# Under Mono the WinForms workers' completions go to the first thread that ran WinForms, so the tests that
-# drive CyraRel's fiscal dialogs on their own UI thread run in a process of their own, and the started
-# program (MainForm hosting the service) in others. HttpUtility swaps the configuration system of the test
-# AppDomain under Mono (the order of the classes changes from build to build), so the tests that read the
-# config run apart from those that call it.
+# Under Mono the WinForms workers' completions go to the first thread that ran WinForms, so the started
+# program (MainForm hosting the service, whose jobs drive CyraRel's fiscal dialogs) runs in processes of its
+# own. HttpUtility swaps the configuration system of the test AppDomain under Mono (the order of the classes
+# changes from build to build), so the tests that read the config run apart from those that call it.
 C=RalsaZo.Tests.CyraRel
-groups=("-class $C.FiscalTests -class $C.SatTests" "-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests"
-  "-class $C.SatHostTests -class RalsaZo.Tests.Business.FiscalSyncTests" "-class $C.BarTabHostTests")
+groups=("-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests"
+  "-class $C.SatHostTests -class $C.SatTests -class RalsaZo.Tests.Business.FiscalSyncTests" "-class $C.BarTabHostTests")
 run mono "$runner" "$dll" -noshadow -parallel none $(for g in "${groups[@]}"; do echo "${g//-class/-noclass}"; done) 2>&1 | tee -a "$log"
 # A group whose Mono process dies before its summary (a native crash of Mono's WinForms under Xvfb, seen
 # rarely) is run once more, and says so.

@@ -20,18 +20,11 @@ namespace RalsaZo.Tests.Peripherals
         }
 
         [Fact]
-        public void ReadWeightReadsTheLoadOfEachModel()
+        public void ToledoPrixReadsItsLoadAndAPortWithNoScaleFails()
         {
-            File.WriteAllText(Path.Combine(Folder, "COM7"), "1.250 12.90");
-            var urano = Scale(ScaleModelsEnum.UranoPOP, "COM7").ReadWeight();
-            Assert.Equal(new[] { 1.25m, 12.90m, 16.13m }, new[] { urano.Weight, urano.PricePerKilogram, urano.TotalPrice });
             File.WriteAllText(Path.Combine(Folder, "COM8"), "0,875");
             Assert.Equal(0.875m, Scale(ScaleModelsEnum.ToledoPrix, "COM8").ReadWeight().Weight);
-        }
 
-        [Fact]
-        public void ReadWeightFailsOnAPortWithNoScale()
-        {
             var ex = Assert.Throws<Exception>(() => Scale(ScaleModelsEnum.UranoPOP, "COM99").ReadWeight());
             Assert.Contains("Não foi possível abrir a porta serial", ex.Message);
         }

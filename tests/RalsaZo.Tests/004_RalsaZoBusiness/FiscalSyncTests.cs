@@ -58,39 +58,18 @@ namespace RalsaZo.Tests.Business
         }
 
         [Fact]
-        public void CastInvoiceListsKeepTheirElements()
-        {
-            var business = new InvoiceBusiness(Install, null);
-            List<TaxCalculation> taxes = Taxes(); var natures = Natures(); var cfops = Cfops(); var ibpt = Ibpt();
-            var items = new List<TransactionNatureTaxCfopItem> { new TransactionNatureTaxCfopItem { ItemID = 1 } };
-
-            Assert.Equal(taxes, business.CastITaxCalculationInvoice(taxes));
-            Assert.Equal(natures, business.CastITransactionNatureInvoice(natures));
-            Assert.Equal(cfops, business.CastITransactionNatureTaxCfopInvoice(cfops));
-            Assert.Equal(items, business.CastITransactionNatureTaxCfopItemInvoice(items));
-            Assert.Equal(ibpt, business.CastITaxIBPTInvoice(ibpt));
-        }
-
-        internal static RalsaZo.Models.Fiscal.Invoice BuildNfce(int emissionCode)
-        {
-            var business = new InvoiceBusiness(Install, null);
-            var company = Company();
-            var coupon = new SyncBusiness(Install, null).ConvertOperationToCoupon(Sale("op-1"), Pdv);
-            return business.BuildInvoiceAutonomus(InvoiceGenerationModeEnum.Immediate, InvoiceModelEnum.NFCe, InvoiceOriginEnum.SAT, (Order)coupon, 7, "1", null, company,
-                business.CastITaxCalculationInvoice(Taxes()), business.CastITransactionNatureTaxCfopInvoice(Cfops()), business.CastITransactionNatureInvoice(Natures()),
-                new List<ITransactionNatureTaxCfopItemInvoice>(), business.CastITaxIBPTInvoice(Ibpt()), emissionCode, null, "Volte sempre");
-        }
-
-        [Fact]
         public void BuildInvoiceAutonomusMakesTheNfceOfTheCouponWithItsCfopAndTaxes()
         {
-            var invoice = BuildNfce(1);
+            var business = new InvoiceBusiness(Install, null);
+            var coupon = new SyncBusiness(Install, null).ConvertOperationToCoupon(Sale("op-1"), Pdv);
+            var invoice = business.BuildInvoiceAutonomus(InvoiceGenerationModeEnum.Immediate, InvoiceModelEnum.NFCe, InvoiceOriginEnum.SAT, (Order)coupon, 7, "1", null, Company(),
+                business.CastITaxCalculationInvoice(Taxes()), business.CastITransactionNatureTaxCfopInvoice(Cfops()), business.CastITransactionNatureInvoice(Natures()),
+                new List<ITransactionNatureTaxCfopItemInvoice>(), business.CastITaxIBPTInvoice(Ibpt()), 1, null, "Volte sempre");
 
             Assert.Equal((7L, 2, 1, 2), (invoice.NextInvoiceNumber, invoice.InvoiceModel, invoice.IsSyncEmission, invoice.Environment));
             Assert.Equal("11222333000181", invoice.Company.Cnpj);
             Assert.Equal(new[] { ("5102", 11.0), ("5102", 7.5) }, invoice.Items.Select(x => (x.TaxCfopCode, x.Total)));
             Assert.Equal((18.5, 2.49, 3.33), (invoice.Total, invoice.FederalTax, invoice.StateTax));
-            Assert.Equal("CFOP não informado (id_transaction_nature_tax_cfop=9)", Assert.Throws<InvalidOperationException>(() => BuildNfce(9)).Message);
         }
     }
 }

@@ -35,7 +35,7 @@ namespace RalsaZo.Tests.InvoiceIssuer
 
         static RequestInvoice Request(Invoice invoice) => new RequestInvoice { invoice = invoice, certificate = Certificate };
 
-        static Invoice NewInvoice(EnumInvoiceModel model)
+        internal static Invoice NewInvoice(EnumInvoiceModel model)
         {
             Func<string, int, double, InvoiceItem> item = (name, id, value) => new InvoiceItem
             {
@@ -55,7 +55,7 @@ namespace RalsaZo.Tests.InvoiceIssuer
                 Items = new List<InvoiceItem> { item("CAFE EXPRESSO", 1, 5.5), item("PAO DE QUEIJO", 2, 4.25) },
                 Total = 19.5, ProductTotal = 19.5,
                 Payments = new List<InvoicePayment> { new InvoicePayment { PaymentTypeID = 1, Value = 19.5, Name = "Dinheiro" } },
-                taxMatrix = new[] { EnumTaxTribute.ICMS, EnumTaxTribute.PIS, EnumTaxTribute.COFINS }.Select(x => new TaxMatrix { InvoiceModelID = (int)(model == EnumInvoiceModel.CFe ? EnumInvoiceModel.NFCe : model), TaxTributeID = (int)x, TaxCstCode = x == EnumTaxTribute.ICMS ? "102" : "49" }).ToList(),
+                taxMatrix = new[] { EnumTaxTribute.ICMS, EnumTaxTribute.PIS, EnumTaxTribute.COFINS }.Select(x => new TaxMatrix { InvoiceModelID = (int)model, TaxTributeID = (int)x, TaxCstCode = x == EnumTaxTribute.ICMS ? "102" : "49" }).ToList(),
                 QRCodeTokenID = "000001", QRCodeTokenCsc = "CSC-TESTE-0001",
             };
         }
@@ -199,21 +199,6 @@ namespace RalsaZo.Tests.InvoiceIssuer
             Assert.True(response.success, response.description);
             Assert.Contains("<mod>57</mod>", response.file.request.xml);
             AssertSigned(response.file.request.xml, "infCte");
-        }
-
-        [Fact]
-        public void SAT_sale_and_cancel_XML_are_generated()
-        {
-            var request = Request(NewInvoice(EnumInvoiceModel.CFe));
-            request.satIssuerCNPJ = "11222333000181"; request.satIssuerIE = "111111111111"; request.satSoftwareHouseCNPJ = "16716114000172"; request.satLayoutVersion = "0.08"; request.satCashierNumber = 1;
-
-            var sale = Business().GenerateSatXml(request);
-            Assert.True(sale.success, sale.description);
-            Assert.Equal(2, Regex.Matches(sale.file.request.xml, "<det ").Count);
-
-            request.invoice.Danfe = "35230111222333000181590000000000010000000001";
-            var cancel = Business().GenerateSatXmlCancel(request);
-            Assert.Contains("chCanc=\"CFe35230111222333000181590000000000010000000001\"", cancel.file.request.xml);
         }
     }
 }

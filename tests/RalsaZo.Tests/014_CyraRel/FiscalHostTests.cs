@@ -18,23 +18,46 @@ using RalsaZo.InvoiceIssuer.Models.Security.Certificates;
 using RalsaZo.Tests.Business;
 using Xunit;
 using Sent = CyraRel.ZenvoVoHelper.SendResponse;
+using FiscalTests = RalsaZo.Tests.CyraRel.FiscalHostTests.Fixture; // the name the tests' bodies give the fixture's helpers
 
 namespace RalsaZo.Tests.CyraRel
 {
     /// <summary>
     /// The fiscal jobs as the ERP's pages call them: JSON posted to the started program, its dialog driven where it waits for
-    /// the user, signed with the installation's saved certificate and answered by the tax authority's stand-in (FiscalTests)
+    /// the user, signed with the installation's saved certificate and answered by the tax authority's stand-in (Fixture)
     /// </summary>
     [Collection("CyraRel host")]
-    public class FiscalHostTests
+    public class FiscalHostTests : IClassFixture<FiscalHostTests.Fixture>
     {
         const int Install = 16016;
         readonly CyraRelHostFixture host;
 
+        /// <summary>
+        /// The tax authority's stand-in (stubs/sefaz; the run's one, InvoiceIssuerTests') and the certificate saved for the installation;
+        /// the invoices sent and the setting of a dialog's controls
+        /// </summary>
+        public class Fixture
+        {
+            public Fixture()
+            {
+                GC.KeepAlive(RalsaZo.Tests.InvoiceIssuer.InvoiceIssuerTests.Sefaz);
+                var path = new SefazTls.CertificateAuthority("/tmp/ralsazo-014-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false);
+                UtilsCertificate.SaveSelectedCertificate(Install, "loja", new PKCS12Certificate { CertificatePath = path, Password = "1234", X509Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(path, "1234") });
+            }
+
+            internal static void Set(Form form, string name, Action<Control> set) => set(form.Controls.Find(name, true).Single());
+
+            internal static Invoice NewInvoice(EnumInvoiceModel model)
+            {
+                var invoice = RalsaZo.Tests.InvoiceIssuer.InvoiceIssuerTests.NewInvoice(model);
+                invoice.InstallID = Install;
+                return invoice;
+            }
+        }
+
         public FiscalHostTests(CyraRelHostFixture host)
         {
             this.host = host;
-            System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(FiscalTests).TypeHandle); // the stand-in and the saved certificate
         }
 
         /// <summary>
