@@ -1233,6 +1233,8 @@ namespace CyraRel.BusinessDesktop
 
 
                     quantityItemsMoved++;
+                    if (consumptionItem.ConsumptionID == consumptionTo.ID) //Filho já levado junto com o item pai
+                        continue;
                     long consumptionItemFromID = consumptionItem.ID;
 
                     var itemTo = JsonHelper.Deserialize<ConsumptionItem>(JsonHelper.Serialize(consumptionItem));
@@ -1552,7 +1554,7 @@ namespace CyraRel.BusinessDesktop
             if (!string.IsNullOrEmpty(request.ClientCnpj))
             {
                 request.ClientCnpj = Text.GetNumericCharacters(request.ClientCnpj);
-                if (!Validation.IsCpf(request.ClientCnpj))
+                if (!Validation.IsCnpj(request.ClientCnpj))
                 {
                     return new RequestConsumptionBillResponse
                     {

@@ -71,7 +71,16 @@ namespace CyraRel.DataAccess
         {
             var parameters = new Dictionary<string, object> { { "@ConsumptionID", consumption.ID } };
 
-            consumption.Items = ExecuteList<RalsaZo.Models.Sync.ConsumptionItem>(transaction, string.Format("SELECT * FROM {0} WHERE ConsumptionID = @ConsumptionID ORDER BY ID", TablesEnum.ConsumptionItems), parameters);
+            var items = ExecuteList<RalsaZo.Models.Sync.ConsumptionItem>(transaction, string.Format("SELECT * FROM {0} WHERE ConsumptionID = @ConsumptionID ORDER BY ID", TablesEnum.ConsumptionItems), parameters);
+            items.ForEach(item => item.ChildrenConsumptionItems = new List<RalsaZo.Models.Sync.ConsumptionItem>());
+
+            // Itens do primeiro nível, com os filhos (adicionais) em ChildrenConsumptionItems; um filho cujo pai não está no consumo fica no primeiro nível
+            consumption.Items = new List<RalsaZo.Models.Sync.ConsumptionItem>();
+            foreach (var item in items)
+            {
+                var parent = item.ParentConsumptionItemID.HasValue ? items.Find(a => a.ID == item.ParentConsumptionItemID.Value) : null;
+                (parent == null ? consumption.Items : parent.ChildrenConsumptionItems).Add(item);
+            }
             consumption.Events = ExecuteList<RalsaZo.Models.Sync.ConsumptionEvent>(transaction, string.Format("SELECT * FROM {0} WHERE ConsumptionID = @ConsumptionID ORDER BY ID", TablesEnum.ConsumptionEvents), parameters);
         }
     }

@@ -31,7 +31,7 @@ namespace RalsaZo.Tests.CyraRel
             ButtonComboItemPrinters = new System.Collections.Generic.List<RalsaZo.Models.Sync.ButtonComboItemPrinter>()
         }));
 
-        const string TwoItems = ",\"UserID\":10,\"AttendantUserID\":10,\"Items\":[{\"ItemID\":\"100\",\"ItemName\":\"Cerveja\",\"ItemAmount\":1,\"ItemUnitValue\":9.5},{\"ItemID\":\"200\",\"ItemName\":\"Porção\",\"ItemAmount\":2,\"ItemUnitValue\":30}]";
+        const string TwoItems = ",\"UserID\":10,\"AttendantUserID\":10,\"Items\":[{\"ItemID\":\"100\",\"ItemName\":\"Cerveja\",\"ItemAmount\":1,\"ItemUnitValue\":9.5},{\"ItemID\":\"200\",\"ItemName\":\"Porção\",\"ItemAmount\":2,\"ItemUnitValue\":30,\"ChildrenConsumptionItems\":[{\"ItemID\":\"300\",\"ItemName\":\"Bacon\",\"ItemAmount\":1,\"ItemUnitValue\":5,\"ItemTotalValue\":5,\"IsAdditionalItem\":true}]}]";
 
         [Fact]
         public void SyncDesktopAndLogIn()
@@ -59,11 +59,19 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("Porção", Post("GetBarTab", ",\"BarTabNumber\":1"));
             Assert.Contains("Cerveja", Post("GetConsumption", ",\"ConsumptionID\":1"));
             Assert.Contains("<InUseQuantity>1</InUseQuantity>", Post("ListBarTab"));
+            var refused = Post("RequestConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10,\"ClientCnpj\":\"11.222.333/0001-82\"");
+            Assert.True(!Ok(refused) && refused.Contains("CNPJ (11222333000182)"));
+            using (new PrintingTests())
+            {
+                var bill = Assert.Single(PrintingTests.Printed(1, () => Assert.True(Ok(Post("RequestConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10,\"ClientQuantity\":2,\"ClientCnpj\":\"11.222.333/0001-81\"")))));
+                foreach (var line in new[] { "CERVEJA", "PORÇÃO", "BACON", @"SUBTOTAL:\s+R\$ 74[,.]50", @"VALOR POR PESSOAS: 37[,.]25" })
+                    Assert.Matches(line, bill);
+            }
+            Assert.True(Ok(Post("ReopenConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10")));
             Assert.True(Ok(Post("TransferConsumptionItems", ",\"UserID\":10,\"BarTabNumberFrom\":1,\"BarTabNumberTo\":2,\"ConsumptionItemIDs\":[2]")));
             Assert.True(Ok(Post("TransferConsumption", ",\"UserID\":10,\"BarTabNumberFrom\":2,\"BarTabNumberTo\":3")));
+            Assert.Single(System.Text.RegularExpressions.Regex.Matches(Post("GetBarTab", ",\"BarTabNumber\":3"), "Bacon"));
             Assert.True(Ok(Post("CancelConsumption", ",\"BarTabNumber\":3,\"ApprovalUserID\":10")));
-            Assert.True(Ok(Post("RequestConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10")));
-            Assert.True(Ok(Post("ReopenConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10")));
             Assert.True(Ok(Post("SetConsumptionStatusInPayment", ",\"BarTabNumber\":1,\"OperationID\":\"op-1\",\"UserID\":10")));
             Assert.Contains("Cerveja", Post("GetConsumptionByOperationID", ",\"OperationID\":\"op-1\""));
             Assert.True(Ok(Post("ChangeConsumptionBillDates", ",\"OperationID\":\"op-1\",\"UserID\":10,\"FillRequestDate\":true")));
