@@ -27,6 +27,8 @@ namespace CyraRel
         private CheckBox chkNfceOfflineEnabled;
         private NumericUpDown numNfceOfflineSerie;
         private NumericUpDown numNfceOfflineNumber;
+        private TextBox txtNfceOfflineCertificatePath;
+        private TextBox txtNfceOfflineCertificatePassword;
 
         public ConfigForm(Modes mode)
         {
@@ -38,7 +40,7 @@ namespace CyraRel
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.MaximizeBox = false;
             this.MinimizeBox = false;
-            this.ClientSize = new Size(420, 330);
+            this.ClientSize = new Size(420, 394);
 
             int top = 12;
             numServicePort = AddField(new NumericUpDown { Minimum = 1, Maximum = 65535, Value = UtilsConfiguration.ServicePort }, "Porta do serviço", ref top);
@@ -52,6 +54,8 @@ namespace CyraRel
             chkNfceOfflineEnabled = AddField(new CheckBox { Checked = UtilsConfiguration.NFceOfflineEnabled }, "NFC-e offline habilitada", ref top);
             numNfceOfflineSerie = AddField(new NumericUpDown { Maximum = 999, Value = UtilsConfiguration.NfceOfflineSerie }, "Série da NFC-e offline", ref top);
             numNfceOfflineNumber = AddField(new NumericUpDown { Maximum = 999999999, Value = UtilsConfiguration.NfceOfflineNumber }, "Último número da NFC-e offline", ref top);
+            txtNfceOfflineCertificatePath = AddField(new TextBox { Name = "txtNfceOfflineCertificatePath", Text = UtilsConfiguration.NfceOfflineCertificatePath }, "Certificado da NFC-e offline", ref top);
+            txtNfceOfflineCertificatePassword = AddField(new TextBox { Name = "txtNfceOfflineCertificatePassword", Text = UtilsConfiguration.NfceOfflineCertificatePassword, UseSystemPasswordChar = true }, "Senha do certificado", ref top);
 
             var btnOK = new Button { Text = "OK", Location = new Point(232, top + 8), Size = new Size(85, 28) };
             btnOK.Click += btnOK_Click;
@@ -90,6 +94,8 @@ namespace CyraRel
                 UtilsConfiguration.NFceOfflineEnabled = chkNfceOfflineEnabled.Checked;
                 UtilsConfiguration.NfceOfflineSerie = (int)numNfceOfflineSerie.Value;
                 UtilsConfiguration.NfceOfflineNumber = (long)numNfceOfflineNumber.Value;
+                UtilsConfiguration.NfceOfflineCertificatePath = txtNfceOfflineCertificatePath.Text.Trim();
+                UtilsConfiguration.NfceOfflineCertificatePassword = txtNfceOfflineCertificatePassword.Text;
 
                 this.DialogResult = DialogResult.OK;
                 this.Close();

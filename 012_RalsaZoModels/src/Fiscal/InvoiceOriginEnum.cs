@@ -28,7 +28,10 @@ namespace RalsaZo.Models.Fiscal
         /// Imported CT-e (InvoiceBusiness.13); the value is a guess.
         /// </summary>
         CTE = 21,
-        SAT = 21,
+        /// <summary>
+        /// SAT coupon (CyraRel's SendSat); the value is a guess.
+        /// </summary>
+        SAT = 23,
         Pos = 22,
     }
 }

@@ -60,28 +60,43 @@ namespace RalsaZo.Tests.CyraRel
 
         static void Click(Form form, string button) => FiscalTests.Set(form, button, c => ((Button)c).PerformClick());
 
-        SendResponse Send(EnumInvoiceModel model, string form = null, Action<Form> act = null) => Post<SendResponse>("Send", new SendRequest
+        SendResponse Send(Invoice invoice, string form = null, Action<Form> act = null) => Post<SendResponse>("Send", new SendRequest
         {
             installId = Install, installationDomain = "loja",
-            ZenvoVoSendRequest = JsonConvert.SerializeObject(new global::CyraRel.ZenvoVoHelper.SendRequest { requestInvoice = new RequestInvoice { invoice = FiscalTests.NewInvoice(model) } })
+            ZenvoVoSendRequest = JsonConvert.SerializeObject(new global::CyraRel.ZenvoVoHelper.SendRequest { requestInvoice = new RequestInvoice { invoice = invoice } })
         }, form, act);
 
         [Fact]
-        public void SendNFeToTheTaxAuthoritySaoPauloNFCeToTheSatAndRefuseAnEmptyRequest()
+        public void SendNFeAndMinasGeraisNFCeToTheTaxAuthoritySaoPauloNFCeToTheSatAndRefuseAnEmptyRequest()
         {
-            var response = Send(EnumInvoiceModel.NFe);
+            var response = Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFe));
             Assert.True(response.success, response.message);
             var sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal((103, 100), (sent.Code, sent.InquireResponse.Code));
             Assert.Matches("^135[0-9]{12}$", sent.InquireResponse.Protocol);
             Assert.Equal(2, Regex.Matches(sent.SentXml, "<det ").Count);
+            Assert.Contains("CAFE EXPRESSO", response.Html);
+            Assert.Contains("PAO DE QUEIJO", response.Html);
+
+            var invoice = FiscalTests.NewInvoice(EnumInvoiceModel.NFCe);
+            invoice.CompanyFatAddress.City = "BELO HORIZONTE";
+            invoice.CompanyFatAddress.CityIbgeCode = 3106200;
+            invoice.CompanyFatAddress.StateUF = "MG";
+            invoice.CompanyFatAddress.StateIbgeCode = 31;
+            response = Send(invoice);
+            Assert.True(response.success, response.message);
+            sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
+            Assert.Equal((100, 100), (sent.Code, sent.InquireResponse.Code));
+            Assert.Contains("?p=31", sent.QRCode);
+            Assert.Contains("BELO HORIZONTE/MG", response.Html);
+            Assert.Contains("data:image/png;base64,", response.Html);
 
             Environment.SetEnvironmentVariable("SAT_STUB_STATE", Path.Combine(Path.GetTempPath(), "sat-stub-" + Guid.NewGuid() + ".txt"));
             UtilsConfiguration.SatBrand = "Sweda";
             UtilsConfiguration.SatVersion = "0.08";
             UtilsConfiguration.SatSerialNumber = "900000001";
             UtilsConfiguration.SatActivationCode = "123456789";
-            response = Send(EnumInvoiceModel.NFCe, "SendForm", form => Click(form, "btnAction"));
+            response = Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFCe), "SendForm", form => Click(form, "btnAction"));
             Assert.True(response.success, response.message);
             sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal(6000, sent.Code);
@@ -94,7 +109,7 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void InquireCorrectAndCancelAnIssuedNFeThenSkipNumbers()
         {
-            var invoice = JsonConvert.DeserializeObject<Invoice>(Send(EnumInvoiceModel.NFe).InvoiceJson);
+            var invoice = JsonConvert.DeserializeObject<Invoice>(Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFe)).InvoiceJson);
             Func<string, string, string> nfeForm = (job, button) => Post<BaseResponse>(job, new BaseRequest { installId = Install }, "NFeForm", form =>
             {
                 FiscalTests.Set(form, "txtKey", c => c.Text = invoice.Danfe);
@@ -119,12 +134,17 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void GenerateContingencyNfceTakesTheNextOfflineNumberAndItsCancelIsGenerated()
         {
-            var certificate = (PKCS12Certificate)UtilsCertificate.GetSavedCertificate(Install);
-            UtilsConfiguration.NfceOfflineCertificatePath = certificate.CertificatePath;
-            UtilsConfiguration.NfceOfflineCertificatePassword = certificate.Password;
             UtilsConfiguration.NfceOfflineSerie = 9;
             long number = UtilsConfiguration.NfceOfflineNumber = DateTime.Now.Ticks % 100000;
             UtilsConfiguration.NFceOfflineEnabled = true;
+            var certificate = (PKCS12Certificate)UtilsCertificate.GetSavedCertificate(Install);
+            var config = Post<ShowConfigResponse>("ShowConfig", new BaseRequest { installId = Install }, "ConfigForm", form =>
+            {
+                FiscalTests.Set(form, "txtNfceOfflineCertificatePath", c => c.Text = certificate.CertificatePath);
+                FiscalTests.Set(form, "txtNfceOfflineCertificatePassword", c => c.Text = certificate.Password);
+                ((Button)form.AcceptButton).PerformClick();
+            });
+            Assert.True(config.success, config.message);
             var company = FiscalSyncTests.Company();
             company.QRCodeNfceTokenID = "000001";
             company.QRCodeNfceTokenCsc = "CSC-TESTE-0001";

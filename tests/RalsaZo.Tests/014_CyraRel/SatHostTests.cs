@@ -55,6 +55,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Equal(sent.InvoiceNumber, long.Parse(invoice.Danfe.Substring(31, 6)));
             Assert.Equal(2, Regex.Matches(invoice.Xml, "<det ").Count);
             Assert.Contains("PAO DE QUEIJO", sent.Html);
+            Assert.Contains("CNPJ 11222333000181 IE 111111111111", sent.Html); // homologation: the configured SatIssuerCNPJ/SatIssuerIE
 
             Assert.Equal(sent.InvoiceJson, Post<SendSatResponse>("CheckCouponSentSat", new { installId = 15301, CouponID = id }).InvoiceJson);
             Assert.Contains("|10000|", Post<SatStatusResponse>("CheckSatStatus", new { }).ConteudoRetorno);

@@ -107,8 +107,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                     invoice.ProtocolXml = response.file?.response?.xml;
                     invoice.Issued = response.code == "100";
                     invoice.Denied = response.code == "110" || response.code == "301" || response.code == "302";
-                    if (invoice.Issued && invoice.provider?.danfe != null)
-                        response.danfe = new DanfeBusiness(_configuration).Generate(requestInfoFennovio, invoice, Build(invoice, EnumMethodRequest.InquireInvoice));
+                    AddDanfe(requestInfoFennovio, response, invoice);
                 }
                 response.invoice = invoice;
                 return response;
@@ -139,6 +138,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                 {
                     invoice.Issued = true;
                     invoice.Protocol = string.IsNullOrEmpty(response.protocol) ? invoice.Protocol : response.protocol;
+                    AddDanfe(requestInfoFennovio, response, invoice);
                 }
                 if (response.success && response.code == "101")
                     invoice.Canceled = true;
@@ -365,7 +365,14 @@ namespace RalsaZo.InvoiceIssuer.Business
                 var provider = await _providerService.GetProviderAsync(requestInfoFennovio, invoice.InvoiceModel, state, city);
                 provider.setDanfeTemplate(invoice.TemplateType);
                 invoice.provider = provider;
-                return new GenerateDanfeRequest(new DanfeBusiness(_configuration).Generate(requestInfoFennovio, invoice, Build(invoice, EnumMethodRequest.InquireInvoice)));
+                var data = Build(invoice, EnumMethodRequest.InquireInvoice);
+                // In homologation a SAT receipt names the SAT's issuer (AutonomousSAT.CompanyCnpj/CompanyIe)
+                if (data is Models.Constructor.Fiscal.AutonomousSAT sat)
+                {
+                    sat.IssuerCNPJ = request.satIssuerCNPJ;
+                    sat.IssuerIE = request.satIssuerIE;
+                }
+                return new GenerateDanfeRequest(new DanfeBusiness(_configuration).Generate(requestInfoFennovio, invoice, data));
             }
             catch (FiscalBuildException ex)
             {
@@ -629,6 +636,15 @@ namespace RalsaZo.InvoiceIssuer.Business
             supl.AppendChild(document.CreateElement("urlChave", infNFe.NamespaceURI)).InnerText = provider.config.urlQRCodeForm ?? string.Empty;
             infNFe.ParentNode.InsertAfter(supl, infNFe);
             return document.OuterXml;
+        }
+
+        /// <summary>
+        /// The DANFE (HTML) of an issued invoice whose provider has a DANFE template.
+        /// </summary>
+        private void AddDanfe(RequestInfoFennovio requestInfoFennovio, ResponseInvoice response, Invoice invoice)
+        {
+            if (invoice.Issued && invoice.provider?.danfe != null)
+                response.danfe = new DanfeBusiness(_configuration).Generate(requestInfoFennovio, invoice, Build(invoice, EnumMethodRequest.InquireInvoice));
         }
 
         private static string ReadQRCode(string xml)
