@@ -18,7 +18,6 @@ using RalsaZo.InvoiceIssuer.Models.Security.Certificates;
 using RalsaZo.Tests.Business;
 using Xunit;
 using Sent = CyraRel.ZenvoVoHelper.SendResponse;
-using FiscalTests = RalsaZo.Tests.CyraRel.FiscalHostTests.Fixture; // the name the tests' bodies give the fixture's helpers
 
 namespace RalsaZo.Tests.CyraRel
 {
@@ -81,7 +80,7 @@ namespace RalsaZo.Tests.CyraRel
             return (T)new DataContractSerializer(typeof(T)).ReadObject(XmlReader.Create(new StringReader(call.Result)));
         }
 
-        static void Click(Form form, string button) => FiscalTests.Set(form, button, c => ((Button)c).PerformClick());
+        static void Click(Form form, string button) => Fixture.Set(form, button, c => ((Button)c).PerformClick());
 
         SendResponse Send(Invoice invoice, string form = null, Action<Form> act = null) => Post<SendResponse>("Send", new SendRequest
         {
@@ -92,7 +91,7 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void SendNFeAndMinasGeraisNFCeToTheTaxAuthoritySaoPauloNFCeToTheSatAndRefuseAnEmptyRequest()
         {
-            var response = Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFe));
+            var response = Send(Fixture.NewInvoice(EnumInvoiceModel.NFe));
             Assert.True(response.success, response.message);
             var sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal((103, 100), (sent.Code, sent.InquireResponse.Code));
@@ -101,7 +100,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("CAFE EXPRESSO", response.Html);
             Assert.Contains("PAO DE QUEIJO", response.Html);
 
-            var invoice = FiscalTests.NewInvoice(EnumInvoiceModel.NFCe);
+            var invoice = Fixture.NewInvoice(EnumInvoiceModel.NFCe);
             invoice.CompanyFatAddress.City = "BELO HORIZONTE";
             invoice.CompanyFatAddress.CityIbgeCode = 3106200;
             invoice.CompanyFatAddress.StateUF = "MG";
@@ -119,7 +118,7 @@ namespace RalsaZo.Tests.CyraRel
             UtilsConfiguration.SatVersion = "0.08";
             UtilsConfiguration.SatSerialNumber = "900000001";
             UtilsConfiguration.SatActivationCode = "123456789";
-            response = Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFCe), "SendForm", form => Click(form, "btnAction"));
+            response = Send(Fixture.NewInvoice(EnumInvoiceModel.NFCe), "SendForm", form => Click(form, "btnAction"));
             Assert.True(response.success, response.message);
             sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal(6000, sent.Code);
@@ -132,11 +131,11 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void InquireCorrectAndCancelAnIssuedNFeThenSkipNumbers()
         {
-            var invoice = JsonConvert.DeserializeObject<Invoice>(Send(FiscalTests.NewInvoice(EnumInvoiceModel.NFe)).InvoiceJson);
+            var invoice = JsonConvert.DeserializeObject<Invoice>(Send(Fixture.NewInvoice(EnumInvoiceModel.NFe)).InvoiceJson);
             Func<string, string, string> nfeForm = (job, button) => Post<BaseResponse>(job, new BaseRequest { installId = Install }, "NFeForm", form =>
             {
-                FiscalTests.Set(form, "txtKey", c => c.Text = invoice.Danfe);
-                FiscalTests.Set(form, "txtCorrection", c => c.Text = "Corrige o bairro do destinatario para Centro");
+                Fixture.Set(form, "txtKey", c => c.Text = invoice.Danfe);
+                Fixture.Set(form, "txtCorrection", c => c.Text = "Corrige o bairro do destinatario para Centro");
                 Click(form, button);
             }).message;
 
@@ -163,8 +162,8 @@ namespace RalsaZo.Tests.CyraRel
             var certificate = (PKCS12Certificate)UtilsCertificate.GetSavedCertificate(Install);
             var config = Post<ShowConfigResponse>("ShowConfig", new BaseRequest { installId = Install }, "ConfigForm", form =>
             {
-                FiscalTests.Set(form, "txtNfceOfflineCertificatePath", c => c.Text = certificate.CertificatePath);
-                FiscalTests.Set(form, "txtNfceOfflineCertificatePassword", c => c.Text = certificate.Password);
+                Fixture.Set(form, "txtNfceOfflineCertificatePath", c => c.Text = certificate.CertificatePath);
+                Fixture.Set(form, "txtNfceOfflineCertificatePassword", c => c.Text = certificate.Password);
                 ((Button)form.AcceptButton).PerformClick();
             });
             Assert.True(config.success, config.message);
