@@ -2,6 +2,8 @@ using System;
 using System.Net;
 using System.Net.Security;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 using System.ServiceModel.Web;
 using System.Security.Cryptography.X509Certificates;
 
@@ -70,7 +72,11 @@ namespace RalsaZo.Library.WCF
             binding.TransferMode = TransferMode.Streamed;
             binding.UseDefaultWebProxy = true;
 
-            svcWebHost.AddServiceEndpoint(implementedContract, binding, address.Uri);
+            CustomBinding jsonBinding = new CustomBinding(binding);
+            jsonBinding.Elements.Find<WebMessageEncodingBindingElement>().ContentTypeMapper = new RawContentTypeMapper();
+            svcWebHost.AddServiceEndpoint(implementedContract, jsonBinding, address.Uri).Behaviors.Add(new JsonWebHttpBehavior());
+            // Mono's default lets 10 calls in at once
+            svcWebHost.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentCalls = 100, MaxConcurrentSessions = 100 });
 
             var debug = svcWebHost.Description.Behaviors.Find<System.ServiceModel.Description.ServiceDebugBehavior>();
             if (debug != null)

@@ -9,7 +9,7 @@ namespace RalsaZo.Tests.LibraryWCF
     [ServiceContract]
     public interface IEcho
     {
-        [OperationContract, WebGet(UriTemplate = "Echo?text={text}")]
+        [OperationContract, WebInvoke(Method = "*")]
         string Echo(string text);
     }
 
@@ -21,14 +21,17 @@ namespace RalsaZo.Tests.LibraryWCF
     public class TransferServiceHostTests
     {
         [Fact]
-        public void ServesTheContractUnderItsFolder()
+        public void ServesTheContractUnderItsFolderInJson()
         {
             var host = new TransferServiceHost("localhost", 19002, false, "Message");
             host.Start(typeof(Echo), typeof(IEcho));
             try
             {
                 using (var client = new WebClient())
-                    Assert.Contains("hello", client.DownloadString(host.Url + "/Echo?text=hello"));
+                {
+                    client.Headers[HttpRequestHeader.ContentType] = "application/json";
+                    Assert.Equal("\"hello\"", client.UploadString(host.Url + "/Echo", "\"hello\""));
+                }
             }
             finally { host.Stop(); }
         }

@@ -19,7 +19,7 @@ namespace RalsaZo.Tests.CyraRel
 
         static string Post(string job, string json = "") => MessageHostTests.Call("POST", job, "{" + Install + json + "}").Item2;
 
-        static bool Ok(string answer) => answer.Contains("<success>true</success>") || answer.Contains("\"success\":true");
+        static bool Ok(string answer) => answer.Contains("\"success\":true");
 
         static string SyncData() => Newtonsoft.Json.JsonConvert.ToString(RalsaZo.Utils.JsonHelper.Serialize(new RalsaZo.Models.Sync.SyncData
         {
@@ -41,7 +41,7 @@ namespace RalsaZo.Tests.CyraRel
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
 
-            Assert.Contains("<SyncRequired>true</SyncRequired>", Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData()));
+            Assert.Contains("\"SyncRequired\":true", Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData()));
             Assert.True(Ok(Post("SyncDesktop", ",\"IsSyncFull\":true,\"SyncData\":" + SyncData())));
             Assert.True(Ok(Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData())));
             Assert.True(Ok(Post("LogIn", ",\"Login\":\"ana\",\"Password\":\"segredo\"")));
@@ -58,7 +58,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.True(Ok(Post("SendConsumption", ",\"BarTabNumber\":1" + TwoItems)));
             Assert.Contains("Porção", Post("GetBarTab", ",\"BarTabNumber\":1"));
             Assert.Contains("Cerveja", Post("GetConsumption", ",\"ConsumptionID\":1"));
-            Assert.Contains("<InUseQuantity>1</InUseQuantity>", Post("ListBarTab"));
+            Assert.Contains("\"InUseQuantity\":1", Post("ListBarTab"));
             Assert.True(Ok(Post("TransferConsumptionItems", ",\"UserID\":10,\"BarTabNumberFrom\":1,\"BarTabNumberTo\":2,\"ConsumptionItemIDs\":[2]")));
             Assert.True(Ok(Post("TransferConsumption", ",\"UserID\":10,\"BarTabNumberFrom\":2,\"BarTabNumberTo\":3")));
             Assert.True(Ok(Post("CancelConsumption", ",\"BarTabNumber\":3,\"ApprovalUserID\":10")));
@@ -70,15 +70,18 @@ namespace RalsaZo.Tests.CyraRel
             Assert.True(Ok(Post("ClearConsumptionStatusInPayment", ",\"ConsumptionID\":\"1\",\"OperationID\":\"op-1\",\"ApprovalUserID\":10")));
             Assert.True(Ok(Post("SetConsumptionStatusInPayment", ",\"BarTabNumber\":1,\"OperationID\":\"op-2\",\"UserID\":10")));
             Assert.True(Ok(Post("CloseConsumption", ",\"OperationID\":\"op-2\",\"UserID\":10")));
-            Assert.Contains("<InUseQuantity>0</InUseQuantity>", Post("ListBarTab"));
+            Assert.Contains("\"InUseQuantity\":0", Post("ListBarTab"));
         }
 
         [Fact]
         public void PaymentPagesAndPrintJobs()
         {
             SyncDesktopAndLogIn();
-            foreach (var job in new[] { "PaymentRequest", "PaymentCancelRequest", "PaymentReturnRequest" })
-                Assert.StartsWith("<!DOCTYPE html>", MessageHostTests.Call("GET", job, null).Item2);
+            foreach (var page in new[] { "PaymentRequest", "PaymentCancelRequest", "PaymentReturnRequest" }.Select(job => MessageHostTests.Call("GET", job, null)))
+            {
+                Assert.StartsWith("<!DOCTYPE html>", page.Item2);
+                Assert.StartsWith("text/html", page.Item3[HttpResponseHeader.ContentType]);
+            }
 
             using (new PrintingTests())
             {

@@ -1,7 +1,5 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization;
-using System.Xml;
 using CyraRel;
 using Newtonsoft.Json;
 using RalsaZo.Library.Peripherals.Models;
@@ -20,11 +18,7 @@ namespace RalsaZo.Tests.CyraRel
 
         public DeviceHostTests(CyraRelHostFixture host) { this.host = host; }
 
-        static TEFResponse Tef(string job, object request)
-        {
-            using (var reader = XmlReader.Create(new StringReader(MessageHostTests.Call("POST", job, JsonConvert.SerializeObject(request)).Item2)))
-                return (TEFResponse)new DataContractSerializer(typeof(TEFResponse)).ReadObject(reader);
-        }
+        static TEFResponse Tef(string job, object request) => JsonConvert.DeserializeObject<TEFResponse>(MessageHostTests.Call("POST", job, JsonConvert.SerializeObject(request)).Item2);
 
         static TEFRequest Request(string value) =>
             new TEFRequest { TefType = TEFTypeEnum.Sitef, Value = value, CouponNumber = "701", CouponDate = "13/12/2026 12:00:00", Operator = "1" };
@@ -62,8 +56,8 @@ namespace RalsaZo.Tests.CyraRel
             UtilsConfiguration.ScaleModel = ScaleModelsEnum.UranoPOP;
             UtilsConfiguration.ScaleConfiguration = new ScaleConfiguration { SerialPort = "COM17" };
             var answer = MessageHostTests.Call("POST", "ScaleReadWeight", "{}").Item2;
-            Assert.Contains("Weight>1.250<", answer);
-            Assert.Contains("TotalPrice>16.13<", answer);
+            Assert.Contains("\"Weight\":1.250", answer);
+            Assert.Contains("\"TotalPrice\":16.13", answer);
         }
 
         [Fact]

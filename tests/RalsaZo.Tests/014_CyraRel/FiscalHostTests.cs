@@ -1,13 +1,11 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Forms;
-using System.Xml;
 using CyraRel;
 using CyraRel.Models;
 using Newtonsoft.Json;
@@ -55,7 +53,7 @@ namespace RalsaZo.Tests.CyraRel
             if (call.Result == "") // no answer in time: a dialog still waits, closed so that the next jobs are not refused as repeated calls
                 foreach (Form open in Application.OpenForms.Cast<Form>().Where(x => !(x is MainForm)).Reverse().ToArray())
                     open.Invoke(new Action(open.Close));
-            return (T)new DataContractSerializer(typeof(T)).ReadObject(XmlReader.Create(new StringReader(call.Result)));
+            return JsonConvert.DeserializeObject<T>(call.Result);
         }
 
         static void Click(Form form, string button) => FiscalTests.Set(form, button, c => ((Button)c).PerformClick());
@@ -161,9 +159,9 @@ namespace RalsaZo.Tests.CyraRel
         [Fact]
         public void GetCertificateInfoAnswersTheCnpjOfTheConfirmedCertificate()
         {
-            var response = Post<BaseResponse>("GetCertificateInfo", new BaseRequest { installId = Install }, "GetCertificateInfo", form => Click(form, "btnAction"));
+            var response = Post<LoadCertificateInfoResponse>("GetCertificateInfo", new BaseRequest { installId = Install }, "GetCertificateInfo", form => Click(form, "btnAction"));
 
-            Assert.Equal("11222333000181", Assert.IsType<LoadCertificateInfoResponse>(response).certificateCnpj);
+            Assert.Equal("11222333000181", response.certificateCnpj);
         }
     }
 }

@@ -65,7 +65,7 @@ namespace RalsaZo.Tests.CyraRel
 
         MainForm Started => host.MainForm;
 
-        public static Tuple<HttpStatusCode, string> Call(string method, string job, string json)
+        public static Tuple<HttpStatusCode, string, WebHeaderCollection> Call(string method, string job, string json)
         {
             var request = (HttpWebRequest)WebRequest.Create($"http://localhost:{CyraRelHostFixture.Port}/Message/{job}");
             request.Method = method;
@@ -80,26 +80,27 @@ namespace RalsaZo.Tests.CyraRel
             {
                 using (var response = (HttpWebResponse)request.GetResponse())
                 using (var reader = new StreamReader(response.GetResponseStream()))
-                    return Tuple.Create(response.StatusCode, reader.ReadToEnd());
+                    return Tuple.Create(response.StatusCode, reader.ReadToEnd(), response.Headers);
             }
             catch (WebException ex) when (ex.Response is HttpWebResponse error)
             {
                 using (var reader = new StreamReader(error.GetResponseStream()))
-                    return Tuple.Create(error.StatusCode, reader.ReadToEnd());
+                    return Tuple.Create(error.StatusCode, reader.ReadToEnd(), error.Headers);
             }
-            catch (WebException) { return Tuple.Create((HttpStatusCode)0, string.Empty); }
+            catch (WebException) { return Tuple.Create((HttpStatusCode)0, string.Empty, new WebHeaderCollection()); }
         }
 
         /// <summary>
-        /// Calls a job that opens a dialog, presses the dialog's OK button and returns the job's answer
+        /// Calls a job that opens a dialog, runs whileOpen, presses the dialog's OK button and returns the job's answer
         /// </summary>
-        static string CallConfirmingDialog<TForm>(string job, string json) where TForm : Form
+        static string CallConfirmingDialog<TForm>(string job, string json, Action whileOpen = null) where TForm : Form
         {
             var call = Task.Run(() => Call("POST", job, json).Item2);
             TForm form = null;
             for (int i = 0; i < 100 && (form = Application.OpenForms.OfType<TForm>().FirstOrDefault()) == null; i++)
                 Thread.Sleep(100);
             Assert.NotNull(form);
+            whileOpen?.Invoke();
             form.Invoke(new Action(() => ((Button)form.AcceptButton).PerformClick()));
             return call.Result;
         }
@@ -108,9 +109,16 @@ namespace RalsaZo.Tests.CyraRel
         public void TestTestPostAndCors()
         {
             Assert.NotNull(Started);
-            Assert.Contains("OK!", Call("GET", "Test", null).Item2);
-            Assert.Contains("Mensagem recebida: hi", Call("POST", "TestPost", "{\"message\":\"hi\"}").Item2);
-            Assert.Contains("CORS", Call("OPTIONS", "Ping", null).Item2);
+            var test = Call("GET", "Test", null);
+            Assert.Contains("\"message\":\"OK!\"", test.Item2);
+            Assert.StartsWith("application/json", test.Item3[HttpResponseHeader.ContentType]);
+            Assert.Equal("*", test.Item3["Access-Control-Allow-Origin"]);
+            Assert.Equal("GET, POST, OPTIONS", test.Item3["Access-Control-Allow-Methods"]);
+            Assert.Equal("Content-Type", test.Item3["Access-Control-Allow-Headers"]);
+            Assert.Contains("\"message\":\"OK! Mensagem recebida: hi\"", Call("POST", "TestPost", "{\"message\":\"hi\"}").Item2);
+            Assert.Contains("\"message\":\"OK! Mensagem recebida: \"", Call("POST", "TestPost", "").Item2);
+            Assert.Contains("\"message\":\"OK! Mensagem recebida: \"", Call("POST", "TestPost", "{\"message\":").Item2);
+            Assert.Contains("\"message\":\"CORS\"", Call("OPTIONS", "Ping", null).Item2);
         }
 
         [Fact]
@@ -147,7 +155,14 @@ namespace RalsaZo.Tests.CyraRel
         {
             Assert.NotNull(Started);
             UtilsConfiguration.LocalServerPort = 19203;
-            Assert.Contains("OK", CallConfirmingDialog<ConfigForm>("ShowConfig", "{" + Install + "}"));
+            string test = null, second = null;
+            Assert.Contains("\"success\":true", CallConfirmingDialog<ConfigForm>("ShowConfig", "{" + Install + "}", () =>
+            {
+                test = Call("GET", "Test", null).Item2;
+                second = Call("POST", "ShowConfig", "{" + Install + "}").Item2;
+            }));
+            Assert.Contains("OK!", test);
+            Assert.Contains("já foi solicitada", second);
             Assert.Equal(CyraRelHostFixture.Port, UtilsConfiguration.ServicePort);
             Assert.Contains("OK", CallConfirmingDialog<ConfigLocalServerServiceForm>("ConfigureLocalServer", "{" + Install + "}"));
             Assert.False(string.IsNullOrEmpty(UtilsConfiguration.LocalServerIp));

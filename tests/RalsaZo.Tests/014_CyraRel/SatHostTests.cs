@@ -1,8 +1,6 @@
 using System;
 using System.IO;
-using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
-using System.Xml;
 using CyraRel.Models;
 using Newtonsoft.Json;
 using RalsaZo.Tests.Business;
@@ -29,7 +27,7 @@ namespace RalsaZo.Tests.CyraRel
             global::CyraRel.UtilsConfiguration.SatActivationCode = "123456789";
         }
 
-        static T Post<T>(string job, object request) => (T)new DataContractSerializer(typeof(T)).ReadObject(XmlReader.Create(new StringReader(MessageHostTests.Call("POST", job, JsonConvert.SerializeObject(request)).Item2)));
+        static T Post<T>(string job, object request) => JsonConvert.DeserializeObject<T>(MessageHostTests.Call("POST", job, JsonConvert.SerializeObject(request)).Item2);
 
         SendSatResponse SendSat(string operationID, int emissionCode)
         {
@@ -59,7 +57,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Equal(sent.InvoiceJson, Post<SendSatResponse>("CheckCouponSentSat", new { installId = 15301, CouponID = id }).InvoiceJson);
             Assert.Contains("|10000|", Post<SatStatusResponse>("CheckSatStatus", new { }).ConteudoRetorno);
 
-            var canceled = (CancelResponse)Post<BaseResponse>("CancelSat", new { installId = 15301, SatSignature = "SGR-SAT", Invoice = new { invoice.Danfe, invoice.InvoiceNumber, Environment = 2 } });
+            var canceled = Post<CancelResponse>("CancelSat", new { installId = 15301, SatSignature = "SGR-SAT", Invoice = new { invoice.Danfe, invoice.InvoiceNumber, Environment = 2 } });
             Assert.True(canceled.success, canceled.message);
             Assert.Contains("chCanc=\"CFe" + invoice.Danfe, JsonConvert.DeserializeObject<Invoice>(canceled.InvoiceJson).CancelProtocolXml);
         }
