@@ -19,7 +19,7 @@ namespace RalsaZo.Tests.CyraRel
 
         static string Post(string job, string json = "") => MessageHostTests.Call("POST", job, "{" + Install + json + "}").Item2;
 
-        static bool Ok(string answer) => answer.Contains("<success>true</success>") || answer.Contains("\"success\":true");
+        static bool Ok(string answer) => answer.Contains("\"success\":true");
 
         static string SyncData() => Newtonsoft.Json.JsonConvert.ToString(RalsaZo.Utils.JsonHelper.Serialize(new RalsaZo.Models.Sync.SyncData
         {
@@ -41,7 +41,7 @@ namespace RalsaZo.Tests.CyraRel
             if (Directory.Exists(folder))
                 Directory.Delete(folder, true);
 
-            Assert.Contains("<SyncRequired>true</SyncRequired>", Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData()));
+            Assert.Contains("\"SyncRequired\":true", Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData()));
             Assert.True(Ok(Post("SyncDesktop", ",\"IsSyncFull\":true,\"SyncData\":" + SyncData())));
             Assert.True(Ok(Post("SyncDesktop", ",\"IsSyncFull\":false,\"SyncData\":" + SyncData())));
             Assert.True(Ok(Post("LogIn", ",\"Login\":\"ana\",\"Password\":\"segredo\"")));
@@ -58,7 +58,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.True(Ok(Post("SendConsumption", ",\"BarTabNumber\":1" + TwoItems)));
             Assert.Contains("Porção", Post("GetBarTab", ",\"BarTabNumber\":1"));
             Assert.Contains("Cerveja", Post("GetConsumption", ",\"ConsumptionID\":1"));
-            Assert.Contains("<InUseQuantity>1</InUseQuantity>", Post("ListBarTab"));
+            Assert.Contains("\"InUseQuantity\":1", Post("ListBarTab"));
             var refused = Post("RequestConsumptionBill", ",\"BarTabNumber\":1,\"UserID\":10,\"ClientCnpj\":\"11.222.333/0001-82\"");
             Assert.True(!Ok(refused) && refused.Contains("CNPJ (11222333000182)"));
             using (new PrintingTests())
@@ -78,21 +78,25 @@ namespace RalsaZo.Tests.CyraRel
             Assert.True(Ok(Post("ClearConsumptionStatusInPayment", ",\"ConsumptionID\":\"1\",\"OperationID\":\"op-1\",\"ApprovalUserID\":10")));
             Assert.True(Ok(Post("SetConsumptionStatusInPayment", ",\"BarTabNumber\":1,\"OperationID\":\"op-2\",\"UserID\":10")));
             Assert.True(Ok(Post("CloseConsumption", ",\"OperationID\":\"op-2\",\"UserID\":10")));
-            Assert.Contains("<InUseQuantity>0</InUseQuantity>", Post("ListBarTab"));
+            Assert.Contains("\"InUseQuantity\":0", Post("ListBarTab"));
         }
 
         [Fact]
         public void PaymentPagesAndPrintJobs()
         {
             SyncDesktopAndLogIn();
-            foreach (var job in new[] { "PaymentRequest", "PaymentCancelRequest", "PaymentReturnRequest" })
-                Assert.StartsWith("<!DOCTYPE html>", MessageHostTests.Call("GET", job, null).Item2);
+            foreach (var page in new[] { "PaymentRequest", "PaymentCancelRequest", "PaymentReturnRequest" }.Select(job => MessageHostTests.Call("GET", job, null)))
+            {
+                Assert.StartsWith("<!DOCTYPE html>", page.Item2);
+                Assert.StartsWith("text/html", page.Item3[HttpResponseHeader.ContentType]);
+            }
 
             using (new PrintingTests())
             {
                 Assert.Single(PrintingTests.Printed(1, () => Assert.True(Ok(Post("PrintDeliveryConsumptionKitchenChanges", ",\"DeliveryConsumption\":{\"Sequence\":3,\"Attendant\":{\"Name\":\"Ana\"}},\"ConsumptionItems\":[{\"ItemName\":\"Pizza\",\"ItemAmount\":1,\"IsNew\":true,\"PrinterNumbers\":\"1\"}],\"TotalPrinterCount\":1")))));
                 var tickets = PrintingTests.Printed(2, () => Assert.True(Ok(Post("PrintItemTickects", ",\"CompanyName\":\"Bar do Zé\",\"ItemList\":\"[{\\\"Name\\\":\\\"Ficha\\\",\\\"Amount\\\":2}]\""))));
                 Assert.Equal(2, tickets.Count);
+                Assert.All(tickets, a => Assert.Contains("FICHA", a));
             }
         }
     }

@@ -100,14 +100,5 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Contains("PIZZA", page.ToUpper());
             Assert.Contains("REFRIGERANTE", page.ToUpper());
         }
-
-        [Fact]
-        public void PrintItemTickets_OneTicketPerUnit_OnTheDefaultPrinter()
-        {
-            var pages = Printed(2, () => new PrinterBusiness().PrintItemTickets(new List<Sync.OperationItem> { new Sync.OperationItem { Name = "Ficha Chopp", Amount = 2, SaleValue = 12 } }, "Bar do Zé", null));
-
-            Assert.Equal(2, pages.Count);
-            Assert.All(pages, a => Assert.Contains("FICHA CHOPP", a));
-        }
     }
 }
