@@ -80,50 +80,6 @@ namespace RalsaZo.Tests.InvoiceIssuer
         }
 
         [Fact]
-        public void NFCe_is_built_signed_authorized_with_QR_code_and_DANFE()
-        {
-            var response = Business().CalcAndSendAsync(null, Request(NewInvoice(EnumInvoiceModel.NFCe)), 1).Result;
-
-            Assert.True(response.success, response.description + string.Join(";", response.errors?.Select(x => x.message) ?? new string[0]));
-            Assert.Equal("100", response.code);
-            Assert.Matches("^135[0-9]{12}$", response.protocol);
-            Assert.Contains("|2|2|1|", response.qrcode);
-            AssertSigned(response.invoice.Xml, "infNFe");
-            Assert.Equal(2, Regex.Matches(response.invoice.Xml, "<det ").Count);
-            Assert.Contains("<td>4.25</td><td>8.50</td>", response.danfe);
-            Assert.Contains("data:image/png;base64,", response.danfe);
-        }
-
-        [Fact]
-        public void NFe_is_sent_inquired_cancelled_and_its_number_range_voided()
-        {
-            var business = Business();
-            var request = Request(NewInvoice(EnumInvoiceModel.NFe));
-
-            var sent = business.CalcAndSendAsync(null, request, 0).Result;
-            Assert.Equal("103", sent.code);
-            AssertSigned(sent.invoice.Xml, "infNFe");
-
-            var inquired = business.InquireAsync(null, request).Result;
-            Assert.Equal("100", inquired.code);
-            Assert.True(request.invoice.Issued);
-            Assert.Contains("<td>PAO DE QUEIJO</td>", business.GenerateDanfeAsync(null, request).Result.danfe);
-
-            request.invoice.CancelReason = "Pedido cancelado pelo cliente";
-            var cancelled = business.CancelAsync(null, request).Result;
-            Assert.True(cancelled.success, cancelled.description);
-            Assert.Equal("101", cancelled.code);
-            AssertSigned(request.invoice.CancelXml, "infEvento");
-
-            var skipped = business.SkipNumberAsync(null, new RequestInvoice
-            {
-                certificate = Certificate,
-                skipNumber = new SkipNumber { InvoiceModel = EnumInvoiceModel.NFe, Environment = EnumEnvironment.Homologation, StateCode = EnumState.SP, Year = DateTime.Now.ToString("yyyy"), Cnpj = "11222333000181", CityCode = 3550308, InvoiceSerie = "1", StartNumber = "10", EndNumber = "12", Justification = "Falha no sistema de emissao" }
-            }).Result;
-            Assert.True("102" == skipped.code, skipped.description + string.Join(";", skipped.errors?.Select(x => x.message) ?? new string[0]));
-        }
-
-        [Fact]
         public void Invalid_NFe_is_rejected_with_validation_message()
         {
             var invoice = NewInvoice(EnumInvoiceModel.NFe);

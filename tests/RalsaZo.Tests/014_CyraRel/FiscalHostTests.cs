@@ -107,7 +107,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.True(response.success, response.message);
             sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal((100, 100), (sent.Code, sent.InquireResponse.Code));
-            Assert.Contains("?p=31", sent.QRCode);
+            Assert.Matches(@"\?p=31[0-9]{42}\|2\|2\|1\|", sent.QRCode);
             Assert.Contains("BELO HORIZONTE/MG", response.Html);
             Assert.Contains("data:image/png;base64,", response.Html);
 
