@@ -17,9 +17,10 @@ run() { if [ -n "${DISPLAY:-}" ]; then timeout 1200 "$@"; else timeout 1200 xvfb
 # own. HttpUtility swaps the configuration system of the test AppDomain under Mono (the order of the classes
 # changes from build to build), so the tests that read the config run apart from those that call it.
 C=RalsaZo.Tests.CyraRel
-groups=("-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests"
+F=$C.FiscalHostTests.GenerateContingencyNfceTakesTheNextOfflineNumberAndItsCancelIsGenerated # calls HttpUtility
+groups=("-class $C.MessageHostTests -class $C.DeviceHostTests -class $C.FiscalHostTests -nomethod $F" "-method $F"
   "-class $C.SatHostTests -class $C.SatTests -class RalsaZo.Tests.Business.FiscalSyncTests" "-class $C.BarTabHostTests")
-run mono "$runner" "$dll" -noshadow -parallel none $(for g in "${groups[@]}"; do echo "${g//-class/-noclass}"; done) 2>&1 | tee -a "$log"
+run mono "$runner" "$dll" -noshadow -parallel none $(for g in "${groups[@]}"; do g=${g//-class/-noclass}; echo "${g//-method/-nomethod}"; done) 2>&1 | tee -a "$log"
 # A group whose Mono process dies before its summary (a native crash of Mono's WinForms under Xvfb, seen
 # rarely) is run once more, and says so.
 for g in "${groups[@]}"; do

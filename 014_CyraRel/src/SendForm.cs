@@ -388,6 +388,8 @@ namespace CyraRel
 
                 RequestInvoice cancellationRequestInvoice = new RequestInvoice();
                 cancellationRequestInvoice.invoice = requestInvoice.invoice;
+                cancellationRequestInvoice.satIssuerCNPJ = requestInvoice.satIssuerCNPJ;
+                cancellationRequestInvoice.satIssuerIE = requestInvoice.satIssuerIE;
                 cancellationRequestInvoice.invoice.Xml = satResponse.Xml;
                 cancellationRequestInvoice.invoice.QRCode = satResponse.QRCode;
                 // The model is switched to NFCE_CANCELLATION only for the receipt generation and

@@ -50,6 +50,51 @@ static void xml_value(const char *xml, const char *parent, const char *tag, char
     out[end - start] = 0;
 }
 
+/* a decimal in dot notation, read whatever the process's locale */
+static double decimal(const char *text)
+{
+    double value = 0, scale = 0;
+    int negative = *text == '-';
+    for (; *text; text++) {
+        if (*text == '.') scale = 1;
+        else if (*text >= '0' && *text <= '9') { value = value * 10 + (*text - '0'); if (scale) scale *= 10; }
+    }
+    value /= scale ? scale : 1;
+    return negative ? -value : value;
+}
+
+static long cents(double value)
+{
+    return (long)(value * 100 + (value < 0 ? -0.5 : 0.5));
+}
+
+static long field(const char *xml, const char *parent, const char *tag, const char *times)
+{
+    char text[32], factor[32];
+    xml_value(xml, parent, tag, text, sizeof text);
+    if (!times) return cents(decimal(text));
+    xml_value(xml, parent, times, factor, sizeof factor);
+    return cents(decimal(text) * decimal(factor));
+}
+
+/* vCFe as the device works it out: each det's qCom x vUnCom less vDesc plus vOutro, then the
+   subtotal's discount (vDescSubtot) and surcharge (vAcresSubtot) */
+static void sale_total(const char *sale, char *out, size_t size)
+{
+    const char *det = sale, *end;
+    long total = 0;
+    while ((det = strstr(det, "<det ")) && (end = strstr(det, "</det>"))) {
+        char *item = malloc(end - det + 1);
+        memcpy(item, det, end - det);
+        item[end - det] = 0;
+        total += field(item, NULL, "qCom", "vUnCom") - field(item, NULL, "vDesc", NULL) + field(item, NULL, "vOutro", NULL);
+        free(item);
+        det = end;
+    }
+    total += field(sale, "total", "vAcresSubtot", NULL) - field(sale, "total", "vDescSubtot", NULL);
+    snprintf(out, size, "%s%ld.%02ld", total < 0 ? "-" : "", labs(total) / 100, labs(total) % 100);
+}
+
 static char check_digit(const char *key43)
 {
     int sum = 0, weight = 2, i;
@@ -139,8 +184,7 @@ const char *EnviarDadosVenda(int numeroSessao, const char *codigoDeAtivacao, con
     load_state();
     xml_value(dadosVenda, "emit", "CNPJ", cnpj, sizeof cnpj);
     if (strlen(cnpj) != 14) strcpy(cnpj, "00000000000000");
-    xml_value(dadosVenda, "total", "vCFe", total, sizeof total);
-    if (!*total) strcpy(total, "0.00");
+    sale_total(dadosVenda, total, sizeof total);
     xml_value(dadosVenda, "dest", "CPF", document, sizeof document);
     if (!*document) xml_value(dadosVenda, "dest", "CNPJ", document, sizeof document);
 

@@ -121,6 +121,7 @@ namespace RalsaZo.Tests.CyraRel
             sent = JsonConvert.DeserializeObject<Sent>(response.ZenvoVoSendResponse);
             Assert.Equal(6000, sent.Code);
             Assert.Equal(2, Regex.Matches(sent.SentXml, "<det ").Count);
+            Assert.Contains("CNPJ 11222333000181 IE 111111111111", response.Html);
 
             response = Post<SendResponse>("Send", new SendRequest { installId = Install }, "MessageBoxForm", box => box.Close());
             Assert.False(response.success);
@@ -187,6 +188,7 @@ namespace RalsaZo.Tests.CyraRel
                 Assert.Contains("<tpEmis>9</tpEmis>", xml);
                 Assert.Equal(2, Regex.Matches(xml, "<det ").Count);
                 Assert.Contains("<Signature", xml);
+                Assert.Contains($"NFC-e nº {number + 1} Série 9 ", response.Html);
 
                 invoice.Danfe = Regex.Match(xml, "Id=\"NFe([0-9]{44})\"").Groups[1].Value;
                 invoice.InvoiceNumber = response.InvoiceNumber;

@@ -54,6 +54,7 @@ namespace RalsaZo.Tests.CyraRel
             Assert.Equal(2, Regex.Matches(invoice.Xml, "<det ").Count);
             Assert.Contains("PAO DE QUEIJO", sent.Html);
             Assert.Contains("CNPJ 11222333000181 IE 111111111111", sent.Html); // homologation: the configured SatIssuerCNPJ/SatIssuerIE
+            Assert.Contains("|18.50|", invoice.QRCode); // the device's total: 2 x 5.50 + 2 x 4.25 less 1.00
 
             Assert.Equal(sent.InvoiceJson, Post<SendSatResponse>("CheckCouponSentSat", new { installId = 15301, CouponID = id }).InvoiceJson);
             Assert.Contains("|10000|", Post<SatStatusResponse>("CheckSatStatus", new { }).ConteudoRetorno);

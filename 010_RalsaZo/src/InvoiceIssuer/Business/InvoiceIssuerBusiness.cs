@@ -107,7 +107,8 @@ namespace RalsaZo.InvoiceIssuer.Business
                     invoice.ProtocolXml = response.file?.response?.xml;
                     invoice.Issued = response.code == "100";
                     invoice.Denied = response.code == "110" || response.code == "301" || response.code == "302";
-                    AddDanfe(requestInfoFennovio, response, invoice);
+                    if (invoice.Issued)
+                        AddDanfe(requestInfoFennovio, response, invoice);
                 }
                 response.invoice = invoice;
                 return response;
@@ -289,6 +290,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                     invoice.Xml = response.file.request.xml;
                     invoice.QRCode = ReadQRCode(invoice.Xml);
                     response.qrcode = invoice.QRCode;
+                    AddDanfe(requestInfoFennovio, response, invoice);
                 }
                 response.invoice = invoice;
                 return response;
@@ -639,11 +641,11 @@ namespace RalsaZo.InvoiceIssuer.Business
         }
 
         /// <summary>
-        /// The DANFE (HTML) of an issued invoice whose provider has a DANFE template.
+        /// The DANFE (HTML) of an invoice whose provider has a DANFE template.
         /// </summary>
         private void AddDanfe(RequestInfoFennovio requestInfoFennovio, ResponseInvoice response, Invoice invoice)
         {
-            if (invoice.Issued && invoice.provider?.danfe != null)
+            if (invoice.provider?.danfe != null)
                 response.danfe = new DanfeBusiness(_configuration).Generate(requestInfoFennovio, invoice, Build(invoice, EnumMethodRequest.InquireInvoice));
         }
 
