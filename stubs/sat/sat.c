@@ -68,13 +68,11 @@ static long cents(double value)
     return (long)(value * 100 + (value < 0 ? -0.5 : 0.5));
 }
 
-static long field(const char *xml, const char *parent, const char *tag, const char *times)
+static double field(const char *xml, const char *parent, const char *tag)
 {
-    char text[32], factor[32];
+    char text[32];
     xml_value(xml, parent, tag, text, sizeof text);
-    if (!times) return cents(decimal(text));
-    xml_value(xml, parent, times, factor, sizeof factor);
-    return cents(decimal(text) * decimal(factor));
+    return decimal(text);
 }
 
 /* vCFe as the device works it out: each det's qCom x vUnCom less vDesc plus vOutro, then the
@@ -87,11 +85,11 @@ static void sale_total(const char *sale, char *out, size_t size)
         char *item = malloc(end - det + 1);
         memcpy(item, det, end - det);
         item[end - det] = 0;
-        total += field(item, NULL, "qCom", "vUnCom") - field(item, NULL, "vDesc", NULL) + field(item, NULL, "vOutro", NULL);
+        total += cents(field(item, NULL, "qCom") * field(item, NULL, "vUnCom")) - cents(field(item, NULL, "vDesc")) + cents(field(item, NULL, "vOutro"));
         free(item);
         det = end;
     }
-    total += field(sale, "total", "vAcresSubtot", NULL) - field(sale, "total", "vDescSubtot", NULL);
+    total += cents(field(sale, "total", "vAcresSubtot")) - cents(field(sale, "total", "vDescSubtot"));
     snprintf(out, size, "%s%ld.%02ld", total < 0 ? "-" : "", labs(total) / 100, labs(total) % 100);
 }
 
