@@ -75,8 +75,23 @@ static double field(const char *xml, const char *parent, const char *tag)
     return decimal(text);
 }
 
-/* vCFe as the device works it out: each det's qCom x vUnCom less vDesc plus vOutro, then the
-   subtotal's discount (vDescSubtot) and surcharge (vAcresSubtot) */
+/* a decimal <tag> as a whole count of 10^-places, worked out from its digits (no binary fraction) */
+static long long scaled(const char *xml, const char *tag, int places)
+{
+    char text[32], *p;
+    long long value = 0;
+    int decimals = -1;
+    xml_value(xml, NULL, tag, text, sizeof text);
+    for (p = text; *p; p++) {
+        if (*p == '.') decimals = 0;
+        else if (*p >= '0' && *p <= '9' && decimals < places) { value = value * 10 + (*p - '0'); if (decimals >= 0) decimals++; }
+    }
+    for (decimals = decimals < 0 ? 0 : decimals; decimals < places; decimals++) value *= 10;
+    return value;
+}
+
+/* vCFe as the device works it out: each det's qCom x vUnCom, exact and rounded half up to cents
+   (indRegra "A"), less vDesc plus vOutro, then the subtotal's discount (vDescSubtot) and surcharge (vAcresSubtot) */
 static void sale_total(const char *sale, char *out, size_t size)
 {
     const char *det = sale, *end;
@@ -85,7 +100,7 @@ static void sale_total(const char *sale, char *out, size_t size)
         char *item = malloc(end - det + 1);
         memcpy(item, det, end - det);
         item[end - det] = 0;
-        total += cents(field(item, NULL, "qCom") * field(item, NULL, "vUnCom")) - cents(field(item, NULL, "vDesc")) + cents(field(item, NULL, "vOutro"));
+        total += (scaled(item, "qCom", 4) * scaled(item, "vUnCom", 3) + 50000) / 100000 - cents(field(item, NULL, "vDesc")) + cents(field(item, NULL, "vOutro"));
         free(item);
         det = end;
     }

@@ -11,8 +11,8 @@ namespace RalsaZo.Tests.CyraRel
         const string Sale = "<CFe><infCFe versaoDadosEnt=\"0.08\"><ide><CNPJ>16716114000172</CNPJ><numeroCaixa>001</numeroCaixa></ide>"
             + "<emit><CNPJ>61099008000141</CNPJ><IE>111111111111</IE></emit><dest><CPF>12345678909</CPF></dest>"
             + "<det nItem=\"1\"><prod><xProd>A</xProd><qCom>2.0000</qCom><vUnCom>5.000</vUnCom><vDesc>0.50</vDesc></prod></det>"
-            + "<det nItem=\"2\"><prod><xProd>B</xProd><qCom>1.0000</qCom><vUnCom>2.500</vUnCom></prod></det>"
-            + "<total><DescAcrEntr><vAcresSubtot>0.50</vAcresSubtot></DescAcrEntr></total></infCFe></CFe>";
+            + "<det nItem=\"2\"><prod><xProd>B</xProd><qCom>0.5000</qCom><vUnCom>4.350</vUnCom></prod></det>"
+            + "<total><DescAcrEntr><vAcresSubtot>0.82</vAcresSubtot></DescAcrEntr></total></infCFe></CFe>";
 
         [Fact]
         public void SendBuildsTheQRCodeFromTheKeyAndTheFieldsOfTheAnswer()
