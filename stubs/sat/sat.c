@@ -50,44 +50,20 @@ static void xml_value(const char *xml, const char *parent, const char *tag, char
     out[end - start] = 0;
 }
 
-/* a decimal in dot notation, read whatever the process's locale */
-static double decimal(const char *text)
-{
-    double value = 0, scale = 0;
-    int negative = *text == '-';
-    for (; *text; text++) {
-        if (*text == '.') scale = 1;
-        else if (*text >= '0' && *text <= '9') { value = value * 10 + (*text - '0'); if (scale) scale *= 10; }
-    }
-    value /= scale ? scale : 1;
-    return negative ? -value : value;
-}
-
-static long cents(double value)
-{
-    return (long)(value * 100 + (value < 0 ? -0.5 : 0.5));
-}
-
-static double field(const char *xml, const char *parent, const char *tag)
-{
-    char text[32];
-    xml_value(xml, parent, tag, text, sizeof text);
-    return decimal(text);
-}
-
-/* a decimal <tag> as a whole count of 10^-places, worked out from its digits (no binary fraction) */
-static long long scaled(const char *xml, const char *tag, int places)
+/* a decimal <tag> (in the first <parent>, which may be NULL) in dot notation as a whole count of 10^-places,
+   worked out from its digits: no binary fraction, whatever the process's locale */
+static long long scaled(const char *xml, const char *parent, const char *tag, int places)
 {
     char text[32], *p;
     long long value = 0;
     int decimals = -1;
-    xml_value(xml, NULL, tag, text, sizeof text);
+    xml_value(xml, parent, tag, text, sizeof text);
     for (p = text; *p; p++) {
         if (*p == '.') decimals = 0;
         else if (*p >= '0' && *p <= '9' && decimals < places) { value = value * 10 + (*p - '0'); if (decimals >= 0) decimals++; }
     }
     for (decimals = decimals < 0 ? 0 : decimals; decimals < places; decimals++) value *= 10;
-    return value;
+    return *text == '-' ? -value : value;
 }
 
 /* vCFe as the device works it out: each det's qCom x vUnCom, exact and rounded half up to cents
@@ -95,17 +71,18 @@ static long long scaled(const char *xml, const char *tag, int places)
 static void sale_total(const char *sale, char *out, size_t size)
 {
     const char *det = sale, *end;
-    long total = 0;
+    long long total = 0;
     while ((det = strstr(det, "<det ")) && (end = strstr(det, "</det>"))) {
         char *item = malloc(end - det + 1);
         memcpy(item, det, end - det);
         item[end - det] = 0;
-        total += (scaled(item, "qCom", 4) * scaled(item, "vUnCom", 3) + 50000) / 100000 - cents(field(item, NULL, "vDesc")) + cents(field(item, NULL, "vOutro"));
+        total += (scaled(item, NULL, "qCom", 4) * scaled(item, NULL, "vUnCom", 3) + 50000) / 100000
+            - scaled(item, NULL, "vDesc", 2) + scaled(item, NULL, "vOutro", 2);
         free(item);
         det = end;
     }
-    total += cents(field(sale, "total", "vAcresSubtot")) - cents(field(sale, "total", "vDescSubtot"));
-    snprintf(out, size, "%s%ld.%02ld", total < 0 ? "-" : "", labs(total) / 100, labs(total) % 100);
+    total += scaled(sale, "total", "vAcresSubtot", 2) - scaled(sale, "total", "vDescSubtot", 2);
+    snprintf(out, size, "%s%lld.%02lld", total < 0 ? "-" : "", llabs(total) / 100, llabs(total) % 100);
 }
 
 static char check_digit(const char *key43)
