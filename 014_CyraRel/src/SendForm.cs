@@ -117,11 +117,20 @@ namespace CyraRel
                 if (isSAT)
                 {
                     // These checks run before any button is made visible. Missing SAT settings
-                    // stop Load with an exception instead of offering a send.
+                    // close the dialog with Cancel and the reason instead of offering a send.
+                    string satError = null;
                     if (string.IsNullOrEmpty(CyraRel.UtilsConfiguration.SatSerialNumber))
-                        throw new InvalidOperationException("O número de série do SAT não está configurado corretamente no Desktop. Faça a configuração e tente emitir novamente.");
-                    if (string.IsNullOrEmpty(CyraRel.UtilsConfiguration.SatActivationCode))
-                        throw new InvalidOperationException("Código de ativação do SAT não está configurado corretamente no Desktop. Faça a configuração e tente emitir novamente.");
+                        satError = "O número de série do SAT não está configurado corretamente no Desktop. Faça a configuração e tente emitir novamente.";
+                    else if (string.IsNullOrEmpty(CyraRel.UtilsConfiguration.SatActivationCode))
+                        satError = "Código de ativação do SAT não está configurado corretamente no Desktop. Faça a configuração e tente emitir novamente.";
+                    if (satError != null)
+                    {
+                        ServiceResponse = new Models.SendResponse(new Models.BaseResponse(false, satError));
+                        UtilsDesktop.ShowCriticalError(this, satError);
+                        DialogResult = DialogResult.Cancel;
+                        Close();
+                        return;
+                    }
 
                     btnCancel.Visible = true;
                     btnAction.Visible = true;

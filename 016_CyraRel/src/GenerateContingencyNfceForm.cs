@@ -141,8 +141,19 @@ namespace CyraRel
             if (!System.IO.File.Exists(filepath)) return;
 
             // The configured file is loaded as an A1 certificate, and the A1 radio is checked to
-            // match. A wrong password or unreadable file throws out of Load here.
-            selectedCertificate = new RalsaZo.InvoiceIssuer.Models.Security.Certificates.PKCS12Certificate { X509Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(filepath, password), Password = password, CertificatePath = filepath };
+            // match. A wrong password or unreadable file closes the dialog with Cancel and the reason.
+            try
+            {
+                selectedCertificate = new RalsaZo.InvoiceIssuer.Models.Security.Certificates.PKCS12Certificate { X509Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(filepath, password), Password = password, CertificatePath = filepath };
+            }
+            catch (Exception ex)
+            {
+                this.ServiceResponse = new GenerateContingencyNfceResponse(new BaseResponse(success: false, message: ex.Message));
+                UtilsDesktop.ShowCriticalError(this, ex.Message, ex, MethodBase.GetCurrentMethod());
+                this.DialogResult = DialogResult.Cancel;
+                this.Close();
+                return;
+            }
             radTypeA1.Checked = true;
 
             btnCancel.Visible = true;

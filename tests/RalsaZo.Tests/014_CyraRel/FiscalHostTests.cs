@@ -80,6 +80,9 @@ namespace RalsaZo.Tests.CyraRel
 
         static void Click(Form form, string button) => Fixture.Set(form, button, c => ((Button)c).PerformClick());
 
+        /// <summary>The text of Mono's message box</summary>
+        static string Shown(Form box) => (string)box.GetType().GetField("msgbox_text", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(box);
+
         SendResponse Send(Invoice invoice, string form = null, Action<Form> act = null) => Post<SendResponse>("Send", new SendRequest
         {
             installId = Install, installationDomain = "loja",
@@ -114,6 +117,11 @@ namespace RalsaZo.Tests.CyraRel
             Environment.SetEnvironmentVariable("SAT_STUB_STATE", Path.Combine(Path.GetTempPath(), "sat-stub-" + Guid.NewGuid() + ".txt"));
             UtilsConfiguration.SatBrand = "Sweda";
             UtilsConfiguration.SatVersion = "0.08";
+            UtilsConfiguration.SatSerialNumber = "";
+            string shown = null;
+            response = Send(Fixture.NewInvoice(EnumInvoiceModel.NFCe), "MessageBoxForm", box => { shown = Shown(box); box.Close(); });
+            Assert.False(response.success);
+            Assert.StartsWith("O número de série do SAT não está configurado", shown);
             UtilsConfiguration.SatSerialNumber = "900000001";
             UtilsConfiguration.SatActivationCode = "123456789";
             response = Send(Fixture.NewInvoice(EnumInvoiceModel.NFCe), "SendForm", form => Click(form, "btnAction"));
@@ -159,13 +167,13 @@ namespace RalsaZo.Tests.CyraRel
             long number = UtilsConfiguration.NfceOfflineNumber = DateTime.Now.Ticks % 100000;
             UtilsConfiguration.NFceOfflineEnabled = true;
             var certificate = (PKCS12Certificate)UtilsCertificate.GetSavedCertificate(Install);
-            var config = Post<ShowConfigResponse>("ShowConfig", new BaseRequest { installId = Install }, "ConfigForm", form =>
+            Func<string, ShowConfigResponse> config = password => Post<ShowConfigResponse>("ShowConfig", new BaseRequest { installId = Install }, "ConfigForm", form =>
             {
                 Fixture.Set(form, "txtNfceOfflineCertificatePath", c => c.Text = certificate.CertificatePath);
-                Fixture.Set(form, "txtNfceOfflineCertificatePassword", c => c.Text = certificate.Password);
+                Fixture.Set(form, "txtNfceOfflineCertificatePassword", c => c.Text = password);
                 ((Button)form.AcceptButton).PerformClick();
             });
-            Assert.True(config.success, config.message);
+            Assert.True(config("errada").success);
             var company = FiscalSyncTests.Company();
             company.QRCodeNfceTokenID = "000001";
             company.QRCodeNfceTokenCsc = "CSC-TESTE-0001";
@@ -178,6 +186,11 @@ namespace RalsaZo.Tests.CyraRel
             };
             try
             {
+                string shown = null;
+                var refused = Post<GenerateContingencyNfceResponse>("GenerateContingencyNfce", new { installId = Install, RequestString = JsonConvert.SerializeObject(request) }, "MessageBoxForm", box => { shown = Shown(box); box.Close(); });
+                Assert.False(refused.success);
+                Assert.Contains("certificate", shown);
+                Assert.True(config(certificate.Password).success);
                 var response = Post<GenerateContingencyNfceResponse>("GenerateContingencyNfce", new { installId = Install, RequestString = JsonConvert.SerializeObject(request) });
 
                 Assert.True(response.success, response.message);
