@@ -46,9 +46,14 @@ namespace RalsaZo.Library.Peripherals.Scales.Toledo.POP
                 OpenSerialPort(this.CurrentSerialPort);
                 // The driver is given the folder that holds this assembly.
                 string AppPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location)!;
-                // The driver fills six bytes; the return value of PegaPeso is not checked.
+                // The driver fills six bytes; a zero return from PegaPeso means the read failed.
                 Byte[] DadosPeso = new Byte[6];
                 var readWeight = ToledoInterop.PegaPeso(0, DadosPeso, AppPath);
+                if (readWeight == 0)
+                {
+                    CloseSerialPort();
+                    throw new InvalidOperationException("Não foi possível ler o peso da balança");
+                }
                 var result = ParseReadWeightResponse(DadosPeso);
                 CloseSerialPort();
                 return result;
