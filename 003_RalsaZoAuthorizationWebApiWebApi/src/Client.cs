@@ -1205,7 +1205,6 @@ namespace RalsaZo.Authorization.WebApi.WebApiClient
 				foreach (var header in Headers)
 					restRequest.AddHeader(header.Key, header.Value);
 
-				restRequest.AddObject(partner);
 restRequest.AddObject(request);
 
 var response = RestSharpClient.Execute<SignInResponse>(restRequest);
@@ -1282,7 +1281,6 @@ var response = RestSharpClient.Execute<SignInResponse>(restRequest);
 				foreach (var header in Headers)
 					restRequest.AddHeader(header.Key, header.Value);
 
-				restRequest.AddObject(partner);
 restRequest.AddObject(request);
 
 var response = RestSharpClient.Execute<InstallPartnerBindResponse>(restRequest);
