@@ -326,6 +326,7 @@ namespace RalsaZo.Business.B2cIntegration
                 throw new InvalidOperationException("É obrigatório o CEP de entrega para inclusão do pedido");
 
             var uf = this._locationBusiness.GetZipcodeAddressInfo(shippingAddress.AddressZipCode);
+            var zipDigits = shippingAddress.AddressZipCode.OnlyNumbers() ?? string.Empty;
 
             return new ClientAddress()
             {
@@ -338,7 +339,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City                    = shippingAddress.AddressCity,
                 State                   = shippingAddress.AddressState,
                 Country                 = "Brasil",
-                Zipcode                 = string.Format("{0:00000-000}", shippingAddress.AddressZipCode.OnlyNumbers()),
+                Zipcode                 = zipDigits.Length > 0 && zipDigits.Length <= 8 ? zipDigits.PadLeft(8, '0').Insert(5, "-") : zipDigits,
                 CityIbgeCode            = uf?.Ibgecode ?? 0,
                 IsActive                = true,
                 IsDefault               = true
