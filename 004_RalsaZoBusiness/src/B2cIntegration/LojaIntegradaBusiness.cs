@@ -681,11 +681,16 @@ namespace RalsaZo.Business.B2cIntegration
             _clientCreditLimit = new CompanyConfigurationBusiness(_installAttributes, logger).Get(1)?.ClientCreditLimit ?? Decimal.Zero;
             _locationBusiness = new LocationBusiness(_installAttributes, logger);
             _clientBusiness = new ClientBusiness(_installAttributes, logger);
+            _itemBusiness = new ItemBusiness(_installAttributes, logger);
+            _saleOrderBusiness = new SaleOrderBusiness(_installAttributes, logger);
+            _itemUnitList = new ItemUnitBusiness(_installAttributes, logger).List();
+            _b2cItemList = _b2cIntegrationBusiness.B2cItemList().Where(aa => aa.ItemID != null).ToList();
+            _b2cItemGridList = _b2cIntegrationBusiness.B2cItemGridList().Where(aa => aa.ItemGridID != null).ToList();
+            _lstPaymentCondition = new PaymentTypeBusiness(_installAttributes, logger).PaymentConditionList();
 
             var eCommerceSaleOrder = APIGetSaleOrderById(eCommerceId);
 
-            // Single-order import skips the duplicate check. It also does not load the item, unit,
-            // grid and payment-condition lists that the bulk path loads.
+            // Single-order import skips the duplicate check.
             var _b2cSOV = SaleOrderPrepareInformation(eCommerceSaleOrder, false);
             return new B2cSaleOrder { SaleOrder = _b2cSOV.SaleOrder, Error = _b2cSOV.Error, Message = _b2cSOV.Message };
         }
@@ -842,7 +847,7 @@ namespace RalsaZo.Business.B2cIntegration
                 }
                 else
                 {
-                    eCommerceSaleOrder.cliente.cnpj = Convert.ToUInt64(eCommerceSaleOrder.cliente.cnpj.OnlyNumbers()).ToString(@"000\.000\.000\0000\-00");
+                    eCommerceSaleOrder.cliente.cnpj = Convert.ToUInt64(eCommerceSaleOrder.cliente.cnpj.OnlyNumbers()).ToString(@"00\.000\.000\/0000\-00");
                     clientOfficialName = eCommerceSaleOrder.cliente.razao_social;
                 }
 
@@ -999,10 +1004,9 @@ namespace RalsaZo.Business.B2cIntegration
                                     orderby date descending
                                     select date).FirstOrDefault();
 
-                // Monetary fields arrive with "." as the decimal point and are turned into ","
-                // before parsing. This assumes a culture that uses a comma decimal separator; for
-                // example, "10.50" becomes "10,50", which parses as 10.50.
-                var discountTotal = Decimal.Parse(eCommerceSaleOrder.valor_desconto.Replace(".", ","));
+                // Monetary fields arrive with "." as the decimal point and are parsed with the
+                // invariant culture; for example, "10.50" parses as 10.50 on any machine.
+                var discountTotal = Decimal.Parse(eCommerceSaleOrder.valor_desconto, System.Globalization.CultureInfo.InvariantCulture);
                 // Throws when no shipment has a forma_envio. The catch turns that into an error
                 // result for this order.
                 var carrier = eCommerceSaleOrder.envios.FirstOrDefault(aa => aa.forma_envio != null).forma_envio;
@@ -1013,7 +1017,7 @@ namespace RalsaZo.Business.B2cIntegration
                 var discount = discountTotal + items.Sum(i => i.Discount);
                 // Taxes are what was paid minus the order total; for example, paid 105.00 against
                 // a total of 100.00 gives 5.00.
-                var taxes = eCommerceSaleOrder.pagamentos.Sum(p => Decimal.Parse(p.valor_pago.Replace(".", ","))) - Decimal.Parse(eCommerceSaleOrder.valor_total.Replace(".", ","));
+                var taxes = eCommerceSaleOrder.pagamentos.Sum(p => Decimal.Parse(p.valor_pago, System.Globalization.CultureInfo.InvariantCulture)) - Decimal.Parse(eCommerceSaleOrder.valor_total, System.Globalization.CultureInfo.InvariantCulture);
 
 
                 saleOrder = new SaleOrder
@@ -1022,13 +1026,13 @@ namespace RalsaZo.Business.B2cIntegration
                     ClientID = 0,
                     Client = null,
                     Items = items,
-                    Subtotal = Decimal.Parse(eCommerceSaleOrder.valor_subtotal.Replace(".", ",")),
-                    Shipping = Decimal.Parse(eCommerceSaleOrder.valor_envio.Replace(".", ",")),
+                    Subtotal = Decimal.Parse(eCommerceSaleOrder.valor_subtotal, System.Globalization.CultureInfo.InvariantCulture),
+                    Shipping = Decimal.Parse(eCommerceSaleOrder.valor_envio, System.Globalization.CultureInfo.InvariantCulture),
                     Discount = discountTotal,
                     GeneralDiscount = discount,
                     TotalDiscountValue = discount,
                     GeneralTaxes = taxes,
-                    Total = Decimal.Parse(eCommerceSaleOrder.valor_total.Replace(".", ",")),
+                    Total = Decimal.Parse(eCommerceSaleOrder.valor_total, System.Globalization.CultureInfo.InvariantCulture),
                     Installments = installments,
                     Status = SaleOrderStatusEnum.Created,
                     Origin = SaleOrderOriginEnum.ECommerce,
@@ -1156,9 +1160,9 @@ namespace RalsaZo.Business.B2cIntegration
                     // Each line's Discount is per unit, while Total is quantity times sale price;
                     // for example, 2 × (full 50.00, sale 45.00) gives Discount 5.00 and Total
                     // 90.00.
-                    var orderAmount = Decimal.Parse(eCommerceSaleOrderItem.quantidade.Replace(".", ","));
-                    var orderValue = Decimal.Parse(eCommerceSaleOrderItem.preco_cheio.Replace(".", ","));
-                    var saleValue = Decimal.Parse(eCommerceSaleOrderItem.preco_venda.Replace(".", ","));
+                    var orderAmount = Decimal.Parse(eCommerceSaleOrderItem.quantidade, System.Globalization.CultureInfo.InvariantCulture);
+                    var orderValue = Decimal.Parse(eCommerceSaleOrderItem.preco_cheio, System.Globalization.CultureInfo.InvariantCulture);
+                    var saleValue = Decimal.Parse(eCommerceSaleOrderItem.preco_venda, System.Globalization.CultureInfo.InvariantCulture);
 
                     logger.WriteMessage(_logMessageProduct, $"Preparar dados do produto [{refProduto}]", MethodBase.GetCurrentMethod());
 
@@ -1170,9 +1174,9 @@ namespace RalsaZo.Business.B2cIntegration
                         Name = eCommerceSaleOrderItem.nome,
                         Amount = orderAmount,
                         Value = orderValue,
-                        Cost = String.IsNullOrEmpty(eCommerceSaleOrderItem.preco_custo) ? Decimal.Zero : Decimal.Parse(eCommerceSaleOrderItem.preco_custo.Replace(".", ",")),
+                        Cost = String.IsNullOrEmpty(eCommerceSaleOrderItem.preco_custo) ? Decimal.Zero : Decimal.Parse(eCommerceSaleOrderItem.preco_custo, System.Globalization.CultureInfo.InvariantCulture),
                         Discount = orderValue - saleValue,
-                        Subtotal = Decimal.Parse(eCommerceSaleOrderItem.preco_subtotal.Replace(".", ",")),
+                        Subtotal = Decimal.Parse(eCommerceSaleOrderItem.preco_subtotal, System.Globalization.CultureInfo.InvariantCulture),
                         Total = orderAmount * saleValue,
                         GTIN = item.BarCode,
                         Item = item,
@@ -1253,7 +1257,7 @@ namespace RalsaZo.Business.B2cIntegration
                     }
                     else
                     {
-                        paymentValue = Decimal.Parse(eCommerceSaleOrderPayment.valor_pago.Replace(".", ","));
+                        paymentValue = Decimal.Parse(eCommerceSaleOrderPayment.valor_pago, System.Globalization.CultureInfo.InvariantCulture);
                         installments.Add(new SaleOrderInstallment
                         {
                             InstallmentNumber = 1,
