@@ -1298,7 +1298,7 @@ namespace RalsaZo.Business.B2cIntegration
             decimal total = 0;
             if (orderRequest.MarketplacePaymentValue != 0)
             {
-                total = Decimal.Parse(orderRequest.MarketplacePaymentValue.ToString("0:##").Replace(":", ","));
+                total = Decimal.Parse(orderRequest.MarketplacePaymentValue.ToString("0:##").Replace(":", "."), System.Globalization.CultureInfo.InvariantCulture);
                 totalItems = saleOrderItemList.Sum(aa => aa.Subtotal);
             }
             decimal discountTotal = 0;
@@ -1547,13 +1547,13 @@ namespace RalsaZo.Business.B2cIntegration
 
                             b2cItem = new B2cItem()
                             {
-                                B2cItemID = item.ItemID,
+                                ItemID = item.ItemID,
                                 HasGrid = false,
                                 ItemB2cBarCode = orderItem.Barcode,
                                 ItemB2cName = item.Name,
                                 B2cItemRefId = orderItem.Id,
                                 ItemB2cCurrentStock = 0,
-                                ItemB2cValue = Decimal.Parse(orderItem.Price.ToString("0:##").Replace(":", ",")),
+                                ItemB2cValue = Decimal.Parse(orderItem.Price.ToString("0:##").Replace(":", "."), System.Globalization.CultureInfo.InvariantCulture),
                                 Item = item
                             };
 
@@ -1588,7 +1588,7 @@ namespace RalsaZo.Business.B2cIntegration
                             ItemUnitID = itemUnit.ItemUnitID,
                             Name = item.Name,
                             Amount = orderItem.Quantity,
-                            Value = Decimal.Parse(orderItem.Price.ToString("0:##").Replace(":", ",")),
+                            Value = Decimal.Parse(orderItem.Price.ToString("0:##").Replace(":", "."), System.Globalization.CultureInfo.InvariantCulture),
                             Discount = 0,
                             GTIN = item.BarCode,
                             Item = item,
@@ -1680,7 +1680,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = shippingAddress.City,
                 State = shippingAddress.State,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", shippingAddress.PostalCode.OnlyNumbers()),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(shippingAddress.PostalCode.OnlyNumbers()),
                 CityIbgeCode = zipcodeInformation?.Ibgecode ?? 0,
                 IsActive = true,
                 IsDefault = true,
@@ -1745,7 +1745,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = billingAddress.City,
                 State = billingAddress.State,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", billingAddress.PostalCode.OnlyNumbers()),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(billingAddress.PostalCode.OnlyNumbers()),
                 CityIbgeCode = zipcodeInformation?.Ibgecode ?? 0,
                 IsActive = true,
                 IsDefault = true,
