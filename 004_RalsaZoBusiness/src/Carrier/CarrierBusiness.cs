@@ -177,6 +177,7 @@ namespace RalsaZo.Business.Carrier
 
                         if (!string.IsNullOrEmpty(responsePLP))
                         {
+                            trackingCreated.Success = true;
                             queueProcessResponse.IsSuccess = true;
                             queueProcessResponse.ResponseUrl = serializedResponse;
                             queueProcessResponse.ResponseMessage = $"PLP gerada. Número da PLP: [{responsePLP}] -  Pedido: [{orderShipment.SaleOrderId}]";
@@ -192,9 +193,9 @@ namespace RalsaZo.Business.Carrier
                     {
                         logger.WriteError(null, "Não foi identificada etiqueta para o pedido", $"Pedido: [{orderShipment.SaleOrderId}]", MethodBase.GetCurrentMethod());
 
-                        // Success is set to true even though the PLP failed, so stock is still
-                        // written off below whenever the Correios branch runs without a label.
-                        trackingCreated.Success = true;
+                        // Success stays false because the PLP failed, so stock is not written
+                        // off below when the Correios branch runs without a label.
+                        trackingCreated.Success = false;
                         queueProcessResponse.IsSuccess = false;
                         queueProcessResponse.ResponseUrl = serializedResponse;
                         queueProcessResponse.ResponseMessage = $"A PLP não pôde ser gerada. Não foi identificada etiqueta para o pedido - Pedido: [{orderShipment.SaleOrderId}]";
@@ -230,8 +231,8 @@ namespace RalsaZo.Business.Carrier
                         }
                     }
                 }
-                // Stock is written off only on carrier success; for Correios, the flag comes only
-                // from the no-label path, because the PLP path never sets it.
+                // Stock is written off only on carrier success; for Correios, the flag is set only
+                // when the PLP is generated.
                 if (trackingCreated.Success)
                 {
                     DeliveryOrder(userQueue.SourceData.SourceId, carrierValidation.Invoice);
