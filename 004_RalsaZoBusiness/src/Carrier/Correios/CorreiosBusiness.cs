@@ -278,7 +278,7 @@ namespace RalsaZo.Business.Carrier.Correios
             XDocument fullRequestXml = XDocument.Parse(("<soapenv:Envelope xmlns:soapenv=\"http://schemas.xmlsoap.org/soap/envelope/\" xmlns:res=\"http://resource.webservice.correios.com.br/\"><soapenv:Header/><soapenv:Body>" + requestXml + "</soapenv:Body></soapenv:Envelope>").Replace("buscaEventos", "res:buscaEventos"));
             fullRequestXml.Declaration = null;
 
-            request.AddBody(fullRequestXml, "text/xml");
+            request.AddBody(fullRequestXml.ToString(), "text/xml");
 
             request.OnBeforeDeserialization = resp => { resp.ContentType = "text/xml"; };
             
@@ -451,7 +451,10 @@ namespace RalsaZo.Business.Carrier.Correios
 
                 TrackingInfo tracking = carrierDataAccess.GetTrackingInfo(saleOrderId);
 
-                carrierDataAccess.CarrierSaveTrackingOccurrence(tracking.TrackingInfoId, OccurrenceEventEnum.PLP_CREATED, DateTime.Now);
+                if (!string.IsNullOrEmpty(pLP))
+                {
+                    carrierDataAccess.CarrierSaveTrackingOccurrence(tracking.TrackingInfoId, OccurrenceEventEnum.PLP_CREATED, DateTime.Now);
+                }
             }
             catch (Exception ex)
             {
