@@ -151,7 +151,7 @@ namespace RalsaZo.Business.Catalog
 
             if (fileColumn == null || fileColumn.ColumnIndex == -1)
             {
-                if (fileColumn.IsRequired)
+                if (fileColumn == null || fileColumn.IsRequired)
                 {
                     throw new InvalidOperationException($"Collumn {FileColumnType} not configured in list");
                 }
