@@ -54,7 +54,7 @@ namespace RalsaZo.Business.Configuration
             var user = this.GetMainCompanyUser(branchCompanyID);
             if (user == null) return;
             user.IsActive = false;
-            new UserBusiness(this.InstallAttributes, this.Logger).Save(user);
+            new UserBusiness(InstallAttributes.CreateFake(branchCompanyID, ""), this.Logger).Save(user);
         }
 
         /// <summary>
