@@ -54,11 +54,11 @@ namespace RalsaZo.Business.Configuration
             {
                 companyConfiguration = new CompanyConfigurationDataAccess(installAttributes, this.logger).Get();
 
-                // The list is comma separated install IDs; any entry that is not an integer,
-                // including an empty one, makes int.Parse throw.
+                // The list is comma separated install IDs; blank entries are skipped and any
+                // other entry that is not an integer makes int.Parse throw.
                 if (companyConfiguration.MultipleInvoiceIssuerInstallIDList != null)
                 {
-                    var MultipleInvoiceIssuerInstallIDStringArray = companyConfiguration.MultipleInvoiceIssuerInstallIDList.Split(',');
+                    var MultipleInvoiceIssuerInstallIDStringArray = companyConfiguration.MultipleInvoiceIssuerInstallIDList.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                     if (MultipleInvoiceIssuerInstallIDStringArray.Length > 0)
                     {
                        
@@ -69,6 +69,8 @@ namespace RalsaZo.Business.Configuration
 
                         foreach (var installIDString in MultipleInvoiceIssuerInstallIDStringArray)
                         {
+                            if (string.IsNullOrWhiteSpace(installIDString))
+                                continue;
                             InstallAttributes installForMultipleInvoiceIssuer = Models.Common.InstallAttributes.CreateFake(int.Parse(installIDString), "");
                             companyConfiguration.MultipleInvoiceIssuerList.Add(new CompanyConfigurationDataAccess(installForMultipleInvoiceIssuer, this.logger).Get());
                         }
@@ -93,14 +95,14 @@ namespace RalsaZo.Business.Configuration
                     companyConfiguration.FranchisingMainCompanyID = new RalsaZoFranchisingDataAccess(this.installAttributes, this.logger).GetFranchisingMainCompanyID();
                 }
 
-                // The billet configuration is only loaded for the Galrator source, yet the result
-                // is cached under a key without sourceID, so other callers may get it or miss it
-                // depending on who filled the cache.
-                if (sourceID == (int)SourceEnum.GALRATORPARTNER)
-                {
-                    companyConfiguration.GalratorBilletConfig = new GalratorBusiness(this.installAttributes, logger).GetBilletConfig(true);
-                }
                 RedisHelper.SetCache<CompanyConfiguration>(logger, cacheName, companyConfiguration, TimeSpan.FromMinutes(60));
+            }
+
+            // The billet configuration is only loaded for the Galrator source, after the cache
+            // lookup, since the cache key does not include sourceID.
+            if (sourceID == (int)SourceEnum.GALRATORPARTNER)
+            {
+                companyConfiguration.GalratorBilletConfig = new GalratorBusiness(this.installAttributes, logger).GetBilletConfig(true);
             }
            
             return companyConfiguration;
@@ -207,12 +209,12 @@ namespace RalsaZo.Business.Configuration
 
                 if (marketplaceConfiguration != null && companyConfiguration != null)
                 {
-                    // Cnpj, OfficialName and Ie on the marketplace side must not be null here,
-                    // since Equals is called on them.
+                    // Cnpj, OfficialName and Ie are compared with string.Equals, so null values
+                    // on either side are allowed.
                     if (
-                        !marketplaceConfiguration.Cnpj.Equals(companyConfiguration.Cnpj) ||
-                        !marketplaceConfiguration.OfficialName.Equals(companyConfiguration.OfficialName) ||
-                        !marketplaceConfiguration.Ie.Equals(companyConfiguration.Ie)
+                        !string.Equals(marketplaceConfiguration.Cnpj, companyConfiguration.Cnpj) ||
+                        !string.Equals(marketplaceConfiguration.OfficialName, companyConfiguration.OfficialName) ||
+                        !string.Equals(marketplaceConfiguration.Ie, companyConfiguration.Ie)
                         )
                     {
                         this.ApplyMarketplaceConfiguration(ref marketplaceConfiguration, companyConfiguration);
@@ -249,7 +251,7 @@ namespace RalsaZo.Business.Configuration
                 marketplaceConfiguration.AddressComplement = Text.MaxLength(marketplaceConfiguration.AddressComplement.Trim(), 200);
 
             if (marketplaceConfiguration.AddressZipcode != null)
-                marketplaceConfiguration.AddressZipcode = Text.MaxLength(marketplaceConfiguration.AddressZipcode.Trim(), 8);
+                marketplaceConfiguration.AddressZipcode = Text.MaxLength(Text.GetNumericCharacters(marketplaceConfiguration.AddressZipcode.Trim()), 8);
 
             if (marketplaceConfiguration.AddressCity != null)
                 marketplaceConfiguration.AddressCity = Text.MaxLength(marketplaceConfiguration.AddressCity.Trim(), 100);
