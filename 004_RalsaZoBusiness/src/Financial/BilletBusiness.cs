@@ -215,7 +215,7 @@ namespace RalsaZo.Business.Financial
             var paymentTypes = new Business.Financial.PaymentTypeBusiness(this.installAttributes, logger).ListAll();
 
             return paymentTypes.
-                    Where(currentPaymentType => currentPaymentType.EcfAlias.Equals($"Fennovio-{(partner == PartnersEnum.Moip ? "Wirecard" : partner.ToString())}".ToUpper())).
+                    Where(currentPaymentType => $"Fennovio-{(partner == PartnersEnum.Moip ? "Wirecard" : partner.ToString())}".ToUpper().Equals(currentPaymentType.EcfAlias)).
                     FirstOrDefault();
         }
 
@@ -390,7 +390,7 @@ namespace RalsaZo.Business.Financial
         {
             var galratorBusiness = new GalratorBusiness(this.installAttributes, logger);
 
-            foreach (var installment in installments)
+            foreach (var installment in installments ?? new List<SaleOrderInstallment>())
             {
                 installment.Billet = billets.FirstOrDefault(x => x.SaleOrderInstallmentID == installment.SaleOrderInstallmentID);
 
@@ -409,7 +409,7 @@ namespace RalsaZo.Business.Financial
         {
             var galratorBusiness = new GalratorBusiness(this.installAttributes, logger);
 
-            foreach (var installment in installments)
+            foreach (var installment in installments ?? new List<WorkOrderInstallment>())
             {
                 installment.Billet = billets.FirstOrDefault(x => x.WorkOrderInstallmentID == installment.WorkOrderInstallmentID);
 
