@@ -190,6 +190,7 @@ namespace RalsaZo.Business.Financial
 
                     // Segmento B
                     nova += "\n" + CnabBody3B(financialEvent, account, sequencial);
+                    sequencial++;
 
                     sb.AppendLine(nova);
                     // A single successful event is enough to return a file. Failed events are
@@ -252,10 +253,10 @@ namespace RalsaZo.Business.Financial
             var financialEvent = GetFinancialEventsByOperationNumber(search.Payment.BodyControl.Favorecido.CPFCNPJ.TrimStart('0'), body.Payment.BodyControl.Credito.ValorPagamento / 100);
 
             financialEvent.EntryEvents = financialEvent.EntryEvents ?? new List<FinancialEntryEvent>();
-            // Sets Balance to the paid amount minus the stored balance, so a payment of 150.00
-            // against a stored balance of 100.00 leaves Balance at 50.00. The amount is read in
+            // Balance is the amount still open, so the payment is taken off it: a payment of
+            // 100.00 against a stored balance of 150.00 leaves Balance at 50.00. The amount is read in
             // cents and divided by 100 as a double, so 15000 becomes 150.00.
-            financialEvent.Balance = ((double)body.Payment.BodyControl.Credito.ValorPagamento / 100) - financialEvent.Balance;
+            financialEvent.Balance = financialEvent.Balance - ((double)body.Payment.BodyControl.Credito.ValorPagamento / 100);
 
             var finantialEventEntryEvent = ConvertCnabToFinancial(body, financialEvent, financialAccount);
 
