@@ -10,6 +10,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.CompilerServices;
 
 namespace RalsaZo.Business.Financial
 {
@@ -17,6 +18,7 @@ namespace RalsaZo.Business.Financial
     {
         private readonly InstallAttributes installAttributes;
         private readonly ILogger logger;
+        private static readonly ConditionalWeakTable<IWorkbook, Dictionary<int, ICellStyle>> bodyStyles = new ConditionalWeakTable<IWorkbook, Dictionary<int, ICellStyle>>();
 
         public FinancialCashFlowBusiness(InstallAttributes installAttributes, ILogger logger)
         {
@@ -1147,29 +1149,36 @@ namespace RalsaZo.Business.Financial
             IRow row = sheet.CreateRow(rowNumer);
             int col = 0;
 
-            IFont fontHeader = workbook.CreateFont();
-            fontHeader.FontHeightInPoints = 8;
-            fontHeader.FontName = "Arial";
+            Dictionary<int, ICellStyle> styles = bodyStyles.GetOrCreateValue(workbook);
 
             // Opening and closing balance rows use level 0, which gives them the darkest body
             // shade and no "» " prefix, whatever level the caller passed.
             level = (item.IsInitialBalance || item.IsFinalBalance ? 0 : level);
 
             int startRowNumber = rowNumer;
-            ICellStyle styleBody = workbook.CreateCellStyle();
 
-            if (xlsxPalette != null)
+            if (!styles.TryGetValue(level, out ICellStyle styleBody))
             {
-                ((XSSFCellStyle)styleBody).SetFillForegroundColor(xlsxPalette[level]);
-            }
+                IFont fontHeader = workbook.CreateFont();
+                fontHeader.FontHeightInPoints = 8;
+                fontHeader.FontName = "Arial";
 
-            if (palette != null)
-            {
-                styleBody.FillForegroundColor = palette.GetColor(subLavels[level]).Indexed;
-            }
+                styleBody = workbook.CreateCellStyle();
 
-            styleBody.FillPattern = FillPattern.SolidForeground;
-            styleBody.SetFont(fontHeader);
+                if (xlsxPalette != null)
+                {
+                    ((XSSFCellStyle)styleBody).SetFillForegroundColor(xlsxPalette[level]);
+                }
+
+                if (palette != null)
+                {
+                    styleBody.FillForegroundColor = palette.GetColor(subLavels[level]).Indexed;
+                }
+
+                styleBody.FillPattern = FillPattern.SolidForeground;
+                styleBody.SetFont(fontHeader);
+                styles[level] = styleBody;
+            }
 
             string wildcard = "";
 
