@@ -127,12 +127,13 @@ namespace RalsaZo.Business.Financial
         public void Delete(int entryID)
         {
             var dataAccess = new FinancialEntryDataAccess(this.installAttributes, this.logger);
+            var deletedEntry = dataAccess.Get(entryID);
             dataAccess.Delete(entryID);
 
             var today = DateTime.Now;
-            // The deleted entry's date is not known here, so the current time is used as the
-            // affected date.
-            var entryDate = today;
+            // The deleted entry's date is read before deletion; the current time is used only
+            // when the entry could not be loaded.
+            var entryDate = deletedEntry != null ? deletedEntry.Date : today;
             var message = $"FinancialEntry.SaveExpenditure date={today.Date.ToString("dd/MM/yyyy")}";
             var aiBusiness = new AccumulatedIndexBusiness(installAttributes, logger);
             aiBusiness.SendToQueue(QueueOperationsEnum.SATIsInvalid, today, entryDate, message);
