@@ -134,12 +134,20 @@ namespace RalsaZo.Business.Financial
         }
 
         /// <summary>
-        /// Unlike Save, deleting an event queues no accumulated-index invalidation.
+        /// Like Save, deleting an event queues an accumulated-index invalidation for its date.
         /// </summary>
         public void Delete(int eventID)
         {
             var dataAccess = new FinancialEventDataAccess(this.installAttributes, this.logger);
+            var financialEvent = dataAccess.Get(eventID);
             dataAccess.Delete(eventID);
+
+            if (financialEvent != null)
+            {
+                var message = $"FinancialEvent.Delete date={financialEvent.Date.ToString("dd/MM/yyyy")}";
+                var aiBusiness = new AccumulatedIndexBusiness(installAttributes, logger);
+                aiBusiness.SendToQueue(QueueOperationsEnum.SATIsInvalid, DateTime.Now, financialEvent.Date, message);
+            }
         }
 
         /// <summary>
