@@ -198,21 +198,17 @@ namespace RalsaZo.Business.Financial
         public RecordDependency CheckForDependencies(PaymentType paymentType)
         {
             var paymentTypeDependency = this.GetPaymentTypeRecordDependency(paymentType.PaymentTypeID);
-            // Conditions are examined only when the type itself has dependencies. A type with none
-            // returns null even if one of its conditions has some, so callers must handle null.
-            if (!paymentTypeDependency.HasDependencies)
-            {
-                return null;
-            }
-
+            // Conditions are examined whether or not the type itself has dependencies.
             foreach (var item in paymentType.PaymentConditions)
             {
                 var conditionDependency = this.GetPaymentConditionRecordDependency(item.PaymentConditionID);
                 if (conditionDependency.HasDependencies)
                 {
-                    // Condition dependencies are appended to the type's list, but Message still
-                    // reflects only the type's own dependencies.
+                    // Condition dependencies are appended to the type's list. Message reflects the
+                    // type's own dependencies, or the first condition's when the type has none.
                     paymentTypeDependency.ListDependencies.AddRange(conditionDependency.ListDependencies);
+                    paymentTypeDependency.HasDependencies = true;
+                    paymentTypeDependency.Message = paymentTypeDependency.Message ?? conditionDependency.Message;
                 }
             }
 
