@@ -86,16 +86,15 @@ namespace RalsaZo.Business.Fiscal
                         if (entry.Document != 0 && !IsDocumentFromCompany(entry.Document, companyConfig))
                         {
                             var resultMessage = "Nº do Documento diferente";
-                            // Dictionary.Add throws on a duplicate entry name. For example, the
-                            // same file name in two folders would abort the whole job through the
-                            // catch below.
-                            resultadoPorArquivo.Add(entry.Name, Result.Ok(resultMessage));
+                            // An entry name already present gets a numbered suffix. For example,
+                            // the same file name in two folders keeps both results.
+                            resultadoPorArquivo.Add(UniqueKey(resultadoPorArquivo, entry.Name), Result.Ok(resultMessage));
                             logger.WriteEvent(resultMessage, $"entryDocumento={entry.Document};companyDocument={companyConfig.Cnpj};filename={entry.Name}", MethodBase.GetCurrentMethod());
                         }
                         else
                         {
                             var executeEntry = ExecuteEntry(entry);
-                            resultadoPorArquivo.Add(entry.Name, executeEntry);
+                            resultadoPorArquivo.Add(UniqueKey(resultadoPorArquivo, entry.Name), executeEntry);
                             // Disposed only after import. Skipped entries are never disposed here.
                             entry.Dispose();
                             logger.WriteEvent
@@ -160,6 +159,16 @@ namespace RalsaZo.Business.Fiscal
             // normalised text is not numeric.
             return (!string.IsNullOrEmpty(company.Cpf) && Convert.ToInt64(invoiceBusiness.FixCnpjCpf(company.Cpf)) == entryDoc)
                     || (!string.IsNullOrEmpty(company.Cnpj) && Convert.ToInt64(invoiceBusiness.FixCnpjCpf(company.Cnpj)) == entryDoc);
+        }
+
+        private static string UniqueKey(Dictionary<string, Result<string>> results, string name)
+        {
+            var key = name;
+            for (int i = 2; results.ContainsKey(key); i++)
+            {
+                key = $"{name} ({i})";
+            }
+            return key;
         }
 
         private static IEnumerable<ZipEntryInfo> GetEntriesFromZip(Stream stream)
