@@ -61,7 +61,7 @@ namespace RalsaZo.Business.Fiscal
                     indPres = (int?)x.Element(x.GetDefaultNamespace() + "indPres"),
                     NFref = x.Descendants().Where(x2 => x2.Name.LocalName == "NFref").Select(x2 => new
                     {
-                        refNFe = (string)x.Element(x.GetDefaultNamespace() + "NFref").Element(x.GetDefaultNamespace() + "refNFe")
+                        refNFe = (string)x2.Element(x2.GetDefaultNamespace() + "refNFe")
                     }).ToList(),
                     dhCont = (DateTime?)x.Element(x.GetDefaultNamespace() + "dhCont"),
                     xJust = (string)x.Element(x.GetDefaultNamespace() + "xJust"),
@@ -82,7 +82,7 @@ namespace RalsaZo.Business.Fiscal
                             xMun = (string)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "xMun"),
                             UF = (string)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "UF"),
                             CEP = (string)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "CEP"),
-                            cPais = (int)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "cPais"),
+                            cPais = (int?)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "cPais") ?? 0,
                             xPais = (string)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "xPais"),
                             fone = (string)x.Element(x.GetDefaultNamespace() + "enderEmit").Element(x.GetDefaultNamespace() + "fone")
                         },
@@ -107,7 +107,7 @@ namespace RalsaZo.Business.Fiscal
                                 xMun = (string)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "xMun"),
                                 UF = (string)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "UF"),
                                 CEP = (string)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "CEP"),
-                                cPais = (int)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "cPais"),
+                                cPais = (int?)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "cPais") ?? 0,
                                 xPais = (string)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "xPais"),
                                 fone = (string)x.Element(x.GetDefaultNamespace() + "enderDest").Element(x.GetDefaultNamespace() + "fone")
                             },
@@ -121,7 +121,7 @@ namespace RalsaZo.Business.Fiscal
                                 CNPJ = (string)x.Element(x.GetDefaultNamespace() + "CNPJ"),
                                 CPF = (string)x.Element(x.GetDefaultNamespace() + "CPF"),
                                 xLgr = (string)x.Element(x.GetDefaultNamespace() + "xLgr"),
-                                nro = (int?)x.Element(x.GetDefaultNamespace() + "nro"),
+                                nro = (string)x.Element(x.GetDefaultNamespace() + "nro"),
                                 xCpl = (string)x.Element(x.GetDefaultNamespace() + "xCpl"),
                                 xBairro = (string)x.Element(x.GetDefaultNamespace() + "xBairro"),
                                 cMun = (int?)x.Element(x.GetDefaultNamespace() + "cMun"),
@@ -157,7 +157,7 @@ namespace RalsaZo.Business.Fiscal
                                     indTot = (int?)x.Element(x.GetDefaultNamespace() + "indTot"),
                                     xPed = (string)x.Element(x.GetDefaultNamespace() + "xPed"),
                                     nItemPed = (int?)x.Element(x.GetDefaultNamespace() + "nItemPed"),
-                                    rastro = x.Descendants().Where(x2 => x2.Parent != null && x2.Name.LocalName == "med").Select(x2 => new
+                                    rastro = x.Descendants().Where(x2 => x2.Parent != null && x2.Name.LocalName == "rastro").Select(x2 => new
                                     {
                                         nLote = (string)x2.Element(x2.GetDefaultNamespace() + "nLote"),
                                         qLote = (double)x2.Element(x2.GetDefaultNamespace() + "qLote"),
@@ -212,14 +212,14 @@ namespace RalsaZo.Business.Fiscal
                                             {
                                                 vBC = (double?)x2.Element(x2.GetDefaultNamespace() + "vBC")
                                             }).FirstOrDefault(),
-                                            PIS = x.Descendants().Where(x2 => x2.Parent != null && x2.Parent.Name.LocalName == "imposto" && x2.Name.LocalName == "PIS").Select(x2 => new
+                                            PIS = x.Descendants().Where(x2 => x2.Parent != null && x2.Parent.Name.LocalName == "imposto" && x2.Name.LocalName == "PIS").Select(x2 => x2.Elements().FirstOrDefault(y => y.HasElements) ?? x2).Select(x2 => new
                                             {
                                                 CST = (int?)x2.Element(x2.GetDefaultNamespace() + "CST"),
                                                 vBC = (double?)x2.Element(x2.GetDefaultNamespace() + "vBC"),
                                                 pPIS = (double?)x2.Element(x2.GetDefaultNamespace() + "pPIS"),
                                                 vPIS = (double?)x2.Element(x2.GetDefaultNamespace() + "vPIS"),
                                             }).FirstOrDefault(),
-                                            COFINS = x.Descendants().Where(x2 => x2.Parent != null && x2.Parent.Name.LocalName == "imposto" && x2.Name.LocalName == "COFINS").Select(x2 => new
+                                            COFINS = x.Descendants().Where(x2 => x2.Parent != null && x2.Parent.Name.LocalName == "imposto" && x2.Name.LocalName == "COFINS").Select(x2 => x2.Elements().FirstOrDefault(y => y.HasElements) ?? x2).Select(x2 => new
                                             {
                                                 CST = (int?)x2.Element(x2.GetDefaultNamespace() + "CST"),
                                                 vBC = (double?)x2.Element(x2.GetDefaultNamespace() + "vBC"),
@@ -238,9 +238,9 @@ namespace RalsaZo.Business.Fiscal
                                                 vBC = (double)x.Element(x.GetDefaultNamespace() + "vBC"),
                                                 vICMS = (double)x.Element(x.GetDefaultNamespace() + "vICMS"),
                                                 vICMSDeson = (double)x.Element(x.GetDefaultNamespace() + "vICMSDeson"),
-                                                vFCPUFDest = (double)x.Element(x.GetDefaultNamespace() + "vFCPUFDest"),
-                                                vICMSUFDest = (double)x.Element(x.GetDefaultNamespace() + "vICMSUFDest"),
-                                                vICMSUFRemet = (double)x.Element(x.GetDefaultNamespace() + "vICMSUFRemet"),
+                                                vFCPUFDest = (double?)x.Element(x.GetDefaultNamespace() + "vFCPUFDest") ?? 0,
+                                                vICMSUFDest = (double?)x.Element(x.GetDefaultNamespace() + "vICMSUFDest") ?? 0,
+                                                vICMSUFRemet = (double?)x.Element(x.GetDefaultNamespace() + "vICMSUFRemet") ?? 0,
                                                 vBCST = (double)x.Element(x.GetDefaultNamespace() + "vBCST"),
                                                 vST = (double)x.Element(x.GetDefaultNamespace() + "vST"),
                                                 vProd = (double)x.Element(x.GetDefaultNamespace() + "vProd"),
@@ -568,7 +568,7 @@ namespace RalsaZo.Business.Fiscal
                         ItemUnitID = itemUnitOnDatabase != null ? itemUnitOnDatabase.ItemUnitID : (int)RalsaZo.Models.Catalog.ItemUnitDefaultEnum.UNIDADE,
                         ItemTypeID = (int)RalsaZo.Models.Catalog.ItemTypeEnum.Item,
                         Name = item.xProd,
-                        Cost = cost -= (decimal)item.vDesc,
+                        Cost = cost -= (decimal)Math.Round(item.vDesc / item.qCom, 4),
                         SaleValue = 0,
                         InNf = true,
                         IsActive = true,
@@ -728,8 +728,10 @@ namespace RalsaZo.Business.Fiscal
                 var invoicePayment = new InvoicePayment();
                 invoicePayment.Value = payment.vPag;
 
-                if (payment.vTroco > 0 && invoice.InvoiceModel == 2)
+                if (payment.vTroco > 0 && invoice.InvoiceModel == 2 && payment == objXml.detPag[0])
                 {
+                    invoicePayment.PaymentTypeID = paymentType.PaymentTypeID;
+                    invoice.Payments.Add(invoicePayment);
                     invoicePayment = new InvoicePayment();
                     invoicePayment.Value = payment.vTroco * -1;
                 }
