@@ -634,7 +634,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.TakenInvoiceID = cte.Ide.toma3?.toma;            
             invoice.Shipping = vPrest?.vTPrest != null ? vPrest?.vTPrest ?? 0 : vPrest?.vRec ?? 0;
             invoice.ReturnAccessKey = infCTeNorm?.docAnt?.emiDocAnt?.idDocAnt?.idDocAntEle?.chCTe;
-            invoice.IsSubcontractCTe = invoice.ReturnAccessKey != null ? true : false;
+            invoice.IsSubcontractCTe = invoice.IsSubcontractCTe == true || invoice.ReturnAccessKey != null;
             invoice.SubstitutionAccessKey = infCTeNorm?.infCteSub?.chCte;
             invoice.ComplementaryCTeAccessKey = infCteComp?.chCTe;
             invoice.IsComplementaryCTe = invoice.ComplementaryCTeAccessKey != null ? true : false;
