@@ -160,7 +160,7 @@ namespace RalsaZo.Business.Fiscal
             // Each First() call throws if the event XML lacks chNFe, nProt or dhRegEvento in the
             // NF-e namespace. The namespace string must match exactly or nothing is found.
             var chNfe = document.Descendants(nsp + "chNFe").First().Value;
-            var xmlEvento = document.Descendants(nsp + "chNFe").First().Value;
+            var xmlEvento = xml;
             var receiptNumber = document.Descendants(nsp + "nProt").First().Value;
 
             var invoice = NFeKeyToInvoice(chNfe);
@@ -552,9 +552,9 @@ namespace RalsaZo.Business.Fiscal
             List<InvoiceAccountantSendMailConfig> AccountantToProcess = await new ArquivoMaisDataAccess(attributes, logger).GetInvoiceAccountantSendMailConfig(startDate, lastDate, false);
             var invoiceFilter = new BackgroundProcessExportXmlRequest() { StartDate = startDate, EndDate = lastDate, Status = (int)InvoiceStatusEnum.FiscalizedProduction };
 
-            // Each accountant config is processed on its own thread, and all of them receive the
-            // same invoiceFilter instance.
-            await Task.Run(() => Parallel.ForEach(AccountantToProcess, (InvoiceAccountantSendMailConfig ap) => { GetXMLsToSendMail(ap, invoiceFilter); }));
+            // Each accountant config is processed on its own thread, and each receives its own
+            // copy of invoiceFilter.
+            await Task.Run(() => Parallel.ForEach(AccountantToProcess, (InvoiceAccountantSendMailConfig ap) => { GetXMLsToSendMail(ap, new BackgroundProcessExportXmlRequest() { StartDate = invoiceFilter.StartDate, EndDate = invoiceFilter.EndDate, Status = invoiceFilter.Status }); }));
         }
 
         public void GetXMLsToSendMail(InvoiceAccountantSendMailConfig AccountantToProcess, BackgroundProcessExportXmlRequest invoiceFilter)
