@@ -306,9 +306,9 @@ namespace RalsaZo.Business.Fiscal
                     xmlNFe.SelectSingleNode(signatureValueXPath).InnerText = xmlNFe.SelectSingleNode(signatureValueXPath).InnerText.Replace(" ", "+");
                 if (xmlNFe.SelectSingleNode(x509CertificateValueXPath) != null)
                     xmlNFe.SelectSingleNode(x509CertificateValueXPath).InnerText = xmlNFe.SelectSingleNode(x509CertificateValueXPath).InnerText.Replace(" ", "+");
-                // dhEmi is not null-checked. A document without it throws NullReferenceException,
-                // which surfaces as an error line for this invoice.
-                xmlNFe.SelectSingleNode(dhEmiDateTimeValueXPath).InnerText = xmlNFe.SelectSingleNode(dhEmiDateTimeValueXPath).InnerText.Replace(" ", "+");
+                // dhEmi is absent in older layouts, so it is only repaired when present.
+                if (xmlNFe.SelectSingleNode(dhEmiDateTimeValueXPath) != null)
+                    xmlNFe.SelectSingleNode(dhEmiDateTimeValueXPath).InnerText = xmlNFe.SelectSingleNode(dhEmiDateTimeValueXPath).InnerText.Replace(" ", "+");
                 if (xmlNFe.SelectSingleNode(dhSaintEntDateTimeXPath) != null)
                     xmlNFe.SelectSingleNode(dhSaintEntDateTimeXPath).InnerText = xmlNFe.SelectSingleNode(dhSaintEntDateTimeXPath).InnerText.Replace(" ", "+");
                 if (xmlNFe.SelectSingleNode(digValDigestValueValueXPath) != null)
