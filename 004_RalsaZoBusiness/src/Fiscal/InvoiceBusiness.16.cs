@@ -303,6 +303,11 @@ namespace RalsaZo.Business.Fiscal
                             // turned back into '+'. A stored envEvento is copied whole instead.
                             if (!IsCfeCanceladaCancelada)
                             {
+                                if (xmlDoc.SelectSingleNode("/*[local-name()='enviNFe']/*[local-name()='NFe']") == null)
+                                {
+                                    erros.Add($"Nota não possui dados necessários para geração de XML [NFe] da nota número {invoice.InvoiceNumber}. (id_invoice={invoice.InvoiceID})");
+                                    continue;
+                                }
                                 // The protocol text carries the digest as found in the stored XML,
                                 // so it is rewritten with the same space-to-plus substitution
                                 // before the document's own digest is changed; doing it after
@@ -323,9 +328,8 @@ namespace RalsaZo.Business.Fiscal
                                 }
 
                                 var nodeNfe = xmlDoc.SelectSingleNode("/*[local-name()='enviNFe']/*[local-name()='NFe']");
-                                // The signature fields above are read before this null check, so a
-                                // document without NFe throws into the catch, ending the whole
-                                // export rather than just skipping this invoice.
+                                // A document without NFe is already reported and skipped before
+                                // the signature fields above are read.
                                 if (nodeNfe == null)
                                 {
                                     erros.Add($"Nota não possui dados necessários para geração de XML [NFe] da nota número {invoice.InvoiceNumber}. (id_invoice={invoice.InvoiceID})");
