@@ -51,7 +51,7 @@ namespace RalsaZo.Business.Fiscal
             };
             Func<IEnumerable<XElement>, string, double> getDouble = (elements, name) =>
             {
-                return elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0 : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+                return elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0 : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value, System.Globalization.CultureInfo.InvariantCulture);
             };
             Func<XDocument, string> getNfeKey = doc =>
             {
@@ -66,7 +66,7 @@ namespace RalsaZo.Business.Fiscal
                 return version;
             };
             byte[] data = Convert.FromBase64String(xmlEncoded);
-            string xmlDecoded = Encoding.Default.GetString(data);
+            string xmlDecoded = Encoding.UTF8.GetString(data);
 
             XDocument document = XDocument.Parse(xmlDecoded);
             if (!document.Descendants().Any(x => x.Name.LocalName == "infNFe")
@@ -234,7 +234,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     return new
                     {
-                        ICMS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "ICMS").Select(i =>
+                        ICMS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "ICMS").Select(i => i.Elements().FirstOrDefault(y => y.HasElements) ?? i).Select(i =>
                         {
                             return new
                             {
@@ -286,7 +286,7 @@ namespace RalsaZo.Business.Fiscal
                                 vIOF = getDouble(i.Elements(), "vIOF")
                             };
                         }).FirstOrDefault(),
-                        PIS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "PIS").Select(i =>
+                        PIS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "PIS").Select(i => i.Elements().FirstOrDefault(y => y.HasElements) ?? i).Select(i =>
                         {
                             return new
                             {
@@ -296,7 +296,7 @@ namespace RalsaZo.Business.Fiscal
                                 vPIS = getDouble(i.Elements(), "vPIS"),
                             };
                         }).FirstOrDefault(),
-                        COFINS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "COFINS").Select(i =>
+                        COFINS = x.Descendants().Where(i => i.Parent != null && i.Parent.Name.LocalName == "imposto" && i.Name.LocalName == "COFINS").Select(i => i.Elements().FirstOrDefault(y => y.HasElements) ?? i).Select(i =>
                         {
                             return new
                             {
@@ -451,8 +451,8 @@ namespace RalsaZo.Business.Fiscal
             string removeProtInXML = "<protNFe";
             string removeFotXML = "</protNFe>";
             String[] removeProtOutXmlArray = xmlDecoded.Split(new[] { removeProtInXML, removeFotXML }, StringSplitOptions.RemoveEmptyEntries);
-            invoice.ProtocolXml = string.Concat(removeProtInXML, removeProtOutXmlArray[1], removeFotXML);
-            invoice.Protocol = resultXml.infProt.nProt;
+            invoice.ProtocolXml = removeProtOutXmlArray.Length > 1 ? string.Concat(removeProtInXML, removeProtOutXmlArray[1], removeFotXML) : null;
+            invoice.Protocol = resultXml.infProt != null ? resultXml.infProt.nProt : null;
             invoice.OperationTypeID = (resultXml.Ide.tpNF == 1 ? (int)OperationTypeEnum.Saida : (int)OperationTypeEnum.Entrada); //in xml out order entry
             invoice.OriginID = (int)orderOrigin;
             invoice.OriginKey = orderOrigin == InvoiceOriginEnum.MANIFESTO && invoiceID > 0 ? invoiceID : orderID;
@@ -473,8 +473,8 @@ namespace RalsaZo.Business.Fiscal
             invoice.Insurance = resultXml.ICMSTot.vSeg;
             invoice.TotalTax = resultXml.ICMSTot.vTotTrib;
             invoice.DeliveryCnpjCpf = resultXml.Entrega == null
-                                    ? (resultXml.Dest.CPF != null ? resultXml.Dest.CPF : resultXml.Dest.CNPJ)
-                                    : resultXml.Entrega.CNPJ != null ? resultXml.Entrega.CNPJ : resultXml.Entrega.CPF;
+                                    ? (resultXml.Dest == null ? null : !string.IsNullOrEmpty(resultXml.Dest.CPF) ? resultXml.Dest.CPF : resultXml.Dest.CNPJ)
+                                    : !string.IsNullOrEmpty(resultXml.Entrega.CNPJ) ? resultXml.Entrega.CNPJ : resultXml.Entrega.CPF;
             invoice.OperationTypeCode = resultXml.Ide.tpNF;
             invoice.IsConsumer = resultXml.Ide.indFinal;
             invoice.InvoiceConsumerPresenceCode = resultXml.Ide.indPres;
@@ -493,11 +493,11 @@ namespace RalsaZo.Business.Fiscal
             invoice.TargetIssueCode = resultXml.Ide.finNFe;
             invoice.PersonInvoice = new PersonInvoice()
             {
-                OfficialName = resultXml.Dest.xNome,
-                Cpf = resultXml.Dest.CPF,
-                Cnpj = resultXml.Dest.CNPJ,
-                Ie = resultXml.Dest.IE,
-                Phone = resultXml.Dest.enderDest.fone,
+                OfficialName = resultXml.Dest != null ? resultXml.Dest.xNome : null,
+                Cpf = resultXml.Dest != null ? resultXml.Dest.CPF : null,
+                Cnpj = resultXml.Dest != null ? resultXml.Dest.CNPJ : null,
+                Ie = resultXml.Dest != null ? resultXml.Dest.IE : null,
+                Phone = (resultXml.Dest != null && resultXml.Dest.enderDest != null) ? resultXml.Dest.enderDest.fone : null,
                 PersonInvoiceAddressList = new List<PersonInvoiceAddress>()
                         {
                             new PersonInvoiceAddress()
@@ -726,7 +726,7 @@ namespace RalsaZo.Business.Fiscal
                     if (i.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
                     {
                         payment = new InvoicePayment();
-                        payment.Value = i.vTroco * -1;
+                        payment.Value = i.vPag - i.vTroco;
                     }
 
                     switch (int.Parse(i.tPag))
@@ -821,7 +821,7 @@ namespace RalsaZo.Business.Fiscal
                     item.Item.BarCode = item.Item.BarCode.TrimStart('0');
                 }
                 var itms = new ItemBusiness(installAttributes, logger).Autocomplete(item.Item.BarCode != null ? item.Item.BarCode : item.Item.Name, RalsaZo.Models.General.ItemAutocompleteOriginEnum.NFE, item.Item.IsService);
-                item.Item = itms.FirstOrDefault();
+                item.Item = itms.FirstOrDefault() ?? item.Item;
                 item.ItemID = item.Item.ItemID;
             }
 
@@ -836,7 +836,8 @@ namespace RalsaZo.Business.Fiscal
                 cpfCnpj = Convert.ToUInt64(invoice.PersonInvoice.Cpf).ToString(@"000\.000\.000\-00");
             }
             List<PersonInvoice> autoComplete = new PersonInvoiceBusiness(installAttributes, logger).Autocomplete(cpfCnpj);
-            var personInvoice = new PersonInvoiceBusiness(this.installAttributes, this.logger).GetForInvoice(autoComplete.FirstOrDefault().PersonInvoiceID);
+            var foundPerson = autoComplete.FirstOrDefault();
+            var personInvoice = foundPerson != null ? new PersonInvoiceBusiness(this.installAttributes, this.logger).GetForInvoice(foundPerson.PersonInvoiceID) : invoice.PersonInvoice;
 
             invoice.PersonInvoice = personInvoice;
             invoice.PersonInvoiceID = invoice.PersonInvoice.PersonInvoiceID;
@@ -852,11 +853,14 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(this.installAttributes, this.logger).SaveInvoice(invoice);
-            invoice.InvoiceControl.ForEach(x =>
+            if (invoice.InvoiceControl != null)
             {
-                x.InvoiceID = invoice.InvoiceID;
-            });
-            new InvoiceBusiness(this.installAttributes, this.logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == (int)InvoiceStatusEnum.AUTHORIZED).LastOrDefault());
+                invoice.InvoiceControl.ForEach(x =>
+                {
+                    x.InvoiceID = invoice.InvoiceID;
+                });
+                new InvoiceBusiness(this.installAttributes, this.logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == (int)InvoiceStatusEnum.AUTHORIZED).LastOrDefault());
+            }
 
         }
         #endregion
