@@ -134,9 +134,18 @@ namespace RalsaZo.Business.Fiscal
 
             int invoiceID = new InvoiceBusiness(installAttributes, logger).GetInvoiceIDByOfflineID((InvoiceModelEnum)(invoice.InvoiceModel), (InvoiceOriginEnum)(invoice.OriginID), invoice.OfflineID);
             if (invoiceID > 0)
+            {
                 InvoiceExisted = new InvoiceBusiness(installAttributes, logger).Get(invoiceID);
+                invoice.InvoiceID = invoiceID;
+                if (InvoiceExisted != null)
+                {
+                    invoice.InvoiceNumber = InvoiceExisted.InvoiceNumber;
+                    invoice.InvoiceSerie = InvoiceExisted.InvoiceSerie;
+                    invoice.Danfe = InvoiceExisted.Danfe;
+                }
+            }
 
-            var GenerateInvoiceImput = GenerateInvoiceNumber(false, invoice.InvoiceModel, true, invoice.InHomologation);
+            var GenerateInvoiceImput = invoiceID > 0 ? null : GenerateInvoiceNumber(false, invoice.InvoiceModel, true, invoice.InHomologation);
 
             // The generated number and series are used only when no contingency date or reason is
             // set, so an invoice that already has contingency data keeps its own number and key.
