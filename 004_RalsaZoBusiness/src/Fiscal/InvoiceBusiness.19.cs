@@ -68,17 +68,15 @@ namespace RalsaZo.Business.Fiscal
             {
                 if (elements.FirstOrDefault(x => x.Name.LocalName == name) == null)
                     return 0d;
-                // Element text is converted after swapping '.' for ',', so the number parses
-                // correctly only when the current culture uses a comma as its decimal separator.
-                // Under a dot-decimal culture, "12.50" becomes "12,50" and is read as 1250. The
-                // same rule applies to every qCom, vUnCom, vProd and vPag conversion below.
-                return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+                // Element text is parsed with the invariant culture, since the XML always writes a
+                // dot. The same rule applies to every qCom, vUnCom, vProd and vPag conversion below.
+                return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value, System.Globalization.CultureInfo.InvariantCulture);
             };
             var objXml = new
             {
-                Key = getNfeKey(XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded)))),
-                Version = getNfeVersion(XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded)))),
-                Ide = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "ide").Select(x =>
+                Key = getNfeKey(XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded)))),
+                Version = getNfeVersion(XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded)))),
+                Ide = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "ide").Select(x =>
                 new
                 {
                     cUF = Convert.ToInt32(getString(x.Elements(), "cUF")),
@@ -111,7 +109,7 @@ new
                     xJust = getString(x.Elements(), "xJust")
                 }
 ).FirstOrDefault(),
-                Emit = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "emit").Select(x => new
+                Emit = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "emit").Select(x => new
                 {
                     CNPJ = getString(x.Elements(), "CNPJ"),
                     CPF = getString(x.Elements(), "CPF"),
@@ -139,7 +137,7 @@ new
                     CRT = getInt(x.Elements(), "CRT"),
                 }
     ).FirstOrDefault(),
-                Prod = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "det" && x.Name.LocalName == "prod").Select(x =>
+                Prod = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "det" && x.Name.LocalName == "prod").Select(x =>
                 new
                 {
                     cProd = getString(x.Elements(), "cProd"),
@@ -152,23 +150,23 @@ new
                     CFOP = getInt(x.Elements(), "CFOP"),
                     uCom = getString(x.Elements(), "uCom"),
 
-                    qCom = getString(x.Elements(), "qCom") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "qCom").Replace('.', ',')),
-                    vUnCom = getString(x.Elements(), "vUnCom") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vUnCom").Replace('.', ',')),
-                    vProd = getString(x.Elements(), "vProd") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vProd").Replace('.', ',')),
-                    vDesc = getString(x.Elements(), "vDesc") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vDesc").Replace('.', ',')),
-                    vOutro = getString(x.Elements(), "vOutro") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vOutro").Replace('.', ',')),
-                    vFrete = getString(x.Elements(), "vFrete") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vFrete").Replace('.', ',')),
-                    vSeg = getString(x.Elements(), "vSeg") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vSeg").Replace('.', ',')),
+                    qCom = getString(x.Elements(), "qCom") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "qCom"), System.Globalization.CultureInfo.InvariantCulture),
+                    vUnCom = getString(x.Elements(), "vUnCom") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vUnCom"), System.Globalization.CultureInfo.InvariantCulture),
+                    vProd = getString(x.Elements(), "vProd") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vProd"), System.Globalization.CultureInfo.InvariantCulture),
+                    vDesc = getString(x.Elements(), "vDesc") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vDesc"), System.Globalization.CultureInfo.InvariantCulture),
+                    vOutro = getString(x.Elements(), "vOutro") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vOutro"), System.Globalization.CultureInfo.InvariantCulture),
+                    vFrete = getString(x.Elements(), "vFrete") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vFrete"), System.Globalization.CultureInfo.InvariantCulture),
+                    vSeg = getString(x.Elements(), "vSeg") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vSeg"), System.Globalization.CultureInfo.InvariantCulture),
                     cBarraOriginal = getString(x.Elements(), "cBarraOriginal"),
-                    vTotTrib = getString(x.Elements(), "vTotTrib") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vTotTrib").Replace('.', ',')),
+                    vTotTrib = getString(x.Elements(), "vTotTrib") == "" ? 0 : Convert.ToDouble(getString(x.Elements(), "vTotTrib"), System.Globalization.CultureInfo.InvariantCulture),
                     infAdProd = getString(x.Elements(), "infAdProd"),
                     Index = getInt(x.Elements(), "nItem")
                 }
     ).ToList(),
-                imposto = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "det" && x.Name.LocalName == "imposto").Select(x =>
+                imposto = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "det" && x.Name.LocalName == "imposto").Select(x =>
                 new
                 {
-                    ICMS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "ICMS").Select(x => new
+                    ICMS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "ICMS").Select(x => x.Elements().FirstOrDefault(y => y.HasElements) ?? x).Select(x => new
                     {
                         orig = getInt(x.Descendants(), "orig"),
                         CST = getInt(x.Elements(), "CST"),
@@ -204,7 +202,7 @@ new
                         vII = getDouble(x.Elements(), "vII"),
                         vIOF = getDouble(x.Elements(), "vIOF")
                     }).FirstOrDefault(),
-                    PIS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "PIS").Select(x => new
+                    PIS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "PIS").Select(x => x.Elements().FirstOrDefault(y => y.HasElements) ?? x).Select(x => new
                     {
                         CST = getInt(x.Elements(), "CST"),
                         vBC = getDouble(x.Elements(), "vBC"),
@@ -213,7 +211,7 @@ new
                         qBCProd = getDouble(x.Elements(), "qBCProd"),
                         vAliqProd = getDouble(x.Elements(), "vAliqProd"),
                     }).FirstOrDefault(),
-                    COFINS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "COFINS").Select(x => new
+                    COFINS = x.Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "imposto" && x.Name.LocalName == "COFINS").Select(x => x.Elements().FirstOrDefault(y => y.HasElements) ?? x).Select(x => new
                     {
                         CST = getInt(x.Elements(), "CST"),
                         vBC = getDouble(x.Elements(), "vBC"),
@@ -224,7 +222,7 @@ new
                     }).FirstOrDefault()
                 }
                 ).ToList(),
-                ICMSTot = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "total" && x.Name.LocalName == "ICMSTot").Select(x =>
+                ICMSTot = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "total" && x.Name.LocalName == "ICMSTot").Select(x =>
                 /* Descendants ICMSTot */
                 new
                 {
@@ -248,30 +246,30 @@ new
                     vTotTrib = getDouble(x.Elements(), "vTotTrib")
                 }
     ).First(),
-                detPag = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "pag" && x.Name.LocalName == "detPag").Select(x =>
+                detPag = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "pag" && x.Name.LocalName == "detPag").Select(x =>
                 new
                 {
-                    indPag = Convert.ToInt32(getString(x.Elements(), "indPag")),
+                    indPag = getInt(x.Elements(), "indPag"),
                     tPag = getString(x.Elements(), "tPag"),
-                    vPag = Convert.ToDouble(getString(x.Elements(), "vPag").Replace('.', ',')),
+                    vPag = Convert.ToDouble(getString(x.Elements(), "vPag"), System.Globalization.CultureInfo.InvariantCulture),
                     vTroco = getDouble(x.Elements(), "vTroco")
                 }
     ).ToList(),
-                infAdic = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "infAdic").Select(x =>
+                infAdic = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "infAdic").Select(x =>
                 new
                 {
                     infAdFisco = getString(x.Elements(), "infAdFisco"),
                     infCpl = getString(x.Elements(), "infCpl")
                 }
-    ).First(),
-                infNFeSupl = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "NFe" && x.Name.LocalName == "infNFeSupl").Select(x =>
+    ).FirstOrDefault(),
+                infNFeSupl = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "NFe" && x.Name.LocalName == "infNFeSupl").Select(x =>
                 new
                 {
                     qrCode = getString(x.Elements(), "qrCode"),
                     urlChave = getString(x.Elements(), "urlChave"),
                 }
     ).First(),
-                infProt = XDocument.Parse(Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "protNFe" && x.Name.LocalName == "infProt").Select(x =>
+                infProt = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "protNFe" && x.Name.LocalName == "infProt").Select(x =>
                 new
                 {
                     tpAmb = Convert.ToInt32(getString(x.Elements(), "tpAmb")),
@@ -284,7 +282,7 @@ new
                     xMotivo = getString(x.Elements(), "xMotivo")
 
                 }
-    ).First()
+    ).FirstOrDefault()
             };
             var config = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
             // The import is rejected when the issuer CNPJ is empty, or when it differs from the
@@ -298,10 +296,9 @@ new
             var invoice = new Invoice();
             // The protocol block is cut out by splitting the decoded XML on the protNFe open and
             // close tags and taking the second piece. This relies on exactly one protNFe element
-            // appearing after some leading text. If the tag is absent, there is no element [1] and
-            // the index throws before the invoice is built.
-            invoice.ProtocolXml = @"<protNFe" + Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded)).Split(new[] { @"<protNFe", "</protNFe>" }, StringSplitOptions.RemoveEmptyEntries)[1] + "</protNFe>";
-            invoice.Protocol = objXml.infProt.nProt;
+            // appearing after some leading text. Without protNFe there is no protocol.
+            invoice.ProtocolXml = objXml.infProt != null ? @"<protNFe" + Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded)).Split(new[] { @"<protNFe", "</protNFe>" }, StringSplitOptions.RemoveEmptyEntries)[1] + "</protNFe>" : null;
+            invoice.Protocol = objXml.infProt != null ? objXml.infProt.nProt : null;
             // tpNF 1 maps to operation type 2, and any other value maps to 1.
             invoice.OperationTypeID = objXml.Ide.tpNF != 1 ? 1 : 2;
             invoice.OriginID = (int)orderOrigin;
@@ -523,7 +520,7 @@ new
             }
             invoice.Duplicates = new List<InvoiceDuplicate>();
             invoice.Danfe = objXml.Key;
-            invoice.Xml = Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded));
+            invoice.Xml = Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded));
             // Contingency data is copied only when a justification text is present.
             if (!string.IsNullOrEmpty(objXml.Ide.xJust))
             {
@@ -540,7 +537,7 @@ new
                     // cStat 100 maps to send status 61, and every other code maps to 58.
                     IssueDate = objXml.infProt.dhRecbto,
                     SendStatusID = objXml.infProt.cStat== 100 ?  61 :  58,
-                    Xml = "<protNFe" + Encoding.Default.GetString(Convert.FromBase64String(xmlEncoded)).Split(new string[] { @"<protNFe", "</protNFe>" }, StringSplitOptions.RemoveEmptyEntries)[1] + "</protNFe>",
+                    Xml = "<protNFe" + Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded)).Split(new string[] { @"<protNFe", "</protNFe>" }, StringSplitOptions.RemoveEmptyEntries)[1] + "</protNFe>",
                     Receipt = objXml.infProt.nProt,
                     LastResponse = objXml.infProt.xMotivo,
                     LastResponseCode =objXml.infProt.cStat ,
@@ -556,9 +553,8 @@ new
                 }
                 // Each item is re-resolved against the catalog by its leading-zero-stripped
                 // product code, for example "000123" becomes "123", or by its name when there is
-                // no code. If autocomplete finds nothing, Item becomes null and the next line
-                // throws, so every imported product must already match the catalog.
-                item.Item = new ItemBusiness(installAttributes, logger).Autocomplete(item.Item.BarCode != null ? item.Item.BarCode : item.Item.Name, ItemAutocompleteOriginEnum.NFE, item.Item.IsService).FirstOrDefault();
+                // no code. If autocomplete finds nothing, the item read from the XML is kept.
+                item.Item = new ItemBusiness(installAttributes, logger).Autocomplete(item.Item.BarCode != null ? item.Item.BarCode : item.Item.Name, ItemAutocompleteOriginEnum.NFE, item.Item.IsService).FirstOrDefault() ?? item.Item;
                 item.ItemID = item.Item.ItemID;
             }
             invoice.InvoiceCarrier = new InvoiceCarrier();
@@ -568,11 +564,13 @@ new
             if (invoice.InvoiceID == 0)
                 invoice.InvoiceID = CheckExists(invoice, false);
             new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice);
-            invoice.InvoiceControl.ForEach(x => x.InvoiceID = invoice.InvoiceID);
             // Only the last control entry with status 61 (authorized, cStat 100) is persisted.
-            // InvoiceControl is null when infProt is missing, but the earlier First() on infProt
-            // would already have thrown in that case.
-            new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == 61).LastOrDefault());
+            // InvoiceControl is null when infProt is missing, and then nothing is saved here.
+            if (invoice.InvoiceControl != null)
+            {
+                invoice.InvoiceControl.ForEach(x => x.InvoiceID = invoice.InvoiceID);
+                new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoice.InvoiceControl.Where(x => x.SendStatusID == 61).LastOrDefault());
+            }
         }
         #endregion
     }
