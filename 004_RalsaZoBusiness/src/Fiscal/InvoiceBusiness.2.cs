@@ -1041,6 +1041,7 @@ namespace RalsaZo.Business.Fiscal
 					invoice.PersonInvoice.IsConsumer = true;
 					// NFC-e forces a consumer recipient and shipping type 82.
 					invoice.InvoiceCarrier.ShippingTypeID = 82; //Shipping Free
+					if (invoice.InvoiceID < 1) { invoice.InvoiceCarrier.ShippingTypeCode = "9"; }
 				}
 			}
 
