@@ -13,6 +13,7 @@ using RalsaZo.Utils;
 using NPOI.OpenXmlFormats.Dml.WordProcessing;
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Text;
@@ -108,7 +109,7 @@ namespace RalsaZo.Business.Fiscal
         {
             // The duplicate check comes before the upload, so a rejected dispute leaves no XML in
             // storage.
-            if (InvoiceDisagreementCheckExits(invoiceDisagreement.AccessKey) > 0)
+            if (invoiceDisagreement.InvoiceDisagreementID == 0 && InvoiceDisagreementCheckExits(invoiceDisagreement.AccessKey) > 0)
                 throw new Exception("A CHAVE DE ACESSO DA CT-E REFERENCIADA informada já foi utilizada em outro desacordo de CT-e");
 
             if (!String.IsNullOrEmpty(invoiceDisagreement.Xml))
@@ -182,9 +183,9 @@ namespace RalsaZo.Business.Fiscal
             var infNFe = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe");
             var version = infNFe == null ? "0.00" : infNFe.Attribute("versao").Value;
 
-            // Text that cannot be parsed gives 0. Parsing follows the current culture, so the
-            // decimal separator in "4.00" matters.
-            double.TryParse(version, out var xmlVersion);
+            // Text that cannot be parsed gives 0. Parsing uses the invariant culture, so "4.00"
+            // reads the same on every server.
+            double.TryParse(version, NumberStyles.Float, CultureInfo.InvariantCulture, out var xmlVersion);
 
             return xmlVersion;
         }
