@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -63,9 +64,9 @@ namespace RalsaZo.Business.Fiscal
 			}
 			else
 			{
-				// The dot is swapped for a comma before parsing with the current culture, so
-				// "12.50" reads as 12.5 only where comma is the decimal separator.
-				return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+				// Any comma is swapped for a dot before parsing with the invariant culture, so
+				// "12.50" and "12,50" both read as 12.5 whatever the machine's culture.
+				return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace(',', '.'), CultureInfo.InvariantCulture);
 			}
 		};
 		#endregion
