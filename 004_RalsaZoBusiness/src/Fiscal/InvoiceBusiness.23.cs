@@ -106,12 +106,14 @@ namespace RalsaZo.Business.Fiscal
             };
 
             // Reads a decimal with '.' as the separator and keeps exactly two fractional digits,
-            // truncating the rest. The element must be present: a missing one yields null, and
-            // Split then throws.
+            // truncating the rest. When no element matches, this returns 0.
             Func<IEnumerable<XElement>, string, double> getDouble = (xElements, key) =>
             {
                 var valor = xElements.Where(x => x.Name.LocalName == key)
-                    .Select(itm => itm.Value).FirstOrDefault().Split(new char[] {'.'});
+                    .Select(itm => itm.Value).FirstOrDefault()?.Split(new char[] {'.'});
+
+                if (valor == null)
+                    return 0;
 
                 var ints = valor[0];
 
@@ -248,8 +250,8 @@ namespace RalsaZo.Business.Fiscal
                 }).ToList();
 
             // For ICMS, PIS and COFINS, the Parent test keeps only the group element directly
-            // under its wrapper, and only the first group per det is read. Any getDouble field
-            // absent from that group throws, while absent getInt fields give 0.
+            // under its wrapper, and only the first group per det is read. Absent getDouble and
+            // getInt fields give 0.
             var taxes = doc.Descendants()
                 .Where(x => x.Name.LocalName == "det")
                 .Select(det => new
@@ -321,8 +323,8 @@ namespace RalsaZo.Business.Fiscal
                         .Select(pis => new
                         {
                             CST = getInt.Invoke(pis.Descendants(), "CST"),
-                            qBCProd = getInt.Invoke(pis.Descendants(), "qBCProd"),
-                            vAliqProd = getInt.Invoke(pis.Descendants(), "vAliqProd"),
+                            qBCProd = getDouble.Invoke(pis.Descendants(), "qBCProd"),
+                            vAliqProd = getDouble.Invoke(pis.Descendants(), "vAliqProd"),
                             vBC = getDouble.Invoke(pis.Descendants(), "vBC"),
                             pPIS = getDouble.Invoke(pis.Descendants(), "pPIS"),
                             vPIS = getDouble.Invoke(pis.Descendants(), "vPIS")
@@ -334,8 +336,8 @@ namespace RalsaZo.Business.Fiscal
                         .Select(cofins => new
                         {
                             CST = getInt.Invoke(cofins.Descendants(), "CST"),
-                            qBCProd = getInt.Invoke(cofins.Descendants(), "qBCProd"),
-                            vAliqProd = getInt.Invoke(cofins.Descendants(), "vAliqProd"),
+                            qBCProd = getDouble.Invoke(cofins.Descendants(), "qBCProd"),
+                            vAliqProd = getDouble.Invoke(cofins.Descendants(), "vAliqProd"),
                             vBC = getDouble.Invoke(cofins.Descendants(), "vBC"),
                             pCOFINS = getDouble.Invoke(cofins.Descendants(), "pCOFINS"),
                             vCOFINS = getDouble.Invoke(cofins.Descendants(), "vCOFINS")
@@ -455,11 +457,11 @@ namespace RalsaZo.Business.Fiscal
             var ncmCodes = new List<string>();
             var cestCodes = new List<string>();
 
-            // ToString on a null NCM or CEST throws. Every prod must therefore carry both elements
-            // for these lists to build.
+            // ToString on a null NCM throws, so every prod must carry NCM for this list to build.
+            // A product without CEST is skipped.
             items.ForEach(x => { ncmCodes.Add(x.NCM.ToString()); });
 
-            items.ForEach(x => { cestCodes.Add(x.CEST.ToString()); });
+            items.ForEach(x => { if (x.CEST != null) cestCodes.Add(x.CEST); });
 
             // The stored rows are fetched in one call. Matching to individual items then happens
             // in memory below.
