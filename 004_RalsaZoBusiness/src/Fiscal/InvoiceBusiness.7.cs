@@ -7,6 +7,7 @@ using RalsaZo.Models.Person;
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using CompanyConfiguration = RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
@@ -384,7 +385,7 @@ namespace RalsaZo.Business.Fiscal
             var MdfeNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe" || x.Name.LocalName == "infCte");
             double version = 0;
             // A failed parse leaves the version at 0.
-            double.TryParse(MdfeNode == null ? "0.00" : MdfeNode.Attribute("versao").Value, out version);
+            double.TryParse(MdfeNode == null ? "0.00" : MdfeNode.Attribute("versao").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out version);
             return version;
         }
 
