@@ -419,7 +419,7 @@ namespace RalsaZo.Business.Fiscal
                     .Select(cobr => new
                     {
                         cobrDate = getDupDate(cobr.Elements(), "dVenc"),
-                        cobrValue = (Convert.ToDouble(getString(cobr.Elements(), "vDup").Replace(".", string.Empty).Replace(",", string.Empty)) / 100),
+                        cobrValue = getDouble2(cobr.Elements(), "vDup"),
                         cobrNumber = getString(cobr.Elements(), "nDup"),
 
                     }).ToList(),
