@@ -324,7 +324,7 @@ namespace RalsaZo.Business.Fiscal
                 // A tip line's value is capped at 10% of the non-tip totals, and any tip above
                 // that cap goes into GeneralTaxes. For example, non-tip totals of 100.00 with a
                 // TotalTip of 12.00 give a Value of 10.00 and GeneralTaxes of 2.00, when no share
-                // was assigned earlier. If a share was already assigned, the whole TotalTip is
+                // was assigned earlier. If a share was already assigned, any tip above the cap is
                 // added on top of it.
                 if (invoiceItem.IsTip.GetValueOrDefault(false))
                 {
@@ -332,7 +332,7 @@ namespace RalsaZo.Business.Fiscal
                     double valueTip = Math.Round(order.Items.Where(x => !x.IsTip.GetValueOrDefault()).Sum(x => x.Total) * perc, 2);
                     if (invoiceItem.GeneralTaxes != null)
                     {
-                        invoiceItem.GeneralTaxes = invoiceItem.GeneralTaxes + order.TotalTip.GetValueOrDefault(0);
+                        invoiceItem.GeneralTaxes = invoiceItem.GeneralTaxes + Math.Max(0, order.TotalTip.GetValueOrDefault(0) - valueTip);
                     }
                     else
                     {
@@ -472,7 +472,7 @@ namespace RalsaZo.Business.Fiscal
                 }
                 else
                 {
-                    newValue += diffShippingValue > 0 ? 0.01 : -0.01;
+                    newValue += diffShippingValue < 0 ? 0.01 : -0.01;
                     items[i].Shipping = Math.Round(newValue, 2);
                 }
 
