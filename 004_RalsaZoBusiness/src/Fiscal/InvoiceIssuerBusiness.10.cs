@@ -69,11 +69,6 @@ namespace RalsaZo.Business.Fiscal
                         icmsItemTax.Name = icms.Descendants().First().Name.LocalName;
                         icmsItemTax.TempID = item;
 
-                        if (invoice.Items.Any(x => x.InvoiceItemTaxList == null || x.InvoiceItemTaxList.Count < 1))
-                        {
-                            return invoice;
-                        }
-
                         switch (icmsItemTax.Name)
                         {
                             #region ICMS00
@@ -345,7 +340,7 @@ namespace RalsaZo.Business.Fiscal
                             default:
                                 // Each field is read only when its tag exists; a missing tag is
                                 // stored as null rather than zero.
-                                if (pis.Element("vBC") != null)
+                                if (pis.Descendants().Any(x => x.Name.LocalName == "vBC"))
                                 {
                                     pisItemTax.Bc = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
                                 }
@@ -353,7 +348,7 @@ namespace RalsaZo.Business.Fiscal
                                 {
                                     pisItemTax.Bc = null;
                                 }
-                                if (pis.Element("pPIS") != null)
+                                if (pis.Descendants().Any(x => x.Name.LocalName == "pPIS"))
                                 {
                                     pisItemTax.Aliq = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "pPIS").SingleOrDefault();
                                 }
@@ -361,7 +356,7 @@ namespace RalsaZo.Business.Fiscal
                                 {
                                     pisItemTax.Aliq = null;
                                 }
-                                if (pis.Element("vPIS") != null)
+                                if (pis.Descendants().Any(x => x.Name.LocalName == "vPIS"))
                                 {
                                     pisItemTax.Tax = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "vPIS").SingleOrDefault();
                                 }
@@ -412,7 +407,7 @@ namespace RalsaZo.Business.Fiscal
                             #endregion
                             #region Aliquot
                             default:
-                                if (cofins.Element("vBC") != null)
+                                if (cofins.Descendants().Any(x => x.Name.LocalName == "vBC"))
                                 {
                                     cofinsItemTax.Bc = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
                                 }
@@ -420,7 +415,7 @@ namespace RalsaZo.Business.Fiscal
                                 {
                                     cofinsItemTax.Bc = null;
                                 }
-                                if (cofins.Element("pCOFINS") != null)
+                                if (cofins.Descendants().Any(x => x.Name.LocalName == "pCOFINS"))
                                 {
                                     cofinsItemTax.Aliq = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "pCOFINS").SingleOrDefault();
                                 }
@@ -428,7 +423,7 @@ namespace RalsaZo.Business.Fiscal
                                 {
                                     cofinsItemTax.Aliq = null;
                                 }
-                                if (cofins.Element("vCOFINS") != null)
+                                if (cofins.Descendants().Any(x => x.Name.LocalName == "vCOFINS"))
                                 {
                                     cofinsItemTax.Tax = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "vCOFINS").SingleOrDefault();
                                 }
