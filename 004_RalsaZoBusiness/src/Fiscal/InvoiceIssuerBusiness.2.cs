@@ -481,12 +481,12 @@ namespace RalsaZo.Business.Fiscal
                             var xdoc = System.Xml.Linq.XDocument.Parse(xml);
                             var nfeValue = new
                             {
-                                company = xdoc.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "emit").Select(
+                                company = xdoc.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "dest").Select(
                                     x => new
                                     {
                                         CNPJ = x.Descendants(x.Name.Namespace + "CNPJ").Select(y => y.Value).FirstOrDefault()
                                     }).FirstOrDefault(),
-                                Emit = xdoc.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "dest").Select(
+                                Emit = xdoc.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "emit").Select(
                                      x => new
                                      {
                                          CNPJ = x.Descendants(x.Name.Namespace + "CNPJ").Select(y => y.Value).FirstOrDefault(),
@@ -496,12 +496,12 @@ namespace RalsaZo.Business.Fiscal
                                 ICMSTot = xdoc.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "total" && x.Name.LocalName == "ICMSTot").Select(
                                      x => new
                                      {
-                                         vNF = x.Descendants(x.Name.Namespace + "vNF").Select(y => Convert.ToDouble(y.Value)).FirstOrDefault(),
+                                         vNF = x.Descendants(x.Name.Namespace + "vNF").Select(y => Convert.ToDouble(y.Value, System.Globalization.CultureInfo.InvariantCulture)).FirstOrDefault(),
                                      }
                                  ).FirstOrDefault()
                             };
 
-                            // The document is skipped when the CNPJ under infNFe/emit is missing
+                            // The document is skipped when the CNPJ under infNFe/dest is missing
                             // or differs from the company's own CNPJ without punctuation. This
                             // comparison uses the unpadded CNPJ, unlike the 14-digit padded one
                             // used for the key above.
