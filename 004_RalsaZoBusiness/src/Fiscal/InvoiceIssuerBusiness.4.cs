@@ -281,7 +281,7 @@ namespace RalsaZo.Business.Fiscal
 					}
 
 					var quickResponseMessage = GetInvoiceIssuerErrorMessage(quickResponse);
-					if (!string.IsNullOrEmpty(responseMessage))
+					if (!string.IsNullOrEmpty(quickResponseMessage))
 					{
 						return new ResponseInvoiceIssuer
 						{
