@@ -131,7 +131,7 @@ namespace RalsaZo.Business.Fiscal
                 if (invoice.InvoiceControl == null)
                     invoice.InvoiceControl = new List<InvoiceControl>();
 
-                invoice.InvoiceControl.AddRange(invoice.InvoiceControl);
+                invoice.InvoiceControl.AddRange(existingInvoice.InvoiceControl ?? new List<InvoiceControl>());
             }
 
             // The save happens before the error check, so rejected or failed attempts are
