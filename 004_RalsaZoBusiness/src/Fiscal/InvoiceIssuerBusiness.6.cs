@@ -493,6 +493,8 @@ namespace RalsaZo.Business.Fiscal
                     if (xCTe == null)
                         throw new InvalidOperationException("Não é possível gerar xml de distribuição, pois não existe a tag 'CTe'");
 
+                    var cteVersion = xCTe.SelectSingleNode("*[local-name()='infCte']")?.Attributes?["versao"]?.Value;
+                    stringBuilder.Append($"<cteProc versao=\"{cteVersion}\" xmlns=\"http://www.portalfiscal.inf.br/cte\">");
                     stringBuilder.Append(xCTe.OuterXml);
 
                     XmlNode xCTeProc = xmlIn.SelectSingleNode("//*[local-name()='protCTe']");
