@@ -384,7 +384,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 InvoiceDisagreementID = invoiceDisagreementID,
                 SendStatusID = (int)InvoiceSendStatusEnum.SentXMLCorrection,
-                Xml = response.file.request.xml,
+                Xml = response.file?.request?.xml,
                 XmlUrl = responseXMLRequestS3,
                 Protocol = "",
                 LastResponse = "XML enviado para desacordo",
