@@ -182,9 +182,8 @@ namespace RalsaZo.Business.Fiscal
 
         public List<InvoiceControl> GenerateCancelInvoiceControl(Invoice invoice, ResponseInvoiceIssuer response)
         {
-            // The method reads response.file.request and response.file.response with no null
-            // checks. A response without a file therefore throws here instead of producing
-            // records.
+            // The method reads response.file.request and response.file.response with null
+            // checks. A response without a file still produces records, with no XML.
             debugLog.WriteMethodCall(System.Reflection.MethodBase.GetCurrentMethod(), string.Format("invoiceNumber={0}, InvoiceSerie={1}, InvoiceModel={2}", invoice.InvoiceNumber, invoice.InvoiceSerie, invoice.InvoiceModel));
 
             var retVal = new List<InvoiceControl>();
@@ -195,7 +194,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 InvoiceID = invoice.InvoiceID,
                 SendStatusID = 58,
-                Xml = response.file.request.xml,
+                Xml = response.file?.request?.xml,
                 XmlUrl = response.SentXmlUrl,
                 Receipt = "", // ESSE CAMPO NÃO EXISTE NO OBJETO RETORNADO NA CONSULTA
                 LastResponse = "XML enviado para cancelamento",
@@ -226,7 +225,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 InvoiceID = invoice.InvoiceID,
                 SendStatusID = response.success ? 62 : 183,
-                Xml = response.file.response.xml,
+                Xml = response.file?.response?.xml,
                 Receipt = response.protocol,
                 LastResponse = response.description,
                 LastResponseCode = int.TryParse(response.code, out int resultCode) ? resultCode : 666,
@@ -352,8 +351,13 @@ namespace RalsaZo.Business.Fiscal
                 }
                 #endregion
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                string msg = $"SaveInvoice -- {e.Message}";
+
+                logger.WriteError(e, msg, null, System.Reflection.MethodBase.GetCurrentMethod());
+
+                throw;
             }
         }
 
