@@ -475,10 +475,10 @@ namespace RalsaZo.Business.Fiscal
                 }
                 else if (errorMessageFormatted?.IndexOf("Já existe uma Nota Enviada/Cancelada para o Pedido ID") != -1)
                 {
-                    // emissionStatus is set true before the summary lookup. The method therefore
-                    // does not throw at the end, even when no summary is found or the found
-                    // invoice is not issued.
-                    emissionStatus = true;
+                    // emissionStatus stays false unless the summary lookup finds an issued
+                    // invoice, so the method throws at the end when no summary is found or the
+                    // found invoice is not issued.
+                    emissionStatus = false;
                     var invoiceIssueSummary = GetInvoiceIssueSummaryList(InvoiceSourceEnum.SaleOrder, saleOrderId).FirstOrDefault();
                     if (invoiceIssueSummary != null)
                     {
