@@ -441,13 +441,15 @@ namespace RalsaZo.Business.Fiscal {
                     // Newlines are stripped after assembly, so the result is one line. Each
                     // Replace call in this chain changes the StringBuilder itself.
                     xmlFile.Xml = nfe.Replace(Environment.NewLine, string.Empty).ToString();
+                    xmlFile.Danfe = invoice.Danfe;
 
                     xmlPackageFiles.Add(xmlFile);
 
                     // Gera o XML do protocolo de cancelamento
                     if (!string.IsNullOrEmpty(invoice.CancelXml) && !string.IsNullOrEmpty(invoice.CancelProtocol)) {
                         xmlFile = new InvoiceExportFile() {
-                            FileName = "CNC_" + GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModelID, InvoiceExportFileTypesEnum.Issue, invoice.CancelDate.ToString("yyyyMMdd"), invoice.InvoiceNumber, invoice.InvoiceSerie)
+                            FileName = "CNC_" + GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModelID, InvoiceExportFileTypesEnum.Issue, invoice.CancelDate.ToString("yyyyMMdd"), invoice.InvoiceNumber, invoice.InvoiceSerie),
+                            Danfe = invoice.Danfe
                         };
 
                         xmlDocument = new XmlDocument();
