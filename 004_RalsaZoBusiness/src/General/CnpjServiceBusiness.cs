@@ -251,6 +251,7 @@ namespace RalsaZo.Business.General
             catch (Exception e)
             {
                 logger.WriteError(e, "Erro ao realizar consulta automática de dados do CNPJ", requestCnpj, MethodBase.GetCurrentMethod());
+                throw;
             }
 
             return result;
@@ -474,9 +475,9 @@ namespace RalsaZo.Business.General
             {
                 consulta.PdfUrl = data.OriginalFilesUrl;
             }
-            else if (data.OriginalFilesUrl == null)
+            else
             {
-                consulta.PdfUrl = " ";
+                consulta.PdfUrl = data.PdfUrl;
             }
             
             consulta.Phone = data.Result.Telefone;
