@@ -286,11 +286,11 @@ namespace RalsaZo.Business.General
 
             var dashboardBusiness = new DashboardBusiness(installAttributes, logger);
             cardsHome = new CardsHome();
-            // Keeps only sales dated at or before this moment minus seven days. DateTime.Now
+            // Keeps only sales dated at or after this moment minus seven days. DateTime.Now
             // includes the time of day, so the cutoff moves through the day. This depends on the
             // chart passed in and not on this cache, so a cached CardsHome can hold a filter from
             // up to 180 s earlier.
-            cardsHome.SalesByPeriods = chart.ReportSalesByPeriods.Where(x => x.OrderDate <= DateTime.Now.AddDays(-7)).ToList();
+            cardsHome.SalesByPeriods = chart.ReportSalesByPeriods.Where(x => x.OrderDate >= DateTime.Now.AddDays(-7)).ToList();
             cardsHome.StockCard = dashboardBusiness.DashBoardCardStock();
             cardsHome.FinancialCard = dashboardBusiness.DashBoardCardFinancial();
             cardsHome.SalesCard = dashboardBusiness.DashBoardCardSale();
