@@ -220,7 +220,7 @@ namespace RalsaZo.Business.General
                 user.Login = item.Attribute("Codigo").Value;
                 user.ProfileID = 1;
                 user.Email = item.Attribute("email") == null ? string.Empty : item.Attribute("email").Value;
-                user.Password = item.Attribute("Senha") == null ? "user!1234" : item.Attribute("Senha").Value;
+                user.Password = item.Attribute("Senha") == null ? RalsaZo.Library.Configuration.GetString("AltecImportDefaultUserPassword", "user!1234") : item.Attribute("Senha").Value;
                 user.Phone = item.Attribute("celular") == null ? string.Empty : item.Attribute("celular").Value;
                 user.IsActive = true;
                 user.IsBuyer = true;
@@ -349,12 +349,12 @@ namespace RalsaZo.Business.General
                 importedItens.Add(item);
 
                 // A till button is added only for priced products that have a GRUPO. If no group
-                // name contains "§" plus that code, FirstOrDefault returns null and the import
+                // name ends with "§" plus that code, FirstOrDefault returns null and the import
                 // throws.
                 if (item.IsActive && item.SaleValue > 0 && it.Attribute("GRUPO") != null)
                 {
                     item.ItemPosButton = new PosButton();
-                    item.ItemPosButton.PosButtonGroupID = groupList.FirstOrDefault(x => x.Name.Contains(string.Format("§{0}", it.Attribute("GRUPO").Value))).PosButtonGroupID;
+                    item.ItemPosButton.PosButtonGroupID = groupList.FirstOrDefault(x => x.Name.EndsWith(string.Format("§{0}", it.Attribute("GRUPO").Value))).PosButtonGroupID;
                     item.ItemPosButton.Name = it.Attribute("DESCRICAO").Value;
                 }
 
