@@ -38,7 +38,7 @@ namespace RalsaZo.Business.General
             var restClient = new RestClient(new Uri(baseUrl));
             restClient.AddDefaultHeader("Content-Type", "application/json");
             restClient.AddDefaultHeader("Authorization", $"Bearer {authServiceToken}");
-            var request = new RestRequest($"/v1/domains/{domain}", Method.Get);
+            var request = new RestRequest($"/v1/domains/{Uri.EscapeDataString(domain)}", Method.Get);
             var response = restClient.Execute(request);
 
             if (!response.IsSuccessful)
@@ -47,7 +47,7 @@ namespace RalsaZo.Business.General
 
                 // An HTML error page, detected by "DOCTYPE", comes back as an invalid-domain
                 // result instead of being deserialized.
-                if (response.Content.Contains("DOCTYPE"))
+                if (response.Content == null || response.Content.Contains("DOCTYPE"))
                     return new CheckDomainResponse { domain = domain, message = "Domínio Inválido", valid = false };
 
                 result = JsonHelper.Deserialize<CheckDomainResponse>(response.Content);
