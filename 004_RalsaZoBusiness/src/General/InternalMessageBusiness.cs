@@ -196,7 +196,7 @@ namespace RalsaZo.Business.General
             {
                 var messages = currentMessages.Messages;
                 messages.Reverse();
-                currentMessages.Messages = messages.Take(5).ToList();
+                currentMessages.Messages = messages.Take(5).Reverse().ToList();
             }
 
             currentMessages.UserMessageGUID = message.ID;
@@ -225,7 +225,7 @@ namespace RalsaZo.Business.General
             {
                 var messages = currentMessages.ReadMessages;
                 messages.Reverse();
-                currentMessages.ReadMessages = messages.Take(20).ToList();
+                currentMessages.ReadMessages = messages.Take(20).Reverse().ToList();
             }
         }
 
