@@ -41,14 +41,13 @@ namespace RalsaZo.Business.Image
             // fetched.
             EnsurePublicHttpUrl(urlImage);
 
-            WebClient webClient = new WebClient();
+            WebClient webClient = new PublicOnlyWebClient();
             byte[] downloadData = webClient.DownloadData(urlImage);
             if (downloadData == null)
                 return null;
 
             MemoryStream stream = new MemoryStream(downloadData);
             System.Drawing.Image img = System.Drawing.Image.FromStream(stream);
-            stream.Close();
 
             // A GUID keeps uploaded names unique; the lowercased file format becomes the
             // extension.
@@ -103,6 +102,9 @@ namespace RalsaZo.Business.Image
                     file_name = 't' + file_name;
                     thumbUrl = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, outputThumbImage, format, null);
                     response.Thumb = thumbUrl;
+                    outputThumbImage.Dispose();
+                    outputImage.Dispose();
+                    resizedImg.Dispose();
                 }
                 else
                 {
@@ -130,9 +132,54 @@ namespace RalsaZo.Business.Image
                     file_name = 't' + file_name;
                     thumbUrl = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, outputThumbImage, format, null);
                     response.Thumb = thumbUrl;
+                    outputThumbImage.Dispose();
+                    resizedImg.Dispose();
                 }
             }
+            img?.Dispose();
+            stream.Close();
             return response;
+        }
+
+        /// <summary>
+        /// Follows redirects itself, checking each target like the first URL, and refuses direct
+        /// connections to non-public addresses.
+        /// </summary>
+        private sealed class PublicOnlyWebClient : WebClient
+        {
+            protected override WebRequest GetWebRequest(Uri address)
+            {
+                WebRequest request = base.GetWebRequest(address);
+                if (request is HttpWebRequest http)
+                {
+                    http.AllowAutoRedirect = false;
+                    http.ServicePoint.BindIPEndPointDelegate = (servicePoint, remoteEndPoint, retryCount) =>
+                    {
+                        if (string.Equals(servicePoint.Address.Host, address.Host, StringComparison.OrdinalIgnoreCase) && !IsPublicAddress(remoteEndPoint.Address))
+                            throw new WebException("Image URL host is not allowed.");
+                        return null;
+                    };
+                }
+                return request;
+            }
+
+            protected override WebResponse GetWebResponse(WebRequest request)
+            {
+                WebResponse response = base.GetWebResponse(request);
+                for (int hop = 0; hop < 50; hop++)
+                {
+                    HttpWebResponse http = response as HttpWebResponse;
+                    string location = http?.Headers[HttpResponseHeader.Location];
+                    if (http == null || (int)http.StatusCode < 300 || (int)http.StatusCode > 399 || string.IsNullOrEmpty(location))
+                        break;
+
+                    Uri next = new Uri(http.ResponseUri, location);
+                    response.Close();
+                    EnsurePublicHttpUrl(next.AbsoluteUri);
+                    response = base.GetWebResponse(GetWebRequest(next));
+                }
+                return response;
+            }
         }
 
         /// <summary>
