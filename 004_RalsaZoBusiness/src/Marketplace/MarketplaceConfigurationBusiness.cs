@@ -79,7 +79,7 @@ namespace RalsaZo.Business.Marketplace
                     Library.Text.RemoveSpecialCharacters(x.ZipCode, false, true, false, false, "")
                         == Library.Text.RemoveSpecialCharacters(companyAddress.ZipCode, false, true, false, false, "")
                     && (string.IsNullOrEmpty(companyAddress.StreetNumber)
-                        || x.StreetNumber.ToLower() == companyAddress.StreetNumber.ToLower()))
+                        || x.StreetNumber?.ToLower() == companyAddress.StreetNumber.ToLower()))
                 .FirstOrDefault();
 
             if (nyCompanyAddress != null)
@@ -212,9 +212,9 @@ namespace RalsaZo.Business.Marketplace
         }
         private void SaveCompany(CompanyConfiguration company, CompanyAddress companyAddress, MarketplaceConfiguration marketplaceConfiguration)
         {
-            // Equals is called on the company's own values, so a null Cnpj, OfficialName or Ie on
-            // the company throws when the first comparison reaches it.
-            bool isSaveCompanyConfiguration = (company != null && marketplaceConfiguration != null && (!company.Cnpj.Equals(marketplaceConfiguration.Cnpj) || !company.OfficialName.Equals(marketplaceConfiguration.OfficialName) || !company.Ie.Equals(marketplaceConfiguration.Ie)));
+            // string.Equals compares the values, so a null Cnpj, OfficialName or Ie on the company
+            // counts as a difference when the marketplace value is set.
+            bool isSaveCompanyConfiguration = (company != null && marketplaceConfiguration != null && (!string.Equals(company.Cnpj, marketplaceConfiguration.Cnpj) || !string.Equals(company.OfficialName, marketplaceConfiguration.OfficialName) || !string.Equals(company.Ie, marketplaceConfiguration.Ie)));
             // A null address always counts as changed. With ?. a null stored field yields null,
             // not false, so a field that is empty in the company record never counts as a
             // difference.
@@ -367,10 +367,9 @@ namespace RalsaZo.Business.Marketplace
             }
             if (marketplaceConfiguration.AddressZipcode != null)
             {
-                // Trimmed and cut to 8 characters but, unlike the company zip code, not stripped
-                // to digits, so "01234-567" becomes "01234-56" and then differs from the company
-                // value.
-                marketplaceConfiguration.AddressZipcode = Text.MaxLength(marketplaceConfiguration.AddressZipcode.Trim(), 8);
+                // Trimmed, stripped to digits and cut to 8 characters, like the company zip code,
+                // so "01234-567" becomes "01234567".
+                marketplaceConfiguration.AddressZipcode = Text.MaxLength(Text.GetNumericCharacters(marketplaceConfiguration.AddressZipcode.Trim()), 8);
             }
             if (marketplaceConfiguration.AddressCity != null)
             {
