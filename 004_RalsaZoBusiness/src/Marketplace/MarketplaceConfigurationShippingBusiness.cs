@@ -51,6 +51,7 @@ namespace RalsaZo.Business.Marketplace
                 }
                 else
                 {
+                    item.InstallID = installAttributes.ClientId;
                     // Compares only top-level members, so a change inside a child object alone
                     // does not trigger an update.
                     var judge = new KellermanSoftware.CompareNetObjects.CompareLogic { Config = { CompareChildren = false } };
