@@ -217,8 +217,8 @@ namespace RalsaZo.Business.Marketplace
 
             List<PaymentType> paymentTypes = new RalsaZo.Business.Financial.PaymentTypeBusiness(installAttributes, logger).ListAll();
 
-            paymentTypes = paymentTypes.Where(x => x.EcfAlias.Equals(PAYMENT_TYPE_BOLETO_MARKETPLACE) ||
-                                                   x.EcfAlias.Equals(PAYMENT_TYPE_CREDIT_CARD_MARKETPLACE) ).ToList();
+            paymentTypes = paymentTypes.Where(x => PAYMENT_TYPE_BOLETO_MARKETPLACE.Equals(x.EcfAlias) ||
+                                                   PAYMENT_TYPE_CREDIT_CARD_MARKETPLACE.Equals(x.EcfAlias) ).ToList();
 
 
             if(paymentTypes != null)
@@ -454,8 +454,8 @@ namespace RalsaZo.Business.Marketplace
 
             List<PaymentType> paymentTypes = new RalsaZo.Business.Financial.PaymentTypeBusiness(installAttributes, logger).ListAll();
 
-            paymentTypes = paymentTypes.Where(x => x.EcfAlias.Equals(PAYMENT_TYPE_BOLETO_MARKETPLACE) || 
-                                                   x.EcfAlias.Equals(PAYMENT_TYPE_CREDIT_CARD_MARKETPLACE) ).ToList();
+            paymentTypes = paymentTypes.Where(x => PAYMENT_TYPE_BOLETO_MARKETPLACE.Equals(x.EcfAlias) || 
+                                                   PAYMENT_TYPE_CREDIT_CARD_MARKETPLACE.Equals(x.EcfAlias) ).ToList();
 
             if (paymentTypes != null)
             {
@@ -537,9 +537,9 @@ namespace RalsaZo.Business.Marketplace
             RalsaZo.Models.General.ImportTableValidate result;
             Stopwatch sw = Stopwatch.StartNew();
 
-            // Any failure inside, including validation errors such as missing columns, is reported
-            // to the caller as an access failure, with the original error kept as the inner
-            // exception.
+            // Validation errors such as missing columns (InvalidOperationException) pass through
+            // with their own message; any other failure is reported to the caller as an access
+            // failure, with the original error kept as the inner exception.
             try
             {
                 using (var xlsStream = AmazonHelper.DownloadStreamUsingS3ItemFullUrl(s3Place, installAttributes.ClientId, s3ItemFullUrl))
@@ -547,6 +547,10 @@ namespace RalsaZo.Business.Marketplace
                     result = ValidateImportFile(xlsStream, checkInDatabase, true);
                     sw.Stop();
                 }
+            }
+            catch (InvalidOperationException)
+            {
+                throw;
             }
             catch(Exception exc)
             {
@@ -686,6 +690,8 @@ namespace RalsaZo.Business.Marketplace
                     // the totals. Validation below also runs on them.
                     if(Database.IsDataRowEmpty(row, dataTable.Columns.Count))
                     {
+                        itemXLS.SellMarketplace = string.Empty;
+                        itemXLS.Unit = string.Empty;
                         continue;
                     }
 
@@ -1041,16 +1047,16 @@ namespace RalsaZo.Business.Marketplace
             List<RalsaZo.Models.Common.ExportColumnInfo> columns = new List<ExportColumnInfo>();
             columns.Add(new ExportColumnInfo { Name = "Código Interno"});
             columns.Add(new ExportColumnInfo { Name = "Código de Barras"});
-            columns.Add(new ExportColumnInfo { Name = "Nome"});
+            columns.Add(new ExportColumnInfo { Name = "Nome no Marketplace"});
             columns.Add(new ExportColumnInfo { Name = "Marca"});
             columns.Add(new ExportColumnInfo { Name = "Unidade"});
             columns.Add(new ExportColumnInfo { Name = "Movimenta Estoque"});
-            columns.Add(new ExportColumnInfo { Name = "Quantidade em Estoque"});
-            columns.Add(new ExportColumnInfo { Name = "Preço no Marketplace"});
-            columns.Add(new ExportColumnInfo { Name = "Altura" });
-            columns.Add(new ExportColumnInfo { Name = "Largura"});
-            columns.Add(new ExportColumnInfo { Name = "Profundidade"});
-            columns.Add(new ExportColumnInfo { Name = "Peso"});
+            columns.Add(new ExportColumnInfo { Name = "Quantidade Estoque"});
+            columns.Add(new ExportColumnInfo { Name = "Preço Marketplace"});
+            columns.Add(new ExportColumnInfo { Name = "Altura (cm)" });
+            columns.Add(new ExportColumnInfo { Name = "Largura (cm)"});
+            columns.Add(new ExportColumnInfo { Name = "Profundidade (cm)"});
+            columns.Add(new ExportColumnInfo { Name = "Peso (Kg)"});
             columns.Add(new ExportColumnInfo { Name = "Vender no Marketplace" });
             columns.Add(new ExportColumnInfo { Name = "Tipo"});
             columns.Add(new ExportColumnInfo { Name = "NCM"});
@@ -1060,7 +1066,7 @@ namespace RalsaZo.Business.Marketplace
             columns.Add(new ExportColumnInfo { Name = "Image2" });
             columns.Add(new ExportColumnInfo { Name = "Image3"});
             columns.Add(new ExportColumnInfo { Name = "Image4"});
-            columns.Add(new ExportColumnInfo { Name = "Descrição"});
+            columns.Add(new ExportColumnInfo { Name = "Descrição do Produto"});
 
             if (showErrorsColumn)
             {
@@ -1235,8 +1241,9 @@ namespace RalsaZo.Business.Marketplace
             marketplaceItemXls.MarketplacePrice = item.MarketplacePrice.ToString();
             marketplaceItemXls.Type = GetTaxItemTypeValueByInItemType(item.TaxItemTypeID.HasValue ? item.TaxItemTypeID.Value : 0);
             marketplaceItemXls.Ncm = item.Ncm != null ? item.Ncm.NcmCode : null;
-            // Origin is taken from the CEST name, not from CstID.
-            marketplaceItemXls.Origin = item.Cest != null ? item.Cest.Name : null;
+            // Origin is taken from CstID, using the same texts as the import.
+            var dictCest = new Dictionary<int, string>() { { 0, "nacional" }, { 1, "estrangeira - importacao direta" }, { 2, "estrangeira - adquirida no mercado interno" } };
+            marketplaceItemXls.Origin = item.CstID != null && dictCest.ContainsKey(Convert.ToInt32(item.CstID)) ? dictCest[Convert.ToInt32(item.CstID)] : null;
             marketplaceItemXls.Cest = item.Cest != null ? item.Cest.CestCode : null;
 
             if(item.ItemImageList != null)
