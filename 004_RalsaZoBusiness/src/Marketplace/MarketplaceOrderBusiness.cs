@@ -182,7 +182,20 @@ namespace RalsaZo.Business.Marketplace
                     saleOrder = saleOrderBusiness.Save(saleOrder);
 
                     // Validar pagamento via Pay Faster
-                    PayFasterResponse payFasterResponse = SendPaymentPayfaster(saleOrder, payment, coupon);
+                    PayFasterResponse payFasterResponse;
+                    try
+                    {
+                        payFasterResponse = SendPaymentPayfaster(saleOrder, payment, coupon);
+                    }
+                    catch
+                    {
+                        // Cancela o pedido pois a transação não foi concluída
+                        if (saleOrder.SaleOrderID > 0)
+                        {
+                            saleOrderBusiness.Cancel(saleOrder.SaleOrderID);
+                        }
+                        throw;
+                    }
 
                     int status = payFasterResponse.transactionId != null && payFasterResponse.transactionStatusId != null ? payFasterResponse.transactionStatusId.Value : 2;
 
@@ -456,7 +469,7 @@ namespace RalsaZo.Business.Marketplace
 
             List<PaymentType> paymentTypeList = new PaymentTypeBusiness(installAttributes, logger).ListAll();
 
-            List<PaymentType> paymentTypeListFiltred = paymentTypeList.Where(x => x.EcfAlias.Equals("BOLETOPAYFASTER") || x.EcfAlias.Equals("CREDITPAYFASTER")).ToList();
+            List<PaymentType> paymentTypeListFiltred = paymentTypeList.Where(x => "BOLETOPAYFASTER".Equals(x.EcfAlias) || "CREDITPAYFASTER".Equals(x.EcfAlias)).ToList();
 
             PaymentCondition paymentCondition = new PaymentCondition();
 
@@ -536,11 +549,11 @@ namespace RalsaZo.Business.Marketplace
 
             int payFasterPaymentType = 0;
 
-            if (paymentType.EcfAlias.Equals("BOLETOPAYFASTER"))
+            if ("BOLETOPAYFASTER".Equals(paymentType.EcfAlias))
             {
                 payFasterPaymentType = (int)PayfasterPaymentTypeEnum.Boleto;
             }
-            else if (paymentType.EcfAlias.Equals("CREDITPAYFASTER"))
+            else if ("CREDITPAYFASTER".Equals(paymentType.EcfAlias))
             {
                 payFasterPaymentType = (int)PayfasterPaymentTypeEnum.Credito;
             }
@@ -607,7 +620,7 @@ namespace RalsaZo.Business.Marketplace
                 description = "",
                 holderName = payment.holderName,
                 email = saleOrder.Client.Email,
-                isCNPJ = !Validation.IsCnpj(payment.DocumentNumber),
+                isCNPJ = Validation.IsCnpj(payment.DocumentNumber),
                 documentNumber = payment.DocumentNumber,
                 phoneNumber = saleOrder.Client.Phone,
                 cellNumber = saleOrder.Client.Mobile,
@@ -862,11 +875,11 @@ namespace RalsaZo.Business.Marketplace
             PermissionConfigurationBusiness permissionConfigurationBusiness = new PermissionConfigurationBusiness(installAttributes, logger);
             permissionConfigurationBusiness.GetPermissionValue(permissions, RalsaZo.Models.Security.EnumPermissions.EnablesVariablesEditExportExcelOrder);
 
-            IWorkbook wk = new HSSFWorkbook();
+            IWorkbook wk = new XSSFWorkbook();
 
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xls)
             {
-                wk = new XSSFWorkbook();
+                wk = new HSSFWorkbook();
             }
 
             ISheet sheet = wk.CreateSheet("Pedidos");
@@ -1056,11 +1069,11 @@ namespace RalsaZo.Business.Marketplace
             PermissionConfigurationBusiness permissionConfigurationBusiness = new PermissionConfigurationBusiness(installAttributes, logger);
             permissionConfigurationBusiness.GetPermissionValue(permissions, RalsaZo.Models.Security.EnumPermissions.EnablesVariablesEditExportExcelOrder);
 
-            IWorkbook wk = new HSSFWorkbook();
+            IWorkbook wk = new XSSFWorkbook();
 
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xls)
             {
-                wk = new XSSFWorkbook();
+                wk = new HSSFWorkbook();
             }
 
             Dictionary<int, ISheet> sheets = new Dictionary<int, ISheet>();
