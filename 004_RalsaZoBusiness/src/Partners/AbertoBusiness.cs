@@ -62,8 +62,11 @@ namespace RalsaZo.Business.Partners
             client.AddDefaultHeader("scope", "Basic");
 
             var restRequest = new RestRequest();
-            restRequest.Method = Method.Get;
-            restRequest.AddParameter("text/json", request, ParameterType.RequestBody);
+            restRequest.Method = Method.Post;
+            restRequest.AddParameter("client_id", request.client_Id);
+            restRequest.AddParameter("client_secret", request.client_secret);
+            restRequest.AddParameter("grant_type", "client_credentials");
+            restRequest.AddParameter("scope", "Basic");
             var response = client.Execute(restRequest);
 
             // IsSuccessful is false both on transport failure and on a non-2xx status, so a null
