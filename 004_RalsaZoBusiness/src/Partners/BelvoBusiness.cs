@@ -97,16 +97,21 @@ namespace RalsaZo.Business.Partners
 
             List<FinancialAccount> accountList = new FinancialAccountBusiness(installAttributes, logger).ListOpenFinanceAccounts(linked);
             List<Bank> bankList = ListFinancialBanks();
+            List<FinancialReceivableAccount> receivableAccountList = new FinancialReceivableAccountBusiness(installAttributes, logger).ListOpenFinanceReceivableAccount();
 
-            // Every link returned for this client that no local account points to is queued for
-            // deletion at the aggregator. An account whose link is not in the returned list keeps
-            // an empty status and is cleared below. If GetLinks stops early on an error, only the
-            // pages read so far are compared.
-            GetLinks(installAttributes.ClientId)?.ForEach(l =>
+            // Every link returned for this client that no local bank or receivable account points
+            // to is queued for deletion at the aggregator. An account whose link is not in the
+            // returned list keeps an empty status and is cleared below. If GetLinks fails, it
+            // returns null and nothing is compared or cleared.
+            var links = GetLinks(installAttributes.ClientId);
+            links?.ForEach(l =>
             {
                 var account = accountList.FirstOrDefault(x => x.OpenFinanceLink == GetOpenFinanceLink(l.id));
                 if (account == null)
-                    linksToDelete.Add(l.id);
+                {
+                    if (receivableAccountList?.Any(x => x.OpenFinanceLink == GetOpenFinanceLink(l.id)) != true)
+                        linksToDelete.Add(l.id);
+                }
                 else
                     account.OpenFinanceStatus = l.status;
             });
@@ -116,7 +121,7 @@ namespace RalsaZo.Business.Partners
                 // A stored link with no status means the aggregator did not return that link, so
                 // the local reference is dropped. It is blanked in memory at once so this response
                 // already shows the account as unlinked, before the background clear has run.
-                if (!string.IsNullOrEmpty(a.OpenFinanceLink) && string.IsNullOrEmpty(a.OpenFinanceStatus))
+                if (links != null && !string.IsNullOrEmpty(a.OpenFinanceLink) && string.IsNullOrEmpty(a.OpenFinanceStatus))
                 {
                     accountsToClear.Add(a.AccountID);
                     a.OpenFinanceLink = string.Empty;
@@ -192,8 +197,8 @@ namespace RalsaZo.Business.Partners
             int page = 0;
             try
             {
-                // Pages start at 1 and continue while the response reports a next page. A first
-                // response that is null ends in the catch, which returns whatever was collected.
+                // Pages start at 1 and continue while the response reports a next page. A
+                // response that is null ends in the catch, which returns null.
                 while (response == null || response.next != null)
                 {
                     page++;
@@ -203,10 +208,9 @@ namespace RalsaZo.Business.Partners
             }
             catch
             {
-                // Any API failure is swallowed here and a partial list is returned. Callers then
-                // treat links on unread pages as missing, which leads them to clear those
-                // accounts.
-                return links;
+                // Any API failure is swallowed here and null is returned, so callers can tell an
+                // incomplete read apart from a complete list and skip clearing accounts.
+                return null;
             }
             return links;
         }
@@ -687,8 +691,8 @@ namespace RalsaZo.Business.Partners
 
         /// <summary>
         /// Same reconciliation as ListFinancialAccounts, applied to card-receivable accounts. Both
-        /// share the client's link list, so a link owned only by a bank account is not matched here
-        /// and is queued for deletion.
+        /// share the client's link list, so a link owned by a bank account is kept and not queued
+        /// for deletion.
         /// </summary>
         public List<FinancialReceivableAccount> ListFinancialReceivableAccount()
         {
@@ -697,19 +701,24 @@ namespace RalsaZo.Business.Partners
 
             List<FinancialReceivableAccount> financialReceivableAccountList = new FinancialReceivableAccountBusiness(installAttributes, logger).ListOpenFinanceReceivableAccount();
             List<InstitutionReceivableAccount> institutionList = new InstitutionReceivableAccountBusiness(installAttributes, logger).List();
+            List<FinancialAccount> bankAccountList = new FinancialAccountBusiness(installAttributes, logger).ListOpenFinanceAccounts(false);
 
-            GetLinks(installAttributes.ClientId)?.ForEach(l =>
+            var links = GetLinks(installAttributes.ClientId);
+            links?.ForEach(l =>
             {
                 var account = financialReceivableAccountList.FirstOrDefault(x => x.OpenFinanceLink == GetOpenFinanceLink(l.id));
                 if (account == null)
-                    linksToDelete.Add(l.id);
+                {
+                    if (bankAccountList?.Any(x => x.OpenFinanceLink == GetOpenFinanceLink(l.id)) != true)
+                        linksToDelete.Add(l.id);
+                }
                 else
                     account.OpenFinanceStatus = l.status;
             });
 
             financialReceivableAccountList.ForEach(financialReceivableAccount =>
             {
-                if (!string.IsNullOrEmpty(financialReceivableAccount.OpenFinanceLink) && string.IsNullOrEmpty(financialReceivableAccount.OpenFinanceStatus))
+                if (links != null && !string.IsNullOrEmpty(financialReceivableAccount.OpenFinanceLink) && string.IsNullOrEmpty(financialReceivableAccount.OpenFinanceStatus))
                 {
                     accountsToClear.Add(financialReceivableAccount.ReceivableAccountID);
                     financialReceivableAccount.OpenFinanceLink = string.Empty;
