@@ -62,6 +62,7 @@ namespace RalsaZo.Business.Partners
         /// only after the save.
         /// </summary>
         public Account ConfigSave(Account boavistaAccount, string sourceIP, string userAgent, bool isMobile, string urlReferer) { 
+            bool requestedActive = boavistaAccount.IsActive;
             try
             {
                 if (boavistaAccount.IsActive)
@@ -71,8 +72,8 @@ namespace RalsaZo.Business.Partners
                 }
                 else
                 {
-                    // Clearing the cached flag on an explicit deactivation keeps the check below
-                    // from treating a deliberate switch-off as a failed activation.
+                    // An explicit deactivation also clears the cached flag, so IsActive reports
+                    // the switch-off at once.
                     this._account.IsActive = false;
                 }
             }
@@ -86,10 +87,10 @@ namespace RalsaZo.Business.Partners
                 PartnersBusiness partnersBusiness = new PartnersBusiness(this.installAttributes, this.logger);
                 partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BoaVista, JsonHelper.Serialize<Account>(boavistaAccount, true, false, false), (string)null, true);
 
-                // This is true only when the account was active and the tracking insert just
+                // This is true only when activation was requested and the tracking insert just
                 // failed. The inactive configuration is already saved, so the exception tells the
                 // caller it was switched off.
-                if (this._account.IsActive && !boavistaAccount.IsActive)
+                if (requestedActive && !boavistaAccount.IsActive)
                 {
                     throw new InvalidOperationException("CNPJ inválido. Dados informados divergentes do cadastro. Verifique as configurações da empresa.");
                 }
@@ -767,13 +768,13 @@ namespace RalsaZo.Business.Partners
         public bool ParseReturnFile(string fileName, Stream fileStream, StringBuilder sb)
         {
             try {
-                if (fileName.Substring(0, 4) != "GALVOVAN")
+                if (!fileName.StartsWith("GALVOVAN", StringComparison.Ordinal))
                 {
                     // outros fornecedores destinam arquivos ao Boa Vista
                     return true;
                 }
 
-                switch (fileName.Substring(0, 7))
+                switch (fileName.Substring(0, Math.Min(11, fileName.Length)))
                 {
                     case "GALVOVAN708":
                         this.ParseRemittanceRegisterFile(fileName, fileStream, sb);
