@@ -483,7 +483,7 @@ namespace RalsaZo.Business.Partners
 				}
 				if (!string.IsNullOrEmpty(cpfCliente))
 				{
-					BrabedorWLAddAttendance(url, authResponse.access_token, codMomento, cpfCliente, cnpjEmpreendimento, installID, descRealizacao);
+					BrabedorWLAddAttendance(url, authResponse.access_token, codMomento, cpfCliente, cnpjEmpreendimento, installID, descRealizacao, dataAtendimento);
 				}
 			}).ConfigureAwait(false);
 		}
