@@ -97,11 +97,11 @@ namespace RalsaZo.Business.Partners.BradescoSeguros
             // order on day 5 and today on the 20th, the cycle runs from the 5th of this month to
             // the 5th of the next. With today on the 3rd, it runs from the 5th of last month.
             DateOnly ciclo = Ancorar(hoje.Year, hoje.Month, dataPedido.Day);
-            // AddMonths keeps the clamped day: an order on day 31 with today on 15 April anchors
-            // at 30 April, which steps back to 30 March, not 31 March.
-            if (hoje < ciclo) ciclo = ciclo.AddMonths(-1);
+            // Each month is anchored again from the order's day: an order on day 31 with today on
+            // 15 April anchors at 30 April, which steps back to 31 March.
+            if (hoje < ciclo) ciclo = Ancorar(hoje.AddMonths(-1).Year, hoje.AddMonths(-1).Month, dataPedido.Day);
 
-            return (ciclo, ciclo.AddMonths(1));
+            return (ciclo, Ancorar(ciclo.AddMonths(1).Year, ciclo.AddMonths(1).Month, dataPedido.Day));
         }
 
         /// <summary>
