@@ -684,7 +684,7 @@ namespace RalsaZo.Business.Partners.Brinks
                                         .Replace("[CompanyAddress]", companyAddress.Address + ", " + companyAddress.Number + " " + companyAddress.Complement)
                                         .Replace("[FullCompanyAddress1]", companyAddress.Address + ", " + companyAddress.Number + " " + companyAddress.Complement)
                                         .Replace("[FullCompanyAddress2]", companyAddress.District + " " + companyAddress.City + ", " + companyAddress.State)
-                                        .Replace("[FullCompanyAddress3]", companyAddress.Zipcode)
+                                        .Replace("[FullCompanyAddress3]", companyAddress.ZipCode)
                                         .Replace("[CompanyCep]", companyAddress.ZipCode)
                                         .Replace("[CompanyCity]", companyAddress.City)
                                         .Replace("[CompanyState]", companyAddress.State)
