@@ -322,7 +322,7 @@ namespace RalsaZo.Business.Partners.Brinks
                 {
                     // The raw failure is logged first in its own try, so a logger fault cannot
                     // hide the real error.
-                    _logger.WriteError(null, "Auth Failed", "AccessKey: [" + brinksAPIConfig.ApiAccessKey + "] URL: [" + brinksAPIConfig.ApiUrl + "]  Response: " + response.Serialize());
+                    _logger.WriteError(null, "Auth Failed", "AccessKey: [" + brinksAPIConfig.ApiAccessKey + "] URL: [" + brinksAPIConfig.ApiUrl + "]  Status: " + response.StatusCode + "  Response: " + response.Content);
                 }
                 catch (Exception) { }
 
@@ -650,7 +650,7 @@ namespace RalsaZo.Business.Partners.Brinks
                 builder.Append("Content: ");
                 builder.AppendLine(response.Content);
                 builder.Append("  Response: ");
-                builder.AppendLine(response.Serialize());
+                builder.AppendLine(new { response.StatusCode, response.StatusDescription, response.ResponseStatus, response.ErrorMessage, response.ResponseUri }.Serialize());
             }
 
             if (throwError)
