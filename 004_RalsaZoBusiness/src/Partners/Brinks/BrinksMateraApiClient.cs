@@ -78,7 +78,7 @@ namespace RalsaZo.Business.Partners.Brinks
             if (!response.IsSuccessful)
             {
                 //Handling Insufficient Balance Result 
-                if (response.Content.Contains("sufficient"))
+                if (response.Content != null && response.Content.Contains("sufficient"))
                     return ServiceResult<MobilePhoneRechargeData>.BuildFail("INSUFFICIENT_FUND_TO_RECHARGE");
                 //Generic Error
                 var errorMessage = LogError(response, "RechargeMobilePhoneNumber", JsonHelper.Serialize(requestData), MethodBase.GetCurrentMethod());
