@@ -147,7 +147,7 @@ namespace RalsaZo.Business.Partners.Btg
             Stopwatch sw = Stopwatch.StartNew();
 
             var response = this.restClientApi.Execute<Account>(request);
-            if (!response.IsSuccessful)
+            if (!response.IsSuccessStatusCode)
             {
                 string error = Guid.NewGuid().ToString();
                 this.logger.WriteError(response.ErrorException, $"{kibana} -- ErrorRef:{error}", $"ErrorRef:{error}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), sw.ElapsedMilliseconds);
