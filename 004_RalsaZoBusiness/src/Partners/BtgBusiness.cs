@@ -374,11 +374,11 @@ namespace RalsaZo.Business.Partners
         void SaveConfig(UserConfig userData, string logMessage)
         {
             // With ClientId 0, the save goes to the install found by CNPJ during GetAccessToken
-            // via a fake InstallAttributes; the cache key still uses ClientId 0.
+            // via a fake InstallAttributes; the cache key uses that install as well.
             if (installAttributes.ClientId == 0) {
                 new PartnersBusiness(InstallAttributes.CreateFake(installIDBtg, ""), logger).CompanyPartnerConfigSave(partnerEnum, JsonHelper.Serialize(userData), null, true);
                 this.logger.WriteMessage($"Btg: SaveConfig - {logMessage}", JsonHelper.Serialize(new { userData.account, userData.financialAccount }), System.Reflection.MethodBase.GetCurrentMethod());
-                this.CacheConfig(userData);
+                RedisHelper.SetCache(this.logger, $"btg-install-config-{installIDBtg}", userData, TimeSpan.FromMinutes(60));
                 return;
             }
             this.partnersBusiness.CompanyPartnerConfigSave(partnerEnum, JsonHelper.Serialize(userData), null, true);
