@@ -671,8 +671,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     // alone. Each group is then saved with the item's id, which exists only after
                     // ItemSave.
                     var groupsItem = new List<DeliveryAppsItemOptionGroup>();
-                    groupsItem.AddRange(item.Groups);
-                    item.Groups.Clear();
+                    groupsItem.AddRange(item.Groups ?? new List<DeliveryAppsItemOptionGroup>());
+                    item.Groups?.Clear();
 
                     // Reusing the local id of an item already mapped to this partner makes a
                     // re-import update the row instead of inserting a new one.
@@ -701,8 +701,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         // Options are detached for the same reason as groups: each needs the
                         // group's id, which is set when the group is saved.
                         var options = new List<DeliveryAppsItemOption>();
-                        options.AddRange(group.Options);
-                        group.Options.Clear();
+                        options.AddRange(group.Options ?? new List<DeliveryAppsItemOption>());
+                        group.Options?.Clear();
 
                         deliveryAppsBusiness.ItemOptionGroupSave(group, group.GetPartnerData(_account.Partner));
 
@@ -1057,7 +1057,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                .ListAll()
                .FirstOrDefault(x =>
                (x.PartnerID == _account.Partner) ||
-               (x.EcfAlias.Equals(GetPaymentName(), StringComparison.CurrentCultureIgnoreCase)));
+               (string.Equals(x.EcfAlias, GetPaymentName(), StringComparison.CurrentCultureIgnoreCase)));
         }
 
         private string GetPaymentName()
@@ -1906,9 +1906,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             Image image = null;
 
-            using (MemoryStream ms = new MemoryStream(buf))
+            MemoryStream ms = new MemoryStream(buf);
             {
-                // The image is created from a stream that is disposed right after.
+                // The stream stays open for the lifetime of the image, as GDI+ requires.
                 image = Image.FromStream(ms);
             }
 
