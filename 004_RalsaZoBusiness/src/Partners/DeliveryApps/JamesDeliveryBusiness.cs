@@ -148,10 +148,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
             foreach (var item in items)
             {
-                // Items missing a category, a description or an image with both InMain and
-                // InMarketplace false are skipped without notice. Subcategory is not checked here
-                // and is read below.
-                if (item.Item != null && item.Item.Category != null && !string.IsNullOrEmpty(item.Item.Description) && item.Item.ItemImageList.Any(i => !i.InMain && !i.InMarketplace))
+                // Items missing a category, a subcategory, a description or an image with both
+                // InMain and InMarketplace false are skipped without notice.
+                if (item.Item != null && item.Item.Category != null && item.Item.Subcategory != null && !string.IsNullOrEmpty(item.Item.Description) && item.Item.ItemImageList.Any(i => !i.InMain && !i.InMarketplace))
                 {
                     // Stock published is a percentage of current stock, truncated. For example 37
                     // in stock at 10% gives (int)3.7 = 3. It is 0 when inactive or when no
@@ -267,7 +266,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 jamesDeliveryIntegrationJobPayProductStockRequest.Add(
                     new JamesDeliveryIntegrationJobPayProductStockRequest(
                         x.ItemID,
-                        x.IsActive.HasValue &&  (bool)x.IsActive ? (int)( x.Item.StockCurrent * ((decimal)x.PercentageStock.Value /100)) : 0)
+                        x.IsActive.HasValue &&  (bool)x.IsActive && x.Item != null ? (int)( x.Item.StockCurrent * ((decimal)(x.PercentageStock ?? 0) /100)) : 0)
                     ); //4% = 0.04
                     
             });
