@@ -244,8 +244,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public override DeliveryAppsMerchant MerchantInterrupt()
         {
-            // This needs an existing Merchant object. The pause is saved locally only and sent to
+            // A missing Merchant object is created first. The pause is saved locally only and sent to
             // no API. It affects polling through IsOpen.
+            _account.Merchant = _account.Merchant ?? new DeliveryAppsMerchant();
             _account.Merchant.IsOpen = false;
             _account.Merchant.Title = "Em pausa indefinida";
             _account.Merchant.SubTitle = "remova a pausa clicando em 'cessar'";
@@ -255,6 +256,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public override DeliveryAppsMerchant MerchantRemoveInterrupt()
         {
+            _account.Merchant = _account.Merchant ?? new DeliveryAppsMerchant();
             _account.Merchant.IsOpen = true;
             _account.Merchant.Title = "Operando normalmente";
             _account.Merchant.SubTitle = "para interromper a atividade click em 'interromper'";
@@ -406,9 +408,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     weekHour.dayOfWeek.Add(period.DayOfWeek);
                     weekHour.timePeriods = new Timeperiods();
                     // Service hours are converted to UTC before formatting, and the literal "Z"
-                    // labels the result as UTC. AvailabilityCreate formats the same periods
-                    // without converting them, so on a server that is not on UTC the two lists
-                    // show different clock times. For example, 18:00 local at UTC-3 is sent here
+                    // labels the result as UTC. AvailabilityCreate converts the same periods the
+                    // same way, so the two lists show the same clock times. For example, 18:00
+                    // local at UTC-3 is sent here
                     // as "21:00:00.000Z".
                     weekHour.timePeriods.startTime = DateTime.ParseExact(period.StartTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToUniversalTime().ToString("HH:mm:ss.000Z");
                     weekHour.timePeriods.endTime = DateTime.ParseExact(period.EndTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToUniversalTime().ToString("HH:mm:ss.000Z");
@@ -578,7 +580,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         // optionGroupsId is filled only when some group has at least one option.
                         // Once that holds, every group id is added, including groups with no
                         // options, which OptionGroupCreate does not publish.
-                        if (item.Groups != null && item.Groups.Count > 0 && item.Groups.SelectMany((DeliveryAppsItemOptionGroup x) => x.Options) != null && item.Groups.SelectMany((DeliveryAppsItemOptionGroup x) => x.Options).ToList().Count > 0)
+                        if (item.Groups != null && item.Groups.Count > 0 && item.Groups.SelectMany((DeliveryAppsItemOptionGroup x) => x.Options ?? Enumerable.Empty<DeliveryAppsItemOption>()) != null && item.Groups.SelectMany((DeliveryAppsItemOptionGroup x) => x.Options ?? Enumerable.Empty<DeliveryAppsItemOption>()).ToList().Count > 0)
                         {
                             item.Groups.ForEach(delegate (DeliveryAppsItemOptionGroup group)
                             {
@@ -664,12 +666,12 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     hour.dayOfWeek = new List<string>();
                     hour.dayOfWeek.Add(period.DayOfWeek);
                     hour.timePeriods = new Timeperiods();
-                    // Unlike ServiceCreate, this keeps the local clock time and still adds the
-                    // literal "Z" suffix. StartTime and EndTime must match
+                    // Like ServiceCreate, this converts to UTC before adding the literal "Z"
+                    // suffix. StartTime and EndTime must match
                     // "yyyy-MM-ddTHH:mm:ss.fff" exactly, or ParseExact throws and the whole
                     // company build stops.
-                    hour.timePeriods.startTime = DateTime.ParseExact(period.StartTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToString("HH:mm:ss.000Z");
-                    hour.timePeriods.endTime = DateTime.ParseExact(period.EndTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToString("HH:mm:ss.000Z");
+                    hour.timePeriods.startTime = DateTime.ParseExact(period.StartTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToUniversalTime().ToString("HH:mm:ss.000Z");
+                    hour.timePeriods.endTime = DateTime.ParseExact(period.EndTime, "yyyy-MM-ddTHH:mm:ss.fff", CultureInfo.CurrentCulture).ToUniversalTime().ToString("HH:mm:ss.000Z");
                     availability.hours.Add(hour);
                 });
             }
@@ -897,11 +899,11 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 deliveryAppsOrder.DeliveryAddress = AddDeliveryAppsOrderDeliveryAddress(order.delivery.deliveryAddress);
             }
-            // Payments must be set after the vouchers are processed, because the voucher step adds
-            // to Payment and this line then replaces the whole list.
+            // Payments must be set before the vouchers are processed, because the voucher step adds
+            // to the Payment list built here.
             deliveryAppsOrder.Items = AddDeliveryAppsOrderItems(order.items);
-            deliveryAppsOrder.Voucher = AddDeliveryAppsOrderBenefits(order.discounts, deliveryAppsOrder);
             deliveryAppsOrder.Payment = AddDeliveryAppsOrderPayment(order.payments);
+            deliveryAppsOrder.Voucher = AddDeliveryAppsOrderBenefits(order.discounts, deliveryAppsOrder);
             return deliveryAppsOrder;
         }
 
@@ -919,9 +921,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public DeliveryAppsOrderAddress AddDeliveryAppsOrderDeliveryAddress(RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.DeliveryAddress address)
         {
-            // The coordinates are replaced with a new empty object before they are read, so the
-            // order is imported with default coordinates.
-            address.coordinates = new RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Coordinates();
+            // Missing coordinates are replaced with a new empty object before they are read, so
+            // such an order is imported with default coordinates.
+            address.coordinates = address.coordinates ?? new RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Coordinates();
             return new DeliveryAppsOrderAddress
             {
                 Country = (address.country ?? ""),
