@@ -292,7 +292,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                         },
                                         name = option.Name,
                                         description = String.IsNullOrEmpty(option.Description) ? null : option.Description,
-                                        sku = optionPartnerData.ExternalCode,
+                                        sku = optionPartnerData?.ExternalCode,
                                         stockEnum = option.IsActive && optionPartnerData?.IsActive == true ? Rappi.Stock.AVAILABLE : Rappi.Stock.UNAVAILABLE,
                                         typeEnum = Rappi.Type.COMPOSED_ITEM,
                                         price = GetBetterPrice(option),
@@ -353,9 +353,10 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         }
 
         /// <summary>
-        /// Each category receives every item in the list, not only the items in that category.
-        /// Every child is turned into its own group, and each group receives all children as
-        /// options. Example: an item with 2 children yields 2 groups with 2 options each.
+        /// Each category receives only the items in that category. Children are grouped by their
+        /// category id and name (InsertMenu sends every group of an item under the item's id), and
+        /// each group receives its own children as options. Example: an item with 2 children in
+        /// one category yields 1 group with 2 options.
         /// </summary>
         protected List<DeliveryAppsCategory> ParseMenuFromPartner(List<Rappi.Category> categories, List<Rappi.Item> items)
         {
@@ -368,17 +369,17 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 var productCategory = ParseCategoryFromPartner(category);
 
-                foreach (var product in items)
+                foreach (var product in items.Where(x => x.category?.id == category.id))
                 {
                     var item = ParseItemFromPartner(product);
 
                     if (product.children != null)
                     {
-                        foreach (var group in product.children)
+                        foreach (var group in product.children.GroupBy(x => new { x.category.id, x.category.name }))
                         {
-                            var extraGroup = ParseGroupFromPartner(group);
+                            var extraGroup = ParseGroupFromPartner(group.First());
 
-                            foreach (var itm in product.children)
+                            foreach (var itm in group)
                             {
                                 var extra = ParseOptionFromPartner(itm);
                                 extraGroup.Options.Add(extra);
