@@ -40,7 +40,7 @@ namespace RalsaZo.Business.Partners
       {
          List<DeliveryAppsCategory> menuList = MenuGet();
          menuList.FindAll(x => x.PartnersData.Exists(y => y.Partner == partner));
-         if (menuList == null && menuList.Count == 0)
+         if (menuList == null || menuList.Count == 0)
             throw new Exception("Não foi possivel encontrar nenhuma categoria que pertencesse ao ifood");
          DeliveryAppsIntegrationBusiness.Factory(partner, installAttributes, logger).SyncMenuToPartner(menuList, partialCategory);
       }
@@ -208,7 +208,7 @@ namespace RalsaZo.Business.Partners
 
       public DeliveryAppsPartnerAccount AccountGet(PartnersEnum partner, bool createIfNotExists = false, PartnersEnum? openDeliveryEnum = null)
       {
-         return DeliveryAppsIntegrationBusiness.Factory(partner, installAttributes, logger, null).AccountGet(createIfNotExists);
+         return DeliveryAppsIntegrationBusiness.Factory(partner, installAttributes, logger, openDeliveryEnum).AccountGet(createIfNotExists);
       }
 
       public List<DeliveryAppsPartnerAccount> AccountListGet(PartnersEnum partner, bool createIfNotExists = false, PartnersEnum? openDeliveryEnum = null)
