@@ -138,7 +138,9 @@ namespace RalsaZo.Business.Partners.FidelityProgram
         {
             var resultRequest = GetResponseAPI<BeblueSendSMSTokenReceive, object>($"sales/payments/sendSmsCode/{request.TaxId}", Method.Get, null);
 
-            return new TokenFidelity { StatusCode = resultRequest == null ? System.Net.HttpStatusCode.OK : System.Net.HttpStatusCode.InternalServerError };
+            // GetResponseAPI throws on any unsuccessful reply, so getting here means the partner
+            // accepted the request, whether its reply has a body or is empty (null).
+            return new TokenFidelity { StatusCode = System.Net.HttpStatusCode.OK };
         }
 
         public override TokenFidelity TokenValidation(TokenFidelityRequest request)
