@@ -164,7 +164,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram {
 
                 return true;
             } catch {
-                return true;
+                return false;
             }
         }
     }
