@@ -739,7 +739,7 @@ namespace RalsaZo.Business.Partners.FitBank
             _request.AddJsonBody(fitbankQuery);
 
             // This blocks on the async call, so the public methods stay synchronous for callers.
-            var response = client.PostAsync(_request).Result;
+            var response = client.ExecutePostAsync(_request).Result;
 
             // The retry flag stops the recursion: the second call passes true, so a second 404
             // falls through to deserialization instead of looping. The second attempt always
