@@ -416,7 +416,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
                 partnerTransaction.TransactionCpfCnpj = identifier;
                 partnerTransaction.JsonResponse = payload;
-                partnerTransaction.ExternalReference = $"{request.QRCodeInfos.DocumentNumber}§{request.DocumentNumber}";
+                partnerTransaction.ExternalReference = $"{request.QRCodeInfos?.DocumentNumber}§{request.DocumentNumber}";
                 partnerTransaction.IsPayed = true;
 
                 partnerTransaction = partnerTransactionBusiness.Save(partnerTransaction);
@@ -575,7 +575,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
             FitBankBusiness fitBankBusiness = new FitBankBusiness(InstallAttributes.CreateFake(config.InstallID), logger);
 
-            if (!config.AccountKey.Equals(request.AccountKey))
+            if (!object.Equals(config.AccountKey, request.AccountKey))
             {
                 config.AccountKey = request.AccountKey;
             }
