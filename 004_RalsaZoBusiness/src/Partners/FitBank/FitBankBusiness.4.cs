@@ -91,11 +91,9 @@ namespace RalsaZo.Business.Partners.FitBank {
                 throw new Exception("Cnpj inválido ou não encontrado.");
             }
             // The stored partner config is found by matching the literal fragment
-            // "TaxNumber":"<value>" inside the JSON, using the raw form value. It matches only
-            // when the form's tax number has the same formatting as the saved one, which is digits
-            // only because that is how it is saved. The lookup result is dereferenced below with
-            // no null check.
-            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber}\"");
+            // "TaxNumber":"<value>" inside the JSON, using the form value reduced to digits,
+            // which is how it is saved. When no config is found, a new one is started below.
+            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber.OnlyNumbers().Trim()}\"");
 
             var personInfos = new List<PersonInfo>();
             personInfos.Add(new PersonInfo { PersonInfoType = 1, PersonInfoValue = inviteForm.Responsible.Mail });
@@ -121,7 +119,7 @@ namespace RalsaZo.Business.Partners.FitBank {
                 throw new Exception(GetApiErrorMessage("Erro ao atualizar conta", response, "AccountKey não retornada"));
             }
 
-            var config = configPartner.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
+            var config = configPartner?.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
             config.InstallID = installAttributes.ClientId;
             config.TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim();
             config.AccountKey = response.RequestIdentifier;
@@ -173,6 +171,12 @@ namespace RalsaZo.Business.Partners.FitBank {
             } };
 
             var response = apiClient.AccountFull(data);
+            if (response == null || !response.Success) {
+                throw new Exception(GetApiErrorMessage("Erro ao criar conta completa", response));
+            }
+            else if (String.IsNullOrEmpty(response.AccountKey)) {
+                throw new Exception(GetApiErrorMessage("Erro ao criar conta completa", response, "AccountKey não retornada"));
+            }
             if (!String.IsNullOrEmpty(cnpjdata.LegalNature)) {
                 inviteForm.LegalNature = cnpjdata.LegalNature;
             }
@@ -186,16 +190,9 @@ namespace RalsaZo.Business.Partners.FitBank {
                 Source = SourceTypeEnum.TRANSFER
 
             };
-            // The config is saved before the response is checked, so a failed or empty create
-            // still leaves a stored config with AccountType 2, and its AccountKey is a fresh Guid
-            // when the response is null. The exception is thrown only after that save.
+            // The config is saved only after the response has been checked, so a failed or empty
+            // create leaves no stored config.
             SaveConfig(config, "CreateFull");
-            if (response == null || !response.Success) {
-                throw new Exception(GetApiErrorMessage("Erro ao criar conta completa", response));
-            }
-            else if (String.IsNullOrEmpty(response.AccountKey)) {
-                throw new Exception(GetApiErrorMessage("Erro ao criar conta completa", response, "AccountKey não retornada"));
-            }
             return GetConfig();
         }
         private UserConfig UpdatePersonFullAccount(InviteForm inviteForm) {
@@ -207,7 +204,7 @@ namespace RalsaZo.Business.Partners.FitBank {
                 throw new Exception("Cnpj inválido ou não encontrado.");
             }
 
-            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber}\"");
+            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber.OnlyNumbers().Trim()}\"");
 
             var personInfos = new List<PersonInfo>();
             personInfos.Add(new PersonInfo { PersonInfoType = 18, PersonInfoValue = inviteForm.Name.RemoveDiacritics().RemoveSpecialCharacters() });
@@ -221,10 +218,16 @@ namespace RalsaZo.Business.Partners.FitBank {
             };
 
             var response = apiClient.ChangePersonInfo(parameters);
+            if (response == null || !response.Success) {
+                throw new Exception(GetApiErrorMessage("Erro ao atualiza conta completa", response));
+            }
+            else if (String.IsNullOrEmpty(response.RequestIdentifier)) {
+                throw new Exception(GetApiErrorMessage("Erro ao atualizar conta completa", response, "AccountKey não retornada"));
+            }
 
-            // If the lookup returns a config with null ConfigJson, a new UserConfig starts here,
+            // If the lookup returns no config or one with null ConfigJson, a new UserConfig starts here,
             // so fields not set below keep their defaults and earlier stored values are lost.
-            var config = configPartner.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
+            var config = configPartner?.ConfigJson != null ? configPartner.ConfigJson.Deserialize<UserConfig>() : new UserConfig();
             config.InstallID = installAttributes.ClientId;
             config.TaxNumber = inviteForm.TaxNumber.GetNumericCharacters().Trim();
             config.AccountKey = response?.RequestIdentifier ?? Guid.NewGuid().ToString();
@@ -236,16 +239,9 @@ namespace RalsaZo.Business.Partners.FitBank {
             if (!String.IsNullOrEmpty(cnpjdata.LegalNature)) {
                 config.InviteForm.LegalNature = cnpjdata.LegalNature;
             }
-            // As in CreateFull, the config is persisted before the response is checked, so a
-            // failed update still stores AccountType 3 with a Guid AccountKey when the response is
-            // null.
+            // As in CreateFull, the config is persisted only after the response has been checked,
+            // so a failed update stores nothing.
             SaveConfig(config, "UpdatePersonFullAccount");
-            if (response == null || !response.Success) {
-                throw new Exception(GetApiErrorMessage("Erro ao atualiza conta completa", response));
-            }
-            else if (String.IsNullOrEmpty(response.RequestIdentifier)) {
-                throw new Exception(GetApiErrorMessage("Erro ao atualizar conta completa", response, "AccountKey não retornada"));
-            }
             return GetConfig();
         }
         public UserConfig PersonDataUpdate(InviteForm inviteForm) {
@@ -257,7 +253,7 @@ namespace RalsaZo.Business.Partners.FitBank {
 
             // Unlike the other update paths, this one requires an existing stored config and
             // refuses to continue without one.
-            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber}\"");
+            var configPartner = partnersBusiness.CompanyPartnerConfigGetByConfigKey(PartnersEnum.FitBankConfig, $"\"TaxNumber\":\"{inviteForm.TaxNumber.OnlyNumbers().Trim()}\"");
             if (configPartner == null) {
                 throw new Exception("Configuração não encontrada");
             } else if (configPartner.ConfigJson == null) {
