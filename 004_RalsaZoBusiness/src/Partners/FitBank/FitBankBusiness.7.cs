@@ -22,9 +22,10 @@ namespace RalsaZo.Business.Partners.FitBank {
         /// Obter configuração de chave PIX em uso atualmente na Fitbank
         ///</sumary>
         public FitBankModels.PixConfig GetProxyConfigPixKey(FitBankModels.UserConfig userConfig = null) {
-            // Only reached when a PixConfig exists but is inactive; userConfig itself is
-            // dereferenced before any null check, so a null argument throws here despite the
-            // default.
+            // Falls back to the stored configuration when no account is passed, as
+            // GetConfigPixKey does.
+            userConfig = userConfig ?? GetConfig();
+            // Only reached when a PixConfig exists but is inactive.
             if (!(userConfig.PixConfig is null) && !userConfig.PixConfig.Active) {
                 var apiRequest = new PixKeyGetRequest() {
                     TaxNumber = userConfig.TaxNumber
@@ -244,8 +245,8 @@ namespace RalsaZo.Business.Partners.FitBank {
             string[] keys = transactionID.Split('§');
             var NumberDocument = keys[0];
             var DocumentRefund = keys[1];
-            // userConfig is not defaulted here, so a null argument fails when building the request
-            // below.
+            // Falls back to the stored Pix configuration when no account is passed.
+            userConfig = userConfig ?? GetPixConfig();
             var qrCodeInfos = PixProxyGetById(Int32.Parse(NumberDocument), userConfig);
 
             // PrincipalValue is reduced to its digits and read as cents, e.g. "R$ 12,34" gives
