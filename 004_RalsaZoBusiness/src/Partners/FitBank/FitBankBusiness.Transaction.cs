@@ -469,10 +469,11 @@ namespace RalsaZo.Business.Partners.FitBank
             // The second part is fixed at 0, the same as in the static flow, so PixQrCodeCancel
             // treats these transactions as having no bank-side refund.
             partnerTransaction.ExternalReference = $"{pixResponse.DocumentNumber.ToString()}§{0}";
-            // Unlike the static variant, WorkOrderInstallment has no case of its own here, so its
-            // id lands in SaleOrderPaymentID.
+            // As in the static variant, WorkOrderInstallment ids go to WorkOrderInstallmentID and
+            // any other non-PosInstallment origin lands in SaleOrderPaymentID.
             partnerTransaction.PosInstallmentID = originID == PartnerTransactionOriginEnum.PosInstallment ? posInstallmentID : 0;
-            partnerTransaction.SaleOrderPaymentID = originID != PartnerTransactionOriginEnum.PosInstallment ? posInstallmentID : 0;
+            partnerTransaction.WorkOrderInstallmentID = originID == PartnerTransactionOriginEnum.WorkOrderInstallment ? posInstallmentID : 0;
+            partnerTransaction.SaleOrderPaymentID = originID != PartnerTransactionOriginEnum.PosInstallment && originID != PartnerTransactionOriginEnum.WorkOrderInstallment ? posInstallmentID : 0;
             partnerTransaction.QRCode = pixResponse.QRCodeBase64;
             partnerTransaction.JsonResponse = JsonHelper.Serialize(pixResponse, false, false, false);
             new PartnerTransactionDataAccess(installAttributes, logger).Save(partnerTransaction);
