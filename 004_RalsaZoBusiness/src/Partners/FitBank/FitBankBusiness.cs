@@ -94,9 +94,9 @@ namespace RalsaZo.Business.Partners.FitBank
                 var response = this.apiClient.AccountGet(request);
                 if (response != null && response.Success && response.AccountData != null && response.AccountData.Accounts != null && response?.AccountData?.Accounts?.FirstOrDefault()?.SpbAccount != null && !string.IsNullOrEmpty(response?.AccountData?.Accounts?.FirstOrDefault()?.AccountKey) && !string.IsNullOrEmpty(response?.AccountData?.Accounts?.FirstOrDefault()?.SpbAccount.BankAccount))
                 {
-                    // Throws if AccountKey in the stored config is null, since Equals is called on
-                    // it directly.
-                    if (!userConfig.AccountKey.Equals(response?.AccountData?.Accounts?.FirstOrDefault()?.AccountKey))
+                    // A null AccountKey in the stored config counts as different from the returned
+                    // key.
+                    if (!string.Equals(userConfig.AccountKey, response?.AccountData?.Accounts?.FirstOrDefault()?.AccountKey))
                         userConfig.AccountKey = response?.AccountData?.Accounts?.FirstOrDefault()?.AccountKey ?? userConfig.AccountKey;
 
                     userConfig = this.SetAccountInfo(userConfig);
@@ -112,7 +112,7 @@ namespace RalsaZo.Business.Partners.FitBank
             // The stored Hash must equal SHA-256 of "AccountKey|ClientId|TaxNumber"; a config
             // whose hash does not match this install is treated as inactive, so a config copied
             // from another install never enables Pix. Billet stays enabled in every case.
-            if (!userConfig.Active || string.IsNullOrEmpty(userConfig.AccountKey) || !userConfig.Hash.Equals(CryptographyHelper.ComputeSha256Hash($"{userConfig.AccountKey}|{this.installAttributes.ClientId.ToString()}|{userConfig.TaxNumber}")))
+            if (!userConfig.Active || string.IsNullOrEmpty(userConfig.AccountKey) || !string.Equals(userConfig.Hash, CryptographyHelper.ComputeSha256Hash($"{userConfig.AccountKey}|{this.installAttributes.ClientId.ToString()}|{userConfig.TaxNumber}")))
             {
                 userConfig.Active = false;
                 userConfig.PixConfig.Active = false;
@@ -375,7 +375,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
             var paymentType =
                 paymentTypeBusiness.ListAll()
-                    .FirstOrDefault(currentPaymentType => currentPaymentType.EcfAlias.Equals(alias));
+                    .FirstOrDefault(currentPaymentType => alias.Equals(currentPaymentType.EcfAlias));
 
             if (paymentType == null)
                 paymentType = new PaymentType();
@@ -462,9 +462,9 @@ namespace RalsaZo.Business.Partners.FitBank
             var culture = new CultureInfo("de-DE");
 
             // Rounds revenue to two decimals and returns it with a dot separator, for example
-            // 1234.5 becomes "1234.50". The "N2" text is parsed with de-DE, so it is only read
-            // correctly when the current culture uses the same separators.
-            return Decimal.Parse(averageRevenue.ToString("N2"), NumberStyles.Number, culture).ToString("F2", CultureInfo.InvariantCulture);
+            // 1234.5 becomes "1234.50". The "N2" text is formatted and parsed with de-DE, so the
+            // separators always match.
+            return Decimal.Parse(averageRevenue.ToString("N2", culture), NumberStyles.Number, culture).ToString("F2", CultureInfo.InvariantCulture);
         }
 
         private string GetIdentifier(string type, string entity, string id)
