@@ -158,11 +158,9 @@ namespace RalsaZo.Business.Partners
         {
             var configCache = GetConfig();
 
-            // The token is renewed only once its expiry lies more than ten minutes in the past,
-            // not ten minutes ahead. The renewed token goes to the cache, but callers have already
-            // read access_token from the config they loaded earlier, so the current request still
-            // sends the old value.
-            if (configCache.token.expire_date <= DateTime.Now.AddMinutes(-10))
+            // The token is renewed once its expiry lies less than ten minutes ahead. The renewed
+            // token goes to the cache, and callers read access_token back from the cache afterwards.
+            if (configCache.token.expire_date <= DateTime.Now.AddMinutes(10))
                 GetAccessToken();
         }
 
@@ -183,9 +181,8 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            // ValidateTokenDate may renew the token, but the request still uses the token read
-            // above.
-            return apiClient.StoreLoadIngestion(storeIngestion, config.token.access_token);
+            // ValidateTokenDate may renew the token, so the request reads it back from the cache.
+            return apiClient.StoreLoadIngestion(storeIngestion, (GetConfig() ?? config).token.access_token);
         }
 
         private StoreLoadIngestionRequest CreateStoreMembershipRequest()
@@ -203,15 +200,15 @@ namespace RalsaZo.Business.Partners
                 loja_sub_segmento = installSummaryInfo.SegmentName != null ? installSummaryInfo.SegmentName : "",
                 razao_social = company.OfficialName != null ? company.OfficialName : "",
                 cnpj = company.Cnpj != null ? company.Cnpj : "",
-                nome_fantasia = company.AlternativeName.Trim() != "" && company.AlternativeName.Length >= 10 ? company.AlternativeName : company.OfficialName,
+                nome_fantasia = !string.IsNullOrWhiteSpace(company.AlternativeName) && company.AlternativeName.Length >= 10 ? company.AlternativeName : company.OfficialName,
                 logradouro = !string.IsNullOrEmpty(address.StreetName) ? address.StreetName.Split(' ')[0] : "Rua",
                 endereco = address.StreetName != null ? address.StreetName : "",
                 numero_rua = address.StreetNumber != null ? address.StreetNumber : "",
                 complemento = address.AddressComplement != null ? address.AddressComplement : "",
                 bairro = address.Quarter != null ? address.Quarter : "",
                 cidade = address.City != null ? address.City : "",
-                uf = address.StateUF.Trim() != "" ? address.StateUF : "SP",
-                cep = address.ZipCode.Trim() != "" ? address.ZipCode.Replace("-", "") : "01310913",
+                uf = !string.IsNullOrWhiteSpace(address.StateUF) ? address.StateUF : "SP",
+                cep = !string.IsNullOrWhiteSpace(address.ZipCode) ? address.ZipCode.Replace("-", "") : "01310913",
                 ddd = company.Phone != null ? FormatDDD(company.Phone) : "",
                 telefone = company.Phone != null ? company.Phone : "",
                 data_cadastro = DateTime.Now,
@@ -238,7 +235,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.ValidateCretePromotionConsumption(promotionConsumption, config.token.access_token);
+            return apiClient.ValidateCretePromotionConsumption(promotionConsumption, (GetConfig() ?? config).token.access_token);
         }
 
         public ConsumptionPromotionResponse DeletePromotionConsumption(ConsumptionPromotionRequest promotionConsumption = null)
@@ -256,7 +253,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.DeleteCretePromotionConsumption(promotionConsumption, config.token.access_token);
+            return apiClient.DeleteCretePromotionConsumption(promotionConsumption, (GetConfig() ?? config).token.access_token);
         }
 
         public List<ClientLoadIngestionResponse> ClientIngestion(List<ClientLoadIngestionRequest> clientIngestion = null)
@@ -274,7 +271,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.ClientLoadIngestion(clientIngestion, config.token.access_token);
+            return apiClient.ClientLoadIngestion(clientIngestion, (GetConfig() ?? config).token.access_token);
         }
 
         public List<ProductsLoadIngestionResponse> ProductsIngestion(List<ProductsLoadIngestionRequest> productsIngestion = null)
@@ -292,7 +289,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.ProductsLoadIngestion(productsIngestion, config.token.access_token);
+            return apiClient.ProductsLoadIngestion(productsIngestion, (GetConfig() ?? config).token.access_token);
         }
 
         public List<PaymentMethodsLoadIngestionResponse> PaymentMethodsIngestion(List<PaymentMethodsLoadIngestionRequest> paymentMethodsIngestion = null)
@@ -310,7 +307,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.PaymentMethodsLoadIngestion(paymentMethodsIngestion, config.token.access_token);
+            return apiClient.PaymentMethodsLoadIngestion(paymentMethodsIngestion, (GetConfig() ?? config).token.access_token);
         }
 
         public List<SalesTransactionsLoadIngestionResponse> SalesTransactionsIngestion(List<SalesTransactionsLoadIngestionRequest> salesTransactionsIngestion = null)
@@ -328,7 +325,7 @@ namespace RalsaZo.Business.Partners
 
             ValidateTokenDate();
 
-            return apiClient.SalesTransactionsLoadIngestion(salesTransactionsIngestion, config.token.access_token);
+            return apiClient.SalesTransactionsLoadIngestion(salesTransactionsIngestion, (GetConfig() ?? config).token.access_token);
         }
 
         public FourRealOperationResponse SendPartnerSaleByPosList()
@@ -378,7 +375,7 @@ namespace RalsaZo.Business.Partners
                 campaignMembershipRequest.numero_Ticket_3M = ticketMedio.numeroTickets;
             }
 
-            var campaignMembership = apiClient.CampaignMembershipEnroll(campaignMembershipRequest, config.token.access_token);
+            var campaignMembership = apiClient.CampaignMembershipEnroll(campaignMembershipRequest, (GetConfig() ?? config).token.access_token);
 
             // The store is recorded and the history is sent only after the partner accepts the
             // enrolment. The store data is saved locally as JSON before it is sent.
@@ -411,7 +408,7 @@ namespace RalsaZo.Business.Partners
             if (campaignMembershipRequest == null)
                 campaignMembershipRequest = CreateCampaignMembershipRequest();
 
-            return apiClient.UserMembershipEnroll(campaignMembershipRequest, config.token.access_token);
+            return apiClient.UserMembershipEnroll(campaignMembershipRequest, (GetConfig() ?? config).token.access_token);
         }
 
         private CampaignMembershipRequest CreateCampaignMembershipRequest()
@@ -596,7 +593,7 @@ namespace RalsaZo.Business.Partners
         {
             // && binds tighter than ||, so any client with a CPF passes straight through. The name
             // and email checks apply only to clients that have a CNPJ and no CPF.
-            if (!string.IsNullOrEmpty(client.CPF) || !string.IsNullOrEmpty(client.CNPJ) && !string.IsNullOrEmpty(client.Name) && !client.Name.ToLower().Contains("consumidor") && !string.IsNullOrEmpty(client.Email) && !client.Email.Contains("@") && !client.Email.Contains(".com"))
+            if (!string.IsNullOrEmpty(client.CPF) || !string.IsNullOrEmpty(client.CNPJ) && !string.IsNullOrEmpty(client.Name) && !client.Name.ToLower().Contains("consumidor") && !string.IsNullOrEmpty(client.Email) && client.Email.Contains("@") && client.Email.Contains(".com"))
             {
                 // Each client is added only once per instance, keyed on cod_cliente, even if they
                 // appear in several operations. The first operation seen supplies the
@@ -615,7 +612,7 @@ namespace RalsaZo.Business.Partners
                         telefone = !string.IsNullOrEmpty(client.Phone) ? client.Phone : "",
                         telefone_2 = !string.IsNullOrEmpty(client.Mobile) ? client.Mobile : "",
                         data_cadastro = DateTime.Now,
-                        data_nascimento = (!string.IsNullOrEmpty(client.Birthday.ToString()) ? Convert.ToDateTime(client.Birthday) : (DateTime?)null).Value,
+                        data_nascimento = (!string.IsNullOrEmpty(client.Birthday.ToString()) ? Convert.ToDateTime(client.Birthday) : (DateTime?)null).GetValueOrDefault(),
                         valor_ultima_compra = valueLastPurchase,
                         data_ultima_compra = dateLastPurchase,
                         genero = "",
