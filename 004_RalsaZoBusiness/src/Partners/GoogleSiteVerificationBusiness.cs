@@ -119,6 +119,9 @@ namespace RalsaZo.Business.Partners
 
             logger.WriteMessage("Google Site Verification - Token - Response", $"Status Code: {response.StatusCode}; Content: {response.Content}", MethodInfo.GetCurrentMethod());
 
+            if (!response.IsSuccessful)
+                throw new InvalidOperationException($"A obtenção do token do Google Site Verification falhou retornando status [{response.StatusCode}] {response.StatusDescription}");
+
             var responseContent = JsonHelper.Deserialize<GoogleSiteVerificationToken>(response.Content);
 
             responseContent.URL = URL;
