@@ -128,7 +128,7 @@ namespace RalsaZo.Business.Partners.IziCredito
 
                 var response = restClientApi.Execute<IziCreditoResponse>(request);
 
-                result = JsonConvert.DeserializeObject<IziCreditoResponse>(response.Content);
+                result = JsonConvert.DeserializeObject<IziCreditoResponse>(response.Content ?? string.Empty) ?? new IziCreditoResponse();
 
                 // An approved flag of 1 takes precedence over the HTTP status; otherwise a 400 is
                 // reported as an invalid offer and any other outcome as a delivery problem.
