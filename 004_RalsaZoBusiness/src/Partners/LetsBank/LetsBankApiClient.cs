@@ -301,11 +301,11 @@ namespace RalsaZo.Business.Partners.LetsBank
                 // token string to both styles.
                 httpClient.DefaultRequestHeaders.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", accessToken);
 
-                // The call blocks on the task despite the method name, and the body is read
-                // whatever the HTTP status, so an error page comes back as bytes rather than as an
-                // exception.
+                // The call blocks on the task despite the method name, and a non-success HTTP
+                // status throws instead of returning the error page as bytes.
                 var task = httpClient.GetAsync(url);
                 task.Wait();
+                task.Result.EnsureSuccessStatusCode();
                 return task.Result.Content.ReadAsByteArrayAsync().Result;
             }
         }
@@ -989,12 +989,12 @@ namespace RalsaZo.Business.Partners.LetsBank
         }
 
         /// <summary>
-        /// The EMV text goes into the query string without encoding, and paymentDate is added only
-        /// when non-empty.
+        /// The EMV text is escaped for the query string, and paymentDate is added only when
+        /// non-empty.
         /// </summary>
         public PixQrCodeTranslateResponse PixQrCodeTranslate(string accessToken, string txCodeEmv, string paymentDate = null)
         {
-            var endpoint = $"/v0/pix/pix-transactions/qr-code/translate-emv?txCodeEmv={txCodeEmv}";
+            var endpoint = $"/v0/pix/pix-transactions/qr-code/translate-emv?txCodeEmv={System.Uri.EscapeDataString(txCodeEmv)}";
             if (!string.IsNullOrEmpty(paymentDate))
                 endpoint += $"&paymentDate={paymentDate}";
 
@@ -1188,12 +1188,12 @@ namespace RalsaZo.Business.Partners.LetsBank
         }
 
         /// <summary>
-        /// Checks who owns a receiver key before transferring; the values go into the query
-        /// unencoded.
+        /// Checks who owns a receiver key before transferring; the key text is escaped for the
+        /// query.
         /// </summary>
         public PixReceiverKeyResponse PixCheckReceiverKey(string accessToken, string pixKeyType, string textPixKey)
         {
-            var endpoint = $"/v0/pix/pix-transactions/key-pix/receiver?pixKeyType={pixKeyType}&textPixKey={textPixKey}";
+            var endpoint = $"/v0/pix/pix-transactions/key-pix/receiver?pixKeyType={pixKeyType}&textPixKey={System.Uri.EscapeDataString(textPixKey)}";
 
             var restRequest = new RestRequest(endpoint, Method.Get);
             restRequest.AddHeader("Authorization", accessToken);
