@@ -266,7 +266,7 @@ namespace RalsaZo.Business.Partners
         private PaymentType SavePaymentType()
         {
             var paymentTypeBusiness = new PaymentTypeBusiness(installAttributes, logger);
-            var paymentType = paymentTypeBusiness.ListAll().FirstOrDefault(currentPaymentType => currentPaymentType.EcfAlias.Equals(bankingPaymentTypeAlias));
+            var paymentType = paymentTypeBusiness.ListAll().FirstOrDefault(currentPaymentType => bankingPaymentTypeAlias.Equals(currentPaymentType.EcfAlias));
             if (paymentType == null)
             {
                 paymentType = new PaymentType();
@@ -1120,9 +1120,9 @@ namespace RalsaZo.Business.Partners
                         zipcode = billet.Zipcode.Replace("-", ""),
 
                         address = billet.Street.ToUpper(),
-                        city = billet.City.ToUpper() ?? "",
+                        city = billet.City?.ToUpper() ?? "",
                         state = billet.State.ToUpper(),
-                        neighborhood = billet.District.ToUpper() ?? "",
+                        neighborhood = billet.District?.ToUpper() ?? "",
                         email = billet.Email?.ToLower(),
                         addressNumber = !string.IsNullOrEmpty(billet.Number) ? Utils.Application.OnlyNumbers(billet.Number) : string.Empty,
                         addressComplement = billet.Complement?.ToUpper().PadLeft(20) ?? "",
@@ -1577,10 +1577,10 @@ namespace RalsaZo.Business.Partners
             pixQrCodeDynamicRequest.pixKey = userData.pixConfig.key;
             if (dueDate.HasValue)
             {
-                pixQrCodeDynamicRequest.dueDate = dueDate.Value.ToString("yyyy-MM-ddThh:mm:ss.fffZ");
+                pixQrCodeDynamicRequest.dueDate = dueDate.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
             }
-            expirationDate = expirationDate ?? installAttributes.GetNow().AddMinutes(5);
-            pixQrCodeDynamicRequest.expirationDate = expirationDate.Value.ToString("yyyy-MM-ddThh:mm:ss.fffZ");
+            expirationDate = expirationDate ?? DateTime.UtcNow.AddMinutes(5);
+            pixQrCodeDynamicRequest.expirationDate = expirationDate.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
             pixQrCodeDynamicRequest.documentValue = documentValue;
             pixQrCodeDynamicRequest.additionalInformations = additionalInformations;
             var accessToken = GetAccessToken(userData);
@@ -1612,7 +1612,8 @@ namespace RalsaZo.Business.Partners
             partnerTransaction.TransactionID = pixResponse.identifier;
             partnerTransaction.ExternalReference = pixResponse.identifier;
             partnerTransaction.PosInstallmentID = originID == PartnerTransactionOriginEnum.Pos ? sourceID : 0;
-            partnerTransaction.SaleOrderPaymentID = originID != PartnerTransactionOriginEnum.Pos ? sourceID : 0;
+            partnerTransaction.WorkOrderInstallmentID = originID == PartnerTransactionOriginEnum.WorkOrder ? sourceID : 0;
+            partnerTransaction.SaleOrderPaymentID = originID != PartnerTransactionOriginEnum.Pos && originID != PartnerTransactionOriginEnum.WorkOrder ? sourceID : 0;
             partnerTransaction.QRCode = pixResponse.QrCodeBase64;
             var partnerTransactionDataAccess = new PartnerTransactionDataAccess(installAttributes, logger);
             partnerTransactionDataAccess.Save(partnerTransaction);
@@ -1717,7 +1718,7 @@ namespace RalsaZo.Business.Partners
 
         public LetsBank2faResponse PixTransferRequest(string keyTypePix, string textPixKey, decimal documentValue, string additionalInformations = null, DateTime? transferDate = null)
         {
-            string transferIsoDate = transferDate != null ? transferDate.Value.ToString("yyyy-MM-ddThh:mm:ss.fffZ") : null;
+            string transferIsoDate = transferDate != null ? transferDate.Value.ToUniversalTime().ToString("yyyy-MM-ddTHH:mm:ss.fffZ") : null;
             var userData = GetPixConfig();
             var accessToken = GetAccessToken(userData);
             var voucher = Proxy2faGetVoucher(accessToken);//Proxy with 2FA is default
@@ -1735,7 +1736,7 @@ namespace RalsaZo.Business.Partners
         {
             var userData = GetPixConfig();
             var accessToken = GetAccessToken(userData);
-            var  result = apiClient.PixTransactionStatementList(accessToken, beginDate: installAttributes.GetNow().AddMinutes(-120).ToString("yyyy-MM-ddThh:mm:ss.fffZ"), endDate: installAttributes.GetNow().ToString("yyyy-MM-ddThh:mm:ss.fffZ"));
+            var  result = apiClient.PixTransactionStatementList(accessToken, beginDate: DateTime.UtcNow.AddMinutes(-120).ToString("yyyy-MM-ddTHH:mm:ss.fffZ"), endDate: DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ"));
         }
 
         public void PixStatus(string sourceId, int historyCode = 9202)
