@@ -46,8 +46,9 @@ namespace RalsaZo.Business.Partners.MMC
 
         public GenericResponse PostEventKnowledgment(IEnumerable<EventKnowldgmentRequest> requests)
         {
-            // No body is added to this request, so the acknowledgment list passed in is not sent.
+            // The acknowledgment list passed in is sent as the JSON body of this request.
             var request = new RestRequest("/v1/events/knowledgment", Method.Post);
+            request.AddJsonBody(requests);
             var resp = restClient.Execute<GenericResponse>(request);
             if (!resp.IsSuccessful)
                 LogError(resp, "PostEventKnowledgment");
@@ -58,9 +59,11 @@ namespace RalsaZo.Business.Partners.MMC
 
         public IEnumerable<ProductQueryResponse> QueryProducts(string queryString)
         {
-            // The query string argument is not attached to the request; the same fixed resource is
-            // always fetched.
-            var request = new RestRequest("/v1/products/query", Method.Get);
+            // The query string argument is appended to the resource of the request.
+            var resource = "/v1/products/query";
+            if (!string.IsNullOrEmpty(queryString))
+                resource += queryString.StartsWith("?") ? queryString : "?" + queryString;
+            var request = new RestRequest(resource, Method.Get);
             var resp = restClient.Execute<IEnumerable<ProductQueryResponse>>(request);
             if (!resp.IsSuccessful)
                 LogError(resp, "QueryProducts");
