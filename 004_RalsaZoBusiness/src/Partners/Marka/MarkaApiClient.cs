@@ -187,7 +187,7 @@ namespace RalsaZo.Business.Partners.Marka
             string bodyTemplateValidaDiscount = @"<?xml version=""1.0"" encoding=""utf-8""?>
 <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"">
 <soap:Body>
-  <fid:ValidaDescontos>
+  <fid:ValidaDescontos xmlns:fid=""Linker20"">
       <cpfcnpj>{0}</cpfcnpj>
       <cartao>{1}</cartao>
       <valortotalliquido>{2}</valortotalliquido>
@@ -252,7 +252,7 @@ namespace RalsaZo.Business.Partners.Marka
 <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"">
  <soap:Header/>
   <soap:Body>
-   <fid:InsereVenda>
+   <fid:InsereVenda xmlns:fid=""Linker20"">
       <fase>fase6</fase>
       <venda>
          <id_vendapdv>{0}</id_vendapdv>
@@ -271,19 +271,19 @@ namespace RalsaZo.Business.Partners.Marka
 
             // Each sale item is appended as its own vendaitem block before the closing part of the
             // template, and item values are escaped here one by one. These blocks are also passed
-            // through string.Format later, so a literal { or } in an item value would break the
-            // Format call that follows.
+            // through string.Format later, so a literal { or } in an item value is doubled to stay
+            // literal in the Format call that follows.
             saleRequest.SaleMarka.itens.ForEach(saleRequestMarka =>
             {
                 bodyTemplateSale = bodyTemplateSale +
                     $@"          <vendaitem>
-                   <id_item>{EscapeXml(saleRequestMarka.vendaitem.id_item)}</id_item>
-                   <produto>{EscapeXml(saleRequestMarka.vendaitem.produto)}</produto>
-                   <codigoproduto>{EscapeXml(saleRequestMarka.vendaitem.codigoproduto)}</codigoproduto>
-                   <quantidade>{EscapeXml(saleRequestMarka.vendaitem.quantidade)}</quantidade>
-                   <valorbruto>{EscapeXml(saleRequestMarka.vendaitem.valorbruto)}</valorbruto>
-                   <descontovalor>{EscapeXml(saleRequestMarka.vendaitem.descontovalor)}</descontovalor>
-                   <valorliquido>{EscapeXml(saleRequestMarka.vendaitem.valorliquido)}</valorliquido>
+                   <id_item>{EscapeXmlItem(saleRequestMarka.vendaitem.id_item)}</id_item>
+                   <produto>{EscapeXmlItem(saleRequestMarka.vendaitem.produto)}</produto>
+                   <codigoproduto>{EscapeXmlItem(saleRequestMarka.vendaitem.codigoproduto)}</codigoproduto>
+                   <quantidade>{EscapeXmlItem(saleRequestMarka.vendaitem.quantidade)}</quantidade>
+                   <valorbruto>{EscapeXmlItem(saleRequestMarka.vendaitem.valorbruto)}</valorbruto>
+                   <descontovalor>{EscapeXmlItem(saleRequestMarka.vendaitem.descontovalor)}</descontovalor>
+                   <valorliquido>{EscapeXmlItem(saleRequestMarka.vendaitem.valorliquido)}</valorliquido>
           </vendaitem>
 ";
             });
@@ -410,7 +410,7 @@ namespace RalsaZo.Business.Partners.Marka
 <soap:Envelope xmlns:xsi=""http://www.w3.org/2001/XMLSchema-instance"" xmlns:xsd=""http://www.w3.org/2001/XMLSchema"" xmlns:soap=""http://schemas.xmlsoap.org/soap/envelope/"">
  <soap:Header/>
   <soap:Body>
-   <fid:EstornaVendaParcial>
+   <fid:EstornaVendaParcial xmlns:fid=""Linker20"">
       <fase>fase7</fase>
       <estorno>
          <id_vendapdv>{0}</id_vendapdv>
@@ -424,9 +424,9 @@ namespace RalsaZo.Business.Partners.Marka
             {
                 bodyTemplateSale = bodyTemplateSale +
                     $@"          <EstornoItem>
-                   <id_item>{EscapeXml(itemsMarka.id_item)}</id_item>
-                   <codigoproduto>{EscapeXml(itemsMarka.codigoproduto)}</codigoproduto>
-                   <quantidade>{EscapeXml(itemsMarka.quantidade)}</quantidade>
+                   <id_item>{EscapeXmlItem(itemsMarka.id_item)}</id_item>
+                   <codigoproduto>{EscapeXmlItem(itemsMarka.codigoproduto)}</codigoproduto>
+                   <quantidade>{EscapeXmlItem(itemsMarka.quantidade)}</quantidade>
           </EstornoItem>
 ";
             });
@@ -487,6 +487,15 @@ namespace RalsaZo.Business.Partners.Marka
         private static string EscapeXml(object value)
         {
             return SecurityElement.Escape(Convert.ToString(value)) ?? string.Empty;
+        }
+
+        /// <summary>
+        /// Escapes an item value for XML and doubles any braces, so the value stays literal when
+        /// the assembled template later goes through string.Format.
+        /// </summary>
+        private static string EscapeXmlItem(object value)
+        {
+            return EscapeXml(value).Replace("{", "{{").Replace("}", "}}");
         }
 
         /// <summary>
