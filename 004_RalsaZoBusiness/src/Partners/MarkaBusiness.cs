@@ -150,7 +150,7 @@ namespace RalsaZo.Business.Partners
                         itemsMarka.vendaitem.descontovalor = (couponMarka.Discount / couponMarka.Amount).ToString();
                         // The net value is recomputed by parsing the strings just written, so it
                         // depends on the current culture's number format.
-                        itemsMarka.vendaitem.valorliquido = (float.Parse(itemsMarka.vendaitem.valorbruto) - float.Parse(itemsMarka.vendaitem.descontovalor)).ToString();
+                        itemsMarka.vendaitem.valorliquido = (decimal.Parse(itemsMarka.vendaitem.valorbruto) - decimal.Parse(itemsMarka.vendaitem.descontovalor)).ToString();
                         saleRequest.SaleMarka.itens.Add(itemsMarka);
                         DiscountItem += couponMarka.Discount;
                     }
