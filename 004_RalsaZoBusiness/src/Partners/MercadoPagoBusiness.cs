@@ -63,6 +63,7 @@ namespace RalsaZo.Business.Partners
         /// </summary>
         public MercadoPagoAccount SaveAccount(MercadoPagoAccount mercadoPagoAccount)
         {
+            bool activationRequested = this.mercadoPagoAccount == null || mercadoPagoAccount.IsActive;
             try
             {
                 // On the first save the caller's object becomes the cached account. Later saves
@@ -126,9 +127,9 @@ namespace RalsaZo.Business.Partners
             var partnerBusiness = new PartnersBusiness(installAttributes, logger);
             partnerBusiness.CompanyPartnerConfigSave(PartnersEnum.MercadoPago, this.mercadoPagoAccount.Serialize(true, false, false), null, true);
 
-            // The argument's flag is the caller's request and the cached flag is the outcome. A
+            // The flag captured on entry is the caller's request and the cached flag is the outcome. A
             // mismatch means activation failed after the inactive state was already persisted.
-            if (mercadoPagoAccount.IsActive && !this.mercadoPagoAccount.IsActive)
+            if (activationRequested && !this.mercadoPagoAccount.IsActive)
             {
                 throw new InvalidOperationException("AccessToken informados para acesso inválido.");
             }
@@ -226,9 +227,9 @@ namespace RalsaZo.Business.Partners
         private PaymentType GetPaymentType()
         {
             var paymentTypeList = new PaymentTypeBusiness(installAttributes, logger).ListAll();
-            // The first payment type with this alias is treated as the Mercado Pago one. A null
-            // EcfAlias on any listed type would throw here.
-            return paymentTypeList.Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-MRCDPG")).FirstOrDefault();
+            // The first payment type with this alias is treated as the Mercado Pago one. A type
+            // with a null EcfAlias simply does not match.
+            return paymentTypeList.Where(currentPaymentType => "FENNOVIO-MRCDPG".Equals(currentPaymentType.EcfAlias)).FirstOrDefault();
         }
 
         /// <summary>
