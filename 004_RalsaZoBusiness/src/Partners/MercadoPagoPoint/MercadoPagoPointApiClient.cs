@@ -193,10 +193,10 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
             try
             {
                 var request = new RestRequest($"point/integration-api/payment-intents/events", Method.Get);
-                // The dates are added with encoding on, so the characters of a formatted DateTime
-                // such as colons and spaces are escaped in the URL.
-                request.AddQueryParameter("startDate", startDate, true);
-                request.AddQueryParameter("endDate", endDate, true);
+                // The dates are sent as yyyy-MM-dd, the format the API expects, whatever the
+                // current culture.
+                request.AddQueryParameter("startDate", startDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), true);
+                request.AddQueryParameter("endDate", endDate.ToString("yyyy-MM-dd", System.Globalization.CultureInfo.InvariantCulture), true);
 
                 var client = BuildRestClient(apiConfig.ApiUrl, apiConfig.ApiToken.AccessToken, apiConfig.IsTestToken);
 
@@ -511,7 +511,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                     request.AddQueryParameter("limit", pageSize.Value, true);
 
                     if (page.HasValue)
-                        request.AddQueryParameter("offset", page.Value * (pageSize.Value - 1), true);
+                        request.AddQueryParameter("offset", page.Value * pageSize.Value, true);
                 }
 
                 var client = BuildRestClient(apiConfig.ApiUrl, apiConfig.ApiToken.AccessToken, apiConfig.IsTestToken);
@@ -686,9 +686,9 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
 
                 strBuildError.AppendLine(errorException.ToString());
 
-                // The whole response object is serialized into the log so headers and content are
-                // kept for diagnosis.
-                strBuildError.AppendLine("ResponseObject: " + JsonHelper.Serialize(response));
+                // The response's status is serialized into the log for diagnosis; the response
+                // object itself carries the request with its bearer token.
+                strBuildError.AppendLine("ResponseObject: " + JsonHelper.Serialize(new { response.StatusCode, response.StatusDescription, response.ResponseStatus, response.ErrorMessage, response.ResponseUri }));
             }
 
             if (!string.IsNullOrEmpty(jsonRequest))
