@@ -265,7 +265,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
             // The payment type is found by the EcfAlias that CreatePaymentType assigns. The two
             // strings must match, or activation would create a second payment type each time.
             return new RalsaZo.Business.Financial.PaymentTypeBusiness(installAttributes, logger).ListAll()
-                .Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-MPPOINT"))
+                .Where(currentPaymentType => "FENNOVIO-MPPOINT".Equals(currentPaymentType.EcfAlias))
                 .FirstOrDefault();
         }
 
@@ -678,6 +678,10 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                         if (!changeResult.Success)
                         {
                             logger.WriteError(changeResult.Exception, $"SetPosDeviceList - ChangeDeviceOperationgMode failed", $"DeviceId {mpdev.deviceId} to STANDALONE MODE -> {changeResult.ErrorMessage}", MethodBase.GetCurrentMethod());
+                        }
+                        else
+                        {
+                            mpdev.DeviceOperatingMode = DeviceOperatingMode.STANDALONE;
                         }
                     }
                 });
