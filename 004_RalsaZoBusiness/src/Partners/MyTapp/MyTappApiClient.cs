@@ -236,12 +236,12 @@ namespace RalsaZo.Business.Partners.MyTapp
             // it as success lets callers read "not registered" as a normal answer, and it is
             // logged as OK rather than as an error. The match is exact and case-sensitive, so any
             // change in the partner's wording sends the reply back down the error path.
-            if (status.info == "Cliente Não encontrado!")
+            if (status != null && status.info == "Cliente Não encontrado!")
             {
                 status.success = true;
             }
 
-            if (!status.success)
+            if (status == null || !status.success)
             {
                 string errorRef = Guid.NewGuid().ToString();
 
@@ -869,11 +869,14 @@ namespace RalsaZo.Business.Partners.MyTapp
             else if (errorResponse != null)
             {
                 // A parsed body with no status therefore gets "500". This code is written onto
-                // errorResponse, not onto the object returned below.
+                // errorResponse, which is then returned.
                 errorResponse.code = errorResponse.status == null ? "500" : errorResponse.status.Value.ToString();
+                return errorResponse;
             }
 
-            return (T)Convert.ChangeType(new MyTappApiBaseResponse("501"), typeof(T));
+            T fallback = JsonHelper.Deserialize<T>("{}");
+            fallback.code = "501";
+            return fallback;
         }
 
         #endregion
