@@ -44,9 +44,8 @@ namespace RalsaZo.Business.Partners
 
         public RalsaZo.Models.Partners.MyTapp.RegisterAccount GetConfig()
         {
-            // The lookup key uses a different prefix from the one CacheConfig writes. A read
-            // therefore only hits an entry stored under this prefix by other code.
-            var cacheKey = $"sicredi-install-config-{installAttributes.ClientId.ToString()}";
+            // The lookup key uses the same prefix that CacheConfig writes.
+            var cacheKey = $"MyTapp-install-config-{installAttributes.ClientId.ToString()}";
             var userData = RedisHelper.GetCache<RalsaZo.Models.Partners.MyTapp.RegisterAccount>(logger, cacheKey);
             if (userData != null)
                 return userData;
@@ -129,7 +128,7 @@ namespace RalsaZo.Business.Partners
             // Active is set before the save because its value is passed as the enabled flag.
             integration.Active = false;
 
-            var config = JsonHelper.Serialize(inviteRequest, false);
+            var config = JsonHelper.Serialize(GetAccount(), false);
 
             new RalsaZo.Business.Partners.PartnersBusiness(installAttributes, this.logger)
                 .CompanyPartnerConfigSave(partnerEnum, config, null, integration.Active);
@@ -256,7 +255,8 @@ namespace RalsaZo.Business.Partners
                     {
                         DeliveryAppsItem item = ParseItemFromPartner(items);
                         categData.Items.Add(item);
-                        listCategory.Add(categData);
+                        if (!listCategory.Contains(categData))
+                            listCategory.Add(categData);
                     }
                 }
             }
