@@ -178,6 +178,7 @@ namespace RalsaZo.Business.Partners
         {
             if (billetPayment.invoice == null)
             {
+                return;
                 //Cancelado
                 var merchantOrderId = billetPayment.invoice.invoiceExternalReference.Split('-');
                 var saleOrderBusiness = new SaleOrderBusiness(installAttributes: installAttributes, logger: logger);
