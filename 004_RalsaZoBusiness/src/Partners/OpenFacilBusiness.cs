@@ -76,6 +76,7 @@ namespace RalsaZo.Business.Partners
                     openFacilAccount.CustomerJson = _account.CustomerJson;
                     if (string.IsNullOrEmpty(openFacilAccount.Token))
                         throw new InvalidOperationException("Os dados informados para acesso estão inválidos.");
+                    openFacilAccount.IsActive = true;
                 }
             }
             catch (Exception)
@@ -155,10 +156,9 @@ namespace RalsaZo.Business.Partners
                 paymentType.PaymentConditions = new List<PaymentCondition>();
 
 
-            // Only wallets with a registered key are visited, so the early return and the final
-            // IsActiveSale assignment always see hasKey true; conditions for removed wallets are
-            // left untouched.
-            Wallets().Where(x => x.hasKey).ToList().ForEach(w =>
+            // Every wallet on offer is visited; wallets without a key get no new condition, and an
+            // existing condition is deactivated for sales when its key is removed.
+            Wallets().ToList().ForEach(w =>
             {
                 // Conditions are matched to wallets by display name ("Pix " + wallet name), so
                 // renaming a condition breaks the link and a new one is created.
@@ -202,7 +202,7 @@ namespace RalsaZo.Business.Partners
         {
             // The payment type is identified only by the alias "FENNOVIO-OPENFACIL", which must match
             // the value set in CreatePaymentType.
-            var paymentType = new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-OPENFACIL")).FirstOrDefault();
+            var paymentType = new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(currentPaymentType => "FENNOVIO-OPENFACIL".Equals(currentPaymentType.EcfAlias)).FirstOrDefault();
 
             return paymentType;
         }
