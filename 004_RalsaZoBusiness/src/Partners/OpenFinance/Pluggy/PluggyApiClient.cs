@@ -103,7 +103,7 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
                 logger.WriteError(response.ErrorException, requestInfo + " -- ErrorRef:" + errorID, $"ErrorRef:{errorID}; StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), watch.ElapsedMilliseconds);
                 throw new Exception($"StatusCode: {response.StatusCode} - Error: {response.ErrorMessage}");
             }
-            logger.WriteEvent(requestInfo + " -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), watch.ElapsedMilliseconds);
+            logger.WriteEvent(requestInfo + " -- OK", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod(), watch.ElapsedMilliseconds);
 
             return response.Data.accessToken;
         }
