@@ -14,8 +14,8 @@ using RalsaZo.Utils;
 namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
 {
     /// <summary>
-    /// Business layer for the aggregator. The API key and the item ID are cached in Redis under
-    /// fixed keys for two hours, so a new key or item is picked up at most that long after it
+    /// Business layer for the aggregator. The API key and the item ID (per client) are cached in
+    /// Redis for two hours, so a new key or item is picked up at most that long after it
     /// changes unless one of the setters runs.
     /// </summary>
     public class PluggyBusiness : IOpenFinanceBusiness
@@ -25,8 +25,8 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
         private readonly PluggyApiClient pluggyApiClient;
 
         /// <summary>
-        /// Cache keys carry no install or client part, so every install that uses this cache shares
-        /// the same entries.
+        /// The API key cache key carries no install or client part, so every install that uses this
+        /// cache shares it; the item ID key is scoped to the client in the constructor.
         /// </summary>
         private readonly string API_KEY = "PluggyApiKey";
         private readonly string ITEM_ID = "PluggyItemID";
@@ -35,6 +35,7 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
         {
             this.installAttributes = installAttributes;
             this.logger = logger;
+            this.ITEM_ID = this.ITEM_ID + ":" + installAttributes.ClientId;
 
             pluggyApiClient = new PluggyApiClient(logger);
         }
