@@ -46,7 +46,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 throw new Exception("Erro no retorno da autenticação da API - PagaLeve");
             }
 
-            logger.WriteEvent($"{trace} -- OK", $"StatusCode: {authResponse.StatusCode}; Content: {authResponse.Content}",
+            logger.WriteEvent($"{trace} -- OK", $"StatusCode: {authResponse.StatusCode}",
                     System.Reflection.MethodInfo.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 
             return authResponse.Data;
