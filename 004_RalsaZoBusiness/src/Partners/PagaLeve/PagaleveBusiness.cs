@@ -193,7 +193,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 {
                     Commission = 0,
                     Name = saleOrderItem.Name,
-                    Price = saleOrderItem.Value,
+                    Price = saleOrderItem.Value * 100,
                     Quantity = (int)saleOrderItem.Amount,
                     Reference = saleOrderItem.Item.ItemID.ToString(),
                     Segment = saleOrderItem.Item.Category?.Name,
