@@ -380,11 +380,14 @@ namespace RalsaZo.Business.Partners
                     throw new Exception($"Problemas ao iniciar o processo de onboarding -- {(!string.IsNullOrEmpty(errorResponse.errorMessage) ? errorResponse.errorMessage : errorResponse.message)}");
                 }
 
+                // createInstall answers with the lead, which carries the new InstallID.
+                install.InstallID = response.Content.Deserialize<RalsaZo.Models.General.RegisterLead>().InstallID;
+
             }
 
-            // A new registration leaves install populated from the local object, whose InstallID
-            // is not set from the createInstall response in the shown code. Only the lookup path
-            // loads InstallID and Token from the stored install.
+            // A new registration leaves install populated from the local object, with InstallID
+            // taken from the createInstall response. Only the lookup path loads InstallID and
+            // Token from the stored install.
             if (install == null && installId.HasValue)
             {
                 RalsaZo.Models.RalsaZoMain.Install install2 = new InstallBusiness(installAttributes, logger).Get(installId.Value);
