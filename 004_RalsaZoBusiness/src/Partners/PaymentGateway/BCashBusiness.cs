@@ -171,11 +171,12 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             // the encoded buffer and not from the string length.
             _webrequest.ContentLength = buffer.Length;
 
-            var _datastream = _webrequest.GetRequestStream();
-            _datastream.Write(buffer, 0, buffer.Length);
-            _datastream.Close();
             try
             {
+                using (var _datastream = _webrequest.GetRequestStream())
+                {
+                    _datastream.Write(buffer, 0, buffer.Length);
+                }
                 using (var responseStream = _webrequest.GetResponse().GetResponseStream())
                 {
                     if (responseStream == null)
@@ -201,7 +202,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                             PaymentProvider = UpStorePaymentProvidersEnum.BCash,
                             PaymentMethod = GetPaymentMethod(paymentInformation),
                             Installments = paymentInformation.Installments,
-                            Request = data
+                            Request = logData
                         };
 
                         #endregion
@@ -250,7 +251,14 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         var response = reader.ReadToEnd();
                         // The error body is expected to hold a list of code and description pairs;
                         // the descriptions come URL-encoded and are decoded before display.
-                        var errorList = JsonConvert.DeserializeObject<BcashErrorList>(response);
+                        BcashErrorList errorList = null;
+                        try
+                        {
+                            errorList = JsonConvert.DeserializeObject<BcashErrorList>(response);
+                        }
+                        catch (JsonException)
+                        {
+                        }
 
                         logger.WriteError(null, $"{statusCode} - {response} /r/n {logData}", null,
                             MethodInfo.GetCurrentMethod());
@@ -259,10 +267,17 @@ namespace RalsaZo.Business.Partners.PaymentGateway
 
                         // Each error becomes "[code] description<br/>", so the message is meant to
                         // be shown as HTML.
-                        foreach (var error in errorList.list)
+                        if (errorList?.list != null)
                         {
-                            stringBuilder2.AppendFormat("[{0}] {1}<br/>", error.Code,
-                                HttpUtility.UrlDecode(error.Description));
+                            foreach (var error in errorList.list)
+                            {
+                                stringBuilder2.AppendFormat("[{0}] {1}<br/>", error.Code,
+                                    HttpUtility.UrlDecode(error.Description));
+                            }
+                        }
+                        else
+                        {
+                            stringBuilder2.Append($"{statusCode} - {e.Message}");
                         }
 
                         logger.WriteError(null, $"{statusCode} - {stringBuilder2} /r/n {logData}", null,
