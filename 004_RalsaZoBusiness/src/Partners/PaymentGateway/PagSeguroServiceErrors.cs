@@ -299,13 +299,13 @@ namespace RalsaZo.Business.Partners.PaymentGateway
 		InvalidPaymentMode = 53101,
 
 		[Description("Forma de pagamento inválida.")]
-		InvalidPaymentMethod = 53012,
+		InvalidPaymentMethod = 53102,
 
 		[Description("Valor de frete, ao ser informado, torna obrigatório o preenchimento do endereço de entrega.")]
 		InvalidShippingAddress = 53104,
 
 		[Description("E-mail do comprador deve ser informado.")]
-		InvalidSenderInformationEmail = 53015,
+		InvalidSenderInformationEmail = 53105,
 
 		[Description("Informações do proprietário do cartão de crédito incompletas.")]
 		CreditCardHolderInformationIncomplete = 53106,
