@@ -304,7 +304,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception e)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 logger.WriteError(e, "Tokeen CreateTransaction", null, MethodBase.GetCurrentMethod());
                 // The original exception is kept as the inner exception, and its message is
                 // repeated in the new one.
