@@ -72,10 +72,10 @@ namespace RalsaZo.Business.Partners
                 };
 
                 // Items copy the credential's id and order so they can be linked to it when
-                // stored. A null products list throws here.
+                // stored. A null products list yields no items.
                 if (insertProduct)
                 {
-                    List<LorlatixApiCredentialProducts> products = apiCredentialsList[i].products;
+                    List<LorlatixApiCredentialProducts> products = apiCredentialsList[i].products ?? new List<LorlatixApiCredentialProducts>();
                     credential.Items = new List<CredentialItems>();
                     foreach (var prod in products)
                     {
