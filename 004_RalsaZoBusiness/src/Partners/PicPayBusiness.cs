@@ -115,7 +115,7 @@ namespace RalsaZo.Business.Partners
             // instead of adding a second one.
             PaymentType paymentType = paymentTypeBusiness
                 .ListAll()
-                .Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-PICPAY"))
+                .Where(currentPaymentType => "FENNOVIO-PICPAY".Equals(currentPaymentType.EcfAlias))
                 .FirstOrDefault();
 
             if (paymentType == null)
