@@ -87,19 +87,21 @@ namespace RalsaZo.Business.Partners.QFlash
         }
 
         /// <summary>
-        /// Every local save goes through AccountClear first, so file contents, the password and the
-        /// partner flags are never written to the stored config.
+        /// Every local save goes through AccountClear first, on a copy of the account, so file
+        /// contents, the password and the partner flags are never written to the stored config.
         /// </summary>
         private void Save(RalsaZo.Models.Partners.QFlash.Account account)
         {
-            AccountClear(account);
+            var copy = JsonHelper.Deserialize<RalsaZo.Models.Partners.QFlash.Account>(
+                JsonHelper.Serialize(account, true, false, false));
+            AccountClear(copy);
             partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.QFlash,
-                JsonHelper.Serialize(account, true, false, false), null, true);
+                JsonHelper.Serialize(copy, true, false, false), null, true);
         }
 
         /// <summary>
-        /// Mutates the given account in place, so the caller's object also loses its password and
-        /// file contents after any Save; both partner lists must be non-null here.
+        /// Mutates the given account in place; Save passes it a copy, so the caller's object keeps
+        /// its password and file contents; both partner lists must be non-null here.
         /// </summary>
         private void AccountClear(Account account)
         {
@@ -134,7 +136,7 @@ namespace RalsaZo.Business.Partners.QFlash
 
             // With no empresa_id the company is saved locally before the remote call, so the
             // entered data survives a failed registration; the password is set only after that
-            // save because Save clears it.
+            // save.
             if (String.IsNullOrEmpty(account.empresa_id))
             {
                 Save(account);
@@ -244,9 +246,10 @@ namespace RalsaZo.Business.Partners.QFlash
             account.IsRegistrationComplete = hasEmpresaId && hasBank && hasPartner;
 
 
-            // This final save also clears the password and per-partner file contents through
-            // AccountClear.
+            // After this final save the password and per-partner file contents are also cleared
+            // from the returned account through AccountClear.
             Save(account);
+            AccountClear(account);
 
             return ServiceResult<Account>.BuildSuccess(account);
         }
