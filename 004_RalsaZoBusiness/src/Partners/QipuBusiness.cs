@@ -87,8 +87,8 @@ namespace RalsaZo.Business.Partners
 
             var body = new StringBuilder();
             body.Append("<h1>Pergunta:</h1>");
-            // The question and phone are put into the HTML as typed, with no encoding.
-            body.Append($"<p>{question}</p>");
+            // The question and phone are HTML-encoded before being put into the HTML.
+            body.Append($"<p>{System.Net.WebUtility.HtmlEncode(question)}</p>");
 
             body.Append("<br />");
 
@@ -100,7 +100,7 @@ namespace RalsaZo.Business.Partners
             body.Append("<br />");
             body.Append($"<p><strong>Nome do responsável:</strong> {user.Name}</p>");
             body.Append("<br />");
-            body.Append($"<p><strong>Telefone:</strong> {phone ?? "Não Informado"}</p>");
+            body.Append($"<p><strong>Telefone:</strong> {System.Net.WebUtility.HtmlEncode(phone) ?? "Não Informado"}</p>");
             body.Append("</footer>");
 
             Application.SendEmail(Logger, emailConfig, subject.ToString(), body.ToString());
