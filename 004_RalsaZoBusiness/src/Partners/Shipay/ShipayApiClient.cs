@@ -86,19 +86,19 @@ namespace RalsaZo.Business.Partners.Shipay
         }
 
         /// <summary>
-        /// The full order body is written to the log, including the buyer's cpf, email and phone.
+        /// The order body is not written to the log, since it holds the buyer's cpf, email and phone.
         /// </summary>
         public virtual ShipayOrderCreatedResponse PostOrder(ShipayConfiguration shipayConfiguration, ShipayClientConfiguration clientConfiguration, ShipayPosConfiguration shipayPosConfiguration, ShipayOrderRequest request)
         {
             ShipayAuthResponse shipayAuthResponse = this.GetTokenShipay(shipayConfiguration, clientConfiguration, shipayPosConfiguration);
 
             var requestRestSharp = new RestRequest("/order", Method.Post);
-            // The body is serialized to a string here and then handed to AddJsonBody. The same
-            // string is what gets logged, so the log shows exactly the text that was sent.
+            // The body is serialized to a string here and then handed to AddJsonBody. The string
+            // itself is kept out of the log because it carries buyer data.
             var content = JsonHelper.Serialize(request);
             requestRestSharp.AddHeader("Authorization", $"Bearer {shipayAuthResponse.access_token}");
             requestRestSharp.AddJsonBody(content);
-            logger.WriteEvent("Shipay -- /order -- POST -- Request", "Content: " + content);
+            logger.WriteEvent("Shipay -- /order -- POST -- Request");
             var timeExecut = Stopwatch.StartNew();
             RestResponse<ShipayOrderCreatedResponse> response = this.restClient.Execute<ShipayOrderCreatedResponse>(requestRestSharp);
 
@@ -363,7 +363,7 @@ namespace RalsaZo.Business.Partners.Shipay
             var requestContent = JsonHelper.Serialize(request);
             restRequest.AddHeader("Authorization", $"Bearer {authPdv.access_token}");
             restRequest.AddJsonBody(requestContent);
-            logger.WriteEvent("Shipay -- /registration/pub -- POST -- Request", "Content: " + requestContent);
+            logger.WriteEvent("Shipay -- /registration/pub -- POST -- Request");
             var timeExecut = Stopwatch.StartNew();
             RestResponse response = restClient.Execute(restRequest);
 
@@ -373,10 +373,13 @@ namespace RalsaZo.Business.Partners.Shipay
             if (!response.IsSuccessful && response.StatusCode != HttpStatusCode.OK)
             {
                 logger.WriteError(response.ErrorException, "Shipay -- /registration/pub -- POST -- Response -- ERROR", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), timeExecut.ElapsedMilliseconds);
-                // The error body is read as ShipayRegisterError, so a failure with an empty or
-                // non-JSON body (for example a network error) leaves no usable code or message
-                // here.
-                ShipayRegisterError error = JsonHelper.Deserialize<ShipayRegisterError>(response.Content);
+                // The error body is read as ShipayRegisterError; an empty or non-JSON body (for
+                // example a network error) gives no error object, and a generic message is thrown.
+                ShipayRegisterError error = JsonHelper.DeserializeToJObject(response.Content, false)?.ToObject<ShipayRegisterError>();
+                if (error == null)
+                {
+                    throw new InvalidOperationException("Erro externo ao realizar cadastro no Shipay. Tente novamente mais tarde.");
+                }
 
                 // The full-text match must come first: both cases carry code "409", and the
                 // general 409 branch below would otherwise catch the document-already-used case as
@@ -415,8 +418,8 @@ namespace RalsaZo.Business.Partners.Shipay
             if (!response.IsSuccessful && response.StatusCode != HttpStatusCode.OK)
             {
                 logger.WriteError(response.ErrorException, "Shipay -- /store-posys -- POST -- Response -- ERROR", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), timeExecut.ElapsedMilliseconds);
-                ShipayRegisterError error = JsonHelper.Deserialize<ShipayRegisterError>(response.Content);
-                throw new InvalidOperationException(error.message);
+                ShipayRegisterError error = JsonHelper.DeserializeToJObject(response.Content, false)?.ToObject<ShipayRegisterError>();
+                throw new InvalidOperationException(error?.message ?? "Erro externo ao criar caixa no Shipay. Tente novamente mais tarde.");
             }
 
             logger.WriteEvent("Shipay -- /store-posys -- POST -- Response", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), timeExecut.ElapsedMilliseconds);
