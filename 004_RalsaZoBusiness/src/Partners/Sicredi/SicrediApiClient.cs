@@ -138,9 +138,9 @@ namespace RalsaZo.Business.Partners.Sicredi
             var response = JsonHelper.Deserialize<SicrediPixCancelBillingResponse>(lambdaResponse.body);
 
 
-            // Any status other than removal by the receiver counts as a failed cancellation; a
-            // null status throws here.
-            if (response.status.ToUpper().ToUpper() != "REMOVIDA_PELO_USUARIO_RECEBEDOR")
+            // Any status other than removal by the receiver, including a null one, counts as a
+            // failed cancellation.
+            if (response.status?.ToUpper().ToUpper() != "REMOVIDA_PELO_USUARIO_RECEBEDOR")
             {
                 response.status = "500";
 
@@ -187,10 +187,13 @@ namespace RalsaZo.Business.Partners.Sicredi
             }
 
             if (errorResponse != null)
-                errorResponse.status = "500";
+            {
+                errorResponse.status = "501";
+                return errorResponse;
+            }
 
-            // Convert.ChangeType needs an IConvertible source when the types differ, so this only
-            // succeeds when T is SicrediApiBaseResponse itself.
+            // Reached only without a response. Convert.ChangeType needs an IConvertible source
+            // when the types differ, so this only succeeds when T is SicrediApiBaseResponse itself.
             return (T)Convert.ChangeType(new SicrediApiBaseResponse("501"), typeof(T));
         }
     }
