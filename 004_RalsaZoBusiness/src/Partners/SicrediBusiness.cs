@@ -163,7 +163,7 @@ namespace RalsaZo.Business.Partners
         #region Pix OnlineBanking
 
         /// <summary>
-        /// Deactivation always saves; activation saves only when a payment type had to be created.
+        /// Deactivation always saves; activation saves when the config was inactive or a payment type had to be created.
         /// The token call checks the stored credentials and throws before anything changes if they
         /// are rejected.
         /// </summary>
@@ -185,13 +185,19 @@ namespace RalsaZo.Business.Partners
             if (userData.pixConfig == null)
                 userData.pixConfig = new PixConfig();
 
-            // When active is true and the config was stored inactive, the active flag is not set
-            // to true here.
+            // When active is true and the config was stored inactive, the active flag is set to
+            // true and saved below.
             if (!active)
             {
                 userData.pixConfig.active = false;
                 SaveConfig(userData, "PixDeactivate");
                 return;
+            }
+
+            if (userData.pixConfig.active != true)
+            {
+                userData.pixConfig.active = true;
+                isToSave = true;
             }
 
             if (userData.pixConfig.paymentType == null)
@@ -215,7 +221,7 @@ namespace RalsaZo.Business.Partners
             PaymentTypeBusiness paymentTypeBusiness = new PaymentTypeBusiness(installAttributes, logger);
 
             PaymentType paymentType = paymentTypeBusiness.ListAll()
-                .Where(currentPaymentType => currentPaymentType.EcfAlias.Equals(bankingPaymentTypeAlias))
+                .Where(currentPaymentType => bankingPaymentTypeAlias.Equals(currentPaymentType.EcfAlias))
                 .FirstOrDefault();
 
             if (paymentType != null)
@@ -292,8 +298,8 @@ namespace RalsaZo.Business.Partners
         }
 
         /// <summary>
-        /// Stores the partner config as inactive and writes this instance's cached account as its
-        /// JSON, which is null unless GetAccount ran first. Returns null when no config exists.
+        /// Stores the partner config as inactive and keeps its stored JSON. Returns null when no
+        /// config exists.
         /// </summary>
         public CompanyPartnerConfig DisableEnable()
         {
@@ -304,7 +310,7 @@ namespace RalsaZo.Business.Partners
             }
             response.Active = false;
 
-            var configJson = JsonHelper.Serialize(inviteRequest);
+            var configJson = response.ConfigJson;
 
             new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.Sicredi, configJson, null, response.Active);
 
@@ -415,9 +421,8 @@ namespace RalsaZo.Business.Partners
 
             if (response.status == "CONCLUIDA")
             {
-                // Once paid, ExternalReference is overwritten with the local id, so the txid is
-                // lost and later queries for this transaction send the local id instead.
-                partnerTransaction.ExternalReference = transactionID;
+                // Once paid, the transaction is marked as paid; ExternalReference keeps the bank's
+                // txid so later queries still address the charge.
                 partnerTransaction.IsPayed = true;
                 partnerTransaction = partnerTransactionBusiness.Save(partnerTransaction);
 
@@ -469,9 +474,7 @@ namespace RalsaZo.Business.Partners
 
             if (response.status == "REMOVIDA_PELO_USUARIO_RECEBEDOR")
             {
-                // As in the status query, the txid is replaced by the local id after a successful
-                // cancel.
-                partnerTransaction.ExternalReference = transactionID;
+                // ExternalReference keeps the bank's txid after a successful cancel.
                 partnerTransaction.IsPayed = false;
                 partnerTransaction = partnerTransactionBusiness.Save(partnerTransaction);
 
