@@ -116,9 +116,9 @@ namespace RalsaZo.Business.Partners.TecBan
         public RalsaZo.Models.Financial.PaymentType SavePaymentType()
         {
             var paymentTypeBusiness = new RalsaZo.Business.Financial.PaymentTypeBusiness(installAttributes, logger);
-            // Equals is called on each EcfAlias, so a payment type with a null alias would throw
-            // here.
-            var paymentType = paymentTypeBusiness.ListAll().Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-SAQUE")).FirstOrDefault();
+            // The alias is compared as a string, so a payment type with a null alias simply does
+            // not match.
+            var paymentType = paymentTypeBusiness.ListAll().Where(currentPaymentType => string.Equals(currentPaymentType.EcfAlias, "FENNOVIO-SAQUE")).FirstOrDefault();
             if (paymentType != null)
                 return paymentType;
 
@@ -507,14 +507,15 @@ namespace RalsaZo.Business.Partners.TecBan
         }
 
         /// <summary>
-        /// Requires the same configured PEM to parse as a bare RSA public key, and validates the
+        /// Accepts the same configured PEM as a key pair or a bare RSA public key, and validates the
         /// RS256 signature while decoding.
         /// </summary>
         public string DecodeToken(string token)
         {
             using (var txtreader = new StringReader(tecBanConfig.PublicRsaKey))
             {
-                var kp = new PemReader(txtreader).ReadObject() as RsaKeyParameters;
+                var pemObject = new PemReader(txtreader).ReadObject();
+                var kp = (pemObject as AsymmetricCipherKeyPair)?.Public as RsaKeyParameters ?? pemObject as RsaKeyParameters;
                 if (kp == null)
                     throw new Exception("Could not read RSA public key");
 
@@ -531,8 +532,8 @@ namespace RalsaZo.Business.Partners.TecBan
 
 
         /// <summary>
-        /// Reads its own certificate setting on every call. Both message and signature are taken as
-        /// ASCII bytes, with SHA-256 and PKCS#1 v1.5.
+        /// Reads its own certificate setting on every call. The message is taken as ASCII bytes and
+        /// the signature as Base64 text, with SHA-256 and PKCS#1 v1.5.
         /// </summary>
         public static bool VerifySignedData(string message, string signed)
         {
@@ -552,7 +553,7 @@ namespace RalsaZo.Business.Partners.TecBan
                 {
                     cspRsa.ImportParameters(rsaParams);
 
-                    return cspRsa.VerifyData(Encoding.ASCII.GetBytes(message), Encoding.ASCII.GetBytes(signed), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+                    return cspRsa.VerifyData(Encoding.ASCII.GetBytes(message), Convert.FromBase64String(signed), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
                 }
             }
         }
