@@ -122,6 +122,7 @@ namespace RalsaZo.Business.Partners
             var apiClient = GetApiClient();
             // The path is relative and is resolved against the base URL given to the client.
             var restRequest = new RestRequest(path, Method.Post);
+            restRequest.AddJsonBody(request);
             var response = apiClient.Post<FileResponse>(restRequest);
         }
 
