@@ -72,9 +72,9 @@ namespace RalsaZo.Business.Partners.Vindi
             var requestApi = new RestRequest(endPoint, Method.Get);
             if (!String.IsNullOrEmpty(request.query))
             {
-                // The query is HTML-encoded here, and RestSharp URL-encodes the parameter again on
-                // top of that. For example, "a&b" is sent as the encoded form of "a&amp;b".
-                requestApi = requestApi.AddQueryParameter("query", System.Web.HttpUtility.HtmlEncode(request.query));
+                // The query is passed as given, and RestSharp URL-encodes the parameter. For
+                // example, "a&b" is sent as the URL-encoded form of "a&b".
+                requestApi = requestApi.AddQueryParameter("query", request.query);
             }
 
             var debugInfo = string.Format("Vindi -- {0} -- {1}", endPoint, requestApi.Method.ToString());
@@ -257,7 +257,7 @@ namespace RalsaZo.Business.Partners.Vindi
         }
 
         /// <summary>
-        /// Same query handling as PeriodList: the filter is HTML-encoded, and an empty filter is
+        /// Same query handling as PeriodList: the filter is sent as given, and an empty filter is
         /// omitted.
         /// </summary>
         public BillListResponse BillList(BillListRequest request)
@@ -266,7 +266,7 @@ namespace RalsaZo.Business.Partners.Vindi
             var requestApi = new RestRequest(endPoint, Method.Get);
             if (!String.IsNullOrEmpty(request.query))
             {
-                requestApi = requestApi.AddQueryParameter("query", System.Web.HttpUtility.HtmlEncode(request.query));
+                requestApi = requestApi.AddQueryParameter("query", request.query);
             }
 
             var debugInfo = string.Format("Vindi -- {0} -- {1}", endPoint, requestApi.Method.ToString());
@@ -529,7 +529,7 @@ namespace RalsaZo.Business.Partners.Vindi
 
         #region Charge
         /// <summary>
-        /// Lists charges with the same optional, HTML-encoded query filter used for bills and
+        /// Lists charges with the same optional query filter used for bills and
         /// periods.
         /// </summary>
         public ChargeListResponse ChargeList(ChargeListRequest request)
@@ -538,7 +538,7 @@ namespace RalsaZo.Business.Partners.Vindi
             var requestApi = new RestRequest(endPoint, Method.Get);
             if (!String.IsNullOrEmpty(request.query))
             {
-                requestApi = requestApi.AddQueryParameter("query", System.Web.HttpUtility.HtmlEncode(request.query));
+                requestApi = requestApi.AddQueryParameter("query", request.query);
             }
 
             var debugInfo = string.Format("Vindi -- {0} -- {1}", endPoint, requestApi.Method.ToString());
