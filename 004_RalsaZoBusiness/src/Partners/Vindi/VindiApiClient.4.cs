@@ -242,7 +242,7 @@ namespace RalsaZo.Business.Partners.Vindi
             string url = string.Format("/v1/transactions");
             RestRequest requestRest = new RestRequest(url, Method.Get);
             if (!string.IsNullOrEmpty(request.query))
-                requestRest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+                requestRest.AddQueryParameter("query", request.query);
             // urlLog is built from the bare path, so the query parameter never shows up in the log
             // entries for this call.
             string urlLog = string.Format("Vindi -- {0} -- {1}", url, requestRest.Method.ToString());
@@ -339,7 +339,7 @@ namespace RalsaZo.Business.Partners.Vindi
             string url = string.Format("/v1/payment_profiles");
             RestRequest requestRest = new RestRequest(url, Method.Get);
             if (!string.IsNullOrEmpty(request.query))
-                requestRest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+                requestRest.AddQueryParameter("query", request.query);
             string urlLog = string.Format("Vindi -- {0} -- {1}", url, requestRest.Method.ToString());
             Stopwatch stopwatch = Stopwatch.StartNew();
             RestResponse<PaymentProfileListResponse> response = restClient.Execute<PaymentProfileListResponse>(requestRest);
