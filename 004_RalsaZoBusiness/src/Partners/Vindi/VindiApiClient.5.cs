@@ -140,7 +140,7 @@ namespace RalsaZo.Business.Partners.Vindi
             // invoices. If request itself is null, reading request.query throws
             // NullReferenceException before any call is made.
             if (!string.IsNullOrEmpty(request.query))
-                restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+                restRequest.AddQueryParameter("query", request.query);
             var methodDescription = $"Vindi -- {url} -- {restRequest.Method.ToString()}";
 
             var restWatch = Stopwatch.StartNew();
@@ -342,9 +342,9 @@ namespace RalsaZo.Business.Partners.Vindi
 
             var restRequest = new RestRequest(url, Method.Get);
             // This uses the same optional query handling as InvoiceList. Null or empty means no
-            // filter, and any other text is HTML-encoded and then URL-encoded.
+            // filter, and any other text is URL-encoded.
             if (!string.IsNullOrEmpty(request.query))
-                restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+                restRequest.AddQueryParameter("query", request.query);
             var methodDescription = $"Vindi -- {url} -- {restRequest.Method.ToString()}";
 
             var restWatch = Stopwatch.StartNew();
@@ -400,7 +400,7 @@ namespace RalsaZo.Business.Partners.Vindi
             // This uses the same optional query handling as InvoiceList. A null request throws
             // before any network call.
             if (!string.IsNullOrEmpty(request.query))
-                restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+                restRequest.AddQueryParameter("query", request.query);
             var methodDescription = $"Vindi -- {url} -- {restRequest.Method.ToString()}";
 
             var restWatch = Stopwatch.StartNew();
