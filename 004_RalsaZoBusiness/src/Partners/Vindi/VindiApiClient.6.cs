@@ -82,7 +82,7 @@ namespace RalsaZo.Business.Partners.Vindi
       // without a filter. The request object itself must not be null, or this line throws before
       // any call is made.
       if (!string.IsNullOrEmpty(request.query))
-        restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+        restRequest.AddQueryParameter("query", request.query);
 
       string requestInfo = $"Vindi -- {resource} -- {restRequest.Method.ToString()}";
       var elapsedMilliseconds = Stopwatch.StartNew();
@@ -139,7 +139,7 @@ namespace RalsaZo.Business.Partners.Vindi
       var restRequest = new RestRequest(resource, Method.Get);
 
       if (!string.IsNullOrEmpty(request.query))
-        restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+        restRequest.AddQueryParameter("query", request.query);
 
       string requestInfo = $"Vindi -- {resource} -- {restRequest.Method.ToString()}";
       var elapsedMilliseconds = Stopwatch.StartNew();
@@ -256,7 +256,7 @@ namespace RalsaZo.Business.Partners.Vindi
       var restRequest = new RestRequest(resource, Method.Get);
 
       if (!string.IsNullOrEmpty(request.query))
-        restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+        restRequest.AddQueryParameter("query", request.query);
 
       string requestInfo = $"Vindi -- {resource} -- {restRequest.Method.ToString()}";
       var elapsedMilliseconds = Stopwatch.StartNew();
@@ -446,7 +446,7 @@ namespace RalsaZo.Business.Partners.Vindi
       var restRequest = new RestRequest(resource, Method.Get);
 
       if (!string.IsNullOrEmpty(request.query))
-        restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query));
+        restRequest.AddQueryParameter("query", request.query);
 
       string requestInfo = $"Vindi -- {resource} -- {restRequest.Method.ToString()}";
       var elapsedMilliseconds = Stopwatch.StartNew();
