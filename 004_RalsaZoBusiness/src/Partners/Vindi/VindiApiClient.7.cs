@@ -94,10 +94,9 @@ namespace RalsaZo.Business.Partners.Vindi
 			//Pega a Query se for diferente de null ou vazio..
 			if (!string.IsNullOrEmpty(request.query))
 			{
-				// The query is HTML-encoded first and then URL-encoded by RestSharp, so characters
-				// like & or < reach the server as entities, for example "a&b" becomes "a&amp;b"
-				// before URL encoding.
-				restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query), encode: true);
+				// The query is only URL-encoded by RestSharp, so characters like & or < reach the
+				// server as typed, for example "a&b" stays "a&b" after URL decoding.
+				restRequest.AddQueryParameter("query", request.query, encode: true);
 			}
 
 			string message = string.Format("Vindi -- {0} -- {1}", url, restRequest.Method.ToString());
@@ -245,7 +244,7 @@ namespace RalsaZo.Business.Partners.Vindi
 			//Pega a Query se for diferente de null ou vazio..
 			if (!string.IsNullOrEmpty(request.query))
 			{
-				restRequest.AddQueryParameter("query", HttpUtility.HtmlEncode(request.query), encode: true);
+				restRequest.AddQueryParameter("query", request.query, encode: true);
 			}
 
 			string message = string.Format("Vindi -- {0} -- {1}", url, restRequest.Method.ToString());
