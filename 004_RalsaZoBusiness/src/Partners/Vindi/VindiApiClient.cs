@@ -136,10 +136,10 @@ namespace RalsaZo.Business.Partners.Vindi
             if (!string.IsNullOrEmpty(request.query))
             {
                 // The parameter name comes from nameof, so it is sent literally as "query". The
-                // value is HTML-encoded first, and RestSharp then URL-encodes it when building the
+                // value is passed as is, and RestSharp URL-encodes it when building the
                 // query string.
                 restRequest.AddQueryParameter(nameof(request.query),
-                        HttpUtility.HtmlEncode(request.query));
+                        request.query);
             }
 
             #endregion
@@ -384,7 +384,7 @@ namespace RalsaZo.Business.Partners.Vindi
             if (!string.IsNullOrEmpty(request.query))
             {
                 restRequest.AddQueryParameter(nameof(request.query),
-                        HttpUtility.HtmlEncode(request.query));
+                        request.query);
             }
 
             #endregion
@@ -584,7 +584,7 @@ namespace RalsaZo.Business.Partners.Vindi
             if (!string.IsNullOrEmpty(request.query))
             {
                 restRequest.AddQueryParameter(nameof(request.query),
-                        HttpUtility.HtmlEncode(request.query));
+                        request.query);
             }
 
             #endregion
@@ -704,12 +704,12 @@ namespace RalsaZo.Business.Partners.Vindi
 
             #region Filterings
 
-            // Payment methods use the same optional, HTML-encoded query filter as the other list
+            // Payment methods use the same optional query filter as the other list
             // calls.
             if (!string.IsNullOrEmpty(request.query))
             {
                 restRequest.AddQueryParameter(nameof(request.query),
-                        HttpUtility.HtmlEncode(request.query));
+                        request.query);
             }
 
             #endregion
