@@ -279,7 +279,7 @@ namespace RalsaZo.Business.Partners.Vnda
         public List<Invoice> InvoiceList(string orderCode, string packageCode)
         {
             string resource = string.Format("/api/v2/orders/{0}/packages/{1}/invoices", orderCode, packageCode);
-            RestRequest request = new RestRequest(resource, Method.Post);
+            RestRequest request = new RestRequest(resource, Method.Get);
             string requestInfo = string.Format("{0} -- {1} -- {2}", LogPrefix, resource, request.Method.ToString());
 
             Stopwatch stopWatch = Stopwatch.StartNew();
@@ -338,7 +338,7 @@ namespace RalsaZo.Business.Partners.Vnda
                  resource += string.Format("&ids={0}", string.Join(",", ids));
              }
 
-            RestRequest request = new RestRequest(resource, Method.Post);
+            RestRequest request = new RestRequest(resource, Method.Get);
             string requestInfo = string.Format("{0} -- {1} -- {2}", LogPrefix, resource, request.Method.ToString());
 
             Stopwatch stopWatch = Stopwatch.StartNew();
@@ -367,7 +367,7 @@ namespace RalsaZo.Business.Partners.Vnda
                 resource += string.Format("&coupon_codes={0}", string.Join(",", coupon_codes));
             }
                         
-            RestRequest request = new RestRequest(resource, Method.Post);
+            RestRequest request = new RestRequest(resource, Method.Get);
             string requestInfo = string.Format("{0} -- {1} -- {2}", LogPrefix, resource, request.Method.ToString());
 
             Stopwatch stopWatch = Stopwatch.StartNew();
