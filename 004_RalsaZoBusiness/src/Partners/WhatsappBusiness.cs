@@ -117,7 +117,7 @@ namespace RalsaZo.Business.Partners
             // found, without the conditions below being reapplied.
             PaymentType paymentType =
                 paymentTypeBusiness.ListAll().Where(currentPaymentType =>
-                        currentPaymentType.EcfAlias.Equals("FENNOVIO-WHATSAPP")).FirstOrDefault();
+                        "FENNOVIO-WHATSAPP".Equals(currentPaymentType.EcfAlias)).FirstOrDefault();
             if (paymentType != null)
             {
                 return paymentType;
@@ -175,7 +175,8 @@ namespace RalsaZo.Business.Partners
             {
                 PaymentTypeID = paymentTypeSaved.PaymentTypeID
             };
-            this.SaveAccount(this.whatsappAccount);
+            this.partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Whatsapp,
+                JsonHelper.Serialize(this.whatsappAccount, false), active: true);
 
             return paymentTypeSaved;
         }
