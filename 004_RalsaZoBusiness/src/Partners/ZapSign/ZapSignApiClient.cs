@@ -38,9 +38,9 @@ namespace RalsaZo.Business.Partners.ZapSign
             
             string contentBodyStr = JsonHelper.Serialize(request);
             apiRequest.AddJsonBody(contentBodyStr);
-            // The full body, including the base64 PDF and signer details, is written to the event
-            // log.
-            logger.WriteEvent($"{logDescription} -- Request", $"Content: {contentBodyStr}");
+            // Only the body length is written to the event log; the body carries the base64 PDF and
+            // signer details.
+            logger.WriteEvent($"{logDescription} -- Request", $"Content length: {contentBodyStr.Length}");
             
             Stopwatch stopwatch = Stopwatch.StartNew();
             RestResponse<Doc> response = this.restClient.Execute<Doc>(apiRequest);
