@@ -473,13 +473,13 @@ namespace RalsaZo.Business.Partners
             if (this.config == null)
                 throw new NullReferenceException("As configurações de Zenvia não foram preenchidas.");
 
-            // A new client is built for every request, with JSON headers and the stored Token as
-            // the Basic credential.
+            // A new client is built for every request, with JSON headers and the stored Token,
+            // or one built from username and password, as the Basic credential.
             var client = new RestClient(this.config.ApiUrl);
 
             client.AddDefaultHeader("Accept", "application/json");
             client.AddDefaultHeader("Content-Type", "application/json");
-            client.AddDefaultHeader("Authorization", string.Concat("Basic ", this.config.Token));
+            client.AddDefaultHeader("Authorization", string.Concat("Basic ", GenerateToken()));
 
             return client;
         }
