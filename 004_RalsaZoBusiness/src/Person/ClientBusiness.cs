@@ -375,6 +375,10 @@ namespace RalsaZo.Business.Person
                     s1.Stop();
                 }
             }
+            catch (InvalidOperationException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 logger.WriteError(ex, "Validação Importação Clientes -- Não foi possível baixar do S3 o arquivo enviado para importação de clientes", $"S3Url={s3ItemFullUrl}", MethodBase.GetCurrentMethod());
@@ -506,19 +510,18 @@ namespace RalsaZo.Business.Person
                 // blank-row check so numbering stays aligned with the sheet even when rows are
                 // skipped.
                 client.RowNumber = i + 1;
-                // The row is added to the list before parsing, so blank rows skipped below still
-                // appear as entries with no data. This is also why the "no rows filled" check
-                // further down only fires for a sheet with no data rows at all.
-                newItens.Add(client);
+                // The row is added to the list only after the blank-row check, so the "no rows
+                // filled" check further down fires when every row is blank.
 
                 try
                 {
                     DataRow dr = dataTable.Rows[i];
 
-                    // Blank rows are skipped without any error, but their empty ClientXls objects
-                    // remain in the list and go through the later rule checks.
+                    // Blank rows are skipped without any error and are not added to the list.
                     if (Database.IsDataRowEmpty(dr, dataTable.Columns.Count))
                         continue; //ignora linhas em branco
+
+                    newItens.Add(client);
 
                     //Cria client novo e prenche os atributos
                     FileCollumn fileCollumn;
@@ -761,10 +764,9 @@ namespace RalsaZo.Business.Person
                         else
                         {
                             clientImport.ClientType.ClientTypeID = 0;
-                            // The same unknown name is added once per row that uses it, so
-                            // ClientTypes and InsertClientTypeQuantity can count one new type
-                            // several times.
-                            newClientTypes.Add(clientImport.ClientType); //Marca para incluir no banco este tipo de cliente
+                            // Each unknown name is added only once, even when several rows use it.
+                            if (!newClientTypes.Any(a => a.Name.Equals(clientImport.ClientType.Name, StringComparison.CurrentCultureIgnoreCase)))
+                                newClientTypes.Add(clientImport.ClientType); //Marca para incluir no banco este tipo de cliente
                         }
 
                         // These cross-checks only run when an existing client was matched. They
@@ -1906,7 +1908,7 @@ namespace RalsaZo.Business.Person
                 client.ClientAddressList = VerifyCityIbgeCodeExistsAndApply(client.ClientAddressList);
 
 
-            if (client.ClientID == 0)
+            if (client.ClientID == null || client.ClientID == 0)
                 new ClientDataAccess(installAttributes, logger).InsertForSale(client, checkDocumentDuplicity);
             else
                 new ClientDataAccess(installAttributes, logger).UpdateForSale(client, checkDocumentDuplicity);
