@@ -183,9 +183,9 @@ namespace RalsaZo.Business.Person
 
         private bool IsSupportedFormat(System.Drawing.Imaging.ImageFormat format)
         {
-            return (format == System.Drawing.Imaging.ImageFormat.Gif ||            
-                    format == System.Drawing.Imaging.ImageFormat.Jpeg ||
-                    format == System.Drawing.Imaging.ImageFormat.Png);
+            return (format.Equals(System.Drawing.Imaging.ImageFormat.Gif) ||
+                    format.Equals(System.Drawing.Imaging.ImageFormat.Jpeg) ||
+                    format.Equals(System.Drawing.Imaging.ImageFormat.Png));
         }
 
         /// <summary>
