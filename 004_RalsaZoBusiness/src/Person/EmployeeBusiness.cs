@@ -120,7 +120,8 @@ namespace RalsaZo.Business.Person
         {
             // Documents are uploaded before the employee row is written, so the saved document
             // URLs are stored with it. For a new employee the ID is still 0 at this point, so
-            // files go under "employee/0/".
+            // files go under a new unique folder in "employee/" (one level, as DownloadDocument
+            // reads the last three URL segments).
             if (Employee?.EmployeeDocumentList != null && Employee.EmployeeDocumentList.Any())
             {
                 SaveDocuments(Employee);
@@ -143,13 +144,14 @@ namespace RalsaZo.Business.Person
 
         private void SaveDocuments(Employee employee)
         {
+            string folder = employee.EmployeeID == 0 ? Guid.NewGuid().ToString("N") : employee.EmployeeID.ToString();
             foreach (EmployeeDocument doc in employee.EmployeeDocumentList)
             {
                 if (doc.DocumentFile != null)
                 {
                     // Backslashes are turned into slashes so GetFileName drops any client folder
                     // path. For example, "C:\docs\cv.pdf" is stored as "employee/5/cv.pdf".
-                    doc.DocumentFile.FileName = "employee/" + employee.EmployeeID + "/" + Path.GetFileName(doc.DocumentFile.FileName?.Replace('\\', '/'));
+                    doc.DocumentFile.FileName = "employee/" + folder + "/" + Path.GetFileName(doc.DocumentFile.FileName?.Replace('\\', '/'));
                     doc.DocumentUrl = this.documentFileBusiness.UploadDocument(doc.DocumentFile);
                 }
             }
