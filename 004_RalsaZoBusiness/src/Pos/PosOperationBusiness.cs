@@ -42,8 +42,8 @@ namespace RalsaZo.Business.Pos
             //definindo o tipo de arquivo
             IWorkbook workbook = new HSSFWorkbook();
             // The workbook starts as HSSF and is swapped for XSSF only when the requested type is
-            // Xls; every other file type keeps the HSSF workbook.
-            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xls)
+            // Xlsx; every other file type keeps the HSSF workbook.
+            if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 workbook = new XSSFWorkbook();
 
             ISheet excelSheet = workbook.CreateSheet("Plan 1");
