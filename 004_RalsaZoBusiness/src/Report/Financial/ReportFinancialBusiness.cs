@@ -581,11 +581,11 @@ namespace RalsaZo.Business.Report.Financial
                 header.CreateCell(cellIndex++).SetCellValue((double)item.UnitProfit);
                 header.CreateCell(cellIndex++).SetCellValue((double)item.TotalProfit);
 
-                // Unit cost and average price are summed per row, not weighted by quantity. The
-                // totals row divides these sums by the total quantity. For example, costs of 10
-                // and 20 with quantities 1 and 3 show 30 / 4 = 7.50.
-                totalUnitCost += (double)item.UnitCost;
-                totalAveragePrice += (double)item.AveragePrice;
+                // Unit cost and average price are weighted by quantity. The totals row divides
+                // these sums by the total quantity. For example, costs of 10 and 20 with
+                // quantities 1 and 3 show 70 / 4 = 17.50.
+                totalUnitCost += (double)(item.UnitCost * item.Quantity);
+                totalAveragePrice += (double)(item.AveragePrice * item.Quantity);
                 totalProfitMargin += (double)item.ProfitMargin;
                 totalQuantity += (double)item.Quantity;
                 // Unit profit is weighted by quantity, so its total divided by totalQuantity gives
