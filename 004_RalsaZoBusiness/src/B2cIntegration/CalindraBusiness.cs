@@ -761,7 +761,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = shippingAddress.city,
                 State = shippingAddress.state,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", shippingAddress.zipCode.OnlyNumbers()),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(shippingAddress.zipCode.OnlyNumbers()),
                 CityIbgeCode = zipcodeAddressInfo?.Ibgecode ?? 0,
                 IsActive = shippingAddress.active,
                 IsDefault = shippingAddress.main,
@@ -811,7 +811,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = billingAddress.city,
                 State = billingAddress.state,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", billingAddress.zipCode.OnlyNumbers()),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(billingAddress.zipCode.OnlyNumbers()),
                 CityIbgeCode = zipcodeAddressInfo?.Ibgecode ?? 0,
                 IsActive = billingAddress.active,
                 IsDefault = billingAddress.main

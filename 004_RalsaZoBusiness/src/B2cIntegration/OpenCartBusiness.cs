@@ -368,7 +368,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = shippingAddress.city,
                 State = shippingAddress.state,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", Application.OnlyNumbers(shippingAddress.zipCode)),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(Application.OnlyNumbers(shippingAddress.zipCode)),
                 CityIbgeCode = zipcodeAddressInfo?.Ibgecode ?? 0,
                 IsActive = true,
                 IsDefault = true,
@@ -420,7 +420,7 @@ namespace RalsaZo.Business.B2cIntegration
                 City = billingAddress.city,
                 State = billingAddress.state,
                 Country = "Brasil",
-                Zipcode = string.Format("{0:00000-000}", Application.OnlyNumbers(billingAddress.zipCode)),
+                Zipcode = RalsaZo.Library.Validation.FormatZipcode(Application.OnlyNumbers(billingAddress.zipCode)),
                 CityIbgeCode = zipcodeAddressInfo?.Ibgecode ?? 0,
                 IsActive = true,
                 IsDefault = false
