@@ -934,12 +934,11 @@ namespace RalsaZo.Business.Tax
         private void GetRowValue(FileCollumnTypes FileColumnType, List<FileCollumn> fileColumnsList, DataRow row, out FileCollumn fileColumn, out string rowValue)
         {
             fileColumn = fileColumnsList.FirstOrDefault(a => a.ColumnType == FileColumnType);
-            // When fileColumn is null the IsRequired access throws NullReferenceException, so only
-            // a column that is configured but not found (ColumnIndex -1) reaches the
-            // optional-column path.
+            // A column missing from the list throws like a required one; only a column that is
+            // configured but not found (ColumnIndex -1) reaches the optional-column path.
             if (fileColumn == null || fileColumn.ColumnIndex == -1)
             {
-                if (fileColumn.IsRequired)
+                if (fileColumn == null || fileColumn.IsRequired)
                 {
                     throw new InvalidOperationException(string.Format("Collumn {0} not configured in list", FileColumnType));
                 }
