@@ -324,10 +324,10 @@ namespace RalsaZo.Business.Sale
 
         public List<Billet> IssueBillets(int saleOrderID)
         {
-            // This reads the billets stored for the order and issues them, without the installment
-            // list that Bill passes.
+            // This reads the billets stored for the order and issues them, with the order's
+            // installments as Bill passes them.
             var billets = new SaleOrderBusiness(installAttributes, logger).GetBillets(saleOrderID);
-            return new BilletBusiness(installAttributes, logger).IssueBilletList(billets);
+            return new BilletBusiness(installAttributes, logger).IssueBilletList(billets, Get(saleOrderID)?.Installments);
         }
 
         public List<UnavailableSaleOrderItem> BillChecStockAvailability(int saleOrderID)
@@ -386,7 +386,7 @@ namespace RalsaZo.Business.Sale
             {
                 // The boleto payment type is looked up by its ECF alias. If none exists, the check
                 // below is false and the transaction is canceled.
-                var paymentBoletoPayFaster = new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(x => x.EcfAlias.Equals("BOLETOPAYFASTER")).FirstOrDefault();
+                var paymentBoletoPayFaster = new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(x => "BOLETOPAYFASTER".Equals(x.EcfAlias)).FirstOrDefault();
 
                 // Only the first installment's payment type is checked. A boleto order never has
                 // its transaction canceled at the gateway.

@@ -662,7 +662,7 @@ namespace RalsaZo.Business.WorkOrder
         public List<Billet> IssueBillets(int workOrderID)
         {
             List<Billet> billets = new WorkOrderBusiness(installAttributes, logger).GetBillets(workOrderID);
-            return new BilletBusiness(installAttributes, logger).IssueWorkOrderBilletList(billets, null);
+            return new BilletBusiness(installAttributes, logger).IssueWorkOrderBilletList(billets, Get(workOrderID)?.Installments);
         }
 
         public void Cancel(int workOrderID, decimal? cancelValue, bool? payed, int? paymentTypeID, int? stockLocationID, DateTime? eventDate, bool? isWebHookPayFaster)
