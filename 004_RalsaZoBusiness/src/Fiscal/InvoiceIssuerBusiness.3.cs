@@ -602,7 +602,7 @@ namespace RalsaZo.Business.Fiscal
                 // CancelProtocol empty.
                 invoice.CancelDate = installAttributes.GetNow();
                 invoice.Canceled = responseSend.success;
-                invoice.CancelXml = responseSend.file.request.xml;
+                invoice.CancelXml = responseSend.file?.request?.xml;
                 invoice.CancelProtocol = responseSend.success ? responseSend.protocol : string.Empty;
 
                 debugLog.Write(MethodBase.GetCurrentMethod(), $"success={responseSend.success} / protocol={responseSend.protocol} / codigoRetorno={responseSend.code} / mensagemRetorno={responseSend.description}");
