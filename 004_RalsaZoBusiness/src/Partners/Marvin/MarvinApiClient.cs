@@ -425,7 +425,7 @@ namespace RalsaZo.Business.Partners.Marvin
                 builder.Append("Content: ");
                 builder.AppendLine(response.Content);
                 builder.Append("  Response: ");
-                builder.AppendLine(JsonHelper.Serialize(response));
+                builder.AppendLine(JsonHelper.Serialize(new { response.StatusCode, response.StatusDescription, response.ResponseStatus, response.ErrorMessage, response.ResponseUri }));
             }
 
             // Throwing here skips the logger, so the built text reaches the caller only through
