@@ -38,9 +38,9 @@ namespace RalsaZo.Business.Marketplace
 
             item.paymentTypes = new PaymentTypeBusiness(installAttributes, logger).ListAll();
 
-            // Only the two payment types with these aliases are offered; EcfAlias must be non-null
-            // on every listed type or Equals throws.
-            item.paymentTypes = item.paymentTypes.Where(x => x.EcfAlias.Equals("CREDITPAYFASTER") || x.EcfAlias.Equals("BOLETOPAYFASTER")).ToList();
+            // Only the two payment types with these aliases are offered; a type with no EcfAlias
+            // is left out.
+            item.paymentTypes = item.paymentTypes.Where(x => "CREDITPAYFASTER".Equals(x.EcfAlias) || "BOLETOPAYFASTER".Equals(x.EcfAlias)).ToList();
 
             return item;
         }

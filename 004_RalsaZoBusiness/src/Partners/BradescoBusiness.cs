@@ -124,7 +124,7 @@ namespace RalsaZo.Business.Partners
             var paymentTypeBusiness = new PaymentTypeBusiness(installAttributes, logger);
             // The method is identified by its ECF alias, not by id. Saving again updates the same
             // record instead of creating a duplicate.
-            var paymentType = paymentTypeBusiness.ListAll().Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-BRADESCO")).FirstOrDefault();
+            var paymentType = paymentTypeBusiness.ListAll().Where(currentPaymentType => "FENNOVIO-BRADESCO".Equals(currentPaymentType.EcfAlias)).FirstOrDefault();
             if (paymentType == null)
                 paymentType = new PaymentType();
 
@@ -177,7 +177,7 @@ namespace RalsaZo.Business.Partners
 
         private PaymentType GetPaymentType()
         {
-            return new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(currentPaymentType => currentPaymentType.EcfAlias.Equals("FENNOVIO-BRADESCO")).FirstOrDefault();
+            return new PaymentTypeBusiness(installAttributes, logger).ListAll().Where(currentPaymentType => "FENNOVIO-BRADESCO".Equals(currentPaymentType.EcfAlias)).FirstOrDefault();
         }
 
         private PaymentType DeactivatePaymentType()
