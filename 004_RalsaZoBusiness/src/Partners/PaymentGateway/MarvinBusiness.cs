@@ -652,7 +652,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception e)
             {
-                Debugger.Break();
+                if (Debugger.IsAttached) Debugger.Break();
                 _logger.WriteError(e, "Marvin CreateTransaction");
                 return ServiceResult<List<UpStorePaymentTransaction>>.BuildFail("Falha na solicitação de pagamento Marvin", e);
             }
@@ -731,7 +731,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 }
                 catch (Exception e)
                 {
-                    Debugger.Break();
+                    if (Debugger.IsAttached) Debugger.Break();
                     string error = $"{start} Exception em CreatePayment. " + e.Message;
                     sbResult.AppendLine(error);
 

@@ -293,7 +293,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CreateTransaction", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -361,7 +361,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CancelTransaction", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -566,7 +566,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CreateSignature", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -671,7 +671,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me UpdateSignature", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -708,7 +708,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me GetSubscription", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -749,7 +749,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CancelSubscription", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -880,7 +880,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me GetPlan", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -925,7 +925,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CreateSignaturePlan", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -966,7 +966,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me UpdateSignaturePlan", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -1029,7 +1029,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me Recipient.Save", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -1086,7 +1086,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me BankAccount.Save", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -1149,7 +1149,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch(Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me GetCard", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -1184,7 +1184,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 // Logged under the GetCard label.
                 this.logger.WriteError(ex, "Pagar.me GetCard", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
@@ -1225,7 +1225,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me CreateCard", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(
@@ -1264,7 +1264,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             }
             catch (Exception ex)
             {
-                System.Diagnostics.Debugger.Break();
+                if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
                 this.logger.WriteError(ex, "Pagar.me GetTransaction", null, MethodBase.GetCurrentMethod(), time: stopWatch.ElapsedMilliseconds);
 
                 throw new InvalidOperationException(

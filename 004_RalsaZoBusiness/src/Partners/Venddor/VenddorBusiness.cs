@@ -173,7 +173,7 @@ namespace RalsaZo.Business.Partners.Venddor
             // the supplier when mapping.
             purchaseOrderSummary.SellerName = order.product_groups?.Length > 0 ? order.product_groups[0].name : "Não cadastrado.";
 
-            System.Diagnostics.Debugger.Break();
+            if (System.Diagnostics.Debugger.IsAttached) System.Diagnostics.Debugger.Break();
             
             purchaseOrderSummary.PurchaseDate = DateTime.Now;
 
