@@ -271,7 +271,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
             // This always stores Active as false, whatever the current state.
             config.Active = false;
-            string configContent = JsonHelper.Serialize(registerAccount, tryConvertNumber: false);
+            string configContent = config.ConfigJson;
             new PartnersBusiness(installAttributes, logger).CompanyPartnerConfigSave(PartnersEnum.SuperTroco, configContent, null, config.Active);
 
             return config; 
