@@ -346,7 +346,7 @@ namespace RalsaZo.Business.Partners
                     {
                         ProfileID = 1,
                         Login = vivoUser.Email,
-                        Password = "12345",
+                        Password = Application.GetEnvironment(null) != RalsaZo.Models.Common.ApplicationEnvironmentEnum.Production ? "12345" : Application.GeneratePassword(),
                         ImageUrl = null,
                         IsActive = true,
                         Name = vivoUser.FirstName + " " + vivoUser.LastName,
