@@ -425,9 +425,9 @@ namespace RalsaZo.Business.Person
             //VALIDATE THE FILE
             ImportTableValidate importResult;
 
-            // Any exception from the download or from validation ends here, including the
-            // missing-column and bad-row errors. It reaches the user as the generic "could not
-            // access the file" message, with the original exception kept as inner.
+            // Validation errors (InvalidOperationException, e.g. missing columns or a bad row)
+            // pass through with their own message. Any other exception reaches the user as the
+            // generic "could not access the file" message, with the original kept as inner.
             try
             {
                 // The stream is disposed as soon as validation returns. ValidateImportFile copies
@@ -437,6 +437,10 @@ namespace RalsaZo.Business.Person
                     importResult = ValidateImportFile(stream, checkInDatabase, true);
                     watch.Stop();
                 }
+            }
+            catch (InvalidOperationException)
+            {
+                throw;
             }
             catch (Exception ex)
             {
@@ -576,21 +580,19 @@ namespace RalsaZo.Business.Person
                 // RowNumber counts data rows from 1. The header row is not part of dataTable.Rows.
                 availableServiceXls.RowNumber = i + 1;
 
-                // The line is added before parsing, so blank rows still appear in the result with
-                // empty fields. With no OfficialName they then receive the "Nome/Razão social é
-                // obrigatório" error. The count check further down therefore fails only when the
-                // table has no rows at all.
-                validImportLines.Add(availableServiceXls);
-
                 try
                 {
                     DataRow dr = dataTable.Rows[i];
 
                     //LINHA VAZIA
+                    // Blank rows are skipped and not added to the result, so the count check
+                    // further down fails when every row is blank.
                     if (Database.IsDataRowEmpty(dr, dataTable.Columns.Count))
                     {
                         continue;
                     }
+
+                    validImportLines.Add(availableServiceXls);
 
                     GetRowValue(FileCollumnTypes.OfficialName, fileColumns, dr, out var fileColumnName, out var valueName);
                     availableServiceXls.OfficialName = valueName;
