@@ -55,7 +55,7 @@ namespace RalsaZo.Business.Fiscal
             // come through as today's date rather than as a null.
             Func<IEnumerable<XElement>, string, DateTime> getDateTime = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null || String.IsNullOrEmpty(elements.FirstOrDefault(x => x.Name.LocalName == name).Value) ? DateTime.Today : Convert.ToDateTime(elements.FirstOrDefault(x => x.Name.LocalName == name).Value);
             Func<IEnumerable<XElement>, string, int> getInt = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0 : Convert.ToInt32(elements.FirstOrDefault(x => x.Name.LocalName == name).Value);
-            Func<IEnumerable<XElement>, string, double> getFloat = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0.00D : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+            Func<IEnumerable<XElement>, string, double> getFloat = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0.00D : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value, System.Globalization.CultureInfo.InvariantCulture);
             // Throws XmlException on malformed input before any data is touched.
             var xDoc = XDocument.Parse(xml);
             // Every section is projected into anonymous objects up front. Single-occurrence groups

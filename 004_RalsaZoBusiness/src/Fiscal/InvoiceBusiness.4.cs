@@ -406,7 +406,7 @@ namespace RalsaZo.Business.Fiscal
             // defaulted, so Convert throws a FormatException.
             Func<IEnumerable<XElement>, string, string> getString = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? "" : elements.FirstOrDefault(x => x.Name.LocalName == name).Value;
             Func<IEnumerable<XElement>, string, DateTime> getDateTime = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null || string.IsNullOrEmpty(elements.FirstOrDefault(x => x.Name.LocalName == name).Value) ? DateTime.Today : Convert.ToDateTime(elements.FirstOrDefault(x => x.Name.LocalName == name).Value);
-            Func<IEnumerable<XElement>, string, double> getDouble = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0.0 : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+            Func<IEnumerable<XElement>, string, double> getDouble = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0.0 : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value, System.Globalization.CultureInfo.InvariantCulture);
             Func<IEnumerable<XElement>, string, int> getInt = (elements, name) => elements.FirstOrDefault(x => x.Name.LocalName == name) == null ? 0 : Convert.ToInt32(elements.FirstOrDefault(x => x.Name.LocalName == name).Value);
 
             // If ide, emit or dest is missing, FirstOrDefault yields null. Because the checks

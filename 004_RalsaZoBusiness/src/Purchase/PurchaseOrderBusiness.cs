@@ -629,7 +629,7 @@ namespace RalsaZo.Business.Purchase
             {
                 return (elements.FirstOrDefault(x => x.Name.LocalName == name) == null)
                                        ? 0
-                                       : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+                                       : Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
             };
 
             // Efetua o cast de Int combando com ou sem o CDATA

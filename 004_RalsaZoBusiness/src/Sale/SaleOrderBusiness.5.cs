@@ -87,9 +87,9 @@ namespace RalsaZo.Business.Sale
             {
                 if (elements.FirstOrDefault(x => x.Name.LocalName == name) == null)
                     return Convert.ToDouble(0);
-                // Decimal points are turned into commas before conversion, which relies on the
-                // current culture using a comma as the decimal separator.
-                return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace('.', ','));
+                // Any comma is swapped for a dot before parsing with the invariant culture, so the
+                // value reads the same whatever the machine's culture.
+                return Convert.ToDouble(elements.FirstOrDefault(x => x.Name.LocalName == name).Value.Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
             });
             var getInt = new Func<IEnumerable<XElement>, string, int>((elements, name) =>
             {

@@ -263,13 +263,13 @@ namespace RalsaZo.DataAccess.Financial
                 if (value.IndexOf('.') > 0 && value.IndexOf(',') > 0)
                     value = value.Replace(".", "").Replace(",", ".");
 
-                // The dot then becomes a comma ("1234.56" becomes "1234,56"), so TryParse below
-                // relies on the current culture using a comma as its decimal separator.
-                value = value.Replace(".", ",");
+                // A lone comma then becomes a dot ("50,25" becomes "50.25"), and TryParse below
+                // reads the dot with the invariant culture.
+                value = value.Replace(",", ".");
 
                 // Rows whose amount does not parse are skipped silently and never reach the
                 // database.
-                if (decimal.TryParse(value, out returnValue))
+                if (decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out returnValue))
                 {
                     // A DEBIT row is made negative only if the file gave it as positive, so
                     // amounts already signed are not flipped back.
@@ -328,9 +328,9 @@ namespace RalsaZo.DataAccess.Financial
                 if (value.IndexOf('.') > 0 && value.IndexOf(',') > 0)
                     value = value.Replace(".", "").Replace(",", ".");
 
-                value = value.Replace(".", ",");
+                value = value.Replace(",", ".");
 
-                if (decimal.TryParse(value, out returnValue))
+                if (decimal.TryParse(value, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out returnValue))
                 {
                     if (dataRow[0].ToString() == "DEBIT" && returnValue > 0)
                         returnValue *= -1;

@@ -121,11 +121,9 @@ namespace RalsaZo.DataAccess.Person
                             obj.in_nfse = dr["ds_value"].ToString().Trim().Equals("1") ? 1 : 0;
                             break;
                         case "45":
-                            // Dots are swapped for commas before float.Parse, so "12.5" becomes
-                            // "12,5" and parses as 12.5 only under a culture whose decimal
-                            // separator is a comma. Under a dot culture the comma is read as a
-                            // group separator and the result is 125.
-                            obj.vl_client_limit = float.Parse(dr["ds_value"].ToString().Replace('.', ','));
+                            // Commas are swapped for dots before float.Parse with the invariant
+                            // culture, so "12.5" and "12,5" both parse as 12.5 on any machine.
+                            obj.vl_client_limit = float.Parse(dr["ds_value"].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "46":
                             // int.Parse does not trim here, unlike the flag rows, and throws on
@@ -156,10 +154,10 @@ namespace RalsaZo.DataAccess.Person
                             obj.in_use_credit_limit =int.Parse(dr["ds_value"].ToString());
                             break;
                         case "99":
-                            obj.vl_max_discount_pdv = float.Parse(dr["ds_value"].ToString().Replace('.', ','));
+                            obj.vl_max_discount_pdv = float.Parse(dr["ds_value"].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "100":
-                            obj.vl_max_discount_sale = float.Parse(dr["ds_value"].ToString().Replace('.', ','));
+                            obj.vl_max_discount_sale = float.Parse(dr["ds_value"].ToString().Replace(',', '.'), System.Globalization.CultureInfo.InvariantCulture);
                             break;
                         case "101":
                             obj.in_block_negative_stock =int.Parse(dr["ds_value"].ToString());

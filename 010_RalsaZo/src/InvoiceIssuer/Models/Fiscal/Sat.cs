@@ -196,10 +196,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1 && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
                 {
                     // The CEST goes into its own prod element only when the layout version, read
-                    // as a number after swapping the dot for a comma, is at least 0.08 and the
+                    // as a dot-decimal number, is at least 0.08 and the
                     // clock is on or after 2019-01-01. Otherwise it is flagged for the detail-note
                     // path below.
-                    if (Double.Parse(this.LayoutVersion.Replace(".", ",")) >= 0.08 && DateTime.Now >= new DateTime(2019, 1, 1))
+                    if (Double.Parse(this.LayoutVersion, System.Globalization.CultureInfo.InvariantCulture) >= 0.08 && DateTime.Now >= new DateTime(2019, 1, 1))
                     {
                         prod.Add(new XElement("CEST", item.CestCode.RemoveSpecialCharacters()));
                     }

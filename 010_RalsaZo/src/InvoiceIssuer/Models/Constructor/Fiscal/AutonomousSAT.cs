@@ -225,7 +225,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // Only items whose ICMS entry has a tax-substitution CST and a CEST code
                         // reach this branch. Depending on the layout version check, the item
                         // carries either the cleaned CEST code or only the hasST flag, never both.
-                        if (double.Parse(LayoutVersion.Replace(".", ",")) >= 0.08 && DateTime.Now >= new DateTime(2019, 1, 1))
+                        if (double.Parse(LayoutVersion, System.Globalization.CultureInfo.InvariantCulture) >= 0.08 && DateTime.Now >= new DateTime(2019, 1, 1))
                             product.Cest = StringTools.RemoveSpecialCharacters(item.CestCode, false, true, false, false, "");
                         else
                             product.hasST = true;
