@@ -28,5 +28,14 @@ namespace RalsaZo.Tests.Peripherals
             var ex = Assert.Throws<Exception>(() => Scale(ScaleModelsEnum.UranoPOP, "COM99").ReadWeight());
             Assert.Contains("Não foi possível abrir a porta serial", ex.Message);
         }
+
+        [Fact]
+        public void ToledoPrixReadRefusedByTheDriverIsNoZeroWeight()
+        {
+            File.WriteAllText(Path.Combine(Folder, "COM9"), "1500");
+
+            var ex = Assert.Throws<Exception>(() => Scale(ScaleModelsEnum.ToledoPrix, "COM9").ReadWeight());
+            Assert.Contains("Não foi possível ler o peso", ex.Message);
+        }
     }
 }

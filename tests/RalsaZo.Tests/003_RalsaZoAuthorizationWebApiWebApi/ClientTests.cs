@@ -3,6 +3,7 @@ using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using RalsaZo.Authorization.WebApi.WebApiClient;
+using RalsaZo.Authorization.WebApi.WebApiClient.ViewModels.Partner;
 using RalsaZo.Authorization.WebApi.WebApiClient.ViewModels.Security.Domain;
 using RalsaZo.Library.Exceptions;
 using Xunit;
@@ -53,6 +54,26 @@ namespace RalsaZo.Tests.AuthorizationClient
                 Assert.Equal(HttpStatusCode.BadGateway, error.StatusCode);
                 Assert.Equal("Erro HttpStatus: 502, Html: Bad Gateway", error.Message);
                 Assert.Equal(4, executed);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void PartnerSignInPostsToThePartnerPath()
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:19018/");
+            listener.Start();
+            try
+            {
+                var client = new Client(new Uri("http://127.0.0.1:19018/"));
+                var served = Serve(listener, 200, "{\"Message\":\"ok\",\"Token\":\"t1\"}");
+
+                Assert.Equal("t1", client.PartnersSignIn("acme", new SignInRequest { SourceID = 3, ExternalCode = "x" }).Token);
+                Assert.Equal("/partners/acme/signIn", served.Result);
             }
             finally
             {

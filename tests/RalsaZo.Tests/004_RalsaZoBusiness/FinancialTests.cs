@@ -1,9 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Reflection;
+using NPOI.HSSF.UserModel;
+using NPOI.SS.UserModel;
 using RalsaZo.Business.Financial;
 using RalsaZo.Models.Common;
+using RalsaZo.Models.Financial;
 using Xunit;
 
 namespace RalsaZo.Tests.Business
@@ -29,6 +33,26 @@ namespace RalsaZo.Tests.Business
             Assert.Equal("20240105", rows[0]["DTPOSTED"]);
             Assert.Equal("-50.25", rows[0]["TRNAMT"]);
             Assert.Equal("A2", rows[1]["FITID"]);
+        }
+
+        [Fact]
+        public void CashFlowXlsWithThousandsOfRowsReusesOneStylePerLevel()
+        {
+            var business = new FinancialCashFlowBusiness(InstallAttributes.CreateFake(7), null);
+            var flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            IWorkbook workbook = new HSSFWorkbook();
+            ISheet sheet = workbook.CreateSheet("Plan 1");
+            var palette = typeof(FinancialCashFlowBusiness).GetMethod("GetPalette", flags).Invoke(business, new object[] { workbook });
+            var creatRow = typeof(FinancialCashFlowBusiness).GetMethod("CreatRow", flags);
+
+            var args = new object[] { null, workbook, sheet, palette, 0, 1, null };
+            for (int i = 0; i < 5000; i++)
+            {
+                args[0] = new CashFlowRow { Name = "Evento " + i, Values = new List<CashFlowValue>(), Rows = new List<CashFlowRow>() };
+                creatRow.Invoke(business, args);
+            }
+
+            Assert.Equal(5000, sheet.LastRowNum);
         }
     }
 }

@@ -1,6 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using RalsaZo.Business.Fiscal;
 using RalsaZo.Business.Sync;
 using RalsaZo.Models.Common;
@@ -70,6 +73,22 @@ namespace RalsaZo.Tests.Business
             Assert.Equal("11222333000181", invoice.Company.Cnpj);
             Assert.Equal(new[] { ("5102", 11.0), ("5102", 7.5) }, invoice.Items.Select(x => (x.TaxCfopCode, x.Total)));
             Assert.Equal((18.5, 2.49, 3.33), (invoice.Total, invoice.FederalTax, invoice.StateTax));
+        }
+
+        [Fact]
+        public void XmlGetterReadsADotDecimalUnderAnyCulture()
+        {
+            var getDouble = (Func<IEnumerable<XElement>, string, double>)typeof(InvoiceBusiness).GetField("getDouble", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(new InvoiceBusiness(Install, null));
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("en-US");
+                Assert.Equal(12.5, getDouble(XElement.Parse("<prod><vProd>12.50</vProd></prod>").Elements(), "vProd"));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

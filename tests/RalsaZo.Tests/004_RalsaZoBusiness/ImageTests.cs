@@ -1,5 +1,8 @@
 using System;
+using System.Reflection;
 using RalsaZo.Business.Image;
+using RalsaZo.Business.Person;
+using RalsaZo.Models.Common;
 using Xunit;
 
 namespace RalsaZo.Tests.Business
@@ -15,6 +18,16 @@ namespace RalsaZo.Tests.Business
         {
             var error = Assert.Throws<ArgumentException>(() => new ImageBusiness(null, null).Create(1, 0, 0, url, true, false));
             Assert.StartsWith(message, error.Message);
+        }
+
+        [Fact]
+        public void CompanyLogoFormatCheckAcceptsAFormatReadFromAnImage()
+        {
+            // An image's RawFormat is a new ImageFormat carrying the format's Guid, as built here.
+            var read = new System.Drawing.Imaging.ImageFormat(System.Drawing.Imaging.ImageFormat.Png.Guid);
+            var check = typeof(CompanyBusiness).GetMethod("IsSupportedFormat", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            Assert.True((bool)check.Invoke(new CompanyBusiness(InstallAttributes.CreateFake(1), null), new object[] { read }));
         }
     }
 }

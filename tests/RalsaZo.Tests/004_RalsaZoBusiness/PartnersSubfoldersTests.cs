@@ -1,5 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using RalsaZo.Business.Partners.Marka;
+using RalsaZo.Business.Partners.PagaLeve;
+using RalsaZo.Models.Common;
+using RalsaZo.Models.Sale;
 using Xunit;
 
 namespace RalsaZo.Tests.Business
@@ -36,6 +41,17 @@ namespace RalsaZo.Tests.Business
 
             Assert.Equal("abc", token.token);
             Assert.Equal(3, token.coderro);
+        }
+
+        [Fact]
+        public void PagaLeveItemPriceIsSentInCentsLikeTheOrderAmount()
+        {
+            var build = typeof(PagaleveBusiness).GetMethod("CreateOrderItemList", BindingFlags.NonPublic | BindingFlags.Instance);
+            var saleItems = new List<SaleOrderItem> { new SaleOrderItem { Name = "Caneta", Value = 12.34m, Amount = 2, Item = new RalsaZo.Models.Catalog.Item { ItemID = 5 } } };
+
+            var items = (List<RalsaZo.Models.Partners.PagaLeve.Item>)build.Invoke(new PagaleveBusiness(InstallAttributes.CreateFake(7), null), new object[] { saleItems });
+
+            Assert.Equal((1234m, 2), (items[0].Price, items[0].Quantity));
         }
     }
 }
