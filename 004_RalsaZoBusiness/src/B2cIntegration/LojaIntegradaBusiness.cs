@@ -641,20 +641,7 @@ namespace RalsaZo.Business.B2cIntegration
 
                 if (lojaIntegradaSaleOrderList != null && lojaIntegradaSaleOrderList.objects.Count > 0)
                 {
-                    _b2cIntegrationBusiness = new B2cIntegrationBusiness(_installAttributes, logger, _b2cConfiguration, this);
-                    // Credit limit for new clients comes from company configuration 1, or zero
-                    // when there is none.
-                    _clientCreditLimit = new CompanyConfigurationBusiness(_installAttributes, logger).Get(1)?.ClientCreditLimit ?? Decimal.Zero;
-                    _locationBusiness = new LocationBusiness(_installAttributes, logger);
-                    _clientBusiness = new ClientBusiness(_installAttributes, logger);
-                    _itemBusiness = new ItemBusiness(_installAttributes, logger);
-                    _saleOrderBusiness = new SaleOrderBusiness(_installAttributes, logger);
-                    _itemUnitList = new ItemUnitBusiness(_installAttributes, logger).List();
-                    // Only products and variations already linked to an ERP item can be matched to
-                    // order lines. Unlinked ones make the order fail in SaleOrderItemPrepare.
-                    _b2cItemList = _b2cIntegrationBusiness.B2cItemList().Where(aa => aa.ItemID != null).ToList();
-                    _b2cItemGridList = _b2cIntegrationBusiness.B2cItemGridList().Where(aa => aa.ItemGridID != null).ToList();
-                    _lstPaymentCondition = new PaymentTypeBusiness(_installAttributes, logger).PaymentConditionList();
+                    LoadImportLists();
 
                     foreach (var item in lojaIntegradaSaleOrderList.objects)
                     {
@@ -677,22 +664,34 @@ namespace RalsaZo.Business.B2cIntegration
 
         public override B2cSaleOrder SaleOrderFromECommerceAndPrepare(int eCommerceId)
         {
-            _b2cIntegrationBusiness = new B2cIntegrationBusiness(_installAttributes, logger, _b2cConfiguration, this);
-            _clientCreditLimit = new CompanyConfigurationBusiness(_installAttributes, logger).Get(1)?.ClientCreditLimit ?? Decimal.Zero;
-            _locationBusiness = new LocationBusiness(_installAttributes, logger);
-            _clientBusiness = new ClientBusiness(_installAttributes, logger);
-            _itemBusiness = new ItemBusiness(_installAttributes, logger);
-            _saleOrderBusiness = new SaleOrderBusiness(_installAttributes, logger);
-            _itemUnitList = new ItemUnitBusiness(_installAttributes, logger).List();
-            _b2cItemList = _b2cIntegrationBusiness.B2cItemList().Where(aa => aa.ItemID != null).ToList();
-            _b2cItemGridList = _b2cIntegrationBusiness.B2cItemGridList().Where(aa => aa.ItemGridID != null).ToList();
-            _lstPaymentCondition = new PaymentTypeBusiness(_installAttributes, logger).PaymentConditionList();
+            LoadImportLists();
 
             var eCommerceSaleOrder = APIGetSaleOrderById(eCommerceId);
 
             // Single-order import skips the duplicate check.
             var _b2cSOV = SaleOrderPrepareInformation(eCommerceSaleOrder, false);
             return new B2cSaleOrder { SaleOrder = _b2cSOV.SaleOrder, Error = _b2cSOV.Error, Message = _b2cSOV.Message };
+        }
+
+        /// <summary>
+        /// Loads what both the bulk and the single-order import read while preparing an order.
+        /// </summary>
+        private void LoadImportLists()
+        {
+            _b2cIntegrationBusiness = new B2cIntegrationBusiness(_installAttributes, logger, _b2cConfiguration, this);
+            // Credit limit for new clients comes from company configuration 1, or zero
+            // when there is none.
+            _clientCreditLimit = new CompanyConfigurationBusiness(_installAttributes, logger).Get(1)?.ClientCreditLimit ?? Decimal.Zero;
+            _locationBusiness = new LocationBusiness(_installAttributes, logger);
+            _clientBusiness = new ClientBusiness(_installAttributes, logger);
+            _itemBusiness = new ItemBusiness(_installAttributes, logger);
+            _saleOrderBusiness = new SaleOrderBusiness(_installAttributes, logger);
+            _itemUnitList = new ItemUnitBusiness(_installAttributes, logger).List();
+            // Only products and variations already linked to an ERP item can be matched to
+            // order lines. Unlinked ones make the order fail in SaleOrderItemPrepare.
+            _b2cItemList = _b2cIntegrationBusiness.B2cItemList().Where(aa => aa.ItemID != null).ToList();
+            _b2cItemGridList = _b2cIntegrationBusiness.B2cItemGridList().Where(aa => aa.ItemGridID != null).ToList();
+            _lstPaymentCondition = new PaymentTypeBusiness(_installAttributes, logger).PaymentConditionList();
         }
 
         internal LojaIntegradaSaleOrderList APIGetSaleOrderListByStatus(int orderStatusId)
