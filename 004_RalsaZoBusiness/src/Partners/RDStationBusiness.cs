@@ -33,8 +33,8 @@ namespace RalsaZo.Business.Partners
             try
             {
                 // The JSON is built by string interpolation, with upstoreUrl and email
-                // escaped as JSON strings. The hasSignature argument is not used.
-                string content = $"{{\"Type\":3,\"InstallId\":{this.installAttributes.ClientId},\"Url\":\"{EscapeJson(upstoreUrl)}\",\"Email\":\"{EscapeJson(email)}\"}}";
+                // written as JSON strings by Newtonsoft. The hasSignature argument is not used.
+                string content = $"{{\"Type\":3,\"InstallId\":{this.installAttributes.ClientId},\"Url\":{Newtonsoft.Json.JsonConvert.ToString(upstoreUrl ?? String.Empty)},\"Email\":{Newtonsoft.Json.JsonConvert.ToString(email ?? String.Empty)}}}";
                 // MaxTimeout -1 removes the client timeout, so a hanging function blocks this
                 // call.
                 var client = new RestClient(new RestClientOptions(this.functionUrl) { MaxTimeout = -1 });
@@ -63,28 +63,6 @@ namespace RalsaZo.Business.Partners
             {
                 this.logger.WriteError(error, "Local RDStation Conversion", error.Message, MethodBase.GetCurrentMethod());
             }
-        }
-
-        private static string EscapeJson(string value)
-        {
-            if (value == null)
-                return String.Empty;
-            var builder = new System.Text.StringBuilder(value.Length);
-            foreach (char c in value)
-            {
-                switch (c)
-                {
-                    case '"': builder.Append("\\\""); break;
-                    case '\\': builder.Append("\\\\"); break;
-                    default:
-                        if (c < ' ')
-                            builder.Append("\\u").Append(((int)c).ToString("x4"));
-                        else
-                            builder.Append(c);
-                        break;
-                }
-            }
-            return builder.ToString();
         }
     }
 }
