@@ -697,13 +697,12 @@ namespace RalsaZo.Business.Report.Sale
                 // priced 10×3 and 20×1 add 50.
                 totalAveragePrice += Convert.ToDouble(rlist.AveragePrice * rlist.Quantity);
                 totalPrice += Convert.ToDouble(rlist.TotalPrice);
-                // Average cost is summed outside the permission check. Its sum is printed later in
-                // the totals row whether or not the user may view costs.
-                totalAverageCost += Convert.ToDouble(rlist.AverageCost);
 
                 if (permissionSaleByTotal.CanView)
                 {
                     row.CreateCell(numberOfColumns++).SetCellValue(Convert.ToDouble(rlist.AverageCost));
+                    // Average cost is summed only when the user may view costs.
+                    totalAverageCost += Convert.ToDouble(rlist.AverageCost);
                     row.CreateCell(numberOfColumns++).SetCellValue(Convert.ToDouble(rlist.TotalCost));
                     row.CreateCell(numberOfColumns++).SetCellValue(Convert.ToDouble(rlist.Profitability));
                     row.CreateCell(numberOfColumns++).SetCellValue(Convert.ToDouble(rlist.ProfitMargin));
@@ -760,12 +759,12 @@ namespace RalsaZo.Business.Report.Sale
             // Average price per unit sold is total revenue divided by total quantity. For example,
             // 500 over 50 units gives "10.00". It is written as N2 text.
             row.CreateCell(4).SetCellValue(((totalPrice / totalQuantity)).ToString("N2"));
-            row.CreateCell(5).SetCellValue(totalPrice);
-            row.CreateCell(6).SetCellValue((totalTotalCost).ToString("N2"));
+            row.CreateCell(5).SetCellValue("");
+            row.CreateCell(6).SetCellValue(totalPrice);
             // This cell is the plain sum of the per-row average costs, not a weighted average.
             row.CreateCell(7).SetCellValue(totalAverageCost);
-            row.CreateCell(8).SetCellValue(totalProfitability);
-            row.CreateCell(9).SetCellValue("");
+            row.CreateCell(8).SetCellValue((totalTotalCost).ToString("N2"));
+            row.CreateCell(9).SetCellValue(totalProfitability);
             row.CreateCell(10).SetCellValue("");
             row.CreateCell(11).SetCellValue("");
             foreach (ICell cell in row.Cells)
@@ -1134,7 +1133,6 @@ namespace RalsaZo.Business.Report.Sale
             endLine = 0;
             row = sheet1.CreateRow(rowNumber);
             row.CreateCell(endLine).SetCellValue("");
-            row.CreateCell(endLine += 1).SetCellValue("");
             row.CreateCell(endLine += 1).SetCellValue("");
             row.CreateCell(endLine += 1).SetCellValue("");
             row.CreateCell(endLine += 1).SetCellValue("");
@@ -1588,12 +1586,14 @@ namespace RalsaZo.Business.Report.Sale
         #region Report of Sales by CFOP
 
         /// <summary>
-        /// Returns per-CFOP tax rows. This method forwards startDate and endDate as received,
-        /// without the whole-day normalization the export applies. The screen and the file can
-        /// therefore cover different time spans for the same inputs.
+        /// Returns per-CFOP tax rows. This method applies the same whole-day normalization as
+        /// the export, so the screen and the file cover the same time span for the same inputs.
         /// </summary>
         public List<ReportSaleByCfop> ReportSaleByCfopList(DateTime startDate, DateTime endDate, int? cfopID)
         {
+            startDate = startDate.Date;
+            endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
+
             ReportSaleDataAccess dataBase = new ReportSaleDataAccess(this.installAttributes, logger);
 
             return dataBase.ListReportSaleByCfop(startDate, endDate, cfopID);
