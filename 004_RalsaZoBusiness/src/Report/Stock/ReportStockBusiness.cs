@@ -229,11 +229,13 @@ namespace RalsaZo.Business.Report.Stock
                     row.ResultUnitValue = row.AverageCostValue;
                     row.ResultTotalValue = row.ResultAmount * row.ResultUnitValue;
 
-                    // Assigned after the balance update, so PreviousAmount holds the same value as
-                    // ResultAmount. PreviousUnitValue always repeats the item's initial cost.
-                    row.PreviousAmount = lastResultAmount;
+                    // PreviousAmount is the balance before this row's movement, and
+                    // PreviousTotalValue is the balance total before it. PreviousUnitValue always
+                    // repeats the item's initial cost.
+                    row.PreviousAmount = lastResultAmount - row.Amount * row.InputOutputFactor;
                     row.PreviousUnitValue = item2.InitialCost;
                     row.PreviousTotalValue = lastTotalValue;
+                    lastTotalValue = row.ResultTotalValue;
 
                     // Income and outcome totals count quantity and value separately. Rows with any
                     // factor other than 1 or -1 add to neither.
