@@ -690,7 +690,7 @@ namespace RalsaZo.Business.Sale
             var htmlPageContent = Utils.Application.GetHtmlTemplate("SaleOrderDeliveryAddressLabel.html", installAttributes.SourceId);
             foreach (var prop in expando)
             {
-                htmlPageContent = htmlPageContent.Replace("[" + prop.Key + "]", (string)prop.Value);
+                htmlPageContent = htmlPageContent.Replace("[" + prop.Key + "]", System.Net.WebUtility.HtmlEncode((string)prop.Value));
             }
 
             return htmlPageContent;
