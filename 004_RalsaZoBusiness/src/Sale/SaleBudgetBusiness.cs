@@ -55,10 +55,10 @@ namespace RalsaZo.Business.Sale
 
 		public SaleBudget Save(SaleBudget sale)
 		{
-			// When SaleOrderID is positive, the record fetched by that ID must still carry the
+			// When SaleOrderID is positive, the stored quote must still carry the
 			// submitted status. Otherwise the save is rejected and the user is asked to reload, so
 			// a stale form cannot overwrite a status change made elsewhere.
-			if(sale.SaleOrderID > 0 && Get(sale.SaleOrderID).Status != sale.Status)
+			if(sale.SaleOrderID > 0 && Get(sale.SaleBudgetID).Status != sale.Status)
 			{
 				throw new Exception("Já existe uma versão mais atual deste pedido. Por favor, recarregue a página e tente novamente.");
 			}
