@@ -490,6 +490,8 @@ namespace RalsaZo.Business.Sale
                         InstallID = installAttributes.ClientId
                     };
                     transactionNatureCfop.TransactionNatureCfopID = new TransactionNatureDataAccess(installAttributes, logger).CfopAdd(transactionNatureCfop);
+                    transactionNatureCfop.TaxCfop = taxCfop;
+                    cfops.Add(transactionNatureCfop);
                 }
 
                 Item currentItem = null;
@@ -526,7 +528,7 @@ namespace RalsaZo.Business.Sale
                         Value = (decimal)(xml.products[i].CostValue + Math.Round(ipiValue / xml.products[i].Quantity, 4)),
                         Discount = (decimal)xml.products[i].DiscountValue,
                         Total = (decimal)(xml.products[i].TotalValue - xml.products[i].DiscountValue + ipiValue),
-                        Subtotal = (decimal)(xml.products[i].TotalValue + xml.products[i].Quantity + ipiValue),
+                        Subtotal = (decimal)(xml.products[i].TotalValue + ipiValue),
                         ApplyDiscountPercentage = false,
                         InStock = currentItem.InStock,
                         ItemUnit = prodItemUnit ?? new ItemUnitBusiness(installAttributes, logger).Get(currentItem.ItemUnitID),
@@ -598,7 +600,7 @@ namespace RalsaZo.Business.Sale
                         Quantity = (decimal)xml.products[i].Quantity,
                         Value = (decimal)(xml.products[i].CostValue + Math.Round(ipiValue / xml.products[i].Quantity, 4)),
                         Discount = (decimal)xml.products[i].DiscountValue,
-                        Subtotal = (decimal)(xml.products[i].TotalValue + xml.products[i].Quantity + ipiValue),
+                        Subtotal = (decimal)(xml.products[i].TotalValue + ipiValue),
                         CstID = i < xml.fiscal.Count ? xml.fiscal[i].Origin : 0,
                         NcmID = ncm?.NcmID,
                         CestID = cest?.CestID,
