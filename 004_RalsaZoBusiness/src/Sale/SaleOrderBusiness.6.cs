@@ -195,21 +195,19 @@ namespace RalsaZo.Business.Sale
                         // following lines need new rows.
                         if (x != 0)
                         {
-                            // On the last extra line rowIndex is used without a post-increment, so
-                            // after the loop rowIndex points at the last written row and the outer
-                            // loop's rowIndex++ moves to a fresh one.
+                            // On the last extra line rowIndex is pre-incremented, so after the loop
+                            // rowIndex points at the last written row and the outer loop's
+                            // rowIndex++ moves to a fresh one.
                             if (x == count - 1)
                             {
-                                headerRow = sheetFinal.CreateRow(rowIndex);
+                                headerRow = sheetFinal.CreateRow(++rowIndex);
                             }
                             else
                             {
-                                // The post-increment creates the row at the current index and then
-                                // advances. With count 3, rows rowIndex and rowIndex+1 are written
-                                // from the first two x values after 0, which means the second
-                                // extra line overwrites the index used by the first row of the
-                                // order.
-                                headerRow = sheetFinal.CreateRow(rowIndex++);
+                                // The pre-increment advances first and then creates the row, so
+                                // each extra line goes below the previous one and the first row of
+                                // the order is kept.
+                                headerRow = sheetFinal.CreateRow(++rowIndex);
                             }
                             headerRow.RowStyle = style;
                         }
