@@ -52,7 +52,7 @@ namespace RalsaZo.Business.Sale
             var saleOrder = new SaleOrderDataAccess(installAttributes, logger).Get(saleOrderID);
             // Clients whose ClientTypeID is 1 keep the stored item prices. Every other client gets
             // the region data and the client price list applied below.
-            if (saleOrder?.Client.ClientTypeID != 1)
+            if (saleOrder != null && saleOrder.Client.ClientTypeID != 1)
             {
                 var itemIDList = new List<int>();
                 itemIDList = saleOrder?.Items?.Select(x => x.ItemID)?.ToList();
