@@ -216,9 +216,9 @@ namespace RalsaZo.Business.Stock
                         if (j != 0)
                         {
                             if (j == maxSubRows-1)
-                                row = sheet.CreateRow(initRow);
+                                row = sheet.CreateRow(++initRow);
                             else
-                                row = sheet.CreateRow(initRow++);
+                                row = sheet.CreateRow(++initRow);
 
                             row.RowStyle = currentStyle;
                         }
@@ -249,7 +249,7 @@ namespace RalsaZo.Business.Stock
 
                     // Moves the outer index to skip the rest of this order's rows. FirstOrDefault
                     // returns 0 when no row matches, which makes the result negative.
-                    rowNumber = saleOrders.Select((value, index) => new { value, index= (index + 1) }).Where(pair => pair.value.SaleOrderID != saleOrder.SaleOrderID && pair.value.RowNumber < saleOrder.RowNumber).Select(pair => pair.index).FirstOrDefault() - 2;
+                    rowNumber = saleOrders.Select((value, index) => new { value, index= (index + 1) }).Where(pair => pair.value.SaleOrderID != saleOrder.SaleOrderID && pair.value.RowNumber > saleOrder.RowNumber).Select(pair => pair.index).FirstOrDefault() - 2;
 
                     // A negative index ends the outer loop, so no orders after this one are
                     // written.
