@@ -1616,7 +1616,7 @@ namespace RalsaZo.Business.Stock
                 {
                     if (!item.Item.InStock && !item.Item.InMoveStockComposite || (item.Item.InMoveStockComposite && stockMovement.InputOutputFactor == (int)Movements.Input))
                     {
-                        return;
+                        continue;
                     }
 
                     stockMovementItem = new StockMovementItem()
