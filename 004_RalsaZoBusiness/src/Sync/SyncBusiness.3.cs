@@ -140,10 +140,11 @@ namespace RalsaZo.Business.Sync
 
                 foreach (var grid in gridsSync)
                 {
-                    // Grids whose item is not in Items are dropped; on an incremental sync Items
-                    // may hold only changed items, so a changed grid whose item did not change is
-                    // not sent.
-                    if (syncData.Items.Exists(a => long.Parse(a.ID) == grid.ItemID))
+                    // Grids whose item is not current are dropped; on an incremental sync the item
+                    // id list is used, as Items may then hold only changed items.
+                    if (syncData.ItemsIdsList != null && syncData.ItemsIdsList.Count > 0
+                        ? syncData.ItemsIdsList.Contains(grid.ItemID)
+                        : syncData.Items.Exists(a => long.Parse(a.ID) == grid.ItemID))
                     {
                         syncData.Grids.Add(grid);
                     }
@@ -172,7 +173,9 @@ namespace RalsaZo.Business.Sync
                 {
                     // Fragmentations ignore lastSync: no id list is built and all matching records
                     // are sent on every sync.
-                    if (syncData.Items.Exists(x => x.ItemID == fragmentation.ItemID))
+                    if (syncData.ItemsIdsList != null && syncData.ItemsIdsList.Count > 0
+                        ? syncData.ItemsIdsList.Contains(Convert.ToInt64(fragmentation.ItemID))
+                        : syncData.Items.Exists(x => x.ItemID == fragmentation.ItemID))
                     {
                         syncData.Fragmentations.Add(fragmentation);
                     }
@@ -500,23 +503,27 @@ namespace RalsaZo.Business.Sync
             try
             {
                 var paymentConditionList = ListPaymentConditionsWithCache(false);
-                // The inner join keeps only conditions whose payment type is being sent, so
-                // FillSyncDataPaymentTypes must run first; on an incremental sync this means only
-                // conditions of changed payment types remain.
-                paymentConditionList = paymentConditionList.Join(syncData.PaymentTypes, c => c.PaymentTypeID.ToString(), p => p.ID, (c, p) => c).ToList();
+                // Keeps only conditions whose payment type is current or being sent, so
+                // FillSyncDataPaymentTypes must run first.
+                var paymentTypesIds = syncData.PaymentTypesIdsList;
+                var paymentTypesSent = syncData.PaymentTypes;
+                if (lastSync != null && paymentTypesIds != null)
+                    paymentConditionList = paymentConditionList.Where(c => paymentTypesIds.Contains(Convert.ToInt64(c.PaymentTypeID)) || paymentTypesSent.Any(p => p.ID == c.PaymentTypeID.ToString())).ToList();
+                else
+                    paymentConditionList = paymentConditionList.Join(syncData.PaymentTypes, c => c.PaymentTypeID.ToString(), p => p.ID, (c, p) => c).ToList();
                 paymentConditionList = paymentConditionList.Where(a => a.IsActive).ToList();
                 paymentConditionList = paymentConditionList.Where(a => !string.IsNullOrWhiteSpace(a.Name)).ToList();
-
-                if (lastSync != null)
-                {
-                    // Built before the platform conditions and the chat conditions are merged in,
-                    // so any ids those add are not in this list.
-                    syncData.PaymentConditionsIdsList = paymentConditionList.Select(a => long.Parse(a.ID)).ToList();
-                }
 
                 if (plataform != null)
                 {
                     FillSyncDataPlataformPaymentConditions(ref paymentConditionList, lastSync, plataform);
+                }
+
+                if (lastSync != null)
+                {
+                    // Built after the platform conditions are merged in; the chat condition ids
+                    // are added below.
+                    syncData.PaymentConditionsIdsList = paymentConditionList.Select(a => long.Parse(a.ID)).ToList();
                 }
 
                 if (lastSync != null)
@@ -525,6 +532,9 @@ namespace RalsaZo.Business.Sync
                 // Runs after the LastChange filter and on every sync, unlike payment types, which
                 // only add the chat entry when its alias is missing.
                 FillSyncDataPaymentConditionsWhatsapp(ref paymentConditionList);
+
+                if (lastSync != null)
+                    syncData.PaymentConditionsIdsList = syncData.PaymentConditionsIdsList.Union(paymentConditionList.Select(a => long.Parse(a.ID))).ToList();
 
                 syncData.PaymentConditions = paymentConditionList;
             }
