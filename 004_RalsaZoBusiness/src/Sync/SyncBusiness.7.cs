@@ -14,6 +14,7 @@ using RalsaZo.Utils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Transactions;
@@ -135,9 +136,9 @@ namespace RalsaZo.Business.Sync
                     fiscalCfe.CfeSerialNumber = company.CfeSerialNumber;
                     fiscalCfe.CfeSignature = company.CfeSignature;
                     fiscalCfe.CfeBrand = company.CfeBrand;
-                    // Both the emission flag and the use flag come from UseNfce, not from UseCfe.
-                    fiscalCfe.HasCfeEmission = company.UseNfce == 1;
-                    fiscalCfe.UseCfe = company.UseNfce == 1;
+                    // Both the emission flag and the use flag come from UseCfe.
+                    fiscalCfe.HasCfeEmission = company.UseCfe == 1;
+                    fiscalCfe.UseCfe = company.UseCfe == 1;
 
                     dataAccess.UpdateSyncCompanyCfe(fiscalCfe);
                 }
@@ -606,8 +607,8 @@ namespace RalsaZo.Business.Sync
                         else
                         {
                             // An unparseable tax text leaves TaxValue at 0, because TryParse
-                            // outputs 0 on failure. Parsing uses the current culture.
-                            _ = decimal.TryParse(item.Item.TaxNcmCodeTotalTax, out decimal tax);
+                            // outputs 0 on failure. Parsing uses the invariant culture.
+                            _ = decimal.TryParse(item.Item.TaxNcmCodeTotalTax, NumberStyles.Number, CultureInfo.InvariantCulture, out decimal tax);
                             couponItem.Item.Ncm.TaxValue = tax;
                         }
                         couponItem.Item.Ncm.Exception = item.Item.TaxNcmCodeException ?? 0;
