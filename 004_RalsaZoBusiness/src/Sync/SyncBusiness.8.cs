@@ -204,6 +204,8 @@ namespace RalsaZo.Business.Sync
                     {
                         invoiceOperation.InvoiceID = invoiceDb.InvoiceID;
                         invoiceBusiness.SaveInvoice(invoiceOperation);
+                        if (invoiceOperation.InvoiceControl == null)
+                            invoiceOperation.InvoiceControl = new List<InvoiceControl>();
                         invoiceOperation.InvoiceControl.ForEach(x => x.InvoiceID = invoiceOperation.InvoiceID);
 
                         List<InvoiceControl> invoiceControl = invoiceOperation.InvoiceControl.FindAll(x =>
@@ -501,7 +503,7 @@ namespace RalsaZo.Business.Sync
             }
 
             // Operador do pdv é o colaborador referente ao usuário do pdv
-            operation.OperatorID = (int)user.OperatorID.Value;
+            operation.OperatorID = (int)(user.OperatorID ?? 0);
             posOperation.PosID = posData.PdvID;
             posOperation.OperatorID = (int)(user.OperatorID ?? 0);
             posOperation.PosOperationDate = operation.Date;
