@@ -63,6 +63,7 @@ namespace RalsaZo.Business.Sync
         private PartnersBusiness partnersBusiness = null;
         private const string DEFAULT_NAME = "ao consumidor";
         private int scannTechCompanyID = 0;
+        private DateTime? replyServerSyncDate = null;
 
         /// <summary>
         /// The environment is resolved once at construction and kept for the life of the instance.
@@ -329,7 +330,7 @@ namespace RalsaZo.Business.Sync
             // The server time is captured before the save and used as the sync date of the reply,
             // so changes made while this request is processed are not missed on the next
             // incremental sync.
-            DateTime serverSyncDate = DateTime.Now;
+            DateTime serverSyncDate = this.installAttributes.GetNow();
             SyncData posSyncData = null;
 
             try
@@ -411,6 +412,7 @@ namespace RalsaZo.Business.Sync
                 // The response file uses the same queue ID as the request, so SyncResult can
                 // return its URL for the ticket.
                 retPosPostJsonFilePath = AmazonHelper.UploadText(AmazonHelper.S3Places.PosSyncResponse, this.installAttributes.ClientId, queueID, retPosPostJson, this.logger);
+                GenerateResponseUrlForProperties(queueID, retSyncDataToSaveIntoJSON);
             }
             catch (Exception ex)
             {
@@ -449,7 +451,16 @@ namespace RalsaZo.Business.Sync
         /// </summary>
         internal ResultSyncStepGet GetSyncData(SyncData syncDataRequest, DateTime currentServerSyncDate)
         {
-            SyncData syncData = this.FillSyncData(syncDataRequest.id_pdv, syncDataRequest.RequestSyncContentType, syncDataRequest.RequestServerSyncDate, syncDataRequest.Plataform);
+            this.replyServerSyncDate = currentServerSyncDate;
+            SyncData syncData;
+            try
+            {
+                syncData = this.FillSyncData(syncDataRequest.id_pdv, syncDataRequest.RequestSyncContentType, syncDataRequest.RequestServerSyncDate, syncDataRequest.Plataform);
+            }
+            finally
+            {
+                this.replyServerSyncDate = null;
+            }
             ResultSyncStepGet resultSyncStepGet = new ResultSyncStepGet()
             {
                 SyncData = syncData,
@@ -510,7 +521,7 @@ namespace RalsaZo.Business.Sync
 
             // Company and company addresses are filled before the last-sync date is adjusted, so
             // they are always sent in full, whatever the content type.
-            FillSyncDataCompanies(ref syncData, company, this.installAttributes.GetNow(), useFiscalDocument, pos);
+            FillSyncDataCompanies(ref syncData, company, this.replyServerSyncDate ?? this.installAttributes.GetNow(), useFiscalDocument, pos);
             FillSyncDataCompanyAddresses(ref syncData, company, useFiscalDocument);
 
             // Content type 2 forces a full load by clearing the last-sync date, so every fill step
