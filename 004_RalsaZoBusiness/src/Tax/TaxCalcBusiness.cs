@@ -548,10 +548,10 @@ namespace RalsaZo.Business.Tax
                 throw new InvalidOperationException("Extensão do arquivo realizado upload deve ser .xls");
 
 
-            // Replace changes every ".xls" in the name, and for ".xlsx" gives
-            // "..._Errors_HH-mm-ss_fff.xlsx"; the time suffix keeps repeated validations of one
+            // Replace changes every ".xls" in the name, and ".xlsx" is first turned into ".xls"
+            // so the name matches the sheet format; the time suffix keeps repeated validations of one
             // file from overwriting each other.
-            string outputNewFileName = s3FileInfo.ItemFilename.Replace(".xls", string.Format("_Errors_{0}.xls", DateTime.Now.ToString("HH-mm-ss_fff")));
+            string outputNewFileName = s3FileInfo.ItemFilename.Replace(".xlsx", ".xls").Replace(".xls", string.Format("_Errors_{0}.xls", DateTime.Now.ToString("HH-mm-ss_fff")));
 
             ImportTableValidate newImport;
             var timer = Stopwatch.StartNew();
@@ -1052,10 +1052,9 @@ namespace RalsaZo.Business.Tax
             {
                 if (taxCalc.TaxTributeID == 1 || taxCalc.TaxTributeID == 2 || taxCalc.TaxTributeID == 4) {
 
-                    if (taxCalc.TaxCstCode > 101 && taxCalc.TaxCstCode <= 900) {
+                    if (taxCalc.TaxCstCode >= 101 && taxCalc.TaxCstCode <= 900) {
 
-                        // With CST 101 and regime 4 no error is raised, because the bound is
-                        // strictly greater than 101; only 102 to 900 are rejected here.
+                        // CST 101 to 900 are rejected here for regime 4.
                         taxCalc.Erros = "CST incompativel com sua regra fiscal, apenas CST de 00 a 90 são compartiveis com Lucro presumido";
                     }
                 }
@@ -1067,9 +1066,8 @@ namespace RalsaZo.Business.Tax
                 if (taxCalc.TaxTributeID == 1 || taxCalc.TaxTributeID == 2 || taxCalc.TaxTributeID == 4)
                 {
 
-                    // CST 0 is not caught by this range because the lower bound is exclusive; only
-                    // 1 to 90 are rejected for regime 1.
-                    if (taxCalc.TaxCstCode > 0 && taxCalc.TaxCstCode <= 90)
+                    // CST 0 to 90 are rejected for regime 1.
+                    if (taxCalc.TaxCstCode >= 0 && taxCalc.TaxCstCode <= 90)
                     {
 
                         taxCalc.Erros = "CST incompativel com sua regra fiscal, apenas CST de 101 a 900 são compartiveis com Simples Nacional";
