@@ -171,10 +171,10 @@ namespace RalsaZo.Business.Tax
                         transactionNatureCfop.InstallID = this.installAttributes.ClientId;
                     }
 
-                    // A CFOP rule whose TransactionNatureID is still zero has not been stored yet;
+                    // A CFOP rule whose TransactionNatureCfopID is still zero has not been stored yet;
                     // it takes the parent's ID and is added. Rules that already carry an ID are
                     // left as they are, so a rule is never added twice on a repeated save.
-                    if (transactionNatureCfop.TransactionNatureID == 0)
+                    if (transactionNatureCfop.TransactionNatureCfopID == 0)
                     {
                         transactionNatureCfop.TransactionNatureID = transactionNature.TransactionNatureID;
                         transactionNatureCfop.TransactionNatureCfopID = transactionnatureDataAccess.CfopAdd(transactionNatureCfop);
