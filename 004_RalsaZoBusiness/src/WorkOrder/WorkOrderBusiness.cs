@@ -130,17 +130,22 @@ namespace RalsaZo.Business.WorkOrder
             List<WorkOrderItem> workItems = new List<WorkOrderItem>();
             List<Item> items = new List<Item>();
             // Items are deduplicated by barcode, or by internal code when the barcode is an empty
-            // string, so each distinct product is saved only once. A null barcode is not treated
-            // as empty here and groups by itself.
-            List<ImportItem> distinctNames = importedItems.GroupBy(x => x.BarCode == "" ? x.InternalCode : x.BarCode).Select(x => x.First()).ToList();
+            // string, so each distinct product is saved only once. A null barcode is treated
+            // as empty here.
+            List<ImportItem> distinctNames = importedItems.GroupBy(x => string.IsNullOrEmpty(x.BarCode) ? x.InternalCode : x.BarCode).Select(x => x.First()).ToList();
 
             for (int i = 0; i < distinctNames.Count; i++)
+            {
+                string originalBarCode = distinctNames[i].BarCode;
                 items.Add(SaveItemFromImportItem(distinctNames[i]));
+                if (!string.IsNullOrEmpty(originalBarCode))
+                    importedItems.Where(x => x.BarCode == originalBarCode).ToList().ForEach(x => x.BarCode = distinctNames[i].BarCode);
+            }
 
             for (int i = 0; i < importedItems.Count; i++)
             {
                 ImportItem currentImportedItem = importedItems[i];
-                // This matching uses IsNullOrEmpty, while the grouping above only checks "". It
+                // This matching uses IsNullOrEmpty, like the grouping above. It
                 // relies on SaveItemFromImportItem writing generated barcodes back into the
                 // ImportItem. Because the list of distinct items holds the same instances,
                 // duplicates that share an internal code and lacked a barcode won't find the
@@ -1060,14 +1065,13 @@ namespace RalsaZo.Business.WorkOrder
                         // iterations create new rows.
                         if (ic != 0)
                         {
-                            // On the last iteration the row is created at rowNumber without
-                            // advancing it, and the earlier iterations post-increment. The next
-                            // order's rowNumber++ then lands just past the block. Changing either
-                            // branch shifts or overwrites rows.
+                            // Each extra row is created after advancing rowNumber, so the
+                            // order's main row is kept. The next order's rowNumber++ then lands
+                            // just past the block.
                             if (ic == maxNfePayment - 1)
-                                valueRow = sheet1.CreateRow(rowNumber);
+                                valueRow = sheet1.CreateRow(++rowNumber);
                             else
-                                valueRow = sheet1.CreateRow(rowNumber++);
+                                valueRow = sheet1.CreateRow(++rowNumber);
                             valueRow.RowStyle = rowStyle;
                         }
 
@@ -1091,12 +1095,12 @@ namespace RalsaZo.Business.WorkOrder
                     }
                     // After writing a repeated order's extra NF and payment lines, jumps the outer
                     // loop past that order's remaining rows. The search looks for the first row of
-                    // a different order with a lower RowNumber and subtracts 2 to offset the
+                    // a different order after the current position and subtracts 2 to offset the
                     // 1-based index and the loop's i++. For example, a match at list position 5
                     // gives index 6, and 6 - 2 = 4, so the loop resumes at position 5.
                     i = serviceOrders
                         .Select((value, index) => new { value, index = index + 1 })
-                        .Where(pair => pair.value.WorkOrderID != serviceOrder.WorkOrderID && pair.value.RowNumber < serviceOrder.RowNumber)
+                        .Where(pair => pair.value.WorkOrderID != serviceOrder.WorkOrderID && pair.index > i + 1)
                         .Select(pair => pair.index)
                         .FirstOrDefault() - 2;
 
