@@ -92,7 +92,7 @@ namespace RalsaZo.Business
         /// <summary>
         /// Resolves the help-desk organization id for this install in three steps. First it tries
         /// the id stored in the person attribute. Next it takes the first organization whose name
-        /// starts with the company name. Last it creates a new organization. It returns 0 only when
+        /// equals the company name. Last it creates a new organization. It returns 0 only when
         /// creation yields no id.
         /// </summary>
         private long CreateOrUpdateOrganization()
@@ -124,10 +124,10 @@ namespace RalsaZo.Business
             var companyBusiness = new RalsaZo.Business.Person.CompanyBusiness(installAttributes, logger);
             var company = companyBusiness.Get();
 
-            // Autocomplete matches by name prefix, so a different company whose name begins with
-            // this one can be picked and then linked permanently through the stored attribute.
+            // Autocomplete matches by name prefix, so only a result whose whole name equals this
+            // company's name is picked and linked through the stored attribute.
             var organizatios = GetOrganizationsStartingWith(company.Name);
-            var firstOrganization = organizatios.FirstOrDefault();
+            var firstOrganization = organizatios.FirstOrDefault(o => string.Equals(o.name, company.Name, StringComparison.OrdinalIgnoreCase));
             if (firstOrganization != null)
             {
                 // The domain_names sent to create_or_update are cleared, so any domain list
