@@ -114,11 +114,14 @@ namespace RalsaZo.DataAccess.Catalog
         }
 
         /// <summary>
-        /// The order cache entry is not cleared here, so a cached category list can keep showing
-        /// the old order until it expires.
+        /// The cached category list is cleared here, so the next list read picks up the new
+        /// order.
         /// </summary>
         public List<Category> SaveListOrder(List<Category> categoryList)
         {
+            string cacheKey = string.Format("dbcache-categorylist-{0}", installAttributes.ClientId.ToString());
+            RedisHelper.DeleteCache(logger, cacheKey);
+
             var categoryOrderTypes = CreateCategoryOrderListParameter(categoryList);
             var parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
