@@ -220,6 +220,11 @@ namespace RalsaZo.DataAccess.Catalog
             >("ItemGetForInvoice", parameters, logger);
 
             var currentItem = resultMultiple.Result1.FirstOrDefault();
+            if (currentItem == null)
+            {
+                return null;
+            }
+
             currentItem.ItemImageList = resultMultiple.Result2;
             currentItem.ItemGridList = resultMultiple.Result3;
             var itemGridColorList = resultMultiple.Result4;
