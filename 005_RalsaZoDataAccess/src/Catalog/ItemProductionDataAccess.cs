@@ -96,8 +96,10 @@ namespace RalsaZo.DataAccess.Catalog
             // ItemProductionGet; Result1 through Result10 line up with GetItemProductionTableEnum.
             var gp = Database.QueryMultiple<ItemProduction, ItemProductionItem, StockLocation, StockLocation, Item, ItemComposite, Item, ItemUnit, StockMovementItem, ItemProduction>("ItemProductionGet", parameters, logger);
             // FirstOrDefault yields null when no production matches this install and ID, and the
-            // next line then throws NullReferenceException; callers get no null back.
+            // caller then gets null back.
             ItemProduction itemProduction = gp.Result1.FirstOrDefault();
+            if (itemProduction == null)
+                return null;
             itemProduction.ItemProductionItems = gp.Result2;
 
             itemProduction.StockLocationOrigin = gp.Result3.FirstOrDefault();
