@@ -105,9 +105,10 @@ namespace RalsaZo.DataAccess.Catalog
             var results = Database.QueryMultiple<Service, ItemUnit>("ServiceGet", parameters, logger, 180);
 
             var result = results.Result1.FirstOrDefault();
-            // If no service matches, the first result set is empty and this line throws because
-            // result is null.
-            result.ItemUnit = results.Result2.FirstOrDefault();
+            // If no service matches, the first result set is empty and result is returned as
+            // null.
+            if (result != null)
+                result.ItemUnit = results.Result2.FirstOrDefault();
 
             return result;
         }
