@@ -57,9 +57,9 @@ namespace RalsaZo.DataAccess.Configuration
             DateTime defaultData = DateTime.MinValue;
 
             // A null HostedCertificateDate turns into an empty string, which does not parse, so
-            // the branch is taken; the comparison with null is then false and the value stays
-            // null. A real date parses and skips the branch entirely.
-            if (!DateTime.TryParse(config.HostedCertificateDate.ToString(), out defaultData))
+            // the branch is skipped and the value stays null. A date parses and enters the
+            // branch, where only the minimum value is cleared to null.
+            if (DateTime.TryParse(config.HostedCertificateDate.ToString(), out defaultData))
             {
                 if (config.HostedCertificateDate <= DateTime.MinValue)
                     config.HostedCertificateDate = null;
