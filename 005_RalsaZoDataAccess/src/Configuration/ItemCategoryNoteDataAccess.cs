@@ -33,7 +33,7 @@ namespace RalsaZo.DataAccess.Configuration
             parameters.Add("itemCategoryID", note.ItemCategoryID);
             parameters.Add("name", note.Name);
 
-            note.ItemCategoryID = Database.ExecuteScalar("ItemCategoryNoteInsert", parameters, logger);
+            note.ItemCategoryNoteID = Database.ExecuteScalar("ItemCategoryNoteInsert", parameters, logger);
 
             return note;
         }
