@@ -90,7 +90,7 @@ namespace RalsaZo.DataAccess.Configuration
             List<PosButtonComboPrinter> posButtonComboPrinters = new List<PosButtonComboPrinter>();
             List<PosButtonComboItemPrinter> posButtonComboItemPrinters = new List<PosButtonComboItemPrinter>();
 
-            int groupSeed = 1;
+            int groupSeed = (int)(posButtonGroups?.Select(x => x.PosButtonGroupID).DefaultIfEmpty(0).Max() ?? 0) + 1;
             // Button temp ids start after a block of 1000 per group. With 2 groups, buttonSeed is
             // 2001.
             int buttonSeed = (posButtonGroups?.Count() ?? 0) * 1000 + 1;
@@ -112,10 +112,13 @@ namespace RalsaZo.DataAccess.Configuration
                 buttonItemSeed += buttonGroup.PosButtonList.Count() * 1000;
             });
 
+            // New button temp ids are raised above the highest existing button id.
+            buttonSeed += (int)posButtonGroups.SelectMany(x => x.PosButtonList).Select(x => x.PosButtonID).DefaultIfEmpty(0).Max();
+
             posButtonGroups.ForEach(buttonGroup =>
             {
-                // A new group's temp id is groupSeed, its 1-based position in the list. groupSeed
-                // advances for every group, new or not.
+                // A new group's temp id is groupSeed, which starts above the highest existing group
+                // id. groupSeed advances for every group, new or not.
                 buttonGroup.TempID = buttonGroup.PosButtonGroupID == 0 ? groupSeed : buttonGroup.PosButtonGroupID;
                 buttonGroup.Name = buttonGroup.Name.Trim();
                 if (buttonGroup.Name.Length > 30) { buttonGroup.Name = buttonGroup.Name.Substring(0, 30); }
