@@ -43,7 +43,7 @@ namespace RalsaZo.DataAccess.Configuration
 
         public Pos Update(Pos pos)
         {
-            // The cached copy is dropped before the write so the Get below reloads it from the
+            // The cached copy is dropped before and after the write so the Get below reloads it from the
             // database rather than returning the stale entry.
             string cacheKey = string.Format("dbcache-posget-{0}-{1}", installAttributes.ClientId.ToString(), pos.PosID.ToString());
 
@@ -65,6 +65,7 @@ namespace RalsaZo.DataAccess.Configuration
             // KeyControl is passed on update but not on insert, so it can only be set on an
             // existing till.
             Database.Execute("PosUpdate", parameters, logger, 180);
+            RedisHelper.DeleteCache(logger, cacheKey);
             return Get(pos.PosID);
         }
 
@@ -139,6 +140,7 @@ namespace RalsaZo.DataAccess.Configuration
             parameters.Add("KeyControl", keyControl);
 
             Database.Execute("PosDeactivate", parameters, logger, 180);
+            RedisHelper.DeleteCache(logger, cacheKey);
         }
 
         public void UsePosNewVersionSave(bool usePosNewVersion)
