@@ -68,8 +68,8 @@ namespace RalsaZo.DataAccess.Financial
             var cacheKey = $"dbcache-paymentypelist-{installAttributes.ClientId.ToString()}";
             var results = RedisHelper.GetCache<List<PaymentType>>(logger, cacheKey);
 
-            // forceClearCache skips the cached copy and overwrites it with a fresh query. It does
-            // not delete the cached copy.
+            // forceClearCache skips the cached copy and, for an unfiltered query, overwrites it
+            // with a fresh result. It does not delete the cached copy.
             if (results == null || forceClearCache)
             {
                 var sqlParameters = new DynamicParameters();
@@ -86,7 +86,11 @@ namespace RalsaZo.DataAccess.Financial
                 results = Database.Query<PaymentType>("PaymentTypeList", sqlParameters, logger);
 
                 // Entries expire after 60 minutes. Insert, Update and Delete remove them earlier.
-                RedisHelper.SetCache(logger, cacheKey, results, TimeSpan.FromMinutes(60));
+                // Only unfiltered results are cached.
+                if (active == null && defaultOnly == null)
+                {
+                    RedisHelper.SetCache(logger, cacheKey, results, TimeSpan.FromMinutes(60));
+                }
             }
 
             // Select one paymentType
