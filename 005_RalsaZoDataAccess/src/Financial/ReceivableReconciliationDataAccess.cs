@@ -128,9 +128,9 @@ namespace RalsaZo.DataAccess.Financial
             prms.Add("InstallID", installAttributes.ClientId);
             prms.Add("EventId", ofxFileEntry.SuggestedEventID);
             prms.Add("AccountId", ofxFileEntry.AccountID);
-            // This parse uses the current thread culture, unlike AddFinancialEntry's pt-BR parse.
-            // The same date string can therefore read differently here depending on where it runs.
-            prms.Add("Date", DateTime.Parse(ofxFileEntry.Date));
+            // This parse uses pt-BR, like AddFinancialEntry's parse.
+            // The same date string therefore reads the same here wherever it runs.
+            prms.Add("Date", DateTime.Parse(ofxFileEntry.Date, new System.Globalization.CultureInfo("pt-BR"), System.Globalization.DateTimeStyles.NoCurrentDateDefault));
             // Value and FeeValue go out as they are, sign included and zero fee included.
             prms.Add("Value", ofxFileEntry.Value);
             prms.Add("FeeValue", ofxFileEntry.FeeValue);
