@@ -254,7 +254,7 @@ namespace RalsaZo.DataAccess.Fiscal
             {
                 // An invoice item matches a catalog item by ItemID or by barcode equal to its
                 // GTIN. The first match is taken.
-                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID || x.BarCode == invIt.GTIN).FirstOrDefault();
+                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID || (invIt.GTIN != null && x.BarCode == invIt.GTIN)).FirstOrDefault();
 
                 if (invIt.Item == null)
                 {
