@@ -131,10 +131,10 @@ namespace RalsaZo.DataAccess.Fiscal
 
             foreach (var invIt in invoice.Items)
             {
-                // Matches on ItemID or on BarCode equal to the GTIN, so the first catalog row
-                // satisfying either wins. An item whose barcode equals another line's GTIN can be
-                // picked ahead of the exact ID match.
-                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID ||
+                // Matches on ItemID first; only when no row has that ID does a BarCode equal to a
+                // non-empty GTIN select the catalog row.
+                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID).FirstOrDefault() ??
+                             items.Where(x => !string.IsNullOrEmpty(invIt.GTIN) &&
                                              x.BarCode == invIt.GTIN).FirstOrDefault();
                 invIt.ItemUnit = itemUnits.Where(x => x.ItemUnitID == invIt.ItemUnitID).FirstOrDefault();
                 // The grid must belong to the same item; a matching grid ID alone is not enough.
