@@ -339,9 +339,9 @@ namespace RalsaZo.DataAccess.Fiscal
                 param.Add("ConsignorAddressID", invoice.ConsignorAddressID);
                 param.Add("ConsignorOfficialName", invoice.ConsignorInvoice.OfficialName);
                 param.Add("ConsignorPersonEntityType", invoice.ConsignorInvoice.PersonEntityType);
-                // Only Cnpj is read for the consignor, so a consignor identified by Cpf is sent
-                // through this same CnpjCpf parameter from the Cnpj field.
-                param.Add("ConsignorCnpjCpf", invoice.ConsignorInvoice.Cnpj.RemoveSpecialCharacters().RemoveSpaces());
+                // The consignor's Cnpj is read when present, otherwise its Cpf, and either is sent
+                // through this same CnpjCpf parameter.
+                param.Add("ConsignorCnpjCpf", (string.IsNullOrEmpty(invoice.ConsignorInvoice.Cnpj) ? invoice.ConsignorInvoice.Cpf : invoice.ConsignorInvoice.Cnpj).RemoveSpecialCharacters().RemoveSpaces());
                 param.Add("ConsignorPhone", invoice.ConsignorInvoice.Phone.RemoveSpecialCharacters().RemoveSpaces());
                 param.Add("ConsignorIe", invoice.ConsignorInvoice.Ie.RemoveSpecialCharacters().RemoveSpaces().GetNumericCharacters());
                 param.Add("ConsignorFiscalRecipientEmail", invoice.ConsignorInvoice.FiscalRecipientEmail);
