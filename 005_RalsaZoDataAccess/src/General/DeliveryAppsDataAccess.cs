@@ -85,6 +85,11 @@ namespace RalsaZo.DataAccess.General
 
             var category = multi?.Result1?.FirstOrDefault();
 
+            if (category == null)
+            {
+                return category;
+            }
+
             category.PartnersData = multi?.Result2?.ToList();
 
             return category;
@@ -866,7 +871,7 @@ namespace RalsaZo.DataAccess.General
         }
 
         /// <summary>
-        /// This table declares SaleValue before OriginalValue, unlike the group-level builders. The
+        /// This table declares OriginalValue before SaleValue, like the group-level builders. The
         /// row values follow this same order, so any change to the columns must change both
         /// together.
         /// </summary>
@@ -878,8 +883,8 @@ namespace RalsaZo.DataAccess.General
             tb.Columns.Add("PartnerItemOptionID", typeof(string));
             tb.Columns.Add("IsActive", typeof(bool));
             tb.Columns.Add("ExternalCode", typeof(string));
-            tb.Columns.Add("SaleValue", typeof(decimal));
             tb.Columns.Add("OriginalValue", typeof(decimal));
+            tb.Columns.Add("SaleValue", typeof(decimal));
 
             if (option.PartnersData == null)
             {
@@ -887,7 +892,7 @@ namespace RalsaZo.DataAccess.General
             }
 
             option.PartnersData
-                .ForEach(x => tb.Rows.Add(x.DeliveryAppsItemOptionID, x.Partner, x.PartnerItemOptionID, x.IsActive, x.ExternalCode, x.SaleValue, x.OriginalValue));
+                .ForEach(x => tb.Rows.Add(x.DeliveryAppsItemOptionID, x.Partner, x.PartnerItemOptionID, x.IsActive, x.ExternalCode, x.OriginalValue, x.SaleValue));
 
             return tb;
         }
@@ -1014,8 +1019,15 @@ namespace RalsaZo.DataAccess.General
             var multi = Database.QueryMultiple<DeliveryAppsPartnerItem, Item, ItemImage>("DeliveryAppsPartnerItemGet", parameters, this.logger, 180);
 
             var partnerItem = multi.Result1.FirstOrDefault();
+            if (partnerItem == null)
+            {
+                return partnerItem;
+            }
             partnerItem.Item = multi.Result2.FirstOrDefault();
-            partnerItem.Item.ItemImageList = multi.Result3;
+            if (partnerItem.Item != null)
+            {
+                partnerItem.Item.ItemImageList = multi.Result3;
+            }
 
             return partnerItem;
         }
