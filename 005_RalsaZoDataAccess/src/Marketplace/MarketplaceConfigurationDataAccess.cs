@@ -106,8 +106,8 @@ namespace RalsaZo.DataAccess.Marketplace
             parameters.Add("addressZipcode", config.AddressZipcode);
             parameters.Add("addressCity", config.AddressCity);
             parameters.Add("addressState", config.AddressState);
-            parameters.Add("addressCountry ", config.AddressCountry);
-            parameters.Add("addressQuarter ", config.AddressQuarter);
+            parameters.Add("addressCountry", config.AddressCountry);
+            parameters.Add("addressQuarter", config.AddressQuarter);
             parameters.Add("ie", config.Ie);
             // Order limits are passed as given. No check is made here that the minimum stays at or
             // below the maximum.
