@@ -91,9 +91,12 @@ namespace RalsaZo.DataAccess.Partners
                 ("BrabedorFocusCompanyDataDetailsGet", sqlParams, logger, 180);
 
 
-            // Only the first row of the first set is used; if it is empty, companyData is null and
-            // the assignments below throw.
+            // Only the first row of the first set is used; if it is empty, null is returned.
             var companyData = result.Result1.FirstOrDefault();
+            if (companyData == null)
+            {
+                return null;
+            }
             companyData.CompanyDataInstall = result.Result2;
             companyData.CompanyDataItem = result.Result3;
             companyData.CompanyDataService = result.Result4;
