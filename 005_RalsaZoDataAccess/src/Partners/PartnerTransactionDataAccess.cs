@@ -146,11 +146,9 @@ namespace RalsaZo.DataAccess.Partners
             p.Add("IsPayed", partnerTransaction.IsPayed);
             p.Add("IsCanceled", partnerTransaction.IsCanceled);
 
-            // This checks Document but adds SaleOrderPaymentID, and the next check adds the same
-            // name again; with both true, the later Add leaves a single SaleOrderPaymentID
-            // parameter.
+            // Document is sent only when it is non-empty.
             if (!string.IsNullOrEmpty(partnerTransaction.Document))
-                p.Add("SaleOrderPaymentID", partnerTransaction.SaleOrderPaymentID);
+                p.Add("Document", partnerTransaction.Document);
             if (partnerTransaction.SaleOrderPaymentID != null)
                 p.Add("SaleOrderPaymentID", partnerTransaction.SaleOrderPaymentID);
             if (partnerTransaction.PosInstallmentID != null)
