@@ -41,7 +41,7 @@ namespace RalsaZo.DataAccess.Partners
             param.Add("PartnerID", partnerConfig.PartnerID);
             param.Add("Name", partnerConfig.Name);
             param.Add("ConfigJson", partnerConfig.ConfigJson);
-            return Database.QuerySingleOrDefault<PartnerConfig>("PartnerConfigGet", param, logger);
+            return Database.QuerySingleOrDefault<PartnerConfig>("PartnerConfigSave", param, logger);
         }
         public virtual CompanyPartnerConfig CompanyPartnerConfigGet(PartnersEnum partnerID)
         {
