@@ -174,8 +174,12 @@ namespace RalsaZo.DataAccess.Partners
             var result = Database.QueryMultiple<ZenviaCampaign, ZenviaMessage, ZenviaTarget>("ZenviaCampaignGet", dyParam, logger, defaultTimeOut);
 
             // FirstOrDefault yields null when no campaign matches this ID and installation, and
-            // the next line would then throw a NullReferenceException.
+            // null is then returned.
             var campaign = result.Result1.FirstOrDefault();
+            if (campaign == null)
+            {
+                return null;
+            }
             campaign.Messages = result.Result2;
 
             var targets = result.Result3;
