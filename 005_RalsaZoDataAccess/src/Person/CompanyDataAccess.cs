@@ -31,9 +31,8 @@ namespace RalsaZo.DataAccess.Person
         }
 
         /// <summary>
-        /// Returns the scalar from PersonCompanySaveAddress. The address list cache is not cleared
-        /// here, so ListAddress may serve the old list for up to 120 minutes unless it is called
-        /// with forceClearCache.
+        /// Returns the scalar from PersonCompanySaveAddress. The address list cache is refreshed
+        /// from the database after the save.
         /// </summary>
         public int SaveAddress(CompanyAddress companyAddress)
         {
@@ -50,7 +49,9 @@ namespace RalsaZo.DataAccess.Person
             paramOut.Add("Zipcode", companyAddress.Zipcode);
             paramOut.Add("CityIbgeCode", companyAddress.CityIbgeCode);
             paramOut.Add("StateIbgeCode", companyAddress.StateIbgeCode);
-            return Database.ExecuteScalar("PersonCompanySaveAddress", paramOut, logger);
+            var result = Database.ExecuteScalar("PersonCompanySaveAddress", paramOut, logger);
+            this.ListAddress(true);
+            return result;
         }
 
         /// <summary>
