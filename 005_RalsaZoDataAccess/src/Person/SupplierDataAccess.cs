@@ -757,11 +757,10 @@ namespace RalsaZo.DataAccess.Person
             }
             else if (supplierID != 0)
             {
-                // When the caller passes a nonzero supplierID, this returns that supplier and not
-                // the one found by the lookup. Only when supplierID is 0 does the caller get the
-                // supplier found by the lookup. For example, with supplierID 5 and a lookup result
-                // of 9, supplier 5 is returned.
-                return Get(supplierID);
+                // When the caller passes a nonzero supplierID, this also returns the supplier found
+                // by the lookup. For example, with supplierID 5 and a lookup result of 9,
+                // supplier 9 is returned.
+                return Get(supplierIDExistent);
             }
 
             return Get(supplierIDExistent);
