@@ -587,7 +587,7 @@ namespace RalsaZo.DataAccess.Pos
         }
 
         /// <summary>
-        /// Reads the same procedure as GetFromDb, but maps only 19 result sets. It does not load
+        /// Reads the same procedure as GetFromDb, with the same result sets. It does not load
         /// installments or custom payments, and uses result set 14 as the payment types for both
         /// payments and returns. The same null coupon row leads to an exception here as in
         /// GetFromDb.
@@ -616,6 +616,9 @@ namespace RalsaZo.DataAccess.Pos
                 PaymentType,
                 CouponItemReturn,
                 Models.Stock.StockLocation,
+                PaymentType,
+                CouponInstallment,
+                CouponPaymentCustom,
                 Ncm,
                 TaxItemType,
                 Cest>("PosCouponGet", dp, this.logger, 180);
@@ -665,9 +668,9 @@ namespace RalsaZo.DataAccess.Pos
             }
             currentCoupon.ItemsDevolution = result.Result15;
             var stockLocations = result.Result16;
-            var ncms = result.Result17;
-            var itemTypes = result.Result18;
-            var cests = result.Result19;
+            var ncms = result.Result20;
+            var itemTypes = result.Result21;
+            var cests = result.Result22;
             foreach (var item in items)
             {
                 item.ItemUnit = itemUnits.Where(x => x.ItemUnitID == item.ItemUnitID).FirstOrDefault();
