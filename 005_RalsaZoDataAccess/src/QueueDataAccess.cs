@@ -197,8 +197,8 @@ namespace RalsaZo.DataAccess
                cmd.CommandTimeout = QueueDataAccess.COMMAND_TIMEOUT_SECONDS;
                cmd.Parameters.AddWithValue("@queueId", queueId);
                cmd.Parameters.AddWithValue("@isSuccess", isSuccess);
-               cmd.Parameters.AddWithValue("@responseMessage", responseMessage);
-               cmd.Parameters.AddWithValue("@responseUrl", responseUrl);
+               cmd.Parameters.AddWithValue("@responseMessage", (object)responseMessage ?? DBNull.Value);
+               cmd.Parameters.AddWithValue("@responseUrl", (object)responseUrl ?? DBNull.Value);
 
                cmd.ExecuteNonQuery();
             }
