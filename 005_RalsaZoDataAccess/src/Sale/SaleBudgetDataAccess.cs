@@ -66,6 +66,9 @@ namespace RalsaZo.DataAccess.Sale
 			// seller) use the first row.
 			var saleBudget = result.Result1.FirstOrDefault();
 
+			if (saleBudget == null)
+				return null;
+
 			saleBudget.Client = result.Result2.FirstOrDefault();
 
 			saleBudget.BillingAddress = result.Result3.FirstOrDefault();
