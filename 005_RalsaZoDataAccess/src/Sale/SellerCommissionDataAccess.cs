@@ -42,6 +42,11 @@ namespace RalsaZo.DataAccess.Sale
             if (employeeID.HasValue)
                 parameters.Add("EmployeeID", employeeID);
 
+            if (commissionFrom.HasValue)
+                parameters.Add("CommissionFrom", commissionFrom);
+            if (commissionTo.HasValue)
+                parameters.Add("CommissionTo", commissionTo);
+
             if (issueDateFrom.HasValue)
                 parameters.Add("IssueDateFrom", issueDateFrom);
             if (issueDateTo.HasValue)
