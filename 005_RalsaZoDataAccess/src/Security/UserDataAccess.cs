@@ -28,6 +28,8 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("userID", userID);
 
             User user = Database.QuerySingleOrDefault<User>("UserGet", parameters, logger);
+            if (user == null)
+                return null;
 
             // The login at the database is like 'user1_[login]' or just '[login]'
             user.Login = user.Login.StartsWith("user") ? user.Login.Substring(user.Login.IndexOf('_') + 1) : user.Login;
@@ -42,6 +44,8 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("userID", userID);
 
             UserAndPassword user = Database.QuerySingleOrDefault<UserAndPassword>("UserAndPasswordGet", parameters, logger);
+            if (user == null)
+                return null;
 
             // The login at the database is like 'user1_[login]' or just '[login]'
             user.Login = user.Login.StartsWith("user") ? user.Login.Substring(user.Login.IndexOf('_') + 1) : user.Login;
