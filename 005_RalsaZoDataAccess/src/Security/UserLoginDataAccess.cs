@@ -69,6 +69,7 @@ namespace RalsaZo.DataAccess.Security
             parameters.Add("installID", installID);
             parameters.Add("userID", userID);
             parameters.Add("loginEncrypted", name);
+            parameters.Add("email", email);
 
             return Database.QueryFirstOrDefault<UserLoginInfo>("UserLoginInfoList", parameters, logger, CommandType.StoredProcedure);
         }
