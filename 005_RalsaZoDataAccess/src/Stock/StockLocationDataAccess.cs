@@ -48,7 +48,11 @@ namespace RalsaZo.DataAccess.Stock
             var result = Database.QueryMultiple<StockLocation, StorageType, StockPosition, StockItemSummary, StockInventory>("StockLocationGet", param, logger, 180);
             StockLocation stockLocation = result.Result1.FirstOrDefault();
             // Get assumes the procedure returns its five result sets in this order; FirstOrDefault
-            // gives null for an unknown id, and the assignment then throws.
+            // gives null for an unknown id, and null is then returned.
+            if (stockLocation == null)
+            {
+                return null;
+            }
             stockLocation.StorageType = result.Result2.FirstOrDefault();
             stockLocation.Positions = result.Result3;
             stockLocation.Items = result.Result4;
