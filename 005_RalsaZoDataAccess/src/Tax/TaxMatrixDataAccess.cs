@@ -41,6 +41,7 @@ namespace RalsaZo.DataAccess.Tax
             var results = Database.QueryMultiple<TaxMatrix, TaxMatrixRule, Item, Ncm>("TaxMatrixGet", parameters, logger, 180);
             // Only the first row of the first result set is used; any further rows are ignored.
             TaxMatrix result = results.Result1.FirstOrDefault();
+            if (result == null) return null;
             // Each child list is set to a fresh empty list when its result set has no rows, so
             // callers can iterate the lists without an empty-result check.
             result.TaxMatrixRuleList = results.Result2.Count > 0 ? results.Result2 : new List<TaxMatrixRule>();
