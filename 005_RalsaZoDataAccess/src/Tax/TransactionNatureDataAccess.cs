@@ -62,9 +62,10 @@ namespace RalsaZo.DataAccess.Tax
 
             var returnParams = Database.QueryMultiple<TransactionNature, TransactionNatureCfop>("TransactionNatureGet", parameter, logger);
             // FirstOrDefault yields null when no record matches the ID for this installation, and
-            // the next line then throws NullReferenceException. Callers should only pass IDs known
-            // to exist.
+            // null is then returned to the caller.
             TransactionNature transactionNature = returnParams.Result1.FirstOrDefault();
+            if (transactionNature == null)
+                return null;
             transactionNature.CfopList = returnParams.Result2;
 
             // Codes are resolved against ListForInvoice, not List, so a linked code outside that
