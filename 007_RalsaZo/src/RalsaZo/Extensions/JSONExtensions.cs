@@ -73,7 +73,7 @@ namespace RalsaZo.Extensions
 
             // A shorter result means an envelope was removed; the last character is then taken as
             // the envelope's closing brace and dropped.
-            if (input.Length > jsonCleanValue.Length)
+            if (input.Trim().Length > jsonCleanValue.Length)
             {
                 jsonCleanValue = jsonCleanValue.Substring(0, jsonCleanValue.Length - 1);
             }
@@ -119,7 +119,7 @@ namespace RalsaZo.Extensions
 
             // Same rule as JSON2List: any removal drops the final character as the envelope's
             // closing brace.
-            if (input.Length > jsonCleanValue.Length)
+            if (input.Trim().Length > jsonCleanValue.Length)
             {
                 jsonCleanValue = jsonCleanValue.Substring(0, jsonCleanValue.Length - 1);
             }
@@ -138,7 +138,7 @@ namespace RalsaZo.Extensions
         {
             string jsonCleanValue = input.Replace("{ d: ", string.Empty).Replace("{ d:", string.Empty).Replace("{d: ", string.Empty).Replace("{d:", string.Empty).Trim();
 
-            if (input.Length > jsonCleanValue.Length)
+            if (input.Trim().Length > jsonCleanValue.Length)
             {
                 jsonCleanValue = jsonCleanValue.Substring(0, jsonCleanValue.Length - 1);
             }
