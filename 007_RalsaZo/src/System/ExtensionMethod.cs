@@ -17,9 +17,9 @@ namespace System
         /// <returns>Valor convertido</returns>
         public static int ToInt(this float x)
         {
-            // Converts to cents by truncating toward zero; float rounding can lose a cent, e.g.
-            // 0.29f * 100 may give 28.
-            return (int)(x * 100);
+            // Converts to cents by rounding to the nearest cent, so 0.29f gives 29 even though
+            // 0.29f * 100 may be slightly below 29.
+            return (int)Math.Round(x * 100d, MidpointRounding.AwayFromZero);
         }
 
         /// <summary>
