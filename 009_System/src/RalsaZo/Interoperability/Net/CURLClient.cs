@@ -15,7 +15,7 @@ namespace RalsaZo.Interoperability.Net
         private CURLEngineLoadStatus _pkcs11EngineStatus;
         private string _pkcs11EngineName;
 
-        private int _timeout = 60;
+        private int _timeout = 60000;
         public int Timeout
         {
             get { return _timeout; }
