@@ -50,6 +50,11 @@ namespace RalsaZo.Interoperability.Wrappers.CURL
         private readonly IntPtr _nativeResponsePtr;
 
         /// <summary>
+        /// Set once the native response block has been freed
+        /// </summary>
+        private bool _disposed;
+
+        /// <summary>
         /// Debug information for the outgoing request
         /// </summary>
         public string Debug { get { return Encoding.UTF8.GetString(_verboseRawData); } }
@@ -76,17 +81,22 @@ namespace RalsaZo.Interoperability.Wrappers.CURL
         {
             get
             {
-                // Lines are split on CRLF. Only lines with exactly one colon are kept, so a header
-                // whose value contains a colon is dropped, and values keep their leading space. A
-                // repeated name makes Add throw.
+                // Lines are split on CRLF. Lines without a colon are skipped; the rest are split at
+                // their first colon, and values keep their leading space. Values of a repeated name
+                // are joined with a comma.
                 var headers_list = Encoding.UTF8.GetString(_headersRawData)
                                                 .Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
                 Dictionary<string, string> headersDictionnary = new Dictionary<string, string>();
                 foreach (var header in headers_list)
                 {
-                    var header_split = header.Split(new Char[] { ':' });
+                    var header_split = header.Split(new Char[] { ':' }, 2);
                     if (header_split.Length == 2)
-                        headersDictionnary.Add(header_split[0], header_split[1]);
+                    {
+                        string existing;
+                        headersDictionnary[header_split[0]] = headersDictionnary.TryGetValue(header_split[0], out existing)
+                            ? existing + "," + header_split[1]
+                            : header_split[1];
+                    }
                 }
                 return headersDictionnary;
             }
@@ -135,6 +145,9 @@ namespace RalsaZo.Interoperability.Wrappers.CURL
 
         public void Dispose()
         {
+            if (_disposed)
+                return;
+            _disposed = true;
             CURLLibrary.safe_curlresponse_free(_nativeResponsePtr);
         }
     }
