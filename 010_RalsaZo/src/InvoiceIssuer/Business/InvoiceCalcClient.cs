@@ -57,7 +57,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                 Timeout = TimeSpan.FromMilliseconds(ResolveTimeoutMs(_configuration))
             };
 
-            var client = new RestClient(options);
+            using var client = new RestClient(options);
             client.AddDefaultHeader("Content-Type", "application/json");
 
             var request = new RestRequest(route, Method.Post);
