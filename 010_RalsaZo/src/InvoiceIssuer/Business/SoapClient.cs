@@ -210,9 +210,15 @@ namespace RalsaZo.InvoiceIssuer.Business
             {
                 try
                 {
-                    // Reassigning InnerXml re-parses the text and throws when it is escaped
-                    // markup, which sends control to the decode fallback.
-                    documentResponse.InnerXml = documentResponse.InnerXml;
+                    // Escaped markup is held as text: its decoded text is parsed in a fragment
+                    // first, so invalid content throws before the node is changed and control goes
+                    // to the decode fallback. Content that already holds elements is kept.
+                    if (documentResponse.SelectSingleNode("*") == null)
+                    {
+                        var fragment = documentResponse.OwnerDocument.CreateDocumentFragment();
+                        fragment.InnerXml = documentResponse.InnerText;
+                        documentResponse.InnerXml = fragment.InnerXml;
+                    }
                 }
                 catch
                 {
