@@ -371,7 +371,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             CompanyIM = !String.IsNullOrEmpty(_invoice.Company.Im) ? _invoice.Company.Im : String.Empty;
             CompanyCrt = _invoice.TaxRegimeID;
             CompanyCityCode = _invoice.CityCode > 0 ? this.withinState() ? String.Empty : _invoice.CityCode.ToString() : string.Empty;
-            DeliveryDate = _invoice.UseInputOutputHour ? _invoice.InputOutputDate.Value.ToString("yyyy-MM-ddThh:mm:ss") : _invoice.InputOutputDate != null ? _invoice.InputOutputDate.Value.ToString("yyyy-MM-dd") : _invoice.IssueDate.GetValueOrDefault().ToString("yyyy-MM-dd");
+            DeliveryDate = _invoice.UseInputOutputHour ? _invoice.InputOutputDate.Value.ToString("yyyy-MM-ddTHH:mm:ss") : _invoice.InputOutputDate != null ? _invoice.InputOutputDate.Value.ToString("yyyy-MM-dd") : _invoice.IssueDate.GetValueOrDefault().ToString("yyyy-MM-dd");
             TransactionNature = _invoice.TransactionNatureID == 0 ? DEFAULT_TRANSACTION_NATURE : _invoice.TransactionNatureID.ToString();
             SpecialTaxRegime = _invoice.NfseSpecialTaxRegime != 0 ? _invoice.NfseSpecialTaxRegime.ToString() : String.Empty;
             PlaceOfService = _invoice.CompanyFatAddress.CityIbgeCode == 2931350 ? _invoice.CompanyFatAddress.CityIbgeCode != _invoice.BillingAddress.CityIbgeCode ? "2" : "1" : String.Empty;
@@ -446,7 +446,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                                     : string.Empty;
                     }
 
-                    double? itemAliq = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Aliq;
+                    double? itemAliq = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Aliq;
 
                     string taxationCode = !string.IsNullOrEmpty(item.InternalCode)
                                                 ? item.InternalCode.FormatMaxLength(60, true)
@@ -457,15 +457,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     string valor = item.Value.FormatDecimalEN(21, 4);
                     string unidadeMedida = !string.IsNullOrEmpty(item.ItemUnit?.Code) ? item.ItemUnit.Code.RemoveSpecialCharacters(removeAccents: false, removeLineEnter: true, removeDash: false, removeDotComa: false, neverRemove: "").FormatMaxLength(6, false) : string.Empty;
                     string unidadeDeducao = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? "0.00" : string.Empty;
-                    string codigoMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Cnae.RemoveSpecialCharacters(removeAccents: true, removeLineEnter: true, removeDash: true, removeDotComa: true, neverRemove: "") : string.Empty;
-                    string descricaoDoCodigoOuAtividadeMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).ActivityCode : string.Empty;
-                    string aliquotaItemListaServico = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Tax != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Tax.Value.FormatDecimalEN(15, 2) : null;
+                    string codigoMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Cnae.RemoveSpecialCharacters(removeAccents: true, removeLineEnter: true, removeDash: true, removeDotComa: true, neverRemove: "") : string.Empty;
+                    string descricaoDoCodigoOuAtividadeMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.ActivityCode : string.Empty;
+                    string aliquotaItemListaServico = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Tax != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Tax.Value.FormatDecimalEN(15, 2) : null;
                     string valorDesconto = item.Discount.FormatDecimalEN(15, 2).ToString();
                     string aliquotaIss = itemAliq != null ? (itemAliq.GetValueOrDefault(0) / 100).FormatDecimalEN(15, 2) : "0.00";
 
                     string valorTotalLiquido = (item.Amount * item.Value).FormatDecimalEN(21, 2);
-                    string baseCalculoIss = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Bc != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Bc.Value.FormatDecimalEN(15, 2) : null;
-                    string codigoAtividade = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).ActivityCode;
+                    string baseCalculoIss = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Bc != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Bc.Value.FormatDecimalEN(15, 2) : null;
+                    string codigoAtividade = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.ActivityCode;
                     string codigoCidade = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? _invoice.CompanyFatAddress.CityIbgeCode.ToString() : string.Empty;
                     string valorDeducao = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? (item.Amount * item.Value).FormatDecimalEN(21, 2) : string.Empty;
                     string percentualDedutivel = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? "0.0000" : string.Empty;
@@ -747,10 +747,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
         private void FixDocument()
         {
-            _invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.InvoiceCarrier?.CnpjCpf);
+            if (_invoice.InvoiceCarrier != null) _invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.InvoiceCarrier?.CnpjCpf);
             _invoice.Company.Cnpj = DocumentValidation.FixCnpjCpf(_invoice.Company.Cnpj);
-            _invoice.PersonInvoice.Cnpj = DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cnpj);
-            if (_invoice.PersonInvoice?.Cpf != "99999999999")
+            if (_invoice.PersonInvoice != null) _invoice.PersonInvoice.Cnpj = DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cnpj);
+            if (_invoice.PersonInvoice != null && _invoice.PersonInvoice.Cpf != "99999999999")
             {
                 _invoice.PersonInvoice.Cpf = DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cpf);
             }
