@@ -82,13 +82,13 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         //Informações complementares
                         string infAdProd = string.Empty;
 
-                        // This lookup assumes every item has an entry with TaxTributeID 1. Without
-                        // one, the dereference on the next line throws.
+                        // This lookup finds the entry with TaxTributeID 1. Without one, no fuel
+                        // note is written.
                         var itemIcms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
                         // Fuel notes are written only for CST 2, 53 and 61, and only when a
                         // single-phase base is present. A null format produces an empty slot
                         // inside the text.
-                        if ((itemIcms.BcSinglePhase > 0 || itemIcms.BcSinglePhaseRetained > 0) && (itemIcms.Cst == 2 || itemIcms.Cst == 53 || itemIcms.Cst == 61))
+                        if (itemIcms != null && (itemIcms.BcSinglePhase > 0 || itemIcms.BcSinglePhaseRetained > 0) && (itemIcms.Cst == 2 || itemIcms.Cst == 53 || itemIcms.Cst == 61))
                         {
                             if (itemIcms.Cst == 2 )
                             {
@@ -208,9 +208,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         double vIPIDevol = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (aliquotICMSFCP ?? 0d) > 0) ? (aliquotICMSFCP ?? 0d) : 0;
 
                         // The internal code takes precedence over the catalog barcode. When the
-                        // internal code is empty, the catalog item must be present.
+                        // internal code is empty and no catalog item exists, the value is empty.
                         string vCodBarras = !string.IsNullOrEmpty(item.InternalCode)
                             ? StringTools.FormatMaxLength(item.InternalCode, 60, useReplaceCode: true)
+                            : item.Item == null ? string.Empty
                             : StringTools.FormatMaxLength(item.Item.BarCode, 60, useReplaceCode: true);
 
                         // A missing GTIN or one that fails the check is sent as "SEM GTIN". The
@@ -251,8 +252,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         string vIPIValue = NumericTools.FormatDecimalEN((item.IPIDev ?? 0d) * ipiAliq / 100, 15, 2);
                         // The IPI code is the CST digit followed by the two-digit padded CST of
                         // the TaxTributeID 1 entry, left-padded to three characters. Example:
-                        // digit 0 with CST 60 gives "060". First throws when no such entry exists.
-                        string vIPIClassEnq = (item.CstDigit.ToString() + item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1).Cst.ToString().PadLeft(2, '0')).PadLeft(3, '0');
+                        // digit 0 with CST 60 gives "060". Without such an entry the CST part is "00".
+                        string vIPIClassEnq = (item.CstDigit.ToString() + monophasicCST.PadLeft(2, '0')).PadLeft(3, '0');
                         string vICMSUFDestBCUFDest = vFCPUFDest > 0 ? NumericTools.FormatDecimalEN(vFCPUFDest, 15, 2).ToString() : string.Empty;
                         string vFCPUFDest_vICMSUFDestAlqFCPDest = difa > 0 ? NumericTools.FormatDecimalEN(difa, 15, 2).ToString() : string.Empty;
                         string vICMSUFDestAlqFCPDest = vIPIDevol > 0 ? NumericTools.FormatDecimalEN(vIPIDevol, 15, 2).ToString() : string.Empty;
