@@ -16,9 +16,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // Three working lists: state tax items, substitution items and service items. The two
             // loops below move entries between the first two, so every total after them depends on
             // that order.
-            List<InvoiceItemTax> list = getListIcms();
-            List<InvoiceItemTax> list2 = getListIcmsSt();
+            List<InvoiceItemTax> list = getListIcms()?.Where(x => x != null).ToList();
+            List<InvoiceItemTax> list2 = getListIcmsSt()?.Where(x => x != null).ToList();
             List<InvoiceItemTax> list3 = getListIssqn();
+            List<InvoiceItemTax> stCopies = new List<InvoiceItemTax>();
 
             // A state tax item that also carries a substitution base gets a second,
             // substitution-only entry built from its substitution fields, so its substitution
@@ -27,7 +28,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             {
                 if (icmsTax.BcST.HasValue)
                 {
-                    list2.Add(new InvoiceItemTax
+                    stCopies.Add(new InvoiceItemTax
                     {
                         Bc = icmsTax.BcST,
                         Tax = icmsTax.SubstituteTax,
@@ -79,6 +80,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             {
                 list2 = list4;
             }
+
+            list2.AddRange(stCopies);
 
             if (_invoice.Items != null) {
                 // The service value total is always written as zero. Only the service tax and its
@@ -173,9 +176,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                                     if (!noDifal && _invoice.IsConsumer == 1 && !_invoice.IsExterior)
                                     {
-                                        // Takes the first tax with TributeID 1 from each item, one
-                                        // per item, in item order.
-                                        var fedIcms = _invoice.Items.Select(x => x.InvoiceItemTaxList.FirstOrDefault(c => c.TaxTributeID == 1));
+                                        // Takes the first tax with TributeID 1 from each item that
+                                        // has one, in item order.
+                                        var fedIcms = _invoice.Items.Select(x => x.InvoiceItemTaxList.FirstOrDefault(c => c.TaxTributeID == 1)).Where(x => x != null);
                                         bool isFinalContributor = false;
 
                                         // For contributor type 1, the shares apply only when some
