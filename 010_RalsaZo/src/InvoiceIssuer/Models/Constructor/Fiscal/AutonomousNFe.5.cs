@@ -248,7 +248,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         PaymentTypeId = p.paymentType.ToString("00"),
                         PaymentTypeDescription = p.paymentType == 99 ? p.Name : string.Empty,
                         StandardPaymentValue = NumericTools.FormatDecimalEN(_invoice.Total + this.icmsTotvII + this.icmsTotvIPI + this.icmsTotvST, 15, 2),
-                        PaymentValue = p.Name,
+                        PaymentValue = p.Value.FormatDecimalEN(15, 2),
                         FlagInPix = flagPix,
 
                         // YA01-NT-2023.011
@@ -273,7 +273,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         PaymentTypeId = p.paymentType.ToString("00"),
                         PaymentTypeDescription = p.paymentType == 99 ? p.Name : string.Empty,
                         StandardPaymentValue = NumericTools.FormatDecimalEN(_invoice.Total + this.icmsTotvII + this.icmsTotvIPI + this.icmsTotvST, 15, 2),
-                        PaymentValue = p.Name,
+                        PaymentValue = p.Value.FormatDecimalEN(15, 2),
                         CardBrandCode = !string.IsNullOrEmpty(p.CardBrandCode) ? p.CardBrandCode.PadLeft(2, '0') : null,
                         CardAccreditationIdentifier = !string.IsNullOrEmpty(p.TerminalID) ? p.TerminalID.FormatMaxLength(40, true) : string.Empty,
                     }));
