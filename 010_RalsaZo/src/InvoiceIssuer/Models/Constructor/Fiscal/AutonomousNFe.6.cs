@@ -39,7 +39,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             String additionalInformationTotalICMSDeferral = string.Empty;
 
             // One entry per item, which is null when the item has no ICMS tax. The CST filter
-            // below then reads Cst on it, so an item without ICMS can throw there.
+            // below skips those null entries.
             IEnumerable<InvoiceItemTax> invoiceItemTax = _invoice.Items.Select(x => x.InvoiceItemTaxList.FirstOrDefault(c => c.TaxTributeID == (int)EnumTaxTribute.ICMS));
             Double icmsCredit = 0;
             Double icmsAliquotaDif = 0;
@@ -114,7 +114,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 // Contributor type 3 always qualifies. Type 1 qualifies only when some item's ICMS
                 // CST is 60 or 500.
                 if ((_invoice.IcmsContributorTypeID.HasValue && _invoice.IcmsContributorTypeID.Value == 3) ||
-                    (_invoice.IcmsContributorTypeID.HasValue && _invoice.IcmsContributorTypeID.Value == 1 && invoiceItemTax.Where(x => x.Cst == 60 || x.Cst == 500).ToList().Count() > 0))
+                    (_invoice.IcmsContributorTypeID.HasValue && _invoice.IcmsContributorTypeID.Value == 1 && invoiceItemTax.Where(x => x != null && (x.Cst == 60 || x.Cst == 500)).ToList().Count() > 0))
                 {
                     // The interstate DIFAL note is only added for a consumer sale to another state
                     // that is not abroad. State codes are compared without regard to case.
