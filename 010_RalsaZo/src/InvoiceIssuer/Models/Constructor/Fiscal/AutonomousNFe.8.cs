@@ -80,11 +80,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
         private void FixDocument()
         {
-            _invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.InvoiceCarrier?.CnpjCpf);
+            if (_invoice.InvoiceCarrier != null)
+                _invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.InvoiceCarrier?.CnpjCpf);
             _invoice.Company.Cnpj = DocumentValidation.FixCnpjCpf(_invoice.Company.Cnpj);
-            _invoice.PersonInvoice.Cnpj = _invoice.IsExterior ? _invoice.PersonInvoice?.Cnpj : DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cnpj);
-            // For foreign customers, Cpf takes the Cnpj value.
-            _invoice.PersonInvoice.Cpf = _invoice.IsExterior ? _invoice.PersonInvoice?.Cnpj : DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cpf);
+            if (_invoice.PersonInvoice != null)
+            {
+                _invoice.PersonInvoice.Cnpj = _invoice.IsExterior ? _invoice.PersonInvoice?.Cnpj : DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cnpj);
+                // For foreign customers, Cpf takes the Cnpj value.
+                _invoice.PersonInvoice.Cpf = _invoice.IsExterior ? _invoice.PersonInvoice?.Cnpj : DocumentValidation.FixCnpjCpf(_invoice.PersonInvoice?.Cpf);
+            }
             _invoice.DeliveryCnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.DeliveryCnpjCpf);
             _invoice.RemoveCnpjCpf = DocumentValidation.FixCnpjCpf(_invoice.RemoveCnpjCpf);
             _invoice.Items?.ForEach(x =>
