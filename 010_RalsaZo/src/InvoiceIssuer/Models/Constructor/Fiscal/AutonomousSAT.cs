@@ -220,7 +220,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         product.Ncm = NumericTools.FormatLength(Convert.ToInt64(item.NcmCode), 2);
 
                     int[] cstSubstituicao = new int[] { 201, 202, 203, 500, 900 };
-                    if (item.InvoiceItemTaxList.Any(x => x.InvoiceItemTaxID == 1 && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
+                    if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1 && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
                     {
                         // Only items whose ICMS entry has a tax-substitution CST and a CEST code
                         // reach this branch. Depending on the layout version check, the item
