@@ -280,9 +280,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
             var requestXMLOuterNode = responseXml.SelectNodes($"//*[local-name()='{(provider.config.pattern.response != null ? provider.config.pattern.response.responseXMLOuterNode : string.Empty)}']");
             var responseXMLUrlNode = responseXml.SelectNodes($"//*[local-name()='{(provider.config.pattern.response != null ? provider.config.pattern.response.responseXMLUrl : string.Empty)}']");
             var protocolDateNode = responseXml.SelectNodes($"//*[local-name()='{(provider.config.pattern.response != null ? provider.config.pattern.response.protocolDate : string.Empty)}']");
-            // Unlike the lookups above, this dereferences pattern.response directly, so a null
-            // response pattern throws here.
-            success = HasExpectedValue(successNodeList, provider.config.pattern.response.valueSuccess);
+            // Like the lookups above, a null response pattern yields no expected value, so
+            // success is false here.
+            success = HasExpectedValue(successNodeList, provider.config.pattern.response?.valueSuccess);
             protocol = protocolNodeList.EmptyOrInnerText(false);
             protocolDate = protocolDateNode.EmptyOrInnerDate(false);
             description = descriptionNodeList.ConcatTextFromXmlNodeList();
