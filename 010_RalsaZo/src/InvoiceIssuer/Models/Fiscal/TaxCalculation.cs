@@ -136,11 +136,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 if (item.IsService == 1)
                 {
                         // Service items always use the best tribute 6 rule. If none matched,
-                        // taxSimplesService is null and the initializer throws
-                        // NullReferenceException. The base is the total less discount, without
+                        // no tribute 6 line is added. The base is the total less discount, without
                         // shipping.
                         var taxSimplesService = taxMatrixList.Where(x => x.TaxTributeID == 6).OrderByDescending(x => x.GetScore()).FirstOrDefault();
 
+                        if (taxSimplesService != null)
+                        {
                         InvoiceItemTax itemTaxSimplesService = new InvoiceItemTax(taxSimplesService)
                         {
                             Aliq = taxSimplesService.Aliquote,
@@ -153,6 +154,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         };
 
                         item.InvoiceItemTaxList.Add(itemTaxSimplesService);
+                        }
                 }
 
                 InvoiceItemTax itemTaxIPI = null;
@@ -415,8 +417,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             // unreduced value including shipping and general taxes, not on Bc. Bc
                             // is not set in this case.
                             double valorTotalIcmsSubst = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
-                            // If item.Shipping is null, this sum is null.
-                            invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + item.Shipping;
+                            // If item.Shipping is null, shipping counts as 0 in this sum.
+                            invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
                             invoiceItemTaxPis.FcpST = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.BcST ?? 0) / 100.00, 2);
                             invoiceItemTaxPis.SubstituteTax = Math.Round((invoiceItemTaxPis.BcST ?? 0) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00), 2);
 
