@@ -97,7 +97,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal.NFSe
                 _validationResult.AssertArgumentTrue(_invoice.InvoiceNumber.GetValueOrDefault(0) > 0L, "Número do Documento Fiscal inválido");
             _validationResult.AssertArgumentNotNull(_invoice.InvoiceSerie, "Série da NFe obrigatório para geração da chave");
             if (!string.IsNullOrEmpty(_invoice.InvoiceSerie))
-                _validationResult.AssertArgumentTrue(int.Parse(_invoice.InvoiceSerie) <= 889 && int.Parse(_invoice.InvoiceSerie) >= 0);
+                _validationResult.AssertArgumentTrue(int.TryParse(_invoice.InvoiceSerie, out var serie) && serie <= 889 && serie >= 0);
         }
     }
 }
