@@ -16,6 +16,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
         {
             _validationResult = new ValidationResult();
             ValidateConsult(consult);
+            if (consult == null)
+            {
+                return _validationResult;
+            }
             ValidateEnvironment(consult);
             ValidateModel(consult);
             ValidateLocation(consult);
