@@ -39,11 +39,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
         /// <returns>Resultado da validação</returns>
         public override ValidationResult Invoice()
         {
-            // The invoice is checked for null before FixDocument runs, but FixDocument
-            // dereferences Company, InvoiceCarrier and PersonInvoice directly, so its result only
-            // matters once the invoice exists.
+            // The invoice is checked for null before FixDocument runs, and FixDocument runs only
+            // once the invoice exists.
             this.ValidateInvoice();
-            this.FixDocument();
+            if (this._invoice != null)
+                this.FixDocument();
 
             // Stops before field checks, since every later step reads members of the invoice.
             if (!this._validationResult.isValid)
@@ -367,10 +367,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
         {
             // Normalizes every document number before validation, so the later CNPJ/CPF checks see
             // cleaned values.
-            this._invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(this._invoice.InvoiceCarrier?.CnpjCpf);
-            this._invoice.Company.Cnpj = DocumentValidation.FixCnpjCpf(this._invoice.Company.Cnpj);
-            this._invoice.PersonInvoice.Cnpj = DocumentValidation.FixCnpjCpf(this._invoice.PersonInvoice?.Cnpj);
-            this._invoice.PersonInvoice.Cpf = DocumentValidation.FixCnpjCpf(this._invoice.PersonInvoice?.Cpf);
+            if (this._invoice.InvoiceCarrier != null)
+                this._invoice.InvoiceCarrier.CnpjCpf = DocumentValidation.FixCnpjCpf(this._invoice.InvoiceCarrier?.CnpjCpf);
+            if (this._invoice.Company != null)
+                this._invoice.Company.Cnpj = DocumentValidation.FixCnpjCpf(this._invoice.Company.Cnpj);
+            if (this._invoice.PersonInvoice != null)
+            {
+                this._invoice.PersonInvoice.Cnpj = DocumentValidation.FixCnpjCpf(this._invoice.PersonInvoice?.Cnpj);
+                this._invoice.PersonInvoice.Cpf = DocumentValidation.FixCnpjCpf(this._invoice.PersonInvoice?.Cpf);
+            }
             this._invoice.DeliveryCnpjCpf = DocumentValidation.FixCnpjCpf(this._invoice.DeliveryCnpjCpf);
             this._invoice.RemoveCnpjCpf = DocumentValidation.FixCnpjCpf(this._invoice.RemoveCnpjCpf);
         }
