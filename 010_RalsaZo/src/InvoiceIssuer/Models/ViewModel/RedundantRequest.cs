@@ -62,10 +62,15 @@ namespace RalsaZo.InvoiceIssuer.Models.ViewModel
         {
             try
             {
-                return _requestEnumerator.Current.post(requestInfoFennovio, urlPath, body);
+                var response = _requestEnumerator.Current.post(requestInfoFennovio, urlPath, body);
+                LastTransportTimedOut = _requestEnumerator.Current.LastTransportTimedOut;
+                LastResponseDetails = _requestEnumerator.Current.LastResponseDetails;
+                return response;
             }
             catch (Exception ex)
             {                
+                LastTransportTimedOut = _requestEnumerator.Current.LastTransportTimedOut;
+                LastResponseDetails = _requestEnumerator.Current.LastResponseDetails;
                 if (_requestEnumerator.MoveNext()) 
                 {                    
                     return post(requestInfoFennovio, urlPath, body);
