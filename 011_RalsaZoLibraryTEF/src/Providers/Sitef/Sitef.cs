@@ -170,7 +170,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                 else
                 {
                     response.Value = tefRequest.Value;
-                    this.ContinueTransaction("");
+                    this.ContinueTransaction(tefRequest.Value);
                     return this.response.GetResponse();
                 }
             }
@@ -266,7 +266,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
             string time = TEFUtils.FormatToTEFTime(tefRequest.CouponDate);
             string value = TEFUtils.FormatToTEFValue(tefRequest.Value).ToString();
 
-            SitefResponse sitefResponse = InternalStartTransaction(0, value, amount, date, time, tefRequest.Operator);
+            SitefResponse sitefResponse = this.response = InternalStartTransaction(0, value, amount, date, time, tefRequest.Operator);
 
             // Must run after the start so the warning replaces the first prompt of the new
             // transaction.
@@ -312,8 +312,9 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                 // Saves the start data as results 138, 160, 575, 576, 570 and, when given, 134. It
                 // also sets them on response.Results, which the auto-fill in
                 // FillRequiredFieldIfExists reads.
+                this.response = new SitefResponse();
                 SaveCurrentTransactionInfo(totalValue, couponNumber, couponDate, couponTime, user, nsu);
-                return InternalExecuteTransaction(new SitefResponse());
+                return InternalExecuteTransaction(this.response);
             }
             else
             {
@@ -804,7 +805,8 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                         }                            
                         else
                         {
-                            this.ContinueTransaction("-1");
+                            response.Value = "-1";
+                            response.InteractionType = TEFInteractionType.None;
                         }
                     }
                     break;
