@@ -163,8 +163,9 @@ namespace RalsaZo.Library.TEF
             // gives 12.50 from en-US, while "1.234,56" fails en-US and gives 1234.56 from pt-BR.
             // If both fail, decimal.Parse throws FormatException, and null throws
             // ArgumentNullException.
+            // A comma with no dot is read as the pt-BR decimal mark.
             var parsed = decimal.TryParse(value, NumberStyles.Any, new CultureInfo("en-US"), out var result);
-            if (parsed == false)
+            if (parsed == false || value.IndexOf(',') >= 0 && value.IndexOf('.') < 0)
                 return decimal.Parse(value, NumberStyles.Any, new CultureInfo("pt-BR"));
             return result;
         }
