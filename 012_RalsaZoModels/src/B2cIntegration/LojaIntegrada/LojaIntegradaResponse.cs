@@ -379,9 +379,10 @@ namespace RalsaZo.Models.B2cIntegration.LojaIntegrada
         public DateTime data_criacao { get; set; }
         public DateTime? data_expiracao { get; set; }
         /// <summary>
-        /// Non-nullable here, unlike in LojaIntegradaSaleOrder, so a null in the listing makes
-        /// deserialization fail for that payload.
+        /// Non-nullable here, unlike in LojaIntegradaSaleOrder, so a null in the listing is skipped
+        /// and leaves the default value.
         /// </summary>
+        [JsonProperty(NullValueHandling = NullValueHandling.Ignore)]
         public DateTime data_modificacao { get; set; }
         public object id_anymarket { get; set; }
         public object id_externo { get; set; }
