@@ -37,6 +37,7 @@ namespace RalsaZo.Models.Common
                 StreamContent = new MemoryStream();
                 // A second Open is needed because the stream read above has already been consumed.
                 entry.Open().CopyTo(StreamContent);
+                StreamContent.Position = 0;
             }
         }
         #endregion
