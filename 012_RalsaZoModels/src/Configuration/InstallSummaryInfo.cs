@@ -72,7 +72,7 @@ namespace RalsaZo.Models.Configuration
             set 
             {
                 // Setting the text replaces the whole list instead of merging into it.
-                _CfeRestrictions = JsonConvert.DeserializeObject<List<CfeRestrictions>>(value);
+                _CfeRestrictions = value == null ? null : JsonConvert.DeserializeObject<List<CfeRestrictions>>(value);
             }
         }
 
