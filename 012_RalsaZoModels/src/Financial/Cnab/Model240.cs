@@ -208,7 +208,7 @@ namespace RalsaZo.Models.Financial.Cnab
             public string Write()
             {
                 var typeRegistroHeader = HeaderControl?.TipoRegistro;
-                var typeServiceHeader = HeaderControl?.TipoServico;
+                var typeServiceHeader = HeaderControl?.TipoSegmento ?? HeaderControl?.TipoServico;
                 var headerValid = !string.IsNullOrEmpty(typeRegistroHeader) && !string.IsNullOrEmpty(typeServiceHeader);
 
                 var typeRegistroBody = BodyControl?.Controle?.Registro;
@@ -412,7 +412,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 Agency.Codigo = int.Parse(txt.Substring(52, 5));
                 Agency.DV = txt[57].ToString();
                 Account.Codigo = long.Parse(txt.Substring(58, 12));
-                Account.DV = txt[72].ToString();
+                Account.DV = txt[70].ToString();
                 // Trimmed here, while other text fields keep their padding. Writing pads the name
                 // back to 30 characters on the right.
                 NomeEmpresa = txt.Substring(72, 30).Trim();
@@ -432,15 +432,17 @@ namespace RalsaZo.Models.Financial.Cnab
             }
 
             /// <summary>
-            /// Returns null when the record type and service match neither header layout.
+            /// Uses TipoSegmento when set, as Read does, and TipoServico otherwise. Returns null
+            /// when the record type and segment match neither header layout.
             /// </summary>
             public string Write()
             {
-                if (TipoRegistro == "0" && TipoServico == " ")
+                var tipoSegmento = TipoSegmento ?? TipoServico;
+                if (TipoRegistro == "0" && tipoSegmento == " ")
                 {
                     return WriteType0();
                 }
-                else if (TipoRegistro == "1" && TipoServico == "0")
+                else if (TipoRegistro == "1" && tipoSegmento == "0")
                 {
                     return WriteType10();
                 }
@@ -477,7 +479,7 @@ namespace RalsaZo.Models.Financial.Cnab
                     .Append(Utils.WriteStringLimit(Utils.WriteStringPadRight(NomeBanco, 30, ' '), 30))
                     .Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Filler2, 10, ' '), 10))
                     .Append(Utils.WriteStringLimit(CodigoRemessaRetorno, 1))
-                    .Append(Utils.WriteStringLimit(DataGeracao.ToString("ddMMyyyyhhMMss", CultureInfo.InvariantCulture), 14))
+                    .Append(Utils.WriteStringLimit(DataGeracao.ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture), 14))
                     .Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(NSA, 6, '0'), 6))
                     .Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Layout, 3, '0'), 3))
                     .Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Densidade, 5, ' '), 5))
@@ -544,7 +546,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 CodigoRemessaRetorno = txt[142].ToString();
                 // An unparsable date falls back to the current time and an unparsable NSA to 0, so
                 // these fields never stop a read.
-                DataGeracao = DateTime.TryParseExact(txt.Substring(143, 14), "ddMMyyyyhhMMss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var data) ? data : DateTime.Now;
+                DataGeracao = DateTime.TryParseExact(txt.Substring(143, 14), "ddMMyyyyHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var data) ? data : DateTime.Now;
                 NSA = int.TryParse(txt.Substring(157, 6), out var nsa) ? nsa : 0;
                 Layout = txt.Substring(163, 3);
                 Densidade = txt.Substring(166, 5);
@@ -561,8 +563,9 @@ namespace RalsaZo.Models.Financial.Cnab
                 TipoServico = txt.Substring(9, 2);
                 Operacao = txt[8].ToString();
                 Filler1 = txt[16].ToString();
+                TipoInscricao = txt[17].ToString();
                 Mensagem = txt.Substring(102, 40);
-                Logradouro = txt.Substring(141, 30);
+                Logradouro = txt.Substring(142, 30);
                 Numero = txt.Substring(172, 5);
                 Complemento = txt.Substring(177, 15);
                 Cidade = txt.Substring(192, 20);
@@ -731,7 +734,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 // decides how many digits appear: 10m gives "10", while 10.00m gives "1000".
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Currency.ValorPagamento, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Credit.DocumentoBanco, 20, ' '), 20));
-                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Credit.DataReal, 8, '0'), 8));
+                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(string.Format(CultureInfo.InvariantCulture, "{0:ddMMyyyy}", Credit.DataReal), 8, '0'), 8));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Credit.ValorReal, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Informacao2, 40, ' '), 40));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(CodigoFinalidadeDoc, 2, ' '), 2));
@@ -775,7 +778,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorDesconto, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorMora, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorMulta, 15, '0'), 15));
-                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Horario.ToString("hhMMss"), 4, '0'), 4));
+                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Horario.ToString("HHmm", CultureInfo.InvariantCulture), 4, '0'), 4));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Filler2, 11, ' '), 11));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(CodigoHistoricoCredito, 4, '0'), 4));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Aviso, 1, '0'), 1));
@@ -806,7 +809,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 }
                 Favored.ContaCorrente.Conta.Codigo = long.Parse(txt.Substring(29, 12));
                 Favored.DV = txt[41].ToString();
-                Agency.DV = txt[42].ToString();
+                Agency.DV = txt[28].ToString();
                 Favored.Nome = txt.Substring(43, 30);
                 Credit.NroDocumentoCliente = txt.Substring(73, 20);
                 // An unparsable payment date leaves the earlier value in place.
@@ -816,7 +819,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 }
                 Currency.Tipo = txt.Substring(101, 3);
                 // Quantity and both credit values must parse as numbers; otherwise reading throws.
-                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 10), out decimal Quantidade) ? Quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
+                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
                 Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento : throw new ArgumentNullException("O campo ValorPagamento está vazio");
                 Credit.DocumentoBanco = txt.Substring(134, 20);
                 Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal : throw new ArgumentNullException("O campo ValorReal está vazio");
@@ -862,7 +865,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out decimal valorDesconto) ? valorDesconto : throw new ArgumentNullException("O campo ValorDesconto está vazio");
                 ValorMora = decimal.TryParse(txt.Substring(180, 15), out decimal valorMora) ? valorMora : throw new ArgumentNullException("O campo ValorMora está vazio");
                 ValorMulta = decimal.TryParse(txt.Substring(195, 15), out decimal valorMulta) ? valorMulta : throw new ArgumentNullException("O campo ValorMulta está vazio");
-                if (DateTime.TryParseExact(txt.Substring(210, 4), "h:m:s", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
+                if (DateTime.TryParseExact(txt.Substring(210, 4), "HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                 {
                     Horario = date;
                 }
