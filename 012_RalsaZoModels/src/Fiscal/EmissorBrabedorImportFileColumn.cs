@@ -22,15 +22,15 @@ namespace RalsaZo.Models.Fiscal
 
             if (underlyingType != null)
             {
-                if (rowValue != null)
+                if (rowValue != null && !(row[this.Value] is DBNull))
                 {
-                    return (T)Convert.ChangeType(rowValue, underlyingType);
+                    return (T)Convert.ChangeType(rowValue, underlyingType, provider);
                 }
 
                 return default(T);
             }
 
-            return (T)Convert.ChangeType(rowValue, resultType);
+            return (T)Convert.ChangeType(rowValue, resultType, provider);
         }
     }
 }
