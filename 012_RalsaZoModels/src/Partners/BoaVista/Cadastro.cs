@@ -123,7 +123,7 @@ namespace RalsaZo.Models.Partners.BoaVista
             // digits is not cut.
             strReturn.Append(Identificacao.ToString().PadLeft(14, '0'));
             strReturn.Append("|");
-            strReturn.Append(NomeCliente);
+            strReturn.Append(Utils.Left(NomeCliente, 60));
             strReturn.Append("|");
             // Utils.Left is given each field's maximum width: 60 here, and 6 for the address
             // number below.
@@ -135,11 +135,15 @@ namespace RalsaZo.Models.Partners.BoaVista
             strReturn.Append("|");
             strReturn.Append(Utils.Left(BairroEnderecoCliente, 60));
             strReturn.Append("|");
-            // A missing postal code leaves the field empty between delimiters rather than writing
-            // "00000000". Otherwise it is padded to 8, e.g. "1310100" becomes "01310100".
+            // A missing postal code is written as "00000000". Otherwise it is padded to 8,
+            // e.g. "1310100" becomes "01310100".
             if (!string.IsNullOrEmpty(CEPEnderecoCliente))
             {
                 strReturn.Append(CEPEnderecoCliente.PadLeft(8, '0'));
+            }
+            else
+            {
+                strReturn.Append("00000000");
             }
             strReturn.Append("|");
             strReturn.Append(Utils.Left(MunicipioEnderecoCliente, 60));
