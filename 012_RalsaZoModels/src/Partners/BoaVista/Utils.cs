@@ -64,11 +64,11 @@ namespace RalsaZo.Models.Partners.BoaVista
 
             if (fieldValue.HasValue)
             {
-                // The rounding result keeps its own scale, so the number of digits depends on how
-                // many decimals the value carries.
+                // The rounded value is always written with exactly two decimals, so the last two
+                // digits are the implied decimals.
                 decimal fieldValueFormated = Math.Round(fieldValue.Value, 2);
 
-                string returnValue = Regex.Replace(fieldValueFormated.ToString(), @"[^\d]", "");
+                string returnValue = Regex.Replace(fieldValueFormated.ToString("F2"), @"[^\d]", "");
 
                 // The limit is 13 integer digits plus 2 decimals, 15 digits in all after the
                 // separators are removed.
