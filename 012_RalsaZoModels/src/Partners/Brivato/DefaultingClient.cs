@@ -23,18 +23,18 @@ namespace RalsaZo.Models.Partners.Brivato
             ClientAddress _clientAddress = _client?.ClientAddressList.FirstOrDefault();
             // Individuals send their CPF. Any other entity type sends its CNPJ and repeats the
             // client name as NomeFantasia.
-            if (_client.PersonEntityType == PersonEntityTypesEnum.Individual)
+            if (_client?.PersonEntityType == PersonEntityTypesEnum.Individual)
                 CPFCNPJ = Regex.Replace(_client.Cpf ?? "", @"[^\d]", string.Empty);
             else {
-                CPFCNPJ = Regex.Replace(_client.Cnpj ?? "", @"[^\d]", string.Empty);
-                AlternativeName = _client.Name;
+                CPFCNPJ = Regex.Replace(_client?.Cnpj ?? "", @"[^\d]", string.Empty);
+                AlternativeName = _client?.Name;
             }
-            DefaultingName = _client.Name;
-            Email1 = _client.Email;
-            Address = _clientAddress.Address;
-            Number = _clientAddress.Number;
-            Neighborhood = _clientAddress.District;
-            Complement = _clientAddress.Complement;
+            DefaultingName = _client?.Name;
+            Email1 = _client?.Email;
+            Address = _clientAddress?.Address;
+            Number = _clientAddress?.Number;
+            Neighborhood = _clientAddress?.District;
+            Complement = _clientAddress?.Complement;
 
             FinancialEvent _financialEvent = financialEvent.FirstOrDefault();
             // The title number is the origin key plus a suffix: "P" when OriginID is 7, otherwise
@@ -45,26 +45,29 @@ namespace RalsaZo.Models.Partners.Brivato
 
             // Cleans the client address entity in place. Zipcode stays 0 when no digits remain or
             // they don't parse.
-            _clientAddress.Zipcode = Regex.Replace(_clientAddress.Zipcode ?? "", @"[^\d]", string.Empty);
-            if (!string.IsNullOrEmpty(_clientAddress.Zipcode) && long.TryParse(_clientAddress.Zipcode, out long cep))
+            if (_clientAddress != null)
+                _clientAddress.Zipcode = Regex.Replace(_clientAddress.Zipcode ?? "", @"[^\d]", string.Empty);
+            if (!string.IsNullOrEmpty(_clientAddress?.Zipcode) && long.TryParse(_clientAddress.Zipcode, out long cep))
                 Zipcode = cep;
 
-            City = _clientAddress.City;
-            State = _clientAddress.State;
+            City = _clientAddress?.City;
+            State = _clientAddress?.State;
 
             // Cleans the client's Mobile in place. The first two digits become the area code and
             // the rest the number. For example, "(11) 98765-4321" gives "11" and "987654321". When
             // Mobile is empty, both fields stay null.
-            _client.Mobile = Regex.Replace(_client.Mobile ?? "", @"[^\d]", string.Empty);
-            if (!string.IsNullOrEmpty(_client.Mobile))
+            if (_client != null)
+                _client.Mobile = Regex.Replace(_client.Mobile ?? "", @"[^\d]", string.Empty);
+            if (!string.IsNullOrEmpty(_client?.Mobile))
             {
                 DddMobile = _client.Mobile?.Substring(0, 2);
                 Mobile = _client.Mobile?.Substring(2);
             }
 
             // Split the same way as the mobile: two-digit area code, then the number.
-            _client.Phone = Regex.Replace(_client.Phone ?? "", @"[^\d]", string.Empty);
-            if (!string.IsNullOrEmpty(_client.Phone))
+            if (_client != null)
+                _client.Phone = Regex.Replace(_client.Phone ?? "", @"[^\d]", string.Empty);
+            if (!string.IsNullOrEmpty(_client?.Phone))
             {
                 DddPhone = _client.Phone?.Substring(0, 2);
                 Phone = _client.Phone?.Substring(2);
