@@ -65,10 +65,9 @@ namespace RalsaZo.Models.Partners.Cora
         public string scope { get; set; }
 
         /// <summary>
-        /// Minutes is the minutes component of the difference, not total minutes; e.g. 1 hour 0
-        /// minutes past expiry gives 0, so this reads false.
+        /// Uses total minutes of the difference, so any time past expiry reads true.
         /// </summary>
-        public bool IsTokenExpired { get => DateTime.Now.Subtract(ExpireDate).Minutes > 0; }
+        public bool IsTokenExpired { get => DateTime.Now.Subtract(ExpireDate).TotalMinutes > 0; }
         public bool IsRefreshTokenExpired
         {
             get
@@ -79,8 +78,8 @@ namespace RalsaZo.Models.Partners.Cora
                     return false;
                 }
 
-                // Uses the same minutes-component test as IsTokenExpired.
-                return DateTime.Now.Subtract(ExpireRefreshDate).Minutes > 0;
+                // Uses the same total-minutes test as IsTokenExpired.
+                return DateTime.Now.Subtract(ExpireRefreshDate).TotalMinutes > 0;
             }
         }
     }
