@@ -20,16 +20,22 @@ namespace RalsaZo.Models.Partners.DeliveryApps.IFood
         public ItemScheduleRequest(DayOfWeek dayOfWeek, TimeSpan startHour, TimeSpan endHour)
         {
             // Local clock, so the date written into both hours follows the machine's time zone,
-            // not the fixed offset in the format.
+            // and so does the offset written after each time.
             var now = DateTime.Now;
             var nowD = new DateTime(now.Year, now.Month, now.Day);
 
             this.dayOfWeek = dayOfWeek.ToString().ToUpper();
-            // The offset text is a literal in the format string, not the real offset; for example
-            // 14:30 on 2 March gives "...-03-02T14:30:00.000-0100".
-            this.beginHour = (nowD + startHour).ToString("yyyy-MM-ddTHH:mm:ss.fff-0100");
+            // The offset text is the machine's local offset for that time; for example
+            // 14:30 on 2 March at minus three hours gives "...-03-02T14:30:00.000-0300".
+            this.beginHour = FormatLocal(nowD + startHour);
             // A span of 24 hours or more rolls over into the next day's date.
-            this.endHour = (nowD + endHour).ToString("yyyy-MM-ddTHH:mm:ss.fff-0100");
+            this.endHour = FormatLocal(nowD + endHour);
+        }
+
+        private static string FormatLocal(DateTime value)
+        {
+            var offset = TimeZoneInfo.Local.GetUtcOffset(value);
+            return value.ToString("yyyy-MM-ddTHH:mm:ss.fff") + (offset < TimeSpan.Zero ? "-" : "+") + offset.ToString("hhmm");
         }
     }
 }
