@@ -33,14 +33,14 @@ namespace RalsaZo.Models.Partners.DeliveryApps.OpenDelivery
         public decimal pickedQuantity { get; set; }
 
         /// <summary>
-        /// fennovioItemId is accepted but never stored.
+        /// fennovioItemId is stored as the external code.
         /// </summary>
         public PickedItem(string id, string mmcProductId, string fennovioItemId, string ean, decimal quantity, decimal pickedQuantity)
         {
             this.id = id;
             this.productId = mmcProductId;
-            // externalCode gets the same value as productId.
-            this.externalCode = mmcProductId;
+            // externalCode gets the item id passed in.
+            this.externalCode = fennovioItemId;
             this.ean = ean;
             this.quantity = quantity;
             this.pickedQuantity = pickedQuantity;
