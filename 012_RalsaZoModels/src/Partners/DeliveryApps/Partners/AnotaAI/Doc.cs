@@ -74,9 +74,9 @@ namespace RalsaZo.Models.Partners.DeliveryApps.Partners.AnotaAI
         public DateTime createdAt { get; set; }
         public decimal total { get; set; }
         /// <summary>
-        /// Held as an int, so a fractional fee will not deserialize into this field.
+        /// Held as a decimal, so a fee with cents deserializes into this field.
         /// </summary>
-        public int deliveryFee { get; set; }
+        public decimal deliveryFee { get; set; }
         public System.Collections.Generic.List<Discount> discounts { get; set; }
         public Deliveryaddress deliveryAddress { get; set; }
         public string id { get; set; }
