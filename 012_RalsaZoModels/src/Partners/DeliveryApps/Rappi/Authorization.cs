@@ -113,12 +113,12 @@ namespace RalsaZo.Models.Partners.DeliveryApps.Rappi
         string _stock;
         public string stock { get => _stock; set => _stock = value; }
         /// <summary>
-        /// Kept out of JSON so only the string field is written. Setting it stores the enum name,
-        /// which is upper case, so setting Stock.AVAILABLE and then reading it back gives UNKNOWN,
-        /// because the parser expects "available".
+        /// Kept out of JSON so only the string field is written. Setting it stores the enum name
+        /// in lower case, as the parser expects, so setting Stock.AVAILABLE and then reading it back
+        /// gives AVAILABLE.
         /// </summary>
         [Newtonsoft.Json.JsonIgnore]
-        public Stock stockEnum { get => StockExtension.FromString(Stock.UNKNOWN, _stock); set => _stock = value.ToString(); }
+        public Stock stockEnum { get => StockExtension.FromString(Stock.UNKNOWN, _stock); set => _stock = value.ToString().ToLowerInvariant(); }
         string _type;
         public string type { get => _type; set => _type = value; }
         /// <summary>
