@@ -133,9 +133,9 @@ namespace RalsaZo.Models.Partners.Dotz
     public class DotzResultData
     {
         /// <summary>
-        /// Private setter; only a deserializer that writes non-public setters can fill it.
+        /// Public setter, so the usual deserializer settings can fill it.
         /// </summary>
-        public bool success { get; private set; }
+        public bool success { get; set; }
     }
 
     #endregion
