@@ -1719,7 +1719,7 @@ namespace RalsaZo.Models.Partners.FitBank.Api
         /// <summary>
         /// Valor total.
         /// </summary>
-        public int TotalValue { get; set; }
+        public decimal TotalValue { get; set; }
         /// <summary>
         /// Data de pagamento.
         /// </summary>
