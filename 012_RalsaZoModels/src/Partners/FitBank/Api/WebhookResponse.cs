@@ -13,5 +13,10 @@ namespace RalsaZo.Models.Partners.FitBank.Api
             Message = "Operation successfully completed.";
         }
 
+        public static WebhookResponse Create()
+        {
+            return new WebhookResponse();
+        }
+
     }
 }
