@@ -31,7 +31,7 @@ namespace RalsaZo.Models.Partners.LetsBank
         /// <summary>
         /// Saldo do dia
         /// </summary>
-        public float dayBalance { get; set; }
+        public decimal dayBalance { get; set; }
         /// <summary>
         /// Por se tratar de um extrato semelhante ao da conta, foi necessário 
         /// criar um id para que seja possível o controle de paginação 
@@ -81,6 +81,6 @@ namespace RalsaZo.Models.Partners.LetsBank
         /// <summary>
         /// Valor bruto da transação
         /// </summary>
-        public float value { get; set; }
+        public decimal value { get; set; }
     }
 }
