@@ -3,18 +3,18 @@ using System;
 namespace RalsaZo.Models.Partners.LetsBank.Slip
 {
     /// <summary>
-    /// Every property is get-only with no setter, so the values cannot be assigned here.
+    /// Every property has a public setter, so the values can be assigned on deserialization.
     /// </summary>
     public class PaidUtilityCompanySlip
     {
-        public string accountAgency { get; }
-        public string accountNumber { get; }
-        public string agreementNumber { get; }
-        public decimal amount { get; }
-        public string barCode { get; }
-        public string beneficiaryName { get; }
-        public string payerName { get; }
-        public DateTime paymentDate { get; }
-        public string transactionId { get; }
+        public string accountAgency { get; set; }
+        public string accountNumber { get; set; }
+        public string agreementNumber { get; set; }
+        public decimal amount { get; set; }
+        public string barCode { get; set; }
+        public string beneficiaryName { get; set; }
+        public string payerName { get; set; }
+        public DateTime paymentDate { get; set; }
+        public string transactionId { get; set; }
     }
 }
