@@ -34,9 +34,10 @@ namespace RalsaZo.Models.Partners.Onipay
         /// <param name="merchantUUID">Merchant UUID</param>
         public CardHolderCreateRequest(int installID, int clientID, string vatNumber, string merchantUUID)
         {
-            // Only the cardholder entity and its vat number are filled here. merchantUUID,
+            // Only the cardholder entity, its vat number and merchantUUID are filled here.
             // operationUUID and cardHolderPortalInfo stay null until the caller sets them. The
             // addresses and the other entity fields also start as null.
+            this.merchantUUID = merchantUUID;
             this.cardHolder = new CardHolder()
             {
                 entity = new EntityCardHolder()
