@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using RalsaZo.Authorization.WebApi.WebApiClient.ViewModels;
 using RalsaZo.Models.Partners.FidelityProgram.Partners.ScannTech;
 
@@ -57,43 +58,46 @@ namespace RalsaZo.Models.Partners.ScannTech.Api
                     productText = "produtos";
                 }
                 // Replace is ordinal and case-sensitive, so every lowercase x, y or z in the
-                // template is replaced, including letters inside ordinary words. Replacing x first
-                // also means a y inside inserted product names is then replaced too. Example:
+                // template is replaced, including letters inside ordinary words. Inserted product
+                // names are not scanned again for these letters. Example:
                 // template "x por y" with 2 conditions and 1 to pay gives "2 produtos (A, B) por
                 // 1".
                 switch (PromotionType)
                 { 
 
                     case ScannTechPromotionTypeEnum.LLEVA_PAGA:
-                        // ConditionProducts is null when the promotion has no conditions, and this
-                        // Select would then throw.
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ",this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
                         // A null ItemsToPayAmount turns into an empty string, so the y is simply
                         // removed.
                         newDescription = newDescription.Replace("y", ItemsToPayAmount.ToString());
+                        // ConditionProducts is null when the promotion has no conditions, and is
+                        // then treated as empty.
+                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ",(this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                     case ScannTechPromotionTypeEnum.DESCUENTO_VARIABLE:
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
                         newDescription = newDescription.Replace("y", DiscountValue.ToString());
+                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                     case ScannTechPromotionTypeEnum.PRECIO_FIJO:
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
                         newDescription = newDescription.Replace("y", FixedPrice.ToString());
+                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                     case ScannTechPromotionTypeEnum.ADICIONAL_REGALO:
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
-                        // BenefitProducts is null when there are no benefits, so this case throws
-                        // in that situation.
-                        newDescription = newDescription.Replace("y", ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.BenefitProducts.Select(x => x.ProductName).ToArray()) + ")");
+                        // BenefitProducts is null when there are no benefits, and is then treated
+                        // as empty.
+                        newDescription = Regex.Replace(newDescription, "[xy]", m => m.Value == "x"
+                            ? ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")"
+                            : ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.BenefitProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                     case ScannTechPromotionTypeEnum.ADICIONAL_DESCUENTO:
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
-                        newDescription = newDescription.Replace("y", DiscountValue.ToString());
-                        newDescription = newDescription.Replace("z", ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.BenefitProducts.Select(x => x.ProductName).ToArray()) + ")");
+                        newDescription = Regex.Replace(newDescription, "[xyz]", m => m.Value == "x"
+                            ? ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")"
+                            : m.Value == "y"
+                                ? DiscountValue.ToString()
+                                : ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.BenefitProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                     case ScannTechPromotionTypeEnum.DESCUENTO_FIJO:
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", this.ConditionProducts.Select(x => x.ProductName).ToArray()) + ")");
                         newDescription = newDescription.Replace("y", DiscountValue.ToString());
+                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
                         break;
                 }
 
