@@ -190,10 +190,10 @@ namespace RalsaZo.Models.Partners.Vindi
         public int? id { get; set; }
         public string status { get; set; }
         /// <summary>
-        /// Name, size and fingerprint are typed as numbers; a non-numeric string for any of them
+        /// Size and fingerprint are typed as numbers; a non-numeric string for either of them
         /// fails deserialization.
         /// </summary>
-        public int? batch_file_name { get; set; }
+        public string batch_file_name { get; set; }
         public int? batch_file_size { get; set; }
         public int? batch_fingerprint { get; set; }
         public string url { get; set; }
