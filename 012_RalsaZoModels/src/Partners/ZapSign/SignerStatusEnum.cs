@@ -3,7 +3,7 @@ using Ardalis.SmartEnum;
 namespace RalsaZo.Models.Partners.ZapSign
 {
     /// <summary>
-    /// Compare by Value. The strings are matched exactly as written, spaces included.
+    /// Compare by Value. The strings are matched exactly as written.
     /// </summary>
     public class SignerStatusEnum
     {
@@ -13,6 +13,6 @@ namespace RalsaZo.Models.Partners.ZapSign
 
         public static SignerStatusEnum New { get { return new SignerStatusEnum("new"); } }
         public static SignerStatusEnum LinkOpened { get { return new SignerStatusEnum("link-opened"); } }
-        public static SignerStatusEnum Signed { get { return new SignerStatusEnum("signed "); } }
+        public static SignerStatusEnum Signed { get { return new SignerStatusEnum("signed"); } }
     }//SignerStatusEnum
 }
