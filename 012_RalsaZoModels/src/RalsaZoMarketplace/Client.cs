@@ -101,7 +101,8 @@ namespace RalsaZo.Models.RalsaZoMarketplace
 
             if (!string.IsNullOrWhiteSpace(this.Cnpj))
             {
-                this.Cnpj = this.Cnpj.Substring(0, Math.Min(this.Cnpj.Length, MAX_LENGTH_CNPJ)).Replace("-", "").Replace("/", "").Replace(".", "");
+                this.Cnpj = this.Cnpj.Replace("-", "").Replace("/", "").Replace(".", "");
+                this.Cnpj = this.Cnpj.Substring(0, Math.Min(this.Cnpj.Length, MAX_LENGTH_CNPJ));
             }
             else
             {
@@ -147,7 +148,8 @@ namespace RalsaZo.Models.RalsaZoMarketplace
             // Only '-' and '.' are removed here, while Cnpj and Ie also drop '/'.
             if (!string.IsNullOrWhiteSpace(this.ContactCpf))
             {
-                this.ContactCpf = this.ContactCpf.Substring(0, Math.Min(this.ContactCpf.Length, MAX_LENGTH_CONTACT_CPF)).Replace("-", "").Replace(".", "");
+                this.ContactCpf = this.ContactCpf.Replace("-", "").Replace(".", "");
+                this.ContactCpf = this.ContactCpf.Substring(0, Math.Min(this.ContactCpf.Length, MAX_LENGTH_CONTACT_CPF));
             }
             else
             {
