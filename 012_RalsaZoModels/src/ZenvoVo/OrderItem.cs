@@ -191,9 +191,9 @@ namespace RalsaZo.Models.ZenvoVo
                 {
                     itemInfo.Name = itemInfo.Name + " " + item.ItemGrid.Name;
                 }
-                // Here the shared Item also gets the grid suffix, unlike in the sale and work
+                // The shared Item keeps the name without the grid suffix, as in the sale and work
                 // order casts.
-                itemInfo.Item.Name = itemInfo.Name; //Para o serviço da nota fiscal ele usa o nome do item
+                itemInfo.Item.Name = item.Item.Name; //Para o serviço da nota fiscal ele usa o nome do item
                 itemInfo.IsService = item.Item.IsService ? 1 : 0;
                 itemInfo.TaxItemTypeID = item.Item.TaxItemTypeID;
                 if (item.Item.TaxItemType != null)
