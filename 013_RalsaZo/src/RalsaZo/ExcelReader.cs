@@ -42,8 +42,7 @@ namespace RalsaZo
 
         }
         /// <summary>
-        /// Assumes the sheet has a first row; a sheet with no rows at all would make GetRow(0)
-        /// return nothing to enumerate.
+        /// A sheet without a first row yields an empty table with no columns.
         /// </summary>
         static DataTable SheetToDataTable(ISheet sheet, bool validadDate = true)
         {
@@ -52,7 +51,10 @@ namespace RalsaZo
 
             // Only physically present header cells become columns, so a row cell lying beyond the
             // last header cell has no matching column.
-            foreach (ICell headerCell in sheet.GetRow(0))
+            var headerRow = sheet.GetRow(0);
+            if (headerRow == null)
+                return dataTable;
+            foreach (ICell headerCell in headerRow)
             {
                 var headText = headerCell.ToString().Trim();
                 while (duplitedHead.Contains(headText)) headText += "_";
@@ -72,6 +74,8 @@ namespace RalsaZo
                 {
                     // Places each value by its sheet column, not by its position among the row's
                     // cells, so skipped blank cells keep later values aligned.
+                    if (cell.ColumnIndex >= dataTable.Columns.Count)
+                        continue;
                     dataRow[cell.ColumnIndex] = GetCellValue(cell, validadDate);
                 }
                 dataTable.Rows.Add(dataRow);
@@ -130,11 +134,19 @@ namespace RalsaZo
                     result = cell.StringCellValue.Trim();
                     break;
                 case CellType.Formula:
-                    // Formulas yielding anything other than a number are read as text, so a cached
-                    // boolean or error result goes through StringCellValue.
+                    // Formulas yielding a boolean keep it, error results become DBNull, and any
+                    // other non-numeric result is read as text.
                     if(cell.CachedFormulaResultType == CellType.Numeric)
                     {
                         result = cell.NumericCellValue.ToString().Trim();
+                    }
+                    else if (cell.CachedFormulaResultType == CellType.Boolean)
+                    {
+                        result = cell.BooleanCellValue;
+                    }
+                    else if (cell.CachedFormulaResultType == CellType.Error)
+                    {
+                        result = DBNull.Value;
                     }
                     else
                     {
