@@ -646,7 +646,12 @@ namespace RalsaZo.Utils
 			Image result;
 			using (Stream stream = AmazonHelper.DownloadStream(bucketName, serverPath, logger))
 			{
-				result = Image.FromStream(stream);
+				// The image keeps reading from its source stream, so it is given an in-memory copy
+				// that stays open for the image's lifetime.
+				MemoryStream ms = new MemoryStream();
+				stream.CopyTo(ms);
+				ms.Seek(0L, SeekOrigin.Begin);
+				result = Image.FromStream(ms);
 			}
 			return result;
 		}
@@ -906,13 +911,13 @@ namespace RalsaZo.Utils
 				case AmazonHelper.S3Places.GarneRo:
 					return new AmazonHelper.S3Config(s3Place, Configuration.GetStringFromDictionary(logger.AppSettings, "S3_GarneRoBucket_Bucket"), Configuration.GetStringFromDictionary(logger.AppSettings, "S3_GarneRoBucket_Url"), string.Empty);
 				case AmazonHelper.S3Places.DanfeInvoice:
-					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_CDN_Bucket"), Configuration.GetString("S3_CDN_Url"), string.Format("files/{0}/danfeInvoice", installID));
+					return new AmazonHelper.S3Config(s3Place, Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Bucket"), Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Url"), string.Format("files/{0}/danfeInvoice", installID));
 				case AmazonHelper.S3Places.Valrolio:
-					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_CDN_Bucket"), Configuration.GetString("S3_CDN_Url"), string.Format("files/{0}/valrolio", installID));
+					return new AmazonHelper.S3Config(s3Place, Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Bucket"), Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Url"), string.Format("files/{0}/valrolio", installID));
 				case AmazonHelper.S3Places.InvoiceByOrderySave:
-					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_CDN_Bucket"), Configuration.GetString("S3_CDN_Url"), string.Format("files/{0}/xmlInvoice/byOrderySave", installID));
+					return new AmazonHelper.S3Config(s3Place, Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Bucket"), Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Url"), string.Format("files/{0}/xmlInvoice/byOrderySave", installID));
 				case AmazonHelper.S3Places.InstallProfileBanking:
-					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_CDN_Bucket"), Configuration.GetString("S3_CDN_Url"), string.Format("files/{0}/banking", installID));
+					return new AmazonHelper.S3Config(s3Place, Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Bucket"), Configuration.GetStringFromDictionary(logger.AppSettings, "S3_CDN_Url"), string.Format("files/{0}/banking", installID));
 				// None and any value not listed in this switch throw here. Every S3Places value
 				// added to the enum needs a case in both this branch and the fallback branch.
 				default:
