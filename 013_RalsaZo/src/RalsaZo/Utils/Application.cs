@@ -289,22 +289,23 @@ namespace RalsaZo.Utils
             // Lower-cased here too, because this is also reached through GetEnvironmentByUrl
             // without prior lowering.
             url = url.ToLower();
+            string host = url.IndexOf("://") >= 0 ? url.Substring(url.IndexOf("://") + 3) : url;
             return url.IndexOf(".homolog.ralsazo.example") > 0 ||
                    url.IndexOf(".homolog2.ralsazo.example") > 0 ||
                    url.IndexOf(".homolog3.ralsazo.example") > 0 ||
                    url.IndexOf("teste") > 0 ||
-                   url.StartsWith("sample.ralsazo.example") ||
-                   url.StartsWith("cliente01.ralsazo.example") ||
-                   url.StartsWith("cliente02.ralsazo.example") ||
-                   url.StartsWith("cliente03.ralsazo.example") ||
-                   url.StartsWith("cliente04.ralsazo.example") ||
-                   url.StartsWith("cliente05.ralsazo.example") ||
-                   url.StartsWith("cliente06.ralsazo.example") ||
-                   url.StartsWith("cliente07.ralsazo.example") ||
-                   url.StartsWith("vendasnfce.ralsazo.example") ||
-                   url.StartsWith("abc.ralsazo.example") ||
-                   url.StartsWith("cliente08.ralsazo.example") ||
-                   url.StartsWith("cliente09.ralsazo.example");
+                   host.StartsWith("sample.ralsazo.example") ||
+                   host.StartsWith("cliente01.ralsazo.example") ||
+                   host.StartsWith("cliente02.ralsazo.example") ||
+                   host.StartsWith("cliente03.ralsazo.example") ||
+                   host.StartsWith("cliente04.ralsazo.example") ||
+                   host.StartsWith("cliente05.ralsazo.example") ||
+                   host.StartsWith("cliente06.ralsazo.example") ||
+                   host.StartsWith("cliente07.ralsazo.example") ||
+                   host.StartsWith("vendasnfce.ralsazo.example") ||
+                   host.StartsWith("abc.ralsazo.example") ||
+                   host.StartsWith("cliente08.ralsazo.example") ||
+                   host.StartsWith("cliente09.ralsazo.example");
         }
 
         private static bool IsDevOrHomologByRequest(HttpRequest request)
