@@ -35,7 +35,7 @@ namespace RalsaZo.Utils
                 return false;
             }
 
-            return false;
+            return true;
         }
     }
 }
