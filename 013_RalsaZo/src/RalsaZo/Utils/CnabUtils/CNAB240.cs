@@ -246,7 +246,7 @@ namespace RalsaZo.Utils.CnabUtils
             public string Write()
             {
                 var tipoRegistro = HeaderControl?.TipoRegistro;
-                var tipoServico = HeaderControl?.TipoServico;
+                var tipoServico = HeaderControl?.TipoSegmento ?? HeaderControl?.TipoServico;
                 bool HeaderControlNotNull = !string.IsNullOrEmpty(tipoRegistro) && !string.IsNullOrEmpty(tipoServico);
 
                 var registro = BodyControl?.Controle?.Registro;
@@ -362,7 +362,7 @@ namespace RalsaZo.Utils.CnabUtils
                 Agency.Codigo = txt.Substring(52, 5);
                 Agency.DV = txt[57].ToString();
                 AccountCnab.Codigo = txt.Substring(58, 12);
-                AccountCnab.DV = txt[72].ToString();
+                AccountCnab.DV = txt[70].ToString();
                 NomeEmpresa = txt.Substring(72, 30).Trim();
                 Ocorrencias = txt.Substring(230, 10);
 
@@ -380,18 +380,18 @@ namespace RalsaZo.Utils.CnabUtils
                 }
             }
             /// <summary>
-            /// The choice here uses TipoServico, while Read and Cnab.IsHead* use TipoSegmento. A
-            /// header built for writing therefore needs TipoRegistro and TipoServico set to one of
-            /// the two pairs. Any other pair returns null.
+            /// The choice here uses TipoSegmento when set, as Read and Cnab.IsHead* do, and
+            /// TipoServico otherwise. A header built for writing therefore needs TipoRegistro and
+            /// TipoSegmento or TipoServico set to one of the two pairs. Any other pair returns null.
             /// </summary>
             public string Write()
             {
-              
-                if ( TipoRegistro == "0" && TipoServico == " ")
+                var tipoServico = TipoSegmento ?? TipoServico;
+                if ( TipoRegistro == "0" && tipoServico == " ")
                 {
                     return WriteType0();
                 }
-                else if ( TipoRegistro == "1" && TipoServico == "0")
+                else if ( TipoRegistro == "1" && tipoServico == "0")
                 {
                     return WriteType10();
                 }
@@ -430,7 +430,7 @@ namespace RalsaZo.Utils.CnabUtils
                 valor.Append(Cnab240Utils.WriteStringLimit(CodigoRemessaRetorno, 1));
                 // The 14-character generation stamp uses the same pattern string that Header0
                 // parses, so a value read in and written back keeps the same text.
-                valor.Append(Cnab240Utils.WriteStringLimit(DataGeracao.ToString("ddMMyyyyhhMMss", CultureInfo.InvariantCulture), 14));
+                valor.Append(Cnab240Utils.WriteStringLimit(DataGeracao.ToString("ddMMyyyyHHmmss", CultureInfo.InvariantCulture), 14));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(NSA, 6, '0'), 6));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Layout, 3, '0'), 3));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Densidade, 5, ' '), 5));
@@ -489,7 +489,7 @@ namespace RalsaZo.Utils.CnabUtils
                 // An unparseable generation stamp does not fail the read. It falls back to the
                 // current local time, so the value after a read is not always what the file
                 // contained.
-                DataGeracao = DateTime.TryParseExact(txt.Substring(143, 14), "ddMMyyyyhhMMss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dtGeracao) ? dtGeracao : DateTime.Now;
+                DataGeracao = DateTime.TryParseExact(txt.Substring(143, 14), "ddMMyyyyHHmmss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dtGeracao) ? dtGeracao : DateTime.Now;
 
                 // A non-numeric sequence number becomes 0 and does not throw.
                 NSA = int.TryParse(txt.Substring(157, 6), out var nsa) ? nsa : 0;
@@ -509,7 +509,7 @@ namespace RalsaZo.Utils.CnabUtils
                 Operacao = txt[8].ToString();
                 Filler1 = txt[16].ToString();
                 Mensagem = txt.Substring(102, 40);
-                Logradouro = txt.Substring(141, 30);
+                Logradouro = txt.Substring(142, 30);
                 Numero = txt.Substring(172, 5);
                 Complemento = txt.Substring(177, 15);
                 Cidade = txt.Substring(192, 20);
@@ -703,7 +703,7 @@ namespace RalsaZo.Utils.CnabUtils
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(ValorDesconto, 15, '0'), 15));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(ValorMora, 15, '0'), 15));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(ValorMulta, 15, '0'), 15));
-                valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Horario.ToString("hhMMss"), 4, '0'), 4));
+                valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Horario.ToString("HHmm", CultureInfo.InvariantCulture), 4, '0'), 4));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Filler2, 11, ' '), 11));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(CodigoHistoricoCredito, 4, '0'), 4));
                 valor.Append(Cnab240Utils.WriteStringLimit(Cnab240Utils.WriteStringPadLeft(Aviso, 1, '0'), 1));
@@ -719,7 +719,7 @@ namespace RalsaZo.Utils.CnabUtils
                 Agency.Codigo = txt.Substring(23, 5);
                 Favorecido.ContaCorrente = txt.Substring(29, 12);
                 Favorecido.DV = txt[41].ToString();
-                Agency.DV = txt[42].ToString();
+                Agency.DV = txt[28].ToString();
                 Favorecido.Nome = txt.Substring(43, 30);
 
                 Credito.NroDocumentoCliente = txt.Substring(73, 20);
@@ -731,8 +731,9 @@ namespace RalsaZo.Utils.CnabUtils
                 // inserted. For example, "000000000123450" reads back as 123450, not 1234.50. Any
                 // non-numeric content, blanks included, throws ArgumentNullException and stops the
                 // read.
-                Moeda.Quantidade = decimal.TryParse(txt.Substring(104, 10), out var quantidade) ? quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
+                Moeda.Quantidade = decimal.TryParse(txt.Substring(104, 15), out var quantidade) ? quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
                 Credito.ValorPagamento = decimal.TryParse(txt.Substring(119, 15), out var vlrPagto) ? vlrPagto : throw new ArgumentNullException("O campo ValorPagamento está vazio");
+                Moeda.ValorPagamento = Credito.ValorPagamento;
                 Credito.DocumentoBanco = txt.Substring(134, 20);
                 Credito.ValorReal = decimal.TryParse(txt.Substring(162, 15), out var vlrReal) ? vlrReal : throw new ArgumentNullException("O campo ValorReal está vazio");
                 Credito.DataReal = txt.Substring(154, 8);
