@@ -6,9 +6,8 @@ namespace RalsaZo.Utils
     {
         public static DateTime? MinDate(DateTime? date1, DateTime? date2)
         {
-            // When both values are null, date1.Value throws InvalidOperationException. There is no
-            // null-and-null case.
-            if (date1.HasValue && !date2.HasValue) { return date1; }
+            // When both values are null, null is returned.
+            if (!date2.HasValue) { return date1; }
             if (date2.HasValue && !date1.HasValue) { return date2; }
             return (date1.Value < date2.Value ? date1 : date2);
         }
