@@ -18,7 +18,7 @@ namespace RalsaZo.Utils
                 "<CREDITCARDMSGSRSV1>"
             };
             // Reads the whole stream in one Read call, so the stream must be seekable and
-            // positioned at its start; the position is only rewound when a signature matches.
+            // positioned at its start; the position is rewound to the start before returning.
             byte[] buffer = new byte[stream.Length];
             int bytesRead = stream.Read(buffer, 0, buffer.Length);
             string fileContent = System.Text.Encoding.UTF8.GetString(buffer, 0, bytesRead);
@@ -32,6 +32,7 @@ namespace RalsaZo.Utils
                 }
             }
 
+            stream.Seek(0, SeekOrigin.Begin);
             return false;
         }
     }
