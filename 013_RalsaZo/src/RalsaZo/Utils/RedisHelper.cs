@@ -172,9 +172,9 @@ namespace RalsaZo.Utils
             var redisClient = GetRedisInstance(logger);
             var timeConnection = sw.ElapsedMilliseconds;
 
-            var result = redisClient.ListKeys();
+            var result = redisClient?.ListKeys() ?? new List<string>();
 
-            logger.WriteCacheGet("Redis ListKeys -- databaseID=" + redisClient.DatabaseID,
+            logger.WriteCacheGet("Redis ListKeys -- databaseID=" + redisClient?.DatabaseID,
                 "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
 
             return result;
