@@ -30,16 +30,19 @@ namespace RalsaZo.Utils
             ean = ean.Trim();
 
 
-            // For 12-digit input the prefix is taken as "0" plus the first two digits. The
-            // checksum below still indexes ean[12], which is out of range for 12 characters.
+            // For 12-digit input the prefix is taken as "0" plus the first two digits, and the
+            // code is then padded with a leading zero to thirteen digits for the checksum.
             if (IsValidGs1Prefix(ean.Length == 12 ? "0" + ean.Substring(0, 2) : ean.Substring(0, 3)) == false)
                 return false;
 
+            if (ean.Length == 12)
+                ean = "0" + ean;
+
 
             var total = 0;
-            var fator = 3;
+            var fator = 1;
 
-            // Weights alternate 3,1,3,... from the first of the twelve digits.
+            // Weights alternate 1,3,1,... from the first of the twelve digits.
             for (int i = 0; i < 12; i++)
             {
                 total += (ean[i] - '0') * fator;
