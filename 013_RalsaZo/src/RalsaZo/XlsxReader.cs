@@ -101,7 +101,7 @@ namespace RalsaZo
                     break;
                 case Cell.CellType.NUMBER: 
                     if(!string.IsNullOrEmpty(cell.Value.ToString()))
-                        result = float.Parse(cell.Value.ToString().Trim()).ToString("0.####");
+                        result = double.Parse(cell.Value.ToString().Trim()).ToString("0.####");
                     break;
                 case Cell.CellType.DATE:
                     if (!string.IsNullOrEmpty(cell.Value.ToString()) && DateTime.TryParse(cell.Value.ToString(), out var dt))
