@@ -271,9 +271,9 @@ namespace CyraRel.BusinessDesktop
                 tip = amount * (Convert.ToDouble(company.TipPercentage) / 100D);
             }
             var total = amount + tip;
-            // ClientQuantity is read with .Value, so a null count throws, and the error is logged
-            // by PrintBarTab. A count of zero gives an infinite double instead of an exception.
-            var quantity = total / consumption.ClientQuantity.Value;
+            // A missing or zero ClientQuantity is taken as one person, so the per-person value is
+            // the whole total.
+            var quantity = consumption.ClientQuantity.GetValueOrDefault() > 0 ? total / consumption.ClientQuantity.Value : total;
 
             point = PrintLine(e, "----------------------", this.fontBigger, point);
 
@@ -997,7 +997,7 @@ namespace CyraRel.BusinessDesktop
                 beginIndex += subString.Length;
                 endIndex = text.Length - beginIndex;
 
-                while (endIndex > 1)
+                while (endIndex > 0)
                 {
                     subString = text.Substring(beginIndex, endIndex);
                     sizeF = e.Graphics.MeasureString(subString, font);
