@@ -300,9 +300,9 @@ namespace CyraRel
         private void workerSend_DoWork(object sender, DoWorkEventArgs e)
         {
             BackgroundWorker worker = (BackgroundWorker)sender;
-            // This panel is hidden only when Load picks the SAT route. Its visibility decides
-            // whether a certificate is required and attached, so SAT sends go through without one.
-            if (pnlCertificate.Visible)
+            // The route chosen in Load decides whether a certificate is required and attached,
+            // so SAT sends go through without one.
+            if (!isSAT)
             {
                 if (selectedCertificate == null)
                     throw new InvalidOperationException("Certificado não selecionado");
@@ -573,6 +573,11 @@ namespace CyraRel
 
                 if (inquireResponse.invoiceNumber.HasValue && inquireResponse.invoice != null)
                     inquireResponse.invoice.InvoiceNumber = inquireResponse.invoiceNumber.Value;
+                if (inquireResponse.invoiceNumber.HasValue)
+                {
+                    calcAndSendResponse.invoice.InvoiceNumber = inquireResponse.invoiceNumber.Value;
+                    response.InquireResponse.InvoiceNumber = inquireResponse.invoiceNumber.Value;
+                }
 
                 response.InquireResponse.Protocol = inquireResponse.protocol;
                 response.InquireResponse.SentXml = inquireResponse.file?.request?.xml;
