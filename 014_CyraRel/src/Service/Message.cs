@@ -1799,7 +1799,7 @@ namespace CyraRel.Service
             catch (Exception ex)
             {
                 Log.WriteError($"Erro no método Print -- {ex.Message}", ex, System.Reflection.MethodBase.GetCurrentMethod(), null);
-                return new PrintDeliveryConsumptionKitchenChangesResponse { success = true, message = ex.Message };
+                return new PrintDeliveryConsumptionKitchenChangesResponse { success = false, message = ex.Message };
             }
         }
 
