@@ -451,7 +451,7 @@ namespace CyraRel
             }
             else
             {
-                using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run", true))
+                using (RegistryKey key = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Wow6432Node\\Microsoft\\Windows\\CurrentVersion\\Run", false))
                 {
                     var value = key.GetValue(appGlobalConfiguration.APPLICATION_TITLE);
 
@@ -508,8 +508,8 @@ namespace CyraRel
         }
         private static string GetRegistryKey(string name, string defaultValue = null)
         {
-            // Open the key for writing.
-            var key = Registry.LocalMachine.OpenSubKey(appGlobalConfiguration.REGISTRY_ROOT_PATH, true);
+            // Open the key for reading.
+            var key = Registry.LocalMachine.OpenSubKey(appGlobalConfiguration.REGISTRY_ROOT_PATH, false);
             if (key == null)
                 return defaultValue;
 
