@@ -97,6 +97,12 @@ namespace CyraRel
 
             // Interface Types
             rule.InterfaceTypes = GetInterfaceType(configuration.InterfaceType);
+            if (configuration.InterfaceType == Models.FirewallRuleInterfaceTypes.Domain)
+                rule.Profiles = (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_DOMAIN;
+            else if (configuration.InterfaceType == Models.FirewallRuleInterfaceTypes.Private)
+                rule.Profiles = (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PRIVATE;
+            else if (configuration.InterfaceType == Models.FirewallRuleInterfaceTypes.Public)
+                rule.Profiles = (int)NET_FW_PROFILE_TYPE2_.NET_FW_PROFILE2_PUBLIC;
 
             // Enabled
             rule.Enabled = true;
@@ -211,11 +217,11 @@ namespace CyraRel
                 case Models.FirewallRuleInterfaceTypes.All:
                     return "All";
                 case Models.FirewallRuleInterfaceTypes.Domain:
-                    return "Domain";
+                    return "All";
                 case Models.FirewallRuleInterfaceTypes.Private:
-                    return "Private";
+                    return "All";
                 case Models.FirewallRuleInterfaceTypes.Public:
-                    return "Public";
+                    return "All";
                 default:
                     throw new InvalidOperationException("Invalid interface type");
             }

@@ -22,6 +22,13 @@ namespace NetFwTypeLib
         NET_FW_IP_PROTOCOL_ANY = 256
     }
 
+    public enum NET_FW_PROFILE_TYPE2_
+    {
+        NET_FW_PROFILE2_DOMAIN = 1,
+        NET_FW_PROFILE2_PRIVATE = 2,
+        NET_FW_PROFILE2_PUBLIC = 4
+    }
+
     public interface INetFwRule
     {
         NET_FW_ACTION_ Action { get; set; }
@@ -33,6 +40,7 @@ namespace NetFwTypeLib
         string LocalPorts { get; set; }
         string RemotePorts { get; set; }
         string InterfaceTypes { get; set; }
+        int Profiles { get; set; }
         bool Enabled { get; set; }
     }
 
