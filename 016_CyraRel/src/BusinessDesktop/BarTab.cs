@@ -340,7 +340,7 @@ namespace CyraRel.BusinessDesktop
                 List<User> users = new DataAccess.User(transaction)
                     .ListUsers(userIDs);
 
-                consumption.StartUserName = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString()).Name;
+                consumption.StartUserName = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString())?.Name;
 
 
                 foreach (ConsumptionItem consumptionItem in consumption.Items)
@@ -513,8 +513,11 @@ namespace CyraRel.BusinessDesktop
 
                         List<User> users = new DataAccess.User(transaction).ListUsers(userIDs);
                         User user = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString());
-                        consumption.StartUserName = user.Name;
-                        consumption.StartUserID = user.OperatorID.HasValue ? user.OperatorID.Value : 1;
+                        if (user != null)
+                        {
+                            consumption.StartUserName = user.Name;
+                            consumption.StartUserID = user.OperatorID.HasValue ? user.OperatorID.Value : 1;
+                        }
                     }
 
 
@@ -1610,7 +1613,7 @@ namespace CyraRel.BusinessDesktop
             {
                 request.ClientCnpj = Text.GetNumericCharacters(request.ClientCnpj);
 
-                if (!Validation.IsCpf(request.ClientCnpj))
+                if (!Validation.IsCnpj(request.ClientCnpj))
                 {
                     return new RequestConsumptionBillResponse()
                     {
@@ -2124,6 +2127,19 @@ namespace CyraRel.BusinessDesktop
                     };
                 }
 
+                if (consumptions == null)
+                    consumptions = new List<Consumption>();
+
+                long requestConsumptionID;
+                if (!consumptionIdIsNull && long.TryParse(request.ConsumptionID, out requestConsumptionID))
+                {
+                    Consumption consumptionByID = new DataAccess.Consumption(transaction)
+                        .GetConsumptionByID(requestConsumptionID);
+
+                    if (consumptionByID != null && !consumptions.Any(a => a.ID == consumptionByID.ID))
+                        consumptions.Add(consumptionByID);
+                }
+
                 foreach (Consumption consumption in consumptions)
                 {
                     consumption.OperationID = null;
@@ -2586,7 +2602,10 @@ namespace CyraRel.BusinessDesktop
                 if (childConsumptionItem.ChildrenConsumptionItems != null && childConsumptionItem.ChildrenConsumptionItems.Count > 0)
                 {
                     foreach (ConsumptionItem childConsumptionItemOfChildConsumptionItem in childConsumptionItem.ChildrenConsumptionItems)
+                    {
+                        consumptionItems.Add(childConsumptionItemOfChildConsumptionItem);
                         consumptionItems.AddRange(GetAllChildrenConsumptionItems(childConsumptionItemOfChildConsumptionItem));
+                    }
                 }
 
                 consumptionItems.Add(childConsumptionItem);
