@@ -64,6 +64,7 @@ namespace CyraRel.DataAccess
                 // Collects garbage so that finalized SQLite handles release the file before it is
                 // deleted.
                 GC.Collect();
+                GC.WaitForPendingFinalizers();
 
                 File.Delete(databaseFilePath);
             }
