@@ -230,10 +230,10 @@ namespace RalsaZo.Business.Sale
                     }
 
                     // This finds the 1-based position of the first row of another order with a
-                    // lower RowNumber, then subtracts 2 so that the outer loop's i++ lands on it.
+                    // higher RowNumber, then subtracts 2 so that the outer loop's i++ lands on it.
                     i = exportList
                         .Select((value, index) => new { value, index = index + 1 })
-                        .Where(pair => pair.value.SaleOrderID != item.SaleOrderID && pair.value.RowNumber < item.RowNumber)
+                        .Where(pair => pair.value.SaleOrderID != item.SaleOrderID && pair.value.RowNumber > item.RowNumber)
                         .Select(pair => pair.index).FirstOrDefault() - 2;
 
                     // If no such row exists, FirstOrDefault gives 0 and i becomes -2. Setting i to
