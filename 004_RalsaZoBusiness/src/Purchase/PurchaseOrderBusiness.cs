@@ -1370,11 +1370,14 @@ namespace RalsaZo.Business.Purchase
 
             // Grouping keeps the first entry of each key, so repeated products create only one
             // catalogue item.
-            var groupedImports = importedItems.GroupBy(x => (x.BarCode == "") ? x.InternalCode : x.BarCode).Select(x => x.First()).ToList();
+            var groupedImports = importedItems.GroupBy(x => String.IsNullOrEmpty(x.BarCode) ? x.InternalCode : x.BarCode).Select(x => x.First()).ToList();
             for (Int32 itemIndex = 0; itemIndex < groupedImports.Count; itemIndex++)
             {
+                String originalBarCode = groupedImports[itemIndex].BarCode;
                 //Verifica se o item não é nulo, caso seja cria um novo item
                 catalogItems.Add(SaveItemFromImportItem(groupedImports[itemIndex]));
+                if (!String.IsNullOrEmpty(originalBarCode))
+                    importedItems.Where(x => x.BarCode == originalBarCode).ToList().ForEach(x => x.BarCode = groupedImports[itemIndex].BarCode);
             }
 
             for (Int32 itemsIndex = 0; itemsIndex < importedItems.Count; itemsIndex++)
@@ -1847,16 +1850,16 @@ namespace RalsaZo.Business.Purchase
                     {
                         if (j != 0)
                         {
-                            // On the last extra row, row is not advanced. Inner rows use row++
-                            // (post-increment), so each CreateRow gets the current index before it
-                            // moves on.
+                            // Each extra row is created after advancing row (pre-increment), so
+                            // the order's first row is kept and the outer loop's row++ moves to a
+                            // fresh one.
                             if (j == (count - 1))
                             {
-                                currentRow = sheet1.CreateRow(row);
+                                currentRow = sheet1.CreateRow(++row);
                             }
                             else
                             {
-                                currentRow = sheet1.CreateRow(row++);
+                                currentRow = sheet1.CreateRow(++row);
                             }
                             
                             currentRow.RowStyle = style;
@@ -1882,11 +1885,11 @@ namespace RalsaZo.Business.Purchase
                     }
 
                     // Jumps the loop past the rows already written for this order. The lambda
-                    // yields the 1-based index of the first row of another order with a smaller
+                    // yields the 1-based index of the first row of another order with a larger
                     // RowNumber. The loop's own i++ then adds one after the subtraction of 2. When
                     // no such row exists, FirstOrDefault gives 0, so i becomes -2 and is turned
                     // into Count below, which ends the loop.
-                    i = purchaseOrderCollection.Select((value, index) => new { value, index = index + 1 }).Where(pair => pair.value.PurchaseOrderID != purchaseOrderExport.PurchaseOrderID && pair.value.RowNumber < purchaseOrderExport.RowNumber).Select(pair => pair.index).FirstOrDefault() - 2;
+                    i = purchaseOrderCollection.Select((value, index) => new { value, index = index + 1 }).Where(pair => pair.value.PurchaseOrderID != purchaseOrderExport.PurchaseOrderID && pair.value.RowNumber > purchaseOrderExport.RowNumber).Select(pair => pair.index).FirstOrDefault() - 2;
 
                     if (i < 0)
                     {
