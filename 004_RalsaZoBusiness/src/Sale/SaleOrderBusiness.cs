@@ -233,7 +233,10 @@ namespace RalsaZo.Business.Sale
                     .Select(x => x.First()).ToList();
             for (int i = 0; i < distinctImportedItems.Count; i++)
             {
+                var originalBarCode = distinctImportedItems[i].BarCode;
                 items.Add(SaveItemFromImportItem(distinctImportedItems[i]));
+                if (!string.IsNullOrEmpty(originalBarCode))
+                    importedItems.Where(x => x.BarCode == originalBarCode).ToList().ForEach(x => x.BarCode = distinctImportedItems[i].BarCode);
             }
 
             // Each imported line finds its item by barcode when it has one, otherwise by internal
