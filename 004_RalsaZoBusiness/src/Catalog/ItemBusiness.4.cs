@@ -339,7 +339,7 @@ namespace RalsaZo.Business.Catalog
             // The timestamp suffix keeps repeated validations from overwriting each other's error
             // file, e.g. "a.xls" becomes "a_Errors_14-03-22_517.xls". Replace affects every ".xls"
             // occurrence in the name.
-            string errorFileName = fileName.Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
+            string errorFileName = fileName.Replace(".xlsx", ".xls").Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
 
             ImportTableValidate response;
             Stopwatch stopwatch = Stopwatch.StartNew();

@@ -533,7 +533,7 @@ namespace RalsaZo.Business.Marketplace
             // Inserts a time stamp before the first ".xls" so that error files from repeated
             // uploads do not overwrite each other. For example, "itens.xls" becomes
             // "itens_Errors_14-03-22_517.xls".
-            var errorFileName = s3ItemInfo.ItemFilename.Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
+            var errorFileName = s3ItemInfo.ItemFilename.Replace(".xlsx", ".xls").Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
             RalsaZo.Models.General.ImportTableValidate result;
             Stopwatch sw = Stopwatch.StartNew();
 

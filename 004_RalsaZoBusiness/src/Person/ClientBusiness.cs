@@ -361,7 +361,7 @@ namespace RalsaZo.Business.Person
             // The error sheet name replaces the first and every other ".xls" in the name. The time
             // suffix keeps files from repeated validations of the same upload apart; for example
             // "clientes.xls" validated at 14:05:09.123 becomes "clientes_Errors_14-05-09_123.xls".
-            string newFileName = filename.Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
+            string newFileName = filename.Replace(".xlsx", ".xls").Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
 
             ImportTableValidate validate;
 

@@ -418,7 +418,7 @@ namespace RalsaZo.Business.Person
 
             // "fornecedores.xls" at 14:03:07.123 becomes "fornecedores_Errors_14-03-07_123.xls".
             // Replace changes every ".xls" in the name, not only the extension.
-            var errorsFilename = itemInfo.ItemFilename.Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
+            var errorsFilename = itemInfo.ItemFilename.Replace(".xlsx", ".xls").Replace(".xls", $"_Errors_{DateTime.Now.ToString("HH-mm-ss_fff")}.xls");
 
             var watch = System.Diagnostics.Stopwatch.StartNew();
 
