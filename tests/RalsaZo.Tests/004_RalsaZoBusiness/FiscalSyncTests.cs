@@ -61,6 +61,24 @@ namespace RalsaZo.Tests.Business
         }
 
         [Fact]
+        public void ConvertOperationToCouponReadsTheTerminalTaxRateUnderACommaCulture()
+        {
+            var sale = Sale("op-2");
+            sale.OperationItemList[0].Item.TaxNcmCodeTotalTax = "13.45000";
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+                var coupon = new SyncBusiness(Install, null).ConvertOperationToCoupon(sale, Pdv);
+                Assert.Equal(13.45m, coupon.Items[0].Item.Ncm.TaxValue);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
         public void BuildInvoiceAutonomusMakesTheNfceOfTheCouponWithItsCfopAndTaxes()
         {
             var business = new InvoiceBusiness(Install, null);
