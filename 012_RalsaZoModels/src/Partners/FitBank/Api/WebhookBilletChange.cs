@@ -17,11 +17,7 @@ namespace RalsaZo.Models.Partners.FitBank.Api
 
         public int Status { get; set; }
 
-        /// <summary>
-        /// TotalValue is an int here, while WebhookBilletStatus uses decimal?, so a fractional
-        /// amount would not fit this type.
-        /// </summary>
-        public int TotalValue { get; set; }
+        public decimal TotalValue { get; set; }
 
         public int PartnerId { get; set; }
     }
