@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Sync;
 using RalsaZo.Models.Tax;
@@ -44,6 +45,56 @@ namespace RalsaZo.Tests.Models
             Assert.Equal("America/Sao_Paulo", install.TimeZoneName);
             Assert.Equal("America/Cuiaba", InstallAttributes.GetTimezoneNameByOS("Central Brazilian Standard Time"));
             Assert.InRange((install.GetNow() - DateTime.UtcNow.AddHours(-3)).TotalMinutes, -1, 1);
+        }
+
+        [Fact]
+        public void CouponLinesSharingAnItemEachGetOnlyTheirOwnGrid()
+        {
+            var shirt = new RalsaZo.Models.Catalog.Item { Name = "Camisa" };
+            var coupon = new RalsaZo.Models.Pos.Coupon
+            {
+                Items = new List<RalsaZo.Models.Pos.CouponItem>
+                {
+                    new RalsaZo.Models.Pos.CouponItem { Item = shirt, ItemGrid = new RalsaZo.Models.Catalog.ItemGrid { Name = "Azul M" } },
+                    new RalsaZo.Models.Pos.CouponItem { Item = shirt, ItemGrid = new RalsaZo.Models.Catalog.ItemGrid { Name = "Verde G" } },
+                }
+            };
+
+            var order = (RalsaZo.Models.ZenvoVo.Order)coupon;
+
+            Assert.Equal(new[] { "Camisa Azul M", "Camisa Verde G" }, order.Items.Select(x => x.Name));
+        }
+
+        [Fact]
+        public void MarketplaceClientKeepsAllDigitsOfFormattedCnpjAndCpf()
+        {
+            var client = new RalsaZo.Models.RalsaZoMarketplace.Client(1, "Loja", "Ana", "Silva", "123.456.789-09", "11.222.333/0001-81", null, null, null, true, null, 1, 1, null);
+
+            client.Sanitaze();
+
+            Assert.Equal(("11222333000181", "12345678909"), (client.Cnpj, client.ContactCpf));
+        }
+
+        [Fact]
+        public void ScannTechPromotionKeepsProductNamesWithY()
+        {
+            var promotion = new RalsaZo.Models.Partners.ScannTech.Api.ScannTechPromotion(new RalsaZo.Models.Partners.ScannTech.Api.GetPromotionsResult
+            {
+                tipo = "LLEVA_PAGA",
+                detalles = new RalsaZo.Models.Partners.ScannTech.Api.Detalles
+                {
+                    paga = 2,
+                    condiciones = new RalsaZo.Models.Partners.ScannTech.Api.Condiciones
+                    {
+                        items = new List<RalsaZo.Models.Partners.ScannTech.Api.Item>
+                        {
+                            new RalsaZo.Models.Partners.ScannTech.Api.Item { cantidad = 3, articulos = new List<RalsaZo.Models.Partners.ScannTech.Api.Articulo> { new RalsaZo.Models.Partners.ScannTech.Api.Articulo { nombre = "Whisky" } } }
+                        }
+                    }
+                }
+            });
+
+            Assert.Equal("Leve 3 produtos (Whisky) e pague 2", promotion.Description);
         }
     }
 }
