@@ -323,9 +323,12 @@ namespace RalsaZo.DataAccess.Pos
 
             // PosCouponGet returns its result sets in the order of the generic arguments above, so
             // the order of those arguments must stay in step with the procedure. If no coupon row
-            // comes back, currentCoupon is null and the next line throws. Get returns null in that
-            // case instead.
+            // comes back, null is returned, as Get does.
             Coupon currentCoupon = result.Result1.FirstOrDefault();
+            if (currentCoupon == null)
+            {
+                return null;
+            }
             currentCoupon.Client = result.Result2.FirstOrDefault();
             // A coupon with no client row still gets an empty Client, so code that reads Client
             // fields later does not need a null check.
@@ -589,8 +592,7 @@ namespace RalsaZo.DataAccess.Pos
         /// <summary>
         /// Reads the same procedure as GetFromDb, with the same result sets. It does not load
         /// installments or custom payments, and uses result set 14 as the payment types for both
-        /// payments and returns. The same null coupon row leads to an exception here as in
-        /// GetFromDb.
+        /// payments and returns. A missing coupon row returns null, as in GetFromDb.
         /// </summary>
         public Coupon SimpleGet(int couponID)
         {
@@ -624,6 +626,10 @@ namespace RalsaZo.DataAccess.Pos
                 Cest>("PosCouponGet", dp, this.logger, 180);
 
             Coupon currentCoupon = result.Result1.FirstOrDefault();
+            if (currentCoupon == null)
+            {
+                return null;
+            }
             currentCoupon.Client = result.Result2.FirstOrDefault();
             if (currentCoupon.Client == null)
             {
