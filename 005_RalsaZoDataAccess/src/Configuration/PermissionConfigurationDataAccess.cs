@@ -66,6 +66,8 @@ namespace RalsaZo.DataAccess.Configuration
 
             var results = Database.QueryMultiple<Profile, Permission, User>("ProfileGet", parameters, logger, 180);
             var gp = results.Result1.FirstOrDefault();
+            if (gp == null)
+                return null;
             gp.Permissions = results.Result2;
             var users = results.Result3;
 

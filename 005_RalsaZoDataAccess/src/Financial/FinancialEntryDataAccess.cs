@@ -31,9 +31,10 @@ namespace RalsaZo.DataAccess.Financial
             // events, events, management accounts.
             var result = Database.QueryMultiple<FinancialEntry, FinancialAccount, PaymentType, FinancialEntryEvent, FinancialEvent, FinancialManagementAccount>("EntryGet", parameters, logger, 180);
 
-            // If no entry matches EntryID, FirstOrDefault returns null and the next line throws
-            // NullReferenceException.
+            // If no entry matches EntryID, FirstOrDefault returns null and null is returned.
             var financialEntry = result.Result1.FirstOrDefault();
+            if (financialEntry == null)
+                return null;
             financialEntry.Account = result.Result2.FirstOrDefault();
             financialEntry.PaymentType = result.Result3.FirstOrDefault();
             financialEntry.EntryEvents = result.Result4;

@@ -32,9 +32,11 @@ namespace RalsaZo.DataAccess.Financial
 
             var result = Database.QueryMultiple<FinancialEvent, FinancialEntryEvent, FinancialAccount, PaymentType, FinancialEntry, Person>("EventGet", parameters, logger, commandTimeout: 180);
 
-            // Throws NullReferenceException on the next line when no event matches, because the
-            // first result set is empty and FirstOrDefault yields null.
+            // Returns null when no event matches, because the first result set is empty and
+            // FirstOrDefault yields null.
             var financialEvent = result.Result1.FirstOrDefault();
+            if (financialEvent == null)
+                return null;
             financialEvent.EntryEvents = result.Result2;
             var financialAccountList = result.Result3;
             var paymentTypeList = result.Result4;

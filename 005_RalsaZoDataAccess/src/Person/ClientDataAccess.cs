@@ -43,9 +43,9 @@ namespace RalsaZo.DataAccess.Person
 
             Client model = multi.Result1.FirstOrDefault();
 
-            // Get never checks for null: if ClientGet returns no client row, the first of these
-            // assignments throws NullReferenceException. Callers must pass an ID that exists for
-            // this install.
+            // If ClientGet returns no client row, null is returned.
+            if (model == null)
+                return null;
             model.ClientAddressList = multi.Result2;
             model.ClientContactList = multi.Result3;
             model.ClientBankDetailsList = multi.Result4;
@@ -788,7 +788,7 @@ namespace RalsaZo.DataAccess.Person
             param.Add("installID", installAttributes.ClientId);
             param.Add("clientID", clientID);
 
-            // ClientGetForSale returns the client followed by its addresses. Unlike Get, this
+            // ClientGetForSale returns the client followed by its addresses. Like Get, this
             // method returns null when no client is found.
             var multi = Database.QueryMultiple<Client, ClientAddress>("ClientGetForSale", param, logger, 180);
 

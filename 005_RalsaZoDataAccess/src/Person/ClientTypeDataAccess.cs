@@ -70,9 +70,10 @@ namespace RalsaZo.DataAccess.Person
             // The procedure must return three result sets in this order: the client type, its item
             // discounts, then the items they refer to.
             var resultMultiple = RalsaZo.Utils.Database.QueryMultiple<ClientType, ClientTypeItemDiscount, Item>("ClientTypePriceListGet", parameter, logger, 180);
-            // If the first set is empty, ct is null and the next line throws, so an unknown id
-            // fails here rather than returning null.
+            // If the first set is empty, ct is null, so an unknown id returns null.
             var ct = resultMultiple.Result1.FirstOrDefault();
+            if (ct == null)
+                return null;
             ct.ClientTypeItemDiscountList = resultMultiple.Result2;
             var itemList = resultMultiple.Result3;
 

@@ -36,9 +36,10 @@ namespace RalsaZo.DataAccess.Person
             // supplier, addresses, contacts, bank details, documents, financial events, type, and
             // Pix keys. Reordering either side assigns the wrong lists.
             var dataSet = Database.QueryMultiple<Supplier, SupplierAddress, SupplierContact, SupplierBankDetails, SupplierDocument, FinancialEvent, SupplierType, PersonPixKey>("SupplierGet", parameters, logger, 180);
-            // If the supplier is not found, FirstOrDefault returns null, and the next line then
-            // throws NullReferenceException. Callers must pass an ID that exists for this install.
+            // If the supplier is not found, FirstOrDefault returns null, and null is returned.
             var supplier = dataSet.Result1.FirstOrDefault();
+            if (supplier == null)
+                return null;
             supplier.SupplierAddressList = dataSet.Result2;
             supplier.SupplierContactList = dataSet.Result3;
             supplier.SupplierBankDetailsList = dataSet.Result4;

@@ -43,9 +43,11 @@ namespace RalsaZo.DataAccess.Purchase
                 Utils.Database.QueryMultiple<PurchaseBudget, Supplier, CompanyAddress, CompanyAddress, PaymentType, PaymentCondition, PurchaseBudgetItem, Item, ItemGrid, Color, Size, ItemUnit, PurchaseBudgetInstallment, ItemImage, Employee>(
                     "PurchaseBudgetGet", Params, logger, 180);
 
-            // FirstOrDefault gives null when no quote matches the ID and install, and the next
-            // line then throws when it sets Supplier on it.
+            // FirstOrDefault gives null when no quote matches the ID and install, and null is then
+            // returned.
             PurchaseBudget result = budget.Result1.FirstOrDefault();
+            if (result == null)
+                return null;
             result.Supplier = budget.Result2.FirstOrDefault();
             result.BillingAddress = budget.Result3.FirstOrDefault();
             result.DeliveryAddress = budget.Result4.FirstOrDefault();

@@ -82,9 +82,11 @@ namespace RalsaZo.DataAccess.Purchase
                 FinancialManagementAccount,
                 Employee>("PurchaseOrderGet", query, logger, commandTimeout: 180);
 
-            // Result1 is used with no null check, so an id that matches no order throws here
-            // rather than returning null; every assignment below assumes an order row came back.
+            // An id that matches no order returns null; every assignment below assumes an order
+            // row came back.
             var purchaseOrder = result.Result1.FirstOrDefault();
+            if (purchaseOrder == null)
+                return null;
             purchaseOrder.Supplier = result.Result2.FirstOrDefault();
             purchaseOrder.BillingAddress = result.Result3.FirstOrDefault();
             purchaseOrder.DeliveryAddress = result.Result4.FirstOrDefault();

@@ -45,8 +45,9 @@ namespace RalsaZo.DataAccess.Stock
             var result = Database.QueryMultiple<PurchaseOrderQuery, PurchaseOrderQueryProduct>("PurchaseOrderQueryGet", parameters, logger, 180);
 
             var purchaseOrderQuery = result.Result1.FirstOrDefault();
-            // If no header row comes back, FirstOrDefault yields null and this assignment throws a
-            // NullReferenceException instead of returning null.
+            // If no header row comes back, FirstOrDefault yields null and null is returned.
+            if (purchaseOrderQuery == null)
+                return null;
             purchaseOrderQuery.PurchaseOrderQueryProducts = result.Result2;
             return purchaseOrderQuery;
         }

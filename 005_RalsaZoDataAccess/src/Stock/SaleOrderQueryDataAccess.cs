@@ -47,8 +47,9 @@ namespace RalsaZo.DataAccess.Stock
             var result = Database.QueryMultiple<SaleOrderQuery, SaleOrderQueryProduct>("SaleOrderQueryGet", parameters, logger, 180);
 
             var saleOrderQuery = result.Result1.FirstOrDefault();
-            // If the ID matches nothing, FirstOrDefault gives null and this line throws rather
-            // than returning null.
+            // If the ID matches nothing, FirstOrDefault gives null and null is returned.
+            if (saleOrderQuery == null)
+                return null;
             saleOrderQuery.SaleOrderQueryProducts = result.Result2;
             return saleOrderQuery;
         }

@@ -43,9 +43,10 @@ namespace RalsaZo.DataAccess.Stock
             // inventory, locations, catalog items. The call waits up to 180 for the command.
             var stockMovementResult = Database.QueryMultiple<StockMovement, StockMovementItem, PurchaseOrderQuery, SaleOrderQuery, CouponQuery, StockInventory, StockLocation, Models.Catalog.Item>("StockMovementGet", dynamicParameters, logger, 180);
 
-            // The procedure must return a movement row: when it returns none, currentItem is null
-            // and the assignments below throw.
+            // When the procedure returns no movement row, currentItem is null and null is returned.
             var currentItem = stockMovementResult.Result1.FirstOrDefault();
+            if (currentItem == null)
+                return null;
 
             currentItem.StockMovementItemList = stockMovementResult.Result2;
             // Only the first row of each single-object result set is used; an empty set leaves the
