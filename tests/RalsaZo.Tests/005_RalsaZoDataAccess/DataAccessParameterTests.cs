@@ -4,11 +4,13 @@ using System.Data;
 using System.Reflection;
 using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Configuration;
+using RalsaZo.DataAccess.Partners;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
+using RalsaZo.Models.Partners;
 using RalsaZo.Models.Queue;
 using RalsaZo.Models.Sale;
 using Xunit;
@@ -93,6 +95,28 @@ namespace RalsaZo.Tests.DataAccess
             Assert.Throws<InvalidOperationException>(() => new UserQueueDataAccess(InstallAttributes.CreateFake(7), new RecordingLogger()).Update(queue));
 
             Assert.Equal(QueueOperationStatusEnum.Emty, queue.Status);
+        }
+
+        [Fact]
+        public void NewPartnerTransactionSendsItsDocument()
+        {
+            var logger = new RecordingLogger();
+            var transaction = new PartnerTransaction { PartnerID = PartnersEnum.LetsBank, TransactionID = "123", Document = "Pagamento de boleto valor: 10" };
+
+            Assert.Throws<InvalidOperationException>(() => new PartnerTransactionDataAccess(InstallAttributes.CreateFake(7), logger).Save(transaction));
+
+            Assert.Contains("@Document=\"Pagamento de boleto valor: 10\"", logger.Details);
+            Assert.DoesNotContain("SaleOrderPaymentID", logger.Details);
+        }
+
+        [Fact]
+        public void SellerCommissionExportSendsTheCommissionRange()
+        {
+            var logger = new RecordingLogger();
+
+            Assert.Throws<InvalidOperationException>(() => new SellerCommissionDataAccess(InstallAttributes.CreateFake(7), logger).Export(commissionFrom: 10m, commissionTo: 50.5m));
+
+            Assert.Equal("@installID=7, @CommissionFrom=10.0, @CommissionTo=50.5", logger.Details);
         }
     }
 }
