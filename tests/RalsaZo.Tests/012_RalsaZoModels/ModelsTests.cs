@@ -1,6 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Data;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using Newtonsoft.Json;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Sync;
 using RalsaZo.Models.Tax;
@@ -95,6 +100,68 @@ namespace RalsaZo.Tests.Models
             });
 
             Assert.Equal("Leve 3 produtos (Whisky) e pague 2", promotion.Description);
+        }
+
+        [Fact]
+        public void ZipEntryStreamContentReadsTheWholeEntry()
+        {
+            var zip = new MemoryStream();
+            using (var archive = new ZipArchive(zip, ZipArchiveMode.Create, true))
+            using (var writer = new StreamWriter(archive.CreateEntry("nf/123/notas.csv").Open()))
+                writer.Write("numero;serie");
+
+            var copy = new MemoryStream();
+            using (var archive = new ZipArchive(new MemoryStream(zip.ToArray()), ZipArchiveMode.Read))
+            using (var entry = new ZipEntryInfo(archive.Entries[0], true))
+                entry.StreamContent.CopyTo(copy);
+
+            Assert.Equal("numero;serie", Encoding.UTF8.GetString(copy.ToArray()));
+        }
+
+        [Fact]
+        public void EmissorBrabedorEmptyInvoiceNumberCellReadsAsNull()
+        {
+            var table = new DataTable();
+            table.Columns.Add("NÚMERO DA NOTA");
+            var row = table.NewRow();
+            table.Rows.Add(row);
+
+            Assert.Null(RalsaZo.Models.Fiscal.EmissorBrabedorImportFileColumn.InvoiceNumber.GetDataRowValue(row));
+        }
+
+        [Fact]
+        public void LojaIntegradaOrderListingWithNullModificationDateStillLoads()
+        {
+            var list = JsonConvert.DeserializeObject<RalsaZo.Models.B2cIntegration.LojaIntegrada.LojaIntegradaSaleOrderList>(
+                "{\"objects\":[{\"numero\":7,\"data_modificacao\":null}]}");
+
+            Assert.Equal(7, list.objects[0].numero);
+        }
+
+        [Fact]
+        public void AnotaAIOrderWithDeliveryFeeInCentsLoads()
+        {
+            var order = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.DeliveryApps.Partners.AnotaAI.Order>(
+                "{\"success\":true,\"info\":{\"total\":30.5,\"deliveryFee\":5.5}}");
+
+            Assert.Equal(5.5m, order.info.deliveryFee);
+        }
+
+        [Fact]
+        public void BrivatoContractBuildsForClientWithoutAddress()
+        {
+            var financialEvent = new RalsaZo.Models.Financial.FinancialEvent
+            {
+                EventID = 1,
+                OriginID = 7,
+                OriginKey = 1234,
+                Client = new RalsaZo.Models.Person.Client { Name = "Cliente", ClientAddressList = new List<RalsaZo.Models.Person.ClientAddress>() }
+            };
+
+            var contract = new RalsaZo.Models.Partners.Brivato.DefaultingClient(financialEvent);
+
+            Assert.Equal("1234P", contract.OriginKey);
+            Assert.Single(contract.Installments);
         }
     }
 }
