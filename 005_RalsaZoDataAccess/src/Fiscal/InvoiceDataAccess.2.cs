@@ -252,9 +252,9 @@ namespace RalsaZo.DataAccess.Fiscal
 
             foreach (var invIt in currentInvoice.Items)
             {
-                // An invoice item matches a catalog item by ItemID or by barcode equal to its
-                // GTIN. The first match is taken.
-                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID || (invIt.GTIN != null && x.BarCode == invIt.GTIN)).FirstOrDefault();
+                // An invoice item matches a catalog item by ItemID first; only when no row has
+                // that ID does a barcode equal to its GTIN select the catalog item.
+                invIt.Item = items.Where(x => x.ItemID == invIt.ItemID).FirstOrDefault() ?? items.Where(x => invIt.GTIN != null && x.BarCode == invIt.GTIN).FirstOrDefault();
 
                 if (invIt.Item == null)
                 {
