@@ -200,9 +200,9 @@ namespace RalsaZo.DataAccess.Fiscal
             {
                 p.Add("ConsignorOfficialName", invoice.ConsignorInvoice.OfficialName);
                 p.Add("ConsignorPersonEntityType", invoice.ConsignorInvoice.PersonEntityType);
-                // The consignor's CNPJ/CPF parameter is filled from the Cnpj field only. A
-                // consignor who has only a CPF is therefore sent whatever Cnpj holds.
-                p.Add("ConsignorCnpjCpf", invoice.ConsignorInvoice.Cnpj.RemoveSpecialCharacters().RemoveSpaces());
+                // The consignor's CNPJ/CPF parameter is filled from Cnpj when present, otherwise
+                // from Cpf.
+                p.Add("ConsignorCnpjCpf", (string.IsNullOrEmpty(invoice.ConsignorInvoice.Cnpj) ? invoice.ConsignorInvoice.Cpf : invoice.ConsignorInvoice.Cnpj).RemoveSpecialCharacters().RemoveSpaces());
                 p.Add("ConsignorPhone", invoice.ConsignorInvoice.Phone.RemoveSpecialCharacters().RemoveSpaces());
                 p.Add("ConsignorIe", invoice.ConsignorInvoice.Ie.RemoveSpecialCharacters().RemoveSpaces().GetNumericCharacters());
                 p.Add("ConsignorFiscalRecipientEmail", invoice.ConsignorInvoice.FiscalRecipientEmail);
