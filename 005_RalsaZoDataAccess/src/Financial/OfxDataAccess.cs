@@ -24,12 +24,12 @@ namespace RalsaZo.DataAccess.Financial
         }
 
         /// <summary>
-        /// Entry must be non-null. The date is parsed with the current culture, unlike the explicit
-        /// pt-BR parse used in InsertFinancialEntry.
+        /// Entry must be non-null. The date is parsed as pt-BR, like the parse used in
+        /// InsertFinancialEntry.
         /// </summary>
         public void UpdateFinancialEvent(OfxFileEntry ofxFileEntry)
         {
-            var date = DateTime.Parse(ofxFileEntry.Date);
+            var date = DateTime.Parse(ofxFileEntry.Date, new CultureInfo("pt-BR", true), System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 
             var dbargs = new DynamicParameters();
             dbargs.Add("installID", installAttributes.ClientId);
@@ -562,13 +562,13 @@ namespace RalsaZo.DataAccess.Financial
         /// </summary>
         public OfxFileEntry AcceptSuggestedEvent(OfxFileEntry ofxFileEntry)
         {
-            var date = DateTime.Parse(ofxFileEntry.Date);
+            var date = DateTime.Parse(ofxFileEntry.Date, new CultureInfo("pt-BR", true), System.Globalization.DateTimeStyles.NoCurrentDateDefault);
 
             var dbargs = new DynamicParameters();
             dbargs.Add("InstallID", installAttributes.ClientId);
             dbargs.Add("EventId", ofxFileEntry.SuggestedEventID);
             dbargs.Add("AccountId", ofxFileEntry.AccountID);
-            dbargs.Add("Date", DateTime.Parse(ofxFileEntry.Date));
+            dbargs.Add("Date", date);
             dbargs.Add("Value", ofxFileEntry.Value);
             dbargs.Add("Description", ofxFileEntry.Description);
             dbargs.Add("OfxCode", ofxFileEntry.Code);
