@@ -114,6 +114,8 @@ namespace RalsaZo.DataAccess.Configuration
 
             // New button temp ids are raised above the highest existing button id.
             buttonSeed += (int)posButtonGroups.SelectMany(x => x.PosButtonList).Select(x => x.PosButtonID).DefaultIfEmpty(0).Max();
+            // New item temp ids are raised above the highest existing item id.
+            buttonItemSeed += (int)posButtonGroups.SelectMany(x => x.PosButtonList).SelectMany(x => x.PosButtonItemList).Select(x => x.PosButtonItemID).DefaultIfEmpty(0).Max();
 
             posButtonGroups.ForEach(buttonGroup =>
             {
