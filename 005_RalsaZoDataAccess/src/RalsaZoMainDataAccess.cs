@@ -110,9 +110,7 @@ namespace RalsaZo.DataAccess
             dynamicParameters.Add("confirmed", true);
             // Only the digits of the CNPJ are stored, so punctuation in the input does not matter.
             dynamicParameters.Add("cnpj", Text.GetNumericCharacters(company.Cnpj));
-            // The parameter name has a trailing space; it must still match what the procedure
-            // expects.
-            dynamicParameters.Add("mobilePhone ", company.Whatsapp);
+            dynamicParameters.Add("mobilePhone", company.Whatsapp);
             dynamicParameters.Add("externalCode", company.Id);
             dynamicParameters.Add("WorkOrderTitle", company.WorkorderTitle);
             dynamicParameters.Add("IDUpstoreProvider", company.IDUpstoreProvider);
