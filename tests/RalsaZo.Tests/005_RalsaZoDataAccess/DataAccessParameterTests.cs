@@ -5,12 +5,16 @@ using System.Reflection;
 using RalsaZo.DataAccess;
 using RalsaZo.DataAccess.Configuration;
 using RalsaZo.DataAccess.Partners;
+using RalsaZo.DataAccess.Financial;
+using RalsaZo.DataAccess.General;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
 using RalsaZo.Models.Partners;
+using RalsaZo.Models.Financial;
+using RalsaZo.Models.Partners.DeliveryApps;
 using RalsaZo.Models.Queue;
 using RalsaZo.Models.Sale;
 using Xunit;
@@ -117,6 +121,85 @@ namespace RalsaZo.Tests.DataAccess
             Assert.Throws<InvalidOperationException>(() => new SellerCommissionDataAccess(InstallAttributes.CreateFake(7), logger).Export(commissionFrom: 10m, commissionTo: 50.5m));
 
             Assert.Equal("@installID=7, @CommissionFrom=10.0, @CommissionTo=50.5", logger.Details);
+        }
+
+        [Fact]
+        public void NewPosButtonsGetTempIdsApartFromStoredIds()
+        {
+            var newButton = new PosButton { Name = "Novo", PosButtonComboPrinterList = new List<PosButtonComboPrinter>() };
+            newButton.PosButtonItemList.Add(new PosButtonItem { Name = "Novo", PosButtonComboItemPrinter = new List<PosButtonComboItemPrinter>() });
+            var storedButton = new PosButton { PosButtonID = 2001, Name = "Salvo", PosButtonComboPrinterList = new List<PosButtonComboPrinter>() };
+            storedButton.PosButtonItemList.Add(new PosButtonItem { PosButtonItemID = 4002, Name = "Salvo", PosButtonComboItemPrinter = new List<PosButtonComboItemPrinter>() });
+            var newGroup = new PosButtonGroup { Name = "Novo", PosButtonGroupPrinterList = new List<PosButtonGroupPrinter>() };
+            newGroup.PosButtonList.Add(newButton);
+            var storedGroup = new PosButtonGroup { PosButtonGroupID = 1, Name = "Salvo", PosButtonGroupPrinterList = new List<PosButtonGroupPrinter>() };
+            storedGroup.PosButtonList.Add(storedButton);
+
+            Assert.Throws<InvalidOperationException>(() => new PosButtonGroupDataAccess(InstallAttributes.CreateFake(7), new RecordingLogger()).Save(new List<PosButtonGroup> { newGroup, storedGroup }));
+
+            Assert.NotEqual(storedGroup.TempID, newGroup.TempID);
+            Assert.NotEqual(storedButton.TempID, newButton.TempID);
+            Assert.NotEqual(storedButton.PosButtonItemList[0].TempID, newButton.PosButtonItemList[0].TempID);
+        }
+
+        [Fact]
+        public void AcceptedSuggestedEventDateIsReadDayFirst()
+        {
+            var logger = new RecordingLogger();
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            try
+            {
+                Assert.Throws<InvalidOperationException>(() => new ReceivableReconciliationDataAccess(InstallAttributes.CreateFake(7), logger).AcceptSuggestedEvent(new ReceivableReconciliationEntry { Date = "05/03/2026" }));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Contains("@Date=\"2026-03-05T00:00:00\"", logger.Details);
+        }
+
+        [Fact]
+        public void OptionPartnerPricesGoInTheGroupBuildersColumnOrder()
+        {
+            var option = new DeliveryAppsItemOption { PartnersData = new List<DeliveryAppsItemOptionPartnerData> { new DeliveryAppsItemOptionPartnerData { DeliveryAppsItemOptionID = 4, ExternalCode = "x", OriginalValue = 12m, SaleValue = 10m } } };
+            var dataAccess = new DeliveryAppsDataAccess(InstallAttributes.CreateFake(7), new RecordingLogger());
+            var fromOption = typeof(DeliveryAppsDataAccess).GetMethod("CreateDeliveryAppsItemOptionPartnerDataParameterFromOption", BindingFlags.NonPublic | BindingFlags.Instance);
+            var fromGroup = typeof(DeliveryAppsDataAccess).GetMethod("CreateDeliveryAppsItemOptionPartnerDataParameterFromGroup", BindingFlags.NonPublic | BindingFlags.Instance);
+
+            var optionTable = (DataTable)fromOption.Invoke(dataAccess, new object[] { option });
+            var groupTable = (DataTable)fromGroup.Invoke(dataAccess, new object[] { new DeliveryAppsItemOptionGroup { Options = new List<DeliveryAppsItemOption> { option } } });
+
+            Assert.Equal(groupTable.Rows[0].ItemArray, optionTable.Rows[0].ItemArray);
+        }
+
+        [Fact]
+        public void FiscalConfigWithoutCertificateDateSendsNoDate()
+        {
+            var logger = new RecordingLogger();
+
+            Assert.Throws<InvalidOperationException>(() => new FiscalDataAccess(InstallAttributes.CreateFake(7), logger).Update(new RalsaZo.Models.Fiscal.Fiscal { HostedCertificateDate = DateTime.MinValue }));
+
+            Assert.Contains("@HostedCertificateDate=null", logger.Details);
+        }
+
+        [Fact]
+        public void InvoiceUpdateSendsConsignorCpf()
+        {
+            var logger = new RecordingLogger();
+            var invoice = new RalsaZo.Models.Fiscal.Invoice
+            {
+                Items = new List<RalsaZo.Models.Fiscal.InvoiceItem>(),
+                InvoiceCarrier = new RalsaZo.Models.Fiscal.InvoiceCarrier(),
+                Company = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyConfiguration(),
+                CompanyFatAddress = new RalsaZo.InvoiceIssuer.Models.Fiscal.CompanyAddress(),
+                ConsignorInvoice = new RalsaZo.Models.Person.PersonInvoice { Cpf = "123.456.789-09" }
+            };
+
+            Assert.Throws<InvalidOperationException>(() => new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(InstallAttributes.CreateFake(7), logger).Update(invoice));
+
+            Assert.Contains("@ConsignorCnpjCpf=\"12345678909\"", logger.Details);
         }
     }
 }
