@@ -96,7 +96,8 @@ namespace RalsaZo.InvoiceIssuer.Models.ViewModel
             {
                 _restRequest.AddStringBody(body, ContentType.Plain);
             }
-            RestResponse result = new RestClient(_options).Execute(_restRequest);             
+            using var client = new RestClient(_options);
+            RestResponse result = client.Execute(_restRequest);             
             _loggerFennovio?.WriteMessage(requestInfoFennovio, "Response -- xml", JsonConvert.SerializeObject(result), MethodBase.GetCurrentMethod());
             if (result.ResponseStatus == ResponseStatus.Error
                 && result.StatusCode == 0)
