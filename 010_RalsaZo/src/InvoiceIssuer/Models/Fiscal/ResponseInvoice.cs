@@ -482,7 +482,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     var distDfInt = responseXml.SelectSingleNode("//*[local-name()='loteDistDFeInt']");
                     // Consult success comes from the status code nodes, replacing every earlier
                     // success decision.
-                    success = codeNodeList.BooleanFromValue(provider.config.pattern.response.valueSuccess);
+                    success = codeNodeList.BooleanFromValue(provider.config.pattern.response?.valueSuccess);
                     //create consult xml(procNFe/resNFe) list
                     InvoiceConsultXmls = new List<string>();
 
