@@ -775,7 +775,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             invoiceItemTaxPis.SubstituteTax = (invoiceItemTaxPis.SubstituteTax - Math.Round((valorTotalICMSST) * (taxPis.Aliquote ?? 0.00) / 100, 2));
                             // Mode 6 keeps the destination base set before the switch.
                             if ((taxPis.NfTaxIcmsSTModeID ?? 1) != 6)
-                                invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + item.Shipping;
+                                invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
                             break;
                         case 900:
                             invoiceItemTaxPis.Aliq = taxPis.Aliquote;
