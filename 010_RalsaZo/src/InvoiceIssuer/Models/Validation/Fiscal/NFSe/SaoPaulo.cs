@@ -103,7 +103,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal.NFSe {
 
 			_validationResult.AssertArgumentNotNull(_invoice.InvoiceSerie, "Série da NFe obrigatório para geração da chave");
 			if(!string.IsNullOrEmpty(_invoice.InvoiceSerie)) {
-				_validationResult.AssertArgumentTrue(int.Parse(_invoice.InvoiceSerie) <= 889 || !(int.Parse(_invoice.InvoiceSerie) < 0), "");
+				_validationResult.AssertArgumentTrue(int.TryParse(_invoice.InvoiceSerie, out int serie) && (serie <= 889 || !(serie < 0)), "");
 			}
 		}
 
