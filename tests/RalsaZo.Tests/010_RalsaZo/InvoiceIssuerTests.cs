@@ -156,5 +156,47 @@ namespace RalsaZo.Tests.InvoiceIssuer
             Assert.Contains("<mod>57</mod>", response.file.request.xml);
             AssertSigned(response.file.request.xml, "infCte");
         }
+
+        [Fact]
+        public void NFe_with_ICMS_20_exemption_carries_the_exempted_amount_and_its_reason()
+        {
+            var xml = NFeXmlWithIcms("20", icms => { icms.ReductionPercentual = 10; icms.ExemptionAliquote = 2; icms.ExemptionCode = 9; });
+
+            Assert.Contains("<vICMSDeson>0.20</vICMSDeson><motDesICMS>9</motDesICMS>", xml);
+        }
+
+        [Fact]
+        public void NFe_with_ICMS_90_and_FCP_carries_the_FCP_base()
+        {
+            var xml = NFeXmlWithIcms("90", icms => icms.FcpValue = 2);
+
+            Assert.Contains("<pFCP>2.0000</pFCP><vBCFCP>11.00</vBCFCP>", xml);
+        }
+
+        [Fact]
+        public void NFe_with_ICMS_10_totals_the_substitution_base_apart_from_the_own_base()
+        {
+            var xml = NFeXmlWithIcms("10", icms => { icms.AliquoteSubstitution = 18; icms.AliquoteMode = 40; icms.NfTaxIcmsSTModeID = 5; });
+
+            Assert.Contains("<vBC>19.50</vBC><vICMS>3.51</vICMS><vBCST>27.30</vBCST><vST>1.40</vST>", xml);
+        }
+
+        // An NFe of a normal-regime company whose ICMS rule has the given CST, an 18% rate and mode 4, calculated and
+        // built as the issuer does it; returns the built XML.
+        private static string NFeXmlWithIcms(string cst, Action<TaxMatrix> setUp)
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFe);
+            invoice.CompanyCrt = 3;
+            var icms = invoice.taxMatrix.First(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
+            icms.TaxCstCode = cst; icms.Aliquote = 18; icms.NfTaxIcmsModeID = 4;
+            setUp(icms);
+            var business = Business();
+            business.Calc(Request(invoice));
+
+            var response = business.GenerateXmlAsync(null, Request(invoice)).Result;
+
+            Assert.True(response.success, response.description);
+            return response.file.request.xml;
+        }
     }
 }
