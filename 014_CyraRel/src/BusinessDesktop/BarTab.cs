@@ -319,7 +319,7 @@ namespace CyraRel.BusinessDesktop
                 List<User> users = new DataAccess.User(transaction).ListUsers(userIDs);
 
 
-                consumption.StartUserName = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString()).Name;
+                consumption.StartUserName = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString())?.Name;
 
                 foreach (var consumptionItem in consumption.Items)
                 {
@@ -513,8 +513,11 @@ namespace CyraRel.BusinessDesktop
                         List<User> users = new DataAccess.User(transaction).ListUsers(userIDs);
 
                         User user = users.FirstOrDefault(a => a.ID == consumption.StartUserID.ToString());
-                        consumption.StartUserName = user.Name;
-                        consumption.StartUserID = user.OperatorID.HasValue ? user.OperatorID.Value : 1; //Coloca o operador ID pq nao é possivel acessar o dev com esse usuario no desktop
+                        if (user != null)
+                        {
+                            consumption.StartUserName = user.Name;
+                            consumption.StartUserID = user.OperatorID.HasValue ? user.OperatorID.Value : 1; //Coloca o operador ID pq nao é possivel acessar o dev com esse usuario no desktop
+                        }
 
                     }
 
@@ -2076,6 +2079,16 @@ namespace CyraRel.BusinessDesktop
                     };
                 }
 
+                if (consumptions == null)
+                    consumptions = new List<Consumption>();
+
+                if (long.TryParse(request.ConsumptionID, out long consumptionID))
+                {
+                    var consumptionByID = new DataAccess.Consumption(transaction).GetConsumptionByID(consumptionID);
+                    if (consumptionByID != null && !consumptions.Any(a => a.ID == consumptionByID.ID))
+                        consumptions.Add(consumptionByID);
+                }
+
                 foreach(var consumption in consumptions)
                 {
                     consumption.OperationID = null;
@@ -2499,7 +2512,10 @@ namespace CyraRel.BusinessDesktop
                 if (childConsumptionItem.ChildrenConsumptionItems != null && childConsumptionItem.ChildrenConsumptionItems.Count > 0)
                 {
                     foreach (ConsumptionItem childConsumptionItem1 in childConsumptionItem.ChildrenConsumptionItems)
+                    {
+                        allItems.Add(childConsumptionItem1);
                         allItems.AddRange(GetAllChildrenConsumptionItems(childConsumptionItem1));
+                    }
                 }
 
                 allItems.Add(childConsumptionItem);
