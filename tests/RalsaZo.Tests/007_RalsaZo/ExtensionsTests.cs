@@ -37,5 +37,16 @@ namespace RalsaZo.Tests.Extensions
             var date = new DateTime(2024, 3, 7, 10, 30, 0);
             Assert.Equal(date, ((long)date.GetTimestamp()).GetDatetimeFromTimestamp());
         }
+        [Fact]
+        public void JSON2ListReadsAPlainArrayEndingInANewline()
+        {
+            List<Sale> list = "[{\"Name\":\"A\"}]\n".JSON2List<Sale>();
+            Assert.Equal("A", Assert.Single(list).Name);
+        }
+        [Fact]
+        public void FloatAmountGivesTheNearestCent()
+        {
+            Assert.Equal(117, 1.17f.ToInt());
+        }
     }
 }

@@ -82,6 +82,32 @@ namespace RalsaZo.Tests.CyraRel
         }
 
         [Fact]
+        public void ClearConsumptionStatusInPaymentByConsumptionID()
+        {
+            SyncDesktopAndLogIn();
+            Assert.True(Ok(Post("SendConsumption", ",\"BarTabNumber\":2" + TwoItems)));
+            Assert.True(Ok(Post("SetConsumptionStatusInPayment", ",\"BarTabNumber\":2,\"OperationID\":\"op-1\",\"UserID\":10")));
+            Assert.True(Ok(Post("ClearConsumptionStatusInPayment", ",\"ConsumptionID\":\"1\",\"ApprovalUserID\":10")));
+            Assert.DoesNotContain("Cerveja", Post("GetConsumptionByOperationID", ",\"OperationID\":\"op-1\""));
+        }
+
+        [Fact]
+        public void PrintDeliveryConsumptionKitchenChangesFailsBeforeTheFirstSync()
+        {
+            Assert.NotNull(host.MainForm);
+            var folder = Path.GetDirectoryName(DatabaseConfig.CreateFromBaseRequest(new BaseRequest { installId = 15309 }).FilePath);
+            try
+            {
+                Assert.False(Ok(MessageHostTests.Call("POST", "PrintDeliveryConsumptionKitchenChanges", "{\"installId\":15309,\"ConsumptionItems\":[],\"TotalPrinterCount\":1}").Item2));
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                    Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
         public void PaymentPagesAndPrintJobs()
         {
             SyncDesktopAndLogIn();
