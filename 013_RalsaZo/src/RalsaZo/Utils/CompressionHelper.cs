@@ -121,7 +121,7 @@ namespace RalsaZo.Utils
 						string directoryName = Path.GetDirectoryName(entry.Name);
 						string targetDirectory = Path.Combine(targetFolderPath, directoryName);
 						string fileName = Path.GetFileName(entry.Name);
-						string targetFile = Path.Combine(targetFolderPath, fileName);
+						string targetFile = Path.Combine(IsInsideFolder(targetFolderPath, targetDirectory) ? targetDirectory : targetFolderPath, fileName);
 
 						// Create the directory if it does not exist
 						if (directoryName.Length > 0 && IsInsideFolder(targetFolderPath, targetDirectory) && !Directory.Exists(targetDirectory))
