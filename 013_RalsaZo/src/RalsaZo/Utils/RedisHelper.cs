@@ -149,8 +149,8 @@ namespace RalsaZo.Utils
         }
 
         /// <summary>
-        /// The client is used without a null check, so this needs Redis enabled or a client already
-        /// created.
+        /// With Redis disabled and no client created yet, there is no client and nothing is
+        /// cleared.
         /// </summary>
         public static void ClearAllCache(ILogger logger)
         {
@@ -160,9 +160,9 @@ namespace RalsaZo.Utils
 
             // This empties the whole configured database on every endpoint, not only keys written
             // through this helper.
-            redisClient.ClearAllCache();
+            redisClient?.ClearAllCache();
 
-            logger.WriteMessage("Redis clear all cache -- databaseID=" + redisClient.DatabaseID,
+            logger.WriteMessage("Redis clear all cache -- databaseID=" + redisClient?.DatabaseID,
                 "connectionTime=" + timeConnection + "ms", elapsedTime: sw.ElapsedMilliseconds);
         }
 
