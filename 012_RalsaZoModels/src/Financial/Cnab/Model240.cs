@@ -821,6 +821,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 // Quantity and both credit values must parse as numbers; otherwise reading throws.
                 Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
                 Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento : throw new ArgumentNullException("O campo ValorPagamento está vazio");
+                Currency.ValorPagamento = (decimal)Credit.ValorPagamento;
                 Credit.DocumentoBanco = txt.Substring(134, 20);
                 Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal : throw new ArgumentNullException("O campo ValorReal está vazio");
                 if (DateTime.TryParseExact(txt.Substring(154, 8), "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dataReal))
