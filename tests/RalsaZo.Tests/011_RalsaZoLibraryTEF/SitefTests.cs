@@ -14,5 +14,20 @@ namespace RalsaZo.Tests.LibraryTEF
             Assert.False(bad.Success);
             Assert.Contains("Código da loja inválido", bad.Message);
         }
+
+        [Fact]
+        public void ManagementMenuSendsTheChosenOption()
+        {
+            var sitef = TEFProvider.Instance(TEFTypeEnum.Sitef);
+            Assert.True(sitef.SetConfig(new TEFConfig { TefType = TEFTypeEnum.Sitef, ServerAddress = "127.0.0.1", Store = "00000000", Terminal = "SE000001", DocumentNumber = "12345678000199", PinpadPort = "AUTO_USB" }).Success);
+            Assert.Contains(sitef.GetManagementMenu(new TEFRequest { TefType = TEFTypeEnum.Sitef }).Options, o => o.Label == "Teste de comunicacao");
+            Assert.StartsWith("Comunicacao com o SiTef OK", sitef.GetManagementMenu(new TEFRequest { TefType = TEFTypeEnum.Sitef, Value = "1" }).Prompt);
+        }
+
+        [Fact]
+        public void CommaDecimalAmountGivesCents()
+        {
+            Assert.Equal("1250", TEFUtils.FormatToTEFValue("12,50"));
+        }
     }
 }

@@ -46,6 +46,37 @@ namespace RalsaZo.Tests.Utils
         }
 
         [Fact]
+        public void ExcelReaderReadsAWorkbookWithAnEmptySheet()
+        {
+            var workbook = new XSSFWorkbook();
+            var head = workbook.CreateSheet("Itens").CreateRow(0);
+            head.CreateCell(0).SetCellValue("Nome");
+            workbook.GetSheet("Itens").CreateRow(1).CreateCell(0).SetCellValue("Café");
+            workbook.CreateSheet("Plan2");
+            var stream = new MemoryStream();
+            workbook.Write(stream, true);
+
+            var set = RalsaZo.ExcelReader.ReadAllSheets(new MemoryStream(stream.ToArray()));
+
+            Assert.Equal(2, set.Tables.Count);
+            Assert.Equal("Café", set.Tables[0].Rows[0]["Nome"]);
+            Assert.Equal(0, set.Tables[1].Rows.Count);
+        }
+
+        [Fact]
+        public void UnZipFileKeepsEntriesInTheirFolders()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "unzip-" + Guid.NewGuid().ToString("N"));
+            var zip = folder + ".zip";
+            File.WriteAllBytes(zip, CompressionHelper.ZipByteArrays(new Dictionary<string, byte[]> { { "jan/nota.xml", Encoding.UTF8.GetBytes("<a/>") }, { "fev/nota.xml", Encoding.UTF8.GetBytes("<b/>") } }));
+
+            CompressionHelper.UnZipFile(zip, folder);
+
+            Assert.Equal("<a/>", File.ReadAllText(Path.Combine(folder, "jan", "nota.xml")));
+            Assert.Equal("<b/>", File.ReadAllText(Path.Combine(folder, "fev", "nota.xml")));
+        }
+
+        [Fact]
         public void OfxIsRecognisedAndRewound()
         {
             var ofx = new MemoryStream(Encoding.UTF8.GetBytes("OFXHEADER:100\n<OFX><BANKMSGSRSV1></BANKMSGSRSV1></OFX>"));
@@ -61,6 +92,18 @@ namespace RalsaZo.Tests.Utils
             Assert.False(ValidUtils.IsEanValid("7891000315508"));
             Assert.False(ValidUtils.IsEanValid("1501234567890"));
             Assert.True(ValidUtils.IsNullOrEmpty("a", ""));
+        }
+
+        [Fact]
+        public void ValidUtilsAcceptsAValidEan13()
+        {
+            Assert.True(ValidUtils.IsEanValid("4006381333931"));
+        }
+
+        [Fact]
+        public void ValidUtilsAcceptsAValidTwelveDigitCode()
+        {
+            Assert.True(ValidUtils.IsEanValid("036000291452"));
         }
 
         [Fact]
@@ -131,6 +174,23 @@ namespace RalsaZo.Tests.Utils
             var segmentB = cnabs.Single(x => x.IsBody3B() && x.Payment.BodyControl.Servico.Registro == payments[1].Payment.BodyControl.Servico.Registro + 1);
             Assert.Equal("00011144477735", segmentB.Payment.BodyControl.Favorecido.CPFCNPJ);
             Assert.Throws<ArgumentException>(() => Cnab.CnabExport(new Cnab { Payment = { HeaderControl = { TipoRegistro = "0", TipoServico = " " } } }));
+        }
+
+        [Fact]
+        public void Cnab240HeaderKeepsItsGenerationTime()
+        {
+            var header = new Cnab();
+            header.Payment.HeaderControl.CodigoBanco = 341;
+            header.Payment.HeaderControl.TipoRegistro = "0";
+            header.Payment.HeaderControl.TipoServico = " ";
+            header.Payment.HeaderControl.NomeEmpresa = "Loja";
+            header.Payment.HeaderControl.InscricaoTipo = "1";
+            header.Payment.HeaderControl.CodigoRemessaRetorno = "1";
+            header.Payment.HeaderControl.DataGeracao = new DateTime(2024, 3, 7, 15, 42, 10);
+            string line = Cnab.CnabExport(header);
+
+            Assert.Equal("07032024154210", line.Substring(143, 14));
+            Assert.Equal(new DateTime(2024, 3, 7, 15, 42, 10), Cnab.Import(new MemoryStream(Encoding.UTF8.GetBytes(line))).Single().Payment.HeaderControl.DataGeracao);
         }
     }
 }
