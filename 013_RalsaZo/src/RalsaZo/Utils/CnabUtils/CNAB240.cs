@@ -508,6 +508,7 @@ namespace RalsaZo.Utils.CnabUtils
                 TipoServico = txt.Substring(9, 2);
                 Operacao = txt[8].ToString();
                 Filler1 = txt[16].ToString();
+                TipoInscricao = txt[17].ToString();
                 Mensagem = txt.Substring(102, 40);
                 Logradouro = txt.Substring(142, 30);
                 Numero = txt.Substring(172, 5);
