@@ -47,9 +47,10 @@ namespace RalsaZo.DataAccess.Fiscal
                 ItemComposite, Item, ItemUnit, ItemUnit, InvoiceItemVehicleInfo, 
                 RefInvoiceInformation, PersonInvoice, PersonInvoiceAddress, Ncm, TaxItemType>("InvoiceGet", parameters, logger, 180);
 
-            // Result1 is expected to hold exactly one row; the lines below dereference it without
-            // a null check, so an unknown invoiceID fails here.
+            // Result1 holds the invoice row; an unknown invoiceID gives no row and null is returned.
             var currentInvoice = queryMultiple.Result1.FirstOrDefault();
+            if (currentInvoice == null)
+                return null;
 
             // TargetIssueCode "2" marks a complementary invoice and "3" an adjustment invoice; any
             // other code leaves both flags false.

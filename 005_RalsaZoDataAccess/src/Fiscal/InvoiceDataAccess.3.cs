@@ -33,9 +33,11 @@ namespace RalsaZo.DataAccess.Fiscal
                 InvoiceDuplicate, InvoiceItemBatchInfo, InvoiceItemWeaponInfo, InvoiceItemImport, InvoiceItemImportAddition>("InvoiceGet", parameters, logger, 180);
 
             // The stored procedure returns 25 result sets in this fixed order; the generic
-            // arguments above must stay aligned with it. If no invoice row comes back, invoice is
-            // null and the next line throws.
+            // arguments above must stay aligned with it. If no invoice row comes back, null is
+            // returned.
             var invoice = result.Result1.FirstOrDefault();
+            if (invoice == null)
+                return null;
             // TargetIssueCode "2" marks a complementary invoice and "3" an adjustment; any other
             // code leaves both false.
             invoice.IsComplementary = invoice.TargetIssueCode == "2";
