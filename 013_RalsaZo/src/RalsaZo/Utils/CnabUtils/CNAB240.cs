@@ -773,7 +773,7 @@ namespace RalsaZo.Utils.CnabUtils
                 ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out var valorDesconto) ? valorDesconto : throw new ArgumentNullException("O campo ValorDesconto está vazio");
                 ValorMora = decimal.TryParse(txt.Substring(180, 15), out var valorMora) ? valorMora : throw new ArgumentNullException("O campo ValorMora está vazio");
                 ValorMulta = decimal.TryParse(txt.Substring(195, 15), out var valorMulta) ? valorMulta : throw new ArgumentNullException("O campo ValorMulta está vazio");
-                if (DateTime.TryParseExact(txt.Substring(210, 4), "h:m:s", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime horario))
+                if (DateTime.TryParseExact(txt.Substring(210, 4), "HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime horario))
                 {
                     Horario = horario;
                 }
