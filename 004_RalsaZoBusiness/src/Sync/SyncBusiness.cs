@@ -63,7 +63,6 @@ namespace RalsaZo.Business.Sync
         private PartnersBusiness partnersBusiness = null;
         private const string DEFAULT_NAME = "ao consumidor";
         private int scannTechCompanyID = 0;
-        private DateTime? replyServerSyncDate = null;
 
         /// <summary>
         /// The environment is resolved once at construction and kept for the life of the instance.
@@ -451,16 +450,7 @@ namespace RalsaZo.Business.Sync
         /// </summary>
         internal ResultSyncStepGet GetSyncData(SyncData syncDataRequest, DateTime currentServerSyncDate)
         {
-            this.replyServerSyncDate = currentServerSyncDate;
-            SyncData syncData;
-            try
-            {
-                syncData = this.FillSyncData(syncDataRequest.id_pdv, syncDataRequest.RequestSyncContentType, syncDataRequest.RequestServerSyncDate, syncDataRequest.Plataform);
-            }
-            finally
-            {
-                this.replyServerSyncDate = null;
-            }
+            SyncData syncData = this.FillSyncData(syncDataRequest.id_pdv, syncDataRequest.RequestSyncContentType, syncDataRequest.RequestServerSyncDate, currentServerSyncDate, syncDataRequest.Plataform);
             ResultSyncStepGet resultSyncStepGet = new ResultSyncStepGet()
             {
                 SyncData = syncData,
@@ -480,7 +470,7 @@ namespace RalsaZo.Business.Sync
         /// <summary>
         /// Builds the outgoing data for one terminal. An unknown terminal ID throws.
         /// </summary>
-        private SyncData FillSyncData(int posID, int syncContentType, DateTime? lastSync, int plataformId = 1)
+        private SyncData FillSyncData(int posID, int syncContentType, DateTime? lastSync, DateTime serverSyncDate, int plataformId = 1)
         {
             SyncData syncData = new SyncData();
             syncData.id_pdv = posID;
@@ -521,7 +511,7 @@ namespace RalsaZo.Business.Sync
 
             // Company and company addresses are filled before the last-sync date is adjusted, so
             // they are always sent in full, whatever the content type.
-            FillSyncDataCompanies(ref syncData, company, this.replyServerSyncDate ?? this.installAttributes.GetNow(), useFiscalDocument, pos);
+            FillSyncDataCompanies(ref syncData, company, serverSyncDate, useFiscalDocument, pos);
             FillSyncDataCompanyAddresses(ref syncData, company, useFiscalDocument);
 
             // Content type 2 forces a full load by clearing the last-sync date, so every fill step
