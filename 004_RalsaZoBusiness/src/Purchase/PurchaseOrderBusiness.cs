@@ -1853,14 +1853,7 @@ namespace RalsaZo.Business.Purchase
                             // Each extra row is created after advancing row (pre-increment), so
                             // the order's first row is kept and the outer loop's row++ moves to a
                             // fresh one.
-                            if (j == (count - 1))
-                            {
-                                currentRow = sheet1.CreateRow(++row);
-                            }
-                            else
-                            {
-                                currentRow = sheet1.CreateRow(++row);
-                            }
+                            currentRow = sheet1.CreateRow(++row);
                             
                             currentRow.RowStyle = style;
                         }

@@ -195,20 +195,11 @@ namespace RalsaZo.Business.Sale
                         // following lines need new rows.
                         if (x != 0)
                         {
-                            // On the last extra line rowIndex is pre-incremented, so after the loop
-                            // rowIndex points at the last written row and the outer loop's
-                            // rowIndex++ moves to a fresh one.
-                            if (x == count - 1)
-                            {
-                                headerRow = sheetFinal.CreateRow(++rowIndex);
-                            }
-                            else
-                            {
-                                // The pre-increment advances first and then creates the row, so
-                                // each extra line goes below the previous one and the first row of
-                                // the order is kept.
-                                headerRow = sheetFinal.CreateRow(++rowIndex);
-                            }
+                            // The pre-increment advances first and then creates the row, so each
+                            // extra line goes below the previous one and the first row of the order
+                            // is kept. After the loop rowIndex points at the last written row and
+                            // the outer loop's rowIndex++ moves to a fresh one.
+                            headerRow = sheetFinal.CreateRow(++rowIndex);
                             headerRow.RowStyle = style;
                         }
 

@@ -215,10 +215,7 @@ namespace RalsaZo.Business.Stock
                         // overwrite columns 10 to 14 written above.
                         if (j != 0)
                         {
-                            if (j == maxSubRows-1)
-                                row = sheet.CreateRow(++initRow);
-                            else
-                                row = sheet.CreateRow(++initRow);
+                            row = sheet.CreateRow(++initRow);
 
                             row.RowStyle = currentStyle;
                         }

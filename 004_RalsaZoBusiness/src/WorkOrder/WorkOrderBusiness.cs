@@ -1068,10 +1068,7 @@ namespace RalsaZo.Business.WorkOrder
                             // Each extra row is created after advancing rowNumber, so the
                             // order's main row is kept. The next order's rowNumber++ then lands
                             // just past the block.
-                            if (ic == maxNfePayment - 1)
-                                valueRow = sheet1.CreateRow(++rowNumber);
-                            else
-                                valueRow = sheet1.CreateRow(++rowNumber);
+                            valueRow = sheet1.CreateRow(++rowNumber);
                             valueRow.RowStyle = rowStyle;
                         }
 
