@@ -57,6 +57,10 @@ namespace RalsaZo.Models.Partners.ScannTech.Api
                 {
                     productText = "produtos";
                 }
+                // ConditionProducts and BenefitProducts are null when the promotion has no
+                // conditions or no benefits, and are then treated as empty.
+                var conditionsText = ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")";
+                var benefitsText = ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.BenefitProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")";
                 // Replace is ordinal and case-sensitive, so every lowercase x, y or z in the
                 // template is replaced, including letters inside ordinary words. Inserted product
                 // names are not scanned again for these letters. Example:
@@ -69,35 +73,31 @@ namespace RalsaZo.Models.Partners.ScannTech.Api
                         // A null ItemsToPayAmount turns into an empty string, so the y is simply
                         // removed.
                         newDescription = newDescription.Replace("y", ItemsToPayAmount.ToString());
-                        // ConditionProducts is null when the promotion has no conditions, and is
-                        // then treated as empty.
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ",(this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                        newDescription = newDescription.Replace("x", conditionsText);
                         break;
                     case ScannTechPromotionTypeEnum.DESCUENTO_VARIABLE:
                         newDescription = newDescription.Replace("y", DiscountValue.ToString());
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                        newDescription = newDescription.Replace("x", conditionsText);
                         break;
                     case ScannTechPromotionTypeEnum.PRECIO_FIJO:
                         newDescription = newDescription.Replace("y", FixedPrice.ToString());
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                        newDescription = newDescription.Replace("x", conditionsText);
                         break;
                     case ScannTechPromotionTypeEnum.ADICIONAL_REGALO:
-                        // BenefitProducts is null when there are no benefits, and is then treated
-                        // as empty.
                         newDescription = Regex.Replace(newDescription, "[xy]", m => m.Value == "x"
-                            ? ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")"
-                            : ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.BenefitProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                            ? conditionsText
+                            : benefitsText);
                         break;
                     case ScannTechPromotionTypeEnum.ADICIONAL_DESCUENTO:
                         newDescription = Regex.Replace(newDescription, "[xyz]", m => m.Value == "x"
-                            ? ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")"
+                            ? conditionsText
                             : m.Value == "y"
                                 ? DiscountValue.ToString()
-                                : ItemsBenefitAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.BenefitProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                                : benefitsText);
                         break;
                     case ScannTechPromotionTypeEnum.DESCUENTO_FIJO:
                         newDescription = newDescription.Replace("y", DiscountValue.ToString());
-                        newDescription = newDescription.Replace("x", ItemsConditionsAmount.ToString() + ' ' + productText + " (" + string.Join(", ", (this.ConditionProducts ?? new List<ScannTechProduct>()).Select(x => x.ProductName).ToArray()) + ")");
+                        newDescription = newDescription.Replace("x", conditionsText);
                         break;
                 }
 
