@@ -209,17 +209,16 @@ namespace CyraRel
 
         /// <summary>
         /// These strings are the interface type values that INetFwRule.InterfaceTypes accepts.
+        /// Domain, Private and Public are profiles, not interface types: AddRule sets them in
+        /// Profiles, and the rule applies to all interfaces.
         /// </summary>
         private static string GetInterfaceType(Models.FirewallRuleInterfaceTypes interfaceType)
         {
             switch (interfaceType)
             {
                 case Models.FirewallRuleInterfaceTypes.All:
-                    return "All";
                 case Models.FirewallRuleInterfaceTypes.Domain:
-                    return "All";
                 case Models.FirewallRuleInterfaceTypes.Private:
-                    return "All";
                 case Models.FirewallRuleInterfaceTypes.Public:
                     return "All";
                 default:
