@@ -94,16 +94,12 @@ namespace RalsaZo.Tests.Utils
             Assert.True(ValidUtils.IsNullOrEmpty("a", ""));
         }
 
-        [Fact]
-        public void ValidUtilsAcceptsAValidEan13()
+        [Theory]
+        [InlineData("4006381333931")]
+        [InlineData("036000291452")]
+        public void ValidUtilsAcceptsAValidEan13OrTwelveDigitCode(string code)
         {
-            Assert.True(ValidUtils.IsEanValid("4006381333931"));
-        }
-
-        [Fact]
-        public void ValidUtilsAcceptsAValidTwelveDigitCode()
-        {
-            Assert.True(ValidUtils.IsEanValid("036000291452"));
+            Assert.True(ValidUtils.IsEanValid(code));
         }
 
         [Fact]
