@@ -182,8 +182,7 @@ namespace RalsaZo.TestaCertificado
                 }
 
                 pnlSelectedCertficate.Visible = true;
-                var info = new CertificateInfo(selectedCertificate);
-                this.lblName.Text = info.ShortName;
+                this.lblName.Text = new CertificateInfo(selectedCertificate).ShortName;
 
                 LoadCertificateChain();
             }
@@ -327,8 +326,7 @@ namespace RalsaZo.TestaCertificado
             if (selectedCertificate == null)
                 return null;
 
-            var certificateInfo = new CertificateInfo(selectedCertificate);
-            Log("Certificado Selecionado", certificateInfo.FullInfo);
+            Log("Certificado Selecionado", new CertificateInfo(selectedCertificate).FullInfo);
             return selectedCertificate;
         }
 
@@ -355,8 +353,7 @@ namespace RalsaZo.TestaCertificado
 
                 for (int i = chain.ChainElements.Count - 1; i >= 0; i--)
                 {
-                    var element = chain.ChainElements[i];
-                    var eleCert = element.Certificate;
+                    var eleCert = chain.ChainElements[i].Certificate;
 
                     eleCert.Verify();
 
@@ -681,7 +678,7 @@ namespace RalsaZo.TestaCertificado
 
                 try
                 {
-                    var response = (HttpWebResponse)request.GetResponse();
+                    var response = request.GetResponse();
                     response.Close();
                 }
                 catch (Exception ex)
@@ -700,7 +697,7 @@ namespace RalsaZo.TestaCertificado
 
         private void InstallWebserviceCertificates()
         {
-            var stateCode = cboState.Text as string;
+            var stateCode = cboState.Text;
             var city = CityInformation.List().Where(a => a.State.Equals(stateCode, StringComparison.CurrentCultureIgnoreCase) == true && a.IsCapital == true).FirstOrDefault();
             if (city == null)
             {
@@ -737,7 +734,7 @@ namespace RalsaZo.TestaCertificado
 
                 try
                 {
-                    var response = (HttpWebResponse)request.GetResponse();
+                    var response = request.GetResponse();
                     response.Close();
                 }
                 catch (Exception ex)
@@ -767,8 +764,7 @@ namespace RalsaZo.TestaCertificado
                 //*** O ÚLTIMO CERTIFICADO DESSA LISTA É QUE O CERTIFICADO DO SERVIDOR ***//
                 for (int i = chain.ChainElements.Count - 1; i >= 0; i--)
                 {
-                    var element = chain.ChainElements[i];
-                    var eleCert = element.Certificate;
+                    var eleCert = chain.ChainElements[i].Certificate;
 
                     info = new CertificateInfo(eleCert);
                     sb.AppendFormat(string.Format("Cadeia [{0}] -- {1} -- Verifiy: {2}\r\n", i, info.ShortInfo, eleCert.Verify()));
