@@ -15,7 +15,7 @@ using Order = RalsaZo.Models.ZenvoVo.Order;
 namespace RalsaZo.Tests.Business
 {
     /// <summary>
-    /// The 004 steps of CyraRel's SendSat: a PDV sale becomes a coupon, then an NFC-e, as Message.SendSat joins them
+    /// The RalsaZo.Business steps of CyraRel's SendSat: a PDV sale becomes a coupon, then an NFC-e, as Message.SendSat joins them
     /// </summary>
     public class FiscalSyncTests
     {

@@ -38,7 +38,7 @@ namespace RalsaZo.Tests.CyraRel
             public Fixture()
             {
                 GC.KeepAlive(RalsaZo.Tests.InvoiceIssuer.InvoiceIssuerTests.Sefaz);
-                var path = new SefazTls.CertificateAuthority("/tmp/ralsazo-014-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false);
+                var path = new SefazTls.CertificateAuthority("/tmp/ralsazo-cyrarel-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false);
                 UtilsCertificate.SaveSelectedCertificate(Install, "loja", new PKCS12Certificate { CertificatePath = path, Password = "1234", X509Certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(path, "1234") });
             }
 

@@ -19,7 +19,7 @@ namespace RalsaZo.Tests.InvoiceIssuer
         internal static readonly SefazStub.SefazServer Sefaz = Start();
         static readonly PKCS12Certificate Certificate = new PKCS12Certificate
         {
-            X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-010-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false), "1234", X509KeyStorageFlags.Exportable)
+            X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-invoiceissuer-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false), "1234", X509KeyStorageFlags.Exportable)
         };
         static long number = DateTime.Now.Ticks % 100000000;
 
@@ -95,7 +95,7 @@ namespace RalsaZo.Tests.InvoiceIssuer
         public void Expired_certificate_is_refused_before_sending()
         {
             var request = Request(NewInvoice(EnumInvoiceModel.NFCe));
-            request.certificate = new PKCS12Certificate { X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-010-ca").Issue("EMPRESA VENCIDA:11222333000181", "1234", -10, false), "1234") };
+            request.certificate = new PKCS12Certificate { X509Certificate = new X509Certificate2(new SefazTls.CertificateAuthority("/tmp/ralsazo-invoiceissuer-ca").Issue("EMPRESA VENCIDA:11222333000181", "1234", -10, false), "1234") };
 
             var response = Business().CalcAndSendAsync(null, request, 1).Result;
 
