@@ -132,21 +132,21 @@ namespace RalsaZo.Tests.Utils
             lines.Add(Cnab.CnabExport(batch));
             foreach (var (registro, cpf, value) in new[] { (1, "529.982.247-25", 1234.50m), (3, "111.444.777-35", 10.00m) })
             {
-                var a = new Cnab();
-                a.Payment.BodyControl.Controle.Registro = 3;
-                a.Payment.BodyControl.Servico.Registro = registro;
-                a.Payment.BodyControl.Servico.Segmento = "A";
-                a.Payment.BodyControl.Favorecido.Camara = "018";
-                a.Payment.BodyControl.Favorecido.Nome = "Cliente " + registro;
-                a.Payment.BodyControl.Credito.NroDocumentoCliente = "77";
-                a.Payment.BodyControl.Credito.DataPagamento = new DateTime(2024, 3, 7);
-                a.Payment.BodyControl.Moeda.ValorPagamento = value;
-                var b = new Cnab();
-                b.Payment.BodyControl.Controle.Registro = 3;
-                b.Payment.BodyControl.Servico.Registro = registro + 1;
-                b.Payment.BodyControl.Servico.Segmento = "B";
-                b.Payment.BodyControl.Favorecido.CPFCNPJ = cpf;
-                lines.Add(Cnab.CnabExport(a) + "\n" + Cnab.CnabExport(b));
+                var paymentSegmentA = new Cnab();
+                paymentSegmentA.Payment.BodyControl.Controle.Registro = 3;
+                paymentSegmentA.Payment.BodyControl.Servico.Registro = registro;
+                paymentSegmentA.Payment.BodyControl.Servico.Segmento = "A";
+                paymentSegmentA.Payment.BodyControl.Favorecido.Camara = "018";
+                paymentSegmentA.Payment.BodyControl.Favorecido.Nome = "Cliente " + registro;
+                paymentSegmentA.Payment.BodyControl.Credito.NroDocumentoCliente = "77";
+                paymentSegmentA.Payment.BodyControl.Credito.DataPagamento = new DateTime(2024, 3, 7);
+                paymentSegmentA.Payment.BodyControl.Moeda.ValorPagamento = value;
+                var paymentSegmentB = new Cnab();
+                paymentSegmentB.Payment.BodyControl.Controle.Registro = 3;
+                paymentSegmentB.Payment.BodyControl.Servico.Registro = registro + 1;
+                paymentSegmentB.Payment.BodyControl.Servico.Segmento = "B";
+                paymentSegmentB.Payment.BodyControl.Favorecido.CPFCNPJ = cpf;
+                lines.Add(Cnab.CnabExport(paymentSegmentA) + "\n" + Cnab.CnabExport(paymentSegmentB));
             }
             var trailer = new Cnab();
             trailer.Payment.TrailerLoteControl.Registro = "5";
