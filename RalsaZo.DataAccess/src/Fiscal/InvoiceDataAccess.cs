@@ -41,52 +41,34 @@ namespace RalsaZo.DataAccess.Fiscal
         {
             DynamicParameters dynamicParameters = new DynamicParameters();
             // installID is always sent, so exports never span installs.
-            dynamicParameters.Add("installID", (object)this.installAttributes.ClientId);
+            dynamicParameters.Add("installID", this.installAttributes.ClientId);
             if (!string.IsNullOrEmpty(searchTerm))
-                dynamicParameters.Add("SearchTerm", (object)searchTerm);
-            int? nullable;
+                dynamicParameters.Add("SearchTerm", searchTerm);
             if (status.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = status;
-                int num = nullable.Value;
-                dynamicParameters1.Add("Status", (object)num);
+                dynamicParameters.Add("Status", status.Value);
             }
-            nullable = invoiceNumberFrom;
-            if (nullable.HasValue)
+            if (invoiceNumberFrom.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = invoiceNumberFrom;
-                int num = nullable.Value;
-                dynamicParameters1.Add("InvoiceNumberFrom", (object)num);
+                dynamicParameters.Add("InvoiceNumberFrom", invoiceNumberFrom.Value);
             }
-            nullable = invoiceNumberTo;
-            if (nullable.HasValue)
+            if (invoiceNumberTo.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = invoiceNumberTo;
-                int num = nullable.Value;
-                dynamicParameters1.Add("InvoiceNumberTo", (object)num);
+                dynamicParameters.Add("InvoiceNumberTo", invoiceNumberTo.Value);
             }
-            // The Year is read only to test for a value; the full nullable date is passed as the
+            // Only the presence of a value is tested; the full nullable date is passed as the
             // parameter.
-            nullable = issueDateFrom.HasValue ? new int?(issueDateFrom.GetValueOrDefault().Year) : new int?();
-            if (nullable.HasValue)
-                dynamicParameters.Add("IssueDateFrom", (object)issueDateFrom);
-            nullable = issueDateTo.HasValue ? new int?(issueDateTo.GetValueOrDefault().Year) : new int?();
-            if (nullable.HasValue)
-                dynamicParameters.Add("IssueDateTo", (object)issueDateTo);
-            nullable = invoiceModelID;
-            if (nullable.HasValue)
+            if (issueDateFrom.HasValue)
+                dynamicParameters.Add("IssueDateFrom", issueDateFrom);
+            if (issueDateTo.HasValue)
+                dynamicParameters.Add("IssueDateTo", issueDateTo);
+            if (invoiceModelID.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = invoiceModelID;
-                int num = nullable.Value;
                 // The invoiceModelID argument is sent under the parameter name "InvoiceModel".
-                dynamicParameters1.Add("InvoiceModel", (object)num);
+                dynamicParameters.Add("InvoiceModel", invoiceModelID.Value);
             }
             if (!string.IsNullOrEmpty(companyCnpj))
-                dynamicParameters.Add("CompanyCnpj", (object)companyCnpj);
+                dynamicParameters.Add("CompanyCnpj", companyCnpj);
             return Utils.Database.Query<InvoiceExport>("InvoiceExport", dynamicParameters, this.logger);
         }
 
@@ -186,101 +168,66 @@ namespace RalsaZo.DataAccess.Fiscal
             dynamicParameters.Add("page", page);
             dynamicParameters.Add("pageSize", pageSize);
             if (!string.IsNullOrEmpty(searchTerm))
-                dynamicParameters.Add("SearchTerm", (object)searchTerm);
-            int? nullable;
+                dynamicParameters.Add("SearchTerm", searchTerm);
             if (model.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = model;
-                int num1 = nullable.Value;
-                dynamicParameters1.Add("InvoiceModel", (object)num1);
+                dynamicParameters.Add("InvoiceModel", model.Value);
             }
-            nullable = status;
             // Status 999 is not a real status code. It asks for imported invoices, so it is never
             // sent as "Status" and becomes the IsImported flag below.
-            int num2 = 999;
-            if (!(nullable.GetValueOrDefault() == num2 & nullable.HasValue))
+            if (status != 999)
             {
-                nullable = status;
-                if (nullable.HasValue)
+                if (status.HasValue)
                 {
-                    DynamicParameters dynamicParameters1 = dynamicParameters;
-                    nullable = status;
-                    int num1 = nullable.Value;
-                    dynamicParameters1.Add("Status", (object)num1);
+                    dynamicParameters.Add("Status", status.Value);
                 }
             }
             // Any status value sets IsImported: true for 999 and false for every other code. A
             // null status leaves the parameter out, so imported and non-imported invoices are both
             // listed.
-            nullable = status;
-            if (nullable.HasValue)
-                dynamicParameters.Add("IsImported", (object)(status.Value == 999));
-            nullable = invoiceNumberFrom;
-            if (nullable.HasValue)
+            if (status.HasValue)
+                dynamicParameters.Add("IsImported", status.Value == 999);
+            if (invoiceNumberFrom.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = invoiceNumberFrom;
-                int num1 = nullable.Value;
-                dynamicParameters1.Add("InvoiceNumberFrom", (object)num1);
+                dynamicParameters.Add("InvoiceNumberFrom", invoiceNumberFrom.Value);
             }
-            nullable = invoiceNumberTo;
-            if (nullable.HasValue)
+            if (invoiceNumberTo.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = invoiceNumberTo;
-                int num1 = nullable.Value;
-                dynamicParameters1.Add("InvoiceNumberTo", (object)num1);
+                dynamicParameters.Add("InvoiceNumberTo", invoiceNumberTo.Value);
             }
-            // The Year projection only tests whether the date is present; the full date and time
-            // is what gets sent. A value such as 2020-03-01 14:30 is passed unchanged, so any
-            // day-boundary handling happens in the procedure.
-            nullable = issueDateFrom.HasValue ? new int?(issueDateFrom.Value.Year) : new int?();
-            if (nullable.HasValue)
-                dynamicParameters.Add("IssueDateFrom", (object)issueDateFrom.Value);
-            nullable = issueDateTo.HasValue ? new int?(issueDateTo.Value.Year) : new int?();
-            if (nullable.HasValue)
-                dynamicParameters.Add("IssueDateTo", (object)issueDateTo.Value);
+            // Only the presence of the date is tested; the full date and time is what gets sent.
+            // A value such as 2020-03-01 14:30 is passed unchanged, so any day-boundary handling
+            // happens in the procedure.
+            if (issueDateFrom.HasValue)
+                dynamicParameters.Add("IssueDateFrom", issueDateFrom.Value);
+            if (issueDateTo.HasValue)
+                dynamicParameters.Add("IssueDateTo", issueDateTo.Value);
             if (!string.IsNullOrEmpty(companyCnpj))
-                dynamicParameters.Add("CompanyCnpj", (object)companyCnpj);
+                dynamicParameters.Add("CompanyCnpj", companyCnpj);
             if (!string.IsNullOrEmpty(targetIssueCode))
-                dynamicParameters.Add("TargetIssueCode", (object)targetIssueCode);
-            nullable = operationTypeID;
+                dynamicParameters.Add("TargetIssueCode", targetIssueCode);
 
-            if (nullable.HasValue)
+            if (operationTypeID.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable = operationTypeID;
-                int num1 = nullable.Value;
-                dynamicParameters1.Add("OperationTypeID", (object)num1);
+                dynamicParameters.Add("OperationTypeID", operationTypeID.Value);
             }
 
-            bool? nullable1;
             if (IsExterior.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable1 = IsExterior;
-                bool num1 = nullable1.Value;
-                dynamicParameters1.Add("IsExterior", (object)num1);
+                dynamicParameters.Add("IsExterior", IsExterior.Value);
             }
             // Dapper keys parameters by name, so an explicit IsImported argument replaces the
             // value derived from status above. For example, status 999 with IsImported false ends
             // up sending IsImported = false.
             if (IsImported.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable1 = IsImported;
-                bool num1 = nullable1.Value;
-                dynamicParameters1.Add("IsImported", (object)num1);
+                dynamicParameters.Add("IsImported", IsImported.Value);
             }
             // InHomologatin defaults to false rather than null, so the homologation filter is sent
             // unless a caller passes null explicitly.
             if (InHomologatin.HasValue)
             {
-                DynamicParameters dynamicParameters1 = dynamicParameters;
-                nullable1 = InHomologatin;
-                bool num1 = nullable1.Value;
-                dynamicParameters1.Add("InHomologation", (object)num1);
+                dynamicParameters.Add("InHomologation", InHomologatin.Value);
             }
             // Records are mapped to Invoice after paging, so the model remapping below does not
             // change which rows or how many the procedure returns.
