@@ -110,8 +110,7 @@ namespace RalsaZo.DataAccess.Catalog
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("itemID", itemID);
 
-            Item item = Database.QuerySingleOrDefault<Item>("ItemSimpleGet", parameters, logger);
-            return item;
+            return Database.QuerySingleOrDefault<Item>("ItemSimpleGet", parameters, logger);
         }
 
         public List<ItemGrid> ListItemGrid(int itemID)
@@ -154,8 +153,7 @@ namespace RalsaZo.DataAccess.Catalog
             DynamicParameters parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
 
-            int barCode = Database.ExecuteScalar("ItemGetSystemBarcode", parameters, logger);
-            return barCode;
+            return Database.ExecuteScalar("ItemGetSystemBarcode", parameters, logger);
         }
 
         public Item GetByBarcode(string barcode)
@@ -264,8 +262,7 @@ namespace RalsaZo.DataAccess.Catalog
             DynamicParameters parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("isActive", isActive);
-            List<Item> data = Database.Query<Item>("ItemSimpleList", parameters, logger);
-            return data;
+            return Database.Query<Item>("ItemSimpleList", parameters, logger);
         }
     }
 }

@@ -28,8 +28,7 @@ namespace RalsaZo.DataAccess.Configuration
             parameters.Add("installID", installAttributes.ClientId);
 
             // Returns null when the install has no bank slip settings row.
-            var result = Database.QuerySingleOrDefault<BilletConfiguration>("BilletConfigurationGet", parameters, logger);
-            return result;
+            return Database.QuerySingleOrDefault<BilletConfiguration>("BilletConfigurationGet", parameters, logger);
         }
 
         public void Update(BilletConfiguration config)
@@ -58,8 +57,7 @@ namespace RalsaZo.DataAccess.Configuration
 
             parameters.Add("installID", installAttributes.ClientId);
 
-            var result = Database.Query<BilletFinancialData>("BilletFinancialDataList", parameters, logger);
-            return result;
+            return Database.Query<BilletFinancialData>("BilletFinancialDataList", parameters, logger);
         }
     }
 }

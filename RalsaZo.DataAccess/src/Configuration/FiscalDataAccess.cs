@@ -110,9 +110,7 @@ namespace RalsaZo.DataAccess.Configuration
         {
             var parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
-            var result = Database.QuerySingleOrDefault<FiscalDesktop>("CompanyFiscalConfigurationGet", parameters, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<FiscalDesktop>("CompanyFiscalConfigurationGet", parameters, logger);
         }
 
         /// <summary>

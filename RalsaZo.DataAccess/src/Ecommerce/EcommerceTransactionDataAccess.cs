@@ -30,9 +30,7 @@ namespace RalsaZo.DataAccess.Ecommerce
             parameters.Add("SaleOrderID", saleOrderID);
 
             // Returns null when the sale order has no transaction row for this install.
-            var result = Database.QuerySingleOrDefault<EcommerceTransactionResult>("EcommerceTransactionGet", parameters, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<EcommerceTransactionResult>("EcommerceTransactionGet", parameters, logger);
         }
 
         /// <summary>

@@ -111,8 +111,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("ManagementAccountID", managementAccountID);
             }
 
-            var row = Database.Query<CashMovementXls>("CashMovementExportXls", parameters, logger);
-            return row;
+            return Database.Query<CashMovementXls>("CashMovementExportXls", parameters, logger);
         }
     }
 }

@@ -40,8 +40,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("DREAccountID", managementAccountID);
             }
 
-            var row = Database.Query<FinancialDreAccount>("DREAccountGetSimpleList", parameters, logger);
-            return row;
+            return Database.Query<FinancialDreAccount>("DREAccountGetSimpleList", parameters, logger);
         }
     }
 }

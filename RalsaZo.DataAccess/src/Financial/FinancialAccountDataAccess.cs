@@ -61,8 +61,7 @@ namespace RalsaZo.DataAccess.Financial
                 parameters.Add("PartnerID", (int)partnersEnum);
             }
 
-            var row = Database.Query<FinancialAccount>("AccountList", parameters, logger);
-            return row;
+            return Database.Query<FinancialAccount>("AccountList", parameters, logger);
         }
 
         /// <summary>

@@ -196,9 +196,7 @@ namespace RalsaZo.DataAccess.Fiscal
 
             parameters.Add("NotOnlyIssued", notOnlyIssued);
 
-            var result = Database.ExecuteScalar("InvoiceCheckExists", parameters, logger);
-
-            return result;
+            return Database.ExecuteScalar("InvoiceCheckExists", parameters, logger);
         }
 
         /// <summary>
@@ -251,9 +249,7 @@ namespace RalsaZo.DataAccess.Fiscal
                     parameters.Add("IsImported", invoiceFilter.IsImported.Value);
             }
 
-            var result = Database.Query<InvoiceFileExport>("InvoiceFileExportList", parameters, logger);
-
-            return result;
+            return Database.Query<InvoiceFileExport>("InvoiceFileExportList", parameters, logger);
         }
     }
 }

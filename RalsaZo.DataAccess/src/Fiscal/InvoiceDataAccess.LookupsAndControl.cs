@@ -128,9 +128,7 @@ namespace RalsaZo.DataAccess.Fiscal
             // The scalar from GetInvoiceByInvoiceNumber is passed back unchanged. The invoiceID is
             // sent along with the number data so the procedure can take the current invoice into
             // account.
-            int result = Utils.Database.ExecuteScalar("GetInvoiceByInvoiceNumber", parameters, logger);
-
-            return result;
+            return Utils.Database.ExecuteScalar("GetInvoiceByInvoiceNumber", parameters, logger);
         }
 
         /// <summary>

@@ -190,9 +190,7 @@ namespace RalsaZo.DataAccess.Fiscal
 
             // Reads only the first column of the first row; an empty result set makes this index
             // throw instead of returning an empty string.
-            string data = dt.Rows[0][0].ToString();
-
-            return data;
+            return dt.Rows[0][0].ToString();
         }
 
         public void UpdateInvoiceOriginKey(Invoice invoice, long originKey, int originID)

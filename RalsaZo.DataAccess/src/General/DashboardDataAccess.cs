@@ -165,8 +165,7 @@ namespace RalsaZo.DataAccess.General
 
             // Alerts is a single-row result, so an empty result gives null instead of an empty
             // object.
-            var returnValue = Database.QueryFirstOrDefault<Alerts>("DashBoardAlerts", parameters, logger);
-            return returnValue;
+            return Database.QueryFirstOrDefault<Alerts>("DashBoardAlerts", parameters, logger);
         }
 
         /// <summary>

@@ -1123,9 +1123,7 @@ namespace RalsaZo.DataAccess.General
             parameters.Add("PartnerID", partner);
             parameters.Add("InstallID", installAttributes.ClientId);
 
-            var list = Database.Query<DeliveryAppsMenuBackupHistory>("DeliveryAppsMenuBackupHistoryList", parameters, this.logger);
-
-            return list;
+            return Database.Query<DeliveryAppsMenuBackupHistory>("DeliveryAppsMenuBackupHistoryList", parameters, this.logger);
         }
 
         /// <summary>

@@ -55,8 +55,7 @@ namespace RalsaZo.DataAccess.General
             p.Add("StartDate", dateStart);
             p.Add("EndDate", dateEnd);
 
-            EmailLog e = Database.QueryFirstOrDefault<EmailLog>("EmailLogGet", p, this.logger, CommandType.StoredProcedure);
-            return e;
+            return Database.QueryFirstOrDefault<EmailLog>("EmailLogGet", p, this.logger, CommandType.StoredProcedure);
         }
 
         /// <summary>
@@ -70,8 +69,7 @@ namespace RalsaZo.DataAccess.General
             p.Add("InstallID", installAttributes.ClientId);
             p.Add("emailLogID", emailLogID);
 
-            EmailLog e = Database.QueryFirstOrDefault<EmailLog>("EmailLogGetByID", p, this.logger, CommandType.StoredProcedure);
-            return e;
+            return Database.QueryFirstOrDefault<EmailLog>("EmailLogGetByID", p, this.logger, CommandType.StoredProcedure);
         }
     }
 }

@@ -74,9 +74,7 @@ namespace RalsaZo.DataAccess.Marketplace
 
             // page and pageSize go both into the parameters for the procedure and to
             // ExecutePagedList itself.
-            var result = Database.ExecutePagedList<MarketplaceItem>("MarketplaceItemPagedList", page, pageSize, dapperParameters, logger);
-
-            return result;
+            return Database.ExecutePagedList<MarketplaceItem>("MarketplaceItemPagedList", page, pageSize, dapperParameters, logger);
 
         }
 

@@ -252,8 +252,7 @@ namespace RalsaZo.DataAccess.Partners
 
             // This passes the command type explicitly, unlike the other calls here that rely on
             // the helper's default.
-            RemittanceContestation result = Database.QueryFirstOrDefault<RemittanceContestation>("BoaVistaRemittanceContestationGet", parameter, logger, CommandType.StoredProcedure);
-            return result;
+            return Database.QueryFirstOrDefault<RemittanceContestation>("BoaVistaRemittanceContestationGet", parameter, logger, CommandType.StoredProcedure);
         }
 
         /// <summary>

@@ -75,9 +75,7 @@ namespace RalsaZo.DataAccess.Partners
             dyParam.Add("EndDate", endDate);
             dyParam.Add("CampaignName", campaignName);
 
-            var result = Database.Query<ZenviaCampaign>("ZenviaCampaignHistoryList", dyParam, logger).ToList();
-
-            return result;
+            return Database.Query<ZenviaCampaign>("ZenviaCampaignHistoryList", dyParam, logger).ToList();
         }
 
         public ZenviaMessage CreateMessage(ZenviaMessage message)
@@ -207,9 +205,7 @@ namespace RalsaZo.DataAccess.Partners
             dyParam.Add("SourceID", sourceId);
             dyParam.Add("SourceKey", sourceKey);
 
-            var result = Database.QueryFirstOrDefault<ZenviaMessage>("ZenviaMessageGet", dyParam, logger, CommandType.StoredProcedure);
-
-            return result;
+            return Database.QueryFirstOrDefault<ZenviaMessage>("ZenviaMessageGet", dyParam, logger, CommandType.StoredProcedure);
         }
 
         /// <summary>
@@ -222,9 +218,7 @@ namespace RalsaZo.DataAccess.Partners
             dyParam.Add("TargetID", targetId);
             dyParam.Add("PersonID", personId);
 
-            var result = Database.QueryFirstOrDefault<ZenviaTarget>("ZenviaTargetGet", dyParam, logger, CommandType.StoredProcedure);
-
-            return result;
+            return Database.QueryFirstOrDefault<ZenviaTarget>("ZenviaTargetGet", dyParam, logger, CommandType.StoredProcedure);
         }
     }
 }

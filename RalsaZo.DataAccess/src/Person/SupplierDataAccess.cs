@@ -1097,8 +1097,7 @@ namespace RalsaZo.DataAccess.Person
             parameters.Add("InstallID", this.installAttributes.ClientId);
             parameters.Add("PersonID", personID);
 
-            var list = Database.Query<SupplierAddress>("SupplierAddressListByPersonID", parameters, logger);
-            return list;
+            return Database.Query<SupplierAddress>("SupplierAddressListByPersonID", parameters, logger);
         }
 
         private class MessagesImportaValidationMessage

@@ -130,9 +130,7 @@ namespace RalsaZo.DataAccess.Pos
                 });
             }
 
-            PagedList<Coupon> data = new PagedList<Coupon>(page, pageSize, result.TotalItems, coupons);
-
-            return data;
+            return new PagedList<Coupon>(page, pageSize, result.TotalItems, coupons);
         }
 
         public List<PosCouponExportWithItens> ExportWithItens(

@@ -32,9 +32,7 @@ namespace RalsaZo.DataAccess.Security
             prms.Add("userID", userID);
             prms.Add("credentialTypeID", credentialTypeID);
 
-            var result = Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationGet", prms, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationGet", prms, logger);
         }
 
         /// <summary>
@@ -50,9 +48,7 @@ namespace RalsaZo.DataAccess.Security
             // The enum is sent as its integer value.
             prms.Add("sourceId", (int)sourceId);
 
-            var result = Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationGetByCredential", prms, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationGetByCredential", prms, logger);
         }
 
         /// <summary>
@@ -66,9 +62,7 @@ namespace RalsaZo.DataAccess.Security
             prms.Add("credentialTypeID", credentialTypeID);
             prms.Add("installIDParent", installIDParent);
 
-            var result = Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationByParentIDGet", prms, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationByParentIDGet", prms, logger);
         }
 
 
@@ -86,9 +80,7 @@ namespace RalsaZo.DataAccess.Security
             prms.Add("credentialUserPhoto", credentialPhoto);
             prms.Add("credentialUserEmail", credentialEmail);
 
-            var result = Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationAssociate", prms, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationAssociate", prms, logger);
         }
 
         /// <summary>
@@ -106,9 +98,7 @@ namespace RalsaZo.DataAccess.Security
             prms.Add("credentialUserPhoto", null);
             prms.Add("credentialUserEmail", credentialEmail);
 
-            var result = Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationAssociateUniqueCredential", prms, logger);
-
-            return result;
+            return Database.QuerySingleOrDefault<CredentialInformation>("CredentialInformationAssociateUniqueCredential", prms, logger);
         }
 
         /// <summary>

@@ -30,9 +30,7 @@ namespace RalsaZo.DataAccess.Security
             DynamicParameters prms = new DynamicParameters();
             prms.Add("installID", installAttributes.ClientId);
 
-            var result = Database.Query<PagePermission>("PagePermissionList", prms, logger);
-
-            return result;
+            return Database.Query<PagePermission>("PagePermissionList", prms, logger);
         }
     }
 }

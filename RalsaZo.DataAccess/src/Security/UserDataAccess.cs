@@ -159,8 +159,7 @@ namespace RalsaZo.DataAccess.Security
             var parameters = new DynamicParameters();
             parameters.Add("installID", installAttributes.ClientId);
 
-            var list = Database.Query<User>("UserList", parameters, logger);            
-            return list;
+            return Database.Query<User>("UserList", parameters, logger);
         }
 
         public void UpdateUserImage(Models.Security.User user)
