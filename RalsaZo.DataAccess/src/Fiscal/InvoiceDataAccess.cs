@@ -242,7 +242,7 @@ namespace RalsaZo.DataAccess.Fiscal
                                      InvoiceID = s.InvoiceID,
                                      InvoiceNumber = s.InvoiceNumber,
                                      InvoiceSerie = s.InvoiceSerie,
-                                     InvoiceModel = s.InCfe || (s.InvoiceModel == 2 && s.StateCode == 35) ? 4 : s.InvoiceModel,
+                                     InvoiceModel = s.InCfe || (s.InvoiceModel == (int)InvoiceModelEnum.NFCe && s.StateCode == 35) ? (int)InvoiceModelEnum.CFe : s.InvoiceModel,
                                      OriginID = s.OriginID,
                                      OriginName = s.OriginName,
                                      IssueDate = s.IssueDate,
