@@ -94,26 +94,26 @@ namespace RalsaZo.DataAccess.Catalog
 
             // The type arguments must follow the order of result sets returned by
             // ItemProductionGet; Result1 through Result10 line up with GetItemProductionTableEnum.
-            var gp = Database.QueryMultiple<ItemProduction, ItemProductionItem, StockLocation, StockLocation, Item, ItemComposite, Item, ItemUnit, StockMovementItem, ItemProduction>("ItemProductionGet", parameters, logger);
+            var queryResult = Database.QueryMultiple<ItemProduction, ItemProductionItem, StockLocation, StockLocation, Item, ItemComposite, Item, ItemUnit, StockMovementItem, ItemProduction>("ItemProductionGet", parameters, logger);
             // FirstOrDefault yields null when no production matches this install and ID, and the
             // caller then gets null back.
-            ItemProduction itemProduction = gp.Result1.FirstOrDefault();
+            ItemProduction itemProduction = queryResult.Result1.FirstOrDefault();
             if (itemProduction == null)
                 return null;
-            itemProduction.ItemProductionItems = gp.Result2;
+            itemProduction.ItemProductionItems = queryResult.Result2;
 
-            itemProduction.StockLocationOrigin = gp.Result3.FirstOrDefault();
-            itemProduction.StockLocationDestination = gp.Result4.FirstOrDefault();
+            itemProduction.StockLocationOrigin = queryResult.Result3.FirstOrDefault();
+            itemProduction.StockLocationDestination = queryResult.Result4.FirstOrDefault();
 
-            var items = gp.Result5;
+            var items = queryResult.Result5;
 
             foreach (var pri in itemProduction.ItemProductionItems)
                 pri.Item = items.Where(x => x.ItemID == pri.ItemID).FirstOrDefault();
 
-            var itemCompositeList = gp.Result6;
-            var itemCompositeListItems = gp.Result7;
-            var itemUnits = gp.Result8;
-            itemProduction.StockMovementItems = gp.Result9;
+            var itemCompositeList = queryResult.Result6;
+            var itemCompositeListItems = queryResult.Result7;
+            var itemUnits = queryResult.Result8;
+            itemProduction.StockMovementItems = queryResult.Result9;
 
             // Item is assigned again here with the same lookup as the loop above; each production
             // item also takes the first stock movement item sharing its ItemID, so two lines for
@@ -137,7 +137,7 @@ namespace RalsaZo.DataAccess.Catalog
                 }
             }
 
-            itemProduction.ItemProductionHistory = gp.Result10;
+            itemProduction.ItemProductionHistory = queryResult.Result10;
 
             return itemProduction;
         }
@@ -246,14 +246,14 @@ namespace RalsaZo.DataAccess.Catalog
 
             // Type arguments must follow the order of result sets returned by
             // ProductionPendingList.
-            var gp = Database.QueryMultiple<Item, ItemComposite, Item, ItemUnit, ItemUnit>("ProductionPendingList", parameters, logger);
+            var queryResult = Database.QueryMultiple<Item, ItemComposite, Item, ItemUnit, ItemUnit>("ProductionPendingList", parameters, logger);
 
-            var pendingItens = gp.Result1;
-            var itemCompositeList = gp.Result2;
-            var itemCompositeListItems = gp.Result3;
-            var itemUnits = gp.Result4;
+            var pendingItens = queryResult.Result1;
+            var itemCompositeList = queryResult.Result2;
+            var itemCompositeListItems = queryResult.Result3;
+            var itemUnits = queryResult.Result4;
 
-            var itemUnitBase = gp.Result5;
+            var itemUnitBase = queryResult.Result5;
 
             foreach (var pendingItem in pendingItens)
             {
@@ -288,11 +288,11 @@ namespace RalsaZo.DataAccess.Catalog
             parameters.Add("installID", installAttributes.ClientId);
             parameters.Add("itemID", itemID);
 
-            var gp = Database.QueryMultiple<ItemComposite, Item, ItemUnit>("CompositeItemList", parameters, logger);
+            var queryResult = Database.QueryMultiple<ItemComposite, Item, ItemUnit>("CompositeItemList", parameters, logger);
 
-            var itemCompositeList = gp.Result1;
-            var itemCompositeListItems = gp.Result2;
-            var itemUnits = gp.Result3;
+            var itemCompositeList = queryResult.Result1;
+            var itemCompositeListItems = queryResult.Result2;
+            var itemUnits = queryResult.Result3;
 
             foreach (var itc in itemCompositeList)
             {

@@ -78,8 +78,8 @@ namespace RalsaZo.DataAccess.Catalog
         {
             // The cache is cleared before the insert runs, so a List call in between can cache the
             // list without the new row until the next write or the 60-minute expiry.
-            var cacheKey2 = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
-            Utils.RedisHelper.DeleteCache(logger, cacheKey2);
+            var cacheKey = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
+            Utils.RedisHelper.DeleteCache(logger, cacheKey);
 
             var sqlParameters = new DynamicParameters();
 
@@ -97,8 +97,8 @@ namespace RalsaZo.DataAccess.Catalog
 
         public void Update(Size Size)
         {
-            var cacheKey2 = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
-            Utils.RedisHelper.DeleteCache(logger, cacheKey2);
+            var cacheKey = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
+            Utils.RedisHelper.DeleteCache(logger, cacheKey);
 
             var sqlParameters = new DynamicParameters();
 
@@ -115,8 +115,8 @@ namespace RalsaZo.DataAccess.Catalog
         #region Delete
         public void Delete(int SizeID)
         {
-            var cacheKey2 = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
-            Utils.RedisHelper.DeleteCache(logger, cacheKey2);
+            var cacheKey = $"dbcache-sizelist-{installAttributes.ClientId.ToString()}";
+            Utils.RedisHelper.DeleteCache(logger, cacheKey);
 
             var sqlParameters = new DynamicParameters();
 

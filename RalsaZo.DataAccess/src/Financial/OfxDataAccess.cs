@@ -299,15 +299,15 @@ namespace RalsaZo.DataAccess.Financial
             var ofxEntries = new List<OfxFileEntry>();
 
             decimal returnValue;
-            int stringMemo = 0;
+            int memoColumnIndex = 0;
             // Finds the MEMO column by name, ignoring case. If more than one column matches, the
             // last one wins. A match at index 0 is treated as no match, because the check below is
-            // stringMemo > 0.
+            // memoColumnIndex > 0.
             for (int i = 0; tableFromXml.Columns.Count > i; i++)
             {
                 if (tableFromXml.Columns[i].ToString().Equals("MEMO", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    stringMemo = i;
+                    memoColumnIndex = i;
                 }
             }
 
@@ -357,7 +357,7 @@ namespace RalsaZo.DataAccess.Financial
                         Code = code,
                         Date = stringValue,
                         Description =
-                           stringMemo > 0 ? dataRow[stringMemo].ToString():
+                           memoColumnIndex > 0 ? dataRow[memoColumnIndex].ToString():
                             tableFromXml.Columns.Count > 5 ? dataRow[5].ToString() :
                             tableFromXml.Columns.Count > 7 ? dataRow[7].ToString() :
                             null,

@@ -45,13 +45,13 @@ namespace RalsaZo.DataAccess.Fiscal
                 return (ide == null ? "" : ide.Attribute("Id").Value).Replace("NFe", "");
             }
           
-            var doc2 = new System.Xml.XmlDocument();
+            var xmlDocument = new System.Xml.XmlDocument();
 
-            doc2.LoadXml(xml);
+            xmlDocument.LoadXml(xml);
 
             // Throws if no chNFe element exists, because SelectSingleNode returns null. Both
             // document kinds must therefore carry chNFe somewhere.
-            string accessKey = doc2.SelectSingleNode("//*[local-name()='chNFe']").InnerXml; 
+            string accessKey = xmlDocument.SelectSingleNode("//*[local-name()='chNFe']").InnerXml; 
             // Fixed positions in the access key: 2 chars of state code at 0, model at 20, series
             // at 22..24, number at 25..33. A key shorter than 34 chars throws
             // ArgumentOutOfRangeException.

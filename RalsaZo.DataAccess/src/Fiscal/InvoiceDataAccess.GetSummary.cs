@@ -52,22 +52,22 @@ namespace RalsaZo.DataAccess.Fiscal
             invoice.InvoiceControl = result.Result8;
             // The first status-58 control entry supplies the XML URL only when the invoice itself
             // has none; an existing XmlUrl is never overwritten.
-            var airesult = invoice.InvoiceControl
+            var invoiceControlXml = invoice.InvoiceControl
                             .Where(x => x.SendStatusID == 58)
                             .FirstOrDefault();
-            if (string.IsNullOrEmpty(invoice.XmlUrl) && airesult != null 
-                                                    && !string.IsNullOrEmpty(airesult.XmlUrl))
+            if (string.IsNullOrEmpty(invoice.XmlUrl) && invoiceControlXml != null 
+                                                    && !string.IsNullOrEmpty(invoiceControlXml.XmlUrl))
             {
-                invoice.XmlUrl = airesult.XmlUrl;
+                invoice.XmlUrl = invoiceControlXml.XmlUrl;
             }
 
             // The latest status-61 entry in result order wins, so a newer protocol URL replaces
             // the stored one.
-            var aiprotocolo = invoice.InvoiceControl.Where(x => x.SendStatusID == 61).LastOrDefault();
-            if (aiprotocolo != null && !string.IsNullOrEmpty(aiprotocolo.XmlUrl))
+            var invoiceProtocolXml = invoice.InvoiceControl.Where(x => x.SendStatusID == 61).LastOrDefault();
+            if (invoiceProtocolXml != null && !string.IsNullOrEmpty(invoiceProtocolXml.XmlUrl))
             {
-                if (invoice.ProtocolXmlUrl != aiprotocolo.XmlUrl)
-                    invoice.ProtocolXmlUrl = aiprotocolo.XmlUrl;
+                if (invoice.ProtocolXmlUrl != invoiceProtocolXml.XmlUrl)
+                    invoice.ProtocolXmlUrl = invoiceProtocolXml.XmlUrl;
             }
 
             // Result set 9 holds all addresses of the invoice person and is attached only when a
@@ -162,12 +162,12 @@ namespace RalsaZo.DataAccess.Fiscal
                 // using the same TaxCfopID; CFOPs used by no item keep their Cfop unset.
                 foreach (var tax in invoice.TransactionNature.CfopList)
                 {
-                    var ok = invoice.Items.FirstOrDefault(x => x.TaxCfopID == tax.TaxCfopID);
-                    if (ok != null)
+                    var itemWithCfop = invoice.Items.FirstOrDefault(x => x.TaxCfopID == tax.TaxCfopID);
+                    if (itemWithCfop != null)
                         tax.Cfop = new TaxCfop()
                         {
-                            TaxCfopID = ok.TaxCfopID.Value,
-                            Code = ok.TaxCfopCode
+                            TaxCfopID = itemWithCfop.TaxCfopID.Value,
+                            Code = itemWithCfop.TaxCfopCode
                         };
                 }
             }

@@ -74,18 +74,18 @@ namespace RalsaZo.DataAccess.Partners
 
             // Only the first returned row is used. Items are then filtered by that row's
             // CredentialId, so items belonging to other rows are dropped.
-            var oresult = queryResult.Result1.FirstOrDefault();
+            var credential = queryResult.Result1.FirstOrDefault();
 
-            if (oresult == null)
+            if (credential == null)
             {
                 return null;
             }
 
             var items = queryResult.Result2;
 
-            oresult.Items = items.Where(x => x.CredentialID == oresult.CredentialId).ToList();
+            credential.Items = items.Where(x => x.CredentialID == credential.CredentialId).ToList();
 
-            return oresult;
+            return credential;
         }
 
         public void Insert(List<Credential> credentialList)
