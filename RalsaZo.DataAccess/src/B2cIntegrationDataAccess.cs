@@ -124,9 +124,7 @@ namespace RalsaZo.DataAccess
             parms.Add("InstallID", installAttributes.ClientId);
             parms.Add("ItemGridID", itemGridId);
 
-            var b2cItem = Database.QueryFirstOrDefault<B2cItemGrid>("B2cItemGridGetByItemGridId", parms, logger, commandType: CommandType.StoredProcedure);
-
-            return b2cItem;
+            return Database.QueryFirstOrDefault<B2cItemGrid>("B2cItemGridGetByItemGridId", parms, logger, commandType: CommandType.StoredProcedure);
         }
 
         public void B2cItemInsertUpdateList(List<B2cItem> b2cItemList)
@@ -332,9 +330,7 @@ namespace RalsaZo.DataAccess
             parms.Add("InstallID", installAttributes.ClientId);
             parms.Add("orderEcommerceID", orderEcommerceID);
 
-            var b2cClient = Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByB2cID", parms, logger, commandType: CommandType.StoredProcedure);
-
-            return b2cClient;
+            return Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByB2cID", parms, logger, commandType: CommandType.StoredProcedure);
         }
 
         //Pedido ECommerce
@@ -345,9 +341,7 @@ namespace RalsaZo.DataAccess
             parms.Add("InstallID", installAttributes.ClientId);
             parms.Add("OrderNumber", orderNumber);
 
-            var b2cClient = Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByOrderNumber", parms, logger, commandType: CommandType.StoredProcedure);
-
-            return b2cClient;
+            return Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByOrderNumber", parms, logger, commandType: CommandType.StoredProcedure);
         }
 
         //Pedido APP
@@ -358,9 +352,7 @@ namespace RalsaZo.DataAccess
             parms.Add("InstallID", installAttributes.ClientId);
             parms.Add("orderAppID", orderAppID);
 
-            var b2cClient = Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByAppID", parms, logger, commandType: CommandType.StoredProcedure);
-
-            return b2cClient;
+            return Database.QueryFirstOrDefault<B2cSaleOrder>("B2cSaleOrderGetByAppID", parms, logger, commandType: CommandType.StoredProcedure);
         }
 
         /// <summary>
@@ -374,9 +366,7 @@ namespace RalsaZo.DataAccess
             parms.Add("InstallID", installAttributes.ClientId);
             parms.Add("IsError", isError);
 
-            var b2cClient = Database.Query<B2cSaleOrder>("B2cSaleOrderGetList", parms, logger);
-
-            return b2cClient;
+            return Database.Query<B2cSaleOrder>("B2cSaleOrderGetList", parms, logger);
         }
         
         public PagedList<B2cSaleOrder> B2cSaleOrderPagedList(int page, int pageSize)

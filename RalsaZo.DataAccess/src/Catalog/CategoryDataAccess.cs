@@ -187,9 +187,7 @@ namespace RalsaZo.DataAccess.Catalog
                 parameters.Add("SearchTerm", SearchTerm);
             }
 
-            var category = Database.ExecutePagedList<Category>("CategoryPagedList", page, pageSize, parameters, logger);
-
-            return category;
+            return Database.ExecutePagedList<Category>("CategoryPagedList", page, pageSize, parameters, logger);
         }
 
         //Insert Category with subcategory details

@@ -377,9 +377,7 @@ namespace RalsaZo.DataAccess.Financial
             parameters.Add("StartDate", startDate);
             parameters.Add("EndDate", endDate);
 
-            var queryResult = Database.Query<FinancialEvent>("OfxListEventsByInterval", parameters, logger);
-
-            return queryResult;
+            return Database.Query<FinancialEvent>("OfxListEventsByInterval", parameters, logger);
         }
 
         /// <summary>

@@ -45,9 +45,7 @@ namespace RalsaZo.DataAccess.Partners
             var parameter = new DynamicParameters();
 
             // Get data from the store procedure.
-            var installList = Database.Query<int>("BoaVistaGetInstallList", parameter, logger);
-
-            return installList;
+            return Database.Query<int>("BoaVistaGetInstallList", parameter, logger);
         }
 
         /// <summary>
@@ -62,9 +60,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("cnpj", cnpj);
 
             // Get data from the store procedure.
-            var installList = Database.QuerySingleOrDefault<int>("BoaVistaGetInstallFromCnpj", parameter, logger);
-
-            return installList;
+            return Database.QuerySingleOrDefault<int>("BoaVistaGetInstallFromCnpj", parameter, logger);
         }
 
         /// <summary>
@@ -328,9 +324,7 @@ namespace RalsaZo.DataAccess.Partners
             var parameter = new DynamicParameters();
 
             // Get data from the store procedure.
-            var installList = Database.Query<TrackingLog>("BoaVistaTrackingLogList", parameter, logger);
-
-            return installList;
+            return Database.Query<TrackingLog>("BoaVistaTrackingLogList", parameter, logger);
         }
 
         /// <summary>

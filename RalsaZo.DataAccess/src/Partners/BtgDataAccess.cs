@@ -63,9 +63,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("cnpj", cnpj);
 
             // Get data from the store procedure.
-            var installList = Database.ExecuteScalar<int>("BtgGetActiveInstallFromCnpj", parameter, logger);
-
-            return installList;
+            return Database.ExecuteScalar<int>("BtgGetActiveInstallFromCnpj", parameter, logger);
         }
 
         public int BtgGetInstallFromCnpj(string cnpj)
@@ -74,9 +72,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("cnpj", cnpj);
 
             // Get data from the store procedure.
-            var installList = Database.ExecuteScalar<int>("BtgGetInstallFromCnpj", parameter, logger);
-
-            return installList;
+            return Database.ExecuteScalar<int>("BtgGetInstallFromCnpj", parameter, logger);
         }
     }
 }

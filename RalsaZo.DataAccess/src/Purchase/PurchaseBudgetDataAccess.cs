@@ -773,9 +773,7 @@ namespace RalsaZo.DataAccess.Purchase
             {
                 Params.Add("expirationDateTo", expirationDateTo);
             }
-            List<PurchaseBudgetExport> pagedList = Utils.Database.Query<PurchaseBudgetExport>("PurchaseBudgetExport", Params, logger);
-
-            return pagedList;
+            return Utils.Database.Query<PurchaseBudgetExport>("PurchaseBudgetExport", Params, logger);
         }
     }
 }
