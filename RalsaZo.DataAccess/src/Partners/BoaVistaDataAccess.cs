@@ -45,9 +45,7 @@ namespace RalsaZo.DataAccess.Partners
             var parameter = new DynamicParameters();
 
             // Get data from the store procedure.
-            var installList = Database.Query<int>("BoaVistaGetInstallList", parameter, logger);
-
-            return installList;
+            return Database.Query<int>("BoaVistaGetInstallList", parameter, logger);
         }
 
         /// <summary>
@@ -62,9 +60,7 @@ namespace RalsaZo.DataAccess.Partners
             parameter.Add("cnpj", cnpj);
 
             // Get data from the store procedure.
-            var installList = Database.QuerySingleOrDefault<int>("BoaVistaGetInstallFromCnpj", parameter, logger);
-
-            return installList;
+            return Database.QuerySingleOrDefault<int>("BoaVistaGetInstallFromCnpj", parameter, logger);
         }
 
         /// <summary>
@@ -252,8 +248,7 @@ namespace RalsaZo.DataAccess.Partners
 
             // This passes the command type explicitly, unlike the other calls here that rely on
             // the helper's default.
-            RemittanceContestation result = Database.QueryFirstOrDefault<RemittanceContestation>("BoaVistaRemittanceContestationGet", parameter, logger, CommandType.StoredProcedure);
-            return result;
+            return Database.QueryFirstOrDefault<RemittanceContestation>("BoaVistaRemittanceContestationGet", parameter, logger, CommandType.StoredProcedure);
         }
 
         /// <summary>
@@ -329,9 +324,7 @@ namespace RalsaZo.DataAccess.Partners
             var parameter = new DynamicParameters();
 
             // Get data from the store procedure.
-            var installList = Database.Query<TrackingLog>("BoaVistaTrackingLogList", parameter, logger);
-
-            return installList;
+            return Database.Query<TrackingLog>("BoaVistaTrackingLogList", parameter, logger);
         }
 
         /// <summary>
