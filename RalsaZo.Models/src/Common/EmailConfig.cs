@@ -91,7 +91,7 @@ namespace RalsaZo.Models.Common
         private string GetEmailFromMailAddress(MailAddress item)
         {
             if (item == null)
-                return (string)null;
+                return null;
             else
                 return item.Address;
         }
@@ -117,7 +117,7 @@ namespace RalsaZo.Models.Common
         {
             // An empty list reads back as null, not as an empty string.
             if (list == null || list.Count == 0)
-                return (string)null;
+                return null;
 
             return string.Join(",", list.Select(a => a.Address).ToArray());
         }

@@ -425,8 +425,8 @@ namespace RalsaZo.Models.ZenvoVo
                 ret.InvoiceCarrierAddress = order.InvoiceCarrier.Address;
                 ret.InvoiceCarrierCity = order.InvoiceCarrier.City;
                 ret.InvoiceCarrierState = order.InvoiceCarrier.State;
-                // A null source stays null through this cast, and a value is converted to double.
-                ret.VolumeAmount = (double?)order.InvoiceCarrier.VolumeAmount;
+                // Both sides are double?, so a null source stays null.
+                ret.VolumeAmount = order.InvoiceCarrier.VolumeAmount;
                 ret.VolumeType = order.InvoiceCarrier.VolumeType;
                 ret.VolumeMark = order.InvoiceCarrier.VolumeMark;
                 ret.VolumeNumber = order.InvoiceCarrier.VolumeNumber;
@@ -437,7 +437,7 @@ namespace RalsaZo.Models.ZenvoVo
                 ret.AnttCode = order.InvoiceCarrier.AnttCode;
                 ret.ExpectedDeliveryDate = order.InvoiceCarrier.ExpectedDeliveryDate;
                 ret.FareClassID = order.InvoiceCarrier.FareClassID;
-                ret.FareValue = (double?)order.InvoiceCarrier.FareValue;
+                ret.FareValue = order.InvoiceCarrier.FareValue;
                 ret.DraftNumber = order.InvoiceCarrier.DraftNumber;
                 ret.OperationNumber = order.InvoiceCarrier.OperationNumber;
                 ret.FareCode = order.InvoiceCarrier.FareCode;
@@ -454,8 +454,8 @@ namespace RalsaZo.Models.ZenvoVo
                 ret.DanfeCTeOrigin = order.InvoiceCarrier.DanfeCTeOrigin;
                 ret.RailwayFlow = order.InvoiceCarrier.RailwayFlow;
                 ret.RailwayInvolvedList = order.InvoiceCarrier.RailwayInvolvedList;
-                ret.InstallmentAFRMM = (double?)order.InvoiceCarrier.InstallmentAFRMM;
-                ret.AdditionalShipping = (double?)order.InvoiceCarrier.AdditionalShipping;
+                ret.InstallmentAFRMM = order.InvoiceCarrier.InstallmentAFRMM;
+                ret.AdditionalShipping = order.InvoiceCarrier.AdditionalShipping;
                 ret.ShipIdentification = order.InvoiceCarrier.ShipIdentification;
                 ret.FerryList = order.InvoiceCarrier.FerryList;
                 ret.TripNumber = order.InvoiceCarrier.TripNumber;

@@ -134,7 +134,7 @@ namespace RalsaZo.Models.ZenvoVo
                     itemInfo.ItemUnitName = item.ItemUnit.Name;
                     itemInfo.ItemUnitCode = item.ItemUnit.Code;
                 }
-                itemInfo.CstDigit = (int?)item.Item.CstID;
+                itemInfo.CstDigit = item.Item.CstID;
                 itemInfo.TaxItemTypeID = item.Item.TaxItemTypeID;
                 if (item.Item.TaxItemType != null)
                 {
@@ -200,7 +200,7 @@ namespace RalsaZo.Models.ZenvoVo
                 {
                     itemInfo.TaxItemTypeName = item.Item.TaxItemType.Name;
                 }
-                itemInfo.CstDigit = (int?)item.Item.CstID;
+                itemInfo.CstDigit = item.Item.CstID;
                 if (item.Item.Ncm != null)
                 {
                     itemInfo.NcmCode = item.Item.Ncm.NcmCode;
@@ -350,7 +350,7 @@ namespace RalsaZo.Models.ZenvoVo
                     itemInfo.ItemUnitName = item.ItemUnit.Name;
                     itemInfo.ItemUnitCode = item.ItemUnit.Code;
                 }
-                itemInfo.CstDigit = (int?)item.Item.CstID;
+                itemInfo.CstDigit = item.Item.CstID;
                 itemInfo.TaxItemTypeID = item.Item.TaxItemTypeID;
                 if (item.Item.TaxItemType != null)
                 {
