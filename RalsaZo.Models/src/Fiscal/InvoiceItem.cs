@@ -617,12 +617,12 @@ namespace RalsaZo.Models.Fiscal
             Value = Math.Round(orderItem.Value, 2);
             
             //Valor do produto / serviço (quantidade * valor unitario).
-            double ten = Math.Pow(10, 2);
+            double multiplier = Math.Pow(10, 2);
             // Uses the unrounded orderItem.Value, not the rounded Value. The multiply and divide
-            // by ten cancel out. Convert.ToDecimal keeps about 15 significant digits, which clears
+            // by 100 cancel out. Convert.ToDecimal keeps about 15 significant digits, which clears
             // binary noise before rounding half away from zero. Example: Amount 3 × Value 1.115
             // gives 3.3449999... as a double, then 3.345 as a decimal, then 3.35.
-            var salesTotalValueToFloat = (double)Math.Round(Convert.ToDecimal(orderItem.Amount * orderItem.Value * ten / ten), 2,
+            var salesTotalValueToFloat = (double)Math.Round(Convert.ToDecimal(orderItem.Amount * orderItem.Value * multiplier / multiplier), 2,
             MidpointRounding.AwayFromZero); // Número arredondado
             // If the parse below fails, this stays 0 and Total becomes 0.
             decimal salesTotalValue = 0;
@@ -631,7 +631,7 @@ namespace RalsaZo.Models.Fiscal
             // Rounds again to two places, half away from zero. For an already rounded value the
             // result is the same, e.g. 3.35 × 100 = 335, then 3.35. Total is quantity × price
             // only. The discount is not subtracted.
-            Total = Math.Round( ((double)salesTotalValue * ten), MidpointRounding.AwayFromZero) / ten; // Converte o resultado da primeira multiplicação de volta para o número decimal original 
+            Total = Math.Round( ((double)salesTotalValue * multiplier), MidpointRounding.AwayFromZero) / multiplier; // Converte o resultado da primeira multiplicação de volta para o número decimal original 
 
             //Valor o desconto do item.
             Discount = orderItem.Discount;
