@@ -123,8 +123,7 @@ namespace RalsaZo.Models.Common
             // The conversion starts from UtcNow, so the result does not depend on the server's own
             // zone unless no zone is set.
             var timeZone = this.TimeZone == null ? TimeZoneInfo.Local : this.TimeZone;
-            var result = TimeZoneInfo.ConvertTime(DateTime.UtcNow, timeZone);
-            return result;
+            return TimeZoneInfo.ConvertTime(DateTime.UtcNow, timeZone);
         }
 
         public override string ToString()
