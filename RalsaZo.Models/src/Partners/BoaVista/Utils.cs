@@ -34,7 +34,7 @@ namespace RalsaZo.Models.Partners.BoaVista
         /// Returns the date as day, month, then four-digit year, so 5 March 2021 gives "05032021".
         /// Returns an empty string when the date is absent and not required.
         /// </summary>
-        public static string formatDateToMMDDYYYY(string fieldName, DateTime? dateToConvert, bool isRequired)
+        public static string formatDateToDDMMYYYY(string fieldName, DateTime? dateToConvert, bool isRequired)
         {
             if (!dateToConvert.HasValue && isRequired)
             {
