@@ -566,7 +566,7 @@ namespace RalsaZo.Models.Fiscal
             {
                 // A null or 0 type becomes type 1 with a fixed name. This overrides any name
                 // copied from the order line.
-                TaxItemTypeID = 1;
+                TaxItemTypeID = (int)TaxItemTypeEnum.MercadoriaRevenda;
                 TaxItemTypeName = "Mercadoria para revenda";
             }
 

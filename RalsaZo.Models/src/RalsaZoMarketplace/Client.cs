@@ -43,7 +43,7 @@ namespace RalsaZo.Models.RalsaZoMarketplace
             {
                 return null;
             }
-            return this.ClientAddresses.Where(a => a.AddressTypeID == 2).FirstOrDefault();
+            return this.ClientAddresses.Where(a => a.AddressTypeID == (int)AddressTypeEnum.Billing).FirstOrDefault();
         }
 
         [System.Obsolete("Não utilize o construtor vazio do domínio, ele é utilizado somente para serialização")]
