@@ -395,7 +395,7 @@ namespace RalsaZo.Models.Fiscal
 
             var infQ = CTe.infCTeNorm.infCarga?.infQ;
 
-            var invoice = new InvoiceCarrier
+            var invoiceCarrier = new InvoiceCarrier
             {
                 CnpjCpf = emit.CNPJ ?? emit.CPF,
                 Ie = emit.IE,
@@ -442,7 +442,7 @@ namespace RalsaZo.Models.Fiscal
                 State = CTe.ide.UFEnv ?? emitAddress.UF
             };
 
-            return invoice;
+            return invoiceCarrier;
         }
 
         /// <summary>
