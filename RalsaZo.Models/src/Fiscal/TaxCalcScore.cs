@@ -1,7 +1,7 @@
 namespace RalsaZo.Models.Fiscal
 {
     /// <summary>
-    /// GetScore of the ITaxCalcInvoice rules, scored as 010's TaxMatrix scores its own.
+    /// GetScore of the ITaxCalcInvoice rules, scored as RalsaZo.InvoiceIssuer's TaxMatrix scores its own.
     /// </summary>
     internal static class TaxCalcScore
     {
