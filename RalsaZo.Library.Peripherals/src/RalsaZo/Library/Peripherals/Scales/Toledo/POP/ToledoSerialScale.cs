@@ -29,13 +29,13 @@ namespace RalsaZo.Library.Peripherals.Scales.Toledo.POP
                 // A null SerialPort throws here and is reported as a configuration failure.
                 this.CurrentSerialPort = regex.Replace(configuration.SerialPort!, "");
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível configurar a balança. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível configurar a balança. Erro: {ex.Message}", ex);
             }
         }
 
@@ -58,17 +58,17 @@ namespace RalsaZo.Library.Peripherals.Scales.Toledo.POP
                 CloseSerialPort();
                 return result;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new Exception($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new Exception($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (InvalidOperationException iec)
+            catch (InvalidOperationException ex)
             {
-                throw new Exception(iec.Message);
+                throw new Exception(ex.Message);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível ler o peso. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível ler o peso. Erro: {ex.Message}", ex);
             }
         }
 
@@ -110,15 +110,15 @@ namespace RalsaZo.Library.Peripherals.Scales.Toledo.POP
                 IsSerialPortOpened = true;
                 this.CurrentSerialPort = serialPort;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
                 CloseSerialPort();
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
                 CloseSerialPort();
-                throw new Exception($"Não foi possível abrir a porta serial. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível abrir a porta serial. Erro: {ex.Message}", ex);
             }
         }
 
@@ -129,13 +129,13 @@ namespace RalsaZo.Library.Peripherals.Scales.Toledo.POP
                 ToledoInterop.FechaPorta();
                 IsSerialPortOpened = false;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível fechar a porta serial. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível fechar a porta serial. Erro: {ex.Message}", ex);
             }
         }
 

@@ -28,13 +28,13 @@ namespace RalsaZo.Library.Peripherals.Scales.Urano.POP
                 UranoInterop.AlteraModeloBalanca(3);
                 this.CurrentSerialPort = configuration.SerialPort;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível configurar a balança. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível configurar a balança. Erro: {ex.Message}", ex);
             }
         }
 
@@ -52,19 +52,19 @@ namespace RalsaZo.Library.Peripherals.Scales.Urano.POP
                 CloseSerialPort();
                 return result;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new Exception($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new Exception($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (InvalidOperationException iec)
+            catch (InvalidOperationException ex)
             {
                 // Rethrows with the message only, dropping the original stack trace and exception
                 // type.
-                throw new Exception(iec.Message);
+                throw new Exception(ex.Message);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível ler o peso. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível ler o peso. Erro: {ex.Message}", ex);
             }
         }
 
@@ -121,16 +121,16 @@ namespace RalsaZo.Library.Peripherals.Scales.Urano.POP
                 IsSerialPortOpened = true;
                 this.CurrentSerialPort = serialPort;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
                 // Closing on failure resets IsSerialPortOpened before the error is rethrown.
                 CloseSerialPort();
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
                 CloseSerialPort();
-                throw new Exception($"Não foi possível abrir a porta serial. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível abrir a porta serial. Erro: {ex.Message}", ex);
             }
         }
 
@@ -141,13 +141,13 @@ namespace RalsaZo.Library.Peripherals.Scales.Urano.POP
                 UranoInterop.FechaPortaSerial();
                 IsSerialPortOpened = false;
             }
-            catch (ExternalException excr)
+            catch (ExternalException ex)
             {
-                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {excr.ErrorCode}", excr);
+                throw new ExternalException($"Ocorreu um erro na comunicação com a biblioteca LePeso.dll. Favor entrar em contato com o suporte. HRESULT: {ex.ErrorCode}", ex);
             }
-            catch (Exception ecr)
+            catch (Exception ex)
             {
-                throw new Exception($"Não foi possível fechar a porta serial. Erro: {ecr.Message}", ecr);
+                throw new Exception($"Não foi possível fechar a porta serial. Erro: {ex.Message}", ex);
             }
         }
 
