@@ -90,12 +90,12 @@ namespace RalsaZo.Library.Peripherals
             if (pNumber <= 0)
                 return " ";
 
-            string tmp = "";
+            string spaces = "";
             for (int i = 0; i < pNumber; i++)
             {
-                tmp += " ";
+                spaces += " ";
             }
-            return tmp;
+            return spaces;
         }
 
         public string retira_acentos(string palavra)

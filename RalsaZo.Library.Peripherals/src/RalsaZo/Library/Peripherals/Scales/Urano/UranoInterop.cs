@@ -22,7 +22,7 @@ namespace RalsaZo.Library.Peripherals.Scales.Urano
         public static extern void AlteraModoOperacao(uint modoOperacao);
 
         [DllImport("LePeso.dll", EntryPoint = "_AlteraModeloBalanca", CallingConvention = CallingConvention.Cdecl)]
-        public static extern void AlteraModeloBalanca(uint modoOperacao);
+        public static extern void AlteraModeloBalanca(uint modelo);
 
         /// <summary>
         /// The native call returns a pointer to an ANSI string; the text is copied into a managed
