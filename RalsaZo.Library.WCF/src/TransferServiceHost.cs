@@ -106,13 +106,11 @@ namespace RalsaZo.Library.WCF
 
         void webClient_DownloadDataCompleted(object sender, DownloadDataCompletedEventArgs e)
         {
-            WebClient webClient = (WebClient)sender;
             if (e.Error != null)
             {
                 if (e.Error is WebException)
                 {
                     var webEx = (WebException)e.Error;
-                    var rr = (HttpWebResponse)webEx.Response;
                     if (CheckServiceCompleted != null)
                         CheckServiceCompleted(false, null, webEx);
                 }
