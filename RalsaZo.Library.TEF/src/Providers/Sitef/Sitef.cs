@@ -40,13 +40,13 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                 String date = dateTime.ToString("yyyyMMdd");
                 String time = dateTime.ToString("HHmmss");
 
-                String amount = results.FirstOrDefault(x => x.Label == "160").Value;
-                String nsu = results.FirstOrDefault(x => x.Label == "138").Value;
-                String authorize = results.FirstOrDefault(x => x.Label == "134").Value;
+                String couponNumber = results.FirstOrDefault(x => x.Label == "160").Value;
+                String value = results.FirstOrDefault(x => x.Label == "138").Value;
+                String nsu = results.FirstOrDefault(x => x.Label == "134").Value;
 
-                // Function 200 is started with the NSU in the value slot and the authorization
-                // code (134) passed as nsu.
-                return InternalStartTransaction(200, nsu, amount, date, time, tefRequest.Operator, authorize).GetResponse();
+                // Function 200 is started with the sale's value (138) and its host NSU (134), the
+                // fields SaveCurrentTransactionInfo saves under those labels.
+                return InternalStartTransaction(200, value, couponNumber, date, time, tefRequest.Operator, nsu).GetResponse();
             }
             catch (Exception ex)
             {
@@ -82,7 +82,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                     return this.ContinueTransaction("-1");
                 }
 
-                string amount = results.FirstOrDefault(x => x.Label == "160")?.Value;
+                string couponNumber = results.FirstOrDefault(x => x.Label == "160")?.Value;
                 string date = results.FirstOrDefault(x => x.Label == "575")?.Value;
                 string time = results.FirstOrDefault(x => x.Label == "576")?.Value;
 
@@ -97,7 +97,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
 
                 // The result code of the finalize call is ignored. Success is reported unless an
                 // exception happens.
-                this.InternalEndTransaction(tefConfirmation.Confirm, amount, date, time, extraParameters);
+                this.InternalEndTransaction(tefConfirmation.Confirm, couponNumber, date, time, extraParameters);
             }
             catch (Exception ex)
             {
@@ -207,15 +207,15 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                 return response.GetResponse();
             }
 
-            byte[] buffer = TEFUtils.StringToBuffer(tefConfig.ServerAddress);
-            byte[] buffer1 = TEFUtils.StringToBuffer(tefConfig.Store);
-            byte[] buffer2 = TEFUtils.StringToBuffer(tefConfig.Terminal);
+            byte[] serverAddress = TEFUtils.StringToBuffer(tefConfig.ServerAddress);
+            byte[] store = TEFUtils.StringToBuffer(tefConfig.Store);
+            byte[] terminal = TEFUtils.StringToBuffer(tefConfig.Terminal);
             // The extra setting carries the document number and pinpad port. The version is
             // appended after a comma only when it is present.
             byte[] configExtra = TEFUtils.StringToBuffer(String.Format("[[ParmsClient=1={0};2=SOFTWARE_HOUSE_CNPJ];[PortaPinPad={1}{2}]]", tefConfig.DocumentNumber, tefConfig.PinpadPort, String.IsNullOrEmpty(tefConfig.Version) ? "" : "," + tefConfig.Version));
 
             response = new SitefResponse();
-            int result = Interop.ConfiguraIntSiTefInterativoEx(buffer, buffer1, buffer2, 0, configExtra);
+            int result = Interop.ConfiguraIntSiTefInterativoEx(serverAddress, store, terminal, 0, configExtra);
             if (result == 0)
             {
                 // Pending transactions are checked only on the first successful setup. The warning
@@ -259,18 +259,16 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
 
         public override TEFResponse StartTransaction(TEFRequest tefRequest, DateTime tefDate)
         {
-            // The coupon number is held in amount and the formatted value in value. They go to
-            // InternalStartTransaction in that order, as totalValue and couponNumber.
-            string amount = tefRequest.CouponNumber;
+            string couponNumber = tefRequest.CouponNumber;
             string date = TEFUtils.FormatToTEFDate(tefRequest.CouponDate);
             string time = TEFUtils.FormatToTEFTime(tefRequest.CouponDate);
             string value = TEFUtils.FormatToTEFValue(tefRequest.Value).ToString();
 
-            SitefResponse sitefResponse = this.response = InternalStartTransaction(0, value, amount, date, time, tefRequest.Operator);
+            SitefResponse sitefResponse = this.response = InternalStartTransaction(0, value, couponNumber, date, time, tefRequest.Operator);
 
             // Must run after the start so the warning replaces the first prompt of the new
             // transaction.
-            WarnCancelIfNeeded(amount, date, sitefResponse);
+            WarnCancelIfNeeded(couponNumber, date, sitefResponse);
 
             return sitefResponse.GetResponse();
         }
@@ -638,16 +636,15 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
                     }
                 case -5:
                     {
-                        // The labels read into these names are 160 (coupon) and 575 (date), which
-                        // are then used as coupon number and date.
-                        var transactionId = GetSelecionOptionFromResult(160)?.Value;
-                        var nsu = GetSelecionOptionFromResult(575)?.Value;
+                        // Labels 160 and 575 hold the coupon number and date.
+                        var couponNumber = GetSelecionOptionFromResult(160)?.Value;
+                        var couponDate = GetSelecionOptionFromResult(575)?.Value;
 
                         // On a communication loss (-5), pending transactions for the coupon are
                         // undone and the cashier is warned. Otherwise the flow just ends.
-                        if (HasPendentTransactions(transactionId, nsu))
+                        if (HasPendentTransactions(couponNumber, couponDate))
                         {
-                            CancelPendentTransactions(transactionId, nsu);
+                            CancelPendentTransactions(couponNumber, couponDate);
                             this.InternalWarnUser("As transações vinculadas a este cupom foram canceladas", response);
                         }
                         else
