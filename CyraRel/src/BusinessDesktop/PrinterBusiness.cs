@@ -45,8 +45,8 @@ namespace CyraRel.BusinessDesktop
         /// </summary>
         public List<PrinterInfo> ListPrinters()
         {
-            List<PrinterInfo> value = new List<PrinterInfo>();
-            PrinterInfo valueDefault = null;
+            List<PrinterInfo> printers = new List<PrinterInfo>();
+            PrinterInfo defaultPrinter = null;
 
             ManagementObjectSearcher searcher = new ManagementObjectSearcher("SELECT * from Win32_Printer");
             foreach (ManagementObject printer in searcher.Get())
@@ -68,18 +68,18 @@ namespace CyraRel.BusinessDesktop
                 // instead of falling into alphabetical order.
                 if (newPrinterInfo.IsDefault)
                 {
-                    valueDefault = newPrinterInfo;
+                    defaultPrinter = newPrinterInfo;
                     continue;
                 }
-                value.Add(newPrinterInfo);
+                printers.Add(newPrinterInfo);
             }
 
-            value = value.OrderBy(a => a.DisplayName).ToList();
+            printers = printers.OrderBy(a => a.DisplayName).ToList();
 
-            if (valueDefault != null)
-                value.Insert(0, valueDefault);
+            if (defaultPrinter != null)
+                printers.Insert(0, defaultPrinter);
 
-            return value;
+            return printers;
         }
 
         /// <summary>
@@ -241,10 +241,10 @@ namespace CyraRel.BusinessDesktop
             point = PrintLine(e, "DESCRIÇÃO".PadRight(20) + "QTD".PadRight(4) + "VL.UNIT".PadRight(8) + "VL.ITEM".PadRight(8), this.fontSmallBold, point);
             point = PrintLine(e, "----------------------------------------", this.fontSmallBold, point);
 
-            var subtotalAmount = listItems.Where(x => (!x.IsCanceled)).OrderBy(c => c.ItemName).ToList();
+            var subtotalItems = listItems.Where(x => (!x.IsCanceled)).OrderBy(c => c.ItemName).ToList();
             double amount = 0;
 
-            foreach (var item in subtotalAmount)
+            foreach (var item in subtotalItems)
             {
                 // Names are cut to 18 characters and padded to 20, so a space always separates the
                 // name from the quantity column.
@@ -273,7 +273,7 @@ namespace CyraRel.BusinessDesktop
             var total = amount + tip;
             // A missing or zero ClientQuantity is taken as one person, so the per-person value is
             // the whole total.
-            var quantity = consumption.ClientQuantity.GetValueOrDefault() > 0 ? total / consumption.ClientQuantity.Value : total;
+            var valuePerPerson = consumption.ClientQuantity.GetValueOrDefault() > 0 ? total / consumption.ClientQuantity.Value : total;
 
             point = PrintLine(e, "----------------------", this.fontBigger, point);
 
@@ -284,7 +284,7 @@ namespace CyraRel.BusinessDesktop
 
             point = PrintLine(e, string.Format("TEMPO DE PERMANENCIA: {0}", "*******"), this.fontSmallBold, point);
             point = PrintLine(e, string.Format("NUMERO DE PESSOAS: {0}", consumption.ClientQuantity), this.fontSmallBold, point);
-            point = PrintLine(e, string.Format("VALOR POR PESSOAS: {0}", quantity.ToString("0.00")), this.fontSmallBold, point);
+            point = PrintLine(e, string.Format("VALOR POR PESSOAS: {0}", valuePerPerson.ToString("0.00")), this.fontSmallBold, point);
             if(consumption.ClientAlias != null)
             {
             point = PrintLine(e, string.Format("IDENTIFICAÇÃO : {0}", consumption.ClientAlias), this.fontSmallBold, point);
@@ -330,53 +330,53 @@ namespace CyraRel.BusinessDesktop
             point = PrintLine(e, "QTD".PadRight(8) + "PRODUTO", this.fontMediumBold, point);
             point = PrintLine(e, "----------------------", this.fontBigger, point);
 
-            var temp = new List<ConsumptionItem>();
+            var mergedItems = new List<ConsumptionItem>();
 
             // Round-tripping through JSON gives independent copies, so adding up amounts while
             // merging below does not change the caller's items.
-            var deserializeObject = JsonConvert.DeserializeObject<List<ConsumptionItem>>(JsonConvert.SerializeObject(listItems.Where(x => x.IsNew && !x.IsCanceled)));
+            var newItems = JsonConvert.DeserializeObject<List<ConsumptionItem>>(JsonConvert.SerializeObject(listItems.Where(x => x.IsNew && !x.IsCanceled)));
 
-            foreach (var item in deserializeObject)
+            foreach (var item in newItems)
             {
                 // New items with the same item, notes and observation are merged into one line
                 // whose amount is the sum, e.g. two lines of 1 become one line of 2.
-                // SingleOrDefault is safe because temp never holds two matches.
-                var tempFirstItem = temp.SingleOrDefault(x => x.ItemID == item.ItemID && x.ItemNotes == item.ItemNotes && x.ItemObservation == item.ItemObservation);
+                // SingleOrDefault is safe because mergedItems never holds two matches.
+                var mergedItem = mergedItems.SingleOrDefault(x => x.ItemID == item.ItemID && x.ItemNotes == item.ItemNotes && x.ItemObservation == item.ItemObservation);
 
-                if (tempFirstItem == null)
+                if (mergedItem == null)
                 {
-                    temp.Add(item);
+                    mergedItems.Add(item);
                 }
                 else
                 {
-                    tempFirstItem.ItemAmount += item.ItemAmount;
+                    mergedItem.ItemAmount += item.ItemAmount;
                 }
             }
 
-            if (temp.Count() > 0)
+            if (mergedItems.Count() > 0)
                 point = PrintLine(e, "(NOVO)", this.fontMediumBold, point);
 
-            foreach (var item in temp)
+            foreach (var item in mergedItems)
             {
                 string textoItem = "";
                 // Item names are wrapped every 24 characters. Continuation lines are indented 7
                 // spaces so they line up under the name, after the 7-character quantity column.
-                int altura = 24;
-                string getString1 = item.ItemName.ToUpper();
-                if (getString1.Length < 24)
-                    altura = getString1.Length;
+                int largura = 24;
+                string remainingName = item.ItemName.ToUpper();
+                if (remainingName.Length < 24)
+                    largura = remainingName.Length;
                 // The amount uses three decimals with a comma separator, e.g. 1.5 prints as
                 // "1,500", padded to the 7-character column.
-                textoItem = ((string.Format("{0:0.000}", item.ItemAmount)).Replace(".", ",")).PadRight(7) + getString1.Substring(0, altura);
+                textoItem = ((string.Format("{0:0.000}", item.ItemAmount)).Replace(".", ",")).PadRight(7) + remainingName.Substring(0, largura);
                 point = PrintLine(e, textoItem, this.fontMediumBold, point);
-                getString1 = getString1.Length > altura ? getString1.Substring(altura, getString1.Length - altura) : "";
-                while (getString1 != "")
+                remainingName = remainingName.Length > largura ? remainingName.Substring(largura, remainingName.Length - largura) : "";
+                while (remainingName != "")
                 {
-                    if (getString1.Length < 24)
-                        altura = getString1.Length;
-                    textoItem = "       " + getString1.Substring(0, altura);
+                    if (remainingName.Length < 24)
+                        largura = remainingName.Length;
+                    textoItem = "       " + remainingName.Substring(0, largura);
                     point = PrintLine(e, textoItem, this.fontMediumBold, point);
-                    getString1 = getString1.Length > altura ? getString1.Substring(altura, getString1.Length - altura) : "";
+                    remainingName = remainingName.Length > largura ? remainingName.Substring(largura, remainingName.Length - largura) : "";
                 }
 
                 var notes = string.Empty;
@@ -520,21 +520,21 @@ namespace CyraRel.BusinessDesktop
             string subItemName = "";
             string lineItemName = "";
 
-            for (int expression = 0; expression < splitedName.Length; expression++)
+            for (int i = 0; i < splitedName.Length; i++)
             {
                 // The +1 counts the space before the word; a line is closed once adding the word
                 // would reach 24.
-                if (lineItemName.Length + splitedName[expression].Length + 1 < 24)
-                    lineItemName += (lineItemName.Length == 0 ? "" : " ") + splitedName[expression];
+                if (lineItemName.Length + splitedName[i].Length + 1 < 24)
+                    lineItemName += (lineItemName.Length == 0 ? "" : " ") + splitedName[i];
                 else
                 {
                     subItemName += " " + lineItemName + "\r\n";
-                    lineItemName = splitedName[expression];
+                    lineItemName = splitedName[i];
                 }
 
                 // The last line is added after the final word, because the loop only flushes lines
                 // on overflow.
-                if (expression == splitedName.Length - 1)
+                if (i == splitedName.Length - 1)
                     subItemName += " " + lineItemName;
             }
             return subItemName;
@@ -583,9 +583,9 @@ namespace CyraRel.BusinessDesktop
             Point point = new Point();
 
 
-            int maxLength = 32;
-            int maxLength1 = 41;
-            int maxLength2 = 23;
+            int maxLengthMediumBold = 32;
+            int maxLengthSmallBold = 41;
+            int maxLengthBigger = 23;
             string segmentacao = "-------------------------";
             
             // Any non-empty columns value switches to the narrower layout. The smaller fonts are
@@ -599,21 +599,21 @@ namespace CyraRel.BusinessDesktop
                 this.fontMediumBold = new Font("Courier New", 8, System.Drawing.FontStyle.Bold);
                 this.fontSmall = new Font("Courier New", 6);
                 this.fontSmallBold = new Font("Courier New", 6, System.Drawing.FontStyle.Bold);
-                maxLength2 = 19;
-                maxLength = 26;
-                maxLength1 = 36;
+                maxLengthBigger = 19;
+                maxLengthMediumBold = 26;
+                maxLengthSmallBold = 36;
                 segmentacao = "---------------------";
             }
 
             point = PrintLine(e, string.Empty, this.fontSmall, point);
-            point = PrintLine(e, GetCenteredText(companyName, maxLength), this.fontMediumBold, point);
+            point = PrintLine(e, GetCenteredText(companyName, maxLengthMediumBold), this.fontMediumBold, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
-            point = PrintLine(e, GetCenteredText(item.Name, maxLength2), this.fontBigger, point);
-            point = PrintLine(e, GetCenteredText(item.SaleValue.GetValueOrDefault().ToString("R$ #,##.00"),maxLength), this.fontMediumBold, point);
+            point = PrintLine(e, GetCenteredText(item.Name, maxLengthBigger), this.fontBigger, point);
+            point = PrintLine(e, GetCenteredText(item.SaleValue.GetValueOrDefault().ToString("R$ #,##.00"),maxLengthMediumBold), this.fontMediumBold, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
-            point = PrintLine(e, GetCenteredText(string.Format("PDV1 | {0}", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")), maxLength1), this.fontSmallBold, point);
+            point = PrintLine(e, GetCenteredText(string.Format("PDV1 | {0}", DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss")), maxLengthSmallBold), this.fontSmallBold, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
             point = PrintLine(e, segmentacao, this.fontBig, point);
             point = PrintLine(e, string.Empty, this.fontSmall, point);
