@@ -317,9 +317,9 @@ namespace CyraRel
             ResponseInvoice inquireResponse = null;
             ResponseInvoice calcAndSendResponse = null;
 
-            RalsaZo.InvoiceIssuer.Business.SoapClient business = new RalsaZo.InvoiceIssuer.Business.SoapClient(Utils.Log.GetLoggerInvoiceIssuer(0));
-            RalsaZo.InvoiceIssuer.Business.ProviderService business2 = new RalsaZo.InvoiceIssuer.Business.ProviderService(business);
-            InvoiceIssuerBusiness invoiceIssuerBusiness = new InvoiceIssuerBusiness(business2, Utils.Log.GetLoggerInvoiceIssuer(0), null);
+            RalsaZo.InvoiceIssuer.Business.SoapClient invoiceIssuerSoapClient = new RalsaZo.InvoiceIssuer.Business.SoapClient(Utils.Log.GetLoggerInvoiceIssuer(0));
+            RalsaZo.InvoiceIssuer.Business.ProviderService invoiceIssuerProviderService = new RalsaZo.InvoiceIssuer.Business.ProviderService(invoiceIssuerSoapClient);
+            InvoiceIssuerBusiness invoiceIssuerBusiness = new InvoiceIssuerBusiness(invoiceIssuerProviderService, Utils.Log.GetLoggerInvoiceIssuer(0), null);
             if (isSAT)
             {
                 var satBase = RalsaZo.Library.SAT.SatBase.Create(CyraRel.UtilsConfiguration.SatActivationCode, CyraRel.UtilsConfiguration.SatBrandEnum, CyraRel.UtilsConfiguration.SatVersion);
@@ -392,7 +392,7 @@ namespace CyraRel
                 response.InvoiceKey = requestInvoice.invoice.Danfe;
                 response.InvoiceNumber = long.TryParse(requestInvoice.invoice.Danfe.Substring(31, 6), out var invoiceNumber) ? invoiceNumber : 0L;
                 response.Protocol = requestInvoice.invoice.Protocol;
-                response.Code = int.TryParse(satResponse.ErrorCode, out var code2) ? code2 : 0;
+                response.Code = int.TryParse(satResponse.ErrorCode, out var errorCode) ? errorCode : 0;
                 response.QRCode = satResponse.QRCode;
 
                 RequestInvoice cancellationRequestInvoice = new RequestInvoice();
@@ -515,7 +515,7 @@ namespace CyraRel
 
                     response.InquireResponse.Success = calcAndSendResponse.success;
                     response.InquireResponse.Message = calcAndSendResponse.description;
-                    response.InquireResponse.Code = int.TryParse(calcAndSendResponse.code, out var code2) ? code2 : (int?)666;
+                    response.InquireResponse.Code = int.TryParse(calcAndSendResponse.code, out var calcAndSendCode) ? calcAndSendCode : (int?)666;
                     response.InquireResponse.InvoiceNumber = calcAndSendResponse.invoice.InvoiceNumber.HasValue ? calcAndSendResponse.invoice.InvoiceNumber.Value : 0;
                     response.InquireResponse.Protocol = calcAndSendResponse.protocol;
                     response.InquireResponse.SentXml = calcAndSendResponse.file?.request?.xml;

@@ -2511,10 +2511,10 @@ namespace CyraRel.BusinessDesktop
             {
                 if (childConsumptionItem.ChildrenConsumptionItems != null && childConsumptionItem.ChildrenConsumptionItems.Count > 0)
                 {
-                    foreach (ConsumptionItem childConsumptionItem1 in childConsumptionItem.ChildrenConsumptionItems)
+                    foreach (ConsumptionItem grandchildConsumptionItem in childConsumptionItem.ChildrenConsumptionItems)
                     {
-                        allItems.Add(childConsumptionItem1);
-                        allItems.AddRange(GetAllChildrenConsumptionItems(childConsumptionItem1));
+                        allItems.Add(grandchildConsumptionItem);
+                        allItems.AddRange(GetAllChildrenConsumptionItems(grandchildConsumptionItem));
                     }
                 }
 
