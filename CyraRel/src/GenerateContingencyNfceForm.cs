@@ -334,8 +334,7 @@ namespace CyraRel
             invoiceRequest.invoice = JsonConvert.DeserializeObject<RalsaZo.InvoiceIssuer.Models.Fiscal.Invoice>(JsonConvert.SerializeObject(invoice));
             // The JSON round trip relies on the tax calculation properties matching TaxMatrix by
             // name; unmatched ones are dropped.
-            var taxCalcInvoice2 = JsonConvert.DeserializeObject<List<TaxMatrix>>(JsonConvert.SerializeObject(taxCalcInvoice));
-            invoiceRequest.invoice.taxMatrix = taxCalcInvoice2;
+            invoiceRequest.invoice.taxMatrix = JsonConvert.DeserializeObject<List<TaxMatrix>>(JsonConvert.SerializeObject(taxCalcInvoice));
 
             invoiceRequest.invoice.Environment = isProduction ? RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Production : RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration.EnumEnvironment.Homologation;
 

@@ -630,8 +630,7 @@ namespace CyraRel.BusinessDesktop
             string GS = System.Convert.ToString((char)29);
             // ESC @ resets the printer and GS V 1 asks for a paper cut, in ESC/POS printer command
             // format.
-            string CMD = Esc + "@" + GS + "V" + (char)1;
-            return CMD;
+            return Esc + "@" + GS + "V" + (char)1;
         }
 
         private Image GetBarcodeImage(byte[] byteArrayIn)
@@ -640,8 +639,7 @@ namespace CyraRel.BusinessDesktop
             // stream is disposed before the image is used.
             using (MemoryStream ms = new MemoryStream(byteArrayIn))
             {
-                System.Drawing.Image returnValue = System.Drawing.Image.FromStream(ms);
-                return returnValue;
+                return System.Drawing.Image.FromStream(ms);
             }
         }
 

@@ -134,8 +134,7 @@ namespace CyraRel.DataAccess
                 sbSQL.Append(")");
 
                 var sqlCreateTable = sbSQL.ToString();
-                int result = ExecuteNonQuery(this.transaction, sqlCreateTable);
-                return result;
+                return ExecuteNonQuery(this.transaction, sqlCreateTable);
             }
             catch (Exception ex)
             {
@@ -148,8 +147,7 @@ namespace CyraRel.DataAccess
             try
             {
                 string sqlDropTable = string.Format("DROP TABLE {0};", tableName);
-                int result = ExecuteNonQuery(this.transaction, sqlDropTable);
-                return result;
+                return ExecuteNonQuery(this.transaction, sqlDropTable);
             }
             catch (Exception ex)
             {
@@ -302,8 +300,7 @@ namespace CyraRel.DataAccess
             try
             {
                 string sqlAlterTable = string.Format("ALTER TABLE {0} ADD COLUMN {1} {2};", tableName, collumnDefinition.Name, collumnDefinition.Type);
-                int result = ExecuteNonQuery(this.transaction, sqlAlterTable);
-                return result;
+                return ExecuteNonQuery(this.transaction, sqlAlterTable);
             }
             catch (Exception ex)
             {
@@ -375,8 +372,7 @@ namespace CyraRel.DataAccess
                 string collumNames = string.Join(", ", tableCollumns.Select(a => a.Name));
 
                 string sqlAlterTable = string.Format("INSERT INTO {0} ({1}) SELECT {1} FROM {2};", toTableName, collumNames, fromTableName);
-                int result = ExecuteNonQuery(this.transaction, sqlAlterTable);
-                return result;
+                return ExecuteNonQuery(this.transaction, sqlAlterTable);
             }
             catch (Exception ex)
             {

@@ -20,8 +20,7 @@ namespace CyraRel.DataAccess
         {
             var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.Grids);
 
-            var list = ExecuteList<RalsaZo.Models.Sync.Grid>(transaction, sqlStatement);
-            return list;
+            return ExecuteList<RalsaZo.Models.Sync.Grid>(transaction, sqlStatement);
         }
     }
 }

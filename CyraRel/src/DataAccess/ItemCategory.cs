@@ -19,8 +19,7 @@ namespace CyraRel.DataAccess
         public List<RalsaZo.Models.Sync.ItemCategory> ListItemCategories()
         {
             var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.ItemCategories);
-            var list = ExecuteList<RalsaZo.Models.Sync.ItemCategory>(transaction, sqlStatement);
-            return list;
+            return ExecuteList<RalsaZo.Models.Sync.ItemCategory>(transaction, sqlStatement);
         }
     }
 

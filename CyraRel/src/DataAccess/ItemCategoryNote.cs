@@ -19,8 +19,7 @@ namespace CyraRel.DataAccess
         public List<RalsaZo.Models.Sync.ItemCategoryNote> ListItemCategoryNotes()
         {
             var sqlStatement = string.Format("SELECT * FROM {0}", TablesEnum.ItemCategoryNotes);
-            var list = ExecuteList<RalsaZo.Models.Sync.ItemCategoryNote>(transaction, sqlStatement);
-            return list;
+            return ExecuteList<RalsaZo.Models.Sync.ItemCategoryNote>(transaction, sqlStatement);
         }
     }
 

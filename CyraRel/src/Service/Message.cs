@@ -1087,8 +1087,7 @@ namespace CyraRel.Service
             {
                 if (Session.ExistsSentSatCoupon(request.CouponID))
                 {
-                    SendSatResponse response = Session.GetSendSatResponse(request.CouponID);
-                    return response; // Retorna o mesmo response caso o envio do cupom tenha sido solicitado mais de uma vez. Evita o factorie retentar o envio e gerar multiplos cupons
+                    return Session.GetSendSatResponse(request.CouponID); // Retorna o mesmo response caso o envio do cupom tenha sido solicitado mais de uma vez. Evita o factorie retentar o envio e gerar multiplos cupons
                 }
                 else
                 {
