@@ -149,7 +149,7 @@ namespace CyraRel.Logging
     /// </summary>
     public class LoggerInvoiceIssuer : RalsaZo.Interfaces.Logging.ILogger, RalsaZo.Interfaces.Logging.ILoggerFennovio
     {
-        // The invoice issuer (010) logs through ILoggerFennovio: the same entries, the request context aside.
+        // The invoice issuer (RalsaZo.InvoiceIssuer) logs through ILoggerFennovio: the same entries, the request context aside.
         void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteRequestLog(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string details) { }
         void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteRequestEndLog(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, long? elapsedTime, int? httpStatusCode, string details) { }
         void RalsaZo.Interfaces.Logging.ILoggerFennovio.WriteMessage(RalsaZo.Interfaces.Logging.RequestInfoFennovio requestInfoFennovio, string message, string details, System.Reflection.MethodBase method, long? elapsedTime) => WriteMessage(message, details, method, elapsedTime);
