@@ -88,9 +88,9 @@ namespace CyraRel
             // caller "Processo cancelado".
             form.ServiceResponse = new GenerateContingencyNfceResponse(new BaseResponse(success: false, message: "Processo cancelado"));
             form.Focus();
-            var dret = form.ShowDialog(owner);
+            var dialogResult = form.ShowDialog(owner);
             serviceResponse = form.ServiceResponse;
-            return dret;
+            return dialogResult;
         }
 
         private void GenerateContingencyNfceForm_Load(object sender, EventArgs e)

@@ -59,10 +59,10 @@ namespace CyraRel.BusinessDesktop
                     if (firstCompany == null)
                         throw new System.InvalidOperationException("Não há registro de empresa no Banco de dados local do CyraRel");
                     int companyID = firstCompany.OmegaID;
-                    var englishCryptedLogin = RC4Helper.Encrypt(companyID, request.Login);
+                    var encryptedLogin = RC4Helper.Encrypt(companyID, request.Login);
 
                     //Primeiro pesquisa pelo login
-                    var user = new User(transaction).GetUserByLoginEncrypted(englishCryptedLogin);
+                    var user = new User(transaction).GetUserByLoginEncrypted(encryptedLogin);
                     if (user == null)
                         return new LogInResponse
                         {
@@ -74,7 +74,7 @@ namespace CyraRel.BusinessDesktop
 
                     //Gera o hash da senha com o e-mail da pessoa trazido pelo login
                     var hashedPassword = CryptographyHelper.GetHashedPassword(user.Email, request.Password);
-                    user = new User(transaction).GetUserByLoginAndPasswordEncrypted(englishCryptedLogin, hashedPassword);
+                    user = new User(transaction).GetUserByLoginAndPasswordEncrypted(encryptedLogin, hashedPassword);
                     if (user == null)
                         return new LogInResponse
                         {

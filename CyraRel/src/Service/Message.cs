@@ -881,12 +881,12 @@ namespace CyraRel.Service
 
                 SendSatResponse response = new SendSatResponse();
 
-                var invoiceAux = Newtonsoft.Json.JsonConvert.DeserializeObject<RalsaZo.InvoiceIssuer.Models.Fiscal.Invoice>(Newtonsoft.Json.JsonConvert.SerializeObject(invoice));
+                var invoiceIssuerInvoice = Newtonsoft.Json.JsonConvert.DeserializeObject<RalsaZo.InvoiceIssuer.Models.Fiscal.Invoice>(Newtonsoft.Json.JsonConvert.SerializeObject(invoice));
                 List<RalsaZo.InvoiceIssuer.Models.Fiscal.TaxMatrix> taxMatrix = Newtonsoft.Json.JsonConvert.DeserializeObject<List<RalsaZo.InvoiceIssuer.Models.Fiscal.TaxMatrix>>(Newtonsoft.Json.JsonConvert.SerializeObject(listTaxCalc));
                 EnumEnvironment enumEnvironment = (isProduction) ? EnumEnvironment.Production : EnumEnvironment.Homologation;
                 var invoiceIssuerGenerateXmlRequest = new RequestInvoice
                 {
-                    invoice = invoiceAux,
+                    invoice = invoiceIssuerInvoice,
                     satBrand = UtilsConfiguration.SatBrand,
                     satSerialNumber = UtilsConfiguration.SatSerialNumber,
                     satActivationCode = UtilsConfiguration.SatActivationCode,
@@ -918,13 +918,13 @@ namespace CyraRel.Service
                     return response;
                 }
 
-                invoice.Danfe = invoiceAux.Danfe = sendResponse.InvoiceKey;
-                invoiceAux.Protocol = sendResponse.SessionCode.ToString();
-                invoiceAux.InvoiceNumber = Convert.ToInt64(invoice.Danfe.Substring(31, 6));
+                invoice.Danfe = invoiceIssuerInvoice.Danfe = sendResponse.InvoiceKey;
+                invoiceIssuerInvoice.Protocol = sendResponse.SessionCode.ToString();
+                invoiceIssuerInvoice.InvoiceNumber = Convert.ToInt64(invoice.Danfe.Substring(31, 6));
 
                 var invoiceIssuerGenerateDanfeRequest = new RequestInvoice
                 {
-                    invoice = invoiceAux,
+                    invoice = invoiceIssuerInvoice,
                 };
                 invoiceIssuerGenerateDanfeRequest.invoice.taxMatrix = taxMatrix;
                 invoiceIssuerGenerateDanfeRequest.invoice.Environment = enumEnvironment;
@@ -944,9 +944,9 @@ namespace CyraRel.Service
                 response.success = success;
                 response.InvoiceID = 0;
                 response.InvoiceModelID = (int)InvoiceModelEnum.NFCe;
-                response.InvoiceSerie = invoiceAux.InvoiceSerie;
-                response.InvoiceNumber = invoiceAux.InvoiceNumber.GetValueOrDefault();
-                response.InvoiceJson = Newtonsoft.Json.JsonConvert.SerializeObject(invoiceAux);
+                response.InvoiceSerie = invoiceIssuerInvoice.InvoiceSerie;
+                response.InvoiceNumber = invoiceIssuerInvoice.InvoiceNumber.GetValueOrDefault();
+                response.InvoiceJson = Newtonsoft.Json.JsonConvert.SerializeObject(invoiceIssuerInvoice);
                 response.Html = generateDanfe.danfe;
 
                 Session.UpdateSatEmission(operation.ID, response);
@@ -1002,11 +1002,11 @@ namespace CyraRel.Service
 
                 var invoice = request.Invoice;
 
-                var invoiceAux = Newtonsoft.Json.JsonConvert.DeserializeObject<RalsaZo.InvoiceIssuer.Models.Fiscal.Invoice>(Newtonsoft.Json.JsonConvert.SerializeObject(invoice));
+                var invoiceIssuerInvoice = Newtonsoft.Json.JsonConvert.DeserializeObject<RalsaZo.InvoiceIssuer.Models.Fiscal.Invoice>(Newtonsoft.Json.JsonConvert.SerializeObject(invoice));
 
                 var invoiceIssuerGenerateXmlCancelRequest = new RequestInvoice
                 {
-                    invoice = invoiceAux,
+                    invoice = invoiceIssuerInvoice,
                     satActivationCode = UtilsConfiguration.SatActivationCode,
                     satSerialNumber = UtilsConfiguration.SatSerialNumber,
                     satSignature = request.SatSignature,
@@ -1024,7 +1024,7 @@ namespace CyraRel.Service
                     return cancelResponse;
                 }
 
-                var response = sat.Cancel("CFe" + invoiceAux.Danfe, generateCancelXml?.file?.request?.xml);
+                var response = sat.Cancel("CFe" + invoiceIssuerInvoice.Danfe, generateCancelXml?.file?.request?.xml);
                 var success = response.ErrorCode == "07000";
 
                 if (!success)
@@ -1033,13 +1033,13 @@ namespace CyraRel.Service
                     cancelResponse.message = cancelResponse.errorMessage = response.ErrorMessage;
                 }
 
-                invoiceAux.CancelXml = generateCancelXml?.file?.request?.xml;
-                invoiceAux.CancelProtocolXml = response.Xml;
-                invoiceAux.CancelProtocol = response.SessionCode.ToString();
+                invoiceIssuerInvoice.CancelXml = generateCancelXml?.file?.request?.xml;
+                invoiceIssuerInvoice.CancelProtocolXml = response.Xml;
+                invoiceIssuerInvoice.CancelProtocol = response.SessionCode.ToString();
 
                 cancelResponse.success = success;
                 cancelResponse.message = response.ErrorMessage;
-                cancelResponse.InvoiceJson = Newtonsoft.Json.JsonConvert.SerializeObject(invoiceAux);
+                cancelResponse.InvoiceJson = Newtonsoft.Json.JsonConvert.SerializeObject(invoiceIssuerInvoice);
                 cancelResponse.ZenvoVoCancelResponse = Newtonsoft.Json.JsonConvert.SerializeObject(new Dictionary<string, string>
                 {
                     { "XmlCancel", response.Xml },
