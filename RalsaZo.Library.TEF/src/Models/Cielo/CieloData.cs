@@ -122,7 +122,7 @@ namespace RalsaZo.Library.TEF.Models.Cielo
         {
             // amount is in cents, e.g. 1590 becomes 15.90; dividing through double can add binary
             // rounding before the decimal conversion.
-            return Convert.ToDecimal((double)amount / (double)100);
+            return Convert.ToDecimal((double)amount / 100);
         }
 
         /// <summary>
