@@ -262,7 +262,7 @@ namespace RalsaZo.Library.TEF.Providers.Sitef
             string couponNumber = tefRequest.CouponNumber;
             string date = TEFUtils.FormatToTEFDate(tefRequest.CouponDate);
             string time = TEFUtils.FormatToTEFTime(tefRequest.CouponDate);
-            string value = TEFUtils.FormatToTEFValue(tefRequest.Value).ToString();
+            string value = TEFUtils.FormatToTEFValue(tefRequest.Value);
 
             SitefResponse sitefResponse = this.response = InternalStartTransaction(0, value, couponNumber, date, time, tefRequest.Operator);
 
