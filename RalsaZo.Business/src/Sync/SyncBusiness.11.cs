@@ -1,6 +1,0 @@
-namespace RalsaZo.Business.Sync
-{
-	public partial class SyncBusiness
-	{
-	}
-}
