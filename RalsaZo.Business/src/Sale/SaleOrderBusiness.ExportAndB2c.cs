@@ -52,60 +52,59 @@ namespace RalsaZo.Business.Sale
             DateTime? cancelDateFrom = null, DateTime? cancelDateTo = null, DateTime? deliveryDateFrom = null, DateTime? deliveryDateTo = null, int? sellerID = null
         )
         {
-            IWorkbook xcelEst;
+            IWorkbook workbook;
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
-                xcelEst = new XSSFWorkbook();
+                workbook = new XSSFWorkbook();
             }
             else
             {
-                xcelEst = new HSSFWorkbook();
+                workbook = new HSSFWorkbook();
             }
 
-            IWorkbook xcel = xcelEst;
 
             // The sheet name holds today's date. In XLS, names longer than 31 characters or
             // containing certain symbols can be rejected by the library.
             var sheetName = $"Pedidos de Venda até {DateTime.Now.Date:dd-MM-yyyy}";
-            var sheetFinal = xcel.CreateSheet(sheetName);
+            var sheetFinal = workbook.CreateSheet(sheetName);
             var rowIndex = 0;
             // XLSX uses XSSFColor objects built directly from RGB, while XLS can only reference
             // indexed colours from the workbook's custom palette, so exactly one of these two is
             // non-null.
-            var palette = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? GetXlsxPalette() : null;
-            var palette2 = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? null : GetPalette(xcel);
+            var xlsxPalette = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? GetXlsxPalette() : null;
+            var xlsPalette = downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx ? null : GetPalette(workbook);
             var headerRow = sheetFinal.CreateRow(rowIndex);
-            var headerFont = xcel.CreateFont();
+            var headerFont = workbook.CreateFont();
             headerFont.FontHeightInPoints = 12;
             headerFont.FontName = "Arial";
             headerFont.IsBold = true;
-            var headerStyle = xcel.CreateCellStyle();
+            var headerStyle = workbook.CreateCellStyle();
             // 57 is an indexed colour; it is applied the same way in both formats.
             headerStyle.FillForegroundColor = 57;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(headerFont);
-            var evenStyle = xcel.CreateCellStyle();
+            var evenStyle = workbook.CreateCellStyle();
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
-                ((XSSFCellStyle)evenStyle).SetFillForegroundColor(palette[5]);
+                ((XSSFCellStyle)evenStyle).SetFillForegroundColor(xlsxPalette[5]);
             }
             else
             {
                 // In XLS the White index is redefined in GetPalette, and the style stores that
                 // palette index.
-                evenStyle.FillForegroundColor = palette2.GetColor(HSSFColor.White.Index).Indexed;
+                evenStyle.FillForegroundColor = xlsPalette.GetColor(HSSFColor.White.Index).Indexed;
             }
 
             evenStyle.FillPattern = FillPattern.SolidForeground;
-            var uneavenStyle = xcel.CreateCellStyle();
+            var uneavenStyle = workbook.CreateCellStyle();
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
-                ((XSSFCellStyle)uneavenStyle).SetFillForegroundColor(palette[4]);
+                ((XSSFCellStyle)uneavenStyle).SetFillForegroundColor(xlsxPalette[4]);
             }
             else
             {
-                uneavenStyle.FillForegroundColor = palette2.GetColor(HSSFColor.Grey25Percent.Index).Indexed;
+                uneavenStyle.FillForegroundColor = xlsPalette.GetColor(HSSFColor.Grey25Percent.Index).Indexed;
             }
 
             uneavenStyle.FillPattern = FillPattern.SolidForeground;
@@ -258,7 +257,7 @@ namespace RalsaZo.Business.Sale
             using (MemoryStream xcelStream = new MemoryStream())
             {
 
-                xcel.Write(xcelStream);
+                workbook.Write(xcelStream);
                 fileBytes = xcelStream.ToArray();
             }
             return fileBytes;
@@ -304,9 +303,9 @@ namespace RalsaZo.Business.Sale
 
         public SaleOrderSummary GetSummaryByClientCode(string clientCode, string clientDocument = null, string orderID = null)
         {
-            SaleOrderDataAccess dataAccess2 = new SaleOrderDataAccess(installAttributes, logger);
+            SaleOrderDataAccess dataAccess = new SaleOrderDataAccess(installAttributes, logger);
 
-            return dataAccess2.GetSummaryByClientCode(clientCode, clientDocument, orderID);
+            return dataAccess.GetSummaryByClientCode(clientCode, clientDocument, orderID);
 
 
         }

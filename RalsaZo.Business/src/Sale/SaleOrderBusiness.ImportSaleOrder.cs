@@ -420,13 +420,13 @@ namespace RalsaZo.Business.Sale
             }).ToList();
 
             // Reescreve o numero da parcela baseado na ordem das datas das parcelas para exibição na tela
-            int t = 1;
+            int installmentNumber = 1;
             // Installment numbers follow due date order, not the nDup order in the file. Example:
             // dates 10/03 and 10/02 get numbers 2 and 1.
             foreach (var install in order.Installments.OrderBy(x => x.Date))
             {
-                install.InstallmentNumber = t;
-                t++;
+                install.InstallmentNumber = installmentNumber;
+                installmentNumber++;
             }
 
             var itemBusiness = new ItemBusiness(installAttributes, logger);

@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Sale
                 if (saleOrder.Client.Addresses != null)
                 {
 
-                    decimal da = 0;
+                    decimal neighborhoodCode = 0;
                     if (saleOrder.Client.Addresses.Any())
                     {
                         // Address preference is the default delivery address, then the default
@@ -76,11 +76,11 @@ namespace RalsaZo.Business.Sale
                         // The neighborhood field must parse as a decimal code. If it is empty or
                         // not numeric, no region lookup happens, and DiscountFeeRegionId and
                         // DeliveryServiceID keep their loaded values.
-                        if (address != null && decimal.TryParse(address.Neighborhood, out da))
+                        if (address != null && decimal.TryParse(address.Neighborhood, out neighborhoodCode))
                         {
                             var regionByDeliveryFreight = new RegionBusiness(installAttributes, logger);
 
-                            var region = regionByDeliveryFreight.GetRegionByNeighborhoodCode(da);
+                            var region = regionByDeliveryFreight.GetRegionByNeighborhoodCode(neighborhoodCode);
                             //ADICIONA A DISCOUNTFEEREGIONID
                             if (region != null)
                             {

@@ -456,12 +456,12 @@ namespace RalsaZo.Business.Partners.FitBank {
                 // is cleared. A CN without a colon makes split[1] throw, and the catch then marks
                 // the certificate invalid without clearing the form.
                 var split = (certLocal.Subject.Split(',').Where(x => x.Contains("CN")).FirstOrDefault() ?? "=:").Split('=')[1].Split(':');
-                var split2 = certLocal.Subject.Split(',').Where(x => x.Contains("OU")).FirstOrDefault() ?? " ";
+                var organizationalUnit = certLocal.Subject.Split(',').Where(x => x.Contains("OU")).FirstOrDefault() ?? " ";
                 // An OU containing "PF" rejects the certificate even if the CN carries a valid
                 // CNPJ. On rejection the name and tax number are blanked so that no stale values
                 // survive.
-                if (!Library.Validation.IsCnpj(Library.Text.GetNumericCharacters(split[1].Trim())) || split2.Contains("PF")) {
-                    this.logger.WriteEvent($"{split2} Não é valido para abertura de conta");
+                if (!Library.Validation.IsCnpj(Library.Text.GetNumericCharacters(split[1].Trim())) || organizationalUnit.Contains("PF")) {
+                    this.logger.WriteEvent($"{organizationalUnit} Não é valido para abertura de conta");
                     inviteForm.TaxNumber = "";
                     inviteForm.Name = "";
                     inviteForm.HasValidCertificate = false;
