@@ -392,7 +392,7 @@ namespace RalsaZo.Business.Sync
             // amount 2 = 6.67 and total 6.00 give a 0.67 discount. Canceled items are excluded.
             // This uses the same formula as CouponItem.Discount, so the coupon discount matches
             // its items.
-            var generatedDiscount = (double)System.Math.Round((operation.OperationItemList.Where(x => !x.IsCanceled).ToList().Sum(a => (decimal)(System.Math.Round((decimal)a.GetSaleValue() * (decimal)a.GetAmount(), 2, MidpointRounding.AwayFromZero) - (decimal)a.GetTotalValue()))), 2, MidpointRounding.ToEven);
+            var generatedDiscount = (double)System.Math.Round((operation.OperationItemList.Where(x => !x.IsCanceled).ToList().Sum(a => (System.Math.Round((decimal)a.GetSaleValue() * (decimal)a.GetAmount(), 2, MidpointRounding.AwayFromZero) - (decimal)a.GetTotalValue()))), 2, MidpointRounding.ToEven);
 
             // When the terminal sends a zero total, the net total is rebuilt as the gross total
             // minus the item-level discounts. This must run after the item fixes above, so that

@@ -332,7 +332,7 @@ namespace RalsaZo.Business.Sync
             {
                 try
                 {
-                    var invoiceRetorno = invoiceBusiness.GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
+                    var invoiceRetorno = invoiceBusiness.GetWithXmls(RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
 
                     // Prefers the ID of the stored invoice for the coupon, keeping the current one
                     // when none is found.
@@ -408,7 +408,7 @@ namespace RalsaZo.Business.Sync
                 {
                     if (invoiceExists)
                     {
-                        var invoiceDb = new InvoiceBusiness(installAttributes, logger).GetWithXmls((InvoiceModelEnum)RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
+                        var invoiceDb = new InvoiceBusiness(installAttributes, logger).GetWithXmls(RalsaZo.Models.Fiscal.InvoiceModelEnum.ConsumerInvoice, RalsaZo.Models.Fiscal.InvoiceOriginEnum.Coupon, (int)coupon.CouponID);
                         invoiceOperation.InvoiceID = invoiceDb?.InvoiceID ?? invoiceOperation.InvoiceID;
                     }
 
@@ -503,9 +503,9 @@ namespace RalsaZo.Business.Sync
             }
 
             // Operador do pdv é o colaborador referente ao usuário do pdv
-            operation.OperatorID = (int)(user.OperatorID ?? 0);
+            operation.OperatorID = user.OperatorID ?? 0;
             posOperation.PosID = posData.PdvID;
-            posOperation.OperatorID = (int)(user.OperatorID ?? 0);
+            posOperation.OperatorID = user.OperatorID ?? 0;
             posOperation.PosOperationDate = operation.Date;
             posOperation.OperationSource = couponID ?? 0;
             posOperation.AuthorizationUserID = (int)authorizationUserID;

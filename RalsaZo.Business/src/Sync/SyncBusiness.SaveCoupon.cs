@@ -352,7 +352,7 @@ namespace RalsaZo.Business.Sync
 
                 if (configPersonVendedorValorTotalItensServico != null)
                 {
-                    posComissaoValorTotalCupom = configPersonVendedorValorTotalItensServico != null ? (bool)Parser.ToBool(configPersonVendedorValorTotalItensServico.Value) : false;
+                    posComissaoValorTotalCupom = configPersonVendedorValorTotalItensServico != null ? Parser.ToBool(configPersonVendedorValorTotalItensServico.Value) : false;
                 }
 
                 // Per-item commission is skipped when the seller-total setting at person 1 is on.

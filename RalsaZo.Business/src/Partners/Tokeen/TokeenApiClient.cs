@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Partners.Tokeen
             {
                 // The password is masked before logging; OnError always throws, so a failed login
                 // never reaches the deserialize below.
-                OnError(response, "Auth - API error response", JsonHelper.Serialize(new { email = email, password = "***" }), (MethodBase)MethodInfo.GetCurrentMethod());
+                OnError(response, "Auth - API error response", JsonHelper.Serialize(new { email = email, password = "***" }), MethodInfo.GetCurrentMethod());
             }
 
             var result = JsonHelper.Deserialize<AuthResponse>(response.Content);
@@ -128,7 +128,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
                 // Reached for any other error code, an unparseable body or an empty body; this
                 // call never returns.
-                OnError(response, "Tokeen - RequestCompanyService - API error response", JsonHelper.Serialize(json), (MethodBase)MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestCompanyService - API error response", JsonHelper.Serialize(json), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<CompanyPostResponse>(response.Content);
@@ -176,7 +176,7 @@ namespace RalsaZo.Business.Partners.Tokeen
                 }
                 // Any other failure throws from here, so the code after this block runs only on
                 // success or not at all.
-                OnError(response, "Tokeen - RequestUserService - API error response", JsonHelper.Serialize(user), (MethodBase) MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestUserService - API error response", JsonHelper.Serialize(user), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<UserPostResponse>(response.Content);
@@ -220,7 +220,7 @@ namespace RalsaZo.Business.Partners.Tokeen
             {
                 // Unlike company and user registration, no error code is accepted here; every
                 // failure throws.
-                OnError(response, "Tokeen - RequestServiceObligation - API error response", JsonHelper.Serialize(jsonObligation), (MethodBase) MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestServiceObligation - API error response", JsonHelper.Serialize(jsonObligation), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<ObligationPostAPIResponse>(response.Content);
