@@ -35,8 +35,6 @@ using RalsaZo.Authorization;
 using StackExchange.Redis;
 using RalsaZo.Erp.Interfaces;
 
-using Timer = System.Diagnostics.Stopwatch;
-
 using PaymentType = RalsaZo.Models.Sync.PaymentType;
 using PaymentCondition = RalsaZo.Models.Sync.PaymentCondition;
 using User = RalsaZo.Models.Sync.User;
@@ -559,7 +557,7 @@ namespace RalsaZo.Business.Sync
                 return syncSeller;
             }
 
-            Timer timer;
+            Stopwatch timer;
             var employeeBusiness = new EmployeeBusiness(installAttributes, logger);
 
             var employee = new Employee
@@ -576,7 +574,7 @@ namespace RalsaZo.Business.Sync
 
             try
             {
-                timer = Timer.StartNew();
+                timer = Stopwatch.StartNew();
 
                 var pdvSeller = employeeBusiness.Save(employee);
 
