@@ -724,8 +724,8 @@ namespace RalsaZo.Business.Catalog
             });
 
             //BUSCAR CONFIGURAÇÔES DE TAXA COMPATIVEIS
-            var iquiFiscalConfig = new FiscalBusiness(installAttributes, logger);
-            var fiscalConfig = iquiFiscalConfig.GetFiscalConfig();
+            var fiscalBusiness = new FiscalBusiness(installAttributes, logger);
+            var fiscalConfig = fiscalBusiness.GetFiscalConfig();
 
             List<TaxCst> taxCSTList = new TaxCstBusiness(installAttributes, logger).List();
 

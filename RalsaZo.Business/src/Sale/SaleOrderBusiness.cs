@@ -604,12 +604,12 @@ namespace RalsaZo.Business.Sale
         private void FillDocketData(Docket docket)
         {
             docket.CompanyLogo = AmazonHelper.GetUrlCompanyLogo(installAttributes.ClientId);
-            CompanyConfiguration c = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
+            CompanyConfiguration companyConfiguration = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
             // Empty fields become string.Empty, so the template placeholders render blank rather
             // than literal.
-            docket.CompanyName = !string.IsNullOrEmpty(c.OfficialName) ? c.OfficialName : string.Empty;
-            docket.CompanyCnpj = !string.IsNullOrEmpty(c.Cnpj) ? "CNPJ: " + c.Cnpj : string.Empty;
-            docket.CompanyPhone = !string.IsNullOrEmpty(c.Phone) ? c.Phone : string.Empty;
+            docket.CompanyName = !string.IsNullOrEmpty(companyConfiguration.OfficialName) ? companyConfiguration.OfficialName : string.Empty;
+            docket.CompanyCnpj = !string.IsNullOrEmpty(companyConfiguration.Cnpj) ? "CNPJ: " + companyConfiguration.Cnpj : string.Empty;
+            docket.CompanyPhone = !string.IsNullOrEmpty(companyConfiguration.Phone) ? companyConfiguration.Phone : string.Empty;
             var addressFiscal =  new CompanyAddressBusiness(installAttributes, logger)
                                     .List()
                                     .Where(x => x.InFatAddress > 0)

@@ -22,10 +22,10 @@ namespace RalsaZo.Business.Partners.Tokeen
         private readonly InstallAttributes installAttributes;
         private readonly ILogger logger;
         /// <summary>
-        /// Despite the field name, this holds the partner base URL read from "Tokeen:Url"; every
+        /// The partner base URL, read from "Tokeen:Url"; every
         /// endpoint path is appended to it.
         /// </summary>
-        private readonly string TokeenContractID = Library.Configuration.GetString("Tokeen:Url", null, true);
+        private readonly string TokeenUrl = Library.Configuration.GetString("Tokeen:Url", null, true);
 
         public TokeenApiClient(InstallAttributes installAttributes, Erp.Interfaces.Logging.ILogger logger)
         {
@@ -43,7 +43,7 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
             var client = new RestClient();
 
-            var request = new RestRequest($"{TokeenContractID}/api/login", Method.Post);
+            var request = new RestRequest($"{TokeenUrl}/api/login", Method.Post);
             var jsonBody = new
             {
                 email = email,
@@ -73,7 +73,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
             var client = new RestClient();
 
-            var uri = $"{TokeenContractID}/api/empresas/parceiros";
+            var uri = $"{TokeenUrl}/api/empresas/parceiros";
             var request = new RestRequest(uri, Method.Post);
 
             var json = new TokeenCompany
@@ -139,7 +139,7 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
             var client = new RestClient();
 
-            var uri = $"{TokeenContractID}/api/usuario/parceiros";
+            var uri = $"{TokeenUrl}/api/usuario/parceiros";
             var request = new RestRequest(uri, Method.Post);
 
             var user = new TokeenUser
@@ -186,7 +186,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
         public TokeenServiceResponse<ObligationPostAPIResponse> RequestServiceObligation(Obligation obligation, string cnpjAncora, ConfigAuth configAuth)
         {
-			string uri = $"{TokeenContractID}/api/obrigacoesFinanceiras/parceiros";
+			string uri = $"{TokeenUrl}/api/obrigacoesFinanceiras/parceiros";
 			// CPF and CNPJ are reduced to digits, while cnpjAncora is sent exactly as passed in.
 			var cpf = obligation.CPF.GetNumericCharacters();
             var cnpj = obligation.CNPJ.GetNumericCharacters();
