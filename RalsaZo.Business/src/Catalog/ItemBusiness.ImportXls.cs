@@ -398,7 +398,7 @@ namespace RalsaZo.Business.Catalog
                 string cacheKeyProcess = string.Format(CACHE_KEY_VALIDATION, this.installAttributes.ClientId, response.ProcessId);
                 // After 60 minutes the cached validation expires and the file must be validated
                 // again before importing.
-                RedisHelper.SetCache<ImportTableValidate>(this.logger, cacheKeyProcess, response, TimeSpan.FromMinutes(60));
+                RedisHelper.SetCache<ImportTableValidate>(this.logger, cacheKeyProcess, response, TimeSpan.FromMinutes(EXPIRATION_MINUTES_CACHE_VALIDATION));
             }
             catch (Exception ex)
             {
