@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Sale
                 if (saleOrder.Client.Addresses != null)
                 {
 
-                    decimal da = 0;
+                    decimal neighborhoodCode = 0;
                     if (saleOrder.Client.Addresses.Any())
                     {
                         // Address preference is the default delivery address, then the default
@@ -76,11 +76,11 @@ namespace RalsaZo.Business.Sale
                         // The neighborhood field must parse as a decimal code. If it is empty or
                         // not numeric, no region lookup happens, and DiscountFeeRegionId and
                         // DeliveryServiceID keep their loaded values.
-                        if (address != null && decimal.TryParse(address.Neighborhood, out da))
+                        if (address != null && decimal.TryParse(address.Neighborhood, out neighborhoodCode))
                         {
                             var regionByDeliveryFreight = new RegionBusiness(installAttributes, logger);
 
-                            var region = regionByDeliveryFreight.GetRegionByNeighborhoodCode(da);
+                            var region = regionByDeliveryFreight.GetRegionByNeighborhoodCode(neighborhoodCode);
                             //ADICIONA A DISCOUNTFEEREGIONID
                             if (region != null)
                             {
@@ -604,12 +604,12 @@ namespace RalsaZo.Business.Sale
         private void FillDocketData(Docket docket)
         {
             docket.CompanyLogo = AmazonHelper.GetUrlCompanyLogo(installAttributes.ClientId);
-            CompanyConfiguration c = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
+            CompanyConfiguration companyConfiguration = new CompanyConfigurationBusiness(installAttributes, logger).Get(1, false);
             // Empty fields become string.Empty, so the template placeholders render blank rather
             // than literal.
-            docket.CompanyName = !string.IsNullOrEmpty(c.OfficialName) ? c.OfficialName : string.Empty;
-            docket.CompanyCnpj = !string.IsNullOrEmpty(c.Cnpj) ? "CNPJ: " + c.Cnpj : string.Empty;
-            docket.CompanyPhone = !string.IsNullOrEmpty(c.Phone) ? c.Phone : string.Empty;
+            docket.CompanyName = !string.IsNullOrEmpty(companyConfiguration.OfficialName) ? companyConfiguration.OfficialName : string.Empty;
+            docket.CompanyCnpj = !string.IsNullOrEmpty(companyConfiguration.Cnpj) ? "CNPJ: " + companyConfiguration.Cnpj : string.Empty;
+            docket.CompanyPhone = !string.IsNullOrEmpty(companyConfiguration.Phone) ? companyConfiguration.Phone : string.Empty;
             var addressFiscal =  new CompanyAddressBusiness(installAttributes, logger)
                                     .List()
                                     .Where(x => x.InFatAddress > 0)

@@ -22,10 +22,10 @@ namespace RalsaZo.Business.Partners.Tokeen
         private readonly InstallAttributes installAttributes;
         private readonly ILogger logger;
         /// <summary>
-        /// Despite the field name, this holds the partner base URL read from "Tokeen:Url"; every
+        /// The partner base URL, read from "Tokeen:Url"; every
         /// endpoint path is appended to it.
         /// </summary>
-        private readonly string TokeenContractID = Library.Configuration.GetString("Tokeen:Url", null, true);
+        private readonly string TokeenUrl = Library.Configuration.GetString("Tokeen:Url", null, true);
 
         public TokeenApiClient(InstallAttributes installAttributes, Erp.Interfaces.Logging.ILogger logger)
         {
@@ -43,7 +43,7 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
             var client = new RestClient();
 
-            var request = new RestRequest($"{TokeenContractID}/api/login", Method.Post);
+            var request = new RestRequest($"{TokeenUrl}/api/login", Method.Post);
             var jsonBody = new
             {
                 email = email,
@@ -60,7 +60,7 @@ namespace RalsaZo.Business.Partners.Tokeen
             {
                 // The password is masked before logging; OnError always throws, so a failed login
                 // never reaches the deserialize below.
-                OnError(response, "Auth - API error response", JsonHelper.Serialize(new { email = email, password = "***" }), (MethodBase)MethodInfo.GetCurrentMethod());
+                OnError(response, "Auth - API error response", JsonHelper.Serialize(new { email = email, password = "***" }), MethodInfo.GetCurrentMethod());
             }
 
             var result = JsonHelper.Deserialize<AuthResponse>(response.Content);
@@ -73,7 +73,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
             var client = new RestClient();
 
-            var uri = $"{TokeenContractID}/api/empresas/parceiros";
+            var uri = $"{TokeenUrl}/api/empresas/parceiros";
             var request = new RestRequest(uri, Method.Post);
 
             var json = new TokeenCompany
@@ -128,7 +128,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
                 // Reached for any other error code, an unparseable body or an empty body; this
                 // call never returns.
-                OnError(response, "Tokeen - RequestCompanyService - API error response", JsonHelper.Serialize(json), (MethodBase)MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestCompanyService - API error response", JsonHelper.Serialize(json), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<CompanyPostResponse>(response.Content);
@@ -139,7 +139,7 @@ namespace RalsaZo.Business.Partners.Tokeen
         {
             var client = new RestClient();
 
-            var uri = $"{TokeenContractID}/api/usuario/parceiros";
+            var uri = $"{TokeenUrl}/api/usuario/parceiros";
             var request = new RestRequest(uri, Method.Post);
 
             var user = new TokeenUser
@@ -176,7 +176,7 @@ namespace RalsaZo.Business.Partners.Tokeen
                 }
                 // Any other failure throws from here, so the code after this block runs only on
                 // success or not at all.
-                OnError(response, "Tokeen - RequestUserService - API error response", JsonHelper.Serialize(user), (MethodBase) MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestUserService - API error response", JsonHelper.Serialize(user), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<UserPostResponse>(response.Content);
@@ -186,7 +186,7 @@ namespace RalsaZo.Business.Partners.Tokeen
 
         public TokeenServiceResponse<ObligationPostAPIResponse> RequestServiceObligation(Obligation obligation, string cnpjAncora, ConfigAuth configAuth)
         {
-			string uri = $"{TokeenContractID}/api/obrigacoesFinanceiras/parceiros";
+			string uri = $"{TokeenUrl}/api/obrigacoesFinanceiras/parceiros";
 			// CPF and CNPJ are reduced to digits, while cnpjAncora is sent exactly as passed in.
 			var cpf = obligation.CPF.GetNumericCharacters();
             var cnpj = obligation.CNPJ.GetNumericCharacters();
@@ -220,7 +220,7 @@ namespace RalsaZo.Business.Partners.Tokeen
             {
                 // Unlike company and user registration, no error code is accepted here; every
                 // failure throws.
-                OnError(response, "Tokeen - RequestServiceObligation - API error response", JsonHelper.Serialize(jsonObligation), (MethodBase) MethodInfo.GetCurrentMethod());
+                OnError(response, "Tokeen - RequestServiceObligation - API error response", JsonHelper.Serialize(jsonObligation), MethodInfo.GetCurrentMethod());
             }
 
             var success = JsonHelper.Deserialize<ObligationPostAPIResponse>(response.Content);
