@@ -1,7 +1,7 @@
 namespace RalsaZo.Models.Catalog
 {
     /// <summary>
-    /// ItemUnitID of the default unit; 1 is "Unidade" (UN), the fallback InvoiceBusiness.9 and DataImportBusiness use.
+    /// ItemUnitID of the default unit; 1 is "Unidade" (UN), the fallback InvoiceBusiness.ImportNFeFromXml and DataImportBusiness use.
     /// </summary>
     public enum ItemUnitDefaultEnum
     {

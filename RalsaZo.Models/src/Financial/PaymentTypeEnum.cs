@@ -6,7 +6,7 @@ namespace RalsaZo.Models.Financial
     public enum PaymentTypeEnum
     {
         NoPayment = 90,
-        // IDs InvoiceBusiness.19 sets for tPag 01, 03, 04 and 10-13 (Dinheiro, Crédito, Débito, Vale...);
+        // IDs InvoiceBusiness.GenerateNFCeFromXml sets for tPag 01, 03, 04 and 10-13 (Dinheiro, Crédito, Débito, Vale...);
         // StoreCredit's ID is a guess.
         Cash = 1,
         Other = 2,

@@ -25,7 +25,7 @@ namespace RalsaZo.Models.Fiscal
         XML = 19,
         XMLImport = 20,
         /// <summary>
-        /// Imported CT-e (InvoiceBusiness.13); the value is a guess.
+        /// Imported CT-e (InvoiceBusiness.RecoveryBrabedorCTe); the value is a guess.
         /// </summary>
         CTE = 21,
         /// <summary>
