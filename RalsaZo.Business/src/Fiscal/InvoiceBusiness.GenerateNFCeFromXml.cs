@@ -34,16 +34,16 @@ namespace RalsaZo.Business.Fiscal
         {
             string getNfeKey(XDocument doc)
             {
-                var aa = doc.Descendants().Where(x => x.Name.LocalName == "infNFe").FirstOrDefault();
+                var infNFe = doc.Descendants().Where(x => x.Name.LocalName == "infNFe").FirstOrDefault();
                 // The access key is the infNFe Id attribute with the "NFe" prefix removed. It is
                 // empty when infNFe is absent.
-                return (aa == null ? "" : aa.Attribute("Id").Value).Replace("NFe", "");
+                return (infNFe == null ? "" : infNFe.Attribute("Id").Value).Replace("NFe", "");
             }
             double getNfeVersion(XDocument doc)
             {
-                var aa = doc.Descendants().Where(x => x.Name.LocalName == "infNFe").FirstOrDefault();
+                var infNFe = doc.Descendants().Where(x => x.Name.LocalName == "infNFe").FirstOrDefault();
                 // A missing infNFe or an unparsable version yields 0.
-                double.TryParse(aa == null ? "0.00" : aa.Attribute("versao").Value, out var doubleVersion);
+                double.TryParse(infNFe == null ? "0.00" : infNFe.Attribute("versao").Value, out var doubleVersion);
                 return doubleVersion;
             }
             Func<IEnumerable<XElement>, string, string> getString = (elements, name) =>
