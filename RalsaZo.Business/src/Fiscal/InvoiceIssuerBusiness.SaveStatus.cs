@@ -30,7 +30,7 @@ namespace RalsaZo.Business.Fiscal
 
             List<InvoiceControl> list = new List<InvoiceControl>();
 
-            Stopwatch w = Stopwatch.StartNew();
+            Stopwatch stopWatch = Stopwatch.StartNew();
 
             // The request row is stamped 2 seconds ahead and the response row 3 seconds ahead of
             // the clock, so the request always sorts before its response even when both read the
@@ -65,9 +65,9 @@ namespace RalsaZo.Business.Fiscal
 
             // The log shows the request XML when it is present and falls back to the uploaded XML
             // URL when it is empty.
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Inquire] Grava invoice_control do XML enviado", $"XML: {(!string.IsNullOrEmpty(response.file?.request?.xml ?? string.Empty) ? response.file.request.xml : response.SentXmlUrl)}", w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Inquire] Grava invoice_control do XML enviado", $"XML: {(!string.IsNullOrEmpty(response.file?.request?.xml ?? string.Empty) ? response.file.request.xml : response.SentXmlUrl)}", stopWatch.ElapsedMilliseconds);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             invoiceControl = new InvoiceControl()
             {
@@ -150,7 +150,7 @@ namespace RalsaZo.Business.Fiscal
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoiceControl);
             list.Add(invoiceControl);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Inquire] Grava invoice_control do XML recebido", $"XML: {response.file?.response?.xml}", w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Inquire] Grava invoice_control do XML recebido", $"XML: {response.file?.response?.xml}", stopWatch.ElapsedMilliseconds);
 
             // This must run before the number update below. It may replace invoice.InvoiceNumber
             // with the number the service returned, and it fills QRCode, Protocol and ProtocolXml
@@ -162,14 +162,14 @@ namespace RalsaZo.Business.Fiscal
             if (invoiceControl.SendStatusID == (int)InvoiceSendStatusEnum.Authorized)
                 new InvoiceBusiness(installAttributes, logger).UpdateInvoiceNumberFiscalConfiguration(invoice.InvoiceModel, invoice.InvoiceNumber.Value);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             // saveInvoice defaults to true. Passing null throws on .Value. Passing false leaves
             // the changes to the invoice only in memory, for the caller to persist.
             if (saveInvoice.Value)
                 new InvoiceBusiness(installAttributes, logger).SaveInvoice(invoice, true);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar Invoice (ds_qr_code, ds_protocol, nl_invoice)", $"{response.protocol} / {qrCode}", w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar Invoice (ds_qr_code, ds_protocol, nl_invoice)", $"{response.protocol} / {qrCode}", stopWatch.ElapsedMilliseconds);
 
             return list;
         }
@@ -182,7 +182,7 @@ namespace RalsaZo.Business.Fiscal
         {
             debugLog.WriteMethodCall(MethodInfo.GetCurrentMethod(), $"invoiceID={invoiceID}");
 
-            var w = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             // The request row uses the current time and the answer row 1 second later, which keeps
             // the two in order.
@@ -211,9 +211,9 @@ namespace RalsaZo.Business.Fiscal
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoiceControl);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, stopWatch.ElapsedMilliseconds);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             // This row stores the request XML rather than the response XML, and its status depends
             // only on response.success, not on the code.
@@ -241,13 +241,13 @@ namespace RalsaZo.Business.Fiscal
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoiceControl);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, stopWatch.ElapsedMilliseconds);
 
             // A failed cancellation still leaves both control rows but does not touch the invoice.
             if (!response.success)
                 return;
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             InvoiceBusiness invoiceBusiness = new InvoiceBusiness(installAttributes, logger);
             var invoice = invoiceBusiness.Get(invoiceID);
@@ -271,7 +271,7 @@ namespace RalsaZo.Business.Fiscal
 
             invoiceBusiness.SaveInvoice(invoice, true);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_xml_cancel, ds_protocol_cancel) invoice", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_xml_cancel, ds_protocol_cancel) invoice", null, stopWatch.ElapsedMilliseconds);
         }
 
         /// <summary>
@@ -283,7 +283,7 @@ namespace RalsaZo.Business.Fiscal
         {
             debugLog.WriteMethodCall(MethodInfo.GetCurrentMethod(), $"invoiceID={invoiceID}");
 
-            var w = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             InvoiceControl invoiceControl = new InvoiceControl()
             {
@@ -309,9 +309,9 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoiceControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control envio", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control envio", null, stopWatch.ElapsedMilliseconds);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             invoiceControl = new InvoiceControl()
             {
@@ -336,12 +336,12 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceControl(invoiceControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice_control resultado", null, stopWatch.ElapsedMilliseconds);
 
             if (!response.success)
                 return;
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             InvoiceBusiness invoiceBusiness = new InvoiceBusiness(installAttributes, logger);
             var invoice = invoiceBusiness.Get(invoiceID);
@@ -361,7 +361,7 @@ namespace RalsaZo.Business.Fiscal
 
             invoiceBusiness.SaveInvoice(invoice, true);
 
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_protocol_correction, ds_xml_correction) invoice", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Atualizar (ds_protocol_correction, ds_xml_correction) invoice", null, stopWatch.ElapsedMilliseconds);
         }
 
         /// <summary>
@@ -378,7 +378,7 @@ namespace RalsaZo.Business.Fiscal
 
             debugLog.WriteMethodCall(MethodInfo.GetCurrentMethod(), $"invoiceID={invoiceDisagreementID}");
 
-            var w = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             InvoiceDisagreementControl invoiceDisagreementControl = new InvoiceDisagreementControl()
             {
@@ -402,12 +402,12 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceDisagreementControl(invoiceDisagreementControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control envio", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control envio", null, stopWatch.ElapsedMilliseconds);
 
             // The response XML gets its own storage key, separate from the request XML.
             responseXMLRequestS3 = UploadS3InvoiceDisagreementControlXml(response.file?.response?.xml);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             invoiceDisagreementControl = new InvoiceDisagreementControl()
             {
@@ -431,7 +431,7 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceDisagreementControl(invoiceDisagreementControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control resultado", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control resultado", null, stopWatch.ElapsedMilliseconds);
 
             // The disagreement is read back after both rows are saved, so the returned list
             // includes them.
@@ -439,7 +439,7 @@ namespace RalsaZo.Business.Fiscal
             if (!response.success)
                 return invoiceDisagreement.InvoiceDisagreementControl;
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             // These fields are set on the loaded object only. No save call follows in this method.
             invoiceDisagreement.XmlUrl = response.SentXmlUrl;
@@ -488,7 +488,7 @@ namespace RalsaZo.Business.Fiscal
 
             debugLog.WriteMethodCall(MethodInfo.GetCurrentMethod(), $"invoiceDisagreementID={invoiceDisagreementID}");
 
-            var w = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             InvoiceDisagreementControl invoiceDisagreementControl = new InvoiceDisagreementControl()
             {
@@ -512,11 +512,11 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceDisagreementControl(invoiceDisagreementControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control envio", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control envio", null, stopWatch.ElapsedMilliseconds);
 
             responseXMLRequestS3 = UploadS3InvoiceDisagreementControlXml(response.file?.response?.xml);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
             // The answer row is marked ReturnMessageErrorCorrection whatever response.success
             // says.
             invoiceDisagreementControl = new InvoiceDisagreementControl()
@@ -541,7 +541,7 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).SaveInvoiceDisagreementControl(invoiceDisagreementControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control resultado", null, w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "Grava invoice__disagreement_control resultado", null, stopWatch.ElapsedMilliseconds);
 
             return invoiceBusiness.GetInvoiceDisagreement(invoiceDisagreementID).InvoiceDisagreementControl;
         }
@@ -642,7 +642,7 @@ namespace RalsaZo.Business.Fiscal
                 default: break;
             }
 
-            var w = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             // The request row is stamped with the caller's sendDate, and the answer row with the
             // manifest's LastManifestDate, not with the clock.
@@ -668,9 +668,9 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).InvoiceManifestControlInsert(invoiceManifestControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Send] Grava invoice__manifest_control do XML enviado", $"XML: {(!string.IsNullOrEmpty(response.file?.request?.xml ?? string.Empty) ? response.file.request.xml : response.SentXmlUrl)}", w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Send] Grava invoice__manifest_control do XML enviado", $"XML: {(!string.IsNullOrEmpty(response.file?.request?.xml ?? string.Empty) ? response.file.request.xml : response.SentXmlUrl)}", stopWatch.ElapsedMilliseconds);
 
-            w = Stopwatch.StartNew();
+            stopWatch = Stopwatch.StartNew();
 
             invoiceManifestControl = new InvoiceManifestControl()
             {
@@ -694,7 +694,7 @@ namespace RalsaZo.Business.Fiscal
             }
 
             new InvoiceBusiness(installAttributes, logger).InvoiceManifestControlInsert(invoiceManifestControl);
-            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Send] Grava invoice_manifest_control do XML recebido", $"xmlResponse={response.file?.response?.xml}, xmlUrl={response.SentXmlUrl}", w.ElapsedMilliseconds);
+            debugLog.Write(MethodInfo.GetCurrentMethod(), "[Send] Grava invoice_manifest_control do XML recebido", $"xmlResponse={response.file?.response?.xml}, xmlUrl={response.SentXmlUrl}", stopWatch.ElapsedMilliseconds);
 
             return invoiceManifestControl;
         }
@@ -706,8 +706,6 @@ namespace RalsaZo.Business.Fiscal
         public List<InvoiceControl> GenerateSendInvoiceControl(Invoice invoice, ResponseInvoiceIssuer response, ApplicationEnum application)
         {
             List<InvoiceControl> list = new List<InvoiceControl>();
-
-            Stopwatch w = Stopwatch.StartNew();
 
             #region [ Gerar invoice para envio para a sefaz ]
             InvoiceControl invoiceControl = new InvoiceControl()
@@ -735,8 +733,6 @@ namespace RalsaZo.Business.Fiscal
 
             list.Add(invoiceControl);
             #endregion
-
-            Stopwatch w1 = Stopwatch.StartNew();
 
             #region [ Gerar invoice retorno da sefaz sobre o envio do XML ]
             // The return row records whether the issuer accepted the batch. Authorization itself
