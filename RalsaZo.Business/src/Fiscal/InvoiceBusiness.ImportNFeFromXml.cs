@@ -643,7 +643,7 @@ namespace RalsaZo.Business.Fiscal
                 var objCfop = new TaxCfopBusiness(installAttributes, logger).List(null, null, null, false).FirstOrDefault(cfop => cfop.Code == objXml.Ide.natOp.ToString());
                 if (objCfop != null)
                 {
-                    var obj = new TransactionNatureCfop()
+                    var transactionNatureCfop = new TransactionNatureCfop()
                     {
                         TaxCfopID = objCfop.TaxCfopID,
                         TransactionNatureID = invoice.TransactionNature.TransactionNatureID,
@@ -653,8 +653,8 @@ namespace RalsaZo.Business.Fiscal
                     };
                     // The ID returned by CfopAdd is stored on the new link so that objPartCfop
                     // looks the same as a link read from CfopList.
-                    obj.TransactionNatureCfopID = new TransactionNatureDataAccess(installAttributes, logger).CfopAdd(obj);
-                    objPartCfop = obj;
+                    transactionNatureCfop.TransactionNatureCfopID = new TransactionNatureDataAccess(installAttributes, logger).CfopAdd(transactionNatureCfop);
+                    objPartCfop = transactionNatureCfop;
                 }
             }
 
@@ -895,13 +895,13 @@ namespace RalsaZo.Business.Fiscal
             {
                 var duplicate = objXml.Dup[i];
 
-                var d = new RalsaZo.Models.Fiscal.InvoiceDuplicate()
+                var invoiceDuplicate = new RalsaZo.Models.Fiscal.InvoiceDuplicate()
                 {
                     ExpireDate = duplicate.dVenc.GetValueOrDefault(),
                     Value = duplicate.vDup,
                     Description = objXml.Ide.nNF.ToString().PadLeft(5, '0') + "-" + (i + 1),
                 };
-                invoice.Duplicates.Add(d);
+                invoice.Duplicates.Add(invoiceDuplicate);
             }
 
             if (objXml.infProt != null)

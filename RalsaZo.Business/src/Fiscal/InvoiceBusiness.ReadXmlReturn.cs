@@ -28,11 +28,11 @@ namespace RalsaZo.Business.Fiscal
             // The typed nfeProc result is never read after deserialization. It only throws if the
             // XML does not match the nfeProc schema, so malformed input fails here before the LINQ
             // projection runs.
-            var xs1 = new XmlSerializer(typeof(nfeProc));
+            var serializer = new XmlSerializer(typeof(nfeProc));
             // The reader wraps a StringReader over the same string that is parsed again below. The
             // text is read twice, once by the serializer and once by XDocument.
             var reader = XmlReader.Create(new StringReader(xml));
-            nfeProc objResult = (nfeProc)xs1.Deserialize(reader);
+            nfeProc objResult = (nfeProc)serializer.Deserialize(reader);
             // Elements are matched by LocalName throughout the projection, so the document
             // namespace is ignored. Any element with the same local name anywhere in the tree will
             // match.
