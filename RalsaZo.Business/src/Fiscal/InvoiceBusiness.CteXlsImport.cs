@@ -362,10 +362,10 @@ namespace RalsaZo.Business.Fiscal
 
         public string getInvoiceKey(System.Xml.Linq.XDocument doc)
         {
-            var MdfeNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe" || x.Name.LocalName == "infCte");
+            var invoiceNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe" || x.Name.LocalName == "infCte");
             // A document with neither node yields an empty key; a matched node without an Id
             // attribute throws.
-            string key = MdfeNode == null ? "" : MdfeNode.Attribute("Id").Value;
+            string key = invoiceNode == null ? "" : invoiceNode.Attribute("Id").Value;
 
             // Strips the NFe/CTe prefix so only the access key digits remain.
             return key.Replace("NFe", "").Replace("CTe", "");
@@ -373,8 +373,8 @@ namespace RalsaZo.Business.Fiscal
 
         public string getEventInvoiceKey(System.Xml.Linq.XDocument doc)
         {
-            var MdfeNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infEvento");
-            string key = MdfeNode == null ? "" : MdfeNode.Attribute("Id").Value;
+            var eventNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infEvento");
+            string key = eventNode == null ? "" : eventNode.Attribute("Id").Value;
 
             // Strips the event type prefix so the rest of the event Id is returned.
             return key.Replace("ID110110", "");
@@ -382,10 +382,10 @@ namespace RalsaZo.Business.Fiscal
 
         private double getInvoiceVersion(System.Xml.Linq.XDocument doc)
         {
-            var MdfeNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe" || x.Name.LocalName == "infCte");
+            var invoiceNode = doc.Descendants().FirstOrDefault(x => x.Name.LocalName == "infNFe" || x.Name.LocalName == "infCte");
             double version = 0;
             // A failed parse leaves the version at 0.
-            double.TryParse(MdfeNode == null ? "0.00" : MdfeNode.Attribute("versao").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out version);
+            double.TryParse(invoiceNode == null ? "0.00" : invoiceNode.Attribute("versao").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out version);
             return version;
         }
 
