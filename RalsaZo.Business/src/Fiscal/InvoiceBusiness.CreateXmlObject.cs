@@ -226,13 +226,13 @@ namespace RalsaZo.Business.Fiscal
                     uCom = getString(det.Elements(), "uCom"),
 
                     //Get product data in  Element: prod -> id = element : QCOM
-                    vQCom = getDouble2(det.Elements(), "qCom"),
+                    vQCom = getDoubleTwoDecimals(det.Elements(), "qCom"),
 
                     //Get product data in  Element: prod -> id = element : VUNCOM
-                    vUnCom = getDouble2(det.Elements(), "vUnCom"),
+                    vUnCom = getDoubleTwoDecimals(det.Elements(), "vUnCom"),
 
                     //Get product data in  Element: prod -> id = element : VPROD
-                    vProd = getDouble2(det.Elements(), "vProd"),
+                    vProd = getDoubleTwoDecimals(det.Elements(), "vProd"),
 
                     //Get product data in  Element: prod -> id = element : CEANTRIB
                     cEAN = getString(det.Elements(), "cEANTrib"),
@@ -241,22 +241,22 @@ namespace RalsaZo.Business.Fiscal
                     uTrib = getString(det.Elements(), "uTrib"),
 
                     //Get product data in  Element: prod -> id = element : QTRIB
-                    vQTrib = getDouble2(det.Elements(), "qTrib"),
+                    vQTrib = getDoubleTwoDecimals(det.Elements(), "qTrib"),
 
                     //Get product data in  Element: prod -> id = element : VUNTRIB
-                    vUnTrib = getDouble2(det.Elements(), "vUnTrib"),
+                    vUnTrib = getDoubleTwoDecimals(det.Elements(), "vUnTrib"),
 
                     //Get product data in  Element: prod -> id = element : VFRETE
-                    vFrete = getDouble2(det.Elements(), "vFrete"),
+                    vFrete = getDoubleTwoDecimals(det.Elements(), "vFrete"),
 
                     //Get product data in  Element: prod -> id = element : VSEG
-                    vSeg = getDouble2(det.Elements(), "vSeg"),
+                    vSeg = getDoubleTwoDecimals(det.Elements(), "vSeg"),
 
                     //Get product data in  Element: prod -> id = element : VDESC
-                    vDesc = getDouble2(det.Elements(), "vDesc"),
+                    vDesc = getDoubleTwoDecimals(det.Elements(), "vDesc"),
 
                     //Get product data in  Element: prod -> id = element : VOUTRO
-                    vOutro = getDouble2(det.Elements(), "vOutro"),
+                    vOutro = getDoubleTwoDecimals(det.Elements(), "vOutro"),
 
                     xPed = getString(det.Elements(), "xPed"),
 
@@ -303,38 +303,38 @@ namespace RalsaZo.Business.Fiscal
                             CSOSN = getInt(icms.Descendants(), "CSOSN"),
                             CST = getInt(icms.Descendants(), "CST"),
                             modBC = getInt(icms.Descendants(), "modBC"),
-                            vBC = getDouble2(icms.Descendants(), "vBC"),
-                            pICMS = getDouble2(icms.Descendants(), "pICMS"),
-                            vICMSOp = getDouble2(icms.Descendants(), "vICMSOp"),
-                            pDif = getDouble2(icms.Descendants(), "pDif"),
-                            vICMSDif = getDouble2(icms.Descendants(), "vICMSDif"),
-                            vICMS = getDouble2(icms.Descendants(), "vICMS"),
-                            vBCFCP = getDouble2(icms.Descendants(), "vBCFCP"),
-                            pFCP = getDouble2(icms.Descendants(), "pFCP"),
-                            vFCP = getDouble2(icms.Descendants(), "vFCP"),
+                            vBC = getDoubleTwoDecimals(icms.Descendants(), "vBC"),
+                            pICMS = getDoubleTwoDecimals(icms.Descendants(), "pICMS"),
+                            vICMSOp = getDoubleTwoDecimals(icms.Descendants(), "vICMSOp"),
+                            pDif = getDoubleTwoDecimals(icms.Descendants(), "pDif"),
+                            vICMSDif = getDoubleTwoDecimals(icms.Descendants(), "vICMSDif"),
+                            vICMS = getDoubleTwoDecimals(icms.Descendants(), "vICMS"),
+                            vBCFCP = getDoubleTwoDecimals(icms.Descendants(), "vBCFCP"),
+                            pFCP = getDoubleTwoDecimals(icms.Descendants(), "pFCP"),
+                            vFCP = getDoubleTwoDecimals(icms.Descendants(), "vFCP"),
                             modBCST = getInt(icms.Descendants(), "modBCST"),
-                            pMVAST = getDouble2(icms.Descendants(), "pMVAST"),
-                            pRedBCST = getDouble2(icms.Descendants(), "pRedBCST"),
-                            vBCST = getDouble2(icms.Descendants(), "vBCST"),
-                            vBCSTRet = getDouble2(icms.Descendants(), "vBCSTRet"),
-                            pST = getDouble2(icms.Descendants(), "pST"),
-                            vICMSSubstituto = getDouble2(icms.Descendants(), "vICMSSubstituto"),
-                            vICMSSTRet = getDouble2(icms.Descendants(), "vICMSSTRet"),
-                            vBCFCPSTRet = getDouble2(icms.Descendants(), "vBCFCPSTRet"),
-                            pFCPSTRet = getDouble2(icms.Descendants(), "pFCPSTRet"),
-                            vFCPSTRet = getDouble2(icms.Descendants(), "vFCPSTRet"),
-                            pRedBCEfet = getDouble2(icms.Descendants(), "pRedBCEfet"),
-                            vBCEfet = getDouble2(icms.Descendants(), "vBCEfet"),
-                            pICMSEfet = getDouble2(icms.Descendants(), "pICMSEfet"),
-                            vICMSEfet = getDouble2(icms.Descendants(), "vICMSEfet"),
-                            pICMSST = getDouble2(icms.Descendants(), "pICMSST"),
-                            vICMSST = getDouble2(icms.Descendants(), "vICMSST"),
-                            vBCFCPST = getDouble2(icms.Descendants(), "vBCFCPST"),
-                            pFCPST = getDouble2(icms.Descendants(), "pFCPST"),
-                            vFCPST = getDouble2(icms.Descendants(), "vFCPST"),
-                            pCredSN = getDouble2(icms.Descendants(), "pCredSN"),
-                            vCredICMSSN = getDouble2(icms.Descendants(), "vCredICMSSN"),
-                            vICMSDeson = getDouble2(icms.Descendants(), "vICMSDeson"),
+                            pMVAST = getDoubleTwoDecimals(icms.Descendants(), "pMVAST"),
+                            pRedBCST = getDoubleTwoDecimals(icms.Descendants(), "pRedBCST"),
+                            vBCST = getDoubleTwoDecimals(icms.Descendants(), "vBCST"),
+                            vBCSTRet = getDoubleTwoDecimals(icms.Descendants(), "vBCSTRet"),
+                            pST = getDoubleTwoDecimals(icms.Descendants(), "pST"),
+                            vICMSSubstituto = getDoubleTwoDecimals(icms.Descendants(), "vICMSSubstituto"),
+                            vICMSSTRet = getDoubleTwoDecimals(icms.Descendants(), "vICMSSTRet"),
+                            vBCFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "vBCFCPSTRet"),
+                            pFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "pFCPSTRet"),
+                            vFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "vFCPSTRet"),
+                            pRedBCEfet = getDoubleTwoDecimals(icms.Descendants(), "pRedBCEfet"),
+                            vBCEfet = getDoubleTwoDecimals(icms.Descendants(), "vBCEfet"),
+                            pICMSEfet = getDoubleTwoDecimals(icms.Descendants(), "pICMSEfet"),
+                            vICMSEfet = getDoubleTwoDecimals(icms.Descendants(), "vICMSEfet"),
+                            pICMSST = getDoubleTwoDecimals(icms.Descendants(), "pICMSST"),
+                            vICMSST = getDoubleTwoDecimals(icms.Descendants(), "vICMSST"),
+                            vBCFCPST = getDoubleTwoDecimals(icms.Descendants(), "vBCFCPST"),
+                            pFCPST = getDoubleTwoDecimals(icms.Descendants(), "pFCPST"),
+                            vFCPST = getDoubleTwoDecimals(icms.Descendants(), "vFCPST"),
+                            pCredSN = getDoubleTwoDecimals(icms.Descendants(), "pCredSN"),
+                            vCredICMSSN = getDoubleTwoDecimals(icms.Descendants(), "vCredICMSSN"),
+                            vICMSDeson = getDoubleTwoDecimals(icms.Descendants(), "vICMSDeson"),
                             motDesICMS = getInt(icms.Descendants(), "motDesICMS"),
 
                         }).FirstOrDefault(),
@@ -351,9 +351,9 @@ namespace RalsaZo.Business.Fiscal
                                 .Select(ipiTrib => new
                                 {
                                     cst = getInt(ipiTrib.Descendants(), "CST"),
-                                    vBC = getDouble2(ipiTrib.Descendants(), "vBC"),
-                                    pIPI = getDouble2(ipiTrib.Descendants(), "pIPI"),
-                                    vIPI = getDouble2(ipiTrib.Descendants(), "vIPI"),
+                                    vBC = getDoubleTwoDecimals(ipiTrib.Descendants(), "vBC"),
+                                    pIPI = getDoubleTwoDecimals(ipiTrib.Descendants(), "pIPI"),
+                                    vIPI = getDoubleTwoDecimals(ipiTrib.Descendants(), "vIPI"),
                                 }).FirstOrDefault(),
 
                             ipiInt = ipi.Descendants()
@@ -368,10 +368,10 @@ namespace RalsaZo.Business.Fiscal
                         .Where(x => x.Name.LocalName == "II")
                         .Select(ii => new
                         {
-                            vBC = getDouble2(ii.Descendants(), "vBC"),
-                            vDespAdu = getDouble2(ii.Descendants(), "vDespAdu"),
-                            vII = getDouble2(ii.Descendants(), "vII"),
-                            vIOF = getDouble2(ii.Descendants(), "vIOF"),
+                            vBC = getDoubleTwoDecimals(ii.Descendants(), "vBC"),
+                            vDespAdu = getDoubleTwoDecimals(ii.Descendants(), "vDespAdu"),
+                            vII = getDoubleTwoDecimals(ii.Descendants(), "vII"),
+                            vIOF = getDoubleTwoDecimals(ii.Descendants(), "vIOF"),
                         }).FirstOrDefault(),
 
                     pis = det.Descendants()
@@ -382,9 +382,9 @@ namespace RalsaZo.Business.Fiscal
                             qBCProd = getDouble(pis.Descendants(), "qBCProd"),
                             vAliqProd = getDouble(pis.Descendants(), "vAliqProd"),
 
-                            vBC = getDouble2(pis.Descendants(), "vBC"),
-                            pPIS = getDouble2(pis.Descendants(), "pPIS"),
-                            vPIS = getDouble2(pis.Descendants(), "vPIS"),
+                            vBC = getDoubleTwoDecimals(pis.Descendants(), "vBC"),
+                            pPIS = getDoubleTwoDecimals(pis.Descendants(), "pPIS"),
+                            vPIS = getDoubleTwoDecimals(pis.Descendants(), "vPIS"),
 
                         }).FirstOrDefault(),
 
@@ -396,21 +396,21 @@ namespace RalsaZo.Business.Fiscal
                             qBCProd = getDouble(cofins.Descendants(), "qBCProd"),
                             vAliqProd = getDouble(cofins.Descendants(), "vAliqProd"),
 
-                            vBC = getDouble2(cofins.Descendants(), "vBC"),
-                            pCOFINS = getDouble2(cofins.Descendants(), "pCOFINS"),
-                            vCOFINS = getDouble2(cofins.Descendants(), "vCOFINS")
+                            vBC = getDoubleTwoDecimals(cofins.Descendants(), "vBC"),
+                            pCOFINS = getDoubleTwoDecimals(cofins.Descendants(), "pCOFINS"),
+                            vCOFINS = getDoubleTwoDecimals(cofins.Descendants(), "vCOFINS")
                         }).FirstOrDefault(),
                     difal = det.Descendants().Where(x => x.Name.LocalName == "ICMSUFDest")
                                .Select(difal => new
                                {
-                                   vBCUFDest = getDouble2(difal.Descendants(), "vBCUFDest"),
-                                   vBCFCPUFDest = getDouble2(difal.Descendants(), "vBCFCPUFDest"),
-                                   pFCPUFDest = getDouble2(difal.Descendants(), "pFCPUFDest"),
-                                   pICMSUFDest = getDouble2(difal.Descendants(), "pICMSUFDest"),
-                                   pICMSInter = getDouble2(difal.Descendants(), "pICMSInter"),
-                                   pICMSInterPart = getDouble2(difal.Descendants(), "pICMSInterPart"),
-                                   vFCPUFDest = getDouble2(difal.Descendants(), "vFCPUFDest"),
-                                   vICMSUFRemet = getDouble2(difal.Descendants(), "vICMSUFRemet")
+                                   vBCUFDest = getDoubleTwoDecimals(difal.Descendants(), "vBCUFDest"),
+                                   vBCFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "vBCFCPUFDest"),
+                                   pFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "pFCPUFDest"),
+                                   pICMSUFDest = getDoubleTwoDecimals(difal.Descendants(), "pICMSUFDest"),
+                                   pICMSInter = getDoubleTwoDecimals(difal.Descendants(), "pICMSInter"),
+                                   pICMSInterPart = getDoubleTwoDecimals(difal.Descendants(), "pICMSInterPart"),
+                                   vFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "vFCPUFDest"),
+                                   vICMSUFRemet = getDoubleTwoDecimals(difal.Descendants(), "vICMSUFRemet")
                                }).FirstOrDefault()
                 }).ToList(),
 
@@ -419,7 +419,7 @@ namespace RalsaZo.Business.Fiscal
                     .Select(cobr => new
                     {
                         cobrDate = getDupDate(cobr.Elements(), "dVenc"),
-                        cobrValue = getDouble2(cobr.Elements(), "vDup"),
+                        cobrValue = getDoubleTwoDecimals(cobr.Elements(), "vDup"),
                         cobrNumber = getString(cobr.Elements(), "nDup"),
 
                     }).ToList(),
@@ -430,29 +430,29 @@ namespace RalsaZo.Business.Fiscal
                     .Where(x => x.Parent != null && x.Parent.Name.LocalName == "total" && x.Name.LocalName == "ICMSTot")
                     .Select(total => new
                     {
-                        vBC = getDouble2(total.Elements(), "vBC"),
-                        vICMS = getDouble2(total.Elements(), "vICMS"),
-                        vIcmsDeson = getDouble2(total.Elements(), "vICMSDeson"),
-                        vFCPUFDest = getDouble2(total.Elements(), "vFCPUFDest"),
-                        vICMSUFDest = getDouble2(total.Elements(), "vICMSUFDest"),
-                        vICMSUFRemet = getDouble2(total.Elements(), "vICMSUFRemet"),
-                        vFCP = getDouble2(total.Elements(), "vFCP"),
-                        vBCST = getDouble2(total.Elements(), "vBCST"),
-                        vST = getDouble2(total.Elements(), "vST"),
-                        vFCPST = getDouble2(total.Elements(), "vFCPST"),
-                        vFCPSTRet = getDouble2(total.Elements(), "vFCPSTRet"),
-                        vProd = getDouble2(total.Elements(), "vProd"),
-                        vFrete = getDouble2(total.Elements(), "vFrete"),
-                        vSeg = getDouble2(total.Elements(), "vSeg"),
-                        vDesc = getDouble2(total.Elements(), "vDesc"),
-                        vii = getDouble2(total.Elements(), "vII"),
-                        vipi = getDouble2(total.Elements(), "vIPI"),
-                        vipiDevol = getDouble2(total.Elements(), "vIPIDevol"),
-                        vPis = getDouble2(total.Elements(), "vPIS"),
-                        vCofins = getDouble2(total.Elements(), "vCOFINS"),
-                        vOutro = getDouble2(total.Elements(), "vOutro"),
-                        vNf = getDouble2(total.Elements(), "vNF"),
-                        vTotTrib = getDouble2(total.Elements(), "vTotTrib")
+                        vBC = getDoubleTwoDecimals(total.Elements(), "vBC"),
+                        vICMS = getDoubleTwoDecimals(total.Elements(), "vICMS"),
+                        vIcmsDeson = getDoubleTwoDecimals(total.Elements(), "vICMSDeson"),
+                        vFCPUFDest = getDoubleTwoDecimals(total.Elements(), "vFCPUFDest"),
+                        vICMSUFDest = getDoubleTwoDecimals(total.Elements(), "vICMSUFDest"),
+                        vICMSUFRemet = getDoubleTwoDecimals(total.Elements(), "vICMSUFRemet"),
+                        vFCP = getDoubleTwoDecimals(total.Elements(), "vFCP"),
+                        vBCST = getDoubleTwoDecimals(total.Elements(), "vBCST"),
+                        vST = getDoubleTwoDecimals(total.Elements(), "vST"),
+                        vFCPST = getDoubleTwoDecimals(total.Elements(), "vFCPST"),
+                        vFCPSTRet = getDoubleTwoDecimals(total.Elements(), "vFCPSTRet"),
+                        vProd = getDoubleTwoDecimals(total.Elements(), "vProd"),
+                        vFrete = getDoubleTwoDecimals(total.Elements(), "vFrete"),
+                        vSeg = getDoubleTwoDecimals(total.Elements(), "vSeg"),
+                        vDesc = getDoubleTwoDecimals(total.Elements(), "vDesc"),
+                        vii = getDoubleTwoDecimals(total.Elements(), "vII"),
+                        vipi = getDoubleTwoDecimals(total.Elements(), "vIPI"),
+                        vipiDevol = getDoubleTwoDecimals(total.Elements(), "vIPIDevol"),
+                        vPis = getDoubleTwoDecimals(total.Elements(), "vPIS"),
+                        vCofins = getDoubleTwoDecimals(total.Elements(), "vCOFINS"),
+                        vOutro = getDoubleTwoDecimals(total.Elements(), "vOutro"),
+                        vNf = getDoubleTwoDecimals(total.Elements(), "vNF"),
+                        vTotTrib = getDoubleTwoDecimals(total.Elements(), "vTotTrib")
                     }).FirstOrDefault(),
 
                 //Transport
@@ -492,8 +492,8 @@ namespace RalsaZo.Business.Fiscal
                                     esp = getString(vol.Descendants(), "esp"),
                                     marca = getString(vol.Descendants(), "marca"),
                                     nVol = getString(vol.Descendants(), "nVol"),
-                                    pesoL = getDouble2(vol.Descendants(), "pesoL"),
-                                    pesoB = getDouble2(vol.Descendants(), "pesoB"),
+                                    pesoL = getDoubleTwoDecimals(vol.Descendants(), "pesoL"),
+                                    pesoB = getDoubleTwoDecimals(vol.Descendants(), "pesoB"),
                                 }).FirstOrDefault(),
                     }).FirstOrDefault(),
 
@@ -503,9 +503,9 @@ namespace RalsaZo.Business.Fiscal
                     .Select(total => new
                     {
                         nFat = getString(total.Elements(), "nFat"),
-                        vOrig = getDouble2(total.Elements(), "vOrig"),
-                        vDesc = getDouble2(total.Elements(), "vDesc"),
-                        vLiq = getDouble2(total.Elements(), "vLiq"),
+                        vOrig = getDoubleTwoDecimals(total.Elements(), "vOrig"),
+                        vDesc = getDoubleTwoDecimals(total.Elements(), "vDesc"),
+                        vLiq = getDoubleTwoDecimals(total.Elements(), "vLiq"),
                     }).FirstOrDefault(),
 
                 //Protocolo de Aprovação SEFAZ
@@ -530,7 +530,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         indPag = getInt(detPag.Descendants(), "indPag"),
                         typePag = getString(detPag.Descendants(), "tPag"),
-                        vPag = getDouble2(detPag.Descendants(), "vPag"),
+                        vPag = getDoubleTwoDecimals(detPag.Descendants(), "vPag"),
 
                         //Cartao
                         card = detPag.Descendants()
@@ -540,7 +540,7 @@ namespace RalsaZo.Business.Fiscal
                                     tpIntegra = getString(card.Elements(), "tpIntegra"),
                                 }).FirstOrDefault(),
 
-                        vTroco = getDouble2(detPag.Descendants(), "vTroco"),
+                        vTroco = getDoubleTwoDecimals(detPag.Descendants(), "vTroco"),
                     }).ToList(),
 
                 //Get aditional information of cliente

@@ -404,7 +404,7 @@ namespace RalsaZo.Business.Fiscal
             return 0;
         }
 
-        private double getDouble2(IEnumerable<System.Xml.Linq.XElement> elements, string name)
+        private double getDoubleTwoDecimals(IEnumerable<System.Xml.Linq.XElement> elements, string name)
         {
             var value = getString(elements, name).Split('.');
             var integerValue = value[0];

@@ -127,38 +127,38 @@ namespace RalsaZo.Business.Fiscal
                         CSOSN = getInt(icms.Descendants(), "CSOSN"),
                         CST = getInt(icms.Descendants(), "CST"),
                         modBC = getInt(icms.Descendants(), "modBC"),
-                        vBC = getDouble2(icms.Descendants(), "vBC"),
-                        pICMS = getDouble2(icms.Descendants(), "pICMS"),
-                        vICMSOp = getDouble2(icms.Descendants(), "vICMSOp"),
-                        pDif = getDouble2(icms.Descendants(), "pDif"),
-                        vICMSDif = getDouble2(icms.Descendants(), "vICMSDif"),
-                        vICMS = getDouble2(icms.Descendants(), "vICMS"),
-                        vBCFCP = getDouble2(icms.Descendants(), "vBCFCP"),
-                        pFCP = getDouble2(icms.Descendants(), "pFCP"),
-                        vFCP = getDouble2(icms.Descendants(), "vFCP"),
+                        vBC = getDoubleTwoDecimals(icms.Descendants(), "vBC"),
+                        pICMS = getDoubleTwoDecimals(icms.Descendants(), "pICMS"),
+                        vICMSOp = getDoubleTwoDecimals(icms.Descendants(), "vICMSOp"),
+                        pDif = getDoubleTwoDecimals(icms.Descendants(), "pDif"),
+                        vICMSDif = getDoubleTwoDecimals(icms.Descendants(), "vICMSDif"),
+                        vICMS = getDoubleTwoDecimals(icms.Descendants(), "vICMS"),
+                        vBCFCP = getDoubleTwoDecimals(icms.Descendants(), "vBCFCP"),
+                        pFCP = getDoubleTwoDecimals(icms.Descendants(), "pFCP"),
+                        vFCP = getDoubleTwoDecimals(icms.Descendants(), "vFCP"),
                         modBCST = getInt(icms.Descendants(), "modBCST"),
-                        pMVAST = getDouble2(icms.Descendants(), "pMVAST"),
-                        pRedBCST = getDouble2(icms.Descendants(), "pRedBCST"),
-                        vBCST = getDouble2(icms.Descendants(), "vBCST"),
-                        vBCSTRet = getDouble2(icms.Descendants(), "vBCSTRet"),
-                        pST = getDouble2(icms.Descendants(), "pST"),
-                        vICMSSubstituto = getDouble2(icms.Descendants(), "vICMSSubstituto"),
-                        vICMSSTRet = getDouble2(icms.Descendants(), "vICMSSTRet"),
-                        vBCFCPSTRet = getDouble2(icms.Descendants(), "vBCFCPSTRet"),
-                        pFCPSTRet = getDouble2(icms.Descendants(), "pFCPSTRet"),
-                        vFCPSTRet = getDouble2(icms.Descendants(), "vFCPSTRet"),
-                        pRedBCEfet = getDouble2(icms.Descendants(), "pRedBCEfet"),
-                        vBCEfet = getDouble2(icms.Descendants(), "vBCEfet"),
-                        pICMSEfet = getDouble2(icms.Descendants(), "pICMSEfet"),
-                        vICMSEfet = getDouble2(icms.Descendants(), "vICMSEfet"),
-                        pICMSST = getDouble2(icms.Descendants(), "pICMSST"),
-                        vICMSST = getDouble2(icms.Descendants(), "vICMSST"),
-                        vBCFCPST = getDouble2(icms.Descendants(), "vBCFCPST"),
-                        pFCPST = getDouble2(icms.Descendants(), "pFCPST"),
-                        vFCPST = getDouble2(icms.Descendants(), "vFCPST"),
-                        pCredSN = getDouble2(icms.Descendants(), "pCredSN"),
-                        vCredICMSSN = getDouble2(icms.Descendants(), "vCredICMSSN"),
-                        vICMSDeson = getDouble2(icms.Descendants(), "vICMSDeson"),
+                        pMVAST = getDoubleTwoDecimals(icms.Descendants(), "pMVAST"),
+                        pRedBCST = getDoubleTwoDecimals(icms.Descendants(), "pRedBCST"),
+                        vBCST = getDoubleTwoDecimals(icms.Descendants(), "vBCST"),
+                        vBCSTRet = getDoubleTwoDecimals(icms.Descendants(), "vBCSTRet"),
+                        pST = getDoubleTwoDecimals(icms.Descendants(), "pST"),
+                        vICMSSubstituto = getDoubleTwoDecimals(icms.Descendants(), "vICMSSubstituto"),
+                        vICMSSTRet = getDoubleTwoDecimals(icms.Descendants(), "vICMSSTRet"),
+                        vBCFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "vBCFCPSTRet"),
+                        pFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "pFCPSTRet"),
+                        vFCPSTRet = getDoubleTwoDecimals(icms.Descendants(), "vFCPSTRet"),
+                        pRedBCEfet = getDoubleTwoDecimals(icms.Descendants(), "pRedBCEfet"),
+                        vBCEfet = getDoubleTwoDecimals(icms.Descendants(), "vBCEfet"),
+                        pICMSEfet = getDoubleTwoDecimals(icms.Descendants(), "pICMSEfet"),
+                        vICMSEfet = getDoubleTwoDecimals(icms.Descendants(), "vICMSEfet"),
+                        pICMSST = getDoubleTwoDecimals(icms.Descendants(), "pICMSST"),
+                        vICMSST = getDoubleTwoDecimals(icms.Descendants(), "vICMSST"),
+                        vBCFCPST = getDoubleTwoDecimals(icms.Descendants(), "vBCFCPST"),
+                        pFCPST = getDoubleTwoDecimals(icms.Descendants(), "pFCPST"),
+                        vFCPST = getDoubleTwoDecimals(icms.Descendants(), "vFCPST"),
+                        pCredSN = getDoubleTwoDecimals(icms.Descendants(), "pCredSN"),
+                        vCredICMSSN = getDoubleTwoDecimals(icms.Descendants(), "vCredICMSSN"),
+                        vICMSDeson = getDoubleTwoDecimals(icms.Descendants(), "vICMSDeson"),
                         motDesICMS = getInt(icms.Descendants(), "motDesICMS")
                     }).FirstOrDefault(),
                     IPI = det.Descendants().Where(x => x.Name.LocalName == "IPI").Select(ipi => new
@@ -167,9 +167,9 @@ namespace RalsaZo.Business.Fiscal
                         IPITrib = ipi.Descendants().Where(x => x.Parent.Name.LocalName == "IPI" && x.Name.LocalName == "IPITrib").Select(ipiTrib => new
                         {
                             CST = getInt(ipiTrib.Descendants(), "CST"),
-                            vBC = getDouble2(ipiTrib.Descendants(), "vBC"),
-                            pIPI = getDouble2(ipiTrib.Descendants(), "pIPI"),
-                            vIPI = getDouble2(ipiTrib.Descendants(), "vIPI"),
+                            vBC = getDoubleTwoDecimals(ipiTrib.Descendants(), "vBC"),
+                            pIPI = getDoubleTwoDecimals(ipiTrib.Descendants(), "pIPI"),
+                            vIPI = getDoubleTwoDecimals(ipiTrib.Descendants(), "vIPI"),
                         }).FirstOrDefault(),
                         IPINT = ipi.Descendants().Where(x => x.Parent.Name.LocalName == "IPI" && x.Name.LocalName == "IPINT").Select(ipiInt => new
                         {
@@ -181,10 +181,10 @@ namespace RalsaZo.Business.Fiscal
                     #region IMPOSTO II 
                     II = det.Descendants().Where(x => x.Name.LocalName == "II").Select(ii => new
                     {
-                        vBC = getDouble2(ii.Descendants(), "vBC"),
-                        vDespAdu = getDouble2(ii.Descendants(), "vDespAdu"),
-                        vII = getDouble2(ii.Descendants(), "vII"),
-                        vIOF = getDouble2(ii.Descendants(), "vIOF"),
+                        vBC = getDoubleTwoDecimals(ii.Descendants(), "vBC"),
+                        vDespAdu = getDoubleTwoDecimals(ii.Descendants(), "vDespAdu"),
+                        vII = getDoubleTwoDecimals(ii.Descendants(), "vII"),
+                        vIOF = getDoubleTwoDecimals(ii.Descendants(), "vIOF"),
                     }).FirstOrDefault(),
                     #endregion
 
@@ -196,9 +196,9 @@ namespace RalsaZo.Business.Fiscal
                         CST = getInt(pis.Descendants(), "CST"),
                         qBCProd = getDouble(pis.Descendants(), "qBCProd"),
                         vAliqProd = getDouble(pis.Descendants(), "vAliqProd"),
-                        vBC = getDouble2(pis.Descendants(), "vBC"),
-                        pPIS = getDouble2(pis.Descendants(), "pPIS"),
-                        vPIS = getDouble2(pis.Descendants(), "vPIS")
+                        vBC = getDoubleTwoDecimals(pis.Descendants(), "vBC"),
+                        pPIS = getDoubleTwoDecimals(pis.Descendants(), "pPIS"),
+                        vPIS = getDoubleTwoDecimals(pis.Descendants(), "vPIS")
                     }).FirstOrDefault(),
                     #endregion
 
@@ -210,23 +210,23 @@ namespace RalsaZo.Business.Fiscal
                         CST = getInt(cofins.Descendants(), "CST"),
                         qBCProd = getDouble(cofins.Descendants(), "qBCProd"),
                         vAliqProd = getDouble(cofins.Descendants(), "vAliqProd"),
-                        vBC = getDouble2(cofins.Descendants(), "vBC"),
-                        pCOFINS = getDouble2(cofins.Descendants(), "pCOFINS"),
-                        vCOFINS = getDouble2(cofins.Descendants(), "vCOFINS"),
+                        vBC = getDoubleTwoDecimals(cofins.Descendants(), "vBC"),
+                        pCOFINS = getDoubleTwoDecimals(cofins.Descendants(), "pCOFINS"),
+                        vCOFINS = getDoubleTwoDecimals(cofins.Descendants(), "vCOFINS"),
                     }).FirstOrDefault(),
                     #endregion
 
                     #region ICMSUFDest 
                     ICMSUFDest = det.Descendants().Where(x => x.Name.LocalName == "ICMSUFDest").Select(difal => new
                     {
-                        vBCUFDest = getDouble2(difal.Descendants(), "vBCUFDest"),
-                        vBCFCPUFDest = getDouble2(difal.Descendants(), "vBCFCPUFDest"),
-                        pFCPUFDest = getDouble2(difal.Descendants(), "pFCPUFDest"),
-                        pICMSUFDest = getDouble2(difal.Descendants(), "pICMSUFDest"),
-                        pICMSInter = getDouble2(difal.Descendants(), "pICMSInter"),
-                        pICMSInterPart = getDouble2(difal.Descendants(), "pICMSInterPart"),
-                        vFCPUFDest = getDouble2(difal.Descendants(), "vFCPUFDest"),
-                        vICMSUFRemet = getDouble2(difal.Descendants(), "vICMSUFRemet"),
+                        vBCUFDest = getDoubleTwoDecimals(difal.Descendants(), "vBCUFDest"),
+                        vBCFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "vBCFCPUFDest"),
+                        pFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "pFCPUFDest"),
+                        pICMSUFDest = getDoubleTwoDecimals(difal.Descendants(), "pICMSUFDest"),
+                        pICMSInter = getDoubleTwoDecimals(difal.Descendants(), "pICMSInter"),
+                        pICMSInterPart = getDoubleTwoDecimals(difal.Descendants(), "pICMSInterPart"),
+                        vFCPUFDest = getDoubleTwoDecimals(difal.Descendants(), "vFCPUFDest"),
+                        vICMSUFRemet = getDoubleTwoDecimals(difal.Descendants(), "vICMSUFRemet"),
                     }).FirstOrDefault()
                     #endregion
                 }).ToList(),
@@ -238,29 +238,29 @@ namespace RalsaZo.Business.Fiscal
                 }).ToList(),
                 total = doc.Descendants().Where(x => x.Name.LocalName == "ICMSTot").Select(total => new
                 {
-                    vBC = getDouble2(total.Elements(), "vBC"),
-                    vICMS = getDouble2(total.Elements(), "vICMS"),
-                    vICMSDeson = getDouble2(total.Elements(), "vICMSDeson"),
-                    vFCPUFDest = getDouble2(total.Elements(), "vFCPUFDest"),
-                    vICMSUFDest = getDouble2(total.Elements(), "vICMSUFDest"),
-                    vICMSUFRemet = getDouble2(total.Elements(), "vICMSUFRemet"),
-                    vFCP = getDouble2(total.Elements(), "vFCP"),
-                    vBCST = getDouble2(total.Elements(), "vBCST"),
-                    vST = getDouble2(total.Elements(), "vST"),
-                    vFCPST = getDouble2(total.Elements(), "vFCPST"),
-                    vFCPSTRet = getDouble2(total.Elements(), "vFCPSTRet"),
-                    vProd = getDouble2(total.Elements(), "vProd"),
-                    vFrete = getDouble2(total.Elements(), "vFrete"),
-                    vSeg = getDouble2(total.Elements(), "vSeg"),
-                    vDesc = getDouble2(total.Elements(), "vDesc"),
-                    vII = getDouble2(total.Elements(), "vII"),
-                    vIPI = getDouble2(total.Elements(), "vIPI"),
-                    vIPIDevol = getDouble2(total.Elements(), "vIPIDevol"),
-                    vPIS = getDouble2(total.Elements(), "vPIS"),
-                    vCOFINS = getDouble2(total.Elements(), "vCOFINS"),
-                    vOutro = getDouble2(total.Elements(), "vOutro"),
-                    vNF = getDouble2(total.Elements(), "vNF"),
-                    vTotTrib = getDouble2(total.Elements(), "vTotTrib")
+                    vBC = getDoubleTwoDecimals(total.Elements(), "vBC"),
+                    vICMS = getDoubleTwoDecimals(total.Elements(), "vICMS"),
+                    vICMSDeson = getDoubleTwoDecimals(total.Elements(), "vICMSDeson"),
+                    vFCPUFDest = getDoubleTwoDecimals(total.Elements(), "vFCPUFDest"),
+                    vICMSUFDest = getDoubleTwoDecimals(total.Elements(), "vICMSUFDest"),
+                    vICMSUFRemet = getDoubleTwoDecimals(total.Elements(), "vICMSUFRemet"),
+                    vFCP = getDoubleTwoDecimals(total.Elements(), "vFCP"),
+                    vBCST = getDoubleTwoDecimals(total.Elements(), "vBCST"),
+                    vST = getDoubleTwoDecimals(total.Elements(), "vST"),
+                    vFCPST = getDoubleTwoDecimals(total.Elements(), "vFCPST"),
+                    vFCPSTRet = getDoubleTwoDecimals(total.Elements(), "vFCPSTRet"),
+                    vProd = getDoubleTwoDecimals(total.Elements(), "vProd"),
+                    vFrete = getDoubleTwoDecimals(total.Elements(), "vFrete"),
+                    vSeg = getDoubleTwoDecimals(total.Elements(), "vSeg"),
+                    vDesc = getDoubleTwoDecimals(total.Elements(), "vDesc"),
+                    vII = getDoubleTwoDecimals(total.Elements(), "vII"),
+                    vIPI = getDoubleTwoDecimals(total.Elements(), "vIPI"),
+                    vIPIDevol = getDoubleTwoDecimals(total.Elements(), "vIPIDevol"),
+                    vPIS = getDoubleTwoDecimals(total.Elements(), "vPIS"),
+                    vCOFINS = getDoubleTwoDecimals(total.Elements(), "vCOFINS"),
+                    vOutro = getDoubleTwoDecimals(total.Elements(), "vOutro"),
+                    vNF = getDoubleTwoDecimals(total.Elements(), "vNF"),
+                    vTotTrib = getDoubleTwoDecimals(total.Elements(), "vTotTrib")
                 }).FirstOrDefault(),
                 transp = doc.Descendants().Where(x => x.Name.LocalName == "transp").Select(transp => new
                 {
@@ -287,16 +287,16 @@ namespace RalsaZo.Business.Fiscal
                         esp = getString(vol.Descendants(), "esp"),
                         marca = getString(vol.Descendants(), "marca"),
                         nVol = getString(vol.Descendants(), "nVol"),
-                        pesoL = getDouble2(vol.Descendants(), "pesoL"),
-                        pesoB = getDouble2(vol.Descendants(), "pesoB")
+                        pesoL = getDoubleTwoDecimals(vol.Descendants(), "pesoL"),
+                        pesoB = getDoubleTwoDecimals(vol.Descendants(), "pesoB")
                     }).FirstOrDefault()
                 }).FirstOrDefault(),
                 fat = doc.Descendants().Where(x => x.Name.LocalName == "cobr").Select(total => new
                 {
                     nFat = getString(total.Elements(), "nFat"),
-                    vOrig = getDouble2(total.Elements(), "vOrig"),
-                    vDesc = getDouble2(total.Elements(), "vDesc"),
-                    vLiq = getDouble2(total.Elements(), "vLiq")
+                    vOrig = getDoubleTwoDecimals(total.Elements(), "vOrig"),
+                    vDesc = getDoubleTwoDecimals(total.Elements(), "vDesc"),
+                    vLiq = getDoubleTwoDecimals(total.Elements(), "vLiq")
                 }).FirstOrDefault(),
                 protocol = doc.Descendants().Where(x => x.Name.LocalName == "infProt").Select(protocol => new
                 {
@@ -312,12 +312,12 @@ namespace RalsaZo.Business.Fiscal
                 {
                     indPag = getInt(detPag.Descendants(), "indPag"),
                     tPag = getString(detPag.Descendants(), "tPag"),
-                    vPag = getDouble2(detPag.Descendants(), "vPag"),
+                    vPag = getDoubleTwoDecimals(detPag.Descendants(), "vPag"),
                     card = detPag.Descendants().Where(x => x.Name.LocalName == "card").Select(card => new
                     {
                         tpIntegra = getString(card.Elements(), "tpIntegra")
                     }).FirstOrDefault(),
-                    vTroco = getDouble2(detPag.Descendants(), "vTroco")
+                    vTroco = getDoubleTwoDecimals(detPag.Descendants(), "vTroco")
                 }).ToList(),
                 infCplDps = doc.Descendants().Where(x => x.Name.LocalName == "infAdic").Select(addInf => new
                 {
