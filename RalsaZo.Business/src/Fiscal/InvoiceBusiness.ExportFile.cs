@@ -279,7 +279,7 @@ namespace RalsaZo.Business.Fiscal
                             XmlDocument xmlDoc = new XmlDocument();
                             xmlDoc.XmlResolver = null;
                             xmlDoc.LoadXml(invoice.Xml);
-                            bool IsCfeCanceladaCancelada = xmlDoc.SelectSingleNode("/*[local-name()='envEvento']") != null;
+                            bool isEnvEvento = xmlDoc.SelectSingleNode("/*[local-name()='envEvento']") != null;
 
                             StringBuilder xml = new StringBuilder();
                             // The nfeProc version follows the stored XML, after single quotes are
@@ -301,7 +301,7 @@ namespace RalsaZo.Business.Fiscal
                             // An authorised invoice is stored inside an enviNFe batch, so only its
                             // NFe node is copied into nfeProc after the base64 fields have spaces
                             // turned back into '+'. A stored envEvento is copied whole instead.
-                            if (!IsCfeCanceladaCancelada)
+                            if (!isEnvEvento)
                             {
                                 if (xmlDoc.SelectSingleNode("/*[local-name()='enviNFe']/*[local-name()='NFe']") == null)
                                 {

@@ -362,8 +362,8 @@ namespace RalsaZo.Business.Fiscal {
                             case InvoiceOriginEnum.Coupon:
                                 // For coupons the first matching invoice is returned whatever its
                                 // status.
-                                var invoiceExisting3 = orderInvoices.First().InvoiceID;
-                                return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(invoiceExisting3);
+                                var existingInvoiceID = orderInvoices.First().InvoiceID;
+                                return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(existingInvoiceID);
                             case InvoiceOriginEnum.OtherInvoice:
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para o Invoice ID: {0}, não pode ser gerada outra", order.OrderID));
                             default:

@@ -274,10 +274,10 @@ namespace RalsaZo.Business.Fiscal
 						UpdateAdditionalInformationTax(invoice, quickResponse.taxMessage);
 					}
 
-					var invoiceControl2 = GenerateInquireInvoiceControl(invoice, invoice.QRCode, quickResponse, application);
-					if (invoiceControl2 != null)
+					var inquireInvoiceControlList = GenerateInquireInvoiceControl(invoice, invoice.QRCode, quickResponse, application);
+					if (inquireInvoiceControlList != null)
 					{
-						invoice.InvoiceControl.AddRange(invoiceControl2);
+						invoice.InvoiceControl.AddRange(inquireInvoiceControlList);
 					}
 
 					var quickResponseMessage = GetInvoiceIssuerErrorMessage(quickResponse);

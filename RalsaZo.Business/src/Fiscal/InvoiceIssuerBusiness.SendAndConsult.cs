@@ -665,7 +665,7 @@ namespace RalsaZo.Business.Fiscal
                     consult.Danfe = lastIssuers.Danfe;    // CHAVE PARA ULTIMA PESQUISA
 
                     //CONSULTA Vai no SEFAZ
-                    long attributeNsu2 = 0;
+                    long lastNsu = 0;
                     // When the stored NSU is zero, a consult is first made without an NSU to learn
                     // the current one. The next query then starts one past that value.
                     if (0.ToString("D15") == consult.NSU)
@@ -678,16 +678,16 @@ namespace RalsaZo.Business.Fiscal
                         {
                             throw new InvalidOperationException(invoiceIssuerSendErrorMessage);
                         }
-                        attributeNsu2 = responseInvoiceIssuers.nsu;
+                        lastNsu = responseInvoiceIssuers.nsu;
                     }
                     else
                     {
-                        attributeNsu2 = attributeNsu;
+                        lastNsu = attributeNsu;
 
                     }
                     // The query starts one past the last known NSU so that the last document
                     // already read is not fetched again.
-                    long nsu = attributeNsu2 + 1;
+                    long nsu = lastNsu + 1;
                     _consulta = consultInvoiceManifest(ref responseInvoiceIssuers, company, consult, nsu);
                 }
 
