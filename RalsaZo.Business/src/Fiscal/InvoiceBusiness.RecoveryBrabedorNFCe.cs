@@ -473,8 +473,7 @@ namespace RalsaZo.Business.Fiscal
                         invoiceItem.ItemID = ibsItem.GetItemIDByBarcode(newItem.BarCode).GetValueOrDefault();
                     else
                     {
-                        var itemV = ibsItem.Get(invoiceItem.ItemID);
-                        newItem.InternalCode = itemV.InternalCode;
+                        newItem.InternalCode = ibsItem.Get(invoiceItem.ItemID).InternalCode;
                     }
                     // A positive ID reuses the stored item unless ignoreForBrabedor is set.
                     // Otherwise newItem is saved and its returned ID is taken.

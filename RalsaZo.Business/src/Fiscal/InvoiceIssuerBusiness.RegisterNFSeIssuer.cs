@@ -38,8 +38,8 @@ namespace RalsaZo.Business.Fiscal
         /// <returns></returns>
         public ResponseInvoiceIssuerRegisterNFSeIssuer RegisterNFSeIssuer(FiscalNfse config)
         {
-            var companyB = new CompanyBusiness(installAttributes, logger);
-            var company = companyB.GetFull();
+            var companyBusiness = new CompanyBusiness(installAttributes, logger);
+            var company = companyBusiness.GetFull();
             var ret = new ResponseInvoiceIssuerRegisterNFSeIssuer();
 
             //exceção para retirar as empresas fora do ADN
@@ -61,7 +61,7 @@ namespace RalsaZo.Business.Fiscal
             // missing.
             FillCompanyData(IssuerData, company);
 
-            IssuerData.Logo = companyB.GetLogoBase64();
+            IssuerData.Logo = companyBusiness.GetLogoBase64();
             var issuer = new RalsaZo.Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken(null), logger);
 
             return issuer.RegisterNFSeIssuer(IssuerData);
@@ -144,8 +144,7 @@ namespace RalsaZo.Business.Fiscal
         /// <returns></returns>
         public RalsaZo.Models.Fiscal.Invoice CalcItemTax(Invoice invoice)
         {
-            var companyB = new CompanyDataAccess(installAttributes, logger);
-            var company = companyB.GetFull();
+            var company = new CompanyDataAccess(installAttributes, logger).GetFull();
 
             var tax = new TaxCalcDataAccess(installAttributes, logger);
             // Keeps only matrix entries valid today: a missing start or end date counts as
@@ -313,9 +312,8 @@ namespace RalsaZo.Business.Fiscal
                     // instead of inserting a second one. InvoiceNumber must have a value here.
                     if (invoice.InvoiceID == 0)
                     {
-                        var iid = new InvoiceBusiness(installAttributes, logger).CheckExistInvoiceIssuedByInvoiceNumber(invoice.InvoiceID, invoice.Company.Cnpj, invoice.InvoiceModel, invoice.InvoiceSerie,
+                        invoice.InvoiceID = new InvoiceBusiness(installAttributes, logger).CheckExistInvoiceIssuedByInvoiceNumber(invoice.InvoiceID, invoice.Company.Cnpj, invoice.InvoiceModel, invoice.InvoiceSerie,
                             invoice.InvoiceNumber.Value, invoice.Danfe, false);
-                        invoice.InvoiceID = iid;
                     }
                     //insere no banco
                     try
