@@ -316,7 +316,7 @@ namespace RalsaZo.Business.Fiscal
 			}
 
 			// Company Data
-			if (invoice.InvoiceModel != 6)
+			if (invoice.InvoiceModel != (int)InvoiceModelEnum.CTe)
 			{
 				FillCompanyData(invoice, company);
 			}
@@ -343,12 +343,12 @@ namespace RalsaZo.Business.Fiscal
 				invoice.InvoiceCarrier.AnttCode = order.AnttCode;
 			}
 
-			if (invoice.InvoiceModel == 6)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.CTe)
 			{
 				invoice.InvoiceCarrier.Crt = company.CrtNumber;
 			}
 
-			if (invoice.InvoiceCarrier.CarrierAddress == null && invoice.InvoiceModel == 6)
+			if (invoice.InvoiceCarrier.CarrierAddress == null && invoice.InvoiceModel == (int)InvoiceModelEnum.CTe)
 			{
 				invoice.InvoiceCarrier.CarrierAddress = new CompanyAddress();
 				invoice.InvoiceCarrier.CarrierAddress.Address = company.BillingAddressInvoice.Address;
@@ -735,14 +735,14 @@ namespace RalsaZo.Business.Fiscal
 			if (consumerPresenceCode == null)
 			{ // 1 para NFCe, 2 para NFe
 				// Default presence code is 1 for model 2 and 2 for all others.
-				invoice.InvoiceConsumerPresenceCode = invoice.InvoiceModel == 2 ? 1 : 2;
+				invoice.InvoiceConsumerPresenceCode = invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe ? 1 : 2;
 			}
 			else
 			{
 				invoice.InvoiceConsumerPresenceCode = consumerPresenceCode;
 			}
 
-			if (invoice.InvoiceModel == 1)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFe)
 			{ // NFe, only
 				invoice.IntermediaryCode = IntermediaryCode;
 				// Only runs for model 1. Assumes the extension accepts a null CNPJ.
@@ -857,7 +857,7 @@ namespace RalsaZo.Business.Fiscal
 
 			// Model 6 reuses the first item's CFOP of the existing invoice. This requires
 			// existingInvoice with at least one item.
-			if (invoice.InvoiceModel == 6)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.CTe)
 			{
 				invoiceCfopUsedAtdptRtrn = invoice.Items[0].TaxCfopCode;
 			}
@@ -922,7 +922,7 @@ namespace RalsaZo.Business.Fiscal
 			{
 				emissionCode = 0;
 			}
-			if (invoice.InvoiceModel == 1)
+			if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFe)
 			{
 				//regra para identificar caso a nota seja: interna e Não contribuinte, localiza se existe a mesma na Matrix.
 				if (invoice.IcmsContributorTypeID != null && invoice.IcmsContributorTypeID == 3 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1 && !invoice.IsExterior)

@@ -84,7 +84,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.Company.SendEmailNfe = fleetConfig.SendInvoiceEmail == true ? 1 : 0;
             invoice.Company.CertificateNfeName = fleetConfig.HostedCertificateFile;
             invoice.Company.CertificateNfePassword = fleetConfig.HostedCertificatePassword;
-            if (invoice.InvoiceModel == 2)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
             {
                 var businessNfceConfig = new FiscalBusiness(installAttributes, logger);
                 var nfceconfig = businessNfceConfig.GetNfceConfig();

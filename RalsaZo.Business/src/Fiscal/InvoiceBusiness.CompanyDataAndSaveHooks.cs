@@ -241,14 +241,14 @@ namespace RalsaZo.Business.Fiscal
         {
             // For model 3, the stored Danfe value is returned as it is, rather than being sliced
             // as an access key.
-            if (invoice.InvoiceModel == 3)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe)
             {
                 return invoice.Danfe;
             }
             // Characters 20 and 21 of the 44-digit key hold the model, after the 2-digit UF, the
             // 4-digit yyMM and the 14-digit CNPJ. When there is no key, model 2 maps to "65" and
             // every other model maps to "55".
-            return invoice.Danfe?.Substring(20, 2) ?? (invoice.InvoiceModel != 2 ? "55" : "65");
+            return invoice.Danfe?.Substring(20, 2) ?? (invoice.InvoiceModel != (int)InvoiceModelEnum.NFCe ? "55" : "65");
         }
 
         /// <summary>

@@ -95,7 +95,7 @@ namespace RalsaZo.Business.Fiscal
                 Danfe = row["Danfe"].ToString(),
                 DefaultCfopCode = row["DefaultCfopCode"].ToString(),
                 TransactionNature = new RalsaZo.Models.Tax.TransactionNature { Name = row["TransactionNatureName"].ToString() },
-                InvoiceModel = 6, // 6 para CT 57 para CTe
+                InvoiceModel = (int)InvoiceModelEnum.CTe, // 6 para CT 57 para CTe
                 InvoiceSerie = row["InvoiceSerie"].ToString(),
                 InvoiceNumber = ToLong(row["InvoiceNumber"]),
                 IssueDate = ToDate(row["IssueDateFormatted"]),

@@ -355,7 +355,7 @@ namespace RalsaZo.Business.Fiscal
                 Danfe = info["Danfe"].ToString(),
                 DefaultCfopCode = info["DefaultCfopCode"].ToString(),
                 TransactionNature = new TransactionNature { Name = info["TransactionNatureName"].ToString() },
-                InvoiceModel = 6,
+                InvoiceModel = (int)InvoiceModelEnum.CTe,
                 InvoiceSerie = info["InvoiceSerie"].ToString(),
                 InvoiceNumber = ToLong(info["InvoiceNumber"]),
                 IssueDate = ToDate(info["IssueDateFormatted"]),

@@ -384,7 +384,7 @@ new
                     BenefitCode = xItem.BenefitCode,
                     NcmExCode = xItem.EXTIPI,
                     TaxCfopCode = xItem.CFOP.ToString(),
-                    Item = new Item() { Name = xItem.xProd, BarCode = xItem.cProd, IsService = invoice.InvoiceModel == 3 },
+                    Item = new Item() { Name = xItem.xProd, BarCode = xItem.cProd, IsService = invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe },
                     ItemUnit = new ItemUnit() { Code = xItem.uCom },
                     Amount = xItem.qCom,
                     Value = xItem.vUnCom,
@@ -483,7 +483,7 @@ new
                 // gives -5.00, and the original vPag is dropped.
                 if (paymentXml.vTroco > 0)
                 {
-                    if (invoice.InvoiceModel == 2)
+                    if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
                     {
                         payment = new InvoicePayment();
                         payment.Value = paymentXml.vTroco * -1;

@@ -182,10 +182,10 @@ namespace RalsaZo.Business.Fiscal
 
             // Models 3 and 4 are exported unchanged, with no envelope or protocol. Model 4 also
             // carries a base64 UTF-8 copy under the same name prefixed with "AD".
-            if (invoice.InvoiceModel == 3 || invoice.InvoiceModel == 4)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe || invoice.InvoiceModel == (int)InvoiceModelEnum.CFe)
             {
                 response.Xml = invoice.Xml;
-                if(invoice.InvoiceModel == 4)
+                if(invoice.InvoiceModel == (int)InvoiceModelEnum.CFe)
                 {
                     response.ADContent = Convert.ToBase64String(Encoding.UTF8.GetBytes(invoice.Xml));
                     response.ADFileName = $"AD{response.FileName}";
@@ -194,7 +194,7 @@ namespace RalsaZo.Business.Fiscal
             }
             else if (string.IsNullOrEmpty(invoice.ProtocolXml) || string.Equals(invoice.ProtocolXml, "Não se aplica."))
             {
-                if (invoice.InvoiceModel != 4)
+                if (invoice.InvoiceModel != (int)InvoiceModelEnum.CFe)
                 {
                     // For this one client, an XML that already embeds protNFe is exported as it
                     // is. Only spaces inside the listed elements are turned back into "+". Every
@@ -255,7 +255,7 @@ namespace RalsaZo.Business.Fiscal
 
             // Model 6 documents have CTe as root, so all paths and the envelope name switch to the
             // transport-document layout.
-            if (invoice.InvoiceModel == 6)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.CTe)
             {
                 digestValueXPath = $"/*[local-name()='CTe']/*[local-name()='Signature']/*[local-name()='SignedInfo']/*[local-name()='Reference']/*[local-name()='DigestValue']";
                 signatureValueXPath = $"/*[local-name()='CTe']/*[local-name()='Signature']/*[local-name()='SignatureValue']";
@@ -406,7 +406,7 @@ namespace RalsaZo.Business.Fiscal
 
                             // Models 3 and 4, and XML that already contains procEventoNFe, are
                             // exported unchanged.
-                            if (inv.InvoiceModel == 3 || inv.InvoiceModel == 4 || inv.CancelXml.IndexOf("procEventoNFe") > -1)
+                            if (inv.InvoiceModel == (int)InvoiceModelEnum.NFSe || inv.InvoiceModel == (int)InvoiceModelEnum.CFe || inv.CancelXml.IndexOf("procEventoNFe") > -1)
                             {
                                 atual.Xml = inv.CancelXml;
                                 listInvoiceFile.Add(atual);
@@ -422,7 +422,7 @@ namespace RalsaZo.Business.Fiscal
                                 // Model 6 takes the eventoCTe root and a procEventoCTe envelope.
                                 // Every other model takes the evento inside envEvento and a
                                 // procEventoNFe envelope.
-                                if (inv.InvoiceModel == 6)
+                                if (inv.InvoiceModel == (int)InvoiceModelEnum.CTe)
                                 {
                                     builder.Append($"<procEventoCTe versao=\"1.00\" xmlns=\"http://www.portalfiscal.inf.br/cte\">");
                                     xPathTag = "/*[local-name()='eventoCTe']";
@@ -448,7 +448,7 @@ namespace RalsaZo.Business.Fiscal
                                     {
                                         builder.Append($"{inv.CancelProtocolXml}");
                                     }
-                                    if (inv.InvoiceModel == 6)
+                                    if (inv.InvoiceModel == (int)InvoiceModelEnum.CTe)
                                     {
                                         builder.Append("</procEventoCTe>");
                                     }
@@ -563,7 +563,7 @@ namespace RalsaZo.Business.Fiscal
                     foreach (var inv in invoices)
                     {
                         AfterGetInvoiceExport(inv);
-                        if (inv.InvoiceModel == 4)
+                        if (inv.InvoiceModel == (int)InvoiceModelEnum.CFe)
                         {
                             if (string.IsNullOrEmpty(inv.Xml) || !Application.IsValidXml(inv.Xml))
                             {
@@ -656,7 +656,7 @@ namespace RalsaZo.Business.Fiscal
                     foreach (var inv in invoices)
                     {
                         AfterGetInvoiceExport(inv);
-                        if (inv.InvoiceModel == 4)
+                        if (inv.InvoiceModel == (int)InvoiceModelEnum.CFe)
                         {
                             if (string.IsNullOrEmpty(inv.Xml) || !Application.IsValidXml(inv.Xml))
                             {
@@ -732,7 +732,7 @@ namespace RalsaZo.Business.Fiscal
                     foreach (var inv in invoices)
                     {
                         AfterGetInvoiceExport(inv);
-                        if (string.IsNullOrEmpty(inv.CancelXml) && inv.InvoiceModel == 4)
+                        if (string.IsNullOrEmpty(inv.CancelXml) && inv.InvoiceModel == (int)InvoiceModelEnum.CFe)
                         {
                             if (string.IsNullOrEmpty(inv.Xml) || !Application.IsValidXml(inv.Xml))
                             {
@@ -819,7 +819,7 @@ namespace RalsaZo.Business.Fiscal
                                         inv.InvoiceSerie),
                             };
 
-                            if (inv.InvoiceModel == 4)
+                            if (inv.InvoiceModel == (int)InvoiceModelEnum.CFe)
                             {
                                 atual.Xml = inv.Xml;
                                 atual.ADContent = Convert.ToBase64String(Encoding.UTF8.GetBytes(inv.Xml));

@@ -728,7 +728,7 @@ namespace RalsaZo.Business.Fiscal
                 var invoicePayment = new InvoicePayment();
                 invoicePayment.Value = payment.vPag;
 
-                if (payment.vTroco > 0 && invoice.InvoiceModel == 2 && payment == objXml.detPag[0])
+                if (payment.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe && payment == objXml.detPag[0])
                 {
                     invoicePayment.PaymentTypeID = paymentType.PaymentTypeID;
                     invoice.Payments.Add(invoicePayment);

@@ -69,7 +69,7 @@ namespace RalsaZo.Business.Fiscal
             // Items and transaction nature are captured before sending, because invoice may be
             // replaced by response.invoice further down. The stock movement at the end uses these
             // captured values.
-            if (installAttributes.SourceId == 93 && invoice.InvoiceModel != 6)
+            if (installAttributes.SourceId == 93 && invoice.InvoiceModel != (int)InvoiceModelEnum.CTe)
             {
                 items = invoice.Items;
                 transactionNature = invoice.TransactionNature;
@@ -201,7 +201,7 @@ namespace RalsaZo.Business.Fiscal
             invoiceBusiness.UpdateInvoiceNumberFiscalConfiguration(invoice.InvoiceModel, invoice.InvoiceNumber.Value,
                 true, invoice.InHomologation);
 
-            if (installAttributes.SourceId == 93 && transactionNature != null && invoice.InvoiceModel != 6)
+            if (installAttributes.SourceId == 93 && transactionNature != null && invoice.InvoiceModel != (int)InvoiceModelEnum.CTe)
             {
                 // A stock movement failure is only logged. The invoice has already been saved and
                 // sent, so issuance still reports its own result.
@@ -403,7 +403,7 @@ namespace RalsaZo.Business.Fiscal
             try
             {
                 // Model 3 invoices and homologation invoices are never archived.
-                if (invoice.InvoiceModel == 3)
+                if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe)
                     return;
 
                 if (invoice.InHomologation == true)

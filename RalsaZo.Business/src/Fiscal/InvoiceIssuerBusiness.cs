@@ -294,7 +294,7 @@ namespace RalsaZo.Business.Fiscal {
             // For model 4, three entries can be produced: a Base64 "AD" copy, the raw XML and, if
             // present, the cancellation. The CFe_ name uses CancelDate and series "0", and the
             // name passed in already starts with "CFe_".
-            if (invoice.InvoiceModelID == 4) {
+            if (invoice.InvoiceModelID == (int)InvoiceModelEnum.CFe) {
 
                 // Gera o nome do arquivo
                 xmlFile.FileName = "AD" + invoice.Danfe + ".xml";
@@ -329,7 +329,7 @@ namespace RalsaZo.Business.Fiscal {
 
                 // Models 3 and 6 are exported as stored, with no protocol wrapping. Their
                 // cancellation needs only CancelXml.
-                if (invoice.InvoiceModelID == 3) {
+                if (invoice.InvoiceModelID == (int)InvoiceModelEnum.NFSe) {
                     xmlFile.Xml = invoice.Xml;
                     xmlFile.Danfe = invoice.Danfe;
                     xmlPackageFiles.Add(xmlFile);
@@ -343,7 +343,7 @@ namespace RalsaZo.Business.Fiscal {
                         };
                         xmlPackageFiles.Add(xmlFile);
                     }
-                } else if (invoice.InvoiceModelID == 6) {
+                } else if (invoice.InvoiceModelID == (int)InvoiceModelEnum.CTe) {
                     xmlFile.Xml = invoice.Xml;
                     xmlFile.Danfe = invoice.Danfe;
                     xmlPackageFiles.Add(xmlFile);
@@ -519,7 +519,7 @@ namespace RalsaZo.Business.Fiscal {
                 }
 
             }
-            if (invoice.InvoiceModelID == 4) {
+            if (invoice.InvoiceModelID == (int)InvoiceModelEnum.CFe) {
                 // Gera o nome do arquivo
                 xmlFile = new InvoiceExportFile() {
                     FileName = "CFe_" + GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModelID, InvoiceExportFileTypesEnum.Issue, invoice.CancelDate.ToString("yyyyMMdd"), invoice.InvoiceNumber, "0"),
@@ -530,7 +530,7 @@ namespace RalsaZo.Business.Fiscal {
                 // Gera o nome do arquivo de emissão
                 xmlFile.FileName = GetFileNameXml((InvoiceModelEnum)invoice.InvoiceModelID, InvoiceExportFileTypesEnum.Issue, invoice.IssueDate.ToString("yyyyMMdd"), invoice.InvoiceNumber, invoice.InvoiceSerie);
 
-                if (invoice.InvoiceModelID == 3) {
+                if (invoice.InvoiceModelID == (int)InvoiceModelEnum.NFSe) {
                     xmlFile.Xml = invoice.Xml;
                     invoiceExportFile = xmlFile;
                 } else {
