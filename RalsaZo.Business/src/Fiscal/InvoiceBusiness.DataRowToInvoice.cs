@@ -142,7 +142,7 @@ namespace RalsaZo.Business.Fiscal
                 InNf = true,
                 IsActive = true,
                 InBalance = false,
-                NcmID = ncm == null ? (int?)null : ncm.NcmID
+                NcmID = ncm == null ? null : ncm.NcmID
             };
 
             var itemSave = itemToAdd;

@@ -221,7 +221,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 StateCode = stateCode,
                 IssueDate = new DateTime(year + 2000, month, 1),
-                InvoiceModel = (int)invoiceModel,
+                InvoiceModel = invoiceModel,
                 InvoiceSerie = invoiceSerie,
                 InvoiceNumber = invoiceNumber,
                 EmissionCode = emissionCode
@@ -324,7 +324,7 @@ namespace RalsaZo.Business.Fiscal
                 row = sheet.CreateRow(rowNumber);
                 // The cell order must match the header columns above: number, series, status,
                 // date, nature, recipient, CPF/CNPJ, total, DANFE key.
-                row.CreateCell(0).SetCellValue((double)item.InvoiceNumber);
+                row.CreateCell(0).SetCellValue(item.InvoiceNumber);
                 row.CreateCell(1).SetCellValue(item.Serie);
                 row.CreateCell(2).SetCellValue(item.Status);
                 row.CreateCell(3).SetCellValue(item.IssueDate.ToString("dd/MM/yyyy"));

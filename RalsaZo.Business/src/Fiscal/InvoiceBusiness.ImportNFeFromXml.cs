@@ -563,7 +563,7 @@ namespace RalsaZo.Business.Fiscal
                 District = objXml.Entrega != null ? objXml.Entrega.xBairro : null,
                 City = objXml.Entrega != null ? objXml.Entrega.xMun : null,
                 State = objXml.Entrega != null ? objXml.Entrega.UF : null,
-                CityIbgeCode = (objXml.Entrega != null) ? (int)objXml.Entrega.cMun : 0
+                CityIbgeCode = (objXml.Entrega != null) ? objXml.Entrega.cMun : 0
             };
 
             // When there is a delivery block, the value is set again, and this time an empty CNPJ

@@ -556,7 +556,7 @@ namespace RalsaZo.Business.Fiscal
 
             // Every request builder clears the time zone and sets the environment from the running
             // application, so production runs send production data.
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var stateUf = invoice.CompanyFatAddress.CityIbgeCode;
@@ -612,7 +612,7 @@ namespace RalsaZo.Business.Fiscal
 				throw new InvalidOperationException($"Invoice não encontrada -- id (Pedido/Cupom/Invoice): {invoiceID}");
 			}
 
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             // When there is no billing address on the invoice, state and city codes become 0.
@@ -662,7 +662,7 @@ namespace RalsaZo.Business.Fiscal
 		[Obsolete("Dependência RalsaZo.ZenvoVo")]
 		public string GetCancelRequest(Invoice invoice)
 		{
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var invoicexml = Converter.CastToZenvoVoInvoice(invoice);
@@ -753,7 +753,7 @@ namespace RalsaZo.Business.Fiscal
 				throw new InvalidOperationException($"Invoice não encontrada -- id (Pedido/Cupom/Invoice): {invoiceID}");
 			}
 
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var company = GetCompany();

@@ -314,7 +314,7 @@ namespace RalsaZo.Business.Fiscal
                     InstallID = installAttributes.ClientId,
                     StateCode = 91, //91 - Ambiente nacional
                     StateUf = invoiceManifest.StateUf,
-                    InvoiceModel = (int)invoiceManifest.InvoiceModel,
+                    InvoiceModel = invoiceManifest.InvoiceModel,
                     CityCode = invoiceManifest.CityCode,
                     Cnpj = companyFull.CNPJ.RemoveSpecialCharacters().FormatMaxLength(14, true),
                     Danfe = invoiceManifest.Danfe,

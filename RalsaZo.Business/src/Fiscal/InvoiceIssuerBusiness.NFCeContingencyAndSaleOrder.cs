@@ -263,7 +263,7 @@ namespace RalsaZo.Business.Fiscal
         {
             // Only model 3 takes a number from outside, and only a positive one. Null, zero and
             // negative values leave the current number in place.
-            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe && invoiceNumber.HasValue && invoiceNumber.Value > (long)0)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe && invoiceNumber.HasValue && invoiceNumber.Value > 0)
             {
                 invoice.InvoiceNumber = invoiceNumber;
             }

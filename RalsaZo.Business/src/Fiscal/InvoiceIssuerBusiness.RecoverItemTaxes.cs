@@ -34,7 +34,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 // Environment must be set before CalcItemTax runs: 1 when the application runs in
                 // Production, 2 for any other environment.
-                invoice.Environment = Application.GetEnvironment((ILogger)null) == ApplicationEnvironmentEnum.Production ? 1 : 2;
+                invoice.Environment = Application.GetEnvironment(null) == ApplicationEnvironmentEnum.Production ? 1 : 2;
                 invoice = CalcItemTax(invoice);
                 return invoice;
             }
@@ -81,46 +81,46 @@ namespace RalsaZo.Business.Fiscal
                                 // Casting an element to a non-nullable double throws when the
                                 // element is missing. Tags read this way must therefore be present
                                 // for this group; the tags cast straight to double? may be absent.
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
                                 XElement pFCP = icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
                                 // FCP is optional in this group, so it is read only when present
                                 // and otherwise left at its default.
                                 if (pFCP != null)
-                                    icmsItemTax.FcpAliquote = (double?)(double?)pFCP;
+                                    icmsItemTax.FcpAliquote = (double?)pFCP;
                                 XElement vFCP = icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
                                 if (vFCP != null)
-                                    icmsItemTax.Fcp = (double?)(double?)vFCP;
+                                    icmsItemTax.Fcp = (double?)vFCP;
                                 break;
                             #endregion
                             #region ICMS10
                             case "ICMS10":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
                                 icmsItemTax.IcmsTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBC").SingleOrDefault() + 1;
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
                                 icmsItemTax.IcmsSTTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBCST").SingleOrDefault() + 1;
-                                icmsItemTax.AliquotModality = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
-                                icmsItemTax.BcST = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
-                                icmsItemTax.AliquoteSubstitution = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
-                                icmsItemTax.SubstituteTax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
-                                icmsItemTax.FcpST = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
+                                icmsItemTax.AliquotModality = (double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
+                                icmsItemTax.BcST = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
+                                icmsItemTax.AliquoteSubstitution = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
+                                icmsItemTax.SubstituteTax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
+                                icmsItemTax.FcpST = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMS20
                             case "ICMS20":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.TaxExemptionValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.TaxExemptionValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
                                 icmsItemTax.ExemptionCode = (int)icms.Descendants().Where(x => x.Name.LocalName == "motDesICMS").SingleOrDefault();
                                 break;
                             #endregion
@@ -128,14 +128,14 @@ namespace RalsaZo.Business.Fiscal
                             case "ICMS30":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
                                 icmsItemTax.IcmsSTTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBCST").SingleOrDefault() + 1;
-                                icmsItemTax.AliquotModality = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
-                                icmsItemTax.BcST = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
-                                icmsItemTax.AliquoteSubstitution = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
-                                icmsItemTax.SubstituteTax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
-                                icmsItemTax.FcpST = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
-                                icmsItemTax.TaxExemptionValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
+                                icmsItemTax.AliquotModality = (double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
+                                icmsItemTax.BcST = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
+                                icmsItemTax.AliquoteSubstitution = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
+                                icmsItemTax.SubstituteTax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
+                                icmsItemTax.FcpST = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
+                                icmsItemTax.TaxExemptionValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
                                 icmsItemTax.ExemptionCode = (int)icms.Descendants().Where(x => x.Name.LocalName == "motDesICMS").SingleOrDefault();
                                 break;
                             #endregion
@@ -144,10 +144,10 @@ namespace RalsaZo.Business.Fiscal
                             case "ICMS41":
                             case "ICMS50":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.TaxExemptionValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.TaxExemptionValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
                                 icmsItemTax.ExemptionCode = (int)icms.Descendants().Where(x => x.Name.LocalName == "motDesICMS").SingleOrDefault();
                                 break;
                             #endregion
@@ -155,23 +155,23 @@ namespace RalsaZo.Business.Fiscal
                             case "ICMS51":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
                                 icmsItemTax.IcmsTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBC").SingleOrDefault() + 1;
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.DeferralAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pDif").SingleOrDefault();
-                                icmsItemTax.DeferralValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDif").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.DeferralAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pDif").SingleOrDefault();
+                                icmsItemTax.DeferralValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDif").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMS60
                             case "ICMS60":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
-                                icmsItemTax.BcRetained = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBCSTRet").SingleOrDefault();
-                                icmsItemTax.SubstituteTax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSSubstituto").SingleOrDefault();
-                                icmsItemTax.SubstituteTax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSSubstituto").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPSTRet").SingleOrDefault();
+                                icmsItemTax.BcRetained = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBCSTRet").SingleOrDefault();
+                                icmsItemTax.SubstituteTax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSSubstituto").SingleOrDefault();
+                                icmsItemTax.SubstituteTax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSSubstituto").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPSTRet").SingleOrDefault();
                                 // The stored rate is the combined pST rate minus the FCP part. For
                                 // example, pST 18 and pFCPSTRet 2 give Aliq 16; a missing tag
                                 // counts as 0.
@@ -181,37 +181,37 @@ namespace RalsaZo.Business.Fiscal
                             #region ICMS70
                             case "ICMS70":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBC").SingleOrDefault();
                                 icmsItemTax.IcmsSTTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBCST").SingleOrDefault() + 1;
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.AliquotModality = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
-                                icmsItemTax.SubstReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
-                                icmsItemTax.BcST = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
-                                icmsItemTax.TaxExemptionValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.AliquotModality = (double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
+                                icmsItemTax.SubstReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
+                                icmsItemTax.BcST = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
+                                icmsItemTax.TaxExemptionValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
                                 icmsItemTax.ExemptionCode = (int)icms.Descendants().Where(x => x.Name.LocalName == "motDesICMS").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMS90
                             case "ICMS90":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
-                                icmsItemTax.TaxExemptionValue = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCP").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCP").SingleOrDefault();
+                                icmsItemTax.TaxExemptionValue = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSDeson").SingleOrDefault();
                                 icmsItemTax.ExemptionCode = (int)icms.Descendants().Where(x => x.Name.LocalName == "motDesICMS").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMSSN101
                             case "ICMSSN101":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CSOSN").SingleOrDefault();
-                                icmsItemTax.AliqCred = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pCredSN").SingleOrDefault();
-                                icmsItemTax.IcmsCred = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vCredICMSSN").SingleOrDefault();
+                                icmsItemTax.AliqCred = (double)icms.Descendants().Where(x => x.Name.LocalName == "pCredSN").SingleOrDefault();
+                                icmsItemTax.IcmsCred = (double)icms.Descendants().Where(x => x.Name.LocalName == "vCredICMSSN").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMSSN102
@@ -224,15 +224,15 @@ namespace RalsaZo.Business.Fiscal
                             case "ICMSSN202":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CSOSN").SingleOrDefault();
                                 icmsItemTax.IcmsSTTaxModeID = (int)icms.Descendants().Where(x => x.Name.LocalName == "modBCST").SingleOrDefault() + 1;
-                                icmsItemTax.AliquotModality = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
-                                icmsItemTax.ReductionPercentual = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
-                                icmsItemTax.AliqCred = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pCredSN").SingleOrDefault();
-                                icmsItemTax.IcmsCred = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vCredICMSSN").SingleOrDefault();
+                                icmsItemTax.AliquotModality = (double)icms.Descendants().Where(x => x.Name.LocalName == "pMVAST").SingleOrDefault();
+                                icmsItemTax.ReductionPercentual = (double)icms.Descendants().Where(x => x.Name.LocalName == "pRedBCST").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBCST").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMSST").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMSST").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
+                                icmsItemTax.AliqCred = (double)icms.Descendants().Where(x => x.Name.LocalName == "pCredSN").SingleOrDefault();
+                                icmsItemTax.IcmsCred = (double)icms.Descendants().Where(x => x.Name.LocalName == "vCredICMSSN").SingleOrDefault();
                                 break;
                             #endregion
                             #region ICMSSN500
@@ -252,11 +252,11 @@ namespace RalsaZo.Business.Fiscal
                             #region ICMSSN900
                             case "ICMSSN900":
                                 icmsItemTax.Cst = (int)icms.Descendants().Where(x => x.Name.LocalName == "CSOSN").SingleOrDefault();
-                                icmsItemTax.Bc = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                                icmsItemTax.Aliq = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
-                                icmsItemTax.Tax = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
-                                icmsItemTax.FcpAliquote = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
-                                icmsItemTax.Fcp = (double?)(double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
+                                icmsItemTax.Bc = (double)icms.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                icmsItemTax.Aliq = (double)icms.Descendants().Where(x => x.Name.LocalName == "pICMS").SingleOrDefault();
+                                icmsItemTax.Tax = (double)icms.Descendants().Where(x => x.Name.LocalName == "vICMS").SingleOrDefault();
+                                icmsItemTax.FcpAliquote = (double)icms.Descendants().Where(x => x.Name.LocalName == "pFCPST").SingleOrDefault();
+                                icmsItemTax.Fcp = (double)icms.Descendants().Where(x => x.Name.LocalName == "vFCPST").SingleOrDefault();
                                 break;
                             #endregion
                             // An unrecognised group name still produces an ICMS entry, with only
@@ -271,13 +271,13 @@ namespace RalsaZo.Business.Fiscal
 
                         if (ICMSUFDest != null)
                         {
-                            icmsItemTax.BasisDestinationCalculation = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vBCUFDest").SingleOrDefault();
+                            icmsItemTax.BasisDestinationCalculation = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vBCUFDest").SingleOrDefault();
                             // This read overwrites any FcpAliquote that the group branch above
                             // already set.
-                            icmsItemTax.FcpAliquote = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pFCPUFDest").SingleOrDefault();
-                            icmsItemTax.StateAliquote = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSUFDest").SingleOrDefault();
-                            icmsItemTax.InterStateAliquote = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSInter").SingleOrDefault();
-                            icmsItemTax.InterStatePercentage = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSInterPart").SingleOrDefault();
+                            icmsItemTax.FcpAliquote = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pFCPUFDest").SingleOrDefault();
+                            icmsItemTax.StateAliquote = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSUFDest").SingleOrDefault();
+                            icmsItemTax.InterStateAliquote = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSInter").SingleOrDefault();
+                            icmsItemTax.InterStatePercentage = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "pICMSInterPart").SingleOrDefault();
 
                             // Fcp is replaced only when the destination FCP rate is above zero.
                             // Otherwise the value from the group branch, if any, is kept.
@@ -285,11 +285,11 @@ namespace RalsaZo.Business.Fiscal
                             {
                                 if (icmsItemTax.FcpAliquote > 0)
                                 {
-                                    icmsItemTax.Fcp = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vFCPUFDest").SingleOrDefault();
+                                    icmsItemTax.Fcp = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vFCPUFDest").SingleOrDefault();
                                 }
                             }
-                            icmsItemTax.ReceiverIcms = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vICMSUFDest").SingleOrDefault();
-                            icmsItemTax.SenderIcms = (double?)(double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vICMSUFRemet").SingleOrDefault();
+                            icmsItemTax.ReceiverIcms = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vICMSUFDest").SingleOrDefault();
+                            icmsItemTax.SenderIcms = (double)ICMSUFDest.Descendants().Where(x => x.Name.LocalName == "vICMSUFRemet").SingleOrDefault();
                         }
 
                         // The name is set after the switch because the switch needs the group
@@ -331,9 +331,9 @@ namespace RalsaZo.Business.Fiscal
                             case 03:
                                 // For CST 03, Bc holds the quantity qBCProd and Aliq holds the
                                 // per-unit amount vAliqProd, not a percentage.
-                                pisItemTax.Bc = (double?)(double)pis.Descendants().Where(x => x.Name.LocalName == "qBCProd").SingleOrDefault();
-                                pisItemTax.Aliq = (double?)(double)pis.Descendants().Where(x => x.Name.LocalName == "vAliqProd").SingleOrDefault();
-                                pisItemTax.Tax = (double?)(double)pis.Descendants().Where(x => x.Name.LocalName == "vPIS").SingleOrDefault();
+                                pisItemTax.Bc = (double)pis.Descendants().Where(x => x.Name.LocalName == "qBCProd").SingleOrDefault();
+                                pisItemTax.Aliq = (double)pis.Descendants().Where(x => x.Name.LocalName == "vAliqProd").SingleOrDefault();
+                                pisItemTax.Tax = (double)pis.Descendants().Where(x => x.Name.LocalName == "vPIS").SingleOrDefault();
                                 break;
                             #endregion
                             #region Aliquot
@@ -342,7 +342,7 @@ namespace RalsaZo.Business.Fiscal
                                 // stored as null rather than zero.
                                 if (pis.Descendants().Any(x => x.Name.LocalName == "vBC"))
                                 {
-                                    pisItemTax.Bc = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                    pisItemTax.Bc = (double?)pis.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -350,7 +350,7 @@ namespace RalsaZo.Business.Fiscal
                                 }
                                 if (pis.Descendants().Any(x => x.Name.LocalName == "pPIS"))
                                 {
-                                    pisItemTax.Aliq = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "pPIS").SingleOrDefault();
+                                    pisItemTax.Aliq = (double?)pis.Descendants().Where(x => x.Name.LocalName == "pPIS").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -358,7 +358,7 @@ namespace RalsaZo.Business.Fiscal
                                 }
                                 if (pis.Descendants().Any(x => x.Name.LocalName == "vPIS"))
                                 {
-                                    pisItemTax.Tax = (double?)(double?)pis.Descendants().Where(x => x.Name.LocalName == "vPIS").SingleOrDefault();
+                                    pisItemTax.Tax = (double?)pis.Descendants().Where(x => x.Name.LocalName == "vPIS").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -400,16 +400,16 @@ namespace RalsaZo.Business.Fiscal
                             case 03:
                                 // For CST 03, Bc is the quantity and Aliq is the per-unit amount,
                                 // as with PIS.
-                                cofinsItemTax.Bc = (double?)(double)cofins.Descendants().Where(x => x.Name.LocalName == "qBCProd").SingleOrDefault();
-                                cofinsItemTax.Aliq = (double?)(double)cofins.Descendants().Where(x => x.Name.LocalName == "vAliqProd").SingleOrDefault();
-                                cofinsItemTax.Tax = (double?)(double)cofins.Descendants().Where(x => x.Name.LocalName == "vCOFINS").SingleOrDefault();
+                                cofinsItemTax.Bc = (double)cofins.Descendants().Where(x => x.Name.LocalName == "qBCProd").SingleOrDefault();
+                                cofinsItemTax.Aliq = (double)cofins.Descendants().Where(x => x.Name.LocalName == "vAliqProd").SingleOrDefault();
+                                cofinsItemTax.Tax = (double)cofins.Descendants().Where(x => x.Name.LocalName == "vCOFINS").SingleOrDefault();
                                 break;
                             #endregion
                             #region Aliquot
                             default:
                                 if (cofins.Descendants().Any(x => x.Name.LocalName == "vBC"))
                                 {
-                                    cofinsItemTax.Bc = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                                    cofinsItemTax.Bc = (double?)cofins.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -417,7 +417,7 @@ namespace RalsaZo.Business.Fiscal
                                 }
                                 if (cofins.Descendants().Any(x => x.Name.LocalName == "pCOFINS"))
                                 {
-                                    cofinsItemTax.Aliq = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "pCOFINS").SingleOrDefault();
+                                    cofinsItemTax.Aliq = (double?)cofins.Descendants().Where(x => x.Name.LocalName == "pCOFINS").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -425,7 +425,7 @@ namespace RalsaZo.Business.Fiscal
                                 }
                                 if (cofins.Descendants().Any(x => x.Name.LocalName == "vCOFINS"))
                                 {
-                                    cofinsItemTax.Tax = (double?)(double?)cofins.Descendants().Where(x => x.Name.LocalName == "vCOFINS").SingleOrDefault();
+                                    cofinsItemTax.Tax = (double?)cofins.Descendants().Where(x => x.Name.LocalName == "vCOFINS").SingleOrDefault();
                                 }
                                 else
                                 {
@@ -452,9 +452,9 @@ namespace RalsaZo.Business.Fiscal
                         ipiItemTax.TempID = item;
                         ipiItemTax.Cst = (int)ipi.Descendants().Where(x => x.Name.LocalName == "CST").SingleOrDefault();
                         // These casts throw if vBC, pIPI or vIPI is missing under IPI.
-                        ipiItemTax.Bc = (double?)(double)ipi.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
-                        ipiItemTax.Aliq = (double?)(double)ipi.Descendants().Where(x => x.Name.LocalName == "pIPI").SingleOrDefault();
-                        ipiItemTax.Tax = (double?)(double)ipi.Descendants().Where(x => x.Name.LocalName == "vIPI").SingleOrDefault();
+                        ipiItemTax.Bc = (double)ipi.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
+                        ipiItemTax.Aliq = (double)ipi.Descendants().Where(x => x.Name.LocalName == "pIPI").SingleOrDefault();
+                        ipiItemTax.Tax = (double)ipi.Descendants().Where(x => x.Name.LocalName == "vIPI").SingleOrDefault();
 
                         taxList.Add(ipiItemTax);
                     }
@@ -476,7 +476,7 @@ namespace RalsaZo.Business.Fiscal
                         XElement Bc = ii.Descendants().Where(x => x.Name.LocalName == "vBC").SingleOrDefault();
                         if (Bc != null)
                         {
-                            iiItemTax.Bc = (double?)(double?)Bc;
+                            iiItemTax.Bc = (double?)Bc;
                         }
                         taxList.Add(iiItemTax);
                     }

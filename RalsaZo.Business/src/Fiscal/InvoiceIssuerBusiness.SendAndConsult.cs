@@ -671,7 +671,7 @@ namespace RalsaZo.Business.Fiscal
                     if (0.ToString("D15") == consult.NSU)
                     {
                         consult.NSU = null;
-                        responseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)consult.InvoiceModel), logger).Consult(consult, installAttributes);
+                        responseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken(consult.InvoiceModel), logger).Consult(consult, installAttributes);
 
                         var invoiceIssuerSendErrorMessage = GetInvoiceIssuerErrorMessage(responseInvoiceIssuers);
                         if (!string.IsNullOrEmpty(invoiceIssuerSendErrorMessage))
