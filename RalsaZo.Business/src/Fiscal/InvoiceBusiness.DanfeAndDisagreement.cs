@@ -79,9 +79,9 @@ namespace RalsaZo.Business.Fiscal
             {
                 // Weights run 2 to 9 from the rightmost digit leftwards and then repeat. They are
                 // stored left to right, so index i pairs with code[i].
-                var pos1 = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
-                var pos2 = Parser.ToInt32(code[i]);
-                sum += pos1 * pos2;
+                var weight = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
+                var codeDigit = Parser.ToInt32(code[i]);
+                sum += weight * codeDigit;
             }
 
             // This is a modulo 11 check digit. For a sum of 105, the remainder is 6 and the digit

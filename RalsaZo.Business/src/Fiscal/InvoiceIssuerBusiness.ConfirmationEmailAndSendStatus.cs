@@ -36,10 +36,10 @@ namespace RalsaZo.Business.Fiscal
         public void SendConfirmationEmail(Invoice invoice, EmailTypeEnum tipoEmail, string html = "", ICompanyInvoice company = null)
         {
             ////Tenta buscar parametros de FiscalConfig
-            MemoryStream ms = null;
+            MemoryStream pdfStream = null;
             // Both streams are declared outside the try so the finally block can dispose them on
             // every path, including the early return and any exception.
-            MemoryStream ms2 = null;
+            MemoryStream xmlStream = null;
             string attach_xml = null;
 
             try
@@ -289,13 +289,13 @@ namespace RalsaZo.Business.Fiscal
                 // only the XML (if any) is attached.
                 if (!string.IsNullOrEmpty(html))
                 {
-                    ms =
+                    pdfStream =
                         new MemoryStream(RalsaZo.Utils.PDF.HtmlToPdf(html, attach_name,
                             invoice.PrintOrientationID, 1.5, 1.5, 0, 0, PaperSizeEnum.A4, ""));
                     // The attachment wraps the stream without copying it. The stream must stay
                     // open until SendEmail returns, which is why disposal waits for the finally
                     // block.
-                    oAttachmentDANFE = new Attachment(ms, new System.Net.Mime.ContentType("application/pdf"));
+                    oAttachmentDANFE = new Attachment(pdfStream, new System.Net.Mime.ContentType("application/pdf"));
                     oAttachmentDANFE.ContentDisposition.FileName = attach_name + ".pdf";
                 }
 
@@ -304,8 +304,8 @@ namespace RalsaZo.Business.Fiscal
                 {
                     // The XML attachment is encoded as UTF-8 and shares the base name with the
                     // PDF, so both files arrive as <name>.pdf and <name>.xml.
-                    ms2 = new MemoryStream(Encoding.UTF8.GetBytes(attach_xml));
-                    oAttachmentXML = new Attachment(ms2, new System.Net.Mime.ContentType("text/xml"));
+                    xmlStream = new MemoryStream(Encoding.UTF8.GetBytes(attach_xml));
+                    oAttachmentXML = new Attachment(xmlStream, new System.Net.Mime.ContentType("text/xml"));
                     oAttachmentXML.ContentDisposition.FileName = attach_name + ".xml";
                 }
 
@@ -378,8 +378,8 @@ namespace RalsaZo.Business.Fiscal
             }
             finally
             {
-                ms?.Dispose();
-                ms2?.Dispose();
+                pdfStream?.Dispose();
+                xmlStream?.Dispose();
             }
         }
 
