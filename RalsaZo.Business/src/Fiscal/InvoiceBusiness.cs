@@ -354,9 +354,9 @@ namespace RalsaZo.Business.Fiscal {
                                 }
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para a O.S. ID: {0}, não pode ser gerada outra", order.OrderID));
                             case InvoiceOriginEnum.Sales:
-                                RalsaZo.Models.Fiscal.Invoice invoiceExisting2 = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(orderInvoices.First().InvoiceID);
-                                if (invoiceExisting2.SendStatusID == (int)InvoiceSendStatusEnum.Autorized || invoiceExisting2.SendStatusID == (int)InvoiceSendStatusEnum.Cancelled) {
-                                    return invoiceExisting2;
+                                RalsaZo.Models.Fiscal.Invoice existingSalesInvoice = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(orderInvoices.First().InvoiceID);
+                                if (existingSalesInvoice.SendStatusID == (int)InvoiceSendStatusEnum.Autorized || existingSalesInvoice.SendStatusID == (int)InvoiceSendStatusEnum.Cancelled) {
+                                    return existingSalesInvoice;
                                 }
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para o Pedido ID: {0}, não pode ser gerada outra", order.OrderID));
                             case InvoiceOriginEnum.Coupon:
