@@ -86,8 +86,7 @@ namespace RalsaZo.Business.Fiscal
             invoice.Company.CertificateNfePassword = fleetConfig.HostedCertificatePassword;
             if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
             {
-                var businessNfceConfig = new FiscalBusiness(installAttributes, logger);
-                var nfceconfig = businessNfceConfig.GetNfceConfig();
+                var nfceconfig = new FiscalBusiness(installAttributes, logger).GetNfceConfig();
 
                 invoice.QRCodeTokenCsc = nfceconfig.NfceQrCodeCSC;
                 invoice.QRCodeTokenID = nfceconfig.NfceQrCodeID;

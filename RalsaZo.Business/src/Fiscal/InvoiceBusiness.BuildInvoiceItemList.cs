@@ -315,8 +315,7 @@ namespace RalsaZo.Business.Fiscal
                 //Implementação da CFOP caso a nota tenha incidência de ITEM VALIDA
                 if (orderItem.TaxCfopID.GetValueOrDefault(0) == 0 && !string.IsNullOrEmpty(cfopMoreIncidence))
                 {
-                    TaxCfopDataAccess dac = new TaxCfopDataAccess(installAttributes, logger);
-                    List<TaxCfop> cfopList = dac.ListForInvoice();
+                    List<TaxCfop> cfopList = new TaxCfopDataAccess(installAttributes, logger).ListForInvoice();
                     invoiceItem.TaxCfopID = cfopList.FirstOrDefault(x => x.Code == cfopMoreIncidence)?.TaxCfopID;
                     invoiceItem.TaxCfopCode = cfopMoreIncidence;
                 }

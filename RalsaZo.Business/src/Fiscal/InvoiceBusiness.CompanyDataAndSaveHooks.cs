@@ -228,8 +228,7 @@ namespace RalsaZo.Business.Fiscal
             {
                 SaveInvoice(invoice);
 
-                var invoiceIssuerBusiness = new InvoiceIssuerBusiness(installAttributes, logger);
-                invoiceIssuerBusiness.CompleteNFCeContigencyCouponOffline(invoice);
+                new InvoiceIssuerBusiness(installAttributes, logger).CompleteNFCeContigencyCouponOffline(invoice);
             }
             catch (Exception ex)
             {

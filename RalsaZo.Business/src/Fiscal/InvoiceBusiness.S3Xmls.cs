@@ -297,8 +297,7 @@ namespace RalsaZo.Business.Fiscal
 
         public IList<InvoiceDisabling> GetInvoiceNumberToDisablingList() 
         {
-            var invoiceDataAccess = new InvoiceDataAccess(installAttributes, logger);
-            return invoiceDataAccess.GetInvoiceNumberToDisablingList();
+            return new InvoiceDataAccess(installAttributes, logger).GetInvoiceNumberToDisablingList();
         }
 
         public string SaveXmlInvoiceDisabling(string xml) 

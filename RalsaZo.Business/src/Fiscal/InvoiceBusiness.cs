@@ -43,8 +43,7 @@ namespace RalsaZo.Business.Fiscal {
         }
 
         public Invoice GetFromModelOriginOrder(InvoiceModelEnum invoiceModel, InvoiceOriginEnum invoiceOrigin, int orderId) {
-            RalsaZo.DataAccess.Fiscal.InvoiceDataAccess invoiceDataAccess = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger);
-            return invoiceDataAccess.GetFromModelOriginOrder(invoiceModel, invoiceOrigin, orderId);
+            return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).GetFromModelOriginOrder(invoiceModel, invoiceOrigin, orderId);
         }
 
         public RalsaZo.Models.Fiscal.Invoice GetWithXmls(InvoiceModelEnum invoiceModel, InvoiceOriginEnum invoiceOrigin, int orderID) {

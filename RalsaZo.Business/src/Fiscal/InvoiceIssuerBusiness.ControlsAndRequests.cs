@@ -623,8 +623,7 @@ namespace RalsaZo.Business.Fiscal
 			// have taxes skip the query.
 			if (invoice.Items.Where(x => x.InvoiceItemTaxList == null || x.InvoiceItemTaxList.Count == 0).ToList().Count > 0)
 			{
-				List<TaxCalc> taxCalcList = new TaxCalcDataAccess(installAttributes, logger).List();
-				invoice.taxMatrix = taxCalcList;
+				invoice.taxMatrix = new TaxCalcDataAccess(installAttributes, logger).List();
 			}
 
 

@@ -204,8 +204,7 @@ namespace RalsaZo.Business.Fiscal
                 // the cancel XML being present.
                 if (invoice.InvoiceModel != (int) InvoiceModelEnum.CFe)
                 {
-                    var invoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger);
-                    responseInvoiceIssuer = invoiceIssuer.Cancel(invoice);
+                    responseInvoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Cancel(invoice);
                 }
 
                 else
@@ -570,8 +569,7 @@ namespace RalsaZo.Business.Fiscal
             string dataResponse = null;
             Invoice invoice = null;
 
-            var userQueueBusiness = new UserQueueBusiness(installAttributes, logger);
-            userQueueBusiness.FillUserQueueSourceData(userQueue);
+            new UserQueueBusiness(installAttributes, logger).FillUserQueueSourceData(userQueue);
 
             var logMessage = $"Processar fila de NF - Source: {userQueue.SourceData.Source.ToString()} - SourceId: {userQueue.SourceData.SourceId} - UserQueueID: {userQueue.UserQueueID} - OperationTicket: {userQueue.OperationTicket}";
 

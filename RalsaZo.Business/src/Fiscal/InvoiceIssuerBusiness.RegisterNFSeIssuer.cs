@@ -293,8 +293,7 @@ namespace RalsaZo.Business.Fiscal
 
         public int GetInvoiceIdByDanfe(string danfe)
         {
-            var repo = new InvoiceIssuerDataAccess(installAttributes, logger);
-            return repo.InvoiceIdGetByDanfe(danfe);
+            return new InvoiceIssuerDataAccess(installAttributes, logger).InvoiceIdGetByDanfe(danfe);
         }
 
         private void SaveContingencyInvoiceFromS3(S3Object i)

@@ -256,8 +256,7 @@ namespace RalsaZo.Business.Fiscal {
         /// InvoiceBusiness.AfterGetInvoiceXmlSummary before any caller uses it.
         /// </summary>
         private InvoiceXmlSummary GetInvoiceXmlSummary(int invoiceID) {
-            InvoiceIssuerDataAccess invoicedIssuerDataAccess = new InvoiceIssuerDataAccess(installAttributes, logger);
-            InvoiceXmlSummary invoiceXmlSummary = invoicedIssuerDataAccess.GetInvoiceXmlSummary(invoiceID);
+            InvoiceXmlSummary invoiceXmlSummary = new InvoiceIssuerDataAccess(installAttributes, logger).GetInvoiceXmlSummary(invoiceID);
 
             InvoiceBusiness invoiceBusiness = new InvoiceBusiness(installAttributes, logger);
 
