@@ -43,8 +43,7 @@ namespace RalsaZo.Business.Fiscal {
         }
 
         public Invoice GetFromModelOriginOrder(InvoiceModelEnum invoiceModel, InvoiceOriginEnum invoiceOrigin, int orderId) {
-            RalsaZo.DataAccess.Fiscal.InvoiceDataAccess invoiceDataAccess = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger);
-            return invoiceDataAccess.GetFromModelOriginOrder(invoiceModel, invoiceOrigin, orderId);
+            return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).GetFromModelOriginOrder(invoiceModel, invoiceOrigin, orderId);
         }
 
         public RalsaZo.Models.Fiscal.Invoice GetWithXmls(InvoiceModelEnum invoiceModel, InvoiceOriginEnum invoiceOrigin, int orderID) {
@@ -354,16 +353,16 @@ namespace RalsaZo.Business.Fiscal {
                                 }
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para a O.S. ID: {0}, não pode ser gerada outra", order.OrderID));
                             case InvoiceOriginEnum.Sales:
-                                RalsaZo.Models.Fiscal.Invoice invoiceExisting2 = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(orderInvoices.First().InvoiceID);
-                                if (invoiceExisting2.SendStatusID == (int)InvoiceSendStatusEnum.Autorized || invoiceExisting2.SendStatusID == (int)InvoiceSendStatusEnum.Cancelled) {
-                                    return invoiceExisting2;
+                                RalsaZo.Models.Fiscal.Invoice existingSalesInvoice = new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(orderInvoices.First().InvoiceID);
+                                if (existingSalesInvoice.SendStatusID == (int)InvoiceSendStatusEnum.Autorized || existingSalesInvoice.SendStatusID == (int)InvoiceSendStatusEnum.Cancelled) {
+                                    return existingSalesInvoice;
                                 }
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para o Pedido ID: {0}, não pode ser gerada outra", order.OrderID));
                             case InvoiceOriginEnum.Coupon:
                                 // For coupons the first matching invoice is returned whatever its
                                 // status.
-                                var invoiceExisting3 = orderInvoices.First().InvoiceID;
-                                return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(invoiceExisting3);
+                                var existingInvoiceID = orderInvoices.First().InvoiceID;
+                                return new RalsaZo.DataAccess.Fiscal.InvoiceDataAccess(this.installAttributes, this.logger).Get(existingInvoiceID);
                             case InvoiceOriginEnum.OtherInvoice:
                                 throw new System.InvalidOperationException(String.Format("Já existe uma Nota Enviada/Cancelada para o Invoice ID: {0}, não pode ser gerada outra", order.OrderID));
                             default:

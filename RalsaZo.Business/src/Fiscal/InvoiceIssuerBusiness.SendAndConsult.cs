@@ -665,29 +665,29 @@ namespace RalsaZo.Business.Fiscal
                     consult.Danfe = lastIssuers.Danfe;    // CHAVE PARA ULTIMA PESQUISA
 
                     //CONSULTA Vai no SEFAZ
-                    long attributeNsu2 = 0;
+                    long lastNsu = 0;
                     // When the stored NSU is zero, a consult is first made without an NSU to learn
                     // the current one. The next query then starts one past that value.
                     if (0.ToString("D15") == consult.NSU)
                     {
                         consult.NSU = null;
-                        responseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)consult.InvoiceModel), logger).Consult(consult, installAttributes);
+                        responseInvoiceIssuers = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken(consult.InvoiceModel), logger).Consult(consult, installAttributes);
 
                         var invoiceIssuerSendErrorMessage = GetInvoiceIssuerErrorMessage(responseInvoiceIssuers);
                         if (!string.IsNullOrEmpty(invoiceIssuerSendErrorMessage))
                         {
                             throw new InvalidOperationException(invoiceIssuerSendErrorMessage);
                         }
-                        attributeNsu2 = responseInvoiceIssuers.nsu;
+                        lastNsu = responseInvoiceIssuers.nsu;
                     }
                     else
                     {
-                        attributeNsu2 = attributeNsu;
+                        lastNsu = attributeNsu;
 
                     }
                     // The query starts one past the last known NSU so that the last document
                     // already read is not fetched again.
-                    long nsu = attributeNsu2 + 1;
+                    long nsu = lastNsu + 1;
                     _consulta = consultInvoiceManifest(ref responseInvoiceIssuers, company, consult, nsu);
                 }
 

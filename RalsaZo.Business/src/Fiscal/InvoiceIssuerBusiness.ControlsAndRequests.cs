@@ -556,7 +556,7 @@ namespace RalsaZo.Business.Fiscal
 
             // Every request builder clears the time zone and sets the environment from the running
             // application, so production runs send production data.
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var stateUf = invoice.CompanyFatAddress.CityIbgeCode;
@@ -612,7 +612,7 @@ namespace RalsaZo.Business.Fiscal
 				throw new InvalidOperationException($"Invoice não encontrada -- id (Pedido/Cupom/Invoice): {invoiceID}");
 			}
 
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             // When there is no billing address on the invoice, state and city codes become 0.
@@ -623,8 +623,7 @@ namespace RalsaZo.Business.Fiscal
 			// have taxes skip the query.
 			if (invoice.Items.Where(x => x.InvoiceItemTaxList == null || x.InvoiceItemTaxList.Count == 0).ToList().Count > 0)
 			{
-				List<TaxCalc> taxCalcList = new TaxCalcDataAccess(installAttributes, logger).List();
-				invoice.taxMatrix = taxCalcList;
+				invoice.taxMatrix = new TaxCalcDataAccess(installAttributes, logger).List();
 			}
 
 
@@ -662,7 +661,7 @@ namespace RalsaZo.Business.Fiscal
 		[Obsolete("Dependência RalsaZo.ZenvoVo")]
 		public string GetCancelRequest(Invoice invoice)
 		{
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var invoicexml = Converter.CastToZenvoVoInvoice(invoice);
@@ -753,7 +752,7 @@ namespace RalsaZo.Business.Fiscal
 				throw new InvalidOperationException($"Invoice não encontrada -- id (Pedido/Cupom/Invoice): {invoiceID}");
 			}
 
-            invoice.ConfiguredTimeZone = (TimeZoneInfo)null;
+            invoice.ConfiguredTimeZone = null;
             invoice.Environment = Application.GetEnvironment() == ApplicationEnvironmentEnum.Production ? (int)EnvironmentTypeEnum.Prod : (int)EnvironmentTypeEnum.Dev;
 
             var company = GetCompany();

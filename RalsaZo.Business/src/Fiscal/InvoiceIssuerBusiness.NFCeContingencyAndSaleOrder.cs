@@ -204,8 +204,7 @@ namespace RalsaZo.Business.Fiscal
                 // the cancel XML being present.
                 if (invoice.InvoiceModel != (int) InvoiceModelEnum.CFe)
                 {
-                    var invoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger);
-                    responseInvoiceIssuer = invoiceIssuer.Cancel(invoice);
+                    responseInvoiceIssuer = new Utils.InvoiceIssuer(company.CertificateNfeName, company.CertificateNfePassword, installAttributes.Token, GetUserToken((InvoiceModelEnum)invoice.InvoiceModel), logger).Cancel(invoice);
                 }
 
                 else
@@ -263,7 +262,7 @@ namespace RalsaZo.Business.Fiscal
         {
             // Only model 3 takes a number from outside, and only a positive one. Null, zero and
             // negative values leave the current number in place.
-            if (invoice.InvoiceModel == 3 && invoiceNumber.HasValue && invoiceNumber.Value > (long)0)
+            if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFSe && invoiceNumber.HasValue && invoiceNumber.Value > 0)
             {
                 invoice.InvoiceNumber = invoiceNumber;
             }
@@ -570,8 +569,7 @@ namespace RalsaZo.Business.Fiscal
             string dataResponse = null;
             Invoice invoice = null;
 
-            var userQueueBusiness = new UserQueueBusiness(installAttributes, logger);
-            userQueueBusiness.FillUserQueueSourceData(userQueue);
+            new UserQueueBusiness(installAttributes, logger).FillUserQueueSourceData(userQueue);
 
             var logMessage = $"Processar fila de NF - Source: {userQueue.SourceData.Source.ToString()} - SourceId: {userQueue.SourceData.SourceId} - UserQueueID: {userQueue.UserQueueID} - OperationTicket: {userQueue.OperationTicket}";
 
