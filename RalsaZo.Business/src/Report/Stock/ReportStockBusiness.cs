@@ -33,9 +33,9 @@ namespace RalsaZo.Business.Report.Stock
 
         public List<RalsaZo.Models.Report.ReportStockKardex> ListReportStockKardex(System.DateTime startDate, System.DateTime endDate)
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            return cd.ListReportStockKardex(startDate, endDate);
+            return reportStockDataAccess.ListReportStockKardex(startDate, endDate);
         }
 
         public byte[] ExportReportStockKardex(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, System.DateTime startDate, System.DateTime endDate)
@@ -49,11 +49,11 @@ namespace RalsaZo.Business.Report.Stock
                 workbook = new XSSFWorkbook();
             }
 
-            // Row index 0 is the header. Each data row increments `a` before `CreateRow`, so data
+            // Row index 0 is the header. Each data row increments `rowIndex` before `CreateRow`, so data
             // starts at row 1 and the totals row follows the last item directly.
             ISheet sheet1 = workbook.CreateSheet("Plan 1");
-            int a = 0;
-            IRow row = sheet1.CreateRow(a);
+            int rowIndex = 0;
+            IRow row = sheet1.CreateRow(rowIndex);
 
             IFont fontH = workbook.CreateFont();
             fontH.FontHeightInPoints = 12;
@@ -95,8 +95,8 @@ namespace RalsaZo.Business.Report.Stock
 
 
 
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
-            List<ReportStockKardex> list = cd.ListReportStockKardex(startDate, endDate);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockKardex> list = reportStockDataAccess.ListReportStockKardex(startDate, endDate);
             // Running sums in the same order as columns 4 to 9 (Inicial through Saldo). The
             // decimals are converted to double, so very large or very precise values can lose
             // digits in the totals.
@@ -106,32 +106,32 @@ namespace RalsaZo.Business.Report.Stock
             double total4 = 0;
             double total5 = 0;
             double total6 = 0;
-            foreach (var lista in list)
+            foreach (var item in list)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int b = 0;
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
 
-                row.CreateCell(b++).SetCellValue(lista.Category);
-                row.CreateCell(b++).SetCellValue(lista.Subcategory);
-                row.CreateCell(b++).SetCellValue(lista.Product);
-                row.CreateCell(b++).SetCellValue(lista.Barcode);
-                row.CreateCell(b++).SetCellValue((double)lista.Initial);
-                row.CreateCell(b++).SetCellValue((double)lista.Purchase);
-                row.CreateCell(b++).SetCellValue((double)lista.Sale);
-                row.CreateCell(b++).SetCellValue((double)lista.Input);
-                row.CreateCell(b++).SetCellValue((double)lista.Output);
-                row.CreateCell(b++).SetCellValue((double)lista.Available);
+                row.CreateCell(cellIndex++).SetCellValue(item.Category);
+                row.CreateCell(cellIndex++).SetCellValue(item.Subcategory);
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
+                row.CreateCell(cellIndex++).SetCellValue(item.Barcode);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Initial);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Purchase);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Sale);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Input);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Output);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Available);
 
-                total1 += (double)lista.Initial;
-                total2 += (double)lista.Purchase;
-                total3 += (double)lista.Sale;
-                total4 += (double)lista.Input;
-                total5 += (double)lista.Output;
-                total6 += (double)lista.Available;
+                total1 += (double)item.Initial;
+                total2 += (double)item.Purchase;
+                total3 += (double)item.Sale;
+                total4 += (double)item.Input;
+                total5 += (double)item.Output;
+                total6 += (double)item.Available;
             }
-            a++;
-            row = sheet1.CreateRow(a);
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
             row.CreateCell(0).SetCellValue("");
             row.CreateCell(1).SetCellValue("");
             row.CreateCell(2).SetCellValue("");
@@ -155,10 +155,10 @@ namespace RalsaZo.Business.Report.Stock
 
             // Pads the sheet to at least 21 rows (indexes 0 to 20) with blank cells. When the data
             // already goes past row 20, nothing is added.
-            while (a < 20)
+            while (rowIndex < 20)
             {
-                a++;
-                row = sheet1.CreateRow(a);
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
                 row.CreateCell(0).SetCellValue(" ");
                 row.CreateCell(1).SetCellValue(" ");
             }
@@ -189,33 +189,33 @@ namespace RalsaZo.Business.Report.Stock
         /// </summary>
         public ReportStockKardexCost ListReportStockKardexCost(System.DateTime startDate, System.DateTime endDate, int? categoryID, int? subcategoryID, int? itemID, int? supplierID, int? stockLocation, bool pdv, bool erp, bool ecommerce)
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            var rows = cd.ListReportStockKardexCost(startDate, endDate, categoryID, subcategoryID, itemID, supplierID, stockLocation, pdv, erp, ecommerce);
+            var rows = reportStockDataAccess.ListReportStockKardexCost(startDate, endDate, categoryID, subcategoryID, itemID, supplierID, stockLocation, pdv, erp, ecommerce);
             ReportStockKardexCost list = new ReportStockKardexCost();
             list.Description = "Relatório Kardex de " + startDate.Date.ToString("dd/MM/yyyy") + " até " + endDate.Date.ToString("dd/MM/yyyy");
 
             // An item with no rows never forms a group, so only items with at least one movement
             // appear. `First()` is therefore always safe here.
-            foreach (var item in rows.GroupBy(x => x.ItemID))
+            foreach (var itemRows in rows.GroupBy(x => x.ItemID))
             {
-                var item2 = item.First();
+                var firstRow = itemRows.First();
 
                 ReportStockKardexCostItem itemReportStockKardexCostItem = new ReportStockKardexCostItem
                 {
-                    ItemName = item2.ItemName,
-                    ItemID = item2.ItemID,
-                    Barcode = item2.Barcode,
+                    ItemName = firstRow.ItemName,
+                    ItemID = firstRow.ItemID,
+                    Barcode = firstRow.Barcode,
                     Total = new ReportStockKardexCostTotal()
                 };
 
                 // The starting balance comes from the first row's InitialStock and InitialCost.
                 // Later rows of the same item are assumed to carry the same starting values.
-                decimal lastResultAmount = item2.InitialStock;
-                decimal lastResultUnityValue = item2.InitialCost;
+                decimal lastResultAmount = firstRow.InitialStock;
+                decimal lastResultUnityValue = firstRow.InitialCost;
                 decimal lastTotalValue = lastResultAmount * lastResultUnityValue;
 
-                foreach (var row in item)
+                foreach (var row in itemRows)
                 {
                     // InputOutputFactor is expected to be 1 for entries and -1 for exits. Any
                     // other value leaves the balance unchanged. For example, with an initial stock
@@ -233,7 +233,7 @@ namespace RalsaZo.Business.Report.Stock
                     // PreviousTotalValue is the balance total before it. PreviousUnitValue always
                     // repeats the item's initial cost.
                     row.PreviousAmount = lastResultAmount - row.Amount * row.InputOutputFactor;
-                    row.PreviousUnitValue = item2.InitialCost;
+                    row.PreviousUnitValue = firstRow.InitialCost;
                     row.PreviousTotalValue = lastTotalValue;
                     lastTotalValue = row.ResultTotalValue;
 
@@ -512,9 +512,9 @@ namespace RalsaZo.Business.Report.Stock
 
         public List<RalsaZo.Models.Report.ReportStockLocationStatus> ListReportStockLocationStatus(int? stockLocationID)
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            return cd.ListReportStockLocationStatus(stockLocationID);
+            return reportStockDataAccess.ListReportStockLocationStatus(stockLocationID);
         }
 
         /// <summary>
@@ -533,8 +533,8 @@ namespace RalsaZo.Business.Report.Stock
             }
 
             ISheet sheet1 = workbook.CreateSheet("Plan 1");
-            int a = 0;
-            IRow row = sheet1.CreateRow(a);
+            int rowIndex = 0;
+            IRow row = sheet1.CreateRow(rowIndex);
 
             IFont fontH = workbook.CreateFont();
             fontH.FontHeightInPoints = 12;
@@ -572,8 +572,8 @@ namespace RalsaZo.Business.Report.Stock
                 cell.CellStyle = styleh;
             }
 
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
-            List<ReportStockLocationStatus> list = cd.ListReportStockLocationStatus(stockLocationID);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockLocationStatus> list = reportStockDataAccess.ListReportStockLocationStatus(stockLocationID);
             // These totals include unit values (cost and sale price) summed across rows as well as
             // the line totals.
             double total1 = 0; //Quantidade
@@ -581,67 +581,67 @@ namespace RalsaZo.Business.Report.Stock
             double total3 = 0; //Custo Total (R$)
             double total4 = 0; //Venda Unitário (R$)
             double total5 = 0; //Venda Total (R$)
-            foreach (var lista in list)
+            foreach (var item in list)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int b = 0;
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
 
-                row.CreateCell(b++).SetCellValue(lista.Product);
-                row.CreateCell(b++).SetCellValue(lista.Barcode);
-                row.CreateCell(b++).SetCellValue(lista.Location);
-                row.CreateCell(b++).SetCellValue((double)lista.Stock);
-                total1 += (double)lista.Stock;
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
+                row.CreateCell(cellIndex++).SetCellValue(item.Barcode);
+                row.CreateCell(cellIndex++).SetCellValue(item.Location);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Stock);
+                total1 += (double)item.Stock;
                 // The check runs for every row, but the permission is resolved once before the
                 // loop, so all rows of one export either show or hide cost.
                 if (hasViewPermissionEstoque != null && !hasViewPermissionEstoque.CanView.Equals(null))
                 {
-                    row.CreateCell(b++).SetCellValue((double)lista.Cost);
-                    row.CreateCell(b++).SetCellValue((double)lista.TotalCost);
-                    total2 += (double)lista.Cost;
-                    total3 += (double)lista.TotalCost;
+                    row.CreateCell(cellIndex++).SetCellValue((double)item.Cost);
+                    row.CreateCell(cellIndex++).SetCellValue((double)item.TotalCost);
+                    total2 += (double)item.Cost;
+                    total3 += (double)item.TotalCost;
                 }
                 else
                 {
-                    row.CreateCell(b++).SetCellValue("Protegido");
-                    row.CreateCell(b++).SetCellValue("Protegido");
+                    row.CreateCell(cellIndex++).SetCellValue("Protegido");
+                    row.CreateCell(cellIndex++).SetCellValue("Protegido");
                 }
                 // Sale values are always written, regardless of permission.
-                row.CreateCell(b++).SetCellValue((double)lista.SaleValue);
-                row.CreateCell(b++).SetCellValue((double)lista.TotalSaleValue);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.SaleValue);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.TotalSaleValue);
 
-                total4 += (double)lista.SaleValue;
-                total5 += (double)lista.TotalSaleValue;
+                total4 += (double)item.SaleValue;
+                total5 += (double)item.TotalSaleValue;
             }
-            a++;
-            row = sheet1.CreateRow(a);
-            int c = 0;
-            // `c` walks columns 0 to 7 to line the totals up with the eight headers.
-            row.CreateCell(c).SetCellValue("");
-            c++;
-            row.CreateCell(c).SetCellValue("");
-            c++;
-            row.CreateCell(c).SetCellValue("Totais ");
-            c++;
-            row.CreateCell(c).SetCellValue(total1.ToString("N2"));
-            c++;
-            row.CreateCell(c).SetCellValue(total2.ToString("N2"));
-            c++;
-            row.CreateCell(c).SetCellValue(total3.ToString("N2"));
-            c++;
-            row.CreateCell(c).SetCellValue(total4.ToString("N2"));
-            c++;
-            row.CreateCell(c).SetCellValue(total5.ToString("N2"));
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
+            int totalsCellIndex = 0;
+            // `totalsCellIndex` walks columns 0 to 7 to line the totals up with the eight headers.
+            row.CreateCell(totalsCellIndex).SetCellValue("");
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue("");
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue("Totais ");
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue(total1.ToString("N2"));
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue(total2.ToString("N2"));
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue(total3.ToString("N2"));
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue(total4.ToString("N2"));
+            totalsCellIndex++;
+            row.CreateCell(totalsCellIndex).SetCellValue(total5.ToString("N2"));
 
             foreach (var col in row.Cells)
             {
                 col.CellStyle = styleb;
             }
 
-            while (a < 20)
+            while (rowIndex < 20)
             {
-                a++;
-                row = sheet1.CreateRow(a);
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
                 row.CreateCell(0).SetCellValue(" ");
                 row.CreateCell(1).SetCellValue(" ");
             }
@@ -668,9 +668,9 @@ namespace RalsaZo.Business.Report.Stock
         /// </summary>
         public List<RalsaZo.Models.Report.ReportStockLowStockItems> ListReportStockLowStockItems(int belowZero)
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            return cd.ListReportStockLowStockItems(belowZero);
+            return reportStockDataAccess.ListReportStockLowStockItems(belowZero);
         }
 
         public byte[] ExportReportStockLowStockItems(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, int belowZero)
@@ -683,8 +683,8 @@ namespace RalsaZo.Business.Report.Stock
             }
 
             ISheet sheet1 = workbook.CreateSheet("Plan 1");
-            int a = 0;
-            IRow row = sheet1.CreateRow(a);
+            int rowIndex = 0;
+            IRow row = sheet1.CreateRow(rowIndex);
 
             IFont fontH = workbook.CreateFont();
             fontH.FontHeightInPoints = 12;
@@ -720,40 +720,40 @@ namespace RalsaZo.Business.Report.Stock
                 cell.CellStyle = styleh;
             }
 
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
-            List<ReportStockLowStockItems> list = cd.ListReportStockLowStockItems(belowZero);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockLowStockItems> list = reportStockDataAccess.ListReportStockLowStockItems(belowZero);
             // The Custo column has no total. Only price, quantity and average sold are summed.
             double total1 = 0; //Valor de Venda
             double total2 = 0; //Quantidade
             double total4 = 0; //Qtd.Média Vendida
 
             int totalCountAverage = 0;
-            foreach (var lista in list)
+            foreach (var item in list)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int b = 0;
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
 
-                row.CreateCell(b++).SetCellValue(lista.Product);
-                row.CreateCell(b++).SetCellValue(lista.Barcode);
-                row.CreateCell(b++).SetCellValue((double)lista.Cost);
-                row.CreateCell(b++).SetCellValue((double)lista.Price);
-                row.CreateCell(b++).SetCellValue((double)lista.Stock);
-                row.CreateCell(b++).SetCellValue((double)lista.Average);
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
+                row.CreateCell(cellIndex++).SetCellValue(item.Barcode);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Cost);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Price);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Stock);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Average);
 
-                total1 += (double)lista.Price;
-                total2 += (double)lista.Stock;
-                total4 += (double)lista.Average;
+                total1 += (double)item.Price;
+                total2 += (double)item.Stock;
+                total4 += (double)item.Average;
 
                 // Counts only items with a positive average. Items that never sold do not pull the
                 // average down.
-                if ((double)lista.Average > 0)
+                if ((double)item.Average > 0)
                 {
                     totalCountAverage++;
                 }
             }
-            a++;
-            row = sheet1.CreateRow(a);
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
             row.CreateCell(0).SetCellValue("");
             row.CreateCell(1).SetCellValue("");
             row.CreateCell(2).SetCellValue("Totais ");
@@ -770,10 +770,10 @@ namespace RalsaZo.Business.Report.Stock
                 col.CellStyle = styleb;
             }
 
-            while (a < 20)
+            while (rowIndex < 20)
             {
-                a++;
-                row = sheet1.CreateRow(a);
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
                 row.CreateCell(0).SetCellValue(" ");
                 row.CreateCell(1).SetCellValue(" ");
             }
@@ -801,9 +801,9 @@ namespace RalsaZo.Business.Report.Stock
         /// </summary>
         public List<RalsaZo.Models.Report.ReportStockCatalogInStockAbcCurve> ListReportStockCatalogInStockAbcCurve()
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            return cd.ListReportStockCatalogInStockAbcCurve();
+            return reportStockDataAccess.ListReportStockCatalogInStockAbcCurve();
         }
 
         public byte[] ExportReportStockCatalogInStockAbcCurve(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo)
@@ -816,8 +816,8 @@ namespace RalsaZo.Business.Report.Stock
             }
 
             ISheet sheet1 = workbook.CreateSheet("Plan 1");
-            int a = 0;
-            IRow row = sheet1.CreateRow(a);
+            int rowIndex = 0;
+            IRow row = sheet1.CreateRow(rowIndex);
 
             IFont fontH = workbook.CreateFont();
             IFont fontC = workbook.CreateFont();
@@ -866,34 +866,34 @@ namespace RalsaZo.Business.Report.Stock
                 cell.CellStyle = styleh;
             }
             
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
-            List<ReportStockCatalogInStockAbcCurve> list = cd.ListReportStockCatalogInStockAbcCurve();
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockCatalogInStockAbcCurve> list = reportStockDataAccess.ListReportStockCatalogInStockAbcCurve();
             double total1 = 0; //Estoque Atual
             double total2 = 0; //Valor do Estoque
             double total3 = 0; //% do Valor Total
             double total4 = 0; //Custo Total
-            foreach (var lista in list)
+            foreach (var item in list)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int b = 0;
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
 
-                row.CreateCell(b++).SetCellValue(lista.Product);
-                row.CreateCell(b++).SetCellValue((double)lista.CurrentStock);
-                row.CreateCell(b++).SetCellValue((double)lista.StockCost);
-                row.CreateCell(b++).SetCellValue((double)lista.StockValue);
-                row.CreateCell(b++).SetCellValue((double)lista.StockProportion);
-                row.CreateCell(b++).SetCellValue(lista.Group);
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.CurrentStock);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.StockCost);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.StockValue);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.StockProportion);
+                row.CreateCell(cellIndex++).SetCellValue(item.Group);
 
                 // `CurrentStock` is added without a cast, unlike the other fields.
-                total1 += lista.CurrentStock;
-                total4 += (double)lista.StockCost;
-                total2 += (double)lista.StockValue;
-                total3 += (double)lista.StockProportion;
+                total1 += item.CurrentStock;
+                total4 += (double)item.StockCost;
+                total2 += (double)item.StockValue;
+                total3 += (double)item.StockProportion;
             }
 
-            a++;
-            row = sheet1.CreateRow(a);
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
             row.CreateCell(0).SetCellValue("Totais ");
             row.CreateCell(1).SetCellValue(total1.ToString("N2"));
             row.CreateCell(2).SetCellValue(total4.ToString("N2"));
@@ -910,7 +910,7 @@ namespace RalsaZo.Business.Report.Stock
 
             // Summarizes stock value and item count per ABC group, in the order in which groups
             // first appear in the list.
-            var resumoGrupo = list.GroupBy(lista => lista.Group).Select(listaGroup => new
+            var resumoGrupo = list.GroupBy(item => item.Group).Select(listaGroup => new
             {
                 Grupo = listaGroup.Key,
                 Total = listaGroup.Sum(x => x.StockValue),
@@ -918,33 +918,33 @@ namespace RalsaZo.Business.Report.Stock
             }).ToList();
             
             // The summary starts three rows below the totals, leaving two empty rows between them.
-            a = a + 3;
-            row = sheet1.CreateRow(a);
-            int c = 0;
-            row.CreateCell(c++).SetCellValue("RESUMO ESTOQUE");
+            rowIndex = rowIndex + 3;
+            row = sheet1.CreateRow(rowIndex);
+            int titleCellIndex = 0;
+            row.CreateCell(titleCellIndex++).SetCellValue("RESUMO ESTOQUE");
             foreach (var buf in row.Cells)
             {
                 buf.CellStyle = styleb;
             }
             
-            a++;
-            row = sheet1.CreateRow(a);
-            int d = 0;
-            row.CreateCell(d++).SetCellValue("Grupo");
-            row.CreateCell(d++).SetCellValue("VENDA TOTAL");
-            row.CreateCell(d++).SetCellValue("TOTAL DE ITENS");
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
+            int headerCellIndex = 0;
+            row.CreateCell(headerCellIndex++).SetCellValue("Grupo");
+            row.CreateCell(headerCellIndex++).SetCellValue("VENDA TOTAL");
+            row.CreateCell(headerCellIndex++).SetCellValue("TOTAL DE ITENS");
             foreach (var buf in row.Cells)
             {
                 buf.CellStyle = styleb;
             }
             foreach (var item in resumoGrupo)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int e = 0;
-                row.CreateCell(e++).SetCellValue(item.Grupo);
-                row.CreateCell(e++).SetCellValue(item.Total.ToString("N2"));
-                row.CreateCell(e++).SetCellValue(item.Qtde.ToString("N0"));
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(item.Grupo);
+                row.CreateCell(cellIndex++).SetCellValue(item.Total.ToString("N2"));
+                row.CreateCell(cellIndex++).SetCellValue(item.Qtde.ToString("N0"));
                 foreach (var buf in row.Cells)
                 {
                     buf.CellStyle = stylec;
@@ -953,10 +953,10 @@ namespace RalsaZo.Business.Report.Stock
 
             // Padding runs after the summary, so it only fills up to row 20 when both the list and
             // the summary end before that row.
-            while (a < 20)
+            while (rowIndex < 20)
             {
-                a++;
-                row = sheet1.CreateRow(a);
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
                 row.CreateCell(0).SetCellValue(" ");
                 row.CreateCell(1).SetCellValue(" ");
             }
@@ -980,9 +980,9 @@ namespace RalsaZo.Business.Report.Stock
 
         public List<ReportStockDivergence> ListReportStockDivergence(System.DateTime startDate, System.DateTime endDate, int? stockLocationID)
         {
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
 
-            return cd.ListReportStockDivergence(startDate, endDate, stockLocationID);
+            return reportStockDataAccess.ListReportStockDivergence(startDate, endDate, stockLocationID);
         }
 
         public byte[] ExportReportStockDivergence(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, System.DateTime startDate, System.DateTime endDate, int? stockLocationID)
@@ -997,8 +997,8 @@ namespace RalsaZo.Business.Report.Stock
             // Unlike the other simple exports, this sheet has a descriptive name instead of "Plan
             // 1".
             ISheet sheet1 = workbook.CreateSheet("Divergências de Estoque");
-            int a = 0;
-            IRow row = sheet1.CreateRow(a);
+            int rowIndex = 0;
+            IRow row = sheet1.CreateRow(rowIndex);
 
             IFont fontH = workbook.CreateFont();
             fontH.FontHeightInPoints = 12;
@@ -1035,34 +1035,34 @@ namespace RalsaZo.Business.Report.Stock
                 cell.CellStyle = styleh;
             }
 
-            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess cd = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
-            List<ReportStockDivergence> list = cd.ListReportStockDivergence(startDate, endDate, stockLocationID);
+            RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
+            List<ReportStockDivergence> list = reportStockDataAccess.ListReportStockDivergence(startDate, endDate, stockLocationID);
             // Only surpluses (Sobras) and shortages (Faltas) are totaled. Quantities and the
             // difference are not.
             double total1 = 0;
             double total2 = 0;
-            foreach (var lista in list)
+            foreach (var item in list)
             {
-                a++;
-                row = sheet1.CreateRow(a);
-                int b = 0;
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
+                int cellIndex = 0;
 
-                row.CreateCell(b++).SetCellValue(lista.Product);
-                row.CreateCell(b++).SetCellValue((double)lista.Amount);
-                row.CreateCell(b++).SetCellValue((double)lista.CurrentAmount);
-                row.CreateCell(b++).SetCellValue((double)lista.Difference);
-                row.CreateCell(b++).SetCellValue((double)lista.PriceUnit);
-                row.CreateCell(b++).SetCellValue((double)lista.PositiveBalance);
-                row.CreateCell(b++).SetCellValue((double)lista.NegativeBalance);
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Amount);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.CurrentAmount);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Difference);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.PriceUnit);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.PositiveBalance);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.NegativeBalance);
                 // Only the date part of StartDate is written, as text in dd/MM/yyyy format.
-                row.CreateCell(b++).SetCellValue(lista.StartDate.ToString("dd/MM/yyyy"));
-                row.CreateCell(b++).SetCellValue(lista.StockLocation);
+                row.CreateCell(cellIndex++).SetCellValue(item.StartDate.ToString("dd/MM/yyyy"));
+                row.CreateCell(cellIndex++).SetCellValue(item.StockLocation);
 
-                total1 += (double)lista.PositiveBalance;
-                total2 += (double)lista.NegativeBalance;
+                total1 += (double)item.PositiveBalance;
+                total2 += (double)item.NegativeBalance;
             }
-            a++;
-            row = sheet1.CreateRow(a);
+            rowIndex++;
+            row = sheet1.CreateRow(rowIndex);
             row.CreateCell(0).SetCellValue("");
             row.CreateCell(1).SetCellValue("");
             row.CreateCell(2).SetCellValue("");
@@ -1080,10 +1080,10 @@ namespace RalsaZo.Business.Report.Stock
                 buf.CellStyle = styleb;
             }
 
-            while (a < 20)
+            while (rowIndex < 20)
             {
-                a++;
-                row = sheet1.CreateRow(a);
+                rowIndex++;
+                row = sheet1.CreateRow(rowIndex);
                 row.CreateCell(0).SetCellValue(" ");
                 row.CreateCell(1).SetCellValue(" ");
             }
