@@ -320,8 +320,8 @@ namespace RalsaZo.Business.B2cIntegration
         private List<VtexSellerFulfillmentSimulationSlaRequest> GetDeliverySlas(string zipcode, decimal totalItens, bool isFistTime)
         {
             var slas = new List<VtexSellerFulfillmentSimulationSlaRequest>();
-            var compyantyAddressBusiness = new CompanyAddressBusiness(_installAttributes, _logger);
-            CompanyAddress info = compyantyAddressBusiness.Get(null, true, false, false);
+            var companyAddressBusiness = new CompanyAddressBusiness(_installAttributes, _logger);
+            CompanyAddress info = companyAddressBusiness.Get(null, true, false, false);
             ZipcodeAddressInfo objZipcode = new LocationBusiness(_installAttributes, _logger).GetZipcodeAddressInfo(zipcode);
             
             VtexB2cConfiguration storeConfig = JsonHelper.Deserialize<VtexB2cConfiguration>(this._b2cConfiguration.JsonObject);

@@ -575,9 +575,9 @@ namespace RalsaZo.Business.Carrier
         /// </summary>
         public void DeliveryOrder(int saleOrderId, Invoice invoice)
         {
-            var profileBusiness = new StockLocationBusiness(installAttributes, logger);
+            var stockLocationBusiness = new StockLocationBusiness(installAttributes, logger);
 
-            var locations = profileBusiness.List(active: true).ToList();
+            var locations = stockLocationBusiness.List(active: true).ToList();
 
             int stockIdToDelivery = locations.FirstOrDefault().StockLocationID;
 

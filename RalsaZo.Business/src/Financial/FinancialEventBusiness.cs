@@ -112,9 +112,9 @@ namespace RalsaZo.Business.Financial
             int? paymentTypeID = null,
             string beneficiaryName = null)
         {
-            var registerDataAccess = new FinancialEventDataAccess(this.installAttributes, this.logger);
+            var financialEventDataAccess = new FinancialEventDataAccess(this.installAttributes, this.logger);
             // Sign 1 selects receivables; GetPayablePagedList passes -1 for payables.
-            return registerDataAccess.GetPagedList(page, pageSize, searchString, 1, overdue, received, dueDateFrom, dueDateTo, managementAccountID, paymentTypeID, beneficiaryName);
+            return financialEventDataAccess.GetPagedList(page, pageSize, searchString, 1, overdue, received, dueDateFrom, dueDateTo, managementAccountID, paymentTypeID, beneficiaryName);
         }
 
         public PagedList<FinancialEvent> GetPayablePagedList(
@@ -129,8 +129,8 @@ namespace RalsaZo.Business.Financial
             int? paymentTypeID = null,
             string beneficiaryName = null)
         {
-            var registerDataAccess = new FinancialEventDataAccess(this.installAttributes, this.logger);
-            return registerDataAccess.GetPagedList(page, pageSize, searchString, -1, overdue, paid, dueDateFrom, dueDateTo, managementAccountID, paymentTypeID, beneficiaryName);
+            var financialEventDataAccess = new FinancialEventDataAccess(this.installAttributes, this.logger);
+            return financialEventDataAccess.GetPagedList(page, pageSize, searchString, -1, overdue, paid, dueDateFrom, dueDateTo, managementAccountID, paymentTypeID, beneficiaryName);
         }
 
         /// <summary>
@@ -342,7 +342,7 @@ namespace RalsaZo.Business.Financial
         {
             // Fixed management account and origin IDs by direction: credit uses 3/3, debit 1/2.
             // Balance starts equal to Value and the event is marked manual.
-            FinancialEvent e = new FinancialEvent()
+            FinancialEvent financialEvent = new FinancialEvent()
             {
                 Description = description,
                 Date = dueDate,
@@ -362,7 +362,7 @@ namespace RalsaZo.Business.Financial
 
             // Saves through a fresh instance with default arguments, so the event is reloaded and
             // an index invalidation is queued.
-            return new FinancialEventBusiness(installAttributes, logger).Save(e);
+            return new FinancialEventBusiness(installAttributes, logger).Save(financialEvent);
         }
     }
 }

@@ -103,8 +103,8 @@ namespace RalsaZo.Business.Partners
                 Token = picPayAccount.PicpayToken,
                 InquireKey = picPayAccount.SellerToken
             };
-            var agilProviderDataAccess = new EcommercePaymentProviderDataAccess(installAttributes, logger);
-            agilProviderDataAccess.Save(new[] { ecommercePaymentProvider });
+            var ecommercePaymentProviderDataAccess = new EcommercePaymentProviderDataAccess(installAttributes, logger);
+            ecommercePaymentProviderDataAccess.Save(new[] { ecommercePaymentProvider });
         }
 
         private PaymentType SavePaymentType()

@@ -401,7 +401,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 if (marvinConfiguration.is24hx7)
                     return true;
 
-                BankHolidaysDataAccess bankHolidataDataAccess = new BankHolidaysDataAccess(_logger);
+                BankHolidaysDataAccess bankHolidaysDataAccess = new BankHolidaysDataAccess(_logger);
 
                 DateTime now = DateTime.Now;
                 var startTime = TimeSpan.Parse(marvinConfiguration.StartTime ?? "00:00:00");
@@ -413,14 +413,14 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                     // This is a substring match on DayOfWeek numbers (Sunday=0), so a value of
                     // "1,2,3,4,5" matches Monday through Friday.
                     if ((marvinConfiguration.Weekdays.IndexOf(((int)now.DayOfWeek).ToString()) >= 0) &&
-                        bankHolidataDataAccess.getIsBusinessDay(now.Date))
+                        bankHolidaysDataAccess.getIsBusinessDay(now.Date))
                         return true;
                 }
 
                 // Before the start time, the next opening is today's business day offset 0. After
                 // the start time, it is the next business day (offset 1). Example: at 21:00 with
                 // StartTime 09:00, the next opening is the next business day at 09:00.
-                nextAvailableDay = bankHolidataDataAccess.getNthBusinessDay(now.Date, now.TimeOfDay >= startTime ? 1 : 0).Add(startTime);
+                nextAvailableDay = bankHolidaysDataAccess.getNthBusinessDay(now.Date, now.TimeOfDay >= startTime ? 1 : 0).Add(startTime);
                 return false;
             }
             catch (Exception ex)

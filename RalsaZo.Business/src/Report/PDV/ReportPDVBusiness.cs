@@ -35,8 +35,8 @@ namespace RalsaZo.Business.Report.PDV
             startDate = startDate.Date;
             endDate = new DateTime(endDate.Year, endDate.Month, endDate.Day, 23, 59, 59, 997);
 
-            var reportReportPersonDataAccess = new ReportPDVDataAccess(installAttributes, logger);
-            return reportReportPersonDataAccess.ListReportPDVOperationalAudit(startDate,endDate,CancellationReasons,TransferReasons,operatorId);
+            var reportPDVDataAccess = new ReportPDVDataAccess(installAttributes, logger);
+            return reportPDVDataAccess.ListReportPDVOperationalAudit(startDate,endDate,CancellationReasons,TransferReasons,operatorId);
         }
 
 
@@ -91,8 +91,8 @@ namespace RalsaZo.Business.Report.PDV
                 c.CellStyle = style1;
             }
 
-            var reportReportPersonDataAccess = new ReportPDVDataAccess(installAttributes, logger);
-            var list = reportReportPersonDataAccess.ListReportPDVOperationalAudit(startDate, endDate, CancellationReasons, TransferReasons, operatorId);
+            var reportPDVDataAccess = new ReportPDVDataAccess(installAttributes, logger);
+            var list = reportPDVDataAccess.ListReportPDVOperationalAudit(startDate, endDate, CancellationReasons, TransferReasons, operatorId);
 
 
             double totalGeral = 0;
