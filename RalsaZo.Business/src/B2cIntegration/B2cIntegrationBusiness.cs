@@ -120,24 +120,24 @@ namespace RalsaZo.Business.B2cIntegration
                 {
                     // Store and local items are matched on B2cItemRefId. A local item missing from
                     // the store is kept unchanged.
-                    var e = b2cItemECommerceList.FirstOrDefault(x => x.B2cItemRefId.Equals(item.B2cItemRefId));
+                    var b2cItemECommerce = b2cItemECommerceList.FirstOrDefault(x => x.B2cItemRefId.Equals(item.B2cItemRefId));
 
-                    if (e != null)
+                    if (b2cItemECommerce != null)
                     {
                         // Update de dados do item, caso sejam diferentes dos dados salvos
-                        if (!String.IsNullOrEmpty(e.ItemB2cName) && !e.ItemB2cName.Equals(item.ItemB2cName))
+                        if (!String.IsNullOrEmpty(b2cItemECommerce.ItemB2cName) && !b2cItemECommerce.ItemB2cName.Equals(item.ItemB2cName))
                         {
-                            item.ItemB2cName = e.ItemB2cName;
+                            item.ItemB2cName = b2cItemECommerce.ItemB2cName;
                         }
 
-                        if (e.HasGrid != item.HasGrid)
+                        if (b2cItemECommerce.HasGrid != item.HasGrid)
                         {
-                            item.HasGrid = e.HasGrid;
+                            item.HasGrid = b2cItemECommerce.HasGrid;
                         }
 
                         // Grid data is merged only when the item has a grid after the HasGrid sync
                         // above and the store sent a grid list.
-                        if (item.HasGrid && e.B2cItemGridList != null)
+                        if (item.HasGrid && b2cItemECommerce.B2cItemGridList != null)
                         {
                             if (item.B2cItemGridList == null)
                                 item.B2cItemGridList = new List<B2cItemGrid>();
@@ -146,26 +146,26 @@ namespace RalsaZo.Business.B2cIntegration
                             // variations not yet known are appended after this loop.
                             foreach (var grid in item.B2cItemGridList)
                             {
-                                var d = e.B2cItemGridList.FirstOrDefault(x => x.B2cItemGridRefId.Equals(grid.B2cItemGridRefId));
+                                var b2cItemGridECommerce = b2cItemECommerce.B2cItemGridList.FirstOrDefault(x => x.B2cItemGridRefId.Equals(grid.B2cItemGridRefId));
 
-                                if (d != null)
+                                if (b2cItemGridECommerce != null)
                                 {
                                     // Update dos dados da grade, caso sejam diferentes dos dados salvos
-                                    if (!String.IsNullOrEmpty(d.ItemGridB2cName)
-                                        && !d.ItemGridB2cName.Equals(grid.ItemGridB2cName))
+                                    if (!String.IsNullOrEmpty(b2cItemGridECommerce.ItemGridB2cName)
+                                        && !b2cItemGridECommerce.ItemGridB2cName.Equals(grid.ItemGridB2cName))
                                     {
-                                        grid.ItemGridB2cName = d.ItemGridB2cName;
+                                        grid.ItemGridB2cName = b2cItemGridECommerce.ItemGridB2cName;
                                     }
 
-                                    if (!String.IsNullOrEmpty(d.ItemGridName)
-                                        && !d.ItemGridName.Equals(grid.ItemGridName))
+                                    if (!String.IsNullOrEmpty(b2cItemGridECommerce.ItemGridName)
+                                        && !b2cItemGridECommerce.ItemGridName.Equals(grid.ItemGridName))
                                     {
-                                        grid.ItemGridName = d.ItemGridName;
+                                        grid.ItemGridName = b2cItemGridECommerce.ItemGridName;
                                     }
                                 }
                             }
 
-                            var newItemGridList = e.B2cItemGridList
+                            var newItemGridList = b2cItemECommerce.B2cItemGridList
                                 .Where(r => !item.B2cItemGridList.Any(i => i.B2cItemGridRefId.Equals(r.B2cItemGridRefId))).ToList();
 
                             if (newItemGridList != null && newItemGridList.Count > 0)

@@ -130,25 +130,25 @@ namespace RalsaZo.Business.Catalog
 
 				row = sheet1.CreateRow(rowIndex);
 
-				int g = 0;
+				int cellIndex = 0;
 
-				row.CreateCell(g++).SetCellValue(item.Barcode);
-				row.CreateCell(g++).SetCellValue(item.Name);
-				row.CreateCell(g++).SetCellValue(item.ItemUnit);
+				row.CreateCell(cellIndex++).SetCellValue(item.Barcode);
+				row.CreateCell(cellIndex++).SetCellValue(item.Name);
+				row.CreateCell(cellIndex++).SetCellValue(item.ItemUnit);
 				// The cost cell is always created, with placeholder text when hidden, so the value
 				// and active columns never shift left.
 				if (permissionCost.CanView)
 				{
-					row.CreateCell(g++).SetCellValue(Convert.ToDouble(item.Cost));
+					row.CreateCell(cellIndex++).SetCellValue(Convert.ToDouble(item.Cost));
 				}
 				else
 				{
-					row.CreateCell(g++).SetCellValue("Protegido");
+					row.CreateCell(cellIndex++).SetCellValue("Protegido");
 				}
 
-				row.CreateCell(g++).SetCellValue(Convert.ToDouble(item.Value));
-				row.CreateCell(g++).SetCellValue(item.Active ? "Sim" : "Não");
-				if (showErrors) row.CreateCell(g++).SetCellValue(item.Error);
+				row.CreateCell(cellIndex++).SetCellValue(Convert.ToDouble(item.Value));
+				row.CreateCell(cellIndex++).SetCellValue(item.Active ? "Sim" : "Não");
+				if (showErrors) row.CreateCell(cellIndex++).SetCellValue(item.Error);
 
 			}
 

@@ -76,8 +76,8 @@ namespace RalsaZo.Business.Ecommerce
                 var environment = Application.GetEnvironment();
                 // Only the Develop environment gets the "-dev" suffix, so the redirect goes to
                 // index-dev.html. Every other environment uses index.html.
-                var d = environment == ApplicationEnvironmentEnum.Development ? "-dev" : string.Empty;
-                var redirectUrl = Application.GetInstallUrl(installAttributes.Domain, environment, installAttributes.SourceId) + $"/index{d}.html#/configuration/ecommerce/payment";
+                var devSuffix = environment == ApplicationEnvironmentEnum.Development ? "-dev" : string.Empty;
+                var redirectUrl = Application.GetInstallUrl(installAttributes.Domain, environment, installAttributes.SourceId) + $"/index{devSuffix}.html#/configuration/ecommerce/payment";
                 /* Nessa URL informamos para o PagSeguro qual o domínio da API do RalsaZo que é ele vai chamar
                  * depois que o usuário conceder a autorização */
                 var notificationUrl = Application.GetApiUrl(environment, installAttributes.SourceId, installAttributes.ClientId);

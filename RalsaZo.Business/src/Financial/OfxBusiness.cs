@@ -91,10 +91,10 @@ namespace RalsaZo.Business.Financial
                 // value shorter than 8 characters makes Substring throw, and the outer catch wraps
                 // that exception.
                 resultFile.StartDate = tmpData.Length > 0 ? tmpData.Substring(6, 2) + "/" + tmpData.Substring(4, 2) + "/" + tmpData.Substring(0, 4) : string.Empty;
-                DateTime d;
+                DateTime parsedDate;
                 // DateTime.TryParse uses the current culture, so the day-first string only passes
                 // where that order is accepted. An empty date always fails here.
-                if (!DateTime.TryParse(resultFile.StartDate, out d))
+                if (!DateTime.TryParse(resultFile.StartDate, out parsedDate))
                 {
                     throw new Exception($"O arquivo OFX possui data de inicio inválida \"{resultFile.StartDate}\".");
                 }
@@ -102,7 +102,7 @@ namespace RalsaZo.Business.Financial
                 //Extrai a data final do arquivo.
                 tmpData = this.ExtractDataFromTag("<DTEND>", ofxText);
                 resultFile.EndDate = tmpData.Length > 0 ? tmpData.Substring(6, 2) + "/" + tmpData.Substring(4, 2) + "/" + tmpData.Substring(0, 4) : string.Empty;
-                if (!DateTime.TryParse(resultFile.EndDate, out d))
+                if (!DateTime.TryParse(resultFile.EndDate, out parsedDate))
                 {
                     throw new Exception($"O arquivo OFX possui data de final inválida \"{resultFile.EndDate}\".");
                 }
@@ -196,8 +196,8 @@ namespace RalsaZo.Business.Financial
                 //Extrai a data inicial do arquivo.
                 tmpData = this.ExtractDataFromTag("<DTSTART>", ofxText);
                 currentFile.StartDate = tmpData.Length > 0 ? tmpData.Substring(6, 2) + "/" + tmpData.Substring(4, 2) + "/" + tmpData.Substring(0, 4) : string.Empty;
-                DateTime d;
-                if (!DateTime.TryParse(currentFile.StartDate, out d))
+                DateTime parsedDate;
+                if (!DateTime.TryParse(currentFile.StartDate, out parsedDate))
                 {
                     throw new Exception($"O arquivo OFX possui data de inicio inválida \"{currentFile.StartDate}\".");
                 }
@@ -205,7 +205,7 @@ namespace RalsaZo.Business.Financial
                 //Extrai a data final do arquivo.
                 tmpData = this.ExtractDataFromTag("<DTEND>", ofxText);
                 currentFile.EndDate = tmpData.Length > 0 ? tmpData.Substring(6, 2) + "/" + tmpData.Substring(4, 2) + "/" + tmpData.Substring(0, 4) : string.Empty;
-                if (!DateTime.TryParse(currentFile.EndDate, out d))
+                if (!DateTime.TryParse(currentFile.EndDate, out parsedDate))
                 {
                     throw new Exception($"O arquivo OFX possui data de final inválida \"{currentFile.EndDate}\".");
                 }
@@ -349,7 +349,7 @@ namespace RalsaZo.Business.Financial
         /// <returns>Objeto Stream que pode ser lido pelo objeto "DataSet.ReadXml" posteriormente.</returns>
         private Stream TransformOfxBaseText(string text, int bankID, string[] ofxContentLines)
         {
-            StreamWriter w = new StreamWriter(new MemoryStream());
+            StreamWriter writer = new StreamWriter(new MemoryStream());
 
             // Files that already carry closing tags for TRNTYPE and DTPOSTED are edited as text.
             // Any other layout is rebuilt from the split lines by OfxFinancerData.
@@ -405,40 +405,40 @@ namespace RalsaZo.Business.Financial
                 text = text.Replace("<comeco_dt>", "<DTPOSTED>");
                 text = text.Replace("<fim_dt>", "</DTPOSTED>");
             
-                w.Write(text);
+                writer.Write(text);
             }
             else //2° Formato
             {
                 var transacoesTemp = new XElement(OfxFinancerData.ToXElement(ofxContentLines));
-                var testando = transacoesTemp.ToString();
+                var transactionsXml = transacoesTemp.ToString();
                 // This literal is removed verbatim wherever it appears.
-                testando = testando.Replace("100000[-03:EST]", "");
+                transactionsXml = transactionsXml.Replace("100000[-03:EST]", "");
                 // For bank 41, NAME is dropped only when MEMO is also present. For 745, a file
                 // with NAME and no MEMO gets NAME renamed to MEMO, preceded by a CHECKNUM of 0.
-                if (testando.IndexOf("<NAME>") != -1 && testando.IndexOf("<MEMO>") != -1 && bankID == 41)
+                if (transactionsXml.IndexOf("<NAME>") != -1 && transactionsXml.IndexOf("<MEMO>") != -1 && bankID == 41)
                 {
-                    while (testando.IndexOf("<NAME>") != -1)
+                    while (transactionsXml.IndexOf("<NAME>") != -1)
                     {
-                        testando = testando.Replace(testando.Substring(testando.IndexOf("<NAME>"), (testando.IndexOf("</NAME>") + 7) - testando.IndexOf("<NAME>")), "");
+                        transactionsXml = transactionsXml.Replace(transactionsXml.Substring(transactionsXml.IndexOf("<NAME>"), (transactionsXml.IndexOf("</NAME>") + 7) - transactionsXml.IndexOf("<NAME>")), "");
                     }
                 }
-                else if (testando.IndexOf("<NAME>") != -1 && testando.IndexOf("<MEMO>") == -1 && bankID == 745)
+                else if (transactionsXml.IndexOf("<NAME>") != -1 && transactionsXml.IndexOf("<MEMO>") == -1 && bankID == 745)
                 {
-                    testando = Regex.Replace(testando, "<NAME>", "<CHECKNUM>0</CHECKNUM><MEMO>");
-                    testando = Regex.Replace(testando, "</NAME>", "</MEMO>");
+                    transactionsXml = Regex.Replace(transactionsXml, "<NAME>", "<CHECKNUM>0</CHECKNUM><MEMO>");
+                    transactionsXml = Regex.Replace(transactionsXml, "</NAME>", "</MEMO>");
                 }
                 // Every comma in the XML becomes a dot, including decimal commas in amounts and
                 // commas inside text fields.
-                w.Write(testando.Replace(",", "."));
+                writer.Write(transactionsXml.Replace(",", "."));
             }
 
             // Flush pushes the buffered text into the MemoryStream, and the rewind lets ReadXml
             // start at the beginning. The writer is left undisposed, so the returned stream stays
             // open.
-            w.Flush();
-            w.BaseStream.Seek(0, SeekOrigin.Begin);
+            writer.Flush();
+            writer.BaseStream.Seek(0, SeekOrigin.Begin);
 
-            return w.BaseStream;
+            return writer.BaseStream;
         }
 
         /// <summary>

@@ -132,20 +132,20 @@ namespace RalsaZo.Business.Financial
             // Update. Both paths recompute CanDelete on the returned conditions.
             if (paymentType.PaymentTypeID == 0)
             {
-                var sr = this.paymentTypeDataAccess.Insert(paymentType);
-                foreach (var item in sr.PaymentConditions)
+                var insertedPaymentType = this.paymentTypeDataAccess.Insert(paymentType);
+                foreach (var item in insertedPaymentType.PaymentConditions)
                 {
                     item.CanDelete = !this.GetPaymentConditionRecordDependency(item.PaymentConditionID).HasDependencies;
                 }
-                return sr;
+                return insertedPaymentType;
             }
 
-            var r = this.paymentTypeDataAccess.Update(paymentType);
-            foreach (var item in r.PaymentConditions)
+            var updatedPaymentType = this.paymentTypeDataAccess.Update(paymentType);
+            foreach (var item in updatedPaymentType.PaymentConditions)
             {
                 item.CanDelete = !this.GetPaymentConditionRecordDependency(item.PaymentConditionID).HasDependencies;
             }
-            return r;
+            return updatedPaymentType;
         }
 
         /// <summary>

@@ -321,9 +321,9 @@ namespace RalsaZo.Business.Partners
             // then uses that token.
             Auth();
             var client = GetApiClient(_account.Token);
-            var r = new RestRequest($"customermanagement/payment/{installAttributes.ClientId.ToString()}", Method.Post);
-            r.AddJsonBody(request);
-            var response = client.Execute<CreateTransactionResponse>(r);
+            var restRequest = new RestRequest($"customermanagement/payment/{installAttributes.ClientId.ToString()}", Method.Post);
+            restRequest.AddJsonBody(request);
+            var response = client.Execute<CreateTransactionResponse>(restRequest);
             if (!response.IsSuccessful)
                 throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -335,8 +335,8 @@ namespace RalsaZo.Business.Partners
         {
             Auth();
             var client = GetApiClient(_account.Token);
-            var r = new RestRequest($"customermanagement/payment/{installAttributes.ClientId.ToString()}/{externalReference}", Method.Get);
-            var response = client.Execute<StatusResponse>(r);
+            var restRequest = new RestRequest($"customermanagement/payment/{installAttributes.ClientId.ToString()}/{externalReference}", Method.Get);
+            var response = client.Execute<StatusResponse>(restRequest);
             if (!response.IsSuccessful)
                 throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -349,7 +349,7 @@ namespace RalsaZo.Business.Partners
             {
                 var partnerKey = GetKey();
                 var client = GetApiClient(partnerKey);
-                var r = new RestRequest($"customermanagement/walletkeys/{installAttributes.ClientId}", Method.Post);
+                var restRequest = new RestRequest($"customermanagement/walletkeys/{installAttributes.ClientId}", Method.Post);
                 var walletRequest = new RalsaZo.Models.Partners.OpenFacil.Wallet
                 {
                     wallet = GetWalletCode(wallet),
@@ -357,8 +357,8 @@ namespace RalsaZo.Business.Partners
                     enable = enable
                 };
 
-                r.AddJsonBody(walletRequest);
-                var response = client.Execute<RalsaZo.Models.Partners.OpenFacil.Api.Customer>(r);
+                restRequest.AddJsonBody(walletRequest);
+                var response = client.Execute<RalsaZo.Models.Partners.OpenFacil.Api.Customer>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -381,8 +381,8 @@ namespace RalsaZo.Business.Partners
         {
             var partnerKey = GetKey();
             var client = GetApiClient(partnerKey);
-            var r = new RestRequest($"customermanagement/walletkeys/{installAttributes.ClientId}", Method.Get);
-            var response = client.Execute<List<Wallet>>(r);
+            var restRequest = new RestRequest($"customermanagement/walletkeys/{installAttributes.ClientId}", Method.Get);
+            var response = client.Execute<List<Wallet>>(restRequest);
             if (!response.IsSuccessful)
             {
                 // An unsuccessful reply whose body contains "400" after its first character is
@@ -405,8 +405,8 @@ namespace RalsaZo.Business.Partners
         {
             var partnerKey = GetKey();
             var client = GetApiClient(partnerKey);
-            var r = new RestRequest($"customermanagement/wallets/{installAttributes.ClientId}", Method.Get);
-            var response = client.Execute<List<AvailableWallet>>(r);
+            var restRequest = new RestRequest($"customermanagement/wallets/{installAttributes.ClientId}", Method.Get);
+            var response = client.Execute<List<AvailableWallet>>(restRequest);
             if (!response.IsSuccessful)
             {
                 if (response.Content.IndexOf("400") > 0)
@@ -431,9 +431,9 @@ namespace RalsaZo.Business.Partners
                 var client = GetApiClient(partnerKey);
                 // The route takes the display name with the "Pix " prefix stripped, not the code
                 // from GetWalletCode.
-                var r = new RestRequest($"customermanagement/walletkeys/{wallet.Replace("Pix ", "").Trim()}/{installAttributes.ClientId}", Method.Delete);
+                var restRequest = new RestRequest($"customermanagement/walletkeys/{wallet.Replace("Pix ", "").Trim()}/{installAttributes.ClientId}", Method.Delete);
 
-                var response = client.Execute(r);
+                var response = client.Execute(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -460,9 +460,9 @@ namespace RalsaZo.Business.Partners
 
                 var client = GetApiClient(partnerToken);
 
-                var r = new RestRequest($"customermanagement/generatekey/{installAttributes.ClientId}", Method.Get);
+                var restRequest = new RestRequest($"customermanagement/generatekey/{installAttributes.ClientId}", Method.Get);
 
-                var response = client.Execute<CustomerKeyResponse>(r);
+                var response = client.Execute<CustomerKeyResponse>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -482,7 +482,7 @@ namespace RalsaZo.Business.Partners
             {
                 var key = GetKey();
                 var client = GetApiClient(key);
-                var r = new RestRequest($"customermanagement", Method.Post);
+                var restRequest = new RestRequest($"customermanagement", Method.Post);
 
                 var request = new Customer()
                 {
@@ -492,8 +492,8 @@ namespace RalsaZo.Business.Partners
                     phone = _account.Phone
                 };
 
-                r.AddJsonBody(request);
-                var response = client.Execute<Customer>(r);
+                restRequest.AddJsonBody(request);
+                var response = client.Execute<Customer>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -516,7 +516,7 @@ namespace RalsaZo.Business.Partners
             {
                 var key = GetKey();
                 var client = GetApiClient(key);
-                var r = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Put);
+                var restRequest = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Put);
 
                 var request = new Customer()
                 {
@@ -525,8 +525,8 @@ namespace RalsaZo.Business.Partners
                     phone = _account.Phone
                 };
 
-                r.AddJsonBody(request);
-                var response = client.Execute<Customer>(r);
+                restRequest.AddJsonBody(request);
+                var response = client.Execute<Customer>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -547,8 +547,8 @@ namespace RalsaZo.Business.Partners
             {
                 var key = GetKey();
                 var client = GetApiClient(key);
-                var r = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Delete);
-                var response = client.Execute<Customer>(r);
+                var restRequest = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Delete);
+                var response = client.Execute<Customer>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -566,8 +566,8 @@ namespace RalsaZo.Business.Partners
         {
             var key = GetKey();
             var client = GetApiClient(key);
-            var r = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Get);
-            var response = client.Execute(r);
+            var restRequest = new RestRequest($"customermanagement/{installAttributes.ClientId}", Method.Get);
+            var response = client.Execute(restRequest);
             // Unlike the other calls this needs exactly 200; another 2xx status throws, and an
             // empty 200 body yields null.
             if (response.StatusCode != System.Net.HttpStatusCode.OK)
@@ -589,12 +589,12 @@ namespace RalsaZo.Business.Partners
             {
                 var client = GetApiClient();
 
-                var r = new RestRequest("partners/login", Method.Post);
+                var restRequest = new RestRequest("partners/login", Method.Post);
                 // Sends a default LoginRequest; whatever credentials it carries come from that
                 // type.
-                r.AddJsonBody(new LoginRequest());
+                restRequest.AddJsonBody(new LoginRequest());
 
-                var response = client.Execute<LoginResponse>(r);
+                var response = client.Execute<LoginResponse>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 
@@ -617,9 +617,9 @@ namespace RalsaZo.Business.Partners
 
                 var client = GetApiClient(partnerToken);
 
-                var r = new RestRequest("partners/generatekey", Method.Get);
+                var restRequest = new RestRequest("partners/generatekey", Method.Get);
 
-                var response = client.Execute<KeyResponse>(r);
+                var response = client.Execute<KeyResponse>(restRequest);
                 if (!response.IsSuccessful)
                     throw new Exception($"StatusCode: {response.StatusCode} - Response: {response.Content}");
 

@@ -365,14 +365,14 @@ namespace RalsaZo.Business.Person
 
             ImportTableValidate validate;
 
-            var s1 = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             try
             {
                 using (var stream = AmazonHelper.DownloadStreamUsingS3ItemFullUrl(s3Place, installAttributes.ClientId, s3ItemFullUrl))
                 {
                     validate = ValidateImportFile(stream, checkInDatabase, true);
-                    s1.Stop();
+                    stopWatch.Stop();
                 }
             }
             catch (InvalidOperationException)
@@ -389,7 +389,7 @@ namespace RalsaZo.Business.Person
             // ID or cache entry, so such a result can never be imported.
             if (!string.IsNullOrEmpty(validate.ErrorsFile))
             {
-                logger.WriteMessage("Validação Importação Clientes -- Arquivo com erro", $"S3Url={s3ItemFullUrl}, Erro={validate.ErrorsFile}", MethodBase.GetCurrentMethod(), s1.ElapsedMilliseconds);
+                logger.WriteMessage("Validação Importação Clientes -- Arquivo com erro", $"S3Url={s3ItemFullUrl}, Erro={validate.ErrorsFile}", MethodBase.GetCurrentMethod(), stopWatch.ElapsedMilliseconds);
                 return validate;
             }
 
@@ -427,7 +427,7 @@ namespace RalsaZo.Business.Person
                 throw new InvalidOperationException("Não foi possível registrar no servidor o resultado da validação, tente novamente", ex); ;
             }
 
-            logger.WriteMessage("Validação Importação Clientes", $"S3Url={s3ItemFullUrl}, Linhas OK={validate.Clients.Count}, Linhas Erro={validate.ErrorsQuantity}, Arquivo Erros={validate.ErrorsLinkFile}, ProccessID={validate.ProcessId}", MethodBase.GetCurrentMethod(), s1.ElapsedMilliseconds);
+            logger.WriteMessage("Validação Importação Clientes", $"S3Url={s3ItemFullUrl}, Linhas OK={validate.Clients.Count}, Linhas Erro={validate.ErrorsQuantity}, Arquivo Erros={validate.ErrorsLinkFile}, ProccessID={validate.ProcessId}", MethodBase.GetCurrentMethod(), stopWatch.ElapsedMilliseconds);
 
             return validate;
         }
@@ -468,7 +468,7 @@ namespace RalsaZo.Business.Person
         {
             var validate = new ImportTableValidate();
 
-            var s1 = Stopwatch.StartNew();
+            var stopWatch = Stopwatch.StartNew();
 
             List<FileCollumn> fileColumns = ListFileColumns();
 
@@ -710,10 +710,10 @@ namespace RalsaZo.Business.Person
 
                 try
                 {
-                    var s12 = Stopwatch.StartNew();
+                    var databaseStopWatch = Stopwatch.StartNew();
                     clientsDb = new ClientDataAccess(installAttributes, logger).Export(null, null, null, null, null, null, null);
                     clientTypesDb = new ClientTypeDataAccess(installAttributes, logger).List();
-                    s12.Stop();
+                    databaseStopWatch.Stop();
                 }
                 catch (Exception ex)
                 {

@@ -486,20 +486,20 @@ namespace RalsaZo.Business.Sale
 		/// </summary>
 		private string FormatBudgetObservation(string budgetObservation)
 		{
-			string[] strArray = budgetObservation.Split(' ');
-			string str1 = "";
+			string[] words = budgetObservation.Split(' ');
+			string currentLine = "";
 			budgetObservation = "";
-			for (int index = 0; index < strArray.Length; ++index)
+			for (int index = 0; index < words.Length; ++index)
 			{
-				if (str1.Length > 120)
+				if (currentLine.Length > 120)
 				{
-					budgetObservation = budgetObservation + Environment.NewLine + strArray[index].Trim();
-					str1 = strArray[index].Trim();
+					budgetObservation = budgetObservation + Environment.NewLine + words[index].Trim();
+					currentLine = words[index].Trim();
 				}
 				else
 				{
-					budgetObservation += string.Concat((index == 0 || strArray[index].Trim() == "" ? "" : " "), strArray[index].Trim());
-					str1 = str1 + (index == 0 || strArray[index].Trim() == "" ? "" : " ") + strArray[index].Trim();
+					budgetObservation += string.Concat((index == 0 || words[index].Trim() == "" ? "" : " "), words[index].Trim());
+					currentLine = currentLine + (index == 0 || words[index].Trim() == "" ? "" : " ") + words[index].Trim();
 				}
 			}
 			return budgetObservation;

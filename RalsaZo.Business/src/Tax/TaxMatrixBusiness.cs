@@ -52,34 +52,34 @@ namespace RalsaZo.Business.Tax
 
             if (list.Count > 0)
             {
-                List<TaxCalc> aux = new List<TaxCalc>();
+                List<TaxCalc> groupedTaxCalc = new List<TaxCalc>();
                 List<TaxMatrix> taxMatrixList = new List<TaxMatrix>();
                 //agrupa as incidencias fiscais a partir dos seguintes atributos
-                foreach (var state in list)
+                foreach (var firstTaxCalc in list)
                 {
-                    if (state.IsGrouped == false)
+                    if (firstTaxCalc.IsGrouped == false)
                     {
-                        state.IsGrouped = true;
-                        aux.Add(state);
+                        firstTaxCalc.IsGrouped = true;
+                        groupedTaxCalc.Add(firstTaxCalc);
                         for (int i = 0; i < list.Count; i++)
                         {
                             TaxCalc taxCalc = list[i];
-                            if (state.TaxRegimeID == taxCalc.TaxRegimeID)
+                            if (firstTaxCalc.TaxRegimeID == taxCalc.TaxRegimeID)
                             {
-                                if (state.TaxClassID == taxCalc.TaxClassID &&
-                                    state.InvoiceModelID == taxCalc.InvoiceModelID)
+                                if (firstTaxCalc.TaxClassID == taxCalc.TaxClassID &&
+                                    firstTaxCalc.InvoiceModelID == taxCalc.InvoiceModelID)
                                 {
 
-                                    if (state.StateDestinationID == taxCalc.StateDestinationID && state.ItemID == taxCalc.ItemID)
+                                    if (firstTaxCalc.StateDestinationID == taxCalc.StateDestinationID && firstTaxCalc.ItemID == taxCalc.ItemID)
                                     {
-                                        if (state.TaxCfopID == taxCalc.TaxCfopID)
+                                        if (firstTaxCalc.TaxCfopID == taxCalc.TaxCfopID)
                                         {
-                                            if (state.ItemTypeID == taxCalc.ItemTypeID)
+                                            if (firstTaxCalc.ItemTypeID == taxCalc.ItemTypeID)
                                             {
-                                                if (state.Ncm?.NcmID == taxCalc.Ncm?.NcmID &&
-                                                    state.InHomologation == taxCalc.InHomologation && !taxCalc.IsGrouped)
+                                                if (firstTaxCalc.Ncm?.NcmID == taxCalc.Ncm?.NcmID &&
+                                                    firstTaxCalc.InHomologation == taxCalc.InHomologation && !taxCalc.IsGrouped)
                                                 {
-                                                    aux.Add(taxCalc);
+                                                    groupedTaxCalc.Add(taxCalc);
                                                     list[i].IsGrouped = true;
                                                 }
                                             }
@@ -94,10 +94,10 @@ namespace RalsaZo.Business.Tax
 
                         TaxMatrix taxMatrix = new TaxMatrix()
                         {
-                            GroupedTaxCalc = aux
+                            GroupedTaxCalc = groupedTaxCalc
                         };
                         taxMatrixList.Add(taxMatrix);
-                        aux = new List<TaxCalc>();
+                        groupedTaxCalc = new List<TaxCalc>();
                     }
                 }
 

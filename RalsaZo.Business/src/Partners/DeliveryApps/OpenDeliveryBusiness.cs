@@ -770,7 +770,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent> list = GetResponseAPI<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent>, string>(getEventURL(), Method.Get, null, ERROR_ORDER_NEW, headers);
                 if (list != null && list.Count > 0)
                 {
-                    List<DeliveryAppsOrderEvent> list2 = new List<DeliveryAppsOrderEvent>();
+                    List<DeliveryAppsOrderEvent> deliveryAppsOrderEvents = new List<DeliveryAppsOrderEvent>();
                     foreach (RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent item in list)
                     {
                         DeliveryAppsOrderEvent deliveryAppsOrderEvent = new DeliveryAppsOrderEvent();
@@ -788,9 +788,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         {
                             logger.WriteError(null, "Invalid Event Type: " + item.eventType, "Order Event: " + JsonHelper.Serialize(item), MethodBase.GetCurrentMethod());
                         }
-                        list2.Add(deliveryAppsOrderEvent);
+                        deliveryAppsOrderEvents.Add(deliveryAppsOrderEvent);
                     }
-                    return list2;
+                    return deliveryAppsOrderEvents;
                 }
             }
             return null;
@@ -1040,8 +1040,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public List<DeliveryAppsOrderPayment> AddDeliveryAppsOrderPayment(RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Payments payments)
         {
-            List<DeliveryAppsPaymentType> list = null;
-            List<DeliveryAppsOrderPayment> list2 = new List<DeliveryAppsOrderPayment>();
+            List<DeliveryAppsPaymentType> paymentTypes = null;
+            List<DeliveryAppsOrderPayment> orderPayments = new List<DeliveryAppsOrderPayment>();
             foreach (RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Method method in payments.methods)
             {
                 DeliveryAppsOrderPayment paymentOrder = new DeliveryAppsOrderPayment();
@@ -1059,21 +1059,21 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 if (!string.IsNullOrEmpty(payments.prepaid.ToString()))
                 {
                     paymentOrder.Code = _account.PaymentTypeID.ToString();
-                    list2.Add(paymentOrder);
+                    orderPayments.Add(paymentOrder);
                     continue;
                 }
-                if (list == null)
+                if (paymentTypes == null)
                 {
-                    list = new DeliveryAppsBusiness(installAttributes, logger).PaymentTypeList(_account.Partner);
+                    paymentTypes = new DeliveryAppsBusiness(installAttributes, logger).PaymentTypeList(_account.Partner);
                 }
                 // Payment types are loaded once per order and matched to the mapped name without
                 // regard to case. If nothing matches, the code falls back to "1".
-                DeliveryAppsPaymentType deliveryAppsPaymentType = list.FirstOrDefault((DeliveryAppsPaymentType pt) => pt.PartnerPaymentTypeID?.Equals(paymentOrder.Name, StringComparison.CurrentCultureIgnoreCase) ?? false);
+                DeliveryAppsPaymentType deliveryAppsPaymentType = paymentTypes.FirstOrDefault((DeliveryAppsPaymentType pt) => pt.PartnerPaymentTypeID?.Equals(paymentOrder.Name, StringComparison.CurrentCultureIgnoreCase) ?? false);
                 paymentOrder.Code = ((deliveryAppsPaymentType == null) ? "1" : deliveryAppsPaymentType.PaymentTypeID.ToString());
                 paymentOrder.Name = deliveryAppsPaymentType.PartnerPaymentTypeName?.ToUpper();
-                list2.Add(paymentOrder);
+                orderPayments.Add(paymentOrder);
             }
-            return list2;
+            return orderPayments;
         }
 
         private string PaymentMethod(string method)

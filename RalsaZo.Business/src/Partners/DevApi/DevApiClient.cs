@@ -191,11 +191,11 @@ namespace RalsaZo.Business.Partners.DevApi
                     // This nested call logs in again and, if it fails, throws its own exception
                     // with its own ErrorRef, so the create error below is never logged in that
                     // case.
-                    var t = ListTenants(request.name);
+                    var tenants = ListTenants(request.name);
                     // The search filter may return partial matches, so only an exact name match
                     // (ignoring case) counts; a null list, null content or null names yield no
                     // match.
-                    var result = t?.content?.FirstOrDefault(x => x.name?.Equals(request.name, StringComparison.CurrentCultureIgnoreCase) == true);
+                    var result = tenants?.content?.FirstOrDefault(x => x.name?.Equals(request.name, StringComparison.CurrentCultureIgnoreCase) == true);
                     if (result != null)
                         return result;
                 }

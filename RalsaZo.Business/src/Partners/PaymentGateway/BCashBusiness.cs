@@ -150,7 +150,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
             postData.Add("version", "1.0");
             postData.Add("encode", "UTF-8");
 
-            string data1 = "";
+            string formData = "";
             // SortedList yields its keys in sorted order (data, encode, version), so the form
             // fields are always sent in that order. A trailing '&' is left after the last pair.
             foreach (DictionaryEntry p in postData)
@@ -158,12 +158,12 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 // Values are URL-encoded with the platform default encoding, while the form text
                 // itself is converted to UTF-8 bytes below.
                 string value = HttpUtility.UrlEncode(p.Value.ToString(), System.Text.Encoding.Default);
-                data1 += p.Key + "=" + value + "&";
+                formData += p.Key + "=" + value + "&";
             }
 
-            byte[] buffer = System.Text.Encoding.UTF8.GetBytes(data1);
-            string teste = Configuration.GetString("BCash.TransactionURL");
-            WebRequest _webrequest = WebRequest.Create(teste);
+            byte[] buffer = System.Text.Encoding.UTF8.GetBytes(formData);
+            string transactionUrl = Configuration.GetString("BCash.TransactionURL");
+            WebRequest _webrequest = WebRequest.Create(transactionUrl);
             _webrequest.Method = "POST";
             _webrequest.Headers.Add(plainTextAuthorizationHeader);
             _webrequest.ContentType = "application/x-www-form-urlencoded";
