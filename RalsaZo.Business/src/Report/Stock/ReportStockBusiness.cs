@@ -523,8 +523,8 @@ namespace RalsaZo.Business.Report.Stock
         /// </summary>
         public byte[] ExportReportStockLocationStatus(RalsaZo.Models.Common.DownloadFileInfo downloadFileInfo, int? stockLocationID, IList<Permission> permissions)
         {
-            PermissionConfigurationBusiness cpf = new PermissionConfigurationBusiness(installAttributes, logger);
-            var hasViewPermissionEstoque = cpf.GetPermissionValue(permissions, EnumPermissions.RelatorioLocalizacaoEstoque);
+            PermissionConfigurationBusiness permissionConfigurationBusiness = new PermissionConfigurationBusiness(installAttributes, logger);
+            var hasViewPermissionEstoque = permissionConfigurationBusiness.GetPermissionValue(permissions, EnumPermissions.RelatorioLocalizacaoEstoque);
             IWorkbook workbook = new HSSFWorkbook();
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
             {
