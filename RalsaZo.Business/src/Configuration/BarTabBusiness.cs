@@ -25,14 +25,12 @@ namespace RalsaZo.Business.Configuration
 
         public List<BarTab> SaveRange(int firstNumber, int lastNumber)
         {
-            List<BarTab> result = new BarTabConfigurationDataAccess(installAttributes, logger).InsertRange(firstNumber, lastNumber);
-            return result;
+            return new BarTabConfigurationDataAccess(installAttributes, logger).InsertRange(firstNumber, lastNumber);
         }
 
         public List<BarTab> DeleteRange(int firstNumber, int lastNumber)
         {
-            List<BarTab> result = new BarTabConfigurationDataAccess(installAttributes, logger).DeleteRange(firstNumber, lastNumber);
-            return result;
+            return new BarTabConfigurationDataAccess(installAttributes, logger).DeleteRange(firstNumber, lastNumber);
         }
 
         public BarTab Update(BarTab barTab)

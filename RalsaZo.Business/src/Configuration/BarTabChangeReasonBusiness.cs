@@ -25,15 +25,13 @@ namespace RalsaZo.Business.Configuration
         public BarTabChangeReason Get(int BarTabChangeReasonID)
         {
             var dataAccess = new BarTabChangeReasonDataAccess(installAttributes, logger);
-            BarTabChangeReason result = dataAccess.Get(BarTabChangeReasonID);
-            return result;
+            return dataAccess.Get(BarTabChangeReasonID);
         }
 
         public List<BarTabChangeReason> List()
         {
             var dataAccess = new BarTabChangeReasonDataAccess(installAttributes, logger);
-            List<BarTabChangeReason> result = dataAccess.List();
-            return result;
+            return dataAccess.List();
         }
 
         public BarTabChangeReason Save(BarTabChangeReason BarTabChangeReason)

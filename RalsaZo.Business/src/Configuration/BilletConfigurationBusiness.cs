@@ -36,8 +36,7 @@ namespace RalsaZo.Business.Configuration
 
         public List<BilletFinancialData> ListBilletFinancialData()
         {
-            var result = new BilletConfigurationDataAccess(installAttributes, logger).ListBilletFinancialData();
-            return result;
+            return new BilletConfigurationDataAccess(installAttributes, logger).ListBilletFinancialData();
         }
         #endregion
 

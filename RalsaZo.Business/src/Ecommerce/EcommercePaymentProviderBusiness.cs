@@ -42,8 +42,7 @@ namespace RalsaZo.Business.Ecommerce
 
         public List<EcommercePaymentProvider> List()
         {
-            var result = new EcommercePaymentProviderDataAccess(installAttributes, logger).List();
-            return result;
+            return new EcommercePaymentProviderDataAccess(installAttributes, logger).List();
         }
 
         /// <summary>
@@ -161,8 +160,7 @@ namespace RalsaZo.Business.Ecommerce
                         // The first authorizationRequest node's code is the identifier returned to
                         // the caller. A missing code element causes a NullReferenceException,
                         // which the general catch handles.
-                        var result = itemNodes.Item(0)["code"].InnerText;
-                        return result;
+                        return itemNodes.Item(0)["code"].InnerText;
                     }
                 }
                 #endregion

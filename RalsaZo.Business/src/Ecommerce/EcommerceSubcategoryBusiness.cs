@@ -26,14 +26,12 @@ namespace RalsaZo.Business.Ecommerce
 
         public List<EcommerceSubcategory> List()
         {
-            List<EcommerceSubcategory> result = new EcommerceSubcategoryDataAccess(installAttributes, logger).List();
-            return result;
+            return new EcommerceSubcategoryDataAccess(installAttributes, logger).List();
         }
 
         public EcommerceSubcategory Get(int ecommerceSubcategoryID)
         {
-            EcommerceSubcategory result = new EcommerceSubcategoryDataAccess(installAttributes, logger).Get(ecommerceSubcategoryID);
-            return result;
+            return new EcommerceSubcategoryDataAccess(installAttributes, logger).Get(ecommerceSubcategoryID);
         }
 
         public EcommerceSubcategory Save(EcommerceSubcategory ecommerceSubcategory)

@@ -24,14 +24,12 @@ namespace RalsaZo.Business.Ecommerce
         /// </summary>
         public EcommerceTransactionResult GetTransaction(int saleOrderID)
         {
-            var result = new EcommerceTransactionDataAccess(installAttributes, logger).GetTransaction(saleOrderID);
-            return result;
+            return new EcommerceTransactionDataAccess(installAttributes, logger).GetTransaction(saleOrderID);
         }
 
         public EcommerceTransactionResult UpdateTransaction(EcommerceTransactionResult transactionResult)
         {
-            var result = new EcommerceTransactionDataAccess(installAttributes, logger).UpdateTransaction(transactionResult);
-            return result;
+            return new EcommerceTransactionDataAccess(installAttributes, logger).UpdateTransaction(transactionResult);
         }
 
         #endregion

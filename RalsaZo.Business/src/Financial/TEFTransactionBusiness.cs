@@ -34,8 +34,7 @@ namespace RalsaZo.Business.Financial
         {
             // Each call builds its own data access object from the stored install attributes and
             // logger; the class keeps no other state.
-            var result = new TEFTransactionDataAccess(installAttributes, logger).Get(tefTransactionID);
-            return result;
+            return new TEFTransactionDataAccess(installAttributes, logger).Get(tefTransactionID);
         }
 
         /// <summary>
@@ -49,8 +48,7 @@ namespace RalsaZo.Business.Financial
         {
             // The amount, origin and origin key are passed to the data access insert as given, and
             // its return value is what the caller gets.
-            var result = new TEFTransactionDataAccess(this.installAttributes, this.logger).Insert(transaction, itemAmount, origin, originKey);
-            return result;
+            return new TEFTransactionDataAccess(this.installAttributes, this.logger).Insert(transaction, itemAmount, origin, originKey);
         }
 
         #endregion

@@ -903,8 +903,7 @@ namespace RalsaZo.Business.Partners
 		private string btoa(string toEncode)
 		{
 			var bytes = System.Text.Encoding.GetEncoding(28591).GetBytes(toEncode);
-			var encoded = System.Convert.ToBase64String(bytes);
-			return encoded;
+			return System.Convert.ToBase64String(bytes);
 		}
 
 		public BrabedorCertificateInfo GetCnpjDataByCertificate(string certificateFileName, string certificatePassword, string brabedorAccessToken, Stream stream = null)

@@ -198,8 +198,7 @@ namespace RalsaZo.Business.Partners
 
         public BuscaConsumidorResponse SaleCancelMarka(SaleCancel request)
         {
-            var response = apiClient.SaleCancel(request);
-            return response;
+            return apiClient.SaleCancel(request);
         }
 
         /// <summary>
@@ -254,8 +253,7 @@ namespace RalsaZo.Business.Partners
                     request.Estorno.EstornoItem.itens.Add(estornoItem.EstornoItem);
                 });
             }
-            var response = apiClient.PartialSaleReversal(request);
-            return response;
+            return apiClient.PartialSaleReversal(request);
         }
 
         /// <summary>

@@ -463,8 +463,7 @@ namespace RalsaZo.Business.Partners
             var additionalHeaders = new Dictionary<string, string>();
             additionalHeaders.Add("Authorization", $"Bearer {mercadoPagoAccount.AccessToken}");
             var requestUrl = $"https://api.mercadopago.com/pos";
-            var response = this.Request(requestUrl, BuildPosRequest(new MercadoPagoPos() { Account = new MercadoPagoAccount() { MercadoPagoUserID = this.mercadoPagoAccount.MercadoPagoUserID }, Name = $"FENNOVIO{this.installAttributes.ClientId.ToString() }{pdvID.ToString()}", StoreID = int.Parse(store.StoreID), IsFixedAmount = false, PosExternalID = $"FENNOVIO{this.installAttributes.ClientId.ToString()}{pdvID.ToString()}" }), Method.Post, additionalHeaders);
-            return response;
+            return this.Request(requestUrl, BuildPosRequest(new MercadoPagoPos() { Account = new MercadoPagoAccount() { MercadoPagoUserID = this.mercadoPagoAccount.MercadoPagoUserID }, Name = $"FENNOVIO{this.installAttributes.ClientId.ToString() }{pdvID.ToString()}", StoreID = int.Parse(store.StoreID), IsFixedAmount = false, PosExternalID = $"FENNOVIO{this.installAttributes.ClientId.ToString()}{pdvID.ToString()}" }), Method.Post, additionalHeaders);
         }
 
         public MercadoPagoStore GetPos()

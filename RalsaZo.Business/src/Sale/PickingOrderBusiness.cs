@@ -872,15 +872,13 @@ namespace RalsaZo.Business.Sale
         public List<PickingOrderSaleOrder> PickingOrderRemoveWithoutInvoice(int pickingOrderId)
         {
             var pickingOrderDataAccess = new PickingOrderDataAccess(installAttributes, logger);
-            var list = pickingOrderDataAccess.PickingOrderRemoveWithoutInvoice(pickingOrderId);
-            return list;
+            return pickingOrderDataAccess.PickingOrderRemoveWithoutInvoice(pickingOrderId);
         }
 
         public List<int> InvoiceGetInquireCandidates(int pickingOrderId)
         {
             var pickingOrderDataAccess = new PickingOrderDataAccess(installAttributes, logger);
-            var list = pickingOrderDataAccess.InvoiceGetInquireCandidates(pickingOrderId);
-            return list;
+            return pickingOrderDataAccess.InvoiceGetInquireCandidates(pickingOrderId);
         }
 
         /// <summary>

@@ -86,8 +86,7 @@ namespace RalsaZo.Business.Tax
 
         public List<TaxCalc> ListSimilarsIfExisting(TaxCalc taxCalc)
         {
-            List<TaxCalc> list = new DataAccess.Tax.TaxCalcDataAccess(installAttributes, logger).ListSimilarsIfExisting(taxCalc);
-            return list;
+            return new DataAccess.Tax.TaxCalcDataAccess(installAttributes, logger).ListSimilarsIfExisting(taxCalc);
 
         }
 
@@ -98,8 +97,7 @@ namespace RalsaZo.Business.Tax
 
         public List<ExportTaxCalc> GetExportData(DownloadFileInfo downloadFileType, string searchTerm = null, string cfop = null, double? aliquoteIni = 0, double? aliquoteFim = 0, string activityCodeName = null, string csts_csosn = null, int? invoiceModelID = 0, int? invoiceUFID = 0, int? ItemTypeID = 0, string ncm = null, string productName = null, string taxationCode = null, int? taxClassID = 0, int? taxTributeID = 0) {
 
-            List<ExportTaxCalc> dt = new DataAccess.Tax.TaxCalcDataAccess(installAttributes, logger).Export(searchTerm, taxClassID, taxTributeID, invoiceModelID, aliquoteIni, aliquoteFim, activityCodeName, taxationCode, invoiceUFID, productName, cfop, ncm,csts_csosn, ItemTypeID);
-            return dt;
+            return new DataAccess.Tax.TaxCalcDataAccess(installAttributes, logger).Export(searchTerm, taxClassID, taxTributeID, invoiceModelID, aliquoteIni, aliquoteFim, activityCodeName, taxationCode, invoiceUFID, productName, cfop, ncm,csts_csosn, ItemTypeID);
             
         }
         #endregion

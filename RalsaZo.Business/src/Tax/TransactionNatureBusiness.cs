@@ -129,8 +129,7 @@ namespace RalsaZo.Business.Tax
             bool? isActive = null)
         {
             TransactionNatureDataAccess transactionnatureDataAccess = new TransactionNatureDataAccess(installAttributes, logger);
-            var paged = transactionnatureDataAccess.GetPagedList(page, pageSize, code, name, description, operationTypeID, isActive);
-            return paged;
+            return transactionnatureDataAccess.GetPagedList(page, pageSize, code, name, description, operationTypeID, isActive);
         }
 
         public PagedList<TransactionNatureCfopItem> GetCfopItemPagedList(
@@ -275,15 +274,13 @@ namespace RalsaZo.Business.Tax
         public List<TransactionNature> List()
         {
             TransactionNatureDataAccess transactionNatureDataAccess = new TransactionNatureDataAccess(installAttributes, logger);
-            List<TransactionNature> Lis = transactionNatureDataAccess.List();
-            return Lis;
+            return transactionNatureDataAccess.List();
         }
 
         public List<TransactionNatureCfopItem> GetCfopItemList()
         {
             TransactionNatureDataAccess transactionNatureDataAccess = new TransactionNatureDataAccess(installAttributes, logger);
-            List<TransactionNatureCfopItem> Lis = transactionNatureDataAccess.GetCfopItemList();
-            return Lis;
+            return transactionNatureDataAccess.GetCfopItemList();
         }
     }
 }

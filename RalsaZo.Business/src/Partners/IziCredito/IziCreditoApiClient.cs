@@ -74,8 +74,7 @@ namespace RalsaZo.Business.Partners.IziCredito
             var response = restClientApi.Execute<GetPromotionsResponseApi>(request);
             // The body is parsed again from the raw content; the typed result from Execute is not
             // used.
-            var result = JsonConvert.DeserializeObject<GetPromotionsResponseApi>(response.Content);
-            return result;
+            return JsonConvert.DeserializeObject<GetPromotionsResponseApi>(response.Content);
         }
 
         public IziCreditoAuthResponse AuthIziCredito(int installid)

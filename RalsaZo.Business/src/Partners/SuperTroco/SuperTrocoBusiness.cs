@@ -576,8 +576,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
             // The result is fixed and does not depend on the request: one item worth 2 points,
             // hold id "1", success.
             items.Add(new SaleItems { TotalPoints = 2 });
-            var result = new RalsaZo.Models.Partners.FidelityProgram.SaleFidelity { Items = items, TransactionHoldId = "1", Success = true };
-            return result;
+            return new RalsaZo.Models.Partners.FidelityProgram.SaleFidelity { Items = items, TransactionHoldId = "1", Success = true };
         }
         public override SaleFidelity SendSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson = null, string transactionCode = null, string id = null)
         {

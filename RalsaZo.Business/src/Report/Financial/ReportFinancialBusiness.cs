@@ -1022,8 +1022,7 @@ namespace RalsaZo.Business.Report.Financial
 
             // The UTF-8 byte order mark is prepended so that spreadsheet programs detect the
             // encoding of the accented text.
-            var results = System.Text.Encoding.UTF8.GetPreamble().Concat(fileContents).ToArray();
-            return results;
+            return System.Text.Encoding.UTF8.GetPreamble().Concat(fileContents).ToArray();
         }
         /// <summary>
         /// Exports bank slips. A null "received" is passed as is to the data access to select the
