@@ -243,7 +243,7 @@ namespace RalsaZo.Business.B2cIntegration
 
                     var companyConfiguration = new CompanyConfigurationBusiness(this.installAttributes, logger).Get(1);
 
-                    var clientCreditLimit = (decimal)(companyConfiguration?.ClientCreditLimit ?? 0);
+                    var clientCreditLimit = companyConfiguration?.ClientCreditLimit ?? 0;
 
                     // A new client starts with the delivery address as its only address, so the
                     // match in SaleOrderPrepare finds it.
@@ -516,7 +516,7 @@ namespace RalsaZo.Business.B2cIntegration
                         Description             = string.Format("Pagamento do pedido efetuado no e-Commerce {0} [{1}]", this._b2cConfiguration.B2cPlatformID, orderRequest.OrderId),
                         Balance                 = totalPriceDivided,
                         PaymentTypeID           = paymentTypeID,
-                        PaymentConditionID      = lstPaymentCondition?.Where(aa => (int)aa.PaymentTypeID == paymentTypeID)?.FirstOrDefault()?.PaymentConditionID ?? 0,
+                        PaymentConditionID      = lstPaymentCondition?.Where(aa => aa.PaymentTypeID == paymentTypeID)?.FirstOrDefault()?.PaymentConditionID ?? 0,
                         B2cSaleOrderPayment     = new B2cSaleOrderPayment()
                         {
                             B2cEcommerceSaleOrderPaymentID  = 0

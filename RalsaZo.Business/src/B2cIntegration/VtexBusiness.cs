@@ -1129,7 +1129,7 @@ namespace RalsaZo.Business.B2cIntegration
                 Height = (int)item.Heigth,
                 Width = (int)item.Width,
                 Length = (int)item.Length,
-                WeightKg = (decimal)item.GrossWeith,
+                WeightKg = item.GrossWeith,
                 RefId = item.ItemID.ToString(),
                 EAN = item.BarCode,
                 SellerStockKeepingUnitId = item.ItemID,

@@ -453,7 +453,7 @@ namespace RalsaZo.Business.Carrier
                     break;
             }
 
-            return carriersConfiguration.Where(x => x.PartnerId == (int)partnerId).FirstOrDefault();
+            return carriersConfiguration.Where(x => x.PartnerId == partnerId).FirstOrDefault();
         }
 
         /// <summary>

@@ -511,7 +511,7 @@ namespace RalsaZo.Business.Partners
                 // The closing balance is taken from the running balance of the latest transaction
                 // by value_date. Transactions sharing that date keep their creation order from the
                 // earlier sort only as far as List.Sort allows, because List.Sort is not stable.
-                currentFile.Balance = (decimal)lastTransaction.balance.Value;
+                currentFile.Balance = lastTransaction.balance.Value;
 
                 var entries = new List<BankStatementEntry>();
                 transactions.ForEach(t =>

@@ -211,7 +211,7 @@ namespace RalsaZo.Business.Person
             font.IsBold = true;
 
             var cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyle.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(font);
@@ -1068,13 +1068,13 @@ namespace RalsaZo.Business.Person
             font.IsBold = true;
 
             var cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyle.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(font);
 
             ICellStyle cellStyleServiceCode = wb.CreateCellStyle();
-            cellStyleServiceCode.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyleServiceCode.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyleServiceCode.FillPattern = FillPattern.SolidForeground;
             cellStyleServiceCode.Alignment = HorizontalAlignment.Center;
 

@@ -80,7 +80,7 @@ namespace RalsaZo.Business.Stock
                 row.CreateCell(0).SetCellValue(data.MovementDate.ToString("dd/MM/yyyy"));
                 row.CreateCell(1).SetCellValue(data.MovementType);
                 row.CreateCell(2).SetCellValue(data.Item);
-                row.CreateCell(3).SetCellValue((double)data.MovementQuantity);
+                row.CreateCell(3).SetCellValue(data.MovementQuantity);
                 if (data.InvoiceNumber.HasValue)
                 {
                     row.CreateCell(4).SetCellValue((double)data.InvoiceNumber);

@@ -962,7 +962,7 @@ namespace RalsaZo.Business.WorkOrder
 
             ICellStyle headerStyle = wb.CreateCellStyle();
             headerStyle.FillForegroundColor = IndexedColors.SeaGreen.Index;
-            headerStyle.FillPattern = (FillPattern)FillPattern.SolidForeground;
+            headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             headerStyle.SetFont(boldFont);
 
@@ -971,14 +971,14 @@ namespace RalsaZo.Business.WorkOrder
                 ((XSSFCellStyle)evenStyle).SetFillForegroundColor(xlsxPalette[5]);
             else
                 evenStyle.FillForegroundColor = palette.GetColor(IndexedColors.White.Index).Indexed;
-            evenStyle.FillPattern = (FillPattern)FillPattern.SolidForeground;
+            evenStyle.FillPattern = FillPattern.SolidForeground;
 
             ICellStyle oddStyle = wb.CreateCellStyle();
             if (downloadFileInfo.FileType == DownloadFileTypesEnum.Xlsx)
                 ((XSSFCellStyle)oddStyle).SetFillForegroundColor(xlsxPalette[4]);
             else
                 oddStyle.FillForegroundColor = palette.GetColor(IndexedColors.Grey25Percent.Index).Indexed;
-            oddStyle.FillPattern = (FillPattern)FillPattern.SolidForeground;
+            oddStyle.FillPattern = FillPattern.SolidForeground;
 
             List<ExportColumnInfo> columns = new List<ExportColumnInfo>();
             columns.Add(new ExportColumnInfo { Name = "Número" });

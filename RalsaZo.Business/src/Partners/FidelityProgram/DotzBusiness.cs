@@ -168,7 +168,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
 
                 var configJson = JsonHelper.Serialize(dotzPartnerConfig);
 
-                bool enable = (bool)dotzPartnerConfig.enabled;
+                bool enable = dotzPartnerConfig.enabled;
 
                 partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Dotz, configJson, null, enable);
             }
@@ -754,7 +754,7 @@ namespace RalsaZo.Business.Partners.FidelityProgram
 
             // When the contract is enabled but the balance did not cover the coupon, CompanySave
             // is called. Its PUT branch flips the stored enabled flag.
-            if ((bool)request.enabled && !pointsCheck)
+            if (request.enabled && !pointsCheck)
             {
                 var enabler = CompanySave(request.contractId);
             }

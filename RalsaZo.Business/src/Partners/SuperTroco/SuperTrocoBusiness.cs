@@ -686,12 +686,12 @@ namespace RalsaZo.Business.Partners.SuperTroco
                     // Both sku and ean carry the internal item id.
                     newItem.sku = item.ItemID.ToString();
                     newItem.ean = item.ItemID.ToString();
-                    newItem.quantity = (double)(decimal)item.Amount;
-                    newItem.unitPrice = (double)(decimal)item.Value;
-                    newItem.itemPrice = (double)(decimal)item.Total;
+                    newItem.quantity = (double)item.Amount;
+                    newItem.unitPrice = (double)item.Value;
+                    newItem.itemPrice = (double)item.Total;
                     newItem.supplierIdentification = coupon.Client.Cpf.GetNumericCharacters();
                     newItem.name = item.Item.Name;
-                    newItem.discount = (double)(decimal)item.Discount;
+                    newItem.discount = (double)item.Discount;
                     result.Add(newItem);
                 }
             }
@@ -706,7 +706,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                 PurchasePaymentsView paymentView = new PurchasePaymentsView();
                 paymentView.bin = "";
                 paymentView.paymentType = choosePurchasePaymentType(item);
-                paymentView.amount = (double)(decimal)item.PaymentValue;
+                paymentView.amount = (double)item.PaymentValue;
                 paymentList.Add(paymentView);
             }
             return paymentList;

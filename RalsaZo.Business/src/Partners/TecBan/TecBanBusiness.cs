@@ -519,7 +519,7 @@ namespace RalsaZo.Business.Partners.TecBan
                 if (kp == null)
                     throw new Exception("Could not read RSA public key");
 
-                var publicKey = (RsaKeyParameters)kp;
+                var publicKey = kp;
                 RSAParameters rsaParams = Org.BouncyCastle.Security.DotNetUtilities.ToRSAParameters(publicKey);
 
                 using (var cspRsa = new RSACryptoServiceProvider())
@@ -546,7 +546,7 @@ namespace RalsaZo.Business.Partners.TecBan
                 if (kp == null)
                     throw new Exception("Could not read RSA public key");
 
-                var publicKey = (RsaKeyParameters)kp;
+                var publicKey = kp;
                 RSAParameters rsaParams = Org.BouncyCastle.Security.DotNetUtilities.ToRSAParameters(publicKey);
 
                 using (var cspRsa = new RSACryptoServiceProvider())

@@ -431,12 +431,12 @@ namespace RalsaZo.Business.Report.Catalog
                 baseRow.CreateCell(cellIndex++).SetCellValue(purchase.Employee);
                 baseRow.CreateCell(cellIndex++).SetCellValue(purchase.Barcode);
                 baseRow.CreateCell(cellIndex++).SetCellValue((double)purchase.Quantity);
-                baseRow.CreateCell(cellIndex++).SetCellValue((double)purchase.UnitCost);
-                baseRow.CreateCell(cellIndex++).SetCellValue((double)purchase.TotalCost);
+                baseRow.CreateCell(cellIndex++).SetCellValue(purchase.UnitCost);
+                baseRow.CreateCell(cellIndex++).SetCellValue(purchase.TotalCost);
 
                 totalQuantity += (double)purchase.Quantity;
-                totalUnitCost += (double)purchase.UnitCost;
-                totalTotalCost += (double)purchase.TotalCost;
+                totalUnitCost += purchase.UnitCost;
+                totalTotalCost += purchase.TotalCost;
             }
 
             rowIndex += 1;

@@ -879,7 +879,7 @@ namespace RalsaZo.Business.Report.Stock
                 int cellIndex = 0;
 
                 row.CreateCell(cellIndex++).SetCellValue(item.Product);
-                row.CreateCell(cellIndex++).SetCellValue((double)item.CurrentStock);
+                row.CreateCell(cellIndex++).SetCellValue(item.CurrentStock);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.StockCost);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.StockValue);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.StockProportion);

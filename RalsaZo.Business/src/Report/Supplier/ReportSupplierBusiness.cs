@@ -135,7 +135,7 @@ namespace RalsaZo.Business.Report.Supplier
 
             for (x = 0; x < columns.Count; x++)
             {
-                sheet.SetColumnWidth((int)x, columns[x].Width * 256);
+                sheet.SetColumnWidth(x, columns[x].Width * 256);
             }
 
             byte[] file;
