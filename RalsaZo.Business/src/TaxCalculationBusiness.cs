@@ -41,8 +41,8 @@ namespace RalsaZo.Business
 
             if (taxMatrix == null)
             {
-                var taxMatrix1 = new TaxCalcDataAccess(this.installAttributes, this.logger).List();
-                TaxMatrix = new Fiscal.InvoiceBusiness(installAttributes, logger).CastITaxCalculationInvoice(taxMatrix1);
+                var taxCalcList = new TaxCalcDataAccess(this.installAttributes, this.logger).List();
+                TaxMatrix = new Fiscal.InvoiceBusiness(installAttributes, logger).CastITaxCalculationInvoice(taxCalcList);
 
             }
             // Zero or a negative value keeps the default ActivityCodeID of 0.
@@ -67,8 +67,8 @@ namespace RalsaZo.Business
 
             if (taxMatrix == null)
             {
-                var taxMatrix1 = new TaxCalcDataAccess(this.installAttributes, this.logger).List();
-                TaxMatrix = new Fiscal.InvoiceBusiness(installAttributes, logger).CastITaxCalculationInvoice(taxMatrix1);
+                var taxCalcList = new TaxCalcDataAccess(this.installAttributes, this.logger).List();
+                TaxMatrix = new Fiscal.InvoiceBusiness(installAttributes, logger).CastITaxCalculationInvoice(taxCalcList);
 
             }
             if (activityCodeID > 0)

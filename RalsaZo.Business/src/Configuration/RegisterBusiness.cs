@@ -394,9 +394,9 @@ namespace RalsaZo.Business.Configuration
             }
 
             JsonSerializerSettings settings = new JsonSerializerSettings { DateParseHandling = DateParseHandling.DateTimeOffset };
-            var lead2 = JsonConvert.DeserializeObject<RalsaZo.Models.General.RegisterLead>(response.Content, settings);
+            var createdLead = JsonConvert.DeserializeObject<RalsaZo.Models.General.RegisterLead>(response.Content, settings);
 
-            createRequest.InstallID = lead2.InstallID;
+            createRequest.InstallID = createdLead.InstallID;
 
             // A fake install context for the new ID and domain is used so company data is saved
             // into the new installation, not the caller's.

@@ -232,7 +232,7 @@ namespace RalsaZo.Business.Partners
 
                 
                 // gerar nome arquivo
-                string codigoCliente2 = "1".PadLeft(5, '0');
+                string codigoCliente = "1".PadLeft(5, '0');
                 // The source CNPJ is left-padded to 14 digits and its first 8 kept. For example,
                 // 1234567000190 becomes "01234567000190" and then "01234567". The date part is
                 // remittanceDate in yyyyMMdd.
@@ -240,7 +240,7 @@ namespace RalsaZo.Business.Partners
                     data.Header.CnpjFonte.ToString().PadLeft(14, '0').Substring(0, 8), // CNPJ Boa Vista
                     RalsaZo.Library.Configuration.GetString("BoaVista:Cnpj", defaultValue: null, throwException: true),
                     remittanceDate.ToString("yyyyMMdd"),
-                    codigoCliente2
+                    codigoCliente
                 );
 
                 // gerar conteudo do arquivo
@@ -507,7 +507,7 @@ namespace RalsaZo.Business.Partners
         {
             // CNPJ da empresa integradora
             int cnpjRalsaZo = 13998916;
-            string codigoCliente2 = "1".PadLeft(5, '0');
+            string codigoCliente = "1".PadLeft(5, '0');
 
             // Same naming scheme as the daily remittance file, with prefix 710 and the fixed
             // integrator number in place of the source CNPJ.
@@ -515,7 +515,7 @@ namespace RalsaZo.Business.Partners
                 cnpjRalsaZo.ToString(),
                 RalsaZo.Library.Configuration.GetString("BoaVista:Cnpj", defaultValue: null, throwException: true),
                 remittanceDate.ToString("yyyyMMdd"),
-                codigoCliente2
+                codigoCliente
             );
 
             StringBuilder conteudoArquivo = new StringBuilder();

@@ -329,14 +329,14 @@ namespace RalsaZo.Business.Partners
             if ((billet.ExpireDate - DateTime.Now).TotalDays < 0d)
                 billet.ExpireDate = DateTime.Now;
 
-            MoipCreateBilletRequest request2 = new MoipCreateBilletRequest(billet.ExpireDate.ToString("yyyy-MM-dd"));
+            MoipCreateBilletRequest createBilletRequest = new MoipCreateBilletRequest(billet.ExpireDate.ToString("yyyy-MM-dd"));
 
             var companyConfig = new Business.Configuration.CompanyConfigurationBusiness(installAttributes, logger).Get(1);
             // The descriptor is cut to 12 characters, for example "Loja Central Ltda" becomes
             // "Loja Central". Company configuration 1 is assumed to exist.
-            request2.StatementDescriptor = companyConfig.OfficialName.Length > 12 ? companyConfig.OfficialName.Substring(0, 12) : companyConfig.OfficialName;
+            createBilletRequest.StatementDescriptor = companyConfig.OfficialName.Length > 12 ? companyConfig.OfficialName.Substring(0, 12) : companyConfig.OfficialName;
 
-            requestContent = JsonHelper.Serialize(request2, true, false, true);
+            requestContent = JsonHelper.Serialize(createBilletRequest, true, false, true);
             apiRequest = new RestRequest(url, Method.Post);
             apiRequest.AddJsonBody(requestContent, "application/json");
             response = client.Execute(apiRequest);

@@ -390,12 +390,12 @@ namespace RalsaZo.Business.Partners
             // Token from the stored install.
             if (install == null && installId.HasValue)
             {
-                RalsaZo.Models.RalsaZoMain.Install install2 = new InstallBusiness(installAttributes, logger).Get(installId.Value);
+                RalsaZo.Models.RalsaZoMain.Install storedInstall = new InstallBusiness(installAttributes, logger).Get(installId.Value);
                 install = new Install()
                 {
-                    InstallID = install2.InstallID,
-                    Token = install2.Token,
-                    Domain = install2.Domain
+                    InstallID = storedInstall.InstallID,
+                    Token = storedInstall.Token,
+                    Domain = storedInstall.Domain
                 };
             }
 

@@ -791,7 +791,7 @@ namespace RalsaZo.Business.Person
 
                 try
                 {
-                    var watch2 = System.Diagnostics.Stopwatch.StartNew();
+                    var databaseWatch = System.Diagnostics.Stopwatch.StartNew();
 
                     // The whole supplier base is loaded once without filters, and all matching
                     // below runs in memory against that list. Cost therefore grows with the number
@@ -806,7 +806,7 @@ namespace RalsaZo.Business.Person
                                                                                                 isBlocked: null
                                                                                                );
 
-                    watch2.Stop();
+                    databaseWatch.Stop();
                 }
                 catch (Exception ex)
                 {

@@ -197,9 +197,9 @@ namespace RalsaZo.Business.Sale
             var pickingOrderId = pickingOrderItemList.FirstOrDefault().PickingOrderId;
 
             var currentMethodBase = MethodBase.GetCurrentMethod();
-            var message1 = $"Ordem de expedição {pickingOrderId} - Transferência de estoque";
-            logger.WriteMessage($"{message1}", null, currentMethodBase);
-            var message2 = "";
+            var message = $"Ordem de expedição {pickingOrderId} - Transferência de estoque";
+            logger.WriteMessage($"{message}", null, currentMethodBase);
+            var details = "";
 
             var stockLocationBusiness = new StockLocationBusiness(installAttributes, logger);
             // The dispatch area is found by name. If it does not exist yet, it is created as a
@@ -264,25 +264,25 @@ namespace RalsaZo.Business.Sale
                     AditionalInformation = comments,
                     StockMovementItemList = stockMovementItemList
                 };
-                message2 = $"Estoque origem: {stockLocationOriginId} - " + $"Estoque destino: {pickupSectionId} - " + $"Produtos: " + $"{string.Join(" | ", stockMovementItemList.Select(item => $"{item.Amount} {item.ItemName} ({item.ItemID} - {item.ItemGridID})").ToArray())}";
-                logger.WriteMessage($"{message1}", $"{message2}", currentMethodBase);
+                details = $"Estoque origem: {stockLocationOriginId} - " + $"Estoque destino: {pickupSectionId} - " + $"Produtos: " + $"{string.Join(" | ", stockMovementItemList.Select(item => $"{item.Amount} {item.ItemName} ({item.ItemID} - {item.ItemGridID})").ToArray())}";
+                logger.WriteMessage($"{message}", $"{details}", currentMethodBase);
 
                 // Each movement is saved before the next group is built. If a later group fails,
                 // the earlier transfers stay saved and the picked amounts below are not written.
                 stockMovementBusiness.Save(stockMovement, StockMovementOriginTypeEnum.PickingOrder);
 
-                logger.WriteMessage($"{message1}", $"Transferência realizada com sucesso: {stockMovement.StockMovementID} - {message2}", currentMethodBase);
+                logger.WriteMessage($"{message}", $"Transferência realizada com sucesso: {stockMovement.StockMovementID} - {details}", currentMethodBase);
             }
 
-            message1 = $"Ordem de expedição {pickingOrderId} - Atualizar quantidade separada";
-            message2 = $"{string.Join(" | ", pickingOrderItemList.Select(item => $"{item.ItemAmountPicked} de {item.ItemAmountRequested} ({item.ItemId} - {item.ItemGridId ?? 0})").ToArray())}";
-            logger.WriteMessage($"{message1}", $"{message2}", currentMethodBase);
+            message = $"Ordem de expedição {pickingOrderId} - Atualizar quantidade separada";
+            details = $"{string.Join(" | ", pickingOrderItemList.Select(item => $"{item.ItemAmountPicked} de {item.ItemAmountRequested} ({item.ItemId} - {item.ItemGridId ?? 0})").ToArray())}";
+            logger.WriteMessage($"{message}", $"{details}", currentMethodBase);
 
             var pickingOrderDataAccess = new PickingOrderDataAccess(installAttributes, logger);
             // The picked amounts are stored only after every stock transfer has succeeded.
             pickingOrderDataAccess.UpdateItemAmountPicked(pickingOrderItemList);
 
-            logger.WriteMessage($"{message1}", $"Atualização de separação realizada com sucesso - {message2}", currentMethodBase);
+            logger.WriteMessage($"{message}", $"Atualização de separação realizada com sucesso - {details}", currentMethodBase);
 
             var userId = pickingOrderItemList.FirstOrDefault().UserId.Value;
             // Reloads the order through the invoice step. A Separated or ReProcessSeparate status
@@ -329,11 +329,11 @@ namespace RalsaZo.Business.Sale
                 }
                 catch (Exception ex)
                 {
-                    var message1 = $"Erro ao criar fila - " + ex.Message;
-                    logger.WriteError(ex, message1, $"{message}", MethodBase.GetCurrentMethod());
+                    var errorMessage = $"Erro ao criar fila - " + ex.Message;
+                    logger.WriteError(ex, errorMessage, $"{message}", MethodBase.GetCurrentMethod());
                     // The original exception is replaced by one that carries only the message. The
                     // full error stays in the log.
-                    throw new Exception(message1);
+                    throw new Exception(errorMessage);
                 }
             }
             else if (pickingOrder.PickingOrderStatusId == PickingOrderStatusEnum.SepareteProblem)
@@ -703,9 +703,9 @@ namespace RalsaZo.Business.Sale
         /// </summary>
         public void RequestPickupOrder(int pickingOrderId)
         {
-            var message1 = $"Requisitar coleta da ordem de expedição [{pickingOrderId}]";
+            var message = $"Requisitar coleta da ordem de expedição [{pickingOrderId}]";
             var currentMethodBase = MethodBase.GetCurrentMethod();
-            logger.WriteMessage($"{message1}", null, currentMethodBase);
+            logger.WriteMessage($"{message}", null, currentMethodBase);
 
             string returnMessageErro = null;
             try
@@ -724,7 +724,7 @@ namespace RalsaZo.Business.Sale
                         // without a carrier still gets the B2C entry and then adds its error
                         // message.
                         dataAccessSaleOrder.InsertQueueToB2C(installConfig, pickingOrderSaleOrder.SaleOrderId, UserQueueSourceEnum.SaleOrder_B2C_PickupOrder);
-                        logger.WriteMessage($"{message1} - Pedido [{pickingOrderSaleOrder.SaleOrderId}]", $"Criar fila para requisição de coleta da transportadora", currentMethodBase);
+                        logger.WriteMessage($"{message} - Pedido [{pickingOrderSaleOrder.SaleOrderId}]", $"Criar fila para requisição de coleta da transportadora", currentMethodBase);
 
                         var carrierConfigurationValidation = carrierBusiness.ValidateCarrierExistence(pickingOrderSaleOrder.SaleOrderId);
                         if (carrierConfigurationValidation == null || !carrierConfigurationValidation.ExistentCarrier)
@@ -741,7 +741,7 @@ namespace RalsaZo.Business.Sale
                     }
                     catch (Exception e)
                     {
-                        logger.WriteError(e, "Erro no RequestPickupOrder " + e.Message, $"{message1} - Pedido [{pickingOrderSaleOrder.SaleOrderId}]", MethodBase.GetCurrentMethod());
+                        logger.WriteError(e, "Erro no RequestPickupOrder " + e.Message, $"{message} - Pedido [{pickingOrderSaleOrder.SaleOrderId}]", MethodBase.GetCurrentMethod());
                         returnMessageErro += e.Message;
                     }
                 }
@@ -959,16 +959,16 @@ namespace RalsaZo.Business.Sale
                     }
                     catch (Exception ex)
                     {
-                        var message1 = $"Erro ao processar expedição síncrona - " + ex.Message;
-                        logger.WriteError(ex, message1, $"{currentMessage}", currentMethodBase);
+                        var errorMessage = $"Erro ao processar expedição síncrona - " + ex.Message;
+                        logger.WriteError(ex, errorMessage, $"{currentMessage}", currentMethodBase);
                     }
                 }
             }
             catch (Exception ex)
             {
-                var message1 = $"Erro ao processar expedição síncrona - " + ex.Message;
-                logger.WriteError(ex, message1, $"{currentMessage}", MethodBase.GetCurrentMethod());
-                throw new Exception(message1);
+                var errorMessage = $"Erro ao processar expedição síncrona - " + ex.Message;
+                logger.WriteError(ex, errorMessage, $"{currentMessage}", MethodBase.GetCurrentMethod());
+                throw new Exception(errorMessage);
             }
 
             return pickingOrder;

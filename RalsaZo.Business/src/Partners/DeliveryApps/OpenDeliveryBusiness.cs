@@ -515,13 +515,13 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                     {
                                         if (group.Options != null && group.Options.Any())
                                         {
-                                            int index1 = option.PartnersData.FindIndex((DeliveryAppsItemOptionPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
+                                            int partnerDataIndex = option.PartnersData.FindIndex((DeliveryAppsItemOptionPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
                                             // Options follow a different rule from items. An
                                             // option with no data for this partner is included,
                                             // and it is left out only when its partner data exists
                                             // and is inactive. Items, by contrast, need active
                                             // partner data to be included.
-                                            if (index1 <= -1 || option.PartnersData[index1].IsActive)
+                                            if (partnerDataIndex <= -1 || option.PartnersData[partnerDataIndex].IsActive)
                                             {
                                                 items = new Models.Partners.DeliveryApps.OpenDelivery.Item();
                                                 items.id = option.OptionGuid(installAttributes.ClientId).ToString();
@@ -631,15 +631,15 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                         // the same rule.
                                         if (index <= -1 || option.PartnersData[index].IsActive)
                                         {
-                                            Models.Partners.DeliveryApps.OpenDelivery.Option option2 = new Models.Partners.DeliveryApps.OpenDelivery.Option();
-                                            option2.id = option.OptionGuid(installAttributes.ClientId).ToString();
-                                            option2.itemId = option2.id;
-                                            option2.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
-                                            option2.price.value = ((GetValue(option, partnerEnum) <= 0m) ? GetOriginalValue(option, partnerEnum) : GetValue(option, partnerEnum));
-                                            option2.price.originalValue = ((GetOriginalValue(option, partnerEnum) <= 0m) ? GetValue(option, partnerEnum) : GetOriginalValue(option, partnerEnum));
-                                            option2.price.currency = "BRL";
-                                            option2.maxPermitted = group.MaximumQuantity;
-                                            openDeliveryOptionGroup.options.Add(option2);
+                                            Models.Partners.DeliveryApps.OpenDelivery.Option openDeliveryOption = new Models.Partners.DeliveryApps.OpenDelivery.Option();
+                                            openDeliveryOption.id = option.OptionGuid(installAttributes.ClientId).ToString();
+                                            openDeliveryOption.itemId = openDeliveryOption.id;
+                                            openDeliveryOption.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
+                                            openDeliveryOption.price.value = ((GetValue(option, partnerEnum) <= 0m) ? GetOriginalValue(option, partnerEnum) : GetValue(option, partnerEnum));
+                                            openDeliveryOption.price.originalValue = ((GetOriginalValue(option, partnerEnum) <= 0m) ? GetValue(option, partnerEnum) : GetOriginalValue(option, partnerEnum));
+                                            openDeliveryOption.price.currency = "BRL";
+                                            openDeliveryOption.maxPermitted = group.MaximumQuantity;
+                                            openDeliveryOptionGroup.options.Add(openDeliveryOption);
                                         }
                                     }
                                 });
@@ -691,30 +691,30 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             Auth();
             RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Company company = OpenDeliveryCompanyGet();
-            Notifiction<List<Service>> request = new Notifiction<List<Service>>("AVAILABLE", "SERVICE", company.services);
-            this.SendCompanyUpdatedInfo(request);
-            Notifiction<List<Availability>> request2 = new Notifiction<List<Availability>>("AVAILABLE", "AVAILABILITY", company.availabilities);
-            this.SendCompanyUpdatedInfo(request2);
+            Notifiction<List<Service>> serviceNotification = new Notifiction<List<Service>>("AVAILABLE", "SERVICE", company.services);
+            this.SendCompanyUpdatedInfo(serviceNotification);
+            Notifiction<List<Availability>> availabilityNotification = new Notifiction<List<Availability>>("AVAILABLE", "AVAILABILITY", company.availabilities);
+            this.SendCompanyUpdatedInfo(availabilityNotification);
         }
 
         public override void MenuUpdate()
         {
             Auth();
             RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Company company = OpenDeliveryCompanyGet();
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>> request = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>>("AVAILABLE", "MENU", company.menus);
-            this.SendCompanyUpdatedInfo(request);
-            Notifiction<List<Category>> request2 = new Notifiction<List<Category>>("AVAILABLE", "CATEGORY", company.categories);
-            this.SendCompanyUpdatedInfo(request2);
-            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>> request3 = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>>("AVAILABLE", "ITEM", company.items);
-            this.SendCompanyUpdatedInfo(request3);
-            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>> request4 = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>>("AVAILABLE", "ITEM_OFFER", company.itemOffers);
-            this.SendCompanyUpdatedInfo(request4);
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>> request5 = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>>("AVAILABLE", "OPTION_GROUP", company.optionGroups);
-            this.SendCompanyUpdatedInfo(request5);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>> menuNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>>("AVAILABLE", "MENU", company.menus);
+            this.SendCompanyUpdatedInfo(menuNotification);
+            Notifiction<List<Category>> categoryNotification = new Notifiction<List<Category>>("AVAILABLE", "CATEGORY", company.categories);
+            this.SendCompanyUpdatedInfo(categoryNotification);
+            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>> itemNotification = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>>("AVAILABLE", "ITEM", company.items);
+            this.SendCompanyUpdatedInfo(itemNotification);
+            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>> itemOfferNotification = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>>("AVAILABLE", "ITEM_OFFER", company.itemOffers);
+            this.SendCompanyUpdatedInfo(itemOfferNotification);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>> optionGroupNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>>("AVAILABLE", "OPTION_GROUP", company.optionGroups);
+            this.SendCompanyUpdatedInfo(optionGroupNotification);
             // Options are not a separate list on the company. They are flattened out of every
             // option group, so an option used by two groups is sent twice.
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>> request6 = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>>("AVAILABLE", "OPTION", company.optionGroups.SelectMany((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup x) => x.options).ToList());
-            this.SendCompanyUpdatedInfo(request6);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>> optionNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>>("AVAILABLE", "OPTION", company.optionGroups.SelectMany((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup x) => x.options).ToList());
+            this.SendCompanyUpdatedInfo(optionNotification);
         }
 
         private void SendCompanyUpdatedInfo(object obj)
@@ -810,7 +810,6 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             deliveryAppsOrder.OrderExternalCode = order.id;
             deliveryAppsOrder.CreatedAt = order.createdAt;
             deliveryAppsOrder.Observations = order.extraInfo;
-            DeliveryAppsOrder deliveryAppsOrder2 = deliveryAppsOrder;
             decimal subTotal;
             // The partner's itemsPrice is used when present. Otherwise the subtotal is the sum of
             // item totals. For example, items of 20.00 and 15.50 give 35.50.
@@ -822,7 +821,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 subTotal = order.items.Sum((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.ItemOrder x) => x.totalPrice.value);
             }
-            deliveryAppsOrder2.SubTotal = subTotal;
+            deliveryAppsOrder.SubTotal = subTotal;
             deliveryAppsOrder.TotalOrder = order.total.orderAmount.value;
             deliveryAppsOrder.Discount = order.total.discount.value;
             if (order.otherFees != null)
@@ -1219,14 +1218,14 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         protected override RestClient GetApiClient(bool skipType = false, bool skipAuth = false, bool Authentication = false)
         {
-            string base2 = _config.Url;
+            string baseUrl = _config.Url;
             if (Authentication)
             {
                 // Token requests use UrlAuthorization. For one partner the constructor sets this
                 // to the same value as Url.
-                base2 = _config.UrlAuthorization;
+                baseUrl = _config.UrlAuthorization;
             }
-            RestClient restClient = new RestClient(base2);
+            RestClient restClient = new RestClient(baseUrl);
             if (!skipAuth)
             {
                 // Requests use the stored token unless skipAuth is set. If the token is null at

@@ -712,10 +712,10 @@ namespace RalsaZo.Business.Partners.FidelityProgram
             // value type 4. For example, 100 and 500 with 40 points become 140 and 460. A missing
             // row for either type makes FirstOrDefault return null and the access throw.
             var totalPointsUsedOnWeek = companyPartnerConfigValueList.FirstOrDefault(obj => obj.ValueTypeID == 2).ConfigValue + sale.Items.First().TotalPoints;
-            var totalPoints2 = companyPartnerConfigValueList.FirstOrDefault(obj => obj.ValueTypeID == 4).ConfigValue - sale.Items.First().TotalPoints;
+            var remaningPointsOnWeek = companyPartnerConfigValueList.FirstOrDefault(obj => obj.ValueTypeID == 4).ConfigValue - sale.Items.First().TotalPoints;
 
             dataAccess.CompanyPartnerConfigValueUpdate(PartnersEnum.Dotz, PointsValueTypeEnum.DotzReceivedPoints, totalPointsUsedOnWeek.ToString());
-            dataAccess.CompanyPartnerConfigValueUpdate(PartnersEnum.Dotz, PointsValueTypeEnum.DotzBalanceOrPoints, totalPoints2.ToString());
+            dataAccess.CompanyPartnerConfigValueUpdate(PartnersEnum.Dotz, PointsValueTypeEnum.DotzBalanceOrPoints, remaningPointsOnWeek.ToString());
         }
         public override void FidelityProgramSaveCouponPoints(Coupon coupon, decimal distributedPoints)
         {

@@ -73,15 +73,15 @@ namespace RalsaZo.Business.Partners.MMC
 
         public IEnumerable<UpdateProductResponse> UpdateProducts(IEnumerable<UpdateProductRequest> request)
         {
-            var request1 = new RestRequest("/v1/products/update", Method.Post);
+            var restRequest = new RestRequest("/v1/products/update", Method.Post);
             // The whole list goes in one POST body, so a single failure rejects the batch as a
             // whole.
-            request1.AddJsonBody(request);
+            restRequest.AddJsonBody(request);
 
-            var resp = restClient.Execute<IEnumerable<UpdateProductResponse>>(request1);
+            var resp = restClient.Execute<IEnumerable<UpdateProductResponse>>(restRequest);
             if (!resp.IsSuccessful)
                 LogError(resp, "UpdateProducts");
-            logger.WriteMessage("MeuMercadoEmCasaAPI - UpdateProducts", request1.Resource + ": [" + string.Join<UpdateProductResponse>(",", resp.Data) + "]", MethodInfo.GetCurrentMethod(), new long?());
+            logger.WriteMessage("MeuMercadoEmCasaAPI - UpdateProducts", restRequest.Resource + ": [" + string.Join<UpdateProductResponse>(",", resp.Data) + "]", MethodInfo.GetCurrentMethod(), new long?());
             return resp.Data;
         }
 

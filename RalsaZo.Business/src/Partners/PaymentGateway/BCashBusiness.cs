@@ -233,16 +233,16 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                 {
                     if (responseStream == null)
                     {
-                        var error2 =
+                        var errorMessage =
                             $"Ocorreu um erro no processo de criação de transação do BCash: {statusCode} - {e.Message}";
 
-                        logger.WriteError(null, $"{error2} || Stream vazio", null,
+                        logger.WriteError(null, $"{errorMessage} || Stream vazio", null,
                             MethodInfo.GetCurrentMethod());
 
                         return new UpStoreTransactionResult
                         {
                             OrderID = order.OrderID,
-                            ErrorMessage = error2,
+                            ErrorMessage = errorMessage,
                             Status = UpStoreTransactionStatusEnum.Error
                         };
                     }
@@ -263,7 +263,7 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         logger.WriteError(null, $"{statusCode} - {response} /r/n {logData}", null,
                             MethodInfo.GetCurrentMethod());
 
-                        var stringBuilder2 = new StringBuilder();
+                        var errorMessageBuilder = new StringBuilder();
 
                         // Each error becomes "[code] description<br/>", so the message is meant to
                         // be shown as HTML.
@@ -271,22 +271,22 @@ namespace RalsaZo.Business.Partners.PaymentGateway
                         {
                             foreach (var error in errorList.list)
                             {
-                                stringBuilder2.AppendFormat("[{0}] {1}<br/>", error.Code,
+                                errorMessageBuilder.AppendFormat("[{0}] {1}<br/>", error.Code,
                                     HttpUtility.UrlDecode(error.Description));
                             }
                         }
                         else
                         {
-                            stringBuilder2.Append($"{statusCode} - {e.Message}");
+                            errorMessageBuilder.Append($"{statusCode} - {e.Message}");
                         }
 
-                        logger.WriteError(null, $"{statusCode} - {stringBuilder2} /r/n {logData}", null,
+                        logger.WriteError(null, $"{statusCode} - {errorMessageBuilder} /r/n {logData}", null,
                           MethodInfo.GetCurrentMethod());
 
                         return new UpStoreTransactionResult
                         {
                             OrderID = order.OrderID,
-                            ErrorMessage = stringBuilder2.ToString(),
+                            ErrorMessage = errorMessageBuilder.ToString(),
                             Status = UpStoreTransactionStatusEnum.Error
                         };
                     }

@@ -39,21 +39,21 @@ namespace RalsaZo.Business.Partners.Welvanor
             // An empty resource posts straight to the configured issuer URL, and the log line
             // shows an empty path.
             string url = string.Empty;
-            var request2 = new RestRequest(url)
+            var restRequest = new RestRequest(url)
             {
                 Method = Method.Post
             };
 
-            string logDescription = $"{this.logPrefix} -- {url} -- {request2.Method.ToString()}";
+            string logDescription = $"{this.logPrefix} -- {url} -- {restRequest.Method.ToString()}";
 
-            request2.AddHeader("Content-Type", "application/json");
+            restRequest.AddHeader("Content-Type", "application/json");
             // The body is serialized here rather than by RestSharp so that the exact text sent is
             // the text logged.
             string body = JsonHelper.Serialize(request, true, false, false);
-            request2.AddJsonBody(body, "application/json");
+            restRequest.AddJsonBody(body, "application/json");
             logger.WriteEvent($"{logDescription} -- Request", "Content: " + body);
             var timer = System.Diagnostics.Stopwatch.StartNew();
-            var response = restClient.Execute<IssueResponse>(request2);
+            var response = restClient.Execute<IssueResponse>(restRequest);
 
             // Unlike the voucher client, any success status is accepted, and the deserialized Data
             // is returned, which may be null if the body does not match IssueResponse.

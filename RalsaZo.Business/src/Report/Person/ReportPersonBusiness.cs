@@ -38,8 +38,8 @@ namespace RalsaZo.Business.Report.Person
                 return reportDataAccess.ListReportPersonBirthday(month);
             }
 
-            var reportDataAccess1 = new ReportPersonDataAccess(installAttributes, logger);
-            return reportDataAccess1.ListReportPerson();
+            var reportPersonDataAccess = new ReportPersonDataAccess(installAttributes, logger);
+            return reportPersonDataAccess.ListReportPerson();
         }
 
         /// <summary>
