@@ -214,7 +214,7 @@ namespace RalsaZo.Business.Fiscal
             }
         }
 
-        private static int OrderByPriority(ZipArchiveEntry e)
+        private static int OrderByPriority(ZipArchiveEntry entry)
         {
             // The first dictionary entry whose text appears in the lower-cased name wins. For
             // example, "produto_cliente.xls" gets 2, because "produto" is checked before
@@ -224,7 +224,7 @@ namespace RalsaZo.Business.Fiscal
                 { 1, "transportadora" },
                 { 2, "produto" },
                 { 3, "cliente" },
-            }.FirstOrDefault(o => e.Name.ToLower().Contains(o.Value)).Key;
+            }.FirstOrDefault(o => entry.Name.ToLower().Contains(o.Value)).Key;
 
             // FirstOrDefault on no match yields a default pair whose Key is 0, so 0 means "no
             // priority keyword".

@@ -341,7 +341,7 @@ namespace RalsaZo.Business.Marketplace
         /// The product argument is not used. Every configured shipping row becomes a restriction,
         /// whatever the product is.
         /// </summary>
-        public List<Restriction> GetRestrictionByProduct(Product p)
+        public List<Restriction> GetRestrictionByProduct(Product product)
         {
 
             List<Restriction> response = new List<Restriction>();
