@@ -110,9 +110,9 @@ namespace RalsaZo.Business.Report.Catalog
 
             for (var i = 0; i < columns.Count; i++)
             {
-                var c = baseRow.CreateCell(i);
-                c.SetCellValue(columns[i].Name);
-                c.CellStyle = headerFormat;
+                var cell = baseRow.CreateCell(i);
+                cell.SetCellValue(columns[i].Name);
+                cell.CellStyle = headerFormat;
             }
 
             var reportCatalogByPersonList = new ReportCatalogDataAccess(installAttributes, logger).ListReportCatalogByPerson(startDate, endDate, personName, limitSearch, itemID);
@@ -170,9 +170,9 @@ namespace RalsaZo.Business.Report.Catalog
 
             // This loop styles only the cells that already exist in this row, so every totals
             // cell, blank or not, has to be created before it runs.
-            foreach (var c in baseRow.Cells)
+            foreach (var cell in baseRow.Cells)
             {
-                c.CellStyle = totalizerHeaderFormat;
+                cell.CellStyle = totalizerHeaderFormat;
             }
 
             // Rows are padded with blank cells up to row index 20, so a short or empty result
@@ -259,9 +259,9 @@ namespace RalsaZo.Business.Report.Catalog
             columns.Add(new ExportColumnInfo() { Name = "Valor de atacado", Width = 30 });
             for (var i = 0; i < columns.Count; i++)
             {
-                var c = baseRow.CreateCell(i);
-                c.SetCellValue(columns[i].Name);
-                c.CellStyle = headerFormat;
+                var cell = baseRow.CreateCell(i);
+                cell.SetCellValue(columns[i].Name);
+                cell.CellStyle = headerFormat;
             }
 
             // The data is read inside the export itself, apart from the list method, so what is
@@ -319,9 +319,9 @@ namespace RalsaZo.Business.Report.Catalog
             // product with no wholesale price lowers nothing and adds nothing.
             baseRow.CreateCell(6).SetCellValue(reportCatalogPrices.Sum(x => x.WholesalePrice.GetValueOrDefault()).ToString("N2"));
 
-            foreach (var c in baseRow.Cells)
+            foreach (var cell in baseRow.Cells)
             {
-                c.CellStyle = totalizerHeaderFormat;
+                cell.CellStyle = totalizerHeaderFormat;
             }
 
             while (rowIndex < 20)
@@ -408,9 +408,9 @@ namespace RalsaZo.Business.Report.Catalog
 
             for (var i = 0; i < columns.Count; i++)
             {
-                var c = baseRow.CreateCell(i);
-                c.SetCellValue(columns[i].Name);
-                c.CellStyle = headerFormat;
+                var cell = baseRow.CreateCell(i);
+                cell.SetCellValue(columns[i].Name);
+                cell.CellStyle = headerFormat;
             }
 
             var reportCatalogPurchase = new ReportCatalogDataAccess(installAttributes, logger).ListReportCatalogPurchase(startDate, endDate, itemID, supplierID, employeeID, categoryID, subcategoryID);
@@ -457,9 +457,9 @@ namespace RalsaZo.Business.Report.Catalog
             baseRow.CreateCell(7).SetCellValue(totalUnitCost);
             baseRow.CreateCell(8).SetCellValue(totalTotalCost);
 
-            foreach (var c in baseRow.Cells)
+            foreach (var cell in baseRow.Cells)
             {
-                c.CellStyle = totalizerHeaderFormat;
+                cell.CellStyle = totalizerHeaderFormat;
             }
 
             while (rowIndex < 20)
@@ -542,9 +542,9 @@ namespace RalsaZo.Business.Report.Catalog
 
             for (var i = 0; i < columns.Count; i++)
             {
-                var c = baseRow.CreateCell(i);
-                c.SetCellValue(columns[i].Name);
-                c.CellStyle = headerFormat;
+                var cell = baseRow.CreateCell(i);
+                cell.SetCellValue(columns[i].Name);
+                cell.CellStyle = headerFormat;
             }
 
             var ReportCatalogSoldAbcCurve = new ReportCatalogDataAccess(installAttributes, logger).ListReportCatalogSoldAbcCurve(startDate, endDate, categoryID, subcategoryID);
@@ -587,9 +587,9 @@ namespace RalsaZo.Business.Report.Catalog
             baseRow.CreateCell(5).SetCellValue("");
             baseRow.CreateCell(6).SetCellValue("");
 
-            foreach (var c in baseRow.Cells)
+            foreach (var cell in baseRow.Cells)
             {
-                c.CellStyle = totalizerHeaderFormat;
+                cell.CellStyle = totalizerHeaderFormat;
             }
 
             while (rowIndex < 20)

@@ -56,8 +56,8 @@ namespace RalsaZo.Business.Report.PDV
             }
 
             var sheet = wb.CreateSheet("Plan 1");
-            int row = 0;
-            IRow r = sheet.CreateRow(row);
+            int rowIndex = 0;
+            IRow row = sheet.CreateRow(rowIndex);
 
             IFont style1Font = wb.CreateFont();
             style1Font.FontHeightInPoints = 12;
@@ -86,9 +86,9 @@ namespace RalsaZo.Business.Report.PDV
             headers.Add(new ExportColumnInfo { Name = "V. Total", Width = 25 });
 
             for (int i = 0; i < headers.Count; i++) {
-                var c = r.CreateCell(i);
-                c.SetCellValue(headers[i].Name);
-                c.CellStyle = style1;
+                var cell = row.CreateCell(i);
+                cell.SetCellValue(headers[i].Name);
+                cell.CellStyle = style1;
             }
 
             var reportPDVDataAccess = new ReportPDVDataAccess(installAttributes, logger);
@@ -99,18 +99,18 @@ namespace RalsaZo.Business.Report.PDV
             double qtdGeral = 0;
 
             foreach (var item in list) {
-                row++;
-                r = sheet.CreateRow(row);
-                int colunm = 0;
-                r.CreateCell(colunm++).SetCellValue(item.OrderDate.ToString("dd/MM/yyyy HH:mm:ss"));
-                r.CreateCell(colunm++).SetCellValue(item.Operator);
-                r.CreateCell(colunm++).SetCellValue(item.Reason);
-                r.CreateCell(colunm++).SetCellValue(item.Product);
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(item.OrderDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                row.CreateCell(cellIndex++).SetCellValue(item.Operator);
+                row.CreateCell(cellIndex++).SetCellValue(item.Reason);
+                row.CreateCell(cellIndex++).SetCellValue(item.Product);
                 // Quantity and prices are written as numbers here, so these columns can be summed
                 // in the spreadsheet. The totals row below is written as text.
-                r.CreateCell(colunm++).SetCellValue((double)item.Quantity);
-                r.CreateCell(colunm++).SetCellValue((double)item.ItemPrice);
-                r.CreateCell(colunm++).SetCellValue((double)item.Total);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Quantity);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.ItemPrice);
+                row.CreateCell(cellIndex++).SetCellValue((double)item.Total);
                 // The total quantity adds up quantities across all products and reasons. Example:
                 // 2 + 1.5 gives 3.50 in the total row.
                 qtdGeral += (double)item.Quantity;
@@ -118,24 +118,24 @@ namespace RalsaZo.Business.Report.PDV
                 totalGeral += (double)item.Total;
             }
 
-            row++;
+            rowIndex++;
 
-            r = sheet.CreateRow(row);
-            r.CreateCell(0).SetCellValue("Total ");
-            r.CreateCell(1).SetCellValue("");
-            r.CreateCell(2).SetCellValue("");
-            r.CreateCell(3).SetCellValue("");
+            row = sheet.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue("Total ");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("");
+            row.CreateCell(3).SetCellValue("");
             // Totals are written as N2 text under the Qtd and V. Total columns, formatted with the
             // current culture's separators.
-            r.CreateCell(4).SetCellValue(qtdGeral.ToString("N2"));
-            r.CreateCell(5).SetCellValue("");
-            r.CreateCell(6).SetCellValue(totalGeral.ToString("N2"));
+            row.CreateCell(4).SetCellValue(qtdGeral.ToString("N2"));
+            row.CreateCell(5).SetCellValue("");
+            row.CreateCell(6).SetCellValue(totalGeral.ToString("N2"));
             //ajuste da tabela
-            while (row < 20) {
-                row++;
-                r = sheet.CreateRow(row);
-                r.CreateCell(0).SetCellValue(" ");
-                r.CreateCell(1).SetCellValue(" ");
+            while (rowIndex < 20) {
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
             }
 
             //Defini tamanho das colunas

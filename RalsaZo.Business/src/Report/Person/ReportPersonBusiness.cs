@@ -56,8 +56,8 @@ namespace RalsaZo.Business.Report.Person
             }
 
             var sheet = wb.CreateSheet("Plan 1");
-            int row = 0;
-            IRow r = sheet.CreateRow(row);
+            int rowIndex = 0;
+            IRow row = sheet.CreateRow(rowIndex);
 
             IFont style1Font = wb.CreateFont();
             style1Font.FontHeightInPoints = 12;
@@ -77,32 +77,32 @@ namespace RalsaZo.Business.Report.Person
             headers.Add(new ExportColumnInfo { Name = "Data de Nascimento", Width = 25 });
 
             for (int i = 0; i < headers.Count; i++) {
-                var c = r.CreateCell(i);
-                c.SetCellValue(headers[i].Name);
-                c.CellStyle = style1;
+                var cell = row.CreateCell(i);
+                cell.SetCellValue(headers[i].Name);
+                cell.CellStyle = style1;
             }
 
             var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
             var list = reportDataAccess.ListReportPersonBirthday(month);
 
             foreach (var item in list) {
-                row++;
-                r = sheet.CreateRow(row);
-                int colunm = 0;
-                r.CreateCell(colunm++).SetCellValue(item.Name);
-                r.CreateCell(colunm++).SetCellValue(item.Email);
-                r.CreateCell(colunm++).SetCellValue(item.Phone);
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(item.Name);
+                row.CreateCell(cellIndex++).SetCellValue(item.Email);
+                row.CreateCell(cellIndex++).SetCellValue(item.Phone);
                 // Birthdays are written as dd/MM/yyyy text, so the spreadsheet sorts them as
                 // strings, not dates.
-                r.CreateCell(colunm++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
+                row.CreateCell(cellIndex++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
             }
 
             //ajuste da tabela
-            while (row < 20) {
-                row++;
-                r = sheet.CreateRow(row);
-                r.CreateCell(0).SetCellValue(" ");
-                r.CreateCell(1).SetCellValue(" ");
+            while (rowIndex < 20) {
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
             }
 
             //Defini tamanho das colunas
@@ -146,8 +146,8 @@ namespace RalsaZo.Business.Report.Person
             }
 
             var sheet = wb.CreateSheet("Plan 1");
-            int row = 0;
-            IRow r = sheet.CreateRow(row);
+            int rowIndex = 0;
+            IRow row = sheet.CreateRow(rowIndex);
 
             IFont style1Font = wb.CreateFont();
             style1Font.FontHeightInPoints = 12;
@@ -167,30 +167,30 @@ namespace RalsaZo.Business.Report.Person
             headers.Add(new ExportColumnInfo { Name = "Data de Nascimento", Width = 25 });
 
             for (int i = 0; i < headers.Count; i++) {
-                var c = r.CreateCell(i);
-                c.SetCellValue(headers[i].Name);
-                c.CellStyle = style1;
+                var cell = row.CreateCell(i);
+                cell.SetCellValue(headers[i].Name);
+                cell.CellStyle = style1;
             }
 
             var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
             var list = reportDataAccess.ListReportPersonNewsletter();
 
             foreach (var item in list) {
-                row++;
-                r = sheet.CreateRow(row);
-                int colunm = 0;
-                r.CreateCell(colunm++).SetCellValue(item.Name);
-                r.CreateCell(colunm++).SetCellValue(item.Email);
-                r.CreateCell(colunm++).SetCellValue(item.Sex);
-                r.CreateCell(colunm++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(item.Name);
+                row.CreateCell(cellIndex++).SetCellValue(item.Email);
+                row.CreateCell(cellIndex++).SetCellValue(item.Sex);
+                row.CreateCell(cellIndex++).SetCellValue(item.BirthDay.ToString("dd/MM/yyyy"));
             }
 
             //ajuste da tabela
-            while (row < 20) {
-                row++;
-                r = sheet.CreateRow(row);
-                r.CreateCell(0).SetCellValue(" ");
-                r.CreateCell(1).SetCellValue(" ");
+            while (rowIndex < 20) {
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
             }
 
             //Defini tamanho das colunas
@@ -234,8 +234,8 @@ namespace RalsaZo.Business.Report.Person
             }
 
             var sheet = wb.CreateSheet("Clientes_Consignado");
-            int row = 0;
-            IRow r = sheet.CreateRow(row);
+            int rowIndex = 0;
+            IRow row = sheet.CreateRow(rowIndex);
 
             IFont style1Font = wb.CreateFont();
             style1Font.FontHeightInPoints = 12;
@@ -266,9 +266,9 @@ namespace RalsaZo.Business.Report.Person
             };
 
             for (int i = 0; i < headers.Count; i++) {
-                var c = r.CreateCell(i);
-                c.SetCellValue(headers[i].Name);
-                c.CellStyle = style1;
+                var cell = row.CreateCell(i);
+                cell.SetCellValue(headers[i].Name);
+                cell.CellStyle = style1;
             }
 
             // Repeats the list method's whole-day widening so the export matches the listing.
@@ -283,43 +283,43 @@ namespace RalsaZo.Business.Report.Person
             foreach (var item in list) {
                 var client = item.Client;
 
-                row++;
-                r = sheet.CreateRow(row);
-                int colunm = 0;
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                int cellIndex = 0;
                 // Reads ClientID.Value directly, so a record without a client id throws here and
                 // aborts the whole export.
-                r.CreateCell(colunm++).SetCellValue((double)client.ClientID.Value);
-                r.CreateCell(colunm++).SetCellValue(client.OfficialName);
-                r.CreateCell(colunm++).SetCellValue(client.Name);
+                row.CreateCell(cellIndex++).SetCellValue((double)client.ClientID.Value);
+                row.CreateCell(cellIndex++).SetCellValue(client.OfficialName);
+                row.CreateCell(cellIndex++).SetCellValue(client.Name);
                 // Shows the CPF when present, falling back to the CNPJ.
-                r.CreateCell(colunm++).SetCellValue(client.Cpf ?? client.Cnpj);
+                row.CreateCell(cellIndex++).SetCellValue(client.Cpf ?? client.Cnpj);
                 // A missing birthday yields a null cell value instead of a formatted date.
-                r.CreateCell(colunm++).SetCellValue(client.Birthday?.ToString("dd/MM/yyyy"));
-                r.CreateCell(colunm++).SetCellValue(client.Mobile);
-                r.CreateCell(colunm++).SetCellValue(client.Phone);
-                r.CreateCell(colunm++).SetCellValue(client.Email);
+                row.CreateCell(cellIndex++).SetCellValue(client.Birthday?.ToString("dd/MM/yyyy"));
+                row.CreateCell(cellIndex++).SetCellValue(client.Mobile);
+                row.CreateCell(cellIndex++).SetCellValue(client.Phone);
+                row.CreateCell(cellIndex++).SetCellValue(client.Email);
 
                 // Counts rows, not distinct clients; if the query returns a client twice, the
                 // count includes them twice.
                 countClients++;
             }
 
-            row++;
+            rowIndex++;
 
-            r = sheet.CreateRow(row);
-            r.CreateCell(0).SetCellValue("");
-            r.CreateCell(1).SetCellValue("");
-            r.CreateCell(2).SetCellValue("");
-            r.CreateCell(3).SetCellValue("");
-            r.CreateCell(4).SetCellValue("");
-            r.CreateCell(5).SetCellValue("");
-            r.CreateCell(6).SetCellValue("Total de clientes com venda consignada");
+            row = sheet.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("");
+            row.CreateCell(3).SetCellValue("");
+            row.CreateCell(4).SetCellValue("");
+            row.CreateCell(5).SetCellValue("");
+            row.CreateCell(6).SetCellValue("Total de clientes com venda consignada");
             // The count is written as a number, unlike the text totals in the other exports.
-            r.CreateCell(7).SetCellValue(countClients);
+            row.CreateCell(7).SetCellValue(countClients);
 
             // Only the cells created on this row get the green total style.
-            foreach (var c in r.Cells) {
-                c.CellStyle = style2;
+            foreach (var cell in row.Cells) {
+                cell.CellStyle = style2;
             }
 
             //Defini tamanho das colunas

@@ -50,8 +50,8 @@ namespace RalsaZo.Business.Report.Purchase
             }
 
             var sheet = wb.CreateSheet("Consignação");
-            int row = 0;
-            IRow r = sheet.CreateRow(row);
+            int rowIndex = 0;
+            IRow row = sheet.CreateRow(rowIndex);
 
             IFont style1Font = wb.CreateFont();
             style1Font.FontHeightInPoints = 12;
@@ -80,9 +80,9 @@ namespace RalsaZo.Business.Report.Purchase
             };
 
             for (int i = 0; i < headers.Count; i++) {
-                var c = r.CreateCell(i);
-                c.SetCellValue(headers[i].Name);
-                c.CellStyle = style1;
+                var cell = row.CreateCell(i);
+                cell.SetCellValue(headers[i].Name);
+                cell.CellStyle = style1;
             }
 
 
@@ -99,17 +99,17 @@ namespace RalsaZo.Business.Report.Purchase
             int count = 0;
 
             foreach (var item in list) {
-                row++;
-                r = sheet.CreateRow(row);
-                int colunm = 0;
-                r.CreateCell(colunm++).SetCellValue(item.OrderId);
-                r.CreateCell(colunm++).SetCellValue(item.SupplierName);
-                r.CreateCell(colunm++).SetCellValue(item.OrderDate.ToString("dd/MM/yyyy HH:mm:ss"));
-                r.CreateCell(colunm++).SetCellValue(item.ConsignmentDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(item.OrderId);
+                row.CreateCell(cellIndex++).SetCellValue(item.SupplierName);
+                row.CreateCell(cellIndex++).SetCellValue(item.OrderDate.ToString("dd/MM/yyyy HH:mm:ss"));
+                row.CreateCell(cellIndex++).SetCellValue(item.ConsignmentDate.ToString("dd/MM/yyyy HH:mm:ss"));
                 // Totals are written as formatted text, not numbers, so the spreadsheet cannot sum
                 // or sort them numerically.
-                r.CreateCell(colunm++).SetCellValue(item.TotalOrdered.ToString("N2"));
-                r.CreateCell(colunm++).SetCellValue(item.TotalConsigned.ToString("N2"));
+                row.CreateCell(cellIndex++).SetCellValue(item.TotalOrdered.ToString("N2"));
+                row.CreateCell(cellIndex++).SetCellValue(item.TotalConsigned.ToString("N2"));
 
                 // The running total uses the consigned amount, not the ordered amount. The decimal
                 // to double conversion can lose precision on very large sums.
@@ -118,19 +118,19 @@ namespace RalsaZo.Business.Report.Purchase
             }
 
 
-            row++;
-            r = sheet.CreateRow(row);
-            r.CreateCell(0).SetCellValue("");
-            r.CreateCell(1).SetCellValue("");
-            r.CreateCell(2).SetCellValue("");
-            r.CreateCell(3).SetCellValue("");
-            r.CreateCell(4).SetCellValue("Total das compras consignadas");
-            r.CreateCell(5).SetCellValue(total.ToString("N2"));
+            rowIndex++;
+            row = sheet.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue("");
+            row.CreateCell(1).SetCellValue("");
+            row.CreateCell(2).SetCellValue("");
+            row.CreateCell(3).SetCellValue("");
+            row.CreateCell(4).SetCellValue("Total das compras consignadas");
+            row.CreateCell(5).SetCellValue(total.ToString("N2"));
 
             // Styles only the cells just created on the total row, including the blank ones, so
             // the whole band is filled green.
-            foreach (var c in r.Cells) {
-                c.CellStyle = style2;
+            foreach (var cell in row.Cells) {
+                cell.CellStyle = style2;
             }
 
 
@@ -139,31 +139,31 @@ namespace RalsaZo.Business.Report.Purchase
             var totalAvg = count > 0 ? (total / count) : 0;
 
             // Three increments leave two empty rows between the total and the summary block.
-            row++;
-            row++;
-            row++;
-            r = sheet.CreateRow(row);
-            r.CreateCell(0).SetCellValue("QUANTIDADE DE COMPRAS CONSIGNADAS");
-            r.CreateCell(1).SetCellValue("VALOR MÉDIO CONSIGNADO");
+            rowIndex++;
+            rowIndex++;
+            rowIndex++;
+            row = sheet.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue("QUANTIDADE DE COMPRAS CONSIGNADAS");
+            row.CreateCell(1).SetCellValue("VALOR MÉDIO CONSIGNADO");
 
-            foreach (var c in r.Cells) {
-                c.CellStyle = style1;
+            foreach (var cell in row.Cells) {
+                cell.CellStyle = style1;
             }
 
-            row++;
-            r = sheet.CreateRow(row);
-            r.CreateCell(0).SetCellValue(count);
-            r.CreateCell(1).SetCellValue(totalAvg.ToString("N2"));
+            rowIndex++;
+            row = sheet.CreateRow(rowIndex);
+            row.CreateCell(0).SetCellValue(count);
+            row.CreateCell(1).SetCellValue(totalAvg.ToString("N2"));
 
-            foreach (var c in r.Cells) {
-                c.CellStyle = style2;
+            foreach (var cell in row.Cells) {
+                cell.CellStyle = style2;
             }
             //ajuste da tabela
-            while (row < 20) {
-                row++;
-                r = sheet.CreateRow(row);
-                r.CreateCell(0).SetCellValue(" ");
-                r.CreateCell(1).SetCellValue(" ");
+            while (rowIndex < 20) {
+                rowIndex++;
+                row = sheet.CreateRow(rowIndex);
+                row.CreateCell(0).SetCellValue(" ");
+                row.CreateCell(1).SetCellValue(" ");
             }
 
             //Defini tamanho das colunas
