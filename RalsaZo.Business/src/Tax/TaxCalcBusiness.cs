@@ -1103,9 +1103,9 @@ namespace RalsaZo.Business.Tax
 
             //simula se tem canpo difal
             bool difalInstallValidation = (taxCalc.TaxCstCode == 60 || taxCalc.TaxCstCode == 500) && taxCalc.StateDestinationID != null
-                && taxCalc.InvoiceModelID == 1 && taxCalc.TaxCstCode != null && taxCalc.NotPayer == true && companyConfigurationFiscal.DefaultFatState != taxCalc.StateDestination;
+                && taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && taxCalc.TaxCstCode != null && taxCalc.NotPayer == true && companyConfigurationFiscal.DefaultFatState != taxCalc.StateDestination;
 
-            bool validationCst90Nf1 = taxCalc.InvoiceModelID == 1 && taxCalc.TaxCstCode == 90 && taxCalc.TaxTributeID == 1;
+            bool validationCst90Nf1 = taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && taxCalc.TaxCstCode == 90 && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS;
 
             //simula se tem canpo substituição
             bool validationSubst = taxCalc.TaxTributeID != 7 && taxCalc.TaxTributeID != 8;
@@ -1145,7 +1145,7 @@ namespace RalsaZo.Business.Tax
                 achiveDifal = true;
             }
              if (taxCalc.TaxTributeID == 6 &&
-                ((taxCalc.InvoiceModelID == 1 && companyConfigurationFiscal.DefaultFatState == "DF") || taxCalc.InvoiceModelID == 3))
+                ((taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && companyConfigurationFiscal.DefaultFatState == "DF") || taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFSe))
             {
 
                 if (achiveDifal && taxCalc.TaxTributeID == 6) {
@@ -1170,13 +1170,13 @@ namespace RalsaZo.Business.Tax
             }
            
             //simulação do campo cst já que ele é variavel no excel e nós temos somente o int no formulario
-            bool validateTaxCstExemption = (taxCalc.InvoiceModelID == 1 || taxCalc.InvoiceModelID == 2) && ((taxCalc.TaxCstCode == 90 || taxCalc.TaxCstCode == 500) && taxCalc.TaxTributeID == 1);
+            bool validateTaxCstExemption = (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe || taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFCe) && ((taxCalc.TaxCstCode == 90 || taxCalc.TaxCstCode == 500) && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS);
             bool validateTaxCst = taxCalc.TaxCstID != null;
             int[] listWithExemption  = {0, 20, 70, 10};
             // The ICMS base mode is required for tribute 1 on model 1 with CST 0, 10, 20 or 70, or
             // for any taxable CST that is neither the exemption case nor CST 90 on model 1;
             // otherwise a value given for it is an error.
-            bool showFieldValueIcmsTaxbasisModel = validateTaxCst && (taxCalc.InvoiceModelID == 1) && (taxCalc.TaxTributeID == 1) && listWithExemption.Count(x => x == taxCalc.TaxCstCode) > 0 ;
+            bool showFieldValueIcmsTaxbasisModel = validateTaxCst && (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe) && (taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS) && listWithExemption.Count(x => x == taxCalc.TaxCstCode) > 0 ;
              if (!showFieldValueIcmsTaxbasisModel)
             {
                 if (validationIcmsTaxable && !validateTaxCstExemption && !validationCst90Nf1 && taxCalc.TaxTributeID == 1)
@@ -1232,7 +1232,7 @@ namespace RalsaZo.Business.Tax
                 }
             }
 
-            if (!(taxCalc.TaxCstCode == 70 && taxCalc.TaxTributeID == 1 && taxCalc.InvoiceModelID == 1)) {
+            if (!(taxCalc.TaxCstCode == 70 && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS && taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe)) {
 
                 if (taxCalc.SubstReductionPercentual != null)
                 {
@@ -1262,7 +1262,7 @@ namespace RalsaZo.Business.Tax
             //TaxExemption remove repetidos
             List<string> allowedCSTsExemptionList = new List<string>();
             taxExemption.ForEach(i => { if (allowedCSTsExemptionList.IndexOf(i.TaxCstCode) == -1) { allowedCSTsExemptionList.Add(i.TaxCstCode); } });
-            if ((taxCalc.InvoiceModelID == 1 && taxCalc.TaxTributeID == 1) && allowedCSTsExemptionList.Count(x => x == taxCalc.TaxCstCode.ToString()) > 0)
+            if ((taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS) && allowedCSTsExemptionList.Count(x => x == taxCalc.TaxCstCode.ToString()) > 0)
             {
                
                 if (taxCalc.ExemptionAliquote == null)
@@ -1316,7 +1316,7 @@ namespace RalsaZo.Business.Tax
             }
             
             //Campo Percentual para fcp Aliquote
-            var validateQuery30_31_40_41_50_NF2 = (taxCalc.InvoiceModelID == 1 && listValidationToFCP.Count(x => x == taxCalc.TaxCstCode) > 0) || (taxCalc.InvoiceModelID == 2 && listValidationToOnlyNF2FCP.Count(x => x == taxCalc.TaxCstCode) > 0);
+            var validateQuery30_31_40_41_50_NF2 = (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && listValidationToFCP.Count(x => x == taxCalc.TaxCstCode) > 0) || (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFCe && listValidationToOnlyNF2FCP.Count(x => x == taxCalc.TaxCstCode) > 0);
             
             if (!(validateTaxCstExemption || validationNotRecolhe) || (validateQuery30_31_40_41_50_NF2 && taxCalc.TaxTributeID == 1) || difalInstallValidation)
             {
