@@ -74,13 +74,13 @@ namespace RalsaZo.Business.General
         {
             ChangeDomainResponse result;
 
-            var obj = new
+            var changeDomainRequest = new
             {
                 domain = domain,
                 userInstallToken = installAttributes.Token
             };
 
-            var bodyObj = JsonHelper.Serialize(obj, true);
+            var bodyObj = JsonHelper.Serialize(changeDomainRequest, true);
             logger.WriteMessage("Register: ChangeDomain", domain, System.Reflection.MethodBase.GetCurrentMethod());
 
             var restClient = new RestClient(new Uri(baseUrl));

@@ -346,10 +346,10 @@ namespace RalsaZo.Business.Partners.Shipay
             }
 
             logger.WriteEvent($"Shipay -- /geo/cities/{uf} -- GET -- Response", $"StatusCode: {response.StatusCode}", MethodBase.GetCurrentMethod());
-            var obj = JsonHelper.Deserialize<Cities>(response.Content);
+            var citiesResponse = JsonHelper.Deserialize<Cities>(response.Content);
             // This returns null when the body does not deserialize into Cities, as well as when
             // the cities field is missing.
-            return obj?.cities;
+            return citiesResponse?.cities;
         }
 
         public virtual ShipayRegistrationPubResponse PostRegistrationPub(ShipayConfiguration shipayConfiguration, ShipayRegistrationPub request)

@@ -95,20 +95,20 @@ namespace RalsaZo.Business.Report.Supplier
 
                 RowIndex++;
                 row = sheet.CreateRow(RowIndex);
-                int y = 0;
-                row.CreateCell(y++).SetCellValue(supplier.SupplierID);
+                int cellIndex = 0;
+                row.CreateCell(cellIndex++).SetCellValue(supplier.SupplierID);
                 // SupplierType must be loaded, since its Name is read without a null check.
-                row.CreateCell(y++).SetCellValue(supplier.SupplierType.Name);
-                row.CreateCell(y++).SetCellValue(supplier.OfficialName);
-                row.CreateCell(y++).SetCellValue(supplier.Name);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.SupplierType.Name);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.OfficialName);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Name);
                 // The CPF is shown when present; otherwise the CNPJ is used.
-                row.CreateCell(y++).SetCellValue(supplier.Cpf ?? supplier.Cnpj);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Cpf ?? supplier.Cnpj);
                 // Phone is written under the Celular header and Mobile under Telefone, so the
                 // values are swapped relative to the column labels.
-                row.CreateCell(y++).SetCellValue(supplier.Phone);
-                row.CreateCell(y++).SetCellValue(supplier.Mobile);
-                row.CreateCell(y++).SetCellValue(supplier.Email);
-                row.CreateCell(y++).SetCellValue(supplier.Site);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Phone);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Mobile);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Email);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Site);
                 // The count equals the number of data rows, one per supplier entry in the report
                 // list.
                 count++;
