@@ -146,10 +146,10 @@ namespace RalsaZo.Business.Ecommerce
                             itemNodes = doc.SelectNodes(@"/errors/error");
                             var errorList = new StringBuilder();
 
-                            foreach (XmlNode l in itemNodes)
+                            foreach (XmlNode errorNode in itemNodes)
                             {
-                                var code = l["code"].InnerText;
-                                var message = l["message"].InnerText;
+                                var code = errorNode["code"].InnerText;
+                                var message = errorNode["message"].InnerText;
                                 errorList.AppendFormat("código: {0} Erro: {1}", code, message);
                             }
                             // This exception is caught by the general catch below, logged, and

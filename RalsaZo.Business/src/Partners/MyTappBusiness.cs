@@ -249,11 +249,11 @@ namespace RalsaZo.Business.Partners
             foreach (var cat in category)
             {
                 DeliveryAppsCategory categData = ParseCategoryFromPartner(cat);
-                foreach (var items in menu)
+                foreach (var menuItem in menu)
                 {
-                    if (items.category != null && items.category.Count > 0 && items.category[0].category_id.HasValue && items.category[0].category_id.Value > 0 && cat.category_id == items.category[0].category_id)
+                    if (menuItem.category != null && menuItem.category.Count > 0 && menuItem.category[0].category_id.HasValue && menuItem.category[0].category_id.Value > 0 && cat.category_id == menuItem.category[0].category_id)
                     {
-                        DeliveryAppsItem item = ParseItemFromPartner(items);
+                        DeliveryAppsItem item = ParseItemFromPartner(menuItem);
                         categData.Items.Add(item);
                         if (!listCategory.Contains(categData))
                             listCategory.Add(categData);

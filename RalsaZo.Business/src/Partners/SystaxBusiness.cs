@@ -121,20 +121,20 @@ namespace RalsaZo.Business.Partners
         {
             if (string.IsNullOrEmpty(content)) return;
 
-            AuthResponse obj = null;
+            AuthResponse authResponse = null;
 
             try
             {
-                obj = JsonHelper.Deserialize<AuthResponse>(content);
+                authResponse = JsonHelper.Deserialize<AuthResponse>(content);
             }
             catch
             {
                 // Nothing to do
             }
 
-            if (obj != null && !string.IsNullOrEmpty(obj.error))
+            if (authResponse != null && !string.IsNullOrEmpty(authResponse.error))
             {
-                throw new Exception(obj.error);
+                throw new Exception(authResponse.error);
             }
         }
 

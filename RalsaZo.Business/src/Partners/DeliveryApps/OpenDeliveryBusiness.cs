@@ -556,8 +556,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 deliveryAppscategory.Items.ForEach(delegate (DeliveryAppsItem item)
                 {
-                    int num = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
-                    if (num != -1 && item.PartnersData[num].IsActive)
+                    int partnerDataIndex = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
+                    if (partnerDataIndex != -1 && item.PartnersData[partnerDataIndex].IsActive)
                     {
                         Models.Partners.DeliveryApps.OpenDelivery.Itemoffer itemOffer = new Models.Partners.DeliveryApps.OpenDelivery.Itemoffer();
                         itemOffer.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
