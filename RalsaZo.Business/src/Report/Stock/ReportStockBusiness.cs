@@ -100,12 +100,12 @@ namespace RalsaZo.Business.Report.Stock
             // Running sums in the same order as columns 4 to 9 (Inicial through Saldo). The
             // decimals are converted to double, so very large or very precise values can lose
             // digits in the totals.
-            double total1 = 0;
-            double total2 = 0;
-            double total3 = 0;
-            double total4 = 0;
-            double total5 = 0;
-            double total6 = 0;
+            double totalInitial = 0;
+            double totalPurchase = 0;
+            double totalSale = 0;
+            double totalInput = 0;
+            double totalOutput = 0;
+            double totalAvailable = 0;
             foreach (var item in list)
             {
                 rowIndex++;
@@ -123,12 +123,12 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue((double)item.Output);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.Available);
 
-                total1 += (double)item.Initial;
-                total2 += (double)item.Purchase;
-                total3 += (double)item.Sale;
-                total4 += (double)item.Input;
-                total5 += (double)item.Output;
-                total6 += (double)item.Available;
+                totalInitial += (double)item.Initial;
+                totalPurchase += (double)item.Purchase;
+                totalSale += (double)item.Sale;
+                totalInput += (double)item.Input;
+                totalOutput += (double)item.Output;
+                totalAvailable += (double)item.Available;
             }
             rowIndex++;
             row = sheet1.CreateRow(rowIndex);
@@ -139,12 +139,12 @@ namespace RalsaZo.Business.Report.Stock
             // Only the Inicial total stays numeric. The other totals are written as text formatted
             // with "N2", which follows the current culture's separators and cannot be summed again
             // inside the spreadsheet.
-            row.CreateCell(4).SetCellValue(total1);
-            row.CreateCell(5).SetCellValue(total2.ToString("N2"));
-            row.CreateCell(6).SetCellValue(total3.ToString("N2"));
-            row.CreateCell(7).SetCellValue(total4.ToString("N2"));
-            row.CreateCell(8).SetCellValue(total5.ToString("N2"));
-            row.CreateCell(9).SetCellValue(total6.ToString("N2"));
+            row.CreateCell(4).SetCellValue(totalInitial);
+            row.CreateCell(5).SetCellValue(totalPurchase.ToString("N2"));
+            row.CreateCell(6).SetCellValue(totalSale.ToString("N2"));
+            row.CreateCell(7).SetCellValue(totalInput.ToString("N2"));
+            row.CreateCell(8).SetCellValue(totalOutput.ToString("N2"));
+            row.CreateCell(9).SetCellValue(totalAvailable.ToString("N2"));
 
             // Only the cells created in the totals row get the highlight. Columns never written
             // there keep the default style.
@@ -576,11 +576,11 @@ namespace RalsaZo.Business.Report.Stock
             List<ReportStockLocationStatus> list = reportStockDataAccess.ListReportStockLocationStatus(stockLocationID);
             // These totals include unit values (cost and sale price) summed across rows as well as
             // the line totals.
-            double total1 = 0; //Quantidade
-            double total2 = 0; //Custo Unitário (R$)
-            double total3 = 0; //Custo Total (R$)
-            double total4 = 0; //Venda Unitário (R$)
-            double total5 = 0; //Venda Total (R$)
+            double totalStock = 0; //Quantidade
+            double totalUnitCost = 0; //Custo Unitário (R$)
+            double totalCost = 0; //Custo Total (R$)
+            double totalUnitSaleValue = 0; //Venda Unitário (R$)
+            double totalSaleValue = 0; //Venda Total (R$)
             foreach (var item in list)
             {
                 rowIndex++;
@@ -591,15 +591,15 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue(item.Barcode);
                 row.CreateCell(cellIndex++).SetCellValue(item.Location);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.Stock);
-                total1 += (double)item.Stock;
+                totalStock += (double)item.Stock;
                 // The check runs for every row, but the permission is resolved once before the
                 // loop, so all rows of one export either show or hide cost.
                 if (hasViewPermissionEstoque != null && !hasViewPermissionEstoque.CanView.Equals(null))
                 {
                     row.CreateCell(cellIndex++).SetCellValue((double)item.Cost);
                     row.CreateCell(cellIndex++).SetCellValue((double)item.TotalCost);
-                    total2 += (double)item.Cost;
-                    total3 += (double)item.TotalCost;
+                    totalUnitCost += (double)item.Cost;
+                    totalCost += (double)item.TotalCost;
                 }
                 else
                 {
@@ -610,8 +610,8 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue((double)item.SaleValue);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.TotalSaleValue);
 
-                total4 += (double)item.SaleValue;
-                total5 += (double)item.TotalSaleValue;
+                totalUnitSaleValue += (double)item.SaleValue;
+                totalSaleValue += (double)item.TotalSaleValue;
             }
             rowIndex++;
             row = sheet1.CreateRow(rowIndex);
@@ -623,15 +623,15 @@ namespace RalsaZo.Business.Report.Stock
             totalsCellIndex++;
             row.CreateCell(totalsCellIndex).SetCellValue("Totais ");
             totalsCellIndex++;
-            row.CreateCell(totalsCellIndex).SetCellValue(total1.ToString("N2"));
+            row.CreateCell(totalsCellIndex).SetCellValue(totalStock.ToString("N2"));
             totalsCellIndex++;
-            row.CreateCell(totalsCellIndex).SetCellValue(total2.ToString("N2"));
+            row.CreateCell(totalsCellIndex).SetCellValue(totalUnitCost.ToString("N2"));
             totalsCellIndex++;
-            row.CreateCell(totalsCellIndex).SetCellValue(total3.ToString("N2"));
+            row.CreateCell(totalsCellIndex).SetCellValue(totalCost.ToString("N2"));
             totalsCellIndex++;
-            row.CreateCell(totalsCellIndex).SetCellValue(total4.ToString("N2"));
+            row.CreateCell(totalsCellIndex).SetCellValue(totalUnitSaleValue.ToString("N2"));
             totalsCellIndex++;
-            row.CreateCell(totalsCellIndex).SetCellValue(total5.ToString("N2"));
+            row.CreateCell(totalsCellIndex).SetCellValue(totalSaleValue.ToString("N2"));
 
             foreach (var col in row.Cells)
             {
@@ -723,9 +723,9 @@ namespace RalsaZo.Business.Report.Stock
             RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
             List<ReportStockLowStockItems> list = reportStockDataAccess.ListReportStockLowStockItems(belowZero);
             // The Custo column has no total. Only price, quantity and average sold are summed.
-            double total1 = 0; //Valor de Venda
-            double total2 = 0; //Quantidade
-            double total4 = 0; //Qtd.Média Vendida
+            double totalPrice = 0; //Valor de Venda
+            double totalStock = 0; //Quantidade
+            double totalAverage = 0; //Qtd.Média Vendida
 
             int totalCountAverage = 0;
             foreach (var item in list)
@@ -741,9 +741,9 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue((double)item.Stock);
                 row.CreateCell(cellIndex++).SetCellValue((double)item.Average);
 
-                total1 += (double)item.Price;
-                total2 += (double)item.Stock;
-                total4 += (double)item.Average;
+                totalPrice += (double)item.Price;
+                totalStock += (double)item.Stock;
+                totalAverage += (double)item.Average;
 
                 // Counts only items with a positive average. Items that never sold do not pull the
                 // average down.
@@ -757,13 +757,13 @@ namespace RalsaZo.Business.Report.Stock
             row.CreateCell(0).SetCellValue("");
             row.CreateCell(1).SetCellValue("");
             row.CreateCell(2).SetCellValue("Totais ");
-            row.CreateCell(3).SetCellValue(total1.ToString("N2"));
+            row.CreateCell(3).SetCellValue(totalPrice.ToString("N2"));
             // The quantity total is left numeric, unlike the other totals in this row.
-            row.CreateCell(4).SetCellValue(total2);
+            row.CreateCell(4).SetCellValue(totalStock);
             // The average is the sum divided by the count of positive averages, and divides by 1
             // when there are none. For example, averages of 2, 0 and 4 give 6 / 2 = 3.00, and all
             // zeros give 0.00.
-            row.CreateCell(5).SetCellValue((total4 / (totalCountAverage == 0 ? 1 : totalCountAverage)).ToString("N2"));
+            row.CreateCell(5).SetCellValue((totalAverage / (totalCountAverage == 0 ? 1 : totalCountAverage)).ToString("N2"));
 
             foreach (var col in row.Cells)
             {
@@ -868,10 +868,10 @@ namespace RalsaZo.Business.Report.Stock
             
             RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess reportStockDataAccess = new RalsaZo.DataAccess.Report.Stock.ReportStockDataAccess(installAttributes, logger);
             List<ReportStockCatalogInStockAbcCurve> list = reportStockDataAccess.ListReportStockCatalogInStockAbcCurve();
-            double total1 = 0; //Estoque Atual
-            double total2 = 0; //Valor do Estoque
-            double total3 = 0; //% do Valor Total
-            double total4 = 0; //Custo Total
+            double totalCurrentStock = 0; //Estoque Atual
+            double totalStockValue = 0; //Valor do Estoque
+            double totalStockProportion = 0; //% do Valor Total
+            double totalStockCost = 0; //Custo Total
             foreach (var item in list)
             {
                 rowIndex++;
@@ -886,21 +886,21 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue(item.Group);
 
                 // `CurrentStock` is added without a cast, unlike the other fields.
-                total1 += item.CurrentStock;
-                total4 += (double)item.StockCost;
-                total2 += (double)item.StockValue;
-                total3 += (double)item.StockProportion;
+                totalCurrentStock += item.CurrentStock;
+                totalStockCost += (double)item.StockCost;
+                totalStockValue += (double)item.StockValue;
+                totalStockProportion += (double)item.StockProportion;
             }
 
             rowIndex++;
             row = sheet1.CreateRow(rowIndex);
             row.CreateCell(0).SetCellValue("Totais ");
-            row.CreateCell(1).SetCellValue(total1.ToString("N2"));
-            row.CreateCell(2).SetCellValue(total4.ToString("N2"));
-            row.CreateCell(3).SetCellValue(total2.ToString("N2"));
+            row.CreateCell(1).SetCellValue(totalCurrentStock.ToString("N2"));
+            row.CreateCell(2).SetCellValue(totalStockCost.ToString("N2"));
+            row.CreateCell(3).SetCellValue(totalStockValue.ToString("N2"));
             // Proportions are summed with four decimals. If the proportions are fractions of the
             // whole, the total should be near 1.0000.
-            row.CreateCell(4).SetCellValue(total3.ToString("N4"));
+            row.CreateCell(4).SetCellValue(totalStockProportion.ToString("N4"));
             row.CreateCell(5).SetCellValue("");
             
             foreach (var col in row.Cells)
@@ -1039,8 +1039,8 @@ namespace RalsaZo.Business.Report.Stock
             List<ReportStockDivergence> list = reportStockDataAccess.ListReportStockDivergence(startDate, endDate, stockLocationID);
             // Only surpluses (Sobras) and shortages (Faltas) are totaled. Quantities and the
             // difference are not.
-            double total1 = 0;
-            double total2 = 0;
+            double totalPositiveBalance = 0;
+            double totalNegativeBalance = 0;
             foreach (var item in list)
             {
                 rowIndex++;
@@ -1058,8 +1058,8 @@ namespace RalsaZo.Business.Report.Stock
                 row.CreateCell(cellIndex++).SetCellValue(item.StartDate.ToString("dd/MM/yyyy"));
                 row.CreateCell(cellIndex++).SetCellValue(item.StockLocation);
 
-                total1 += (double)item.PositiveBalance;
-                total2 += (double)item.NegativeBalance;
+                totalPositiveBalance += (double)item.PositiveBalance;
+                totalNegativeBalance += (double)item.NegativeBalance;
             }
             rowIndex++;
             row = sheet1.CreateRow(rowIndex);
@@ -1070,8 +1070,8 @@ namespace RalsaZo.Business.Report.Stock
             // The labels are placed so the two totals land under the Sobras and Faltas columns (5
             // and 6).
             row.CreateCell(4).SetCellValue("Totais ");
-            row.CreateCell(5).SetCellValue(total1.ToString("N2"));
-            row.CreateCell(6).SetCellValue(total2.ToString("N2"));
+            row.CreateCell(5).SetCellValue(totalPositiveBalance.ToString("N2"));
+            row.CreateCell(6).SetCellValue(totalNegativeBalance.ToString("N2"));
             row.CreateCell(7).SetCellValue("");
             row.CreateCell(8).SetCellValue("");
 
