@@ -1730,9 +1730,9 @@ namespace RalsaZo.Business.Person
                                    "</div>" +
                                "</div>";
 
-                StringBuilder bodyContentCredit = new StringBuilder();
+                StringBuilder bodyContentCreditOpen = new StringBuilder();
 
-                string itemContentCredit = "<div class=\"col-line\">" +
+                string itemContentCreditOpen = "<div class=\"col-line\">" +
                                          "<p class=\"col-text\">{0}</p>" +
                                          "<p class=\"col-text\">{1}</p>" +
                                          "<p class=\"col-text\">R$ {2}</p>" +
@@ -1741,15 +1741,15 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listToOpen)
                 {
-                    bodyContentCredit.AppendFormat(itemContentCredit, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditOpen.AppendFormat(itemContentCreditOpen, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                StringBuilder bodyContentCredit2 = new StringBuilder();
+                StringBuilder bodyContentCreditOverdue = new StringBuilder();
 
-                string itemContentCredit2 = "<div class=\"col-line\">" +
+                string itemContentCreditOverdue = "<div class=\"col-line\">" +
                                             "<p class=\"col-text\">{0}</p>" +
                                             "<p class=\"col-text\">{1}</p>" +
                                             "<p class=\"col-text\">R$ {2}</p>" +
@@ -1758,15 +1758,15 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listOverdue)
                 {
-                    bodyContentCredit2.AppendFormat(itemContentCredit2, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditOverdue.AppendFormat(itemContentCreditOverdue, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                StringBuilder bodyContentCredit3 = new StringBuilder();
+                StringBuilder bodyContentCreditPaid = new StringBuilder();
 
-                string itemContentCredit3 = "<div class=\"col-line\">" +
+                string itemContentCreditPaid = "<div class=\"col-line\">" +
                                             "<p class=\"col-text\">{0}</p>" +
                                             "<p class=\"col-text\">{1}</p>" +
                                             "<p class=\"col-text\">R$ {2}</p>" +
@@ -1775,13 +1775,13 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listPaid)
                 {
-                    bodyContentCredit3.AppendFormat(itemContentCredit3, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditPaid.AppendFormat(itemContentCreditPaid, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                supplierPrintable.Credit = string.Format(content, bodyContentCredit.ToString(), bodyContentCredit2.ToString(), bodyContentCredit3.ToString());
+                supplierPrintable.Credit = string.Format(content, bodyContentCreditOpen.ToString(), bodyContentCreditOverdue.ToString(), bodyContentCreditPaid.ToString());
             }
 
             supplierPrintable.CurrentDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
