@@ -123,7 +123,7 @@ namespace RalsaZo.Business.Partners
                 saleRequest.SaleMarka = new venda();
                 saleRequest.SaleMarka.itens = new List<itens>();
                 saleRequest.SaleMarka.id_vendapdv = coupon.COO.ToString();
-                saleRequest.SaleMarka.datahora = Convert.ToString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                saleRequest.SaleMarka.datahora = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 saleRequest.SaleMarka.cartao = coupon.Client.CPF == "" ? "0" : coupon.Client.CPF;
                 saleRequest.SaleMarka.valortotalbruto = coupon.Subtotal.ToString();
                 saleRequest.SaleMarka.valortotalliquido = coupon.Total.ToString();

@@ -229,7 +229,7 @@ namespace RalsaZo.Business.Sale
             }
 
             item.CouponID = couponID.ToString();
-            item.CouponOfflineID = "COD.: " + WebUtility.HtmlEncode(Convert.ToString(coupon.OfflineID));
+            item.CouponOfflineID = "COD.: " + WebUtility.HtmlEncode(coupon.OfflineID);
             item.CouponDate = "Data: " + coupon.IssueDate.ToString();
 
             var couponTitle = "";

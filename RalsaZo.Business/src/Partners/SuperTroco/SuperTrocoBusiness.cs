@@ -767,23 +767,23 @@ namespace RalsaZo.Business.Partners.SuperTroco
             decimal amountCanceledPoints;
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived) != null)
             {
-                pointsReceived = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived).ConfigValue + Convert.ToDecimal(Credit);
+                pointsReceived = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived).ConfigValue + Credit;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.PointsReceived, pointsReceived.ToString());
             }
             else
             {
-                pointsReceived = Convert.ToDecimal(Credit);
+                pointsReceived = Credit;
                 fidelityProgram.CompanyPartnerConfigValueInsert(PartnersEnum.SuperTroco, PointsValueTypeEnum.PointsReceived, pointsReceived.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Convert.ToDecimal(Credit);
+                amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Credit;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
             else
             {
-                amountCanceledPoints = Convert.ToDecimal(Credit);
+                amountCanceledPoints = Credit;
                 fidelityProgram.CompanyPartnerConfigValueInsert(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
         }
@@ -797,13 +797,13 @@ namespace RalsaZo.Business.Partners.SuperTroco
             // nothing is recorded for them.
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue - Convert.ToDecimal(CreditValue);
+                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue - CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints) != null)
             {
-                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue + Convert.ToDecimal(CreditValue);
+                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue + CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.DistributedPoints, pontosDistribuidos.ToString());
             }
         }
@@ -815,13 +815,13 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Convert.ToDecimal(CreditValue);
+                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints) != null)
             {
-                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue - Convert.ToDecimal(CreditValue);
+                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue - CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.DistributedPoints, pontosDistribuidos.ToString());
             }
         }
