@@ -79,7 +79,7 @@ namespace RalsaZo.Business.Financial
 
             ICellStyle headerCellStyle = wb.CreateCellStyle();
             // Fill colour is a palette index, not an RGB value.
-            headerCellStyle.FillForegroundColor = 22;
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerCellStyle.FillPattern = FillPattern.SolidForeground;
             headerCellStyle.Alignment = HorizontalAlignment.Center;
             headerCellStyle.SetFont(headerFont);

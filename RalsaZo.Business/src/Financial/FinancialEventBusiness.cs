@@ -178,7 +178,7 @@ namespace RalsaZo.Business.Financial
             headerFont.IsBold = true;
 
             ICellStyle headerCellStyle = wb.CreateCellStyle();
-            headerCellStyle.FillForegroundColor = 22;
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerCellStyle.FillPattern = FillPattern.SolidForeground;
             headerCellStyle.Alignment = HorizontalAlignment.Center;
             headerCellStyle.SetFont(headerFont);

@@ -297,7 +297,7 @@ namespace RalsaZo.Business.Partners
 
             var titleStyle = workbook.CreateCellStyle();
             // Fill colours are palette indices passed straight to NPOI.
-            titleStyle.FillForegroundColor = 22;
+            titleStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             titleStyle.FillPattern = FillPattern.SolidForeground;
             titleStyle.Alignment = HorizontalAlignment.Center;
             titleStyle.SetFont(titleFont);
@@ -318,7 +318,7 @@ namespace RalsaZo.Business.Partners
                 cell.CellStyle = titleStyle;
             }
             var alternateRowStyle = workbook.CreateCellStyle();
-            alternateRowStyle.FillForegroundColor = 42;
+            alternateRowStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
             alternateRowStyle.FillPattern = FillPattern.SolidForeground;
             alternateRowStyle.Alignment = HorizontalAlignment.Right;
             alternateRowStyle.SetFont(titleFont);

@@ -408,7 +408,7 @@ namespace RalsaZo.Business.Purchase
 			font.IsBold = true;
 			ICellStyle cellStyle = workbook.CreateCellStyle();
 			// 22 is a palette index for the header fill colour, not an RGB value.
-			cellStyle.FillForegroundColor = 22;
+			cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
 			cellStyle.FillPattern = FillPattern.SolidForeground;
 			cellStyle.Alignment = HorizontalAlignment.Center;
 			cellStyle.SetFont(font);

@@ -1726,7 +1726,7 @@ namespace RalsaZo.Business.Purchase
             NPOI.SS.UserModel.ICellStyle headStyle = workbook.CreateCellStyle();
             // Index 22 is the colour GetPalette redefines as light grey (230,230,230) for .xls.
             // Under .xlsx the index refers to the built-in palette.
-            headStyle.FillForegroundColor = 22;
+            headStyle.FillForegroundColor = NPOI.SS.UserModel.IndexedColors.Grey25Percent.Index;
             headStyle.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
             headStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             headStyle.SetFont(headFont);

@@ -57,13 +57,13 @@ namespace RalsaZo.Business.Sale
             ICellStyle styleHeader = workbook.CreateCellStyle();
             // Fill colours are indexed palette entries, shared by the header and total styles in
             // every export of this kind.
-            styleHeader.FillForegroundColor = (short)22;
+            styleHeader.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             styleHeader.FillPattern = FillPattern.SolidForeground;
             styleHeader.Alignment = HorizontalAlignment.Center;
             styleHeader.SetFont(fHeader);
 
             ICellStyle styleTotalfooter = workbook.CreateCellStyle();
-            styleTotalfooter.FillForegroundColor = 42;
+            styleTotalfooter.FillForegroundColor = IndexedColors.LightGreen.Index;
             styleTotalfooter.FillPattern = FillPattern.SolidForeground;
             styleTotalfooter.Alignment = HorizontalAlignment.Right;
             styleTotalfooter.SetFont(fHeader);

@@ -50,7 +50,7 @@ namespace RalsaZo.Business.Stock
             font.IsBold = true;
 
             var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = 22;
+            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             style1.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
             style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
             style1.SetFont(font);

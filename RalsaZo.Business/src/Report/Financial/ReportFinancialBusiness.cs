@@ -63,13 +63,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -174,13 +174,13 @@ namespace RalsaZo.Business.Report.Financial
             var headerStyle = workbook.CreateCellStyle();
             // The fill colours are indexed palette entries. The header style is centred, and the
             // totals style below is right-aligned. Both share the bold 12pt Arial font.
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -349,13 +349,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -509,13 +509,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -705,13 +705,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -859,13 +859,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -1056,13 +1056,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);

@@ -85,13 +85,13 @@ namespace RalsaZo.Business.Report.Sale
             ICellStyle cellStyle = wb.CreateCellStyle();
             // Palette index into the workbook's indexed colours. The trailing note gives the
             // colour it stands for.
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -213,13 +213,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -361,13 +361,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -491,13 +491,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -630,13 +630,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -885,13 +885,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -1030,13 +1030,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -1300,13 +1300,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -1460,13 +1460,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);
@@ -1622,13 +1622,13 @@ namespace RalsaZo.Business.Report.Sale
             boldFont.FontName = "Arial";
             boldFont.IsBold = true;
             ICellStyle cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = 22; //22 -> Cinza
+            cellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
             ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = 42; //42 -> Verde claro
+            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
             cellStyle2.FillPattern = FillPattern.SolidForeground;
             cellStyle2.Alignment = HorizontalAlignment.Right;
             cellStyle2.SetFont(boldFont);

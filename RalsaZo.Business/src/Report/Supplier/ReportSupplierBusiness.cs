@@ -50,13 +50,13 @@ namespace RalsaZo.Business.Report.Supplier
             fHeader.IsBold = true;
 
             ICellStyle styleHeader = workbook.CreateCellStyle();
-            styleHeader.FillForegroundColor = (short)22;
+            styleHeader.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             styleHeader.FillPattern = FillPattern.SolidForeground;
             styleHeader.Alignment = HorizontalAlignment.Center;
             styleHeader.SetFont(fHeader);
 
             ICellStyle styleTotalfooter = workbook.CreateCellStyle();
-            styleTotalfooter.FillForegroundColor = 42;
+            styleTotalfooter.FillForegroundColor = IndexedColors.LightGreen.Index;
             styleTotalfooter.FillPattern = FillPattern.SolidForeground;
             styleTotalfooter.Alignment = HorizontalAlignment.Right;
             styleTotalfooter.SetFont(fHeader);
