@@ -1046,9 +1046,9 @@ namespace RalsaZo.Business.Tax
             // Erros holds a single message and every later check overwrites it, so a row with
             // several faults reports only the last failing check; reorder the checks and the
             // reported message changes.
-            if (taxCalc.TaxRegimeID == 4)
+            if (taxCalc.TaxRegimeID == (int)EnumTaxRegime.LucroPresumido)
             {
-                if (taxCalc.TaxTributeID == 1 || taxCalc.TaxTributeID == 2 || taxCalc.TaxTributeID == 4) {
+                if (taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS || taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.PIS || taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.IPI) {
 
                     if (taxCalc.TaxCstCode >= 101 && taxCalc.TaxCstCode <= 900) {
 
@@ -1059,9 +1059,9 @@ namespace RalsaZo.Business.Tax
 
             }
 
-            if (taxCalc.TaxRegimeID == 1)
+            if (taxCalc.TaxRegimeID == (int)EnumTaxRegime.SimplesNacional)
             {
-                if (taxCalc.TaxTributeID == 1 || taxCalc.TaxTributeID == 2 || taxCalc.TaxTributeID == 4)
+                if (taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS || taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.PIS || taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.IPI)
                 {
 
                     // CST 0 to 90 are rejected for regime 1.
@@ -1179,7 +1179,7 @@ namespace RalsaZo.Business.Tax
             bool showFieldValueIcmsTaxbasisModel = validateTaxCst && (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe) && (taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS) && listWithExemption.Count(x => x == taxCalc.TaxCstCode) > 0 ;
              if (!showFieldValueIcmsTaxbasisModel)
             {
-                if (validationIcmsTaxable && !validateTaxCstExemption && !validationCst90Nf1 && taxCalc.TaxTributeID == 1)
+                if (validationIcmsTaxable && !validateTaxCstExemption && !validationCst90Nf1 && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS)
                 {
                     showFieldValueIcmsTaxbasisModel = true;
                 }
@@ -1209,7 +1209,7 @@ namespace RalsaZo.Business.Tax
             taxCalc.TaxCstCode == 10 && taxCalc.TaxIcmsSTModeID > 0;
 
            //determina se o campo ReductionPercentual é valido
-            if (taxCalc.ReductionPercentual != null && !(validationToIcmsStTaxValue && validationSubst && taxCalc.TaxTributeID == 1))
+            if (taxCalc.ReductionPercentual != null && !(validationToIcmsStTaxValue && validationSubst && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS))
             {
 
                 taxCalc.Erros = "Percentual de Redução da Base de Cálculo não se aplica para está configuração fiscal";
@@ -1217,7 +1217,7 @@ namespace RalsaZo.Business.Tax
             }
 
             //simulação do campo cst já que ele é variavel no excel e nós temos somente o int no formulario
-            if (validationIcmsSubstTaxable && !validateTaxCstExemption && !validationCst90Nf1 && taxCalc.TaxTributeID == 1 && !difalInstallValidation)
+            if (validationIcmsSubstTaxable && !validateTaxCstExemption && !validationCst90Nf1 && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS && !difalInstallValidation)
             {
                 if (taxCalc.TaxIcmsSTModeID == null)
                 {
@@ -1318,7 +1318,7 @@ namespace RalsaZo.Business.Tax
             //Campo Percentual para fcp Aliquote
             var validateQuery30_31_40_41_50_NF2 = (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFe && listValidationToFCP.Count(x => x == taxCalc.TaxCstCode) > 0) || (taxCalc.InvoiceModelID == (int)Models.Fiscal.InvoiceModelEnum.NFCe && listValidationToOnlyNF2FCP.Count(x => x == taxCalc.TaxCstCode) > 0);
             
-            if (!(validateTaxCstExemption || validationNotRecolhe) || (validateQuery30_31_40_41_50_NF2 && taxCalc.TaxTributeID == 1) || difalInstallValidation)
+            if (!(validateTaxCstExemption || validationNotRecolhe) || (validateQuery30_31_40_41_50_NF2 && taxCalc.TaxTributeID == (int)Models.Fiscal.TaxTribute.ICMS) || difalInstallValidation)
             {
                 if (validateTaxCstExemption || validationNotRecolhe || !difalInstallValidation)
                 {
