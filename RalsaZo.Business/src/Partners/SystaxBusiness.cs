@@ -74,9 +74,9 @@ namespace RalsaZo.Business.Partners
                 throw new Exception($"StatusCode {response.StatusCode} - Content {response.Content}");
             }
 
-            var resultTmp = JsonHelper.Deserialize<AuthResponse>(response.Content);
-            _account.Token = resultTmp.token;
-            _account.UrlRedirect = systax_redirect_url.Replace("[TOKEN]", resultTmp.token);
+            var authResponse = JsonHelper.Deserialize<AuthResponse>(response.Content);
+            _account.Token = authResponse.token;
+            _account.UrlRedirect = systax_redirect_url.Replace("[TOKEN]", authResponse.token);
         }
 
         public void CreateUser(string email, string userName)
@@ -102,9 +102,9 @@ namespace RalsaZo.Business.Partners
                 throw new Exception($"StatusCode {response.StatusCode} - Content {response.Content}");
             }
 
-            var resultTmp = JsonHelper.Deserialize<AuthResponse>(response.Content);
-            _account.Token = resultTmp.token;
-            _account.UrlRedirect = systax_redirect_url.Replace("[TOKEN]", resultTmp.token);
+            var authResponse = JsonHelper.Deserialize<AuthResponse>(response.Content);
+            _account.Token = authResponse.token;
+            _account.UrlRedirect = systax_redirect_url.Replace("[TOKEN]", authResponse.token);
             OnlySave(_account);
         }
 
