@@ -54,11 +54,11 @@ namespace RalsaZo.Business.Stock
             font.FontName = "Arial";
             font.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = NPOI.SS.UserModel.IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
-            style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
-            style1.SetFont(font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = NPOI.SS.UserModel.IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
+            headerCellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+            headerCellStyle.SetFont(font);
 
             List<ExportColumnInfo> columns = new List<ExportColumnInfo>();
             columns.Add(new ExportColumnInfo() { Name = "Item", Width = 30 });
@@ -73,7 +73,7 @@ namespace RalsaZo.Business.Stock
             {
                 var cell = row.CreateCell(x);
                 cell.SetCellValue(columns[x].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var result = new StockQueryDataAccess(installAttributes, logger).ExportData(searchString, stockLocationID, active);

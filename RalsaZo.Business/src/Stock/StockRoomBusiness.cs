@@ -49,11 +49,11 @@ namespace RalsaZo.Business.Stock
             font.FontName = "Arial";
             font.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
-            style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
-            style1.SetFont(font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
+            headerCellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+            headerCellStyle.SetFont(font);
 
             List<ExportColumnInfo> columns = new List<ExportColumnInfo>();
             columns.Add(new ExportColumnInfo() { Name = "Data" });
@@ -67,7 +67,7 @@ namespace RalsaZo.Business.Stock
             {
                 var cell = row.CreateCell(x);
                 cell.SetCellValue(columns[x].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var result = new StockRoomDataAccess(installAttributes, logger).Export(searchTerm, itemID, movementTypeID, stockLocationID, movementDateFrom, movementDateTo).ToArray();

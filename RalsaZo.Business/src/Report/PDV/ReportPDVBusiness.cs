@@ -59,22 +59,22 @@ namespace RalsaZo.Business.Report.PDV
             int rowIndex = 0;
             IRow row = sheet.CreateRow(rowIndex);
 
-            IFont style1Font = wb.CreateFont();
-            style1Font.FontHeightInPoints = 12;
-            style1Font.FontName = "Arial";
-            style1Font.IsBold = true;
+            IFont headerFont = wb.CreateFont();
+            headerFont.FontHeightInPoints = 12;
+            headerFont.FontName = "Arial";
+            headerFont.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = FillPattern.SolidForeground;
-            style1.Alignment = HorizontalAlignment.Center;
-            style1.SetFont(style1Font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = FillPattern.SolidForeground;
+            headerCellStyle.Alignment = HorizontalAlignment.Center;
+            headerCellStyle.SetFont(headerFont);
 
-            var style2 = wb.CreateCellStyle();
-            style2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            style2.FillPattern = FillPattern.SolidForeground;
-            style2.Alignment = HorizontalAlignment.Right;
-            style2.SetFont(style1Font);
+            var totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(headerFont);
 
             var headers = new List<ExportColumnInfo>();
             headers.Add(new ExportColumnInfo { Name = "Data", Width = 25 });
@@ -88,7 +88,7 @@ namespace RalsaZo.Business.Report.PDV
             for (int i = 0; i < headers.Count; i++) {
                 var cell = row.CreateCell(i);
                 cell.SetCellValue(headers[i].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var reportPDVDataAccess = new ReportPDVDataAccess(installAttributes, logger);

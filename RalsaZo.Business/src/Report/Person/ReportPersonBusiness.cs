@@ -59,16 +59,16 @@ namespace RalsaZo.Business.Report.Person
             int rowIndex = 0;
             IRow row = sheet.CreateRow(rowIndex);
 
-            IFont style1Font = wb.CreateFont();
-            style1Font.FontHeightInPoints = 12;
-            style1Font.FontName = "Arial";
-            style1Font.IsBold = true;
+            IFont headerFont = wb.CreateFont();
+            headerFont.FontHeightInPoints = 12;
+            headerFont.FontName = "Arial";
+            headerFont.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = FillPattern.SolidForeground;
-            style1.Alignment = HorizontalAlignment.Center;
-            style1.SetFont(style1Font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = FillPattern.SolidForeground;
+            headerCellStyle.Alignment = HorizontalAlignment.Center;
+            headerCellStyle.SetFont(headerFont);
 
             var headers = new List<ExportColumnInfo>();
             headers.Add(new ExportColumnInfo { Name = "Nome", Width = 40 });
@@ -79,7 +79,7 @@ namespace RalsaZo.Business.Report.Person
             for (int i = 0; i < headers.Count; i++) {
                 var cell = row.CreateCell(i);
                 cell.SetCellValue(headers[i].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
@@ -149,16 +149,16 @@ namespace RalsaZo.Business.Report.Person
             int rowIndex = 0;
             IRow row = sheet.CreateRow(rowIndex);
 
-            IFont style1Font = wb.CreateFont();
-            style1Font.FontHeightInPoints = 12;
-            style1Font.FontName = "Arial";
-            style1Font.IsBold = true;
+            IFont headerFont = wb.CreateFont();
+            headerFont.FontHeightInPoints = 12;
+            headerFont.FontName = "Arial";
+            headerFont.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = FillPattern.SolidForeground;
-            style1.Alignment = HorizontalAlignment.Center;
-            style1.SetFont(style1Font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = FillPattern.SolidForeground;
+            headerCellStyle.Alignment = HorizontalAlignment.Center;
+            headerCellStyle.SetFont(headerFont);
 
             var headers = new List<ExportColumnInfo>();
             headers.Add(new ExportColumnInfo { Name = "Nome", Width = 40 });
@@ -169,7 +169,7 @@ namespace RalsaZo.Business.Report.Person
             for (int i = 0; i < headers.Count; i++) {
                 var cell = row.CreateCell(i);
                 cell.SetCellValue(headers[i].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
@@ -237,22 +237,22 @@ namespace RalsaZo.Business.Report.Person
             int rowIndex = 0;
             IRow row = sheet.CreateRow(rowIndex);
 
-            IFont style1Font = wb.CreateFont();
-            style1Font.FontHeightInPoints = 12;
-            style1Font.FontName = "Arial";
-            style1Font.IsBold = true;
+            IFont headerFont = wb.CreateFont();
+            headerFont.FontHeightInPoints = 12;
+            headerFont.FontName = "Arial";
+            headerFont.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = FillPattern.SolidForeground;
-            style1.Alignment = HorizontalAlignment.Center;
-            style1.SetFont(style1Font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = FillPattern.SolidForeground;
+            headerCellStyle.Alignment = HorizontalAlignment.Center;
+            headerCellStyle.SetFont(headerFont);
 
-            var style2 = wb.CreateCellStyle();
-            style2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            style2.FillPattern = FillPattern.SolidForeground;
-            style2.Alignment = HorizontalAlignment.Right;
-            style2.SetFont(style1Font);
+            var totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(headerFont);
 
             var headers = new List<ExportColumnInfo> {
                 new ExportColumnInfo { Name = "Id", Width = 10 },
@@ -268,7 +268,7 @@ namespace RalsaZo.Business.Report.Person
             for (int i = 0; i < headers.Count; i++) {
                 var cell = row.CreateCell(i);
                 cell.SetCellValue(headers[i].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             // Repeats the list method's whole-day widening so the export matches the listing.
@@ -319,7 +319,7 @@ namespace RalsaZo.Business.Report.Person
 
             // Only the cells created on this row get the green total style.
             foreach (var cell in row.Cells) {
-                cell.CellStyle = style2;
+                cell.CellStyle = totalCellStyle;
             }
 
             //Defini tamanho das colunas

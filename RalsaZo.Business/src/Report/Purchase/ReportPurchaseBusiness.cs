@@ -53,22 +53,22 @@ namespace RalsaZo.Business.Report.Purchase
             int rowIndex = 0;
             IRow row = sheet.CreateRow(rowIndex);
 
-            IFont style1Font = wb.CreateFont();
-            style1Font.FontHeightInPoints = 12;
-            style1Font.FontName = "Arial";
-            style1Font.IsBold = true;
+            IFont headerFont = wb.CreateFont();
+            headerFont.FontHeightInPoints = 12;
+            headerFont.FontName = "Arial";
+            headerFont.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = IndexedColors.Grey25Percent.Index;
-            style1.FillPattern = FillPattern.SolidForeground;
-            style1.Alignment = HorizontalAlignment.Center;
-            style1.SetFont(style1Font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = FillPattern.SolidForeground;
+            headerCellStyle.Alignment = HorizontalAlignment.Center;
+            headerCellStyle.SetFont(headerFont);
 
-            var style2 = wb.CreateCellStyle();
-            style2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            style2.FillPattern = FillPattern.SolidForeground;
-            style2.Alignment = HorizontalAlignment.Right;
-            style2.SetFont(style1Font);
+            var totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(headerFont);
 
             var headers = new List<ExportColumnInfo> {
                 new ExportColumnInfo { Name = "Pedido", Width = 15 },
@@ -82,7 +82,7 @@ namespace RalsaZo.Business.Report.Purchase
             for (int i = 0; i < headers.Count; i++) {
                 var cell = row.CreateCell(i);
                 cell.SetCellValue(headers[i].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
 
@@ -130,7 +130,7 @@ namespace RalsaZo.Business.Report.Purchase
             // Styles only the cells just created on the total row, including the blank ones, so
             // the whole band is filled green.
             foreach (var cell in row.Cells) {
-                cell.CellStyle = style2;
+                cell.CellStyle = totalCellStyle;
             }
 
 
@@ -147,7 +147,7 @@ namespace RalsaZo.Business.Report.Purchase
             row.CreateCell(1).SetCellValue("VALOR MÉDIO CONSIGNADO");
 
             foreach (var cell in row.Cells) {
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             rowIndex++;
@@ -156,7 +156,7 @@ namespace RalsaZo.Business.Report.Purchase
             row.CreateCell(1).SetCellValue(totalAvg.ToString("N2"));
 
             foreach (var cell in row.Cells) {
-                cell.CellStyle = style2;
+                cell.CellStyle = totalCellStyle;
             }
             //ajuste da tabela
             while (rowIndex < 20) {

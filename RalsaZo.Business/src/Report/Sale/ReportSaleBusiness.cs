@@ -90,11 +90,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             // Column order here must match the order of CreateCell calls in the row loop. Widths
             // are in characters and are applied after all rows are written.
@@ -140,7 +140,7 @@ namespace RalsaZo.Business.Report.Sale
             // gets the green style.
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             // Adds blank rows until index 20, so the sheet always has at least 21 rows. Each
@@ -218,11 +218,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Operador", Width = 40 });
@@ -293,7 +293,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -366,11 +366,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Vendedor", Width = 40 });
@@ -423,7 +423,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -496,11 +496,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Vendedor", Width = 40 });
@@ -547,7 +547,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -635,11 +635,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             // There are twelve columns. Indexes 7 to 10 are the permission-gated cost columns and
             // 11 is the seller. The row loop must always write exactly four cells in the gated
@@ -769,7 +769,7 @@ namespace RalsaZo.Business.Report.Sale
             row.CreateCell(11).SetCellValue("");
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             rowNumber += 1;
@@ -817,7 +817,7 @@ namespace RalsaZo.Business.Report.Sale
             row.CreateCell(11).SetCellValue("");
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -890,11 +890,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Cliente", Width = 40 });
@@ -944,7 +944,7 @@ namespace RalsaZo.Business.Report.Sale
             row.CreateCell(4).SetCellValue("");
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; 
+                cell.CellStyle = totalCellStyle; 
             }
 
             while (rowNumber < 20)
@@ -1035,11 +1035,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Canal de Venda", Width = 30 });
@@ -1160,7 +1160,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             // Summary block three rows below the totals. Labels are written in the order 0 to 5,
@@ -1211,7 +1211,7 @@ namespace RalsaZo.Business.Report.Sale
             }
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
             while (rowNumber < 20)
             {
@@ -1305,11 +1305,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>();
             createColumnList.Add(new ExportColumnInfo { Name = "Canal de Venda", Width = 25 });
@@ -1371,7 +1371,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             rowNumber += 1;
@@ -1396,7 +1396,7 @@ namespace RalsaZo.Business.Report.Sale
             row.CreateCell(4).SetCellValue(devolutionSum.ToString("N2"));
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -1465,11 +1465,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             List<ExportColumnInfo> createColumnList = new List<ExportColumnInfo>
             {
@@ -1532,7 +1532,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             rowNumber += 1;
@@ -1554,7 +1554,7 @@ namespace RalsaZo.Business.Report.Sale
             row.CreateCell(1).SetCellValue((totalConsigned / quantitySold).ToString("N2"));
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
@@ -1627,11 +1627,11 @@ namespace RalsaZo.Business.Report.Sale
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(boldFont);
 
-            ICellStyle cellStyle2 = wb.CreateCellStyle();
-            cellStyle2.FillForegroundColor = IndexedColors.LightGreen.Index;
-            cellStyle2.FillPattern = FillPattern.SolidForeground;
-            cellStyle2.Alignment = HorizontalAlignment.Right;
-            cellStyle2.SetFont(boldFont);
+            ICellStyle totalCellStyle = wb.CreateCellStyle();
+            totalCellStyle.FillForegroundColor = IndexedColors.LightGreen.Index;
+            totalCellStyle.FillPattern = FillPattern.SolidForeground;
+            totalCellStyle.Alignment = HorizontalAlignment.Right;
+            totalCellStyle.SetFont(boldFont);
 
             // Comes from a shared helper, so the header order there must match the CreateCell
             // order in the loop below.
@@ -1705,7 +1705,7 @@ namespace RalsaZo.Business.Report.Sale
 
             foreach (ICell cell in row.Cells)
             {
-                cell.CellStyle = cellStyle2; //Verde claro
+                cell.CellStyle = totalCellStyle; //Verde claro
             }
 
             while (rowNumber < 20)
