@@ -491,20 +491,20 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     int index = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
                     if (index != -1 && item.PartnersData[index].IsActive)
                     {
-                        Models.Partners.DeliveryApps.OpenDelivery.Item items = new Models.Partners.DeliveryApps.OpenDelivery.Item();
-                        items.id = item.ItemGuid(installAttributes.ClientId).ToString();
-                        items.name = item.Name;
-                        items.description = (!string.IsNullOrEmpty(item.Description) ? item.Description : item.Name);
-                        items.externalCode = items.id;
+                        Models.Partners.DeliveryApps.OpenDelivery.Item openDeliveryItem = new Models.Partners.DeliveryApps.OpenDelivery.Item();
+                        openDeliveryItem.id = item.ItemGuid(installAttributes.ClientId).ToString();
+                        openDeliveryItem.name = item.Name;
+                        openDeliveryItem.description = (!string.IsNullOrEmpty(item.Description) ? item.Description : item.Name);
+                        openDeliveryItem.externalCode = openDeliveryItem.id;
                         if (item.ImageURL != null)
                         {
-                            items.image = new Image
+                            openDeliveryItem.image = new Image
                             {
                                 URL = item.ImageURL
                             };
                         }
-                        items.unit = "un";
-                        openDeliveryItemList.Add(items);
+                        openDeliveryItem.unit = "un";
+                        openDeliveryItemList.Add(openDeliveryItem);
                         if (item.Groups != null)
                         {
                             item.Groups.ForEach(delegate (DeliveryAppsItemOptionGroup group)
@@ -523,20 +523,20 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                             // partner data to be included.
                                             if (partnerDataIndex <= -1 || option.PartnersData[partnerDataIndex].IsActive)
                                             {
-                                                items = new Models.Partners.DeliveryApps.OpenDelivery.Item();
-                                                items.id = option.OptionGuid(installAttributes.ClientId).ToString();
-                                                items.name = option.Name;
-                                                items.description = (!string.IsNullOrEmpty(option.Description) ? option.Description : option.Name);
-                                                items.externalCode = items.id;
+                                                openDeliveryItem = new Models.Partners.DeliveryApps.OpenDelivery.Item();
+                                                openDeliveryItem.id = option.OptionGuid(installAttributes.ClientId).ToString();
+                                                openDeliveryItem.name = option.Name;
+                                                openDeliveryItem.description = (!string.IsNullOrEmpty(option.Description) ? option.Description : option.Name);
+                                                openDeliveryItem.externalCode = openDeliveryItem.id;
                                                 if (option.ImageURL != null)
                                                 {
-                                                    items.image = new Image
+                                                    openDeliveryItem.image = new Image
                                                     {
                                                         URL = option.ImageURL
                                                     };
                                                 }
-                                                items.unit = "un";
-                                                openDeliveryItemList.Add(items);
+                                                openDeliveryItem.unit = "un";
+                                                openDeliveryItemList.Add(openDeliveryItem);
                                             }
                                         }
                                     });
