@@ -42,8 +42,7 @@ namespace RalsaZo.Business.Ecommerce
 
         public List<EcommercePaymentProvider> List()
         {
-            var result = new EcommercePaymentProviderDataAccess(installAttributes, logger).List();
-            return result;
+            return new EcommercePaymentProviderDataAccess(installAttributes, logger).List();
         }
 
         /// <summary>
@@ -76,8 +75,8 @@ namespace RalsaZo.Business.Ecommerce
                 var environment = Application.GetEnvironment();
                 // Only the Develop environment gets the "-dev" suffix, so the redirect goes to
                 // index-dev.html. Every other environment uses index.html.
-                var d = environment == ApplicationEnvironmentEnum.Development ? "-dev" : string.Empty;
-                var redirectUrl = Application.GetInstallUrl(installAttributes.Domain, environment, installAttributes.SourceId) + $"/index{d}.html#/configuration/ecommerce/payment";
+                var devSuffix = environment == ApplicationEnvironmentEnum.Development ? "-dev" : string.Empty;
+                var redirectUrl = Application.GetInstallUrl(installAttributes.Domain, environment, installAttributes.SourceId) + $"/index{devSuffix}.html#/configuration/ecommerce/payment";
                 /* Nessa URL informamos para o PagSeguro qual o domínio da API do RalsaZo que é ele vai chamar
                  * depois que o usuário conceder a autorização */
                 var notificationUrl = Application.GetApiUrl(environment, installAttributes.SourceId, installAttributes.ClientId);
@@ -147,10 +146,10 @@ namespace RalsaZo.Business.Ecommerce
                             itemNodes = doc.SelectNodes(@"/errors/error");
                             var errorList = new StringBuilder();
 
-                            foreach (XmlNode l in itemNodes)
+                            foreach (XmlNode errorNode in itemNodes)
                             {
-                                var code = l["code"].InnerText;
-                                var message = l["message"].InnerText;
+                                var code = errorNode["code"].InnerText;
+                                var message = errorNode["message"].InnerText;
                                 errorList.AppendFormat("código: {0} Erro: {1}", code, message);
                             }
                             // This exception is caught by the general catch below, logged, and
@@ -161,8 +160,7 @@ namespace RalsaZo.Business.Ecommerce
                         // The first authorizationRequest node's code is the identifier returned to
                         // the caller. A missing code element causes a NullReferenceException,
                         // which the general catch handles.
-                        var result = itemNodes.Item(0)["code"].InnerText;
-                        return result;
+                        return itemNodes.Item(0)["code"].InnerText;
                     }
                 }
                 #endregion

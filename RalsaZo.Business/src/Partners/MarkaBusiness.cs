@@ -123,7 +123,7 @@ namespace RalsaZo.Business.Partners
                 saleRequest.SaleMarka = new venda();
                 saleRequest.SaleMarka.itens = new List<itens>();
                 saleRequest.SaleMarka.id_vendapdv = coupon.COO.ToString();
-                saleRequest.SaleMarka.datahora = Convert.ToString(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"));
+                saleRequest.SaleMarka.datahora = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss");
                 saleRequest.SaleMarka.cartao = coupon.Client.CPF == "" ? "0" : coupon.Client.CPF;
                 saleRequest.SaleMarka.valortotalbruto = coupon.Subtotal.ToString();
                 saleRequest.SaleMarka.valortotalliquido = coupon.Total.ToString();
@@ -198,8 +198,7 @@ namespace RalsaZo.Business.Partners
 
         public BuscaConsumidorResponse SaleCancelMarka(SaleCancel request)
         {
-            var response = apiClient.SaleCancel(request);
-            return response;
+            return apiClient.SaleCancel(request);
         }
 
         /// <summary>
@@ -254,8 +253,7 @@ namespace RalsaZo.Business.Partners
                     request.Estorno.EstornoItem.itens.Add(estornoItem.EstornoItem);
                 });
             }
-            var response = apiClient.PartialSaleReversal(request);
-            return response;
+            return apiClient.PartialSaleReversal(request);
         }
 
         /// <summary>

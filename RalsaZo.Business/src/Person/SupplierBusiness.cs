@@ -211,7 +211,7 @@ namespace RalsaZo.Business.Person
             font.IsBold = true;
 
             var cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyle.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(font);
@@ -791,7 +791,7 @@ namespace RalsaZo.Business.Person
 
                 try
                 {
-                    var watch2 = System.Diagnostics.Stopwatch.StartNew();
+                    var databaseWatch = System.Diagnostics.Stopwatch.StartNew();
 
                     // The whole supplier base is loaded once without filters, and all matching
                     // below runs in memory against that list. Cost therefore grows with the number
@@ -806,7 +806,7 @@ namespace RalsaZo.Business.Person
                                                                                                 isBlocked: null
                                                                                                );
 
-                    watch2.Stop();
+                    databaseWatch.Stop();
                 }
                 catch (Exception ex)
                 {
@@ -1068,13 +1068,13 @@ namespace RalsaZo.Business.Person
             font.IsBold = true;
 
             var cellStyle = wb.CreateCellStyle();
-            cellStyle.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyle.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyle.FillPattern = FillPattern.SolidForeground;
             cellStyle.Alignment = HorizontalAlignment.Center;
             cellStyle.SetFont(font);
 
             ICellStyle cellStyleServiceCode = wb.CreateCellStyle();
-            cellStyleServiceCode.FillForegroundColor = (short)NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
+            cellStyleServiceCode.FillForegroundColor = NPOI.HSSF.Util.HSSFColor.Grey25Percent.Index;
             cellStyleServiceCode.FillPattern = FillPattern.SolidForeground;
             cellStyleServiceCode.Alignment = HorizontalAlignment.Center;
 
@@ -1730,9 +1730,9 @@ namespace RalsaZo.Business.Person
                                    "</div>" +
                                "</div>";
 
-                StringBuilder bodyContentCredit = new StringBuilder();
+                StringBuilder bodyContentCreditOpen = new StringBuilder();
 
-                string itemContentCredit = "<div class=\"col-line\">" +
+                string itemContentCreditOpen = "<div class=\"col-line\">" +
                                          "<p class=\"col-text\">{0}</p>" +
                                          "<p class=\"col-text\">{1}</p>" +
                                          "<p class=\"col-text\">R$ {2}</p>" +
@@ -1741,15 +1741,15 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listToOpen)
                 {
-                    bodyContentCredit.AppendFormat(itemContentCredit, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditOpen.AppendFormat(itemContentCreditOpen, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                StringBuilder bodyContentCredit2 = new StringBuilder();
+                StringBuilder bodyContentCreditOverdue = new StringBuilder();
 
-                string itemContentCredit2 = "<div class=\"col-line\">" +
+                string itemContentCreditOverdue = "<div class=\"col-line\">" +
                                             "<p class=\"col-text\">{0}</p>" +
                                             "<p class=\"col-text\">{1}</p>" +
                                             "<p class=\"col-text\">R$ {2}</p>" +
@@ -1758,15 +1758,15 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listOverdue)
                 {
-                    bodyContentCredit2.AppendFormat(itemContentCredit2, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditOverdue.AppendFormat(itemContentCreditOverdue, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                StringBuilder bodyContentCredit3 = new StringBuilder();
+                StringBuilder bodyContentCreditPaid = new StringBuilder();
 
-                string itemContentCredit3 = "<div class=\"col-line\">" +
+                string itemContentCreditPaid = "<div class=\"col-line\">" +
                                             "<p class=\"col-text\">{0}</p>" +
                                             "<p class=\"col-text\">{1}</p>" +
                                             "<p class=\"col-text\">R$ {2}</p>" +
@@ -1775,13 +1775,13 @@ namespace RalsaZo.Business.Person
 
                 foreach (var item in listPaid)
                 {
-                    bodyContentCredit3.AppendFormat(itemContentCredit3, string.Format("{0:dd/MM/yyyy}", item.Date),
+                    bodyContentCreditPaid.AppendFormat(itemContentCreditPaid, string.Format("{0:dd/MM/yyyy}", item.Date),
                                                               HtmlText(item.Description),
                                                               item.Value.ToString("#,##0.00"),
                                                               item.Balance.ToString("#,##0.00"));
                 }
 
-                supplierPrintable.Credit = string.Format(content, bodyContentCredit.ToString(), bodyContentCredit2.ToString(), bodyContentCredit3.ToString());
+                supplierPrintable.Credit = string.Format(content, bodyContentCreditOpen.ToString(), bodyContentCreditOverdue.ToString(), bodyContentCreditPaid.ToString());
             }
 
             supplierPrintable.CurrentDate = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");

@@ -49,11 +49,11 @@ namespace RalsaZo.Business.Stock
             font.FontName = "Arial";
             font.IsBold = true;
 
-            var style1 = wb.CreateCellStyle();
-            style1.FillForegroundColor = 22;
-            style1.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
-            style1.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
-            style1.SetFont(font);
+            var headerCellStyle = wb.CreateCellStyle();
+            headerCellStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
+            headerCellStyle.FillPattern = NPOI.SS.UserModel.FillPattern.SolidForeground;
+            headerCellStyle.Alignment = NPOI.SS.UserModel.HorizontalAlignment.Center;
+            headerCellStyle.SetFont(font);
 
             List<ExportColumnInfo> columns = new List<ExportColumnInfo>();
             columns.Add(new ExportColumnInfo() { Name = "Data" });
@@ -67,7 +67,7 @@ namespace RalsaZo.Business.Stock
             {
                 var cell = row.CreateCell(x);
                 cell.SetCellValue(columns[x].Name);
-                cell.CellStyle = style1;
+                cell.CellStyle = headerCellStyle;
             }
 
             var result = new StockRoomDataAccess(installAttributes, logger).Export(searchTerm, itemID, movementTypeID, stockLocationID, movementDateFrom, movementDateTo).ToArray();
@@ -80,7 +80,7 @@ namespace RalsaZo.Business.Stock
                 row.CreateCell(0).SetCellValue(data.MovementDate.ToString("dd/MM/yyyy"));
                 row.CreateCell(1).SetCellValue(data.MovementType);
                 row.CreateCell(2).SetCellValue(data.Item);
-                row.CreateCell(3).SetCellValue((double)data.MovementQuantity);
+                row.CreateCell(3).SetCellValue(data.MovementQuantity);
                 if (data.InvoiceNumber.HasValue)
                 {
                     row.CreateCell(4).SetCellValue((double)data.InvoiceNumber);

@@ -491,20 +491,20 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                     int index = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
                     if (index != -1 && item.PartnersData[index].IsActive)
                     {
-                        Models.Partners.DeliveryApps.OpenDelivery.Item items = new Models.Partners.DeliveryApps.OpenDelivery.Item();
-                        items.id = item.ItemGuid(installAttributes.ClientId).ToString();
-                        items.name = item.Name;
-                        items.description = (!string.IsNullOrEmpty(item.Description) ? item.Description : item.Name);
-                        items.externalCode = items.id;
+                        Models.Partners.DeliveryApps.OpenDelivery.Item openDeliveryItem = new Models.Partners.DeliveryApps.OpenDelivery.Item();
+                        openDeliveryItem.id = item.ItemGuid(installAttributes.ClientId).ToString();
+                        openDeliveryItem.name = item.Name;
+                        openDeliveryItem.description = (!string.IsNullOrEmpty(item.Description) ? item.Description : item.Name);
+                        openDeliveryItem.externalCode = openDeliveryItem.id;
                         if (item.ImageURL != null)
                         {
-                            items.image = new Image
+                            openDeliveryItem.image = new Image
                             {
                                 URL = item.ImageURL
                             };
                         }
-                        items.unit = "un";
-                        openDeliveryItemList.Add(items);
+                        openDeliveryItem.unit = "un";
+                        openDeliveryItemList.Add(openDeliveryItem);
                         if (item.Groups != null)
                         {
                             item.Groups.ForEach(delegate (DeliveryAppsItemOptionGroup group)
@@ -515,28 +515,28 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                     {
                                         if (group.Options != null && group.Options.Any())
                                         {
-                                            int index1 = option.PartnersData.FindIndex((DeliveryAppsItemOptionPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
+                                            int partnerDataIndex = option.PartnersData.FindIndex((DeliveryAppsItemOptionPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
                                             // Options follow a different rule from items. An
                                             // option with no data for this partner is included,
                                             // and it is left out only when its partner data exists
                                             // and is inactive. Items, by contrast, need active
                                             // partner data to be included.
-                                            if (index1 <= -1 || option.PartnersData[index1].IsActive)
+                                            if (partnerDataIndex <= -1 || option.PartnersData[partnerDataIndex].IsActive)
                                             {
-                                                items = new Models.Partners.DeliveryApps.OpenDelivery.Item();
-                                                items.id = option.OptionGuid(installAttributes.ClientId).ToString();
-                                                items.name = option.Name;
-                                                items.description = (!string.IsNullOrEmpty(option.Description) ? option.Description : option.Name);
-                                                items.externalCode = items.id;
+                                                openDeliveryItem = new Models.Partners.DeliveryApps.OpenDelivery.Item();
+                                                openDeliveryItem.id = option.OptionGuid(installAttributes.ClientId).ToString();
+                                                openDeliveryItem.name = option.Name;
+                                                openDeliveryItem.description = (!string.IsNullOrEmpty(option.Description) ? option.Description : option.Name);
+                                                openDeliveryItem.externalCode = openDeliveryItem.id;
                                                 if (option.ImageURL != null)
                                                 {
-                                                    items.image = new Image
+                                                    openDeliveryItem.image = new Image
                                                     {
                                                         URL = option.ImageURL
                                                     };
                                                 }
-                                                items.unit = "un";
-                                                openDeliveryItemList.Add(items);
+                                                openDeliveryItem.unit = "un";
+                                                openDeliveryItemList.Add(openDeliveryItem);
                                             }
                                         }
                                     });
@@ -556,8 +556,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 deliveryAppscategory.Items.ForEach(delegate (DeliveryAppsItem item)
                 {
-                    int num = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
-                    if (num != -1 && item.PartnersData[num].IsActive)
+                    int partnerDataIndex = item.PartnersData.FindIndex((DeliveryAppsItemPartnerData itemPartner) => itemPartner.Partner == _account.Partner);
+                    if (partnerDataIndex != -1 && item.PartnersData[partnerDataIndex].IsActive)
                     {
                         Models.Partners.DeliveryApps.OpenDelivery.Itemoffer itemOffer = new Models.Partners.DeliveryApps.OpenDelivery.Itemoffer();
                         itemOffer.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
@@ -631,15 +631,15 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                                         // the same rule.
                                         if (index <= -1 || option.PartnersData[index].IsActive)
                                         {
-                                            Models.Partners.DeliveryApps.OpenDelivery.Option option2 = new Models.Partners.DeliveryApps.OpenDelivery.Option();
-                                            option2.id = option.OptionGuid(installAttributes.ClientId).ToString();
-                                            option2.itemId = option2.id;
-                                            option2.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
-                                            option2.price.value = ((GetValue(option, partnerEnum) <= 0m) ? GetOriginalValue(option, partnerEnum) : GetValue(option, partnerEnum));
-                                            option2.price.originalValue = ((GetOriginalValue(option, partnerEnum) <= 0m) ? GetValue(option, partnerEnum) : GetOriginalValue(option, partnerEnum));
-                                            option2.price.currency = "BRL";
-                                            option2.maxPermitted = group.MaximumQuantity;
-                                            openDeliveryOptionGroup.options.Add(option2);
+                                            Models.Partners.DeliveryApps.OpenDelivery.Option openDeliveryOption = new Models.Partners.DeliveryApps.OpenDelivery.Option();
+                                            openDeliveryOption.id = option.OptionGuid(installAttributes.ClientId).ToString();
+                                            openDeliveryOption.itemId = openDeliveryOption.id;
+                                            openDeliveryOption.price = new Models.Partners.DeliveryApps.OpenDelivery.Price();
+                                            openDeliveryOption.price.value = ((GetValue(option, partnerEnum) <= 0m) ? GetOriginalValue(option, partnerEnum) : GetValue(option, partnerEnum));
+                                            openDeliveryOption.price.originalValue = ((GetOriginalValue(option, partnerEnum) <= 0m) ? GetValue(option, partnerEnum) : GetOriginalValue(option, partnerEnum));
+                                            openDeliveryOption.price.currency = "BRL";
+                                            openDeliveryOption.maxPermitted = group.MaximumQuantity;
+                                            openDeliveryOptionGroup.options.Add(openDeliveryOption);
                                         }
                                     }
                                 });
@@ -691,30 +691,30 @@ namespace RalsaZo.Business.Partners.DeliveryApps
         {
             Auth();
             RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Company company = OpenDeliveryCompanyGet();
-            Notifiction<List<Service>> request = new Notifiction<List<Service>>("AVAILABLE", "SERVICE", company.services);
-            this.SendCompanyUpdatedInfo(request);
-            Notifiction<List<Availability>> request2 = new Notifiction<List<Availability>>("AVAILABLE", "AVAILABILITY", company.availabilities);
-            this.SendCompanyUpdatedInfo(request2);
+            Notifiction<List<Service>> serviceNotification = new Notifiction<List<Service>>("AVAILABLE", "SERVICE", company.services);
+            this.SendCompanyUpdatedInfo(serviceNotification);
+            Notifiction<List<Availability>> availabilityNotification = new Notifiction<List<Availability>>("AVAILABLE", "AVAILABILITY", company.availabilities);
+            this.SendCompanyUpdatedInfo(availabilityNotification);
         }
 
         public override void MenuUpdate()
         {
             Auth();
             RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Company company = OpenDeliveryCompanyGet();
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>> request = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>>("AVAILABLE", "MENU", company.menus);
-            this.SendCompanyUpdatedInfo(request);
-            Notifiction<List<Category>> request2 = new Notifiction<List<Category>>("AVAILABLE", "CATEGORY", company.categories);
-            this.SendCompanyUpdatedInfo(request2);
-            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>> request3 = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>>("AVAILABLE", "ITEM", company.items);
-            this.SendCompanyUpdatedInfo(request3);
-            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>> request4 = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>>("AVAILABLE", "ITEM_OFFER", company.itemOffers);
-            this.SendCompanyUpdatedInfo(request4);
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>> request5 = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>>("AVAILABLE", "OPTION_GROUP", company.optionGroups);
-            this.SendCompanyUpdatedInfo(request5);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>> menuNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Menu>>("AVAILABLE", "MENU", company.menus);
+            this.SendCompanyUpdatedInfo(menuNotification);
+            Notifiction<List<Category>> categoryNotification = new Notifiction<List<Category>>("AVAILABLE", "CATEGORY", company.categories);
+            this.SendCompanyUpdatedInfo(categoryNotification);
+            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>> itemNotification = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Item>>("AVAILABLE", "ITEM", company.items);
+            this.SendCompanyUpdatedInfo(itemNotification);
+            Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>> itemOfferNotification = new Notifiction<List<Models.Partners.DeliveryApps.OpenDelivery.Itemoffer>>("AVAILABLE", "ITEM_OFFER", company.itemOffers);
+            this.SendCompanyUpdatedInfo(itemOfferNotification);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>> optionGroupNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup>>("AVAILABLE", "OPTION_GROUP", company.optionGroups);
+            this.SendCompanyUpdatedInfo(optionGroupNotification);
             // Options are not a separate list on the company. They are flattened out of every
             // option group, so an option used by two groups is sent twice.
-            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>> request6 = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>>("AVAILABLE", "OPTION", company.optionGroups.SelectMany((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup x) => x.options).ToList());
-            this.SendCompanyUpdatedInfo(request6);
+            Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>> optionNotification = new Notifiction<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Option>>("AVAILABLE", "OPTION", company.optionGroups.SelectMany((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OptionGroup x) => x.options).ToList());
+            this.SendCompanyUpdatedInfo(optionNotification);
         }
 
         private void SendCompanyUpdatedInfo(object obj)
@@ -770,7 +770,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent> list = GetResponseAPI<List<RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent>, string>(getEventURL(), Method.Get, null, ERROR_ORDER_NEW, headers);
                 if (list != null && list.Count > 0)
                 {
-                    List<DeliveryAppsOrderEvent> list2 = new List<DeliveryAppsOrderEvent>();
+                    List<DeliveryAppsOrderEvent> deliveryAppsOrderEvents = new List<DeliveryAppsOrderEvent>();
                     foreach (RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.OrderEvent item in list)
                     {
                         DeliveryAppsOrderEvent deliveryAppsOrderEvent = new DeliveryAppsOrderEvent();
@@ -788,9 +788,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         {
                             logger.WriteError(null, "Invalid Event Type: " + item.eventType, "Order Event: " + JsonHelper.Serialize(item), MethodBase.GetCurrentMethod());
                         }
-                        list2.Add(deliveryAppsOrderEvent);
+                        deliveryAppsOrderEvents.Add(deliveryAppsOrderEvent);
                     }
-                    return list2;
+                    return deliveryAppsOrderEvents;
                 }
             }
             return null;
@@ -810,7 +810,6 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             deliveryAppsOrder.OrderExternalCode = order.id;
             deliveryAppsOrder.CreatedAt = order.createdAt;
             deliveryAppsOrder.Observations = order.extraInfo;
-            DeliveryAppsOrder deliveryAppsOrder2 = deliveryAppsOrder;
             decimal subTotal;
             // The partner's itemsPrice is used when present. Otherwise the subtotal is the sum of
             // item totals. For example, items of 20.00 and 15.50 give 35.50.
@@ -822,7 +821,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             {
                 subTotal = order.items.Sum((RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.ItemOrder x) => x.totalPrice.value);
             }
-            deliveryAppsOrder2.SubTotal = subTotal;
+            deliveryAppsOrder.SubTotal = subTotal;
             deliveryAppsOrder.TotalOrder = order.total.orderAmount.value;
             deliveryAppsOrder.Discount = order.total.discount.value;
             if (order.otherFees != null)
@@ -1040,8 +1039,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         public List<DeliveryAppsOrderPayment> AddDeliveryAppsOrderPayment(RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Payments payments)
         {
-            List<DeliveryAppsPaymentType> list = null;
-            List<DeliveryAppsOrderPayment> list2 = new List<DeliveryAppsOrderPayment>();
+            List<DeliveryAppsPaymentType> paymentTypes = null;
+            List<DeliveryAppsOrderPayment> orderPayments = new List<DeliveryAppsOrderPayment>();
             foreach (RalsaZo.Models.Partners.DeliveryApps.OpenDelivery.Method method in payments.methods)
             {
                 DeliveryAppsOrderPayment paymentOrder = new DeliveryAppsOrderPayment();
@@ -1059,21 +1058,21 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 if (!string.IsNullOrEmpty(payments.prepaid.ToString()))
                 {
                     paymentOrder.Code = _account.PaymentTypeID.ToString();
-                    list2.Add(paymentOrder);
+                    orderPayments.Add(paymentOrder);
                     continue;
                 }
-                if (list == null)
+                if (paymentTypes == null)
                 {
-                    list = new DeliveryAppsBusiness(installAttributes, logger).PaymentTypeList(_account.Partner);
+                    paymentTypes = new DeliveryAppsBusiness(installAttributes, logger).PaymentTypeList(_account.Partner);
                 }
                 // Payment types are loaded once per order and matched to the mapped name without
                 // regard to case. If nothing matches, the code falls back to "1".
-                DeliveryAppsPaymentType deliveryAppsPaymentType = list.FirstOrDefault((DeliveryAppsPaymentType pt) => pt.PartnerPaymentTypeID?.Equals(paymentOrder.Name, StringComparison.CurrentCultureIgnoreCase) ?? false);
+                DeliveryAppsPaymentType deliveryAppsPaymentType = paymentTypes.FirstOrDefault((DeliveryAppsPaymentType pt) => pt.PartnerPaymentTypeID?.Equals(paymentOrder.Name, StringComparison.CurrentCultureIgnoreCase) ?? false);
                 paymentOrder.Code = ((deliveryAppsPaymentType == null) ? "1" : deliveryAppsPaymentType.PaymentTypeID.ToString());
                 paymentOrder.Name = deliveryAppsPaymentType.PartnerPaymentTypeName?.ToUpper();
-                list2.Add(paymentOrder);
+                orderPayments.Add(paymentOrder);
             }
-            return list2;
+            return orderPayments;
         }
 
         private string PaymentMethod(string method)
@@ -1219,14 +1218,14 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
         protected override RestClient GetApiClient(bool skipType = false, bool skipAuth = false, bool Authentication = false)
         {
-            string base2 = _config.Url;
+            string baseUrl = _config.Url;
             if (Authentication)
             {
                 // Token requests use UrlAuthorization. For one partner the constructor sets this
                 // to the same value as Url.
-                base2 = _config.UrlAuthorization;
+                baseUrl = _config.UrlAuthorization;
             }
-            RestClient restClient = new RestClient(base2);
+            RestClient restClient = new RestClient(baseUrl);
             if (!skipAuth)
             {
                 // Requests use the stored token unless skipAuth is set. If the token is null at

@@ -576,8 +576,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
             // The result is fixed and does not depend on the request: one item worth 2 points,
             // hold id "1", success.
             items.Add(new SaleItems { TotalPoints = 2 });
-            var result = new RalsaZo.Models.Partners.FidelityProgram.SaleFidelity { Items = items, TransactionHoldId = "1", Success = true };
-            return result;
+            return new RalsaZo.Models.Partners.FidelityProgram.SaleFidelity { Items = items, TransactionHoldId = "1", Success = true };
         }
         public override SaleFidelity SendSale(RalsaZo.Models.Pos.Coupon coupon, string invoiceJson = null, string transactionCode = null, string id = null)
         {
@@ -687,12 +686,12 @@ namespace RalsaZo.Business.Partners.SuperTroco
                     // Both sku and ean carry the internal item id.
                     newItem.sku = item.ItemID.ToString();
                     newItem.ean = item.ItemID.ToString();
-                    newItem.quantity = (double)(decimal)item.Amount;
-                    newItem.unitPrice = (double)(decimal)item.Value;
-                    newItem.itemPrice = (double)(decimal)item.Total;
+                    newItem.quantity = (double)item.Amount;
+                    newItem.unitPrice = (double)item.Value;
+                    newItem.itemPrice = (double)item.Total;
                     newItem.supplierIdentification = coupon.Client.Cpf.GetNumericCharacters();
                     newItem.name = item.Item.Name;
-                    newItem.discount = (double)(decimal)item.Discount;
+                    newItem.discount = (double)item.Discount;
                     result.Add(newItem);
                 }
             }
@@ -707,7 +706,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
                 PurchasePaymentsView paymentView = new PurchasePaymentsView();
                 paymentView.bin = "";
                 paymentView.paymentType = choosePurchasePaymentType(item);
-                paymentView.amount = (double)(decimal)item.PaymentValue;
+                paymentView.amount = (double)item.PaymentValue;
                 paymentList.Add(paymentView);
             }
             return paymentList;
@@ -768,23 +767,23 @@ namespace RalsaZo.Business.Partners.SuperTroco
             decimal amountCanceledPoints;
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived) != null)
             {
-                pointsReceived = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived).ConfigValue + Convert.ToDecimal(Credit);
+                pointsReceived = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.PointsReceived).ConfigValue + Credit;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.PointsReceived, pointsReceived.ToString());
             }
             else
             {
-                pointsReceived = Convert.ToDecimal(Credit);
+                pointsReceived = Credit;
                 fidelityProgram.CompanyPartnerConfigValueInsert(PartnersEnum.SuperTroco, PointsValueTypeEnum.PointsReceived, pointsReceived.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Convert.ToDecimal(Credit);
+                amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Credit;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
             else
             {
-                amountCanceledPoints = Convert.ToDecimal(Credit);
+                amountCanceledPoints = Credit;
                 fidelityProgram.CompanyPartnerConfigValueInsert(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
         }
@@ -798,13 +797,13 @@ namespace RalsaZo.Business.Partners.SuperTroco
             // nothing is recorded for them.
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue - Convert.ToDecimal(CreditValue);
+                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue - CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints) != null)
             {
-                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue + Convert.ToDecimal(CreditValue);
+                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue + CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.DistributedPoints, pontosDistribuidos.ToString());
             }
         }
@@ -816,13 +815,13 @@ namespace RalsaZo.Business.Partners.SuperTroco
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints) != null)
             {
-                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + Convert.ToDecimal(CreditValue);
+                decimal amountCanceledPoints = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.AmountCanceledPoints).ConfigValue + CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.AmountCanceledPoints, amountCanceledPoints.ToString());
             }
 
             if (credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints) != null)
             {
-                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue - Convert.ToDecimal(CreditValue);
+                decimal pontosDistribuidos = credits.FirstOrDefault(obj => obj.ValueTypeID == (int)CreditValueTypeEnum.DistributedPoints).ConfigValue - CreditValue;
                 fidelityProgram.CompanyPartnerConfigValueUpdate(PartnersEnum.SuperTroco, PointsValueTypeEnum.DistributedPoints, pontosDistribuidos.ToString());
             }
         }

@@ -63,13 +63,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -174,13 +174,13 @@ namespace RalsaZo.Business.Report.Financial
             var headerStyle = workbook.CreateCellStyle();
             // The fill colours are indexed palette entries. The header style is centred, and the
             // totals style below is right-aligned. Both share the bold 12pt Arial font.
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -349,13 +349,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -509,13 +509,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -705,13 +705,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -859,13 +859,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
@@ -1022,8 +1022,7 @@ namespace RalsaZo.Business.Report.Financial
 
             // The UTF-8 byte order mark is prepended so that spreadsheet programs detect the
             // encoding of the accented text.
-            var results = System.Text.Encoding.UTF8.GetPreamble().Concat(fileContents).ToArray();
-            return results;
+            return System.Text.Encoding.UTF8.GetPreamble().Concat(fileContents).ToArray();
         }
         /// <summary>
         /// Exports bank slips. A null "received" is passed as is to the data access to select the
@@ -1057,13 +1056,13 @@ namespace RalsaZo.Business.Report.Financial
             style1.IsBold = true;
 
             var headerStyle = workbook.CreateCellStyle();
-            headerStyle.FillForegroundColor = 22;
+            headerStyle.FillForegroundColor = IndexedColors.Grey25Percent.Index;
             headerStyle.FillPattern = FillPattern.SolidForeground;
             headerStyle.Alignment = HorizontalAlignment.Center;
             headerStyle.SetFont(style1);
 
             var rowHeader = workbook.CreateCellStyle();
-            rowHeader.FillForegroundColor = 42;
+            rowHeader.FillForegroundColor = IndexedColors.LightGreen.Index;
             rowHeader.FillPattern = FillPattern.SolidForeground;
             rowHeader.Alignment = HorizontalAlignment.Right;
             rowHeader.SetFont(style1);
