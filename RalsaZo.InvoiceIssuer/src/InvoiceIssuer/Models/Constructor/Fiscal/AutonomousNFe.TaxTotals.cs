@@ -16,15 +16,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // Three working lists: state tax items, substitution items and service items. The two
             // loops below move entries between the first two, so every total after them depends on
             // that order.
-            List<InvoiceItemTax> list = getListIcms()?.Where(x => x != null).ToList();
-            List<InvoiceItemTax> list2 = getListIcmsSt()?.Where(x => x != null).ToList();
-            List<InvoiceItemTax> list3 = getListIssqn();
+            List<InvoiceItemTax> listIcms = getListIcms()?.Where(x => x != null).ToList();
+            List<InvoiceItemTax> listIcmsSt = getListIcmsSt()?.Where(x => x != null).ToList();
+            List<InvoiceItemTax> listIssqn = getListIssqn();
             List<InvoiceItemTax> stCopies = new List<InvoiceItemTax>();
 
             // A state tax item that also carries a substitution base gets a second,
             // substitution-only entry built from its substitution fields, so its substitution
             // amounts are totalled with the substitution list.
-            foreach (InvoiceItemTax icmsTax in list)
+            foreach (InvoiceItemTax icmsTax in listIcms)
             {
                 if (icmsTax.BcST.HasValue)
                 {
@@ -42,23 +42,23 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // The index advances only when the current entry stays. A removal shifts the next
             // entry into the same slot, so running the original count of passes looks at every
             // starting entry exactly once.
-            int num = 0;
-            int count = list2.Count;
-            List<InvoiceItemTax> list4 = new List<InvoiceItemTax>();
-            bool num2 = false;
+            int index = 0;
+            int count = listIcmsSt.Count;
+            List<InvoiceItemTax> movedWithStBase = new List<InvoiceItemTax>();
+            bool anyMovedWithStBase = false;
             for (var i = 0; i < count; i++)
             {
-                InvoiceItemTax invoiceItemTax = list2[num];
+                InvoiceItemTax invoiceItemTax = listIcmsSt[index];
                 // An entry in the substitution list with a positive own base is moved to the state
                 // list, so its base and tax count in the state totals.
                 if (invoiceItemTax.Bc.HasValue && invoiceItemTax.Bc.Value > 0)
                 {
-                    list2.Remove(invoiceItemTax);
-                    list.Add(invoiceItemTax);
+                    listIcmsSt.Remove(invoiceItemTax);
+                    listIcms.Add(invoiceItemTax);
 
                     if (!invoiceItemTax.BcST.HasValue || invoiceItemTax.BcST.Value <= 0)
                     {
-                        list2.Remove(invoiceItemTax);
+                        listIcmsSt.Remove(invoiceItemTax);
                         continue;
                     }
 
@@ -66,34 +66,34 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     // list becomes just those entries (see below). If none has, the list keeps
                     // only the entries that were never moved, meaning those with no positive own
                     // base.
-                    num2 = true;
-                    list4.Add(invoiceItemTax);
-                    list2.Remove(invoiceItemTax);
+                    anyMovedWithStBase = true;
+                    movedWithStBase.Add(invoiceItemTax);
+                    listIcmsSt.Remove(invoiceItemTax);
 
                     continue;
                 }
 
-                num++;
+                index++;
             }
 
-            if (num2)
+            if (anyMovedWithStBase)
             {
-                list2 = list4;
+                listIcmsSt = movedWithStBase;
             }
 
-            list2.AddRange(stCopies);
+            listIcmsSt.AddRange(stCopies);
 
             if (_invoice.Items != null) {
                 // The service value total is always written as zero. Only the service tax and its
                 // base come from the service items.
                 IssqnTotalServiceValue = NumericTools.FormatDecimalEN(0.0, 15, 2);
-                IssqnTotalTaxValue = NumericTools.FormatDecimalEN(list3.Sum((InvoiceItemTax tax) => tax.Tax ?? 0.0), 15, 2);
-                IssqnCalculationBase = NumericTools.FormatDecimalEN(list3.Sum((InvoiceItemTax tax) => tax.Bc ?? 0.0), 15, 2);
+                IssqnTotalTaxValue = NumericTools.FormatDecimalEN(listIssqn.Sum((InvoiceItemTax tax) => tax.Tax ?? 0.0), 15, 2);
+                IssqnCalculationBase = NumericTools.FormatDecimalEN(listIssqn.Sum((InvoiceItemTax tax) => tax.Bc ?? 0.0), 15, 2);
 
-                if (list2 != null)
+                if (listIcmsSt != null)
                 {
-                    num = 0;
-                    count = list2.Count;
+                    index = 0;
+                    count = listIcmsSt.Count;
                     // Same fixed-count, fixed-index walk as above. Each entry with a positive
                     // substitution base is swapped for a new entry whose Bc and Tax hold its
                     // substitution values. The new entry goes on the end and has no substitution
@@ -101,11 +101,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     // from reaching it.
                     for (var i = 0; i < count; i++)
                     {
-                        InvoiceItemTax invoiceItemTax = list2[num];
+                        InvoiceItemTax invoiceItemTax = listIcmsSt[index];
                         if (invoiceItemTax.BcST.HasValue && invoiceItemTax.BcST.Value > 0)
                         {
-                            list2.Remove(invoiceItemTax);
-                            list2.Add(new InvoiceItemTax
+                            listIcmsSt.Remove(invoiceItemTax);
+                            listIcmsSt.Add(new InvoiceItemTax
                             {
                                 Bc = invoiceItemTax.BcST,
                                 Tax = invoiceItemTax.SubstituteTax,
@@ -116,7 +116,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             continue;
                         }
 
-                        num++;
+                        index++;
                     }
 
                     // Entries with these CST codes are left out of the state base total. The next
@@ -125,35 +125,35 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     int[] cstBcIcmsFree = new int[3] { 41, 40, 102 };
                     int[] cstVIcmsFree = new int[2] { 41, 53 };
 
-                    IcmsTotvBC = NumericTools.FormatDecimalEN((from c in list
+                    IcmsTotvBC = NumericTools.FormatDecimalEN((from c in listIcms
                                                                where !cstBcIcmsFree.Contains(c.Cst ?? 0)
                                                                select c.Bc ?? 0.0).Sum(), 15, 2);
-                    IcmsTotvICMS = NumericTools.FormatDecimalEN((from c in list
+                    IcmsTotvICMS = NumericTools.FormatDecimalEN((from c in listIcms
                                                                  where !cstVIcmsFree.Contains(c.Cst ?? 0)
                                                                  select c.Tax ?? 0.0).Sum(), 15, 2);
 
-                    var icmsTotvICMSDesonNumber = list.Sum(c => c.TaxExemptionValue ?? 0.0);
+                    var icmsTotvICMSDesonNumber = listIcms.Sum(c => c.TaxExemptionValue ?? 0.0);
                     IcmsTotvICMSDeson = NumericTools.FormatDecimalEN(icmsTotvICMSDesonNumber, 15, 2);
 
-                    var icmsTotvICMSDeferralNumber = list.Sum(x => x.DeferralValue ?? 0.0);
+                    var icmsTotvICMSDeferralNumber = listIcms.Sum(x => x.DeferralValue ?? 0.0);
                     IcmsTotvICMSDeferral = NumericTools.FormatDecimalEN(icmsTotvICMSDeferralNumber, 15, 2);
-                    var icmsTotpICMSDeferral = list.Sum(x => x.DeferralAliquote ?? 0.0);
+                    var icmsTotpICMSDeferral = listIcms.Sum(x => x.DeferralAliquote ?? 0.0);
                     IcmsTotpICMSDeferral = NumericTools.FormatDecimalEN(icmsTotpICMSDeferral, 15, 2);
 
-                    var icmsTotpBCSinglePhase = list.Sum(x => x.BcSinglePhase ?? 0.0);
+                    var icmsTotpBCSinglePhase = listIcms.Sum(x => x.BcSinglePhase ?? 0.0);
                     IcmsTotpBCSinglePhase = NumericTools.FormatDecimalEN(icmsTotpBCSinglePhase, 15, 2);
-                    var icmsTotpSinglePhase = list.Sum(x => (x.TaxSinglePhase ?? 0.0));
+                    var icmsTotpSinglePhase = listIcms.Sum(x => (x.TaxSinglePhase ?? 0.0));
                     IcmsTotpSinglePhase = NumericTools.FormatDecimalEN(icmsTotpSinglePhase, 15, 2);
 
-                    var icmsTotpBCSinglePhaseRetained = list.Sum(x => x.BcSinglePhaseRetained ?? 0.0);
+                    var icmsTotpBCSinglePhaseRetained = listIcms.Sum(x => x.BcSinglePhaseRetained ?? 0.0);
                     IcmsTotpBCSinglePhaseRetained = NumericTools.FormatDecimalEN(icmsTotpBCSinglePhaseRetained, 15, 2);
-                    var icmsTotpSinglePhaseRetained = list.Sum(x => (x.TaxRetained ?? 0.0));
+                    var icmsTotpSinglePhaseRetained = listIcms.Sum(x => (x.TaxRetained ?? 0.0));
                     IcmsTotpSinglePhaseRetained = NumericTools.FormatDecimalEN(icmsTotpSinglePhaseRetained, 15, 2);
 
                     // Each item is rounded to 2 places with banker's rounding before summing, not
                     // after. For example, base 200 at rate 18 gives 36.00 per item. Rounding per
                     // item keeps the total equal to the sum of the printed item values.
-                    var icmsTotvICMSOpDeferral = list.Sum(x => Math.Round(x.Bc.GetValueOrDefault(0) * (x.Aliq.GetValueOrDefault(0) / 100), 2, MidpointRounding.ToEven));
+                    var icmsTotvICMSOpDeferral = listIcms.Sum(x => Math.Round(x.Bc.GetValueOrDefault(0) * (x.Aliq.GetValueOrDefault(0) / 100), 2, MidpointRounding.ToEven));
                     IcmsTotvICMSOpDeferral = NumericTools.FormatDecimalEN(icmsTotvICMSOpDeferral, 15, 2);
 
                     double fcpHolder = 0.0;
@@ -201,7 +201,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                                             if (_invoice.IcmsContributorTypeID == 1)
                                             {
-                                                fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                                                fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                                             }
                                         }
                                         else
@@ -222,7 +222,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                                             if (fedIcms.Where(x => x.Cst == 60 || x.Cst == 500).ToList().Count > 0)
                                             {
-                                                fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                                                fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                                             }
                                         }
                                     }
@@ -232,7 +232,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                         IcmsTotvICMSUFDest = NumericTools.FormatDecimalEN(0.0, 15, 2);
                                         IcmsTotvICMSUFRemet = NumericTools.FormatDecimalEN(0.0, 15, 2);
 
-                                        fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                                        fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                                     }
                                 }
                                 else
@@ -241,7 +241,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                     IcmsTotvICMSUFDest = NumericTools.FormatDecimalEN(0.0, 15, 2);
                                     IcmsTotvICMSUFRemet = NumericTools.FormatDecimalEN(0.0, 15, 2);
 
-                                    fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                                    fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                                 }
                             }
                             else
@@ -250,7 +250,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                 IcmsTotvICMSUFDest = NumericTools.FormatDecimalEN(0.0, 15, 2);
                                 IcmsTotvICMSUFRemet = NumericTools.FormatDecimalEN(0.0, 15, 2);
 
-                                fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                                fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                             }
                         }
                         else
@@ -259,7 +259,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             IcmsTotvICMSUFDest = NumericTools.FormatDecimalEN(0.0, 15, 2);
                             IcmsTotvICMSUFRemet = NumericTools.FormatDecimalEN(0.0, 15, 2);
 
-                            fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                            fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                         }
                     }
                     else
@@ -269,14 +269,14 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         IcmsTotvICMSUFRemet = NumericTools.FormatDecimalEN(0.0, 15, 2);
 
 
-                        fcpHolder = list.Sum(c => c.Fcp ?? 0.0);
+                        fcpHolder = listIcms.Sum(c => c.Fcp ?? 0.0);
                     }
 
-                    var fcpST = list2.Sum(c => c.Fcp ?? 0.0);
+                    var fcpST = listIcmsSt.Sum(c => c.Fcp ?? 0.0);
 
                     // The substitution fund total is written only when the substitution list has a
                     // positive base or tax. Otherwise it is zero even if Fcp values exist.
-                    if (list2.Sum(c => c.Bc ?? 0.0) > 0 || list2.Sum(c => c.Tax ?? 0.0) > 0) //se for diferente de zero apenas preenche
+                    if (listIcmsSt.Sum(c => c.Bc ?? 0.0) > 0 || listIcmsSt.Sum(c => c.Tax ?? 0.0) > 0) //se for diferente de zero apenas preenche
                     {
                         IcmsTotvFCPST = NumericTools.FormatDecimalEN(fcpST, 15, 2);
                     }
@@ -287,7 +287,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                     // Likewise, the own fund total shows only when the state items carry positive
                     // tax. TotalFCP below still adds both fund sums without these checks.
-                    if (list.Sum(c => c.Tax ?? 0.0) > 0) //se for diferente de zero apenas preenche
+                    if (listIcms.Sum(c => c.Tax ?? 0.0) > 0) //se for diferente de zero apenas preenche
                     {
                         IcmsTotvFCP = NumericTools.FormatDecimalEN(fcpHolder, 15, 2);
                     }
@@ -298,16 +298,16 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                     // CST 500 entries are left out of the substitution base and value. Their
                     // values were already reported as retained amounts.
-                    IcmsTotvBCST = NumericTools.FormatDecimalEN((from c in list2
+                    IcmsTotvBCST = NumericTools.FormatDecimalEN((from c in listIcmsSt
                                                                  where c.Cst != 500
                                                                  select c.Bc ?? 0.0).Sum(), 15, 2);
-                    icmsTotvST = (from c in list2
+                    icmsTotvST = (from c in listIcmsSt
                                   where c.Cst != 500
                                   select c.Tax ?? 0.0).Sum();
                     IcmsTotvST = NumericTools.FormatDecimalEN(icmsTotvST, 15, 2);
                     TotalFCP = NumericTools.FormatDecimalEN(fcpHolder + fcpST, 15, 2);
 
-                    IcmsTotvFCPSTRet = NumericTools.FormatDecimalEN(list2!.Sum(x => x.vFCPSTRet ?? 0.0), 15, 2);
+                    IcmsTotvFCPSTRet = NumericTools.FormatDecimalEN(listIcmsSt!.Sum(x => x.vFCPSTRet ?? 0.0), 15, 2);
 
                     IcmsTotvProd = NumericTools.FormatDecimalEN(_invoice.ProductTotal, 15, 2);
                     IcmsTotvFrete = NumericTools.FormatDecimalEN(_invoice.Shipping, 15, 2);
@@ -410,7 +410,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     // The issuer's substitution state registration is cleared when there are no
                     // substitution entries, for IBS/CBS-exclusive taxpayers, and for simplified
                     // type-2 DANFE output.
-                    if ((list2 == null) || (list2.Count <= 0) || _invoice.Company!.IbsCbsExclusiveTaxpayer || IsDanfeSimplifiedType2)
+                    if ((listIcmsSt == null) || (listIcmsSt.Count <= 0) || _invoice.Company!.IbsCbsExclusiveTaxpayer || IsDanfeSimplifiedType2)
                     {
                         CompanyIEST = string.Empty;
                     }
