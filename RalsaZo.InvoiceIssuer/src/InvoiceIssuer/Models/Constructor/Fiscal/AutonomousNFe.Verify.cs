@@ -105,10 +105,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         /// </summary>
         private void generateNewInvoiceKey()
         {
-            // Despite the name, this holds the model code (65 or 55) and goes after the CNPJ; cNF
-            // holds the state code that leads the key.
-            string cUF = _invoice.InvoiceModel == EnumInvoiceModel.NFCe ? "65" : "55";
-            string cNF = _invoice.CompanyFatAddress.StateIbgeCode.ToString().PadLeft(2, '0'); // UF
+            string mod = _invoice.InvoiceModel == EnumInvoiceModel.NFCe ? "65" : "55";
+            string cUF = _invoice.CompanyFatAddress.StateIbgeCode.ToString().PadLeft(2, '0'); // UF
             string dh = _invoice.IssueDate.Value.ToString("yyMM"); // AAMM DATA DE EMISSÃO
             string cnpj = StringTools.RemoveSpecialCharacters(_invoice.Company.Cnpj, false, true, false, false, "").ToUpperInvariant().PadLeft(14, '0');
             string serie = _invoice.InvoiceSerie.PadLeft(3, '0');
@@ -123,7 +121,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             if (_invoice.InInquireDanfe)
                 cod = $"{_invoice.OriginID.ToString().Substring(0, 1)}{_invoice.OriginKey.ToString().PadLeft(7, '0')}";
 
-            string key = $"{cNF}{dh}{cnpj}{cUF}{serie}{numeroNf}{tpEmis}{cod}";
+            string key = $"{cUF}{dh}{cnpj}{mod}{serie}{numeroNf}{tpEmis}{cod}";
 
             int soma = 0;
             // Weights run 4,3,2,9,…,2 from left to right over the first 43 characters; every
@@ -145,7 +143,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             if (soma % 11 < 2)
                 cDV = 0;
 
-            _invoice.Danfe = $"{cNF}{dh}{cnpj}{cUF}{serie}{numeroNf}{tpEmis}{cod}{cDV}";
+            _invoice.Danfe = $"{cUF}{dh}{cnpj}{mod}{serie}{numeroNf}{tpEmis}{cod}{cDV}";
         }
         #endregion
     }
