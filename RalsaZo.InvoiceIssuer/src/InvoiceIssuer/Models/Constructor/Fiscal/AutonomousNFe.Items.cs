@@ -167,25 +167,25 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             aliquotBasicICMSST = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 4)).Aliq);
                             aliquotICMSST = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 4)).Tax);
                         }
-                        double? aliquotICMSDifa = 0;
-                        double? baseICMSDifa = 0;
-                        double? aliquotICMSFCP = 0;
-                        // Despite their names, the three values hold Aliq, Bc and Tax of the first
+                        double? icmsAliq = 0;
+                        double? icmsBc = 0;
+                        double? icmsTax = 0;
+                        // The three values hold Aliq, Bc and Tax of the first
                         // entry with TaxTributeID 1. The record fields below are filled from them
                         // under other names.
                         if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1))
                         {
-                            aliquotICMSDifa = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Aliq);
-                            baseICMSDifa = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Bc);
-                            aliquotICMSFCP = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Tax);
+                            icmsAliq = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Aliq);
+                            icmsBc = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Bc);
+                            icmsTax = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Tax);
                         }
 
 
-                        var itemTaxX = item.InvoiceItemTaxList.FirstOrDefault(tax => tax.TaxTributeID == 1);
+                        var icmsItemTax = item.InvoiceItemTaxList.FirstOrDefault(tax => tax.TaxTributeID == 1);
                         // The CST turns into a string only when an entry with TaxTributeID 1
                         // exists. The result is an empty string when the entry is missing or its
                         // text is empty.
-                        string monophasicCST = string.IsNullOrEmpty(itemTaxX == null ? null : Convert.ToString(itemTaxX.Cst)) ? "" : itemTaxX == null ? null : Convert.ToString(itemTaxX.Cst);
+                        string monophasicCST = string.IsNullOrEmpty(icmsItemTax == null ? null : Convert.ToString(icmsItemTax.Cst)) ? "" : icmsItemTax == null ? null : Convert.ToString(icmsItemTax.Cst);
 
                         // The item itself is mutated. An NFCe fuel item with CST 60 and a CFOP
                         // starting with "51" is rewritten to 5405 before vCFOP reads it. A CFOP
@@ -203,9 +203,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // The three values are emitted only when TargetIssueCode is "4" or the
                         // company CRT is neither 1 nor 4, and only when the source is positive.
                         // Otherwise they are 0 and their fields come out empty.
-                        double vFCPUFDest = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (aliquotICMSDifa ?? 0d) > 0) ? (aliquotICMSDifa ?? 0d) : 0;
-                        double difa = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (baseICMSDifa ?? 0d) > 0) ? (baseICMSDifa ?? 0d) : 0;
-                        double vIPIDevol = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (aliquotICMSFCP ?? 0d) > 0) ? (aliquotICMSFCP ?? 0d) : 0;
+                        double vFCPUFDest = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (icmsAliq ?? 0d) > 0) ? (icmsAliq ?? 0d) : 0;
+                        double difa = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (icmsBc ?? 0d) > 0) ? (icmsBc ?? 0d) : 0;
+                        double vIPIDevol = ((_invoice.TargetIssueCode == "4" || (_invoice.CompanyCrt != 1 && _invoice.CompanyCrt != 4)) && (icmsTax ?? 0d) > 0) ? (icmsTax ?? 0d) : 0;
 
                         // The internal code takes precedence over the catalog barcode. When the
                         // internal code is empty and no catalog item exists, the value is empty.
