@@ -32,7 +32,7 @@ namespace RalsaZo.Business.Partners.FitBank
 
                 // A failed download gives null instead of an exception. The method then returns
                 // null and uploads nothing.
-                byte[] fileInBytes = PDF.DownloadPdfAsync(urlRecibo);
+                byte[] fileInBytes = PDF.DownloadPdf(urlRecibo);
 
                 if (fileInBytes == null)
                     return null;

@@ -573,10 +573,10 @@ namespace RalsaZo.Utils
         }
 
         /// <summary>
-        /// Despite its name this blocks on the request; the HTTP status is not checked, so an error
+        /// This blocks on the request; the HTTP status is not checked, so an error
         /// page body is returned as bytes.
         /// </summary>
-        public static byte[] DownloadPdfAsync(string pdfUrl)
+        public static byte[] DownloadPdf(string pdfUrl)
         {
             using (HttpClient client = new HttpClient())
             {
