@@ -193,7 +193,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 // the layout or date rules keep CEST out of its own element.
                 bool forceAddCest = false;
                 int[] cstSubstituicao = { 201, 202, 203, 900 };
-                if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1 && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
+                if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
                 {
                     // The CEST goes into its own prod element only when the layout version, read
                     // as a dot-decimal number, is at least 0.08 and the
@@ -226,7 +226,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 // This wider list adds 500 and 60, so these CSTs also require a CEST. A missing
                 // CEST throws here, while the block above skips silently when CEST is empty.
                 cstSubstituicao = new int[] { 201, 202, 203, 500, 900, 60 };
-                if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1 && cstSubstituicao.Contains(x.Cst.Value)))
+                if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS && cstSubstituicao.Contains(x.Cst.Value)))
                 {
                     if (string.IsNullOrEmpty(item.CestCode))
                     {
@@ -456,7 +456,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
             List<InvoiceItemTax> icmsCredit = new List<InvoiceItemTax>();
 
             // All ICMS entries from every item are collected to build the credit notice.
-            request.invoice.Items.ForEach(x => icmsCredit.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 1)));
+            request.invoice.Items.ForEach(x => icmsCredit.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS)));
 
             if (icmsCredit.Count > 0)
             {

@@ -2543,7 +2543,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         private List<object> getListTax(InvoiceItem item)
         {
             List<object> ListTax = new List<object>();
-            InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);//Tipo 1 é de ICMS
+            InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);//Tipo 1 é de ICMS
 
             // CRT "1" or "4" always produces the Simples Nacional group, whatever the item's tax
             // is.
@@ -2776,7 +2776,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> icms = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => !x.IsCfopST).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
             return icms;
         }
@@ -2795,7 +2795,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
             _invoice.Items.Where(x => x.IsCfopST).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;

@@ -446,7 +446,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                                     : string.Empty;
                     }
 
-                    double? itemAliq = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Aliq;
+                    double? itemAliq = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Aliq;
 
                     string taxationCode = !string.IsNullOrEmpty(item.InternalCode)
                                                 ? item.InternalCode.FormatMaxLength(60, true)
@@ -457,15 +457,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     string valor = item.Value.FormatDecimalEN(21, 4);
                     string unidadeMedida = !string.IsNullOrEmpty(item.ItemUnit?.Code) ? item.ItemUnit.Code.RemoveSpecialCharacters(removeAccents: false, removeLineEnter: true, removeDash: false, removeDotComa: false, neverRemove: "").FormatMaxLength(6, false) : string.Empty;
                     string unidadeDeducao = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? "0.00" : string.Empty;
-                    string codigoMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Cnae.RemoveSpecialCharacters(removeAccents: true, removeLineEnter: true, removeDash: true, removeDotComa: true, neverRemove: "") : string.Empty;
-                    string descricaoDoCodigoOuAtividadeMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.ActivityCode : string.Empty;
-                    string aliquotaItemListaServico = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Tax != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Tax.Value.FormatDecimalEN(15, 2) : null;
+                    string codigoMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Cnae.RemoveSpecialCharacters(removeAccents: true, removeLineEnter: true, removeDash: true, removeDotComa: true, neverRemove: "") : string.Empty;
+                    string descricaoDoCodigoOuAtividadeMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.ActivityCode : string.Empty;
+                    string aliquotaItemListaServico = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Tax != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).Tax.Value.FormatDecimalEN(15, 2) : null;
                     string valorDesconto = item.Discount.FormatDecimalEN(15, 2).ToString();
                     string aliquotaIss = itemAliq != null ? (itemAliq.GetValueOrDefault(0) / 100).FormatDecimalEN(15, 2) : "0.00";
 
                     string valorTotalLiquido = (item.Amount * item.Value).FormatDecimalEN(21, 2);
-                    string baseCalculoIss = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.Bc != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6).Bc.Value.FormatDecimalEN(15, 2) : null;
-                    string codigoAtividade = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 6)?.ActivityCode;
+                    string baseCalculoIss = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Bc != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).Bc.Value.FormatDecimalEN(15, 2) : null;
+                    string codigoAtividade = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.ActivityCode;
                     string codigoCidade = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? _invoice.CompanyFatAddress.CityIbgeCode.ToString() : string.Empty;
                     string valorDeducao = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? (item.Amount * item.Value).FormatDecimalEN(21, 2) : string.Empty;
                     string percentualDedutivel = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? "0.0000" : string.Empty;
@@ -513,37 +513,37 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             CalcBasis = (_invoice.ServiceTotal - _invoice.Deduction - _invoice.Discount).FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxPis = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxPis.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 2).ToList()));
+            _invoice.Items.ForEach(x => taxPis.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.PIS).ToList()));
             double taxPisValue = taxPis.Sum(x => x.Tax.GetValueOrDefault());
 			PISValue = taxPisValue.FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxCofins = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxCofins.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 3).ToList()));
+            _invoice.Items.ForEach(x => taxCofins.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.COFINS).ToList()));
             double taxCofinsValue = taxCofins.Sum(x => x.Tax.GetValueOrDefault());
             COFINSValue = taxCofinsValue.FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxIssqn = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxIssqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6).ToList()));
+            _invoice.Items.ForEach(x => taxIssqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN).ToList()));
             double taxIssqnValue = taxIssqn.Sum(x => x.Tax.GetValueOrDefault());
             ISSQNValue = taxIssqnValue > 0 && this.ISSRequired() ? taxIssqnValue.FormatDecimalEN(15, 2) : "0.00";
 
             List<InvoiceItemTax> taxIrpj = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxIrpj.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 7).ToList()));
+            _invoice.Items.ForEach(x => taxIrpj.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.IRPJ).ToList()));
             double taxIrpjValue = taxIrpj.Sum(x => x.Tax.GetValueOrDefault());
             IRPJValue = taxIrpjValue.FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxCSLL = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxCSLL.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 8).ToList()));
+            _invoice.Items.ForEach(x => taxCSLL.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.CSLL).ToList()));
             double taxCSLLValue = taxCSLL.Sum(x => x.Tax.GetValueOrDefault());
             CSLLValue = taxCSLLValue.FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxINSS = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxINSS.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 9).ToList()));
+            _invoice.Items.ForEach(x => taxINSS.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.INSS).ToList()));
             double taxINSSValue = taxINSS.Sum(x => x.Tax.GetValueOrDefault());
             INSSValue = taxINSSValue.FormatDecimalEN(15, 2);
 
             List<InvoiceItemTax> taxes = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => taxes.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6).ToList()));
+            _invoice.Items.ForEach(x => taxes.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN).ToList()));
             InvoiceItemTax tax = taxes.FirstOrDefault();
             if (tax == null)
             {
@@ -673,7 +673,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             if (_invoice.Items == null) return;
 
             List<InvoiceItemTax> issqn = new List<InvoiceItemTax>();
-            _invoice.Items.ForEach(x => issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6).ToList()));
+            _invoice.Items.ForEach(x => issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN).ToList()));
             if (issqn == null || issqn.Count == 0) return;
 
             string activityCode = "";

@@ -70,7 +70,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // the fund totals below. The summed percentage becomes meaningless if more
                         // than one entry qualifies, because two rates of 2 and 2 report 4.
                         ListItemFCP.AddRange(from y in item.InvoiceItemTaxList
-                                             where (y.TaxTributeID == 1 && (y.Fcp > 0 || y.FcpST > 0))
+                                             where (y.TaxTributeID == (int)EnumTaxTribute.ICMS && (y.Fcp > 0 || y.FcpST > 0))
                                              select y);
 
                         double baseTaxFCP = ListItemFCP.Sum(tax => tax.Bc ?? 0d);
@@ -84,7 +84,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                         // This lookup finds the entry with TaxTributeID 1. Without one, no fuel
                         // note is written.
-                        var itemIcms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                        var itemIcms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
                         // Fuel notes are written only for CST 2, 53 and 61, and only when a
                         // single-phase base is present. A null format produces an empty slot
                         // inside the text.
@@ -136,7 +136,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                         string cestCode = string.Empty;
                         // The CEST is kept only when the item has an entry with TaxTributeID 1.
-                        if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1))
+                        if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS))
                         {
                             cestCode = !string.IsNullOrEmpty(item.CestCode) ? StringTools.RemoveSpecialCharacters(item.CestCode, false, true) : string.Empty;
                         }
@@ -173,15 +173,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // The three values hold Aliq, Bc and Tax of the first
                         // entry with TaxTributeID 1. The record fields below are filled from them
                         // under other names.
-                        if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1))
+                        if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS))
                         {
-                            icmsAliq = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Aliq);
-                            icmsBc = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Bc);
-                            icmsTax = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == 1)).Tax);
+                            icmsAliq = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == (int)EnumTaxTribute.ICMS)).Aliq);
+                            icmsBc = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == (int)EnumTaxTribute.ICMS)).Bc);
+                            icmsTax = ((item.InvoiceItemTaxList.First(tax => tax.TaxTributeID == (int)EnumTaxTribute.ICMS)).Tax);
                         }
 
 
-                        var icmsItemTax = item.InvoiceItemTaxList.FirstOrDefault(tax => tax.TaxTributeID == 1);
+                        var icmsItemTax = item.InvoiceItemTaxList.FirstOrDefault(tax => tax.TaxTributeID == (int)EnumTaxTribute.ICMS);
                         // The CST turns into a string only when an entry with TaxTributeID 1
                         // exists. The result is an empty string when the entry is missing or its
                         // text is empty.

@@ -178,7 +178,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                     {
                                         // Takes the first tax with TributeID 1 from each item that
                                         // has one, in item order.
-                                        var fedIcms = _invoice.Items.Select(x => x.InvoiceItemTaxList.FirstOrDefault(c => c.TaxTributeID == 1)).Where(x => x != null);
+                                        var fedIcms = _invoice.Items.Select(x => x.InvoiceItemTaxList.FirstOrDefault(c => c.TaxTributeID == (int)EnumTaxTribute.ICMS)).Where(x => x != null);
                                         bool isFinalContributor = false;
 
                                         // For contributor type 1, the shares apply only when some

@@ -23,7 +23,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // items without tribute 1.
             _invoice.Items.Where(x => x.IsCfopST != true).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;
@@ -37,7 +37,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> issqn = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => x.IsCfopST != true).ToList().ForEach(x =>
             {
-                issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6));
+                issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN));
             });
 
             return issqn;
@@ -51,7 +51,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> icms = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => x.IsCfopST == true).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;

@@ -220,7 +220,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         product.Ncm = NumericTools.FormatLength(Convert.ToInt64(item.NcmCode), 2);
 
                     int[] cstSubstituicao = new int[] { 201, 202, 203, 500, 900 };
-                    if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == 1 && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
+                    if (item.InvoiceItemTaxList.Any(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS && cstSubstituicao.Contains(x.Cst.Value)) && !string.IsNullOrEmpty(item.CestCode))
                     {
                         // Only items whose ICMS entry has a tax-substitution CST and a CEST code
                         // reach this branch. Depending on the layout version check, the item
@@ -243,9 +243,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     if (item.Discount > 0)
                         product.Discount = NumericTools.FormatDecimalEN(item.Discount, 15, 2);
 
-                    InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
-                    InvoiceItemTax pis = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 2);
-                    InvoiceItemTax cofins = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 3);
+                    InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS);
+                    InvoiceItemTax pis = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.PIS);
+                    InvoiceItemTax cofins = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.COFINS);
 
                     if(item.IsTip == true && _invoice.CompanyFatAddress.StateIbgeCode == 35)
                     {
@@ -254,7 +254,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // aliquot for tip items in this state. It throws NullReferenceException if
                         // the item has no ICMS entry, so it runs before the icms null check can
                         // report the missing tax.
-                        item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1).Cst = 40;
+                        item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS).Cst = 40;
                     }
 
                     // ICMS, PIS and COFINS are all required per item. A missing one aborts the
@@ -440,7 +440,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 List<InvoiceItemTax> icmsCredit = new List<InvoiceItemTax>();
                 // All ICMS entries from every item are gathered. Credit amounts are summed across
                 // items, but the rate printed is taken from the first entry only.
-                _invoice.Items.ForEach(x => icmsCredit.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 1)));
+                _invoice.Items.ForEach(x => icmsCredit.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)Enumeration.Fiscal.EnumTaxTribute.ICMS)));
 
                 if (icmsCredit.Count > 0)
                 {

@@ -310,7 +310,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
             {
                 // Tax tribute ID 6 is the one this method treats as ISSQN. Items whose tax list is
                 // null would throw here.
-                taxes.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6).ToList());
+                taxes.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN).ToList());
             });
             
             this._validationResult.AssertArgumentFalse(taxes.Count == 0, "Tributo ISSQN obrigatório");
