@@ -377,7 +377,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                 {
                     var size = new SizeF(font.MeasureText(texto), font.Size);
 
-                    if (size.Width > MAX_WIDTH_ITEM_VERTICAL && data.PrintTypeID == 1)
+                    if (size.Width > MAX_WIDTH_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                     {
                         cont2++;
                     }
@@ -385,7 +385,7 @@ namespace RalsaZo.InvoiceIssuer.Business
 
                 // cont counts the real items on the page and cont2 the weighted lines. No extra
                 // page is added when the split falls on the last item.
-                if (cont2 >= MAX_ITEM_VERTICAL && data.PrintTypeID == 1)
+                if (cont2 >= MAX_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                 {
                     Quantidades.Add(cont);
                     if ((i + 1) < itens.Count)
@@ -396,7 +396,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                     cont = 0;
                     cont2 = 0;
                 }
-                else if (data.PrintTypeID != 1)
+                else if (data.PrintTypeID != (int)EnumInvoicePrintType.DanfeRetrato)
                 {
                     Quantidades.Add(MAX_ITEM_HORIZONTAL);
                     // Horizontal example: 23 items at 10 per page gives 3 pages of 10, 10 and 3.
@@ -408,7 +408,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                 bitmap.Dispose();
             }
             // Vertical leftovers after the last full page form the final page entry.
-            if (data.PrintTypeID == 1 && itens.Count != itensTotais)
+            if (data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato && itens.Count != itensTotais)
             {
                 Quantidades.Add(itens.Count - itensTotais);
             }
@@ -424,7 +424,7 @@ namespace RalsaZo.InvoiceIssuer.Business
 
 
                 totItensPagina = Quantidades[listPosition];
-                if ((page == totalPages) && (itensRestantes % Quantidades[listPosition] != 0) && (data.PrintTypeID != 1))
+                if ((page == totalPages) && (itensRestantes % Quantidades[listPosition] != 0) && (data.PrintTypeID != (int)EnumInvoicePrintType.DanfeRetrato))
                 {
                     totItensPagina = itensRestantes % Quantidades[listPosition];
                 }

@@ -1909,7 +1909,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     }
                 }
                 this.ConsignorIE = (string.IsNullOrEmpty(_invoice.InvoiceCarrier.Ie) || ValidationTools.IsIeIsento(_invoice.InvoiceCarrier.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.InvoiceCarrier.State, _invoice.InvoiceCarrier.Ie, false);
-                this.ConsignorOfficialName = (this.EnvironmentID == 1) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+                this.ConsignorOfficialName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
                 this.ConsignorStreet = (!string.IsNullOrEmpty(_invoice.InvoiceCarrier.CarrierAddress?.Address)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Address, onlyNumeric: true), 60, true) : string.Empty;
                 this.ConsignorNumber = (!string.IsNullOrEmpty(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress?.Number, onlyNumeric: true))) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Number, onlyNumeric: true), 60, true) : "SN";
                 this.ConsignorComplement = (!string.IsNullOrEmpty(_invoice.InvoiceCarrier.CarrierAddress?.Complement)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Complement, onlyNumeric: true), 60, true) : string.Empty;
@@ -1962,7 +1962,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             }
             // Outside environment 1, the name is replaced with the fixed homologation notice,
             // whatever the real name is.
-            this.TransportName = (this.EnvironmentID == 1) ? ((!string.IsNullOrEmpty(_invoice.InvoiceCarrier.Name)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+            this.TransportName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? ((!string.IsNullOrEmpty(_invoice.InvoiceCarrier.Name)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             // A missing CRT defaults to "1". getListTax treats "1" and "4" as Simples Nacional.
             this.TransportCRT = _invoice.InvoiceCarrier.Crt != null ? StringTools.FormatMaxLength(_invoice.InvoiceCarrier.Crt.ToString(), 1) : "1";
             this.TransportIE = (string.IsNullOrEmpty(_invoice.InvoiceCarrier.Ie) || ValidationTools.IsIeIsento(_invoice.InvoiceCarrier.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.InvoiceCarrier.State, _invoice.InvoiceCarrier.Ie, false);
@@ -2011,7 +2011,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.CompanyName = (!_invoice.IsGlobalizedCTe.GetValueOrDefault() || !_invoice.IsMultipleSenders.GetValueOrDefault()) ? (!string.IsNullOrEmpty(_invoice.Company.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.Company.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "DIVERSOS";
 
             // The homologation notice overrides both the real name and "DIVERSOS".
-            if (this.EnvironmentID != 1)
+            if (this.EnvironmentID != (int)EnumInvoiceIdEnvironment.Production)
             {
                 this.CompanyName = "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             }
@@ -2118,7 +2118,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.RecipientName = (!_invoice.IsGlobalizedCTe.GetValueOrDefault() || !_invoice.IsMultipleRecipients.GetValueOrDefault()) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.PersonInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "DIVERSOS";
 
 
-            if (this.EnvironmentID != 1)
+            if (this.EnvironmentID != (int)EnumInvoiceIdEnvironment.Production)
             {
                 this.RecipientName = "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             }
@@ -2379,7 +2379,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // ConsignorInvoice and ConsignorAddress must not be null here. Several lines read them
             // without null checks.
             this.ConsignorIE = (string.IsNullOrEmpty(_invoice.ConsignorInvoice.Ie) || ValidationTools.IsIeIsento(_invoice.ConsignorInvoice.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.ConsignorAddress.State, _invoice.ConsignorInvoice.Ie);
-            this.ConsignorOfficialName = (this.EnvironmentID == 1) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+            this.ConsignorOfficialName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             this.ConsignorStreet = (!string.IsNullOrEmpty(_invoice.ConsignorAddress?.Address)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Address, onlyNumeric: true), 60, true) : string.Empty;
             this.ConsignorNumber = (!string.IsNullOrEmpty(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress?.Number, onlyNumeric: true))) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Number, onlyNumeric: true), 60, true) : "SN";
             this.ConsignorComplement = (!string.IsNullOrEmpty(_invoice.ConsignorAddress?.Complement)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Complement, onlyNumeric: true), 60, true) : string.Empty;

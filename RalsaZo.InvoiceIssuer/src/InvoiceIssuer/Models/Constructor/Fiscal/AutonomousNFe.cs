@@ -482,7 +482,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
             // Outside environment 1, the issuer name is replaced by the homologation notice, so
             // test documents cannot pass as real ones.
-            this.CompanyName = this.EnvironmentID == 1
+            this.CompanyName = this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production
                 ? (!string.IsNullOrEmpty(this._invoice.Company.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(this._invoice.Company.OfficialName, delimiter: "+&"), 60) : string.Empty)
                 : "NF-E EMITIDA EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
 
