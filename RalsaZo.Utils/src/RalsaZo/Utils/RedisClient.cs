@@ -70,8 +70,7 @@ namespace RalsaZo.Utils
 
                 // Dates are read in ISO 8601 form.
                 var converterIsoDate = new IsoDateTimeConverter();
-                var result = JsonConvert.DeserializeObject<T>(json, converterIsoDate);
-                return result;
+                return JsonConvert.DeserializeObject<T>(json, converterIsoDate);
             }
 
             public string GetValueUsingScript(string script, string[] keys, string[] values)
@@ -105,8 +104,7 @@ namespace RalsaZo.Utils
                 if (json == null) return default(T);
 
                 var converterIsoDate = new IsoDateTimeConverter();
-                var result = JsonConvert.DeserializeObject<T>(json, converterIsoDate);
-                return result;
+                return JsonConvert.DeserializeObject<T>(json, converterIsoDate);
             }
 
             public void SetValue(string key, string value, TimeSpan? expiry = null)

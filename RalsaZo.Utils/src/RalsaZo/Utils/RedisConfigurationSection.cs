@@ -22,8 +22,7 @@ namespace RalsaZo.Utils
             {
                 // When the section is absent an empty one is returned. A lookup by name then ends
                 // in the "not found" exception instead of a null reference.
-                var result = (RedisConfigurationSection)ConfigurationManager.GetSection("redisRalsaZo") ?? new RedisConfigurationSection();
-                return result;
+                return (RedisConfigurationSection)ConfigurationManager.GetSection("redisRalsaZo") ?? new RedisConfigurationSection();
             }
         }
 
