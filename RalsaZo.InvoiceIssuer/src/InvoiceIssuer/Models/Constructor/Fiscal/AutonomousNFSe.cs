@@ -460,7 +460,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     string codigoMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Cnae.RemoveSpecialCharacters(removeAccents: true, removeLineEnter: true, removeDash: true, removeDotComa: true, neverRemove: "") : string.Empty;
                     string descricaoDoCodigoOuAtividadeMunicipio = _invoice.CompanyFatAddress.CityIbgeCode == 4314407 ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.ActivityCode : string.Empty;
                     string aliquotaItemListaServico = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN)?.Tax != null ? item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).Tax.Value.FormatDecimalEN(15, 2) : null;
-                    string valorDesconto = item.Discount.FormatDecimalEN(15, 2).ToString();
+                    string valorDesconto = item.Discount.FormatDecimalEN(15, 2);
                     string aliquotaIss = itemAliq != null ? (itemAliq.GetValueOrDefault(0) / 100).FormatDecimalEN(15, 2) : "0.00";
 
                     string valorTotalLiquido = (item.Amount * item.Value).FormatDecimalEN(21, 2);

@@ -240,10 +240,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         string vUnidadeQuantidadeComercial = NumericTools.FormatDecimalEN(item.Amount, 15, 4);
                         string vUnidadeQuantidadeComercial1 = NumericTools.FormatDecimalEN(item.Amount, 8, 3);
                         string vValorUnidadeComercial_Trib1 = NumericTools.FormatDecimalEN(totalValue, 21, 4);
-                        string vFrete = shippingValue > 0 ? NumericTools.FormatDecimalEN(shippingValue, 15, 2).ToString() : string.Empty;
-                        string vSeg = insuranceValue > 0 ? NumericTools.FormatDecimalEN(insuranceValue, 15, 2).ToString() : string.Empty;
-                        string vDesc = discountValue > 0 ? NumericTools.FormatDecimalEN(discountValue, 15, 2).ToString() : string.Empty;
-                        string vOutro = taxesValue > 0 ? NumericTools.FormatDecimalEN(taxesValue, 15, 2).ToString() : string.Empty;
+                        string vFrete = shippingValue > 0 ? NumericTools.FormatDecimalEN(shippingValue, 15, 2) : string.Empty;
+                        string vSeg = insuranceValue > 0 ? NumericTools.FormatDecimalEN(insuranceValue, 15, 2) : string.Empty;
+                        string vDesc = discountValue > 0 ? NumericTools.FormatDecimalEN(discountValue, 15, 2) : string.Empty;
+                        string vOutro = taxesValue > 0 ? NumericTools.FormatDecimalEN(taxesValue, 15, 2) : string.Empty;
                         string vPedido = !string.IsNullOrEmpty(item.PurchaseOrderNumber) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(item.PurchaseOrderNumber, false, true), 15, false) : string.Empty;
                         string vNItemPed = item.PurchaseOrderItemNumber != null ? StringTools.FormatMaxLength(StringTools.GetNumericCharacters(StringTools.RemoveSpecialCharacters(item.PurchaseOrderItemNumber.Value.ToString(), false, true)), 6, false) : string.Empty;
                         string vAdValor = ValidateTotalTax(item.TotalTax);
@@ -254,31 +254,31 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                         // the TaxTributeID 1 entry, left-padded to three characters. Example:
                         // digit 0 with CST 60 gives "060". Without such an entry the CST part is "00".
                         string vIPIClassEnq = (item.CstDigit.ToString() + monophasicCST.PadLeft(2, '0')).PadLeft(3, '0');
-                        string vICMSUFDestBCUFDest = vFCPUFDest > 0 ? NumericTools.FormatDecimalEN(vFCPUFDest, 15, 2).ToString() : string.Empty;
-                        string vFCPUFDest_vICMSUFDestAlqFCPDest = difa > 0 ? NumericTools.FormatDecimalEN(difa, 15, 2).ToString() : string.Empty;
-                        string vICMSUFDestAlqFCPDest = vIPIDevol > 0 ? NumericTools.FormatDecimalEN(vIPIDevol, 15, 2).ToString() : string.Empty;
-                        string vBCFCPST = aliquotBasicICMSST > 0 ? NumericTools.FormatDecimalEN(aliquotBasicICMSST ?? 0, 15, 2).ToString() : string.Empty;
-                        string vICMSST = aliquotICMSST > 0 ? NumericTools.FormatDecimalEN(aliquotICMSST ?? 0, 15, 2).ToString() : string.Empty;
+                        string vICMSUFDestBCUFDest = vFCPUFDest > 0 ? NumericTools.FormatDecimalEN(vFCPUFDest, 15, 2) : string.Empty;
+                        string vFCPUFDest_vICMSUFDestAlqFCPDest = difa > 0 ? NumericTools.FormatDecimalEN(difa, 15, 2) : string.Empty;
+                        string vICMSUFDestAlqFCPDest = vIPIDevol > 0 ? NumericTools.FormatDecimalEN(vIPIDevol, 15, 2) : string.Empty;
+                        string vBCFCPST = aliquotBasicICMSST > 0 ? NumericTools.FormatDecimalEN(aliquotBasicICMSST ?? 0, 15, 2) : string.Empty;
+                        string vICMSST = aliquotICMSST > 0 ? NumericTools.FormatDecimalEN(aliquotICMSST ?? 0, 15, 2) : string.Empty;
                         string vCBenef = item.BenefitCode;
                         string vCodigoANVISA = item.AnvisaCode;
                         string vMotivoIsencao = item.AnvisaExemptionMotive;
                         // MaxSaleValue goes through ToString and Parse in the current culture.
                         // "0.00" is sent when it is unset.
-                        string precoMaximoConsumidor = item.MaxSaleValue.HasValue ? NumericTools.FormatDecimalEN(double.Parse(item.MaxSaleValue.ToString()), 15, 2).ToString() : "0.00";
+                        string precoMaximoConsumidor = item.MaxSaleValue.HasValue ? NumericTools.FormatDecimalEN(double.Parse(item.MaxSaleValue.ToString()), 15, 2) : "0.00";
                         int? tipoArma = item.WeaponType;
                         string descricaoArma = item.WeaponDescription;
                         string vANPCode = string.IsNullOrEmpty(item.ANPProductCode) ? string.Empty : StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(item.ANPProductCode, false, true), 9, false);
                         string vANPDescription = string.IsNullOrEmpty(item.ANPProductDescription) ? string.Empty : StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(item.ANPProductDescription, false, true), 95, false);
-                        string gLPPercentage = item.GLPPercentage > 0 ? NumericTools.FormatDecimalEN(item.GLPPercentage ?? 0, 15, 0).ToString() : string.Empty;
+                        string gLPPercentage = item.GLPPercentage > 0 ? NumericTools.FormatDecimalEN(item.GLPPercentage ?? 0, 15, 0) : string.Empty;
                         // An unset gas percentage defaults to "0.0000", while an unset GLP
                         // percentage stays empty. Set values are formatted with 0 decimals.
-                        string national_nat_Gas_percent = item.NationalNaturalGasPercentage > 0 ? NumericTools.FormatDecimalEN(item.NationalNaturalGasPercentage ?? 0, 15, 0).ToString() : "0.0000";
-                        string imported_nat_gas_percent = item.ImportedNaturalGasPercentage > 0 ? NumericTools.FormatDecimalEN(item.ImportedNaturalGasPercentage ?? 0, 15, 0).ToString() : "0.0000";
-                        string initialValue = (item.StartingValue ?? 0) > 0 ? NumericTools.FormatDecimalEN(item.StartingValue ?? 0, 15, 2).ToString() : "0.00";
+                        string national_nat_Gas_percent = item.NationalNaturalGasPercentage > 0 ? NumericTools.FormatDecimalEN(item.NationalNaturalGasPercentage ?? 0, 15, 0) : "0.0000";
+                        string imported_nat_gas_percent = item.ImportedNaturalGasPercentage > 0 ? NumericTools.FormatDecimalEN(item.ImportedNaturalGasPercentage ?? 0, 15, 0) : "0.0000";
+                        string initialValue = (item.StartingValue ?? 0) > 0 ? NumericTools.FormatDecimalEN(item.StartingValue ?? 0, 15, 2) : "0.00";
                         string vANPAuthorization = string.IsNullOrEmpty(item.AuthorizationCode) ? string.Empty : StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(item.AuthorizationCode, false, true), 21, false);
-                        string quantityBilled = (item.QuantityFuelBilled ?? 0) > 0 ? NumericTools.FormatDecimalEN(item.QuantityFuelBilled ?? 0, 15, 0).ToString() : string.Empty;
+                        string quantityBilled = (item.QuantityFuelBilled ?? 0) > 0 ? NumericTools.FormatDecimalEN(item.QuantityFuelBilled ?? 0, 15, 0) : string.Empty;
                         string fuelLocation = string.IsNullOrEmpty(item.ConsumptionUF) ? string.Empty : StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(item.ConsumptionUF, false, true), 2, false);
-                        string biodieselBlend = (item.BiodieselBlend ?? 0d) > 0 ? NumericTools.FormatDecimalEN(item.BiodieselBlend ?? 0, 15, 2).ToString() : string.Empty;
+                        string biodieselBlend = (item.BiodieselBlend ?? 0d) > 0 ? NumericTools.FormatDecimalEN(item.BiodieselBlend ?? 0, 15, 2) : string.Empty;
                         List<ItemFuelOrigin> vFuelOrigin = new List<ItemFuelOrigin>();
                         List<InvoiceItemBatchInfo> bacthOriginal = new List<InvoiceItemBatchInfo>();
                         List<InvoiceItemWeaponInfo> weapOriginal = new List<InvoiceItemWeaponInfo>();
@@ -449,7 +449,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                                 // is dropped when it is not above zero.
                                 itemIndividual.indImport = itemAux.ImportIndicator != null ? StringTools.FormatMaxLength(itemAux.ImportIndicator.ToString(), 1, false) : string.Empty;
                                 itemIndividual.cUFOrig = !string.IsNullOrEmpty(itemAux.UFOrigin) ? StringTools.FormatMaxLength(itemAux.UFOrigin.ToString(), 2, false) : string.Empty;
-                                itemIndividual.pOrig = itemAux.UFPercentageOriginating > 0 ? NumericTools.FormatDecimalEN(itemAux.UFPercentageOriginating ?? 0, 15, 2).ToString() : string.Empty;
+                                itemIndividual.pOrig = itemAux.UFPercentageOriginating > 0 ? NumericTools.FormatDecimalEN(itemAux.UFPercentageOriginating ?? 0, 15, 2) : string.Empty;
                                 ItemFormat.FuelOrigin.Add(itemIndividual);
                             }
                         }
