@@ -770,11 +770,10 @@ namespace RalsaZo.Utils
 
             try
             {
-                // The parameters are cast to object so that Dapper treats the DynamicParameters as
-                // the parameter bag. The command type is fixed to stored procedure, so commandText
+                // The command type is fixed to stored procedure, so commandText
                 // must be a procedure name, not SQL text. A null timeout leaves the command at its
                 // default timeout.
-                var queryDef = new CommandDefinition(commandText, (object)parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
+                var queryDef = new CommandDefinition(commandText, parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
 
                 // The connection is created here but never opened. Dapper opens a closed
                 // connection itself and closes it again once the call ends. QuerySingleOrDefault
@@ -821,7 +820,7 @@ namespace RalsaZo.Utils
             {
                 // Unlike the sibling methods, this one lets the caller choose the command type.
                 // With CommandType.Text, commandText is run as plain SQL.
-                var queryDef = new CommandDefinition(commandText, (object)parameters, commandTimeout: commandTimeoutSeconds, commandType: commandType);
+                var queryDef = new CommandDefinition(commandText, parameters, commandTimeout: commandTimeoutSeconds, commandType: commandType);
 
                 // Unlike QuerySingleOrDefault, this takes the first row and ignores any extra rows
                 // instead of throwing. No rows gives default(T).
@@ -856,7 +855,7 @@ namespace RalsaZo.Utils
 
             try
             {
-                var queryDef = new CommandDefinition(commandText, (object)parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
+                var queryDef = new CommandDefinition(commandText, parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
 
                 // ToList reads every row before the stopwatch stops, so the whole result is in
                 // memory. The logged time includes the mapping of every row.
@@ -890,7 +889,7 @@ namespace RalsaZo.Utils
 
             try
             {
-                var queryDef = new CommandDefinition(commandText, (object)parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
+                var queryDef = new CommandDefinition(commandText, parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
 
                 // Dapper opened this connection itself, so it opens the reader in a mode where
                 // closing or disposing the reader also closes the connection. The caller owns the
@@ -938,7 +937,7 @@ namespace RalsaZo.Utils
                 {
                     conn.Open();
 
-                    CommandDefinition queryDef = new CommandDefinition(commandText, (object)parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
+                    CommandDefinition queryDef = new CommandDefinition(commandText, parameters, commandTimeout: commandTimeoutSeconds, commandType: CommandType.StoredProcedure);
 
                     // The reader comes from a connection that is already open, so it does not own
                     // that connection. PagedListFromReader must consume it before the using block
