@@ -337,21 +337,20 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			// An empty prefix (the Sftp, StaticContent and bucket-only places) makes the key just
 			// fileName. Joining unconditionally would give a key with a leading slash. For
 			// example, prefix "files/7/products" with "a.png" gives "files/7/products/a.png".
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadImage(s3Config.BucketName, serverPath, image, imageFormat, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -359,18 +358,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadImage(s3Config.BucketName, serverPath, logger);
 		}
 		/// <summary>
@@ -385,18 +383,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadText(s3Config.BucketName, serverPath, text, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -404,18 +401,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadByteArray(s3Config.BucketName, serverPath, byteArray, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -423,18 +419,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadText(s3Config.BucketName, serverPath, logger);
 		}
 		public static string DownloadTextUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -446,18 +441,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadTextAsync(s3Config.BucketName, serverPath, logger);
 		}
 		public static Task<string> DownloadTextAsyncUsingItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -469,18 +463,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadByteArray(s3Config.BucketName, serverPath, logger);
 		}
 		public static byte[] DownloadByteArrayUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -492,18 +485,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadStream(s3Config.BucketName, serverPath, logger);
 		}
 		public static Stream DownloadStreamUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -515,18 +507,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadStream(s3Config.BucketName, serverPath, stream, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -534,18 +525,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.DeleteItem(s3Config.BucketName, serverPath, logger);
 		}
 		public static AmazonS3Client GetS3Client(ILogger logger = null)
