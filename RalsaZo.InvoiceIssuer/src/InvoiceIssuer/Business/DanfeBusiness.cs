@@ -347,11 +347,11 @@ namespace RalsaZo.InvoiceIssuer.Business
             int itensRestantes = data.ItemsFormatted.Count;
             int cont = 0;
             int itensTotais = 0;
-            int cont2 = 0;
+            int contLinhas = 0;
 
             for (int i = 0; i < itens.Count; i++)
             {
-                cont2++;
+                contLinhas++;
                 cont++;
                 var text = itens[i].ToString();
                 // The FCP and product text are cut from the item's ToString form by field labels
@@ -379,13 +379,13 @@ namespace RalsaZo.InvoiceIssuer.Business
 
                     if (size.Width > MAX_WIDTH_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                     {
-                        cont2++;
+                        contLinhas++;
                     }
                 }
 
-                // cont counts the real items on the page and cont2 the weighted lines. No extra
+                // cont counts the real items on the page and contLinhas the weighted lines. No extra
                 // page is added when the split falls on the last item.
-                if (cont2 >= MAX_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
+                if (contLinhas >= MAX_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                 {
                     Quantidades.Add(cont);
                     if ((i + 1) < itens.Count)
@@ -394,7 +394,7 @@ namespace RalsaZo.InvoiceIssuer.Business
 
                     itensTotais += cont;
                     cont = 0;
-                    cont2 = 0;
+                    contLinhas = 0;
                 }
                 else if (data.PrintTypeID != (int)EnumInvoicePrintType.DanfeRetrato)
                 {

@@ -149,10 +149,10 @@ namespace RalsaZo.InvoiceIssuer.Business
             // Null resolver: external entities and DTDs in the provider reply are not fetched.
             document.XmlResolver = null;
             document.LoadXml(response);
-            var document2 = document.SelectSingleNode("//*[local-name()='Codigo']");
+            var codigoNode = document.SelectSingleNode("//*[local-name()='Codigo']");
             // Code 117 in any Codigo element ends processing with a plain Exception, not a
             // CommunicationException, so Request does not refine it.
-            if (document2 != null && document2.InnerText == "117")
+            if (codigoNode != null && codigoNode.InnerText == "117")
             {
                 //código 117: a nota fiscal ainda não foi processada pela prefeitura
                 throw new Exception("Não foi possível verificar o status da nota fiscal junto a prefeitura.");
@@ -174,19 +174,19 @@ namespace RalsaZo.InvoiceIssuer.Business
                     // content parse as XML.
                     responseSearch.InnerXml = responseSearch.InnerXml.Replace("<![CDATA[", "").Replace("]]>", "");
                 }
-                var document3 = new XmlDocument();
-                document3.XmlResolver = null;
+                var innerDocument = new XmlDocument();
+                innerDocument.XmlResolver = null;
                 try
                 {
                     // First try the inner content as plain XML, then as HTML-escaped XML, for
                     // example "&lt;a&gt;" decoded to "<a>".
-                    document3.LoadXml(responseSearch.InnerXml);
+                    innerDocument.LoadXml(responseSearch.InnerXml);
                 }
                 catch
                 {
                     try
                     {
-                        document3.LoadXml(WebUtility.HtmlDecode(responseSearch.InnerXml));
+                        innerDocument.LoadXml(WebUtility.HtmlDecode(responseSearch.InnerXml));
                     }
                     catch (Exception ex)
                     {
@@ -195,7 +195,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                 }
 
                 // Later lookups search the decoded inner document, not the SOAP envelope.
-                document = document3;
+                document = innerDocument;
             }
 
             // Lookup order is success node, then error node, then return node; the first match

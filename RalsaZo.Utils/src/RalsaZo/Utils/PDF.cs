@@ -556,11 +556,11 @@ namespace RalsaZo.Utils
                 {
                     foreach (var file in pdfFiles)
                     {
-                        using (var reader1 = PdfReader.Open(new MemoryStream(Convert.FromBase64String(file)), PdfDocumentOpenMode.Import))
+                        using (var reader = PdfReader.Open(new MemoryStream(Convert.FromBase64String(file)), PdfDocumentOpenMode.Import))
                         {
-                            for (int i = 0; i < reader1.PageCount; i++)
+                            for (int i = 0; i < reader.PageCount; i++)
                             {
-                                document.AddPage(reader1.Pages[i]);
+                                document.AddPage(reader.Pages[i]);
                             }
                         }
                     }
