@@ -892,7 +892,7 @@ namespace RalsaZo.Utils.CnabUtils
             /// </summary>
             public static string StringPadding(object value, int length, char complete, Direction position, int limit)
             {
-                string a = string.Empty;
+                string padded = string.Empty;
 
                 if (value == null)
                 {
@@ -907,15 +907,15 @@ namespace RalsaZo.Utils.CnabUtils
                 switch (position)
                 {
                     case Direction.Left:
-                        a = value.ToString().PadLeft(length, complete);
+                        padded = value.ToString().PadLeft(length, complete);
                         break;
 
                     case Direction.Right:
-                        a = value.ToString().PadRight(length, complete);
+                        padded = value.ToString().PadRight(length, complete);
                         break;
                 }
 
-                return a.Length > limit ? a.Substring(0, limit) : a;
+                return padded.Length > limit ? padded.Substring(0, limit) : padded;
             }
             /// <summary>
             /// Decimal, double and float values lose every comma and dot before padding, so the

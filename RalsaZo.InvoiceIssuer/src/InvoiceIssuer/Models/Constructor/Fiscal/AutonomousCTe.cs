@@ -2852,9 +2852,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // rightmost of the 43 digits, and the products are summed.
             for (int i = 0; i < 43; i++)
             {
-                int a = danfe[i] - 48;
-                int b = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
-                soma += a * b;
+                int digito = danfe[i] - 48;
+                int fator = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
+                soma += digito * fator;
             }
 
             // The digit is 11 minus the remainder. For example, a sum of 280 leaves remainder 5,

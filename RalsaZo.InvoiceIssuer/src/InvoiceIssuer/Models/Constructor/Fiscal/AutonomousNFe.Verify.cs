@@ -125,14 +125,14 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
             int soma = 0;
             // Weights run 4,3,2,9,…,2 from left to right over the first 43 characters; every
-            // character must be a digit, or aux falls outside 0–9.
+            // character must be a digit, or digito falls outside 0–9.
             for (int i = 0; i < 43; i++)
             {
-                int aux = key[i] - '0';
+                int digito = key[i] - '0';
 
                 int fator = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
 
-                soma += aux * fator;
+                soma += digito * fator;
             }
 
             // Modulo 11: a remainder of 0 or 1 would give 11 or 10, so the digit becomes 0.
