@@ -1229,7 +1229,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             setStartEndProvision();
 
             //Agrupar as notas do destinatario da cargado com pelo menos uma delas pelo mesmo DocRef
-            setDocReferer2();
+            setDocRefererByType();
 
             //Dados de transportador
             setTransport();
@@ -1435,7 +1435,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         /// Splits the referenced documents into three lists by type: 1 for document by key, 2 for
         /// electronic note, 3 for other documents. Any other type is skipped.
         /// </summary>
-        protected virtual void setDocReferer2()
+        protected virtual void setDocRefererByType()
         {
             // When no references are given but a return access key exists, that key is added as a
             // single electronic-note reference. This way it still appears in InformationNFEs.
