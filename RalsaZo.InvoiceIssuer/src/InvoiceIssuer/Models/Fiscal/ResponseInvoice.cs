@@ -596,10 +596,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 var entry = zipArchive.Entries.FirstOrDefault(x => x.Name.ToLower().Contains("nfse"));
                                 if (entry != null)
                                 {
-                                    using (var entryStreal = entry.Open())
+                                    using (var entryStream = entry.Open())
                                     using (var outputMemoryStream = new System.IO.MemoryStream())
                                     {
-                                        entryStreal.CopyTo(outputMemoryStream);
+                                        entryStream.CopyTo(outputMemoryStream);
                                         byte[] receivedBytes = outputMemoryStream.ToArray();
                                         responseXMLUrl = Encoding.UTF8.GetString(receivedBytes);
                                     }
