@@ -241,7 +241,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         public bool IsDanfeSimplifiedType2()
         {
             // Always false for non-NFe models, whatever the orientation or template.
-            return InvoiceModel == EnumInvoiceModel.NFe && (PrintOrientationID == 171 || TemplateType == TemplateTypeEnum.Tipo2);
+            return InvoiceModel == EnumInvoiceModel.NFe && (PrintOrientationID == (int)EnumPrintOrientation.DANFESimplificadoTipo2 || TemplateType == TemplateTypeEnum.Tipo2);
         }
 
         public bool IsExterior { get; set; }

@@ -1343,7 +1343,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.InputOutputDateReadable = _invoice.InputOutputDate.HasValue ? _invoice.InputOutputDate.Value.ToString("dd/MM/yyyy") : string.Empty;
             // Orientation ID 21 prints as type 1. Every other value, null included, prints as type
             // 2.
-            this.PrintTypeID = _invoice.PrintOrientationID == 21 ? 1 : 2;
+            this.PrintTypeID = _invoice.PrintOrientationID == (int)EnumPrintOrientation.Retrato ? (int)EnumInvoicePrintType.DanfeRetrato : (int)EnumInvoicePrintType.DanfePaisagem;
             // The control digit is the last character of the access key, so a key of "…7" gives 7.
             // Convert.ToInt32 on a non-digit last character throws a FormatException.
             this.DigitID = !string.IsNullOrEmpty(_invoice.Danfe) ? Convert.ToInt32(_invoice.Danfe.Substring(_invoice.Danfe.Length - 1, 1)) : 0;
@@ -2141,7 +2141,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // becomes 1 when a formatted IE exists and 9 when it does not, so the stored type is
             // always 1, 2 or 9.
             this.RecipientIcmsType = _invoice.PersonInvoice.IcmsContributorTypeID ?? 3;
-            if (this.RecipientIcmsType == 2)
+            if (this.RecipientIcmsType == (int)EnumInvoiceRecipientIcmsType.TaxpayerExempt)
             {
                 this.RecipientIcms = string.Empty;
             }
@@ -2152,11 +2152,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 this.RecipientIcms = string.IsNullOrEmpty(_invoice.PersonInvoice.Ie) || ValidationTools.IsIeIsento(_invoice.PersonInvoice.Ie) ? string.Empty : ValidationTools.FormatIe(this.RecipientStateUF, _invoice.PersonInvoice.Ie);
                 if (!string.IsNullOrEmpty(this.RecipientIcms))
                 {
-                    this.RecipientIcmsType = 1;
+                    this.RecipientIcmsType = (int)EnumInvoiceRecipientIcmsType.Taxpayer;
                 }
                 else
                 {
-                    this.RecipientIcmsType = 9;
+                    this.RecipientIcmsType = (int)EnumInvoiceRecipientIcmsType.NonTaxpayerIndividual;
                 }
             }
 

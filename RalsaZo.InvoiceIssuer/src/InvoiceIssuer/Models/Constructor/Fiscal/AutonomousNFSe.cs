@@ -691,7 +691,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             {
                 documentNumber = string.Empty.PadLeft(14, '0');
                 documentType = "3";
-            } else if (_invoice.PersonInvoice.PersonEntityType == 0)
+            } else if (_invoice.PersonInvoice.PersonEntityType == EnumPersonEntityType.Legal)
             {
                 documentType = "2";
             } else
