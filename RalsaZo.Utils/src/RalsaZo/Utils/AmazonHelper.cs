@@ -285,8 +285,7 @@ namespace RalsaZo.Utils
 		}
 		public static string DownloadDanfe(int installID, string danfe)
 		{
-			string text = danfe;
-			return AmazonHelper.DownloadText(AmazonHelper.S3Places.DanfeInvoice, installID, text, null);
+			return AmazonHelper.DownloadText(AmazonHelper.S3Places.DanfeInvoice, installID, danfe, null);
 		}
 		public static string GetDanfeUrl(int installID, string danfe)
 		{
@@ -996,14 +995,14 @@ namespace RalsaZo.Utils
 				throw new InvalidOperationException("Invalid s3Url, cannot be empty");
 			}
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
-			string text = s3Url;
-			text = text.Replace("https://", "").Replace("http://", "");
-			text = text.Substring(text.IndexOf("/"));
-			if (text.StartsWith("/"))
+			string serverPath = s3Url;
+			serverPath = serverPath.Replace("https://", "").Replace("http://", "");
+			serverPath = serverPath.Substring(serverPath.IndexOf("/"));
+			if (serverPath.StartsWith("/"))
 			{
-				text = text.Substring(1);
+				serverPath = serverPath.Substring(1);
 			}
-			return text;
+			return serverPath;
 		}
 		private static AmazonSQSClient SqsGetClient(ILogger logger)
 		{
