@@ -85,7 +85,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
         // Comma separated install IDs behind MultipleInvoiceIssuerList
         public string MultipleInvoiceIssuerInstallIDList { get; set; }
         public int? FranchisingMainCompanyID { get; set; }
-        // Holds a RalsaZo.Models.Partners.Galrator.GalratorBilletConfig (part 012, which this part can't reference)
+        // Holds a RalsaZo.Models.Partners.Galrator.GalratorBilletConfig (RalsaZo.Models, which this project can't reference)
         public object GalratorBilletConfig { get; set; }
     }
 }
