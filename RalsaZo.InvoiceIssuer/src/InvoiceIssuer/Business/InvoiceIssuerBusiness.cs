@@ -183,7 +183,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                     code = text("cStat"),
                     description = text("xMotivo"),
                     protocol = text("nProt"),
-                    registrationDate = DateTimeOffset.TryParse(text("dhRegEvento"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : (DateTimeOffset?)null,
+                    registrationDate = DateTimeOffset.TryParse(text("dhRegEvento"), CultureInfo.InvariantCulture, DateTimeStyles.None, out var date) ? date : null,
                 });
             }
             return result;

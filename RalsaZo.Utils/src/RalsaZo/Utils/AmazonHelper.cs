@@ -1054,7 +1054,7 @@ namespace RalsaZo.Utils
 					// The logger is dereferenced on every failed attempt, so callers of the SQS
 					// helpers must pass a non-null logger. Every failure is logged, including
 					// those that are later retried.
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1099,7 +1099,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1141,7 +1141,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1191,7 +1191,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, string.Format("maxItems={0}", maxItems), MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, string.Format("maxItems={0}", maxItems), MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1231,7 +1231,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1268,7 +1268,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);

@@ -393,7 +393,7 @@ namespace RalsaZo.Utils
             {
                 // The case labels are case-sensitive and must match RecordType exactly, including
                 // the table name's casing.
-                switch ((string)dependency.RecordType)
+                switch (dependency.RecordType)
                 {
                     case "mm_all_tb_item.id_item_unit":
                         str.AppendFormat("* Produto: {0}\r\n", dependency.RecordReference);

@@ -44,7 +44,7 @@ namespace RalsaZo.Utils
 			// Rewinds so the upload includes the header bytes; the stream must be seekable.
 			stream.Seek(0, SeekOrigin.Begin);
 
-			return AmazonHelper.UploadStream(AmazonHelper.S3Places.TempNew, clientID, newFileName, stream, (ILogger)null);
+			return AmazonHelper.UploadStream(AmazonHelper.S3Places.TempNew, clientID, newFileName, stream, null);
 		}				
 	}
 }

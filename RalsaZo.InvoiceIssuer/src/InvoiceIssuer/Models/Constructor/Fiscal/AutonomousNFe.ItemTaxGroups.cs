@@ -60,9 +60,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             pICMS = NumericTools.FormatDecimalEN(icms.Aliq ?? 0, 7, 4),
                             vICMS = NumericTools.FormatDecimalEN(icms.Tax ?? 0, 15, 2),
                             CST00_2 = NumericTools.FormatLength(icms.Cst ?? 0, 3),
-                            vBC00 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : (string)null,
-                            pFCP00 = (icms.FcpAliquote ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : (string)null,
-                            vFCP = (icms.Fcp ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : (string)null
+                            vBC00 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : null,
+                            pFCP00 = (icms.FcpAliquote ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : null,
+                            vFCP = (icms.Fcp ?? 0) > 0 && hasBasisCalculation ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : null
                         });
 
                         break;
@@ -91,9 +91,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             vBC = NumericTools.FormatDecimalEN(icms.Bc ?? 0, 15, 2),
                             pICMS = NumericTools.FormatDecimalEN(icms.Aliq ?? 0, 7, 4),
                             vICMS = NumericTools.FormatDecimalEN(icms.Tax ?? 0, 15, 2),
-                            vBC10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : (string)null,
-                            pFCP10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : (string)null,
-                            vFCP10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : (string)null,
+                            vBC10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : null,
+                            pFCP10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : null,
+                            vFCP10 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : null,
                             modBC10 = (icms.IcmsSTTaxModeID is null ? default(int?) : icms.IcmsSTTaxModeID - 1).ToString(),
                             pMVA = (icms.AliquotModality ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.AliquotModality ?? 0, 17, 4) : string.Empty,
                             pRedBCST = (icms.ReductionPercentual ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.ReductionPercentual ?? 0, 17, 4) : string.Empty,
@@ -120,9 +120,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             vICMS = NumericTools.FormatDecimalEN(icms.Tax ?? 0, 15, 2),
                             vICMSDeson = (icms.TaxExemptionValue ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.TaxExemptionValue.Value, 15, 2) : string.Empty,
                             motDesICMS = (icms.TaxExemptionValue ?? 0) > 0 ? (icms.ExemptionCode ?? 0).ToString() : string.Empty,
-                            vBC20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : (string)null,
-                            pFCP20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : (string)null,
-                            vFCP20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : (string)null,
+                            vBC20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : null,
+                            pFCP20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : null,
+                            vFCP20 = (icms.FcpAliquote ?? 0) > 0 && (icms.Fcp ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : null,
                         });
 
                         break;
@@ -202,9 +202,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             pDif = NumericTools.FormatDecimalEN(icms.DeferralAliquote.GetValueOrDefault(0), 17, 4),
                             vICMSDif = NumericTools.FormatDecimalEN(icms.DeferralValue.GetValueOrDefault(0), 15, 2),
                             vICMS = NumericTools.FormatDecimalEN(Math.Round(icms.Bc.GetValueOrDefault(0) * (icms.Aliq.GetValueOrDefault(0) / 100), 2) - icms.DeferralValue.GetValueOrDefault(0), 15, 2),
-                            vBC51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : (string)null,
-                            pFCP51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : (string)null,
-                            vFCP51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : (string)null
+                            vBC51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : null,
+                            pFCP51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : null,
+                            vFCP51 = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : null
                         });
 
                         break;
@@ -270,9 +270,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                             vBC = NumericTools.FormatDecimalEN(icms.Bc.GetValueOrDefault(0), 15, 2),
                             pICMS = NumericTools.FormatDecimalEN(icms.Aliq.GetValueOrDefault(0), 7, 4),
                             vICMS = NumericTools.FormatDecimalEN(icms.Tax.GetValueOrDefault(0), 15, 2),
-                            vBCFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : (string)null,
-                            pFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : (string)null,
-                            vFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : (string)null,
+                            vBCFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Bc.Value, 15, 2) : null,
+                            pFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.FcpAliquote.Value, 17, 4) : null,
+                            vFCP = icms.FcpAliquote > 0 && icms.Fcp > 0 ? NumericTools.FormatDecimalEN(icms.Fcp.Value, 15, 2) : null,
                             modBC70 = (icms.IcmsSTTaxModeID is null ? default(int?) : icms.IcmsSTTaxModeID - 1).ToString(),
                             pMVA = (icms.AliquotModality ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.AliquotModality ?? 0, 17, 4) : string.Empty,
                             pRedBCST = (icms.ReductionPercentual ?? 0) > 0 ? NumericTools.FormatDecimalEN(icms.ReductionPercentual ?? 0, 17, 4) : string.Empty,

@@ -111,7 +111,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             string cnpj = StringTools.RemoveSpecialCharacters(_invoice.Company.Cnpj, false, true, false, false, "").ToUpperInvariant().PadLeft(14, '0');
             string serie = _invoice.InvoiceSerie.PadLeft(3, '0');
             string numeroNf = _invoice.InvoiceNumber.ToString().PadLeft(9, '0');
-            int tpEmis = (int)EmissionTypeID;
+            int tpEmis = EmissionTypeID;
             // The 8-digit code is derived from series and number, so reissuing the same series and
             // number gives the same key.
             string cod = (CRC32.Compute(Encoding.UTF8.GetBytes($"{_invoice.InvoiceSerie}{_invoice.InvoiceNumber}")) / 43u).ToString().PadLeft(8, '0');

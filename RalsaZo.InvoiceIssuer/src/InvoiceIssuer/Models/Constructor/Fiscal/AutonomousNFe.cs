@@ -252,7 +252,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         {
             this.EnvironmentID = this._invoice.EnvironmentID;
             // A missing IsSyncEmission flag is treated as 0.
-            this.IsSyncEmission = this._invoice.IsSyncEmission.HasValue ? (int)this._invoice.IsSyncEmission.Value : 0;
+            this.IsSyncEmission = this._invoice.IsSyncEmission.HasValue ? this._invoice.IsSyncEmission.Value : 0;
             // FixDocument runs first so that the setters below read the corrected invoice data.
             this.FixDocument();
             this.setIde();
@@ -546,7 +546,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             {
                 this.DestinationLocalID = 2;
             }
-            else if (this._invoice.CompanyFatAddress != null && this._invoice.DeliveryAddress != null && !string.IsNullOrEmpty(this._invoice.DeliveryAddress.State) && this._invoice.CompanyFatAddress.StateUF == this._invoice.DeliveryAddress.State && this._invoice.IsConsumer == 1 && this._invoice.InvoiceConsumerPresenceCode.HasValue && (int)this._invoice.InvoiceConsumerPresenceCode.GetValueOrDefault() == 1)
+            else if (this._invoice.CompanyFatAddress != null && this._invoice.DeliveryAddress != null && !string.IsNullOrEmpty(this._invoice.DeliveryAddress.State) && this._invoice.CompanyFatAddress.StateUF == this._invoice.DeliveryAddress.State && this._invoice.IsConsumer == 1 && this._invoice.InvoiceConsumerPresenceCode.HasValue && this._invoice.InvoiceConsumerPresenceCode.GetValueOrDefault() == 1)
             {
                 // DestinoOperacao 1: Operação Interna
                 this.DestinationLocalID = 1;

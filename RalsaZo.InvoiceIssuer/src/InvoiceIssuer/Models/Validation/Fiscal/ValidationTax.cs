@@ -99,12 +99,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
                         && (x.TaxCfopID == null || x.TaxCfopID == item.TaxCfopID)
                         && (x.StateName == null || x.StateName == invoice.BillingAddress.State)
                             && (x.InvoiceModelID == (int)(invoice.InvoiceModel == EnumInvoiceModel.CFe ? EnumInvoiceModel.NFCe : invoice.InvoiceModel))
-                            && (int)(item.IsService ?? 0) == (x.TaxClassID == (int)EnumTaxClass.Service ? 1 : 0)
+                            && (item.IsService ?? 0) == (x.TaxClassID == (int)EnumTaxClass.Service ? 1 : 0)
                             && (invoice.CompanyActivityCodeID < 1 || x.TaxCalcID == emissioncode || Utility.Tools.RegimeGate.Applies(invoice.CompanyCrt, "ValidationTax.MatrixFilter"))).ToList();
 
                 var matrizPis = matrizFiscal.Where(x => x.TaxTributeID == (int)EnumTaxTribute.PIS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                 // A missing PIS row is tolerated for service items, which only require ISS.
-                _validationResult.AssertArgumentFalse(matrizPis == null && (int)(item.IsService ?? 0) != 1, "Não existe registro PIS na matriz fiscal.");
+                _validationResult.AssertArgumentFalse(matrizPis == null && (item.IsService ?? 0) != 1, "Não existe registro PIS na matriz fiscal.");
                 if (matrizPis != null)
                 {
                     _validationResult.AssertArgumentFalse(!int.TryParse(matrizPis.TaxCstCode, out var pisCst), "TaxCstCode - PIS cadastrado sem informar CST");
@@ -112,7 +112,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
                 }
 
                 var matrizCofins = matrizFiscal.Where(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
-                _validationResult.AssertArgumentFalse(matrizCofins == null && (int)(item.IsService ?? 0) != 1, "Não existe registro COFINS na matriz fiscal.");
+                _validationResult.AssertArgumentFalse(matrizCofins == null && (item.IsService ?? 0) != 1, "Não existe registro COFINS na matriz fiscal.");
                 if (matrizCofins != null)
                 {
                     _validationResult.AssertArgumentFalse(!int.TryParse(matrizCofins.TaxCstCode, out var cofinsCst), "TaxCstCode - COFINS cadastrado sem informar CST");
@@ -122,7 +122,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal
 
                 // Service items stop here once an ISS row is required, so IPI and ICMS are never
                 // checked for them.
-                if ((int)(item.IsService ?? 0) == 1)
+                if ((item.IsService ?? 0) == 1)
                 {
                     var issMatrizFiscal = matrizFiscal.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                     _validationResult.AssertArgumentNotNull(issMatrizFiscal, "Não existe registro ISS na matriz fiscal.");
