@@ -216,10 +216,10 @@ namespace RalsaZo.Utils
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonDynamoDBClient(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonDynamoDBClient(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");
@@ -541,10 +541,10 @@ namespace RalsaZo.Utils
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonS3Client(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonS3Client(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");
@@ -1008,10 +1008,10 @@ namespace RalsaZo.Utils
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonSQSClient(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonSQSClient(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");

@@ -93,8 +93,8 @@ namespace RalsaZo.Utils
                     return result;
                 }
 
-                var endpoints2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Redis.Endpoints");
-                result.EndpointsList = endpoints2.Split(',').ToList();
+                var appSettingsEndpoints = Configuration.GetStringFromDictionary(logger.AppSettings, "Redis.Endpoints");
+                result.EndpointsList = appSettingsEndpoints.Split(',').ToList();
 
                 result.ConnectTimeoutSeconds =
                     Configuration.GetInt32FromDictionary(logger.AppSettings, "Redis.ConnectTimeoutSeconds", DEFAULT_CONNECT_TIMEOUT_SECONDS, false);
@@ -102,8 +102,8 @@ namespace RalsaZo.Utils
                 result.DatabaseId =
                     Configuration.GetInt32FromDictionary(logger.AppSettings, "Redis.DatabaseId", DEFAULT_DATABASE_ID, false);
 
-                var password2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Redis.Password", required: false);
-                if (!string.IsNullOrEmpty(password2)) result.Password = password2;
+                var appSettingsPassword = Configuration.GetStringFromDictionary(logger.AppSettings, "Redis.Password", required: false);
+                if (!string.IsNullOrEmpty(appSettingsPassword)) result.Password = appSettingsPassword;
 
                 return result;
             }
