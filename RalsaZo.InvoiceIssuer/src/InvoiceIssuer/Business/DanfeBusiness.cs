@@ -367,13 +367,13 @@ namespace RalsaZo.InvoiceIssuer.Business
                          ?? SkiaSharp.SKTypeface.FromFamilyName("Liberation Serif")
                          ?? SkiaSharp.SKTypeface.Default;
 
-                var paint = new SkiaSharp.SKFont
+                var baseFont = new SkiaSharp.SKFont
                 {
                     Typeface = tf,
                     Size = (float)Convert.ToDecimal(6)
                 };
 
-                using (var font = new SkiaSharp.SKFont(paint.Typeface, paint.Size, 1, 0))
+                using (var font = new SkiaSharp.SKFont(baseFont.Typeface, baseFont.Size, 1, 0))
                 {
                     var size = new SizeF(font.MeasureText(texto), font.Size);
 
@@ -403,7 +403,7 @@ namespace RalsaZo.InvoiceIssuer.Business
                     totalPages = (itensRestantes % Quantidades[i] == 0) ? itensRestantes / Quantidades[i] : (itensRestantes / Quantidades[i]) + 1;
                 }
 
-                paint.Dispose();
+                baseFont.Dispose();
                 canvas.Dispose();
                 bitmap.Dispose();
             }
