@@ -3,7 +3,7 @@ using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
 using RalsaZo.InvoiceIssuer.Utility;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
-//TMPX using RalsaZo.InvoiceIssuer.Utility.Validation.Fiscal;
+//using RalsaZo.InvoiceIssuer.Utility.Validation.Fiscal;
 using System;
 using System.Collections.Generic;
 using System.Linq;
