@@ -187,166 +187,166 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 }
 
 
-                var taxPis = taxMatrixList.Where(x => x.TaxTributeID == 1).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                var taxIcms = taxMatrixList.Where(x => x.TaxTributeID == 1).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                 ItemShippingValue = item.Shipping ?? 0.0;
-                if (taxPis != null)
+                if (taxIcms != null)
                 {
-                    InvoiceItemTax invoiceItemTaxPis = new InvoiceItemTax(taxPis);
+                    InvoiceItemTax invoiceItemTaxIcms = new InvoiceItemTax(taxIcms);
                     // The rate starts at 0 outside CTe. Each case that computes a tax sets Aliq
                     // again, and cases that do not keep 0.
                     if (invoice.InvoiceModel != EnumInvoiceModel.CTe)
                     {
-                        invoiceItemTaxPis.Aliq = 0;
+                        invoiceItemTaxIcms.Aliq = 0;
                     }
 
-                    if (invoiceItemTaxPis.Cst != 500)
+                    if (invoiceItemTaxIcms.Cst != 500)
                     {
                         // This default destination base uses quantity times unit value less
                         // discount. Several cases below overwrite it.
-                        invoiceItemTaxPis.BasisDestinationCalculation = (item.Amount * item.Value) - item.Discount;
+                        invoiceItemTaxIcms.BasisDestinationCalculation = (item.Amount * item.Value) - item.Discount;
                     }
 
 
-                    if (!string.IsNullOrEmpty(taxPis.BenefitCode))
+                    if (!string.IsNullOrEmpty(taxIcms.BenefitCode))
                     {
-                        item.BenefitCode = taxPis.BenefitCode;
+                        item.BenefitCode = taxIcms.BenefitCode;
                     }
 
                     double item_shipping_value = 0;
                     // TaxCstCode must be numeric; otherwise int.Parse throws before any case runs.
-                    int taxPisCst = int.Parse(taxPis.TaxCstCode);
+                    int taxIcmsCst = int.Parse(taxIcms.TaxCstCode);
 
-                    switch (taxPisCst)
+                    switch (taxIcmsCst)
                     {
                         case 0:
-                            if (taxPis.Aliquote == null)
-                                throw new FiscalValidationException("Matriz Fiscal '"+taxPis.Name+"' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null)
+                                throw new FiscalValidationException("Matriz Fiscal '"+taxIcms.Name+"' - Não possui valor de Aliquota");
 
                             if (invoice.InvoiceModel == EnumInvoiceModel.CTe)
                             {
                                 // CTe taxes only the freight value.
-                                invoiceItemTaxPis.Bc = Math.Round(ItemShippingValue ?? 0, 2);
-                                invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                                invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.Bc ?? 0) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.Bc = Math.Round(ItemShippingValue ?? 0, 2);
+                                invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                                invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.Bc ?? 0) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
                             }
                             else
                             {
-                                if (taxPis.Aliquote > 0)
+                                if (taxIcms.Aliquote > 0)
                                 {
 
                                     // A missing mode counts as mode 1. A mode outside the listed
                                     // ones throws, but only when the rate is above 0; with rate 0
                                     // nothing is computed.
-                                    switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                                    switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                                     {
                                         case IcmsTaxBasisModeEnum.ListPrice:
                                         case IcmsTaxBasisModeEnum.MaxListPrice:
                                             // List-price modes use the rule's FixedPrice times
                                             // quantity in place of the item total. The destination
                                             // base is the same figure without shipping.
-                                            invoiceItemTaxPis.Bc = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
-                                            invoiceItemTaxPis.BasisDestinationCalculation = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.Bc = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.BasisDestinationCalculation = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                             break;
                                         case IcmsTaxBasisModeEnum.Margin:
                                         case IcmsTaxBasisModeEnum.OperationValue:
-                                            invoiceItemTaxPis.Bc = Math.Round(invoice.InvoiceModel == EnumInvoiceModel.CTe ? (ItemShippingValue ?? 0.00) : item.Total + (ItemShippingValue ?? 0.00) - item.Discount, 2);
-                                            invoiceItemTaxPis.BasisDestinationCalculation = Math.Round((item.Total - item.Discount), 2);
+                                            invoiceItemTaxIcms.Bc = Math.Round(invoice.InvoiceModel == EnumInvoiceModel.CTe ? (ItemShippingValue ?? 0.00) : item.Total + (ItemShippingValue ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.BasisDestinationCalculation = Math.Round((item.Total - item.Discount), 2);
                                             break;
                                         default:
-                                            throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                            throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                                     }
 
-                                    invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                                    invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                                    invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
                                 }
 
-                                invoiceItemTaxPis.Aliq = taxPis.Aliquote;
+                                invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
                             }
                             break;
                         case 2:
                             // CSTs 2, 53 and 61 tax by quantity: the base is Amount and the rate
                             // is applied as a value per unit, not divided by 100. Example: 10
                             // units at 1.5 give 15.
-                            invoiceItemTaxPis.BcSinglePhase = Math.Round(item.Amount, 2);
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.TaxSinglePhase = Math.Round((invoiceItemTaxPis.BcSinglePhase ?? 0.00) * (taxPis.Aliquote ?? 0.00), 2);
+                            invoiceItemTaxIcms.BcSinglePhase = Math.Round(item.Amount, 2);
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.TaxSinglePhase = Math.Round((invoiceItemTaxIcms.BcSinglePhase ?? 0.00) * (taxIcms.Aliquote ?? 0.00), 2);
 
                             break;
                         case 10:
-                            if (taxPis.Aliquote == null || taxPis.Aliquote == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null || taxIcms.Aliquote == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota");
 
-                            if (taxPis.AliquoteSubstitution == null || taxPis.AliquoteSubstitution == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota de Substituição");
+                            if (taxIcms.AliquoteSubstitution == null || taxIcms.AliquoteSubstitution == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota de Substituição");
 
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.IcmsSTTaxModeID = taxPis.NfTaxIcmsSTModeID;
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.IcmsSTTaxModeID = taxIcms.NfTaxIcmsSTModeID;
                             // Substitution base with margin. Example: value 100, reduction 10 and
                             // margin 40 give 100 x 0.9 x 1.4 = 126. This case applies
                             // ReductionPercentual to the substitution base, where CST 70 uses
                             // SubstReductionPercentual.
-                            switch ((IcmsSTTaxBasisModeEnum)(taxPis.NfTaxIcmsSTModeID ?? 1))
+                            switch ((IcmsSTTaxBasisModeEnum)(taxIcms.NfTaxIcmsSTModeID ?? 1))
                             {
                                 case IcmsSTTaxBasisModeEnum.Margin:
-                                    invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
-                                    invoiceItemTaxPis.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
+                                    invoiceItemTaxIcms.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.OperationValue:
-                                    invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
-                                    invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
+                                    invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.PositiveList:
                                 case IcmsSTTaxBasisModeEnum.NegativeList:
                                 case IcmsSTTaxBasisModeEnum.ListPrice:
                                 case IcmsSTTaxBasisModeEnum.NeutralList:
                                 case IcmsSTTaxBasisModeEnum.Tariff:
-                                    invoiceItemTaxPis.BcST = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.BcST = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
                             }
 
-                            invoiceItemTaxPis.FcpST = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.BcST ?? 0) / 100.00, 2);
-                            invoiceItemTaxPis.SubstituteTax = Math.Round((invoiceItemTaxPis.BcST ?? 0) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.FcpST = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.BcST ?? 0) / 100.00, 2);
+                            invoiceItemTaxIcms.SubstituteTax = Math.Round((invoiceItemTaxIcms.BcST ?? 0) * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00), 2);
 
-                            invoiceItemTaxPis.IcmsTaxModeID = taxPis.NfTaxIcmsModeID;
-                            switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                            invoiceItemTaxIcms.IcmsTaxModeID = taxIcms.NfTaxIcmsModeID;
+                            switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                             {
                                 case IcmsTaxBasisModeEnum.ListPrice:
                                 case IcmsTaxBasisModeEnum.MaxListPrice:
-                                    invoiceItemTaxPis.Bc = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                    invoiceItemTaxIcms.Bc = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                     break;
                                 case IcmsTaxBasisModeEnum.Margin:
                                 case IcmsTaxBasisModeEnum.OperationValue:
-                                    invoiceItemTaxPis.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                    invoiceItemTaxIcms.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                             }
 
                             // FCP on the own base is set only within one state.
                             if (invoice.CompanyFatAddress.StateUF == invoice.BillingAddress.State)
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.Bc ?? 0.00) / 100.00, 2);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.Bc ?? 0.00) / 100.00, 2);
 
-                            invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
                             // The substitution amount is net of the own tax. Example: BcST 140 at
                             // 18% gives 25.20; the own base 100 at 18% gives 18, so SubstituteTax
                             // is 7.20.
-                            invoiceItemTaxPis.SubstituteTax = invoiceItemTaxPis.SubstituteTax - invoiceItemTaxPis.Tax;
+                            invoiceItemTaxIcms.SubstituteTax = invoiceItemTaxIcms.SubstituteTax - invoiceItemTaxIcms.Tax;
                             break;
                         case 20:
-                            if (taxPis.Aliquote == null || taxPis.Aliquote == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null || taxIcms.Aliquote == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota");
 
-                            if (taxPis.Aliquote > 0)
+                            if (taxIcms.Aliquote > 0)
                             {
-                                switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                                switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                                 {
                                     case IcmsTaxBasisModeEnum.ListPrice:
                                     case IcmsTaxBasisModeEnum.MaxListPrice:
-                                        invoiceItemTaxPis.Bc = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.Bc = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         break;
                                     case IcmsTaxBasisModeEnum.Margin:
                                     case IcmsTaxBasisModeEnum.OperationValue:
@@ -354,63 +354,63 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                         // CTe the reduced base is the shipping value alone, but
                                         // without a reduction CTe still uses the full item
                                         // formula.
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.Bc = Math.Round((invoice.InvoiceModel != EnumInvoiceModel.CTe ? item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount : (ItemShippingValue ?? 0.00)) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.Bc = Math.Round((invoice.InvoiceModel != EnumInvoiceModel.CTe ? item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount : (ItemShippingValue ?? 0.00)) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                         break;
                                     default:
-                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                                 }
 
-                                invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                                invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                                invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
                                 // ReceiverIcms here is the gap between substitution rate and own
                                 // rate on the reduced base, and it may come out negative when the
                                 // substitution rate is lower.
-                                invoiceItemTaxPis.ReceiverIcms = Math.Round(((taxPis.AliquoteSubstitution ?? 0.00) - (taxPis.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxPis.Bc ?? 0.00), 2);
-                                invoiceItemTaxPis.TaxExemptionValue = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.ExemptionAliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.ExemptionCode = (taxPis.ExemptionCode ?? 0);
+                                invoiceItemTaxIcms.ReceiverIcms = Math.Round(((taxIcms.AliquoteSubstitution ?? 0.00) - (taxIcms.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxIcms.Bc ?? 0.00), 2);
+                                invoiceItemTaxIcms.TaxExemptionValue = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.ExemptionAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.ExemptionCode = (taxIcms.ExemptionCode ?? 0);
                             }
                             else
                             {
-                                invoiceItemTaxPis.Aliq = taxPis.Aliquote;
+                                invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
                             }
                             break;
                         case 30:
-                            if (taxPis.Aliquote == null || taxPis.Aliquote == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null || taxIcms.Aliquote == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota");
 
-                            if (taxPis.AliquoteSubstitution == null || taxPis.AliquoteSubstitution == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota de Substituição");
+                            if (taxIcms.AliquoteSubstitution == null || taxIcms.AliquoteSubstitution == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota de Substituição");
 
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.IcmsSTTaxModeID = taxPis.NfTaxIcmsSTModeID;
-                            switch ((IcmsSTTaxBasisModeEnum)(taxPis.NfTaxIcmsSTModeID ?? 1))
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.IcmsSTTaxModeID = taxIcms.NfTaxIcmsSTModeID;
+                            switch ((IcmsSTTaxBasisModeEnum)(taxIcms.NfTaxIcmsSTModeID ?? 1))
                             {
                                 case IcmsSTTaxBasisModeEnum.Margin:
-                                    invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.OperationValue:
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round(item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round(item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.PositiveList:
                                 case IcmsSTTaxBasisModeEnum.NegativeList:
                                 case IcmsSTTaxBasisModeEnum.ListPrice:
                                 case IcmsSTTaxBasisModeEnum.NeutralList:
                                 case IcmsSTTaxBasisModeEnum.Tariff:
-                                    invoiceItemTaxPis.BcST = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.BcST = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
                             }
 
                             // The own tax deducted from the substitution amount is taken on the
@@ -418,57 +418,57 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             // is not set in this case.
                             double valorTotalIcmsSubst = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                             // If item.Shipping is null, shipping counts as 0 in this sum.
-                            invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
-                            invoiceItemTaxPis.FcpST = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.BcST ?? 0) / 100.00, 2);
-                            invoiceItemTaxPis.SubstituteTax = Math.Round((invoiceItemTaxPis.BcST ?? 0) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
+                            invoiceItemTaxIcms.FcpST = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.BcST ?? 0) / 100.00, 2);
+                            invoiceItemTaxIcms.SubstituteTax = Math.Round((invoiceItemTaxIcms.BcST ?? 0) * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00), 2);
 
-                            double icmsProprio = Math.Round(valorTotalIcmsSubst * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.SubstituteTax = invoiceItemTaxPis.SubstituteTax - icmsProprio;
-                            invoiceItemTaxPis.TaxExemptionValue = Math.Round(valorTotalIcmsSubst * ((taxPis.ExemptionAliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.ExemptionCode = (taxPis.ExemptionCode ?? 0);
+                            double icmsProprio = Math.Round(valorTotalIcmsSubst * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.SubstituteTax = invoiceItemTaxIcms.SubstituteTax - icmsProprio;
+                            invoiceItemTaxIcms.TaxExemptionValue = Math.Round(valorTotalIcmsSubst * ((taxIcms.ExemptionAliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.ExemptionCode = (taxIcms.ExemptionCode ?? 0);
                             break;
                         case 40:
-                            if (taxPis.ExemptionAliquote > 0)
+                            if (taxIcms.ExemptionAliquote > 0)
                             {
                                 double valorIsencao = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
-                                invoiceItemTaxPis.TaxExemptionValue = Math.Round(valorIsencao * ((taxPis.ExemptionAliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.ExemptionCode = (taxPis.ExemptionCode ?? 0);
+                                invoiceItemTaxIcms.TaxExemptionValue = Math.Round(valorIsencao * ((taxIcms.ExemptionAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.ExemptionCode = (taxIcms.ExemptionCode ?? 0);
                             }
                             break;
                         case 51:
-                            switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                            switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                             {
                                 case IcmsTaxBasisModeEnum.ListPrice:
                                 case IcmsTaxBasisModeEnum.MaxListPrice:
                                 case IcmsTaxBasisModeEnum.Margin:
                                 case IcmsTaxBasisModeEnum.OperationValue:
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) - item.Discount, 2);
+                                        invoiceItemTaxIcms.Bc = Math.Round(item.Total + (ItemShippingValue ?? 0.00) - item.Discount, 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                             }
 
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
                             // Deferral cuts the tax by DeferralAliquote percent. Example: base
                             // 100, rate 18 and deferral 33.33 give Tax 12.00 and DeferralValue
                             // 6.00. Any reduction applies to the total less discount plus
                             // shipping, without general taxes.
-                            invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00) * (1 - ((taxPis.DeferralAliquote ?? 0.00) / 100.00)), 2);
-                            invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.DeferralValue = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00) * ((taxPis.DeferralAliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.DeferralAliquote = taxPis.DeferralAliquote ?? 0;
+                            invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00) * (1 - ((taxIcms.DeferralAliquote ?? 0.00) / 100.00)), 2);
+                            invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.DeferralValue = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00) * ((taxIcms.DeferralAliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.DeferralAliquote = taxIcms.DeferralAliquote ?? 0;
                             break;
                         case 53:
-                            invoiceItemTaxPis.BcSinglePhase = Math.Round(item.Amount, 2);
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.BcSinglePhase ?? 0.00) * (taxPis.Aliquote ?? 0.00), 2);
-                            invoiceItemTaxPis.DeferralAliquote = taxPis.DeferralAliquote ?? 0;
-                            invoiceItemTaxPis.DeferralValue = Math.Round((invoiceItemTaxPis.BcSinglePhase ?? 0.00) * (taxPis.Aliquote ?? 0.00) * ((taxPis.DeferralAliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.BcSinglePhase = Math.Round(item.Amount, 2);
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.BcSinglePhase ?? 0.00) * (taxIcms.Aliquote ?? 0.00), 2);
+                            invoiceItemTaxIcms.DeferralAliquote = taxIcms.DeferralAliquote ?? 0;
+                            invoiceItemTaxIcms.DeferralValue = Math.Round((invoiceItemTaxIcms.BcSinglePhase ?? 0.00) * (taxIcms.Aliquote ?? 0.00) * ((taxIcms.DeferralAliquote ?? 0.00) / 100.00), 2);
                             // TaxSinglePhase is the part of Tax that is not deferred.
-                            invoiceItemTaxPis.TaxSinglePhase = Math.Round((invoiceItemTaxPis.Tax ?? 0.00) - (invoiceItemTaxPis.DeferralValue ?? 0.00), 2);
+                            invoiceItemTaxIcms.TaxSinglePhase = Math.Round((invoiceItemTaxIcms.Tax ?? 0.00) - (invoiceItemTaxIcms.DeferralValue ?? 0.00), 2);
                             break;
                         case 60:
                         case 500:
@@ -499,15 +499,15 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             if (invoice.InvoiceModel == EnumInvoiceModel.NFe && invoice.IcmsContributorTypeID == 1 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1
                                 && (Array.Exists(difalStatesA, x => x == invoice.BillingAddress.StateIbgeCode) || Array.Exists(difalStatesB, x => x == invoice.BillingAddress.StateIbgeCode)))
                             {
-                                invoiceItemTaxPis.InterStatePercentage = 40;
+                                invoiceItemTaxIcms.InterStatePercentage = 40;
                                 if (referenceDate <= new DateTime(2016, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 40;
+                                    invoiceItemTaxIcms.InterStatePercentage = 40;
                                 else if (referenceDate <= new DateTime(2017, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 60;
+                                    invoiceItemTaxIcms.InterStatePercentage = 60;
                                 else if (referenceDate <= new DateTime(2018, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 80;
+                                    invoiceItemTaxIcms.InterStatePercentage = 80;
                                 else if (referenceDate >= new DateTime(2019, 1, 1))
-                                    invoiceItemTaxPis.InterStatePercentage = 100;
+                                    invoiceItemTaxIcms.InterStatePercentage = 100;
 
                                 // First list: the destination base is grossed up by the rate gap
                                 // including the FCP rate. Example: operation 100, substitution
@@ -516,13 +516,13 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 // SenderIcms gets the part left after InterStatePercentage.
                                 if (Array.Exists(difalStatesA, x => x == invoice.BillingAddress.StateIbgeCode))
                                 {
-                                    double? difalAliquote = (((taxPis.AliquoteSubstitution ?? 0.00) + invoiceItemTaxPis.FcpAliquote) ?? 0.00) - taxPis.Aliquote;
-                                    invoiceItemTaxPis.BasisDestinationCalculation = Math.Round(valorOperacao / (1 - (difalAliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.ReceiverIcms = Math.Round((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) * (((taxPis.AliquoteSubstitution ?? 0.00) - (taxPis.Aliquote ?? 0.00)) / 100.00), 2);
-                                    invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.StateAliquote = Math.Round(taxPis.AliquoteSubstitution ?? 0.00, 2);
-                                    invoiceItemTaxPis.InterStateAliquote = Math.Round(taxPis.Aliquote ?? 0.00, 2);
-                                    invoiceItemTaxPis.SenderIcms = Math.Round((invoiceItemTaxPis.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxPis.InterStatePercentage ?? 0.00)) / 100.00), 2);
+                                    double? difalAliquote = (((taxIcms.AliquoteSubstitution ?? 0.00) + invoiceItemTaxIcms.FcpAliquote) ?? 0.00) - taxIcms.Aliquote;
+                                    invoiceItemTaxIcms.BasisDestinationCalculation = Math.Round(valorOperacao / (1 - (difalAliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.ReceiverIcms = Math.Round((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) * (((taxIcms.AliquoteSubstitution ?? 0.00) - (taxIcms.Aliquote ?? 0.00)) / 100.00), 2);
+                                    invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.StateAliquote = Math.Round(taxIcms.AliquoteSubstitution ?? 0.00, 2);
+                                    invoiceItemTaxIcms.InterStateAliquote = Math.Round(taxIcms.Aliquote ?? 0.00, 2);
+                                    invoiceItemTaxIcms.SenderIcms = Math.Round((invoiceItemTaxIcms.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxIcms.InterStatePercentage ?? 0.00)) / 100.00), 2);
                                 }
 
                                 // Second list: the own tax is taken out and the rest is grossed up
@@ -532,12 +532,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 // both lists would run both blocks, and the second would win.
                                 if (Array.Exists(difalStatesB, x => x == invoice.BillingAddress.StateIbgeCode))
                                 {
-                                    invoiceItemTaxPis.BasisDestinationCalculation = Math.Round((valorOperacao - valorOperacao * ((taxPis.Aliquote ?? 0.00) / 100.00)) / (1 - (taxPis.AliquoteSubstitution ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.ReceiverIcms = Math.Round((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00) - valorOperacao * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.StateAliquote = Math.Round(taxPis.AliquoteSubstitution ?? 0.00, 2);
-                                    invoiceItemTaxPis.InterStateAliquote = Math.Round(taxPis.Aliquote ?? 0.00, 2);
-                                    invoiceItemTaxPis.SenderIcms = Math.Round((invoiceItemTaxPis.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxPis.InterStatePercentage ?? 0.00)) / 100.00), 2);
+                                    invoiceItemTaxIcms.BasisDestinationCalculation = Math.Round((valorOperacao - valorOperacao * ((taxIcms.Aliquote ?? 0.00) / 100.00)) / (1 - (taxIcms.AliquoteSubstitution ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.ReceiverIcms = Math.Round((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00) - valorOperacao * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.StateAliquote = Math.Round(taxIcms.AliquoteSubstitution ?? 0.00, 2);
+                                    invoiceItemTaxIcms.InterStateAliquote = Math.Round(taxIcms.Aliquote ?? 0.00, 2);
+                                    invoiceItemTaxIcms.SenderIcms = Math.Round((invoiceItemTaxIcms.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxIcms.InterStatePercentage ?? 0.00)) / 100.00), 2);
                                 }
                                 break;
                             }
@@ -551,30 +551,30 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 && (invoice.IcmsContributorTypeID == 3 || !(Array.Exists(difalStatesA, x => x == invoice.BillingAddress.StateIbgeCode) || Array.Exists(difalStatesB, x => x == invoice.BillingAddress.StateIbgeCode)))
                                 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1)
                             {
-                                taxPis.NfTaxIcmsModeID = 4;
-                                invoiceItemTaxPis.InterStatePercentage = 40;
+                                taxIcms.NfTaxIcmsModeID = 4;
+                                invoiceItemTaxIcms.InterStatePercentage = 40;
                                 if (referenceDate <= new DateTime(2016, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 40;
+                                    invoiceItemTaxIcms.InterStatePercentage = 40;
                                 else if (referenceDate <= new DateTime(2017, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 60;
+                                    invoiceItemTaxIcms.InterStatePercentage = 60;
                                 else if (referenceDate <= new DateTime(2018, 12, 31))
-                                    invoiceItemTaxPis.InterStatePercentage = 80;
+                                    invoiceItemTaxIcms.InterStatePercentage = 80;
                                 else if (referenceDate >= new DateTime(2019, 1, 1))
-                                    invoiceItemTaxPis.InterStatePercentage = 100;
+                                    invoiceItemTaxIcms.InterStatePercentage = 100;
 
-                                if (taxPis.Aliquote > 0)
+                                if (taxIcms.Aliquote > 0)
                                 {
-                                    invoiceItemTaxPis.BasisDestinationCalculation = Math.Round(valorOperacao, 2);
-                                    invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                                    invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
-                                    invoiceItemTaxPis.ReceiverIcms = Math.Round(((taxPis.AliquoteSubstitution ?? 0.00) - (taxPis.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00), 2);
-                                    invoiceItemTaxPis.StateAliquote = Math.Round(taxPis.AliquoteSubstitution ?? 0.00, 2);
-                                    invoiceItemTaxPis.InterStateAliquote = Math.Round(taxPis.Aliquote ?? 0.00, 2);
-                                    invoiceItemTaxPis.SenderIcms = Math.Round((invoiceItemTaxPis.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxPis.InterStatePercentage ?? 0.00)) / 100.00), 2);
+                                    invoiceItemTaxIcms.BasisDestinationCalculation = Math.Round(valorOperacao, 2);
+                                    invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                                    invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
+                                    invoiceItemTaxIcms.ReceiverIcms = Math.Round(((taxIcms.AliquoteSubstitution ?? 0.00) - (taxIcms.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00), 2);
+                                    invoiceItemTaxIcms.StateAliquote = Math.Round(taxIcms.AliquoteSubstitution ?? 0.00, 2);
+                                    invoiceItemTaxIcms.InterStateAliquote = Math.Round(taxIcms.Aliquote ?? 0.00, 2);
+                                    invoiceItemTaxIcms.SenderIcms = Math.Round((invoiceItemTaxIcms.ReceiverIcms ?? 0.00) * ((100 - (invoiceItemTaxIcms.InterStatePercentage ?? 0.00)) / 100.00), 2);
                                 }
                                 else
                                 {
-                                    invoiceItemTaxPis.Aliq = taxPis.Aliquote;
+                                    invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
                                 }
                                 break;
                             }
@@ -582,61 +582,61 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             // Retained values come straight from the rule:
                             // PricePreviouslyRetained, FixedPrice as the retained amount and the
                             // rule's SubstituteTax. pST adds the FCP rate to the own rate.
-                            invoiceItemTaxPis.BcRetained = taxPis.PricePreviouslyRetained ?? 0;
-                            invoiceItemTaxPis.pST = (invoiceItemTaxPis.FcpAliquote ?? 0) + (taxPis.Aliquote ?? 0);
-                            invoiceItemTaxPis.vICMSSTRet = taxPis.FixedPrice;
-                            invoiceItemTaxPis.SubstituteTax = taxPis.SubstituteTax;
-                            invoiceItemTaxPis.vFCPSTRet = invoiceItemTaxPis.BcRetained * ((invoiceItemTaxPis.FcpAliquote ?? 0) / 100.00);
+                            invoiceItemTaxIcms.BcRetained = taxIcms.PricePreviouslyRetained ?? 0;
+                            invoiceItemTaxIcms.pST = (invoiceItemTaxIcms.FcpAliquote ?? 0) + (taxIcms.Aliquote ?? 0);
+                            invoiceItemTaxIcms.vICMSSTRet = taxIcms.FixedPrice;
+                            invoiceItemTaxIcms.SubstituteTax = taxIcms.SubstituteTax;
+                            invoiceItemTaxIcms.vFCPSTRet = invoiceItemTaxIcms.BcRetained * ((invoiceItemTaxIcms.FcpAliquote ?? 0) / 100.00);
 
                             if (invoice.InvoiceModel == EnumInvoiceModel.NFe)
                             {
-                                invoiceItemTaxPis.EffectiveBcReduction = taxPis.EffectiveReductionPercentual ?? 0.00;
+                                invoiceItemTaxIcms.EffectiveBcReduction = taxIcms.EffectiveReductionPercentual ?? 0.00;
                                 // Effective values are filled only for NFe and cleared for other
                                 // models. The base includes shipping unless shipping was dropped
                                 // above.
-                                invoiceItemTaxPis.EffectiveBc = (item.Total + ItemShippingValue - item.Discount) * (1 - invoiceItemTaxPis.EffectiveBcReduction / 100);
-                                invoiceItemTaxPis.EffectiveTaxAliquote = taxPis.EffectiveTaxAliquote ?? 0.00;
-                                invoiceItemTaxPis.EffectiveTax = invoiceItemTaxPis.EffectiveBc * (invoiceItemTaxPis.EffectiveTaxAliquote / 100);
+                                invoiceItemTaxIcms.EffectiveBc = (item.Total + ItemShippingValue - item.Discount) * (1 - invoiceItemTaxIcms.EffectiveBcReduction / 100);
+                                invoiceItemTaxIcms.EffectiveTaxAliquote = taxIcms.EffectiveTaxAliquote ?? 0.00;
+                                invoiceItemTaxIcms.EffectiveTax = invoiceItemTaxIcms.EffectiveBc * (invoiceItemTaxIcms.EffectiveTaxAliquote / 100);
                             }
                             else
                             {
-                                invoiceItemTaxPis.EffectiveBcReduction = null;
-                                invoiceItemTaxPis.EffectiveBc = null;
-                                invoiceItemTaxPis.EffectiveTaxAliquote = null;
-                                invoiceItemTaxPis.EffectiveTax = null;
+                                invoiceItemTaxIcms.EffectiveBcReduction = null;
+                                invoiceItemTaxIcms.EffectiveBc = null;
+                                invoiceItemTaxIcms.EffectiveTaxAliquote = null;
+                                invoiceItemTaxIcms.EffectiveTax = null;
                             }
                             break;
                         case 61:
-                            invoiceItemTaxPis.BcSinglePhaseRetained = Math.Round(item.Amount, 2);
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.TaxRetained = Math.Round((invoiceItemTaxPis.BcSinglePhaseRetained ?? 0.00) * (taxPis.Aliquote ?? 0.00), 2);
+                            invoiceItemTaxIcms.BcSinglePhaseRetained = Math.Round(item.Amount, 2);
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.TaxRetained = Math.Round((invoiceItemTaxIcms.BcSinglePhaseRetained ?? 0.00) * (taxIcms.Aliquote ?? 0.00), 2);
                             break;
                         case 70:
-                            if (taxPis.Aliquote == null || taxPis.Aliquote == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null || taxIcms.Aliquote == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota");
 
-                            if (taxPis.AliquoteSubstitution == null || taxPis.AliquoteSubstitution == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota de Substituição");
+                            if (taxIcms.AliquoteSubstitution == null || taxIcms.AliquoteSubstitution == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota de Substituição");
 
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.IcmsSTTaxModeID = taxPis.NfTaxIcmsSTModeID;
-                            switch ((IcmsSTTaxBasisModeEnum)(taxPis.NfTaxIcmsSTModeID ?? 1))
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.IcmsSTTaxModeID = taxIcms.NfTaxIcmsSTModeID;
+                            switch ((IcmsSTTaxBasisModeEnum)(taxIcms.NfTaxIcmsSTModeID ?? 1))
                             {
                                 case IcmsSTTaxBasisModeEnum.Margin:
-                                    invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
+                                    invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
                                     // CST 70 reduces the substitution base by
                                     // SubstReductionPercentual. In the OperationValue mode without
                                     // a reduction, the margin is added as in the Margin mode.
-                                    if ((taxPis.SubstReductionPercentual ?? 0) > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.SubstReductionPercentual ?? 0) / 100.00))) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                    if ((taxIcms.SubstReductionPercentual ?? 0) > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.SubstReductionPercentual ?? 0) / 100.00))) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.OperationValue:
-                                    if ((taxPis.SubstReductionPercentual ?? 0) > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.SubstReductionPercentual ?? 0) / 100.00)), 2);
+                                    if ((taxIcms.SubstReductionPercentual ?? 0) > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.SubstReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
 
                                     break;
                                 case IcmsSTTaxBasisModeEnum.PositiveList:
@@ -644,193 +644,193 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 case IcmsSTTaxBasisModeEnum.ListPrice:
                                 case IcmsSTTaxBasisModeEnum.NeutralList:
                                 case IcmsSTTaxBasisModeEnum.Tariff:
-                                    if ((taxPis.SubstReductionPercentual ?? 0) > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.SubstReductionPercentual ?? 0) / 100.00)), 2);
+                                    if ((taxIcms.SubstReductionPercentual ?? 0) > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.SubstReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
                             }
 
-                            invoiceItemTaxPis.FcpST = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.BcST ?? 0) / 100.00, 2);
-                            invoiceItemTaxPis.SubstituteTax = Math.Round((invoiceItemTaxPis.BcST ?? 0) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.FcpST = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.BcST ?? 0) / 100.00, 2);
+                            invoiceItemTaxIcms.SubstituteTax = Math.Round((invoiceItemTaxIcms.BcST ?? 0) * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00), 2);
 
                             //icms itens
-                            invoiceItemTaxPis.IcmsTaxModeID = taxPis.NfTaxIcmsModeID;
-                            switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                            invoiceItemTaxIcms.IcmsTaxModeID = taxIcms.NfTaxIcmsModeID;
+                            switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                             {
                                 case IcmsTaxBasisModeEnum.ListPrice:
                                 case IcmsTaxBasisModeEnum.MaxListPrice:
                                     // The own base uses ReductionPercentual, separately from the
                                     // substitution reduction above. The margin modes leave general
                                     // taxes out of the own base.
-                                    invoiceItemTaxPis.Bc = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    invoiceItemTaxIcms.Bc = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsTaxBasisModeEnum.Margin:
                                 case IcmsTaxBasisModeEnum.OperationValue:
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.Bc = Math.Round(((item.Total + (ItemShippingValue ?? 0.00) - item.Discount) * (1 - (taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.Bc = Math.Round(((item.Total + (ItemShippingValue ?? 0.00) - item.Discount) * (1 - (taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) - item.Discount), 2);
+                                        invoiceItemTaxIcms.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) - item.Discount), 2);
 
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                             }
 
                             if (invoice.CompanyFatAddress.StateUF == invoice.BillingAddress.State)
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.Bc ?? 0.00) / 100.00, 2);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.Bc ?? 0.00) / 100.00, 2);
 
-                            invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.SubstituteTax = invoiceItemTaxPis.SubstituteTax - invoiceItemTaxPis.Tax;
+                            invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.SubstituteTax = invoiceItemTaxIcms.SubstituteTax - invoiceItemTaxIcms.Tax;
                             // The exemption value and code are derived from the reduced own base.
-                            invoiceItemTaxPis.TaxExemptionValue = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.ExemptionAliquote ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.ExemptionCode = (taxPis.ExemptionCode ?? 0);
+                            invoiceItemTaxIcms.TaxExemptionValue = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.ExemptionAliquote ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.ExemptionCode = (taxIcms.ExemptionCode ?? 0);
                             break;
                         case 90:
-                            if (taxPis.Aliquote > 0)
+                            if (taxIcms.Aliquote > 0)
                             {
                                 // The rate applies only when positive. On CTe the base is item
                                 // shipping alone, reduced by ReductionPercentual.
-                                invoiceItemTaxPis.Bc = Math.Round((invoice.InvoiceModel != EnumInvoiceModel.CTe ? item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount : (item.Shipping ?? 0.00)) * (1 - (taxPis.ReductionPercentual ?? 0) / 100.00), 2);
-                                invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.ReceiverIcms = Math.Round(((taxPis.AliquoteSubstitution ?? 0.00) - (taxPis.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxPis.Bc ?? 0.00), 2);
-                                invoiceItemTaxPis.TaxExemptionValue = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * ((taxPis.ExemptionAliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.ExemptionCode = (taxPis.ExemptionCode ?? 0);
+                                invoiceItemTaxIcms.Bc = Math.Round((invoice.InvoiceModel != EnumInvoiceModel.CTe ? item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount : (item.Shipping ?? 0.00)) * (1 - (taxIcms.ReductionPercentual ?? 0) / 100.00), 2);
+                                invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.ReceiverIcms = Math.Round(((taxIcms.AliquoteSubstitution ?? 0.00) - (taxIcms.Aliquote ?? 0.00)) / 100.00 * (invoiceItemTaxIcms.Bc ?? 0.00), 2);
+                                invoiceItemTaxIcms.TaxExemptionValue = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * ((taxIcms.ExemptionAliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.ExemptionCode = (taxIcms.ExemptionCode ?? 0);
                                 // item_shipping_value is set to 0 above and not changed, so
                                 // IcmsCred here is 0. Credit amounts are rounded to 4 places, not
                                 // 2.
-                                invoiceItemTaxPis.IcmsCred = (Math.Round((item_shipping_value * ((taxPis.AliquoteCredIcms ?? 0.0) / 100)), 4));
+                                invoiceItemTaxIcms.IcmsCred = (Math.Round((item_shipping_value * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
                             }
 
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
                             break;
                         case 101: //Simples aliquota zero
                             // The credit is on the operation value including shipping and general
                             // taxes, at AliquoteCredIcms.
                             var icmsPis = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
-                            invoiceItemTaxPis.AliqCred = taxPis.AliquoteCredIcms;
-                            invoiceItemTaxPis.IcmsCred = (Math.Round((icmsPis * ((taxPis.AliquoteCredIcms ?? 0.0) / 100)), 4));
+                            invoiceItemTaxIcms.AliqCred = taxIcms.AliquoteCredIcms;
+                            invoiceItemTaxIcms.IcmsCred = (Math.Round((icmsPis * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
                             break;
                         case 201:
                         case 202:
                         case 203:
-                            if (taxPis.Aliquote == null || taxPis.Aliquote == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota");
+                            if (taxIcms.Aliquote == null || taxIcms.Aliquote == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota");
 
-                            if (taxPis.AliquoteSubstitution == null || taxPis.AliquoteSubstitution == 0)
-                                throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota de Substituição");
+                            if (taxIcms.AliquoteSubstitution == null || taxIcms.AliquoteSubstitution == 0)
+                                throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota de Substituição");
 
-                            switch ((IcmsSTTaxBasisModeEnum)(taxPis.NfTaxIcmsSTModeID ?? 1))
+                            switch ((IcmsSTTaxBasisModeEnum)(taxIcms.NfTaxIcmsSTModeID ?? 1))
                             {
                                 case IcmsSTTaxBasisModeEnum.Margin:
-                                    invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
+                                    invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
                                     // Margin and list modes reduce by ReductionPercentual, and the
                                     // OperationValue mode by SubstReductionPercentual.
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.OperationValue:
-                                    if (taxPis.SubstReductionPercentual > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.SubstReductionPercentual ?? 0) / 100.00)), 2);
+                                    if (taxIcms.SubstReductionPercentual > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.SubstReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                     break;
                                 case IcmsSTTaxBasisModeEnum.PositiveList:
                                 case IcmsSTTaxBasisModeEnum.NegativeList:
                                 case IcmsSTTaxBasisModeEnum.ListPrice:
                                 case IcmsSTTaxBasisModeEnum.NeutralList:
                                 case IcmsSTTaxBasisModeEnum.Tariff:
-                                    if (taxPis.ReductionPercentual > 0)
-                                        invoiceItemTaxPis.BcST = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                    if (taxIcms.ReductionPercentual > 0)
+                                        invoiceItemTaxIcms.BcST = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                     else
-                                        invoiceItemTaxPis.BcST = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                        invoiceItemTaxIcms.BcST = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.0) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                     break;
                                 default:
-                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS ST configurada corretamente. Verifique.");
+                                    throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS ST configurada corretamente. Verifique.");
                             }
 
                             var valorTotalICMSST = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
 
-                            invoiceItemTaxPis.FcpST = Math.Round(((invoiceItemTaxPis.BcST ?? 0) * ((invoiceItemTaxPis.FcpAliquote ?? 0.00) / 100.00)) ,2);
-                            invoiceItemTaxPis.SubstituteTax = Math.Round(((invoiceItemTaxPis.BcST ?? 0) * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00)), 2);
+                            invoiceItemTaxIcms.FcpST = Math.Round(((invoiceItemTaxIcms.BcST ?? 0) * ((invoiceItemTaxIcms.FcpAliquote ?? 0.00) / 100.00)) ,2);
+                            invoiceItemTaxIcms.SubstituteTax = Math.Round(((invoiceItemTaxIcms.BcST ?? 0) * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00)), 2);
 
                             // The credit is filled only for CST 201. The code is parsed again with
                             // TryParse, so a non-numeric code gives 0 and no credit.
                             int cstCode = 0;
-                            int.TryParse(taxPis.TaxCstCode, out cstCode);
+                            int.TryParse(taxIcms.TaxCstCode, out cstCode);
                             if (cstCode == 201)
                             {
-                                invoiceItemTaxPis.AliqCred = taxPis.AliquoteCredIcms;
-                                invoiceItemTaxPis.IcmsCred = (Math.Round((valorTotalICMSST * ((taxPis.AliquoteCredIcms ?? 0.0) / 100)), 4));
+                                invoiceItemTaxIcms.AliqCred = taxIcms.AliquoteCredIcms;
+                                invoiceItemTaxIcms.IcmsCred = (Math.Round((valorTotalICMSST * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
                             }
 
-                            invoiceItemTaxPis.Aliq = (taxPis.Aliquote ?? 0);
+                            invoiceItemTaxIcms.Aliq = (taxIcms.Aliquote ?? 0);
                             // The own tax deducted is on the value with shipping and general
                             // taxes, unreduced.
-                            invoiceItemTaxPis.SubstituteTax = (invoiceItemTaxPis.SubstituteTax - Math.Round((valorTotalICMSST) * (taxPis.Aliquote ?? 0.00) / 100, 2));
+                            invoiceItemTaxIcms.SubstituteTax = (invoiceItemTaxIcms.SubstituteTax - Math.Round((valorTotalICMSST) * (taxIcms.Aliquote ?? 0.00) / 100, 2));
                             // Mode 6 keeps the destination base set before the switch.
-                            if ((taxPis.NfTaxIcmsSTModeID ?? 1) != 6)
-                                invoiceItemTaxPis.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
+                            if ((taxIcms.NfTaxIcmsSTModeID ?? 1) != 6)
+                                invoiceItemTaxIcms.BasisDestinationCalculation = item.Value * item.Amount - item.Discount + (item.Shipping ?? 0.00);
                             break;
                         case 900:
-                            invoiceItemTaxPis.Aliq = taxPis.Aliquote;
-                            invoiceItemTaxPis.SubstituteTax = null;
+                            invoiceItemTaxIcms.Aliq = taxIcms.Aliquote;
+                            invoiceItemTaxIcms.SubstituteTax = null;
 
-                            if (taxPis.NfTaxIcmsModeID == null)
-                                throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                            if (taxIcms.NfTaxIcmsModeID == null)
+                                throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
 
                             // Without a substitution mode, Tax adds the FCP rate to the own rate.
                             // Example: base 100, 18 plus 2 gives 20. With a substitution mode,
                             // only BcST, SubstituteTax and Fcp are set, and Bc and Tax stay empty.
-                            if (taxPis.NfTaxIcmsSTModeID == null || taxPis.NfTaxIcmsSTModeID == 0)
+                            if (taxIcms.NfTaxIcmsSTModeID == null || taxIcms.NfTaxIcmsSTModeID == 0)
                             {
-                                switch ((IcmsTaxBasisModeEnum)(taxPis.NfTaxIcmsModeID ?? 1))
+                                switch ((IcmsTaxBasisModeEnum)(taxIcms.NfTaxIcmsModeID ?? 1))
                                 {
                                     case IcmsTaxBasisModeEnum.ListPrice:
                                     case IcmsTaxBasisModeEnum.MaxListPrice:
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.Bc = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.Bc = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.Bc = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount), 2);
+                                            invoiceItemTaxIcms.Bc = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount), 2);
                                         break;
                                     case IcmsTaxBasisModeEnum.Margin:
                                     case IcmsTaxBasisModeEnum.OperationValue:
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount), 2);
+                                            invoiceItemTaxIcms.Bc = Math.Round((item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount), 2);
                                         break;
                                     default:
-                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
+                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS configurada corretamente. Verifique.");
                                 }
 
-                                invoiceItemTaxPis.Tax = Math.Round((invoiceItemTaxPis.Bc ?? 0.00) * (((taxPis.Aliquote ?? 0.00) + (invoiceItemTaxPis.FcpAliquote ?? 0.00)) / 100.00), 2);
+                                invoiceItemTaxIcms.Tax = Math.Round((invoiceItemTaxIcms.Bc ?? 0.00) * (((taxIcms.Aliquote ?? 0.00) + (invoiceItemTaxIcms.FcpAliquote ?? 0.00)) / 100.00), 2);
                             }
                             else
                             {
                                 //Cálculo de item tributado com substituição tributária
-                                if (taxPis.AliquoteSubstitution == null || taxPis.AliquoteSubstitution == 0)
-                                    throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Não possui valor de Aliquota de Substituição");
+                                if (taxIcms.AliquoteSubstitution == null || taxIcms.AliquoteSubstitution == 0)
+                                    throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Não possui valor de Aliquota de Substituição");
 
-                                switch ((IcmsSTTaxBasisModeEnum)(taxPis.NfTaxIcmsSTModeID ?? 1))
+                                switch ((IcmsSTTaxBasisModeEnum)(taxIcms.NfTaxIcmsSTModeID ?? 1))
                                 {
                                     case IcmsSTTaxBasisModeEnum.Margin:
-                                        invoiceItemTaxPis.AliquotModality = taxPis.AliquoteMode ?? 0;
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                        invoiceItemTaxIcms.AliquotModality = taxIcms.AliquoteMode ?? 0;
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.BcST = Math.Round(((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00))) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxPis.AliquoteMode ?? 0) / 100.00)), 2);
+                                            invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 + ((taxIcms.AliquoteMode ?? 0) / 100.00)), 2);
                                         break;
                                     case IcmsSTTaxBasisModeEnum.OperationValue:
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.BcST = Math.Round((item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.BcST = Math.Round(item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.BcST = Math.Round(item.Total + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                         break;
                                     case IcmsSTTaxBasisModeEnum.PositiveList:
                                     case IcmsSTTaxBasisModeEnum.NegativeList:
@@ -839,16 +839,16 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                     case IcmsSTTaxBasisModeEnum.Tariff:
                                         // List-based substitution modes require a FixedPrice and
                                         // throw without one.
-                                        if (taxPis.FixedPrice == null || taxPis.FixedPrice == 0)
-                                            throw new FiscalValidationException("Matriz Fiscal '" + taxPis.Name + "' - Modalidade selecionada precisa de preço fixo");
+                                        if (taxIcms.FixedPrice == null || taxIcms.FixedPrice == 0)
+                                            throw new FiscalValidationException("Matriz Fiscal '" + taxIcms.Name + "' - Modalidade selecionada precisa de preço fixo");
 
-                                        if (taxPis.ReductionPercentual > 0)
-                                            invoiceItemTaxPis.BcST = Math.Round((((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxPis.ReductionPercentual ?? 0) / 100.00)), 2);
+                                        if (taxIcms.ReductionPercentual > 0)
+                                            invoiceItemTaxIcms.BcST = Math.Round((((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount) * (1 - ((taxIcms.ReductionPercentual ?? 0) / 100.00)), 2);
                                         else
-                                            invoiceItemTaxPis.BcST = Math.Round(((taxPis.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                                            invoiceItemTaxIcms.BcST = Math.Round(((taxIcms.FixedPrice ?? 0) * item.Amount) + (item.Shipping ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                                         break;
                                     default:
-                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxPis.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
+                                        throw new FiscalValidationException("A Matriz Fiscal '" + taxIcms.Name + "' não possui Modalidade de Determinação da BC do ICMS-ST configurada corretamente. Verifique.");
                                 }
 
                                 // For CST 900 the own tax deducted includes the tribute 4 amount
@@ -857,18 +857,18 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                                 // 10.
                                 var valorTotalICMSSTComIpi = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) + (itemTaxIPI?.Tax ?? 0.00) - item.Discount, 2);
 
-                                invoiceItemTaxPis.SubstituteTax = Math.Round((invoiceItemTaxPis.BcST ?? 0) * (((taxPis.AliquoteSubstitution ?? 0.00) + (invoiceItemTaxPis.FcpAliquote ?? 0.00)) / 100.00), 2);
+                                invoiceItemTaxIcms.SubstituteTax = Math.Round((invoiceItemTaxIcms.BcST ?? 0) * (((taxIcms.AliquoteSubstitution ?? 0.00) + (invoiceItemTaxIcms.FcpAliquote ?? 0.00)) / 100.00), 2);
 
-                                var calculoIcms = Math.Round(valorTotalICMSSTComIpi * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.SubstituteTax = (invoiceItemTaxPis.SubstituteTax - calculoIcms);
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * (invoiceItemTaxPis.BcST ?? 0) / 100.00, 2);
+                                var calculoIcms = Math.Round(valorTotalICMSSTComIpi * ((taxIcms.Aliquote ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.SubstituteTax = (invoiceItemTaxIcms.SubstituteTax - calculoIcms);
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * (invoiceItemTaxIcms.BcST ?? 0) / 100.00, 2);
                             }
 
                             // The credit is always filled for CST 900 and is rounded to 4 places.
                             var valorTotalIcmsST = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
 
-                            invoiceItemTaxPis.AliqCred = taxPis.AliquoteCredIcms;
-                            invoiceItemTaxPis.IcmsCred = (Math.Round((valorTotalIcmsST * ((taxPis.AliquoteCredIcms ?? 0.0) / 100)), 4));
+                            invoiceItemTaxIcms.AliqCred = taxIcms.AliquoteCredIcms;
+                            invoiceItemTaxIcms.IcmsCred = (Math.Round((valorTotalIcmsST * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
                             break;
                         case 41:
                         case 50:
@@ -888,19 +888,19 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // cstWithoutDifal are skipped. This runs after the CST switch and overwrites
                     // InterStateAliquote, InterStatePercentage, ReceiverIcms, SenderIcms and Fcp
                     // that the switch may have set.
-                    if (invoice.InvoiceModel == EnumInvoiceModel.NFe && invoice.IcmsContributorTypeID == 3 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1 && !cstWithoutDifal.Contains(taxPisCst))
+                    if (invoice.InvoiceModel == EnumInvoiceModel.NFe && invoice.IcmsContributorTypeID == 3 && invoice.CompanyFatAddress.StateUF != invoice.BillingAddress.State && invoice.IsConsumer == 1 && !cstWithoutDifal.Contains(taxIcmsCst))
                     {
                         string[] statesSouthSoutheast = new string[] { "RS", "SC", "PR", "SP", "MG", "RJ" };
-                        invoiceItemTaxPis.InterStateAliquote = 0;
+                        invoiceItemTaxIcms.InterStateAliquote = 0;
                         // Interstate rate: 4 when the item has a CstDigit other than 0, 4, 5, 6 or
                         // 7. Otherwise it is 7 when the sender is in the listed southern states
                         // and the buyer is not, and 12 in every other case.
                         if (item.CstDigit.HasValue && item.CstDigit != 0 && item.CstDigit != 4 && item.CstDigit != 5 && item.CstDigit != 6 && item.CstDigit != 7)
-                            invoiceItemTaxPis.InterStateAliquote = 4;
+                            invoiceItemTaxIcms.InterStateAliquote = 4;
                         else if (statesSouthSoutheast.Contains(invoice.CompanyFatAddress.StateUF) && !statesSouthSoutheast.Contains(invoice.BillingAddress.State))
-                            invoiceItemTaxPis.InterStateAliquote = 7;
+                            invoiceItemTaxIcms.InterStateAliquote = 7;
                         else
-                            invoiceItemTaxPis.InterStateAliquote = 12;
+                            invoiceItemTaxIcms.InterStateAliquote = 12;
 
                         string[] cstReturnDate = new string[] { "102", "103", "400", "900" };
                         DateTime difalReferenceDate = DateTime.Today;
@@ -909,23 +909,23 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         // the two digits at offset 2 plus 2000, on 1 January. A key shorter than
                         // 22 characters, or with non-digits there, throws from Substring or
                         // int.Parse.
-                        if (!string.IsNullOrEmpty(invoice.ReturnAccessKey) && cstReturnDate.Contains(invoiceItemTaxPis.Cst.ToString()) && int.Parse(invoice.ReturnAccessKey.Substring(20, 2)) == 55)
+                        if (!string.IsNullOrEmpty(invoice.ReturnAccessKey) && cstReturnDate.Contains(invoiceItemTaxIcms.Cst.ToString()) && int.Parse(invoice.ReturnAccessKey.Substring(20, 2)) == 55)
                             difalReferenceDate = new DateTime(int.Parse(invoice.ReturnAccessKey.Substring(2, 2)) + 2000, 1, 1);
 
-                        invoiceItemTaxPis.InterStatePercentage = 40;
+                        invoiceItemTaxIcms.InterStatePercentage = 40;
                         if (difalReferenceDate <= new DateTime(2016, 12, 31))
-                            invoiceItemTaxPis.InterStatePercentage = 40;
+                            invoiceItemTaxIcms.InterStatePercentage = 40;
                         else if (difalReferenceDate <= new DateTime(2017, 12, 31))
-                            invoiceItemTaxPis.InterStatePercentage = 60;
+                            invoiceItemTaxIcms.InterStatePercentage = 60;
                         else if (difalReferenceDate <= new DateTime(2018, 12, 31))
-                            invoiceItemTaxPis.InterStatePercentage = 80;
+                            invoiceItemTaxIcms.InterStatePercentage = 80;
                         else if (difalReferenceDate >= new DateTime(2019, 1, 1))
-                            invoiceItemTaxPis.InterStatePercentage = 100;
+                            invoiceItemTaxIcms.InterStatePercentage = 100;
 
                         // baseDifal adds shipping on top of BasisDestinationCalculation. For most
                         // CSTs that base was set without shipping. If BasisDestinationCalculation
                         // is null, the sum is null and the base becomes 0.
-                        double baseDifal = ((invoiceItemTaxPis.BasisDestinationCalculation ?? 0.00) + ItemShippingValue) ?? 0.00;
+                        double baseDifal = ((invoiceItemTaxIcms.BasisDestinationCalculation ?? 0.00) + ItemShippingValue) ?? 0.00;
 
                         // For CRT 1 or 4 the gap uses the rule's own rate against the interstate
                         // rate. Example: base 100, rate 18, interstate 12 gives a gap of 6, and at
@@ -934,21 +934,21 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         // kept.
                         if (invoice.CompanyCrt == 1 || invoice.CompanyCrt == 4)
                         {
-                            if (taxPisCst != 60 && taxPisCst != 500)
-                                invoiceItemTaxPis.StateAliquote = taxPis.Aliquote ?? 0.00;
+                            if (taxIcmsCst != 60 && taxIcmsCst != 500)
+                                invoiceItemTaxIcms.StateAliquote = taxIcms.Aliquote ?? 0.00;
 
-                            double difal = Math.Round(baseDifal * ((taxPis.Aliquote ?? 0.00) / 100.00 - (invoiceItemTaxPis.InterStateAliquote ?? 0.00) / 100.00), 2);
+                            double difal = Math.Round(baseDifal * ((taxIcms.Aliquote ?? 0.00) / 100.00 - (invoiceItemTaxIcms.InterStateAliquote ?? 0.00) / 100.00), 2);
 
-                            if (taxPisCst != 60 && taxPisCst != 500)
+                            if (taxIcmsCst != 60 && taxIcmsCst != 500)
                             {
-                                invoiceItemTaxPis.ReceiverIcms = Math.Round(difal * ((invoiceItemTaxPis.InterStatePercentage ?? 0.00) / 100.00), 2);
-                                invoiceItemTaxPis.SenderIcms = Math.Round(difal * ((100 - (invoiceItemTaxPis.InterStatePercentage ?? 0.00)) / 100.00), 2);
+                                invoiceItemTaxIcms.ReceiverIcms = Math.Round(difal * ((invoiceItemTaxIcms.InterStatePercentage ?? 0.00) / 100.00), 2);
+                                invoiceItemTaxIcms.SenderIcms = Math.Round(difal * ((100 - (invoiceItemTaxIcms.InterStatePercentage ?? 0.00)) / 100.00), 2);
                             }
 
                             // CST 10 keeps the FCP set inside its own case, which applies only
                             // within one state.
-                            if (taxPisCst != 10)
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * baseDifal / 100.00, 2);
+                            if (taxIcmsCst != 10)
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * baseDifal / 100.00, 2);
                         }
                         else
                         {
@@ -956,29 +956,29 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                             // the rule's own rate replaces the interstate rate picked above.
                             // Example: base 100, 18 against 12 gives a gap of 6, all of it to the
                             // receiver from 2019 on.
-                            invoiceItemTaxPis.StateAliquote = taxPis.AliquoteSubstitution ?? 0.00;
-                            invoiceItemTaxPis.InterStateAliquote = taxPis.Aliquote ?? 0.00;
+                            invoiceItemTaxIcms.StateAliquote = taxIcms.AliquoteSubstitution ?? 0.00;
+                            invoiceItemTaxIcms.InterStateAliquote = taxIcms.Aliquote ?? 0.00;
 
-                            double difal = Math.Round(baseDifal * ((taxPis.AliquoteSubstitution ?? 0.00) / 100.00 - (invoiceItemTaxPis.InterStateAliquote ?? 0.00) / 100.00), 2);
+                            double difal = Math.Round(baseDifal * ((taxIcms.AliquoteSubstitution ?? 0.00) / 100.00 - (invoiceItemTaxIcms.InterStateAliquote ?? 0.00) / 100.00), 2);
 
-                            invoiceItemTaxPis.ReceiverIcms = Math.Round(difal * ((invoiceItemTaxPis.InterStatePercentage ?? 0.00) / 100.00), 2);
-                            invoiceItemTaxPis.SenderIcms = Math.Round(difal * ((100 - (invoiceItemTaxPis.InterStatePercentage ?? 0.00)) / 100.00), 2);
+                            invoiceItemTaxIcms.ReceiverIcms = Math.Round(difal * ((invoiceItemTaxIcms.InterStatePercentage ?? 0.00) / 100.00), 2);
+                            invoiceItemTaxIcms.SenderIcms = Math.Round(difal * ((100 - (invoiceItemTaxIcms.InterStatePercentage ?? 0.00)) / 100.00), 2);
 
-                            if (taxPisCst != 10)
-                                invoiceItemTaxPis.Fcp = Math.Round((invoiceItemTaxPis.FcpAliquote ?? 0.00) * baseDifal / 100.00, 2);
+                            if (taxIcmsCst != 10)
+                                invoiceItemTaxIcms.Fcp = Math.Round((invoiceItemTaxIcms.FcpAliquote ?? 0.00) * baseDifal / 100.00, 2);
                         }
                     }
 
                     // The tribute 1 line is added only after the rate-gap step, so later readers
                     // see the final values.
-                    item.InvoiceItemTaxList.Add(invoiceItemTaxPis);
+                    item.InvoiceItemTaxList.Add(invoiceItemTaxIcms);
                 }
 
-                var taxCofins = taxMatrixList.Where(x => x.TaxTributeID == 2).OrderByDescending(x => x.GetScore()).FirstOrDefault();
-                if (taxCofins != null)
+                var taxPis = taxMatrixList.Where(x => x.TaxTributeID == 2).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                if (taxPis != null)
                 {
-                    InvoiceItemTax itemTaxCofins = new InvoiceItemTax(taxCofins);
-                    itemTaxCofins.InvoiceItemID = item.InvoiceItemID;
+                    InvoiceItemTax itemTaxPis = new InvoiceItemTax(taxPis);
+                    itemTaxPis.InvoiceItemID = item.InvoiceItemID;
 
                     // Tributes 2 and 3 are based on the tribute 1 base minus the tribute 1 amount.
                     // SubstituteTax is taken when it is positive, otherwise Tax. When the tribute
@@ -986,28 +986,28 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // 100 and amount 18 give Bc 82; at 7.6% the tax is 6.23. This relies on the
                     // tribute 1 line already being in the list, so the order of these blocks
                     // matters.
-                    var pisTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);            
-                    double bcpis = pisTax?.Bc ?? 0.00;
-                    if (bcpis == 0.00)
+                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);            
+                    double bcIcms = icmsTax?.Bc ?? 0.00;
+                    if (bcIcms == 0.00)
                     {
-                        bcpis = item.Total - item.Discount + (item.Shipping ?? 0) + (item.GeneralTaxes ?? 0); 
+                        bcIcms = item.Total - item.Discount + (item.Shipping ?? 0) + (item.GeneralTaxes ?? 0); 
                     }
                     // This first estimate is replaced whenever a tribute 1 line exists. It only
-                    // survives when no tribute 1 rule matched, and then taxPis is null and the
+                    // survives when no tribute 1 rule matched, and then taxIcms is null and the
                     // estimate is 0.
-                    double pisvalue = Math.Round((bcpis ) * ((taxPis?.Aliquote ?? 0.00) / 100.00), 2);
+                    double icmsValue = Math.Round((bcIcms ) * ((taxIcms?.Aliquote ?? 0.00) / 100.00), 2);
                    
-                    var pis = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
 
-                    if (pis != null)
+                    if (icms != null)
                     {
-                        if (pis.SubstituteTax != null && pis.SubstituteTax>0)
+                        if (icms.SubstituteTax != null && icms.SubstituteTax>0)
                         {
-                            pisvalue = pis.SubstituteTax ?? 0.0;
+                            icmsValue = icms.SubstituteTax ?? 0.0;
                         }
                         else
                         {
-                            pisvalue = pis.Tax ?? 0.0;
+                            icmsValue = icms.Tax ?? 0.0;
                         }
                     }
 
@@ -1015,6 +1015,52 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // Only CSTs 1, 2, 3, 98 and 99 get a base and amount. Any other code adds the
                     // line with the matrix values alone. TaxCstCode must be numeric, or int.Parse
                     // throws.
+                    switch (int.Parse(taxPis.TaxCstCode))
+                    {
+                        case 1:
+                        case 2:
+                        case 3:
+                        case 98:
+                        case 99:
+                            itemTaxPis.Bc = bcIcms - icmsValue;
+                            itemTaxPis.Aliq = taxPis.Aliquote;
+                            itemTaxPis.Tax = Math.Round((itemTaxPis.Bc ?? 0) * ((taxPis.Aliquote ?? 0.00) / 100.00), 2);
+                            break;
+                        default:
+                            break;
+                    }
+
+                    item.InvoiceItemTaxList.Add(itemTaxPis);
+                }
+
+                var taxCofins = taxMatrixList.Where(x => x.TaxTributeID == 3).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                if (taxCofins != null)
+                {
+                    InvoiceItemTax itemTaxCofins = new InvoiceItemTax(taxCofins);
+
+                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                    double bcIcms = icmsTax?.Bc ?? 0.00;
+                    if (bcIcms == 0.00)
+                    {
+                        bcIcms = item.Total - item.Discount + (item.Shipping ?? 0) + (item.GeneralTaxes ?? 0);
+                    }
+                    double icmsValue = Math.Round((bcIcms) * ((taxIcms?.Aliquote ?? 0.00) / 100.00), 2);
+
+                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+
+                    if (icms != null)
+                    {
+                        if (icms.SubstituteTax != null && icms.SubstituteTax > 0)
+                        {
+                            icmsValue = icms.SubstituteTax ?? 0.0;
+                        }
+                        else
+                        {
+                            icmsValue = icms.Tax ?? 0.0;
+                        }
+                    }
+
+                    // Same CST set and formula as tribute 2, applied to tribute 3.
                     switch (int.Parse(taxCofins.TaxCstCode))
                     {
                         case 1:
@@ -1022,7 +1068,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         case 3:
                         case 98:
                         case 99:
-                            itemTaxCofins.Bc = bcpis - pisvalue;
+                            itemTaxCofins.Bc = bcIcms - icmsValue;
                             itemTaxCofins.Aliq = taxCofins.Aliquote;
                             itemTaxCofins.Tax = Math.Round((itemTaxCofins.Bc ?? 0) * ((taxCofins.Aliquote ?? 0.00) / 100.00), 2);
                             break;
@@ -1031,52 +1077,6 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     }
 
                     item.InvoiceItemTaxList.Add(itemTaxCofins);
-                }
-
-                var taxTribute3 = taxMatrixList.Where(x => x.TaxTributeID == 3).OrderByDescending(x => x.GetScore()).FirstOrDefault();
-                if (taxTribute3 != null)
-                {
-                    InvoiceItemTax itemTaxTribute3 = new InvoiceItemTax(taxTribute3);
-
-                    var pisTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
-                    double bcpis = pisTax?.Bc ?? 0.00;
-                    if (bcpis == 0.00)
-                    {
-                        bcpis = item.Total - item.Discount + (item.Shipping ?? 0) + (item.GeneralTaxes ?? 0);
-                    }
-                    double pisvalue = Math.Round((bcpis) * ((taxPis?.Aliquote ?? 0.00) / 100.00), 2);
-
-                    var pis = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
-
-                    if (pis != null)
-                    {
-                        if (pis.SubstituteTax != null && pis.SubstituteTax > 0)
-                        {
-                            pisvalue = pis.SubstituteTax ?? 0.0;
-                        }
-                        else
-                        {
-                            pisvalue = pis.Tax ?? 0.0;
-                        }
-                    }
-
-                    // Same CST set and formula as tribute 2, applied to tribute 3.
-                    switch (int.Parse(taxTribute3.TaxCstCode))
-                    {
-                        case 1:
-                        case 2:
-                        case 3:
-                        case 98:
-                        case 99:
-                            itemTaxTribute3.Bc = bcpis - pisvalue;
-                            itemTaxTribute3.Aliq = taxTribute3.Aliquote;
-                            itemTaxTribute3.Tax = Math.Round((itemTaxTribute3.Bc ?? 0) * ((taxTribute3.Aliquote ?? 0.00) / 100.00), 2);
-                            break;
-                        default:
-                            break;
-                    }
-
-                    item.InvoiceItemTaxList.Add(itemTaxTribute3);
                 }
 
 
