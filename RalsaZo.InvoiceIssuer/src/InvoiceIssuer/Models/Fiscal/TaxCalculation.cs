@@ -138,7 +138,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         // Service items always use the best tribute 6 rule. If none matched,
                         // no tribute 6 line is added. The base is the total less discount, without
                         // shipping.
-                        var taxSimplesService = taxMatrixList.Where(x => x.TaxTributeID == 6).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                        var taxSimplesService = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ISSQN).OrderByDescending(x => x.GetScore()).FirstOrDefault();
 
                         if (taxSimplesService != null)
                         {
@@ -167,7 +167,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // base.
                     if (!item.IPIDev.HasValue)
                     {
-                        var taxIPI = taxMatrixList.Where(x => x.TaxTributeID == 4).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                        var taxIPI = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.IPI).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                         if (taxIPI != null)
                         {
                             itemTaxIPI = new InvoiceItemTax(taxIPI);
@@ -187,7 +187,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 }
 
 
-                var taxIcms = taxMatrixList.Where(x => x.TaxTributeID == 1).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                var taxIcms = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                 ItemShippingValue = item.Shipping ?? 0.0;
                 if (taxIcms != null)
                 {
@@ -974,7 +974,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     item.InvoiceItemTaxList.Add(invoiceItemTaxIcms);
                 }
 
-                var taxPis = taxMatrixList.Where(x => x.TaxTributeID == 2).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                var taxPis = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.PIS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                 if (taxPis != null)
                 {
                     InvoiceItemTax itemTaxPis = new InvoiceItemTax(taxPis);
@@ -986,7 +986,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // 100 and amount 18 give Bc 82; at 7.6% the tax is 6.23. This relies on the
                     // tribute 1 line already being in the list, so the order of these blocks
                     // matters.
-                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);            
+                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);            
                     double bcIcms = icmsTax?.Bc ?? 0.00;
                     if (bcIcms == 0.00)
                     {
@@ -997,7 +997,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // estimate is 0.
                     double icmsValue = Math.Round((bcIcms ) * ((taxIcms?.Aliquote ?? 0.00) / 100.00), 2);
                    
-                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
 
                     if (icms != null)
                     {
@@ -1033,12 +1033,12 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     item.InvoiceItemTaxList.Add(itemTaxPis);
                 }
 
-                var taxCofins = taxMatrixList.Where(x => x.TaxTributeID == 3).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                var taxCofins = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                 if (taxCofins != null)
                 {
                     InvoiceItemTax itemTaxCofins = new InvoiceItemTax(taxCofins);
 
-                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                    var icmsTax = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
                     double bcIcms = icmsTax?.Bc ?? 0.00;
                     if (bcIcms == 0.00)
                     {
@@ -1046,7 +1046,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     }
                     double icmsValue = Math.Round((bcIcms) * ((taxIcms?.Aliquote ?? 0.00) / 100.00), 2);
 
-                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);
+                    var icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);
 
                     if (icms != null)
                     {
@@ -1087,7 +1087,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                 {
                     if (RegimeGate.Applies(invoice.CompanyCrt, "TaxCalculation.CalculateIrpj"))
                     {
-                        var taxIrpj = taxMatrixList.Where(x => x.TaxTributeID == 7).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                        var taxIrpj = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.IRPJ).OrderByDescending(x => x.GetScore()).FirstOrDefault();
 
                         if (taxIrpj != null)
                         {
@@ -1104,7 +1104,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     
                     if (invoice.CompanyCrt == 1 || invoice.CompanyCrt == 4)
                     {
-                        var taxCsll = taxMatrixList.Where(x => x.TaxTributeID == 8).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                        var taxCsll = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.CSLL).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                         if (taxCsll != null)
                         {
                             InvoiceItemTax itemTaxCsll = new InvoiceItemTax(taxCsll)
@@ -1120,7 +1120,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 
                     if (RegimeGate.Applies(invoice.CompanyCrt, "TaxCalculation.CalculateInss"))
                     {
-                        var taxIns = taxMatrixList.Where(x => x.TaxTributeID == 9).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                        var taxIns = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.INSS).OrderByDescending(x => x.GetScore()).FirstOrDefault();
                         if (taxIns != null)
                         {
                             InvoiceItemTax itemTaxIns = new InvoiceItemTax(taxIns)
@@ -1137,7 +1137,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
 
                 // The import rule is looked up only for invoices marked IsExterior. Otherwise
                 // taxIi is null and the whole import block is skipped.
-                var taxIi = taxMatrixList.Where(x => x.TaxTributeID == 5 && invoice.IsExterior).OrderByDescending(x => x.GetScore()).FirstOrDefault();
+                var taxIi = taxMatrixList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.II && invoice.IsExterior).OrderByDescending(x => x.GetScore()).FirstOrDefault();
 
                 if (taxIi != null)
                 {
@@ -1154,10 +1154,10 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     itemTaxII.vIOF = item.ImportIOF;
                     item.InvoiceItemTaxList.Add(itemTaxII);
 
-                    var taxIITotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == 5).ToList().Sum(x => x.Tax);
-                    var taxIPITotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == 4).ToList().Sum(x => x.Tax);
-                    var taxPISTotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == 2).ToList().Sum(x => x.Tax);
-                    var taxCONFINSTotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == 3).ToList().Sum(x => x.Tax);
+                    var taxIITotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.II).ToList().Sum(x => x.Tax);
+                    var taxIPITotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.IPI).ToList().Sum(x => x.Tax);
+                    var taxPISTotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.PIS).ToList().Sum(x => x.Tax);
+                    var taxCONFINSTotal = item.InvoiceItemTaxList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS).ToList().Sum(x => x.Tax);
 
                     // Import gross-up of the tribute 1 line. The base adds customs value, the
                     // import, tribute 4, tribute 2 and tribute 3 amounts, then divides by (1 -
@@ -1165,7 +1165,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                     // gives Bc 100 / 0.82 = 121.95 and Tax 21.95. The sums read only lines already
                     // in the list, so this block must stay after the tribute 1, 2, 3 and 4 blocks.
                     // It overwrites whatever Bc and Tax the tribute 1 switch produced.
-                    item.InvoiceItemTaxList.Where(x => x.TaxTributeID == 1).ToList().ForEach(x =>
+                    item.InvoiceItemTaxList.Where(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS).ToList().ForEach(x =>
                     {
                         var valueAduana = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) + (item.Insurance ?? 0.00) + (itemTaxII.vDespAdu ?? 0.00) - item.Discount, 2);
                         var valueToac = valueAduana + ((taxIITotal + taxIPITotal + taxPISTotal + taxCONFINSTotal) ?? 0.00);
