@@ -541,10 +541,10 @@ namespace RalsaZo.InvoiceIssuer.Business
             StringBuilder xmlData = new StringBuilder();
             // CTe referenced NFe entries go 7 per page, rounded up: 15 entries give 3 pages of 7,
             // 7 and 1.
-            int lastPagetrueTotalPages = fiscal.InformationNFEs.Count / 7;
+            int totalPages = fiscal.InformationNFEs.Count / 7;
 
             if ((fiscal.InformationNFEs.Count % 7) > 0)
-                lastPagetrueTotalPages += 1;
+                totalPages += 1;
 
             List<dynamic> itens = fiscal.InformationNFEs;
 
@@ -572,10 +572,10 @@ namespace RalsaZo.InvoiceIssuer.Business
 
             int getValue = 0;
             int totalPerPage = 7;
-            for (int page = 1; page <= lastPagetrueTotalPages; page++)
+            for (int page = 1; page <= totalPages; page++)
             {
                 fiscal.CurrentPage = page.ToString();
-                fiscal.TotalPages = lastPagetrueTotalPages.ToString();
+                fiscal.TotalPages = totalPages.ToString();
 
                 if ((getValue + 7) > itens.Count)
                     totalPerPage = itens.Count % 7;
