@@ -710,9 +710,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Fiscal
                         case 101: //Simples aliquota zero
                             // The credit is on the operation value including shipping and general
                             // taxes, at AliquoteCredIcms.
-                            var icmsPis = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
+                            var operationValue = Math.Round(item.Total + (ItemShippingValue ?? 0.00) + (item.GeneralTaxes ?? 0.00) - item.Discount, 2);
                             invoiceItemTaxIcms.AliqCred = taxIcms.AliquoteCredIcms;
-                            invoiceItemTaxIcms.IcmsCred = (Math.Round((icmsPis * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
+                            invoiceItemTaxIcms.IcmsCred = (Math.Round((operationValue * ((taxIcms.AliquoteCredIcms ?? 0.0) / 100)), 4));
                             break;
                         case 201:
                         case 202:
