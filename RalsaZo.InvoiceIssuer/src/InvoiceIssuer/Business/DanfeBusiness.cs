@@ -347,11 +347,11 @@ namespace RalsaZo.InvoiceIssuer.Business
             int itensRestantes = data.ItemsFormatted.Count;
             int cont = 0;
             int itensTotais = 0;
-            int cont2 = 0;
+            int contLinhas = 0;
 
             for (int i = 0; i < itens.Count; i++)
             {
-                cont2++;
+                contLinhas++;
                 cont++;
                 var text = itens[i].ToString();
                 // The FCP and product text are cut from the item's ToString form by field labels
@@ -367,25 +367,25 @@ namespace RalsaZo.InvoiceIssuer.Business
                          ?? SkiaSharp.SKTypeface.FromFamilyName("Liberation Serif")
                          ?? SkiaSharp.SKTypeface.Default;
 
-                var paint = new SkiaSharp.SKFont
+                var baseFont = new SkiaSharp.SKFont
                 {
                     Typeface = tf,
                     Size = (float)Convert.ToDecimal(6)
                 };
 
-                using (var font = new SkiaSharp.SKFont(paint.Typeface, paint.Size, 1, 0))
+                using (var font = new SkiaSharp.SKFont(baseFont.Typeface, baseFont.Size, 1, 0))
                 {
                     var size = new SizeF(font.MeasureText(texto), font.Size);
 
-                    if (size.Width > MAX_WIDTH_ITEM_VERTICAL && data.PrintTypeID == 1)
+                    if (size.Width > MAX_WIDTH_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                     {
-                        cont2++;
+                        contLinhas++;
                     }
                 }
 
-                // cont counts the real items on the page and cont2 the weighted lines. No extra
+                // cont counts the real items on the page and contLinhas the weighted lines. No extra
                 // page is added when the split falls on the last item.
-                if (cont2 >= MAX_ITEM_VERTICAL && data.PrintTypeID == 1)
+                if (contLinhas >= MAX_ITEM_VERTICAL && data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato)
                 {
                     Quantidades.Add(cont);
                     if ((i + 1) < itens.Count)
@@ -394,21 +394,21 @@ namespace RalsaZo.InvoiceIssuer.Business
 
                     itensTotais += cont;
                     cont = 0;
-                    cont2 = 0;
+                    contLinhas = 0;
                 }
-                else if (data.PrintTypeID != 1)
+                else if (data.PrintTypeID != (int)EnumInvoicePrintType.DanfeRetrato)
                 {
                     Quantidades.Add(MAX_ITEM_HORIZONTAL);
                     // Horizontal example: 23 items at 10 per page gives 3 pages of 10, 10 and 3.
                     totalPages = (itensRestantes % Quantidades[i] == 0) ? itensRestantes / Quantidades[i] : (itensRestantes / Quantidades[i]) + 1;
                 }
 
-                paint.Dispose();
+                baseFont.Dispose();
                 canvas.Dispose();
                 bitmap.Dispose();
             }
             // Vertical leftovers after the last full page form the final page entry.
-            if (data.PrintTypeID == 1 && itens.Count != itensTotais)
+            if (data.PrintTypeID == (int)EnumInvoicePrintType.DanfeRetrato && itens.Count != itensTotais)
             {
                 Quantidades.Add(itens.Count - itensTotais);
             }
@@ -424,7 +424,7 @@ namespace RalsaZo.InvoiceIssuer.Business
 
 
                 totItensPagina = Quantidades[listPosition];
-                if ((page == totalPages) && (itensRestantes % Quantidades[listPosition] != 0) && (data.PrintTypeID != 1))
+                if ((page == totalPages) && (itensRestantes % Quantidades[listPosition] != 0) && (data.PrintTypeID != (int)EnumInvoicePrintType.DanfeRetrato))
                 {
                     totItensPagina = itensRestantes % Quantidades[listPosition];
                 }
@@ -541,10 +541,10 @@ namespace RalsaZo.InvoiceIssuer.Business
             StringBuilder xmlData = new StringBuilder();
             // CTe referenced NFe entries go 7 per page, rounded up: 15 entries give 3 pages of 7,
             // 7 and 1.
-            int lastPagetrueTotalPages = fiscal.InformationNFEs.Count / 7;
+            int totalPages = fiscal.InformationNFEs.Count / 7;
 
             if ((fiscal.InformationNFEs.Count % 7) > 0)
-                lastPagetrueTotalPages += 1;
+                totalPages += 1;
 
             List<dynamic> itens = fiscal.InformationNFEs;
 
@@ -572,10 +572,10 @@ namespace RalsaZo.InvoiceIssuer.Business
 
             int getValue = 0;
             int totalPerPage = 7;
-            for (int page = 1; page <= lastPagetrueTotalPages; page++)
+            for (int page = 1; page <= totalPages; page++)
             {
                 fiscal.CurrentPage = page.ToString();
-                fiscal.TotalPages = lastPagetrueTotalPages.ToString();
+                fiscal.TotalPages = totalPages.ToString();
 
                 if ((getValue + 7) > itens.Count)
                     totalPerPage = itens.Count % 7;

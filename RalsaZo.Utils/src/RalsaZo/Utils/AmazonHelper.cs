@@ -216,10 +216,10 @@ namespace RalsaZo.Utils
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonDynamoDBClient(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonDynamoDBClient(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");
@@ -285,8 +285,7 @@ namespace RalsaZo.Utils
 		}
 		public static string DownloadDanfe(int installID, string danfe)
 		{
-			string text = danfe;
-			return AmazonHelper.DownloadText(AmazonHelper.S3Places.DanfeInvoice, installID, text, null);
+			return AmazonHelper.DownloadText(AmazonHelper.S3Places.DanfeInvoice, installID, danfe, null);
 		}
 		public static string GetDanfeUrl(int installID, string danfe)
 		{
@@ -337,21 +336,20 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			// An empty prefix (the Sftp, StaticContent and bucket-only places) makes the key just
 			// fileName. Joining unconditionally would give a key with a leading slash. For
 			// example, prefix "files/7/products" with "a.png" gives "files/7/products/a.png".
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadImage(s3Config.BucketName, serverPath, image, imageFormat, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -359,18 +357,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadImage(s3Config.BucketName, serverPath, logger);
 		}
 		/// <summary>
@@ -385,18 +382,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadText(s3Config.BucketName, serverPath, text, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -404,18 +400,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadByteArray(s3Config.BucketName, serverPath, byteArray, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -423,18 +418,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadText(s3Config.BucketName, serverPath, logger);
 		}
 		public static string DownloadTextUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -446,18 +440,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadTextAsync(s3Config.BucketName, serverPath, logger);
 		}
 		public static Task<string> DownloadTextAsyncUsingItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -469,18 +462,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadByteArray(s3Config.BucketName, serverPath, logger);
 		}
 		public static byte[] DownloadByteArrayUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -492,18 +484,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			return AmazonHelper.DownloadStream(s3Config.BucketName, serverPath, logger);
 		}
 		public static Stream DownloadStreamUsingS3ItemFullUrl(AmazonHelper.S3Places s3Place, int installID, string s3ItemFullUrl, ILogger logger = null)
@@ -515,18 +506,17 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.UploadStream(s3Config.BucketName, serverPath, stream, null, logger);
 			return string.Format("{0}/{1}", s3Config.BucketUrl, serverPath);
 		}
@@ -534,28 +524,27 @@ namespace RalsaZo.Utils
 		{
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
 			string serverPath;
-			string arg;
+			string key;
 			if (!string.IsNullOrEmpty(s3Config.ServerPathPath))
 			{
-				string arg2 = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
-				serverPath = arg2;
-				arg = serverPath;
+				serverPath = string.Format("{0}/{1}", s3Config.ServerPathPath, fileName);
+				key = serverPath;
 			}
 			else
 			{
-				arg = fileName;
+				key = fileName;
 			}
-			serverPath = arg;
+			serverPath = key;
 			AmazonHelper.DeleteItem(s3Config.BucketName, serverPath, logger);
 		}
 		public static AmazonS3Client GetS3Client(ILogger logger = null)
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonS3Client(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonS3Client(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");
@@ -1006,23 +995,23 @@ namespace RalsaZo.Utils
 				throw new InvalidOperationException("Invalid s3Url, cannot be empty");
 			}
 			AmazonHelper.S3Config s3Config = AmazonHelper.GetS3Config(s3Place, installID, logger);
-			string text = s3Url;
-			text = text.Replace("https://", "").Replace("http://", "");
-			text = text.Substring(text.IndexOf("/"));
-			if (text.StartsWith("/"))
+			string serverPath = s3Url;
+			serverPath = serverPath.Replace("https://", "").Replace("http://", "");
+			serverPath = serverPath.Substring(serverPath.IndexOf("/"));
+			if (serverPath.StartsWith("/"))
 			{
-				text = text.Substring(1);
+				serverPath = serverPath.Substring(1);
 			}
-			return text;
+			return serverPath;
 		}
 		private static AmazonSQSClient SqsGetClient(ILogger logger)
 		{
 			if (logger != null && logger.AppSettings != null && logger.AppSettings.Count >= 1)
 			{
-				string accessKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
-				string secretKey2 = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
-				RegionEndpoint region2 = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
-				return new AmazonSQSClient(accessKey2, secretKey2, region2);
+				string appSettingsAccessKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:AccessKey");
+				string appSettingsSecretKey = Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:SecretKey");
+				RegionEndpoint appSettingsRegion = RegionEndpoint.GetBySystemName(Configuration.GetStringFromDictionary(logger.AppSettings, "Amazon:Region"));
+				return new AmazonSQSClient(appSettingsAccessKey, appSettingsSecretKey, appSettingsRegion);
 			}
 			string accessKey = Configuration.GetString("Amazon:AccessKey");
 			string secretKey = Configuration.GetString("Amazon:SecretKey");
@@ -1065,7 +1054,7 @@ namespace RalsaZo.Utils
 					// The logger is dereferenced on every failed attempt, so callers of the SQS
 					// helpers must pass a non-null logger. Every failure is logged, including
 					// those that are later retried.
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1110,7 +1099,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1152,7 +1141,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, jsonBody, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1202,7 +1191,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, string.Format("maxItems={0}", maxItems), MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, string.Format("maxItems={0}", maxItems), MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1242,7 +1231,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);
@@ -1279,7 +1268,7 @@ namespace RalsaZo.Utils
 						attempt,
 						maxAttempts
 					});
-					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), checked((long)stopwatch.ElapsedMilliseconds));
+					logger.WriteError(ex, errorMessage, "receiptHandle=" + receiptHandle, MethodBase.GetCurrentMethod(), stopwatch.ElapsedMilliseconds);
 					if (attempt >= maxAttempts)
 					{
 						throw new InvalidOperationException(errorMessage, ex);

@@ -556,11 +556,11 @@ namespace RalsaZo.Utils
                 {
                     foreach (var file in pdfFiles)
                     {
-                        using (var reader1 = PdfReader.Open(new MemoryStream(Convert.FromBase64String(file)), PdfDocumentOpenMode.Import))
+                        using (var reader = PdfReader.Open(new MemoryStream(Convert.FromBase64String(file)), PdfDocumentOpenMode.Import))
                         {
-                            for (int i = 0; i < reader1.PageCount; i++)
+                            for (int i = 0; i < reader.PageCount; i++)
                             {
-                                document.AddPage(reader1.Pages[i]);
+                                document.AddPage(reader.Pages[i]);
                             }
                         }
                     }
@@ -573,10 +573,10 @@ namespace RalsaZo.Utils
         }
 
         /// <summary>
-        /// Despite its name this blocks on the request; the HTTP status is not checked, so an error
+        /// This blocks on the request; the HTTP status is not checked, so an error
         /// page body is returned as bytes.
         /// </summary>
-        public static byte[] DownloadPdfAsync(string pdfUrl)
+        public static byte[] DownloadPdf(string pdfUrl)
         {
             using (HttpClient client = new HttpClient())
             {

@@ -1229,7 +1229,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             setStartEndProvision();
 
             //Agrupar as notas do destinatario da cargado com pelo menos uma delas pelo mesmo DocRef
-            setDocReferer2();
+            setDocRefererByType();
 
             //Dados de transportador
             setTransport();
@@ -1343,7 +1343,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.InputOutputDateReadable = _invoice.InputOutputDate.HasValue ? _invoice.InputOutputDate.Value.ToString("dd/MM/yyyy") : string.Empty;
             // Orientation ID 21 prints as type 1. Every other value, null included, prints as type
             // 2.
-            this.PrintTypeID = _invoice.PrintOrientationID == 21 ? 1 : 2;
+            this.PrintTypeID = _invoice.PrintOrientationID == (int)EnumPrintOrientation.Retrato ? (int)EnumInvoicePrintType.DanfeRetrato : (int)EnumInvoicePrintType.DanfePaisagem;
             // The control digit is the last character of the access key, so a key of "…7" gives 7.
             // Convert.ToInt32 on a non-digit last character throws a FormatException.
             this.DigitID = !string.IsNullOrEmpty(_invoice.Danfe) ? Convert.ToInt32(_invoice.Danfe.Substring(_invoice.Danfe.Length - 1, 1)) : 0;
@@ -1435,7 +1435,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         /// Splits the referenced documents into three lists by type: 1 for document by key, 2 for
         /// electronic note, 3 for other documents. Any other type is skipped.
         /// </summary>
-        protected virtual void setDocReferer2()
+        protected virtual void setDocRefererByType()
         {
             // When no references are given but a return access key exists, that key is added as a
             // single electronic-note reference. This way it still appears in InformationNFEs.
@@ -1909,7 +1909,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     }
                 }
                 this.ConsignorIE = (string.IsNullOrEmpty(_invoice.InvoiceCarrier.Ie) || ValidationTools.IsIeIsento(_invoice.InvoiceCarrier.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.InvoiceCarrier.State, _invoice.InvoiceCarrier.Ie, false);
-                this.ConsignorOfficialName = (this.EnvironmentID == 1) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+                this.ConsignorOfficialName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
                 this.ConsignorStreet = (!string.IsNullOrEmpty(_invoice.InvoiceCarrier.CarrierAddress?.Address)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Address, onlyNumeric: true), 60, true) : string.Empty;
                 this.ConsignorNumber = (!string.IsNullOrEmpty(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress?.Number, onlyNumeric: true))) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Number, onlyNumeric: true), 60, true) : "SN";
                 this.ConsignorComplement = (!string.IsNullOrEmpty(_invoice.InvoiceCarrier.CarrierAddress?.Complement)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.CarrierAddress.Complement, onlyNumeric: true), 60, true) : string.Empty;
@@ -1962,7 +1962,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             }
             // Outside environment 1, the name is replaced with the fixed homologation notice,
             // whatever the real name is.
-            this.TransportName = (this.EnvironmentID == 1) ? ((!string.IsNullOrEmpty(_invoice.InvoiceCarrier.Name)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+            this.TransportName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? ((!string.IsNullOrEmpty(_invoice.InvoiceCarrier.Name)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.InvoiceCarrier.Name, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             // A missing CRT defaults to "1". getListTax treats "1" and "4" as Simples Nacional.
             this.TransportCRT = _invoice.InvoiceCarrier.Crt != null ? StringTools.FormatMaxLength(_invoice.InvoiceCarrier.Crt.ToString(), 1) : "1";
             this.TransportIE = (string.IsNullOrEmpty(_invoice.InvoiceCarrier.Ie) || ValidationTools.IsIeIsento(_invoice.InvoiceCarrier.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.InvoiceCarrier.State, _invoice.InvoiceCarrier.Ie, false);
@@ -2011,7 +2011,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.CompanyName = (!_invoice.IsGlobalizedCTe.GetValueOrDefault() || !_invoice.IsMultipleSenders.GetValueOrDefault()) ? (!string.IsNullOrEmpty(_invoice.Company.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.Company.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "DIVERSOS";
 
             // The homologation notice overrides both the real name and "DIVERSOS".
-            if (this.EnvironmentID != 1)
+            if (this.EnvironmentID != (int)EnumInvoiceIdEnvironment.Production)
             {
                 this.CompanyName = "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             }
@@ -2118,7 +2118,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             this.RecipientName = (!_invoice.IsGlobalizedCTe.GetValueOrDefault() || !_invoice.IsMultipleRecipients.GetValueOrDefault()) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.PersonInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "DIVERSOS";
 
 
-            if (this.EnvironmentID != 1)
+            if (this.EnvironmentID != (int)EnumInvoiceIdEnvironment.Production)
             {
                 this.RecipientName = "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             }
@@ -2141,7 +2141,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // becomes 1 when a formatted IE exists and 9 when it does not, so the stored type is
             // always 1, 2 or 9.
             this.RecipientIcmsType = _invoice.PersonInvoice.IcmsContributorTypeID ?? 3;
-            if (this.RecipientIcmsType == 2)
+            if (this.RecipientIcmsType == (int)EnumInvoiceRecipientIcmsType.TaxpayerExempt)
             {
                 this.RecipientIcms = string.Empty;
             }
@@ -2152,11 +2152,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                 this.RecipientIcms = string.IsNullOrEmpty(_invoice.PersonInvoice.Ie) || ValidationTools.IsIeIsento(_invoice.PersonInvoice.Ie) ? string.Empty : ValidationTools.FormatIe(this.RecipientStateUF, _invoice.PersonInvoice.Ie);
                 if (!string.IsNullOrEmpty(this.RecipientIcms))
                 {
-                    this.RecipientIcmsType = 1;
+                    this.RecipientIcmsType = (int)EnumInvoiceRecipientIcmsType.Taxpayer;
                 }
                 else
                 {
-                    this.RecipientIcmsType = 9;
+                    this.RecipientIcmsType = (int)EnumInvoiceRecipientIcmsType.NonTaxpayerIndividual;
                 }
             }
 
@@ -2379,7 +2379,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // ConsignorInvoice and ConsignorAddress must not be null here. Several lines read them
             // without null checks.
             this.ConsignorIE = (string.IsNullOrEmpty(_invoice.ConsignorInvoice.Ie) || ValidationTools.IsIeIsento(_invoice.ConsignorInvoice.Ie)) ? string.Empty : ValidationTools.FormatIe(_invoice.ConsignorAddress.State, _invoice.ConsignorInvoice.Ie);
-            this.ConsignorOfficialName = (this.EnvironmentID == 1) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
+            this.ConsignorOfficialName = (this.EnvironmentID == (int)EnumInvoiceIdEnvironment.Production) ? (!string.IsNullOrEmpty(_invoice.PersonInvoice.OfficialName) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorInvoice.OfficialName, onlyNumeric: true, replaceAccent: false, lettersNoAccente: false, specialCharacters: "+"), 60, true) : string.Empty) : "CTE EMITIDO EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL";
             this.ConsignorStreet = (!string.IsNullOrEmpty(_invoice.ConsignorAddress?.Address)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Address, onlyNumeric: true), 60, true) : string.Empty;
             this.ConsignorNumber = (!string.IsNullOrEmpty(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress?.Number, onlyNumeric: true))) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Number, onlyNumeric: true), 60, true) : "SN";
             this.ConsignorComplement = (!string.IsNullOrEmpty(_invoice.ConsignorAddress?.Complement)) ? StringTools.FormatMaxLength(StringTools.RemoveSpecialCharacters(_invoice.ConsignorAddress.Complement, onlyNumeric: true), 60, true) : string.Empty;
@@ -2543,7 +2543,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         private List<object> getListTax(InvoiceItem item)
         {
             List<object> ListTax = new List<object>();
-            InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == 1);//Tipo 1 é de ICMS
+            InvoiceItemTax icms = item.InvoiceItemTaxList.FirstOrDefault(x => x.TaxTributeID == (int)EnumTaxTribute.ICMS);//Tipo 1 é de ICMS
 
             // CRT "1" or "4" always produces the Simples Nacional group, whatever the item's tax
             // is.
@@ -2776,7 +2776,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> icms = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => !x.IsCfopST).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
             return icms;
         }
@@ -2795,7 +2795,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
             _invoice.Items.Where(x => x.IsCfopST).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;
@@ -2852,9 +2852,9 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // rightmost of the 43 digits, and the products are summed.
             for (int i = 0; i < 43; i++)
             {
-                int a = danfe[i] - 48;
-                int b = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
-                soma += a * b;
+                int digito = danfe[i] - 48;
+                int fator = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
+                soma += digito * fator;
             }
 
             // The digit is 11 minus the remainder. For example, a sum of 280 leaves remainder 5,

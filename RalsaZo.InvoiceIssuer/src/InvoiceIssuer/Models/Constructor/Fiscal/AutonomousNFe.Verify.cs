@@ -23,7 +23,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             // items without tribute 1.
             _invoice.Items.Where(x => x.IsCfopST != true).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;
@@ -37,7 +37,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> issqn = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => x.IsCfopST != true).ToList().ForEach(x =>
             {
-                issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == 6));
+                issqn.AddRange(x.InvoiceItemTaxList.Where(y => y.TaxTributeID == (int)EnumTaxTribute.ISSQN));
             });
 
             return issqn;
@@ -51,7 +51,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             List<InvoiceItemTax> icms = new List<InvoiceItemTax>();
             _invoice.Items.Where(x => x.IsCfopST == true).ToList().ForEach(x =>
             {
-                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == 1));
+                icms.Add(x.InvoiceItemTaxList.FirstOrDefault(y => y.TaxTributeID == (int)EnumTaxTribute.ICMS));
             });
 
             return icms;
@@ -105,15 +105,13 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         /// </summary>
         private void generateNewInvoiceKey()
         {
-            // Despite the name, this holds the model code (65 or 55) and goes after the CNPJ; cNF
-            // holds the state code that leads the key.
-            string cUF = _invoice.InvoiceModel == EnumInvoiceModel.NFCe ? "65" : "55";
-            string cNF = _invoice.CompanyFatAddress.StateIbgeCode.ToString().PadLeft(2, '0'); // UF
+            string mod = _invoice.InvoiceModel == EnumInvoiceModel.NFCe ? "65" : "55";
+            string cUF = _invoice.CompanyFatAddress.StateIbgeCode.ToString().PadLeft(2, '0'); // UF
             string dh = _invoice.IssueDate.Value.ToString("yyMM"); // AAMM DATA DE EMISSÃO
             string cnpj = StringTools.RemoveSpecialCharacters(_invoice.Company.Cnpj, false, true, false, false, "").ToUpperInvariant().PadLeft(14, '0');
             string serie = _invoice.InvoiceSerie.PadLeft(3, '0');
             string numeroNf = _invoice.InvoiceNumber.ToString().PadLeft(9, '0');
-            int tpEmis = (int)EmissionTypeID;
+            int tpEmis = EmissionTypeID;
             // The 8-digit code is derived from series and number, so reissuing the same series and
             // number gives the same key.
             string cod = (CRC32.Compute(Encoding.UTF8.GetBytes($"{_invoice.InvoiceSerie}{_invoice.InvoiceNumber}")) / 43u).ToString().PadLeft(8, '0');
@@ -123,18 +121,18 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             if (_invoice.InInquireDanfe)
                 cod = $"{_invoice.OriginID.ToString().Substring(0, 1)}{_invoice.OriginKey.ToString().PadLeft(7, '0')}";
 
-            string key = $"{cNF}{dh}{cnpj}{cUF}{serie}{numeroNf}{tpEmis}{cod}";
+            string key = $"{cUF}{dh}{cnpj}{mod}{serie}{numeroNf}{tpEmis}{cod}";
 
             int soma = 0;
             // Weights run 4,3,2,9,…,2 from left to right over the first 43 characters; every
-            // character must be a digit, or aux falls outside 0–9.
+            // character must be a digit, or digito falls outside 0–9.
             for (int i = 0; i < 43; i++)
             {
-                int aux = key[i] - '0';
+                int digito = key[i] - '0';
 
                 int fator = Parser.ToInt32("4329876543298765432987654329876543298765432"[i]);
 
-                soma += aux * fator;
+                soma += digito * fator;
             }
 
             // Modulo 11: a remainder of 0 or 1 would give 11 or 10, so the digit becomes 0.
@@ -145,7 +143,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             if (soma % 11 < 2)
                 cDV = 0;
 
-            _invoice.Danfe = $"{cNF}{dh}{cnpj}{cUF}{serie}{numeroNf}{tpEmis}{cod}{cDV}";
+            _invoice.Danfe = $"{cUF}{dh}{cnpj}{mod}{serie}{numeroNf}{tpEmis}{cod}{cDV}";
         }
         #endregion
     }
