@@ -370,7 +370,7 @@ namespace CyraRel
                     response.Message = satResponse.ErrorMessage;
                     // A non-numeric device code is reported as 666, so the caller always gets a
                     // number.
-                    response.Code = int.TryParse(satResponse.ErrorCode, out var code) ? code : (int?)666;
+                    response.Code = int.TryParse(satResponse.ErrorCode, out var code) ? code : 666;
 
                     this.ServiceResponse.success = false;
                     this.ServiceResponse.errorMessage = this.ServiceResponse.message = response.Message;
@@ -465,7 +465,7 @@ namespace CyraRel
                 response.Message = calcAndSendResponse.description;
                 // Non-numeric authority codes become 666. "E160" becomes 666 here, which is why
                 // the check below compares the raw string and not response.Code.
-                response.Code = int.TryParse(calcAndSendResponse.code, out var code) ? code : (int?)666;
+                response.Code = int.TryParse(calcAndSendResponse.code, out var code) ? code : 666;
                 response.QRCode = calcAndSendResponse.qrcode;
 
                 if (!calcAndSendResponse.success)
@@ -515,7 +515,7 @@ namespace CyraRel
 
                     response.InquireResponse.Success = calcAndSendResponse.success;
                     response.InquireResponse.Message = calcAndSendResponse.description;
-                    response.InquireResponse.Code = int.TryParse(calcAndSendResponse.code, out var calcAndSendCode) ? calcAndSendCode : (int?)666;
+                    response.InquireResponse.Code = int.TryParse(calcAndSendResponse.code, out var calcAndSendCode) ? calcAndSendCode : 666;
                     response.InquireResponse.InvoiceNumber = calcAndSendResponse.invoice.InvoiceNumber.HasValue ? calcAndSendResponse.invoice.InvoiceNumber.Value : 0;
                     response.InquireResponse.Protocol = calcAndSendResponse.protocol;
                     response.InquireResponse.SentXml = calcAndSendResponse.file?.request?.xml;
@@ -556,7 +556,7 @@ namespace CyraRel
 
                 response.InquireResponse.Success = inquireResponse.success;
                 response.InquireResponse.Message = inquireResponse.description;
-                response.InquireResponse.Code = int.TryParse(inquireResponse.code, out var inquireCode) ? inquireCode : (int?)666;
+                response.InquireResponse.Code = int.TryParse(inquireResponse.code, out var inquireCode) ? inquireCode : 666;
 
                 if (!inquireResponse.success)
                 {

@@ -78,11 +78,11 @@ namespace RalsaZo.DataAccess
                     command.Parameters.Add(new SqlParameter("installID", installAttributes.ClientId));
                     // A null date is sent as DBNull so the procedure receives SQL NULL rather than
                     // a missing parameter.
-                    command.Parameters.Add(new SqlParameter("indexDate", indexDate.HasValue ? (object)indexDate.Value : DBNull.Value));
-                    command.Parameters.Add(new SqlParameter("requestDate", requestDate.HasValue ? (object)requestDate.Value : DBNull.Value));
+                    command.Parameters.Add(new SqlParameter("indexDate", indexDate.HasValue ? indexDate.Value : DBNull.Value));
+                    command.Parameters.Add(new SqlParameter("requestDate", requestDate.HasValue ? requestDate.Value : DBNull.Value));
                     // The observation is passed through Text.MaxLength with a limit of 300; null
                     // stays NULL.
-                    command.Parameters.Add(new SqlParameter("observation", observation == null ? (object)DBNull.Value : Text.MaxLength(observation, 300)));
+                    command.Parameters.Add(new SqlParameter("observation", observation == null ? DBNull.Value : Text.MaxLength(observation, 300)));
 
                     try
                     {
@@ -162,9 +162,9 @@ namespace RalsaZo.DataAccess
 
                     //Passando os parametros
                     command.Parameters.Add(new SqlParameter("installID", installAttributes.ClientId));
-                    command.Parameters.Add(new SqlParameter("indexDate", indexDate.HasValue ? (object)indexDate.Value : DBNull.Value));
-                    command.Parameters.Add(new SqlParameter("requestDate", requestDate.HasValue ? (object)requestDate.Value : DBNull.Value));
-                    command.Parameters.Add(new SqlParameter("observation", observation == null ? (object)DBNull.Value : Text.MaxLength(observation, 300)));
+                    command.Parameters.Add(new SqlParameter("indexDate", indexDate.HasValue ? indexDate.Value : DBNull.Value));
+                    command.Parameters.Add(new SqlParameter("requestDate", requestDate.HasValue ? requestDate.Value : DBNull.Value));
+                    command.Parameters.Add(new SqlParameter("observation", observation == null ? DBNull.Value : Text.MaxLength(observation, 300)));
 
                     try
                     {

@@ -24,7 +24,7 @@ namespace RalsaZo.DataAccess
         {
             // Passes no parameters, so the settings are not filtered by install; returns null when
             // the procedure yields no row.
-            return Database.QuerySingleOrDefault<ApplicationConfiguration>("app_all_sp_Application_Configuration_list", (DynamicParameters)null, logger);
+            return Database.QuerySingleOrDefault<ApplicationConfiguration>("app_all_sp_Application_Configuration_list", null, logger);
         }
     }
 }

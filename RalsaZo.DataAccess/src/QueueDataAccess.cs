@@ -112,7 +112,7 @@ namespace RalsaZo.DataAccess
                      queue.RequestDate = Convert.ToDateTime(reader["RequestDate"].ToString());
                      queue.QueueStatusId = Convert.ToInt32(reader["QueueStatusId"].ToString());
                      queue.InstallId = Convert.ToInt32(reader["InstallId"].ToString());
-                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(reader["ResponseDate"].ToString());
+                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? null : Convert.ToDateTime(reader["ResponseDate"].ToString());
                      // IsSuccess is assumed non-null: DBNull gives an empty string, which
                      // Convert.ToBoolean rejects.
                      queue.IsSuccess = Convert.ToBoolean(reader["IsSuccess"].ToString());
@@ -166,7 +166,7 @@ namespace RalsaZo.DataAccess
                      queue.RequestDate = Convert.ToDateTime(reader["RequestDate"].ToString());
                      queue.QueueStatusId = Convert.ToInt32(reader["QueueStatusId"].ToString());
                      queue.InstallId = Convert.ToInt32(reader["InstallId"].ToString());
-                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(reader["ResponseDate"].ToString());
+                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? null : Convert.ToDateTime(reader["ResponseDate"].ToString());
                      queue.IsSuccess = Convert.ToBoolean(reader["IsSuccess"].ToString());
                      queue.ResponseMessage = reader["ResponseMessage"] != DBNull.Value ? reader["ResponseMessage"].ToString() : null;
                      queue.RequestUrl = reader["RequestUrl"] != DBNull.Value ? reader["RequestUrl"].ToString() : null;
@@ -235,7 +235,7 @@ namespace RalsaZo.DataAccess
                      queue.RequestDate = Convert.ToDateTime(reader["RequestDate"].ToString());
                      queue.QueueStatusId = Convert.ToInt32(reader["QueueStatusId"].ToString());
                      queue.InstallId = Convert.ToInt32(reader["InstallId"].ToString());
-                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(reader["ResponseDate"].ToString());
+                     queue.ResponseDate = reader["ResponseDate"] == DBNull.Value ? null : Convert.ToDateTime(reader["ResponseDate"].ToString());
                      queue.IsSuccess = Convert.ToBoolean(reader["IsSuccess"].ToString());
                      queue.ResponseMessage = reader["ResponseMessage"] != DBNull.Value ? reader["ResponseMessage"].ToString() : null;
                      queue.RequestUrl = reader["RequestUrl"] != DBNull.Value ? reader["RequestUrl"].ToString() : null;

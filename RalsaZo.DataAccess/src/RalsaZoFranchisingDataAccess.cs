@@ -32,7 +32,7 @@ namespace RalsaZo.DataAccess
                 dynamicParameters.Add("installID", installAttributes.ClientId);
                 int id = Database.ExecuteScalar(DatabaseEnum.FranchisingExtranet_RO, "FranchisingMainCompanyIDGet", dynamicParameters, logger, 180);
                 // 0 means no main company; it is turned into null.
-                return id == 0 ? null : (int?)id;
+                return id == 0 ? null : id;
             }
             catch (Exception)
             {

@@ -30,7 +30,7 @@ namespace RalsaZo.DataAccess
       public int? InstallInsertMonitorStatus(Company company, User user, bool active = true)
       {
          var parameters = new DynamicParameters();
-         parameters.Add("installID", ((Models.RalsaZoServiceApp.Person)company).LegacyId);
+         parameters.Add("installID", company.LegacyId);
          parameters.Add("email", user.Email);
          parameters.Add("domain", company.Id);
          parameters.Add("sourceID", company.SourceId);
@@ -39,22 +39,22 @@ namespace RalsaZo.DataAccess
          parameters.Add("segmentID", 9);
          parameters.Add("StatusID", 123);
          parameters.Add("confirmed", active);
-         parameters.Add("companyName", ((Models.RalsaZoServiceApp.Person)company).OfficialName);
+         parameters.Add("companyName", company.OfficialName);
          parameters.Add("name", user.Name);
          // Only the digits of the CNPJ are sent, so a formatted and an unformatted value store the
          // same.
-         parameters.Add("cnpj", Text.GetNumericCharacters(((Models.RalsaZoServiceApp.Person)company).Cnpj));
-         parameters.Add("phone", ((Models.RalsaZoServiceApp.Person)company).Phone);
+         parameters.Add("cnpj", Text.GetNumericCharacters(company.Cnpj));
+         parameters.Add("phone", company.Phone);
          // Without a billing address the country falls back to "Brasil" and every other address
          // field to an empty string, never null.
-         parameters.Add("country", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Country ?? "Brasil");
-         parameters.Add("state", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.State ?? "");
-         parameters.Add("city", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.City ?? "");
-         parameters.Add("streetName", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Address ?? "");
-         parameters.Add("streetNumber", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Number ?? "");
-         parameters.Add("addressComplement", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Complement ?? "");
-         parameters.Add("district", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.District ?? "");
-         parameters.Add("zipCode", ((Models.RalsaZoServiceApp.Person)company).BillingAddress?.Zipcode ?? "");
+         parameters.Add("country", company.BillingAddress?.Country ?? "Brasil");
+         parameters.Add("state", company.BillingAddress?.State ?? "");
+         parameters.Add("city", company.BillingAddress?.City ?? "");
+         parameters.Add("streetName", company.BillingAddress?.Address ?? "");
+         parameters.Add("streetNumber", company.BillingAddress?.Number ?? "");
+         parameters.Add("addressComplement", company.BillingAddress?.Complement ?? "");
+         parameters.Add("district", company.BillingAddress?.District ?? "");
+         parameters.Add("zipCode", company.BillingAddress?.Zipcode ?? "");
 
          return Database.QuerySingleOrDefault<LegacyInstallKeys>(
                         database: DatabaseEnum.RalsaZoMain,

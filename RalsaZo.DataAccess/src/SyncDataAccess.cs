@@ -676,7 +676,7 @@ namespace RalsaZo.DataAccess
             parameters.Add("useWaiterServiceTip", company.UseWaiterServiceTip);
             parameters.Add("useHiddenCloseOperation", company.UseHiddenCloseOperation);
             // The enum is cast to int, so the procedure receives its numeric value.
-            parameters.Add("stockValorizationMethod",(int)company.StockValorizationMethod);
+            parameters.Add("stockValorizationMethod",company.StockValorizationMethod);
             // WorkOrderTitle is sent only when it is non-empty. A null or empty title is left out
             // instead of being written.
             if (!string.IsNullOrEmpty(company.WorkOrderTitle))

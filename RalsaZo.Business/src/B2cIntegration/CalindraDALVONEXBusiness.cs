@@ -497,7 +497,7 @@ namespace RalsaZo.Business.B2cIntegration
                 decimal totalPriceDivided   = (Math.Truncate((orderRequest.TotalPriceWithFreight / orderRequest.BillInstallments) * 100) / 100);
                 // This is the leftover in cents: 10000 cents mod 3 = 1, so the last installment
                 // becomes 33.34 and the three add up to 100.00.
-                decimal mod                 = ((orderRequest.TotalPriceWithFreight * 100) % (decimal)orderRequest.BillInstallments);
+                decimal mod                 = ((orderRequest.TotalPriceWithFreight * 100) % orderRequest.BillInstallments);
                 for (var i = 1; i <= orderRequest.BillInstallments; i++)
                 {
                     // totalPriceDivided is shared across iterations, so the extra cents are added

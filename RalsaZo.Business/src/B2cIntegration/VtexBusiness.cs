@@ -170,7 +170,7 @@ namespace RalsaZo.Business.B2cIntegration
                     ItemB2cBarCode = vtexProductResponse.Id.ToString(),
                     ItemB2cName = item.Name,
                     B2cItemRefId = vtexProductResponse.Id.ToString(),
-                    ItemB2cCurrentStock = (decimal?)0,
+                    ItemB2cCurrentStock = 0,
                     Item = item
                 };
 
@@ -1437,7 +1437,7 @@ namespace RalsaZo.Business.B2cIntegration
                 SaleOrderInstallment saleOrderInstallment = new SaleOrderInstallment();
                 B2cPaymentTypesEnum b2cPaymentTypesEnum = B2cPaymentTypesEnum.Pix;
 
-                value = (decimal)orderRequest.MarketplacePaymentValue / 100m;
+                value = orderRequest.MarketplacePaymentValue / 100m;
                 saleOrderInstallmentList.Add(new SaleOrderInstallment
                 {
                     InstallmentNumber = 1,

@@ -1165,7 +1165,7 @@ namespace RalsaZo.Business.Catalog
                         itemImport.StockCurrent = Parser.ToDecimal(itemImport.StockCurrentValue);
 
                     //extras fields
-                    itemImport.NcmID = string.IsNullOrWhiteSpace(itemImport.NcmCode) ? (int?)null : (ncmList.FirstOrDefault((Ncm x) => x.NcmCode == itemImport.NcmCode))?.NcmID;
+                    itemImport.NcmID = string.IsNullOrWhiteSpace(itemImport.NcmCode) ? null : (ncmList.FirstOrDefault((Ncm x) => x.NcmCode == itemImport.NcmCode))?.NcmID;
                     itemImport.InStock = StringCompare(itemImport.InStockValue, "sim");
                     // A row is active unless it says "não". The text is compared through
                     // StringCompare, so only that answer turns it off.

@@ -310,18 +310,18 @@ namespace RalsaZo.Business.Marketplace
             if (marketplaceItem.ItemFragQuantity == 0)
             {
                 item.Value = marketplaceItem.Value;
-                item.BoxValue = (decimal)0;
+                item.BoxValue = 0;
                 item.HasBox = false;
                 item.ItemsInPackage = 0;
-                item.PackagesInBox = (decimal)0;
+                item.PackagesInBox = 0;
             }
             else
             {
                 item.Value = marketplaceItem.Value;
-                item.BoxValue = (decimal)0;
+                item.BoxValue = 0;
                 item.HasBox = false;
                 item.ItemsInPackage = marketplaceItem.ItemFragQuantity;
-                item.PackagesInBox = (decimal)1;
+                item.PackagesInBox = 1;
             }
 
             item.MinimumSaleQuantity = 1;

@@ -1133,7 +1133,7 @@ namespace RalsaZo.Business.Marketplace
                 row.CreateCell(2).SetCellValue(item.IssueDate.ToString("yyyyMMdd"));
                 row.CreateCell(3).SetCellValue("MKUP");
                 row.CreateCell(5).SetCellValue("MKUP");
-                row.CreateCell(6).SetCellValue((double)item.SaleOrderID);
+                row.CreateCell(6).SetCellValue(item.SaleOrderID);
                 row.CreateCell(7).SetCellValue("MKUP");
                 row.CreateCell(8).SetCellValue(Convert.ToDouble(item.Total));
                 row.CreateCell(9).SetCellValue(Convert.ToDouble(item.TotalItem));
@@ -1171,7 +1171,7 @@ namespace RalsaZo.Business.Marketplace
                 row.CreateCell(0).SetCellValue("MKP" + item.SequencialSale.ToString().PadLeft(10, '0'));
                 row.CreateCell(1).SetCellValue(item.IssueDate.ToString("yyyyMMdd"));
                 row.CreateCell(2).SetCellValue(rowIndex.ToString().PadLeft(3, '0'));
-                row.CreateCell(3).SetCellValue((double)item.ItemID);
+                row.CreateCell(3).SetCellValue(item.ItemID);
                 row.CreateCell(4).SetCellValue(Convert.ToDouble(item.QuantityItems));
                 row.CreateCell(5).SetCellValue(Convert.ToDouble(item.UnitItem));
                 row.CreateCell(6).SetCellValue(Convert.ToDouble(item.TotalItem));
@@ -1225,7 +1225,7 @@ namespace RalsaZo.Business.Marketplace
 
                 row = sheet.CreateRow(rowIndex);
 
-                row.CreateCell(1).SetCellValue((double)item.ClientID);
+                row.CreateCell(1).SetCellValue(item.ClientID);
                 row.CreateCell(3).SetCellValue(item.IssueDate.ToString("dd/MM/yyyy"));
                 row.CreateCell(4).SetCellValue(item.IssueDate.ToString("HH:mm"));
                 row.CreateCell(5).SetCellValue("MKUP");

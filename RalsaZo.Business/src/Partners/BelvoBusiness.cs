@@ -358,7 +358,7 @@ namespace RalsaZo.Business.Partners
                 entries.Add(new OfxFileEntry
                 {
                     Code = openFinancePrefix + t.id,
-                    Value = (decimal)(t.amount * (t.type == "INFLOW" ? 1 : -1)),
+                    Value = (t.amount * (t.type == "INFLOW" ? 1 : -1)),
                     Description = t.description,
                     Date = t.value_date,
                     Checknum = t.internal_identification
@@ -415,7 +415,7 @@ namespace RalsaZo.Business.Partners
                 entries.Add(new ReceivableReconciliationEntry
                 {
                     Code = openFinancePrefix + t.id,
-                    Value = (decimal)(t.gross_amount * 1),
+                    Value = (t.gross_amount * 1),
                     Description = t.type,
                     NumberInstallments = t.number_of_installments.total,
                     FeeValue = (decimal)t.fees.Sum(x => x.value),
@@ -519,7 +519,7 @@ namespace RalsaZo.Business.Partners
                     entries.Add(new BankStatementEntry
                     {
                         Code = openFinancePrefix + t.id,
-                        Value = (decimal)(t.amount * (t.type == "INFLOW" ? 1 : -1)),
+                        Value = (t.amount * (t.type == "INFLOW" ? 1 : -1)),
                         Description = t.description,
                         Date = t.value_date,
                         Checknum = t.internal_identification

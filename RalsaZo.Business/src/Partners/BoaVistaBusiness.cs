@@ -85,7 +85,7 @@ namespace RalsaZo.Business.Partners
 
             try {
                 PartnersBusiness partnersBusiness = new PartnersBusiness(this.installAttributes, this.logger);
-                partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BoaVista, JsonHelper.Serialize<Account>(boavistaAccount, true, false, false), (string)null, true);
+                partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BoaVista, JsonHelper.Serialize<Account>(boavistaAccount, true, false, false), null, true);
 
                 // This is true only when activation was requested and the tracking insert just
                 // failed. The inactive configuration is already saved, so the exception tells the
@@ -107,7 +107,7 @@ namespace RalsaZo.Business.Partners
             try
             {
                 PartnersBusiness partnersBusiness = new PartnersBusiness(this.installAttributes, this.logger);
-                partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BoaVista, JsonHelper.Serialize<Account>(boavistaAccount, true, false, false), (string)null, true);
+                partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.BoaVista, JsonHelper.Serialize<Account>(boavistaAccount, true, false, false), null, true);
 
             }
             catch (Exception ex)

@@ -1062,7 +1062,7 @@ namespace RalsaZo.Business.Partners
 			//
 			//	Busca as instalações do cnpj
 			//
-			var installList = new BrabedorDataAccess(installAttributes, logger).InstallListByDocument((int)DocumentType.CNPJ, (int)DocumentFormatType.Numbers, cnpj, InstallSources.Brabedor);
+			var installList = new BrabedorDataAccess(installAttributes, logger).InstallListByDocument(DocumentType.CNPJ, (int)DocumentFormatType.Numbers, cnpj, InstallSources.Brabedor);
 
 			return new BrabedorCertificateInfo
 			{

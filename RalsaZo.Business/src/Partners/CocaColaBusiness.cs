@@ -39,7 +39,7 @@ namespace RalsaZo.Business.Partners
 
             if (config != null)
             {
-                account = (CocaColaAccount) JsonHelper.Deserialize<CocaColaAccount>(config.ConfigJson);
+                account = JsonHelper.Deserialize<CocaColaAccount>(config.ConfigJson);
             }
 
             return account;

@@ -54,7 +54,7 @@ namespace RalsaZo.Business.Partners
             request.AddParameter("redirect_uri", RedirectURL);
             request.AddParameter("code", userCode);
 
-            RestResponse<OAuthTokenResponse> response = (RestResponse<OAuthTokenResponse>)Client.Execute<OAuthTokenResponse>(request);
+            RestResponse<OAuthTokenResponse> response = Client.Execute<OAuthTokenResponse>(request);
 
             if (!response.IsSuccessful)
             {
@@ -82,7 +82,7 @@ namespace RalsaZo.Business.Partners
             request.AddParameter("grant_type", "refresh_token");
             request.AddParameter("refresh_token", refreshToken);
 
-            RestResponse<OAuthTokenResponse> response = (RestResponse<OAuthTokenResponse>)Client.Execute<OAuthTokenResponse>(request);
+            RestResponse<OAuthTokenResponse> response = Client.Execute<OAuthTokenResponse>(request);
 
             if (!response.IsSuccessful)
             {

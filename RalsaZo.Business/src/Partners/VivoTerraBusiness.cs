@@ -328,7 +328,7 @@ namespace RalsaZo.Business.Partners
             }
 
             UpdateInstallAttributes(registerInstall.InstallID, registerInstall.Token);
-            return ServiceResult<RalsaZo.Models.RalsaZoMain.Install>.BuildSuccess(installationBusiness.Get((int)registerInstall.InstallID));
+            return ServiceResult<RalsaZo.Models.RalsaZoMain.Install>.BuildSuccess(installationBusiness.Get(registerInstall.InstallID));
         }
 
         private ServiceResult CreateNewUser(VivoTerraUser vivoUser, string userCredential, RalsaZo.Models.RalsaZoMain.Install install)

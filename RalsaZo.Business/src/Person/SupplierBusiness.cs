@@ -623,7 +623,7 @@ namespace RalsaZo.Business.Person
                     // Empty or unrecognised text maps to 3. Only the two exact phrases, compared
                     // case-sensitively, map to 1 and 2. The reverse mapping in ExportSheet turns 3
                     // into "Não Contribuinte".
-                    availableServiceXls.IcmsContributorTypeID = String.IsNullOrEmpty(valueIcmsContributorType) ? (int?)3 : valueIcmsContributorType.Equals("Contribuinte do ICMS") ? (int?)1 : valueIcmsContributorType.Equals("Contribuinte Isento de Inscrição") ? (int?)2 : (int?)3;
+                    availableServiceXls.IcmsContributorTypeID = String.IsNullOrEmpty(valueIcmsContributorType) ? 3 : valueIcmsContributorType.Equals("Contribuinte do ICMS") ? 1 : valueIcmsContributorType.Equals("Contribuinte Isento de Inscrição") ? 2 : 3;
 
                     GetRowValue(FileCollumnTypes.Cnpj, fileColumns, dr, out var fileColumnCnpj, out var valueCnpj);
                     // As with CPF, only a valid CNPJ is reformatted, and other values stay for the

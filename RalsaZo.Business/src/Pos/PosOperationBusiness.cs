@@ -92,7 +92,7 @@ namespace RalsaZo.Business.Pos
                 var cell = row.CreateCell(0);
                 // The ID is written as a number so the spreadsheet can sort it numerically; the
                 // other columns are written as text.
-                cell.SetCellValue((double)item.PosOperationID);
+                cell.SetCellValue(item.PosOperationID);
 
                 cell = row.CreateCell(1);
                 // The date is written as fixed-format text, not a date cell, so the spreadsheet

@@ -452,7 +452,7 @@ namespace RalsaZo.Business.Purchase
 				IRow row = sheet.CreateRow(rowIndex);
 				// The ID and the total are written as numbers so the spreadsheet can sort and sum
 				// them. The dates are written as dd/MM/yyyy text.
-				row.CreateCell(0).SetCellValue((double)budgetExport.PurchaseBudgetID);
+				row.CreateCell(0).SetCellValue(budgetExport.PurchaseBudgetID);
 				row.CreateCell(1).SetCellValue(budgetExport.PurchaseBudgetStatus);
 				row.CreateCell(2).SetCellValue(budgetExport.Supplier);
 				row.CreateCell(3).SetCellValue(budgetExport.IssueDate.ToString("dd/MM/yyyy"));

@@ -1276,9 +1276,9 @@ namespace RalsaZo.Business.Purchase
                         ,
                         CstID = productIndex < xml.fiscal.Count ? xml.fiscal[productIndex].Origin : 0
                         ,
-                        NcmID = (itemNcm == null) ? (Int32?)null : itemNcm.NcmID
+                        NcmID = (itemNcm == null) ? null : itemNcm.NcmID
                         ,
-                        CestID = (itemCest == null) ? (Int32?)null : itemCest.CestID
+                        CestID = (itemCest == null) ? null : itemCest.CestID
                         ,
                         ItemUnit = (itemUnit != null) ? itemUnit.Code : "UN"
                         ,

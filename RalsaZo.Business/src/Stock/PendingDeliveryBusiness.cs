@@ -100,7 +100,7 @@ namespace RalsaZo.Business.Stock
                 row_index++;
                 hssfrow = sheet.CreateRow(row_index);
                 // SetCellValue takes numbers only as double, so each ID and quantity is cast here.
-                hssfrow.CreateCell(0).SetCellValue((double)md.SaleOrderID);
+                hssfrow.CreateCell(0).SetCellValue(md.SaleOrderID);
                 // Dates are written as dd/MM/yyyy text, not as date cells. They will sort and
                 // filter as strings in the spreadsheet.
                 hssfrow.CreateCell(1).SetCellValue(md.IssueDate.ToString("dd/MM/yyyy"));

@@ -167,7 +167,7 @@ namespace RalsaZo.Business.Stock
 
                 row.RowStyle = currentStyle;
 
-                row.CreateCell(0).SetCellValue((double)saleOrder.SaleOrderID);
+                row.CreateCell(0).SetCellValue(saleOrder.SaleOrderID);
                 row.CreateCell(1).SetCellValue(saleOrder.SaleOrderStatus);
                 row.CreateCell(2).SetCellValue(saleOrder.DeliveryStatus);
                 row.CreateCell(3).SetCellValue(saleOrder.PaymentStatus);

@@ -330,7 +330,7 @@ namespace RalsaZo.Business.Sync
             operation.Date = coupon.IssueDate;
             // The cast to int would overflow on coupon IDs above int.MaxValue.
             operation.CouponID = (int)coupon.CouponID;
-            operation.OperatorID = coupon.OperatorID == null ? default(long?) : (long)coupon.OperatorID.GetValueOrDefault();
+            operation.OperatorID = coupon.OperatorID == null ? default(long?) : coupon.OperatorID.GetValueOrDefault();
             if (coupon.SellerID > 0)
             {
                 // A SellerID of zero or less is left at the operation's default value.

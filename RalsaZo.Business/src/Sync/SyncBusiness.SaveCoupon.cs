@@ -174,7 +174,7 @@ namespace RalsaZo.Business.Sync
             else
             {
                 // A matched user with no operator ID leaves the coupon with a null operator.
-                coupon.OperatorID = user.OperatorID != null ? (int?)user.OperatorID.Value : null;
+                coupon.OperatorID = user.OperatorID != null ? user.OperatorID.Value : null;
             }
 
             // Each item that no longer exists is replaced before saving, so the coupon never

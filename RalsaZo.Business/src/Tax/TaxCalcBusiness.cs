@@ -263,7 +263,7 @@ namespace RalsaZo.Business.Tax
                 // hides the TaxCalcID column, which has to stay last so import can read it back.
                 cellH.CellStyle.IsHidden = true;
                 cellH.Sheet.SetColumnHidden(i, true);
-                cellH.SetCellValue((double)item.TaxCalcID);
+                cellH.SetCellValue(item.TaxCalcID);
                 i++;
 
             }
@@ -675,7 +675,7 @@ namespace RalsaZo.Business.Tax
                     continue;
 
                 Func<FileCollumnTypes, string> value = columnType => { GetRowValue(columnType, fileColumns, row, out FileCollumn column, out string rowValue); return rowValue; };
-                Func<FileCollumnTypes, double?> number = columnType => value(columnType) == null ? (double?)null : (double)RalsaZo.Library.Parser.ToDecimal(value(columnType));
+                Func<FileCollumnTypes, double?> number = columnType => value(columnType) == null ? null : (double)RalsaZo.Library.Parser.ToDecimal(value(columnType));
 
                 var taxCalc = new ExportTaxCalc()
                 {
@@ -759,7 +759,7 @@ namespace RalsaZo.Business.Tax
                 return "Regime Fiscal inválido";
             taxCalc.TaxRegimeID = (int)taxRegime;
             taxCalc.TaxClassID = (int)("Sim".Equals(taxCalc.TaxClassName, StringComparison.CurrentCultureIgnoreCase) ? EnumTaxClass.Servicos : EnumTaxClass.ProdutosMercadorias);
-            taxCalc.NotPayer = taxCalc.IsNotPayer == null ? (bool?)null : "Sim".Equals(taxCalc.IsNotPayer, StringComparison.CurrentCultureIgnoreCase);
+            taxCalc.NotPayer = taxCalc.IsNotPayer == null ? null : "Sim".Equals(taxCalc.IsNotPayer, StringComparison.CurrentCultureIgnoreCase);
 
             taxCalc.StateDestinationID = null;
             if (taxCalc.StateDestination != null)

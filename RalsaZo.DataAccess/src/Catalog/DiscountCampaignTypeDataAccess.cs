@@ -28,7 +28,7 @@ namespace RalsaZo.DataAccess.Catalog
         {
             // The cast on null is there so the overload taking DynamicParameters is chosen; no
             // parameters are sent.
-            return Database.Query<DiscountCampaignType>("DiscountCampaignTypeList", (DynamicParameters)null, logger);
+            return Database.Query<DiscountCampaignType>("DiscountCampaignTypeList", null, logger);
         }
     }
 }

@@ -108,7 +108,7 @@ namespace RalsaZo.DataAccess.Configuration
             dynamicParameters.Add("UseHiddenCloseOperation", config.UseHiddenCloseOperation);
             // The enum is cast so its numeric value is sent. Reordering or renumbering the enum
             // members changes what gets stored.
-            dynamicParameters.Add("StockValorizationMethod", (int)config.StockValorizationMethod);
+            dynamicParameters.Add("StockValorizationMethod", config.StockValorizationMethod);
             dynamicParameters.Add("CashFreeLimit", config.CashFreeLimit);
             dynamicParameters.Add("defaultPrintFormat", config.DefaultPrintFormat);
             dynamicParameters.Add("UseIpiInImportXml", config.UseIpiInImportXml);

@@ -343,7 +343,7 @@ namespace RalsaZo.DataAccess.Configuration
            
             // The scalar is unboxed straight to long, so the procedure must return a bigint. A
             // different type or null throws an InvalidCastException or a NullReferenceException.
-            posButtonGroup.PosButtonGroupID = (long)Database.ExecuteScalar("POSButtonGroupInsert", dynamicParameters, logger);
+            posButtonGroup.PosButtonGroupID = Database.ExecuteScalar("POSButtonGroupInsert", dynamicParameters, logger);
             // An id of 0 means the procedure did not insert the group, so it is reported as an
             // error rather than returned.
             if (posButtonGroup.PosButtonGroupID == 0)

@@ -429,7 +429,7 @@ namespace RalsaZo.DataAccess.Fiscal
 
             if (invoiceItemImportAdditions != null && invoiceItemImportAdditions.Any())
                 foreach (var a in invoiceItemImportAdditions)
-                    invoiceItemImportAdditionTable.Rows.Add(a.InvoiceItemImportAdditionID, a.InvoiceItemImportID, a.AdditionNumber, a.AdditionSequence, a.ManufacturerNumber, a.AdditionDiscountValue.HasValue ? a.AdditionDiscountValue.Value : (object)DBNull.Value, a.AdditionDrawback, a.ItemImportTempID);
+                    invoiceItemImportAdditionTable.Rows.Add(a.InvoiceItemImportAdditionID, a.InvoiceItemImportID, a.AdditionNumber, a.AdditionSequence, a.ManufacturerNumber, a.AdditionDiscountValue.HasValue ? a.AdditionDiscountValue.Value : DBNull.Value, a.AdditionDrawback, a.ItemImportTempID);
 
             return invoiceItemImportAdditionTable;
         }

@@ -150,7 +150,7 @@ namespace RalsaZo.DataAccess.Partners
                         item.ClientDocument, 
                         item.Name, 
                         item.Email,
-                        item.OrderID ?? (int?)null,
+                        item.OrderID ?? null,
                         item.OrderDate,
                         item.CredentialType);
                 }
@@ -180,7 +180,7 @@ namespace RalsaZo.DataAccess.Partners
                         foreach (var item in credential.Items)
                         {
                             table.Rows.Add(item.CredentialID,
-                                credential.OrderID ?? (int?)null,
+                                credential.OrderID ?? null,
                                 item.ItemName,
                                 item.Quantity);
                         }

@@ -26,7 +26,7 @@ namespace RalsaZo.DataAccess.Pos
         {
             // The null parameters are cast so the call resolves to the overload that takes
             // DynamicParameters.
-            return Database.Query<PosOperationType>("PosOperationTypeList", (DynamicParameters)null, logger);
+            return Database.Query<PosOperationType>("PosOperationTypeList", null, logger);
         }
     }
 }

@@ -24,7 +24,7 @@ namespace RalsaZo.DataAccess.Tax
         /// </summary>
         public List<TaxCst> List()
         {
-            return Database.Query<TaxCst>("TaxCstList", (DynamicParameters)null, logger: this.logger);
+            return Database.Query<TaxCst>("TaxCstList", null, logger: this.logger);
         }
         /// <summary>
         /// Returns a list, because the tribute and code pair may match several rows, or none.

@@ -417,10 +417,10 @@ namespace RalsaZo.Models.ZenvoVo
                 // as an inner space or a letter, makes Int64.Parse throw a FormatException, and
                 // that escapes the cast. A null or empty value gives null instead. Leading zeros
                 // are lost, so "012.345.678-90" is stored as 1234567890.
-                ret.InvoiceCarrierCnpjCpf = (!string.IsNullOrEmpty(order.InvoiceCarrier.CnpjCpf)) ? (long?)Int64.Parse(order.InvoiceCarrier.CnpjCpf.Replace(".", "")
+                ret.InvoiceCarrierCnpjCpf = (!string.IsNullOrEmpty(order.InvoiceCarrier.CnpjCpf)) ? Int64.Parse(order.InvoiceCarrier.CnpjCpf.Replace(".", "")
                 .Replace("-", "")
                 .Replace("/", "")
-                .Trim()) : (long?)null;
+                .Trim()) : null;
                 ret.InvoiceCarrierIe = order.InvoiceCarrier.Ie;
                 ret.InvoiceCarrierAddress = order.InvoiceCarrier.Address;
                 ret.InvoiceCarrierCity = order.InvoiceCarrier.City;

@@ -189,7 +189,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         // Optional ids are lifted to int? so they can be compared with
                         // OptionMenu.id. Only groups whose id appears in the product's optionals
                         // list are attached.
-                        var productOptionals = product.optionals.Select(x => (int?)x).ToList();
+                        var productOptionals = product.optionals.Select(x => x).ToList();
                         var optionals = optionMenuList.Where(x => productOptionals.Any(y => y == x.id)).ToList();
 
                         if (optionals == null)
@@ -466,9 +466,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                         deliveryOrderSubItem.OrderSubItemId = subItem.code;
                         deliveryOrderSubItem.OrderSubItemExternalCodePartner = subItem.code;
                         deliveryOrderSubItem.OrderSubItemName = subItem.name;
-                        deliveryOrderSubItem.OrderSubItemQuantity = (decimal)subItem.quantity;
+                        deliveryOrderSubItem.OrderSubItemQuantity = subItem.quantity;
                         deliveryOrderSubItem.OrderSubItemPrice = subItem.price;
-                        deliveryOrderSubItem.OrderSubItemTotalPrice = subItem.price * (decimal)subItem.quantity;
+                        deliveryOrderSubItem.OrderSubItemTotalPrice = subItem.price * subItem.quantity;
                         deliveryOrderSubItem.IsRequired = false;
                         deliveryOrderSubItem.IsExtra = true;
                         deliveryOrderSubItem.MinimumQuantity = 0;

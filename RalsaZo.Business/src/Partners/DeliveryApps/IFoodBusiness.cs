@@ -1353,8 +1353,8 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 deliveryOrderItem.OrderItemPrice = orderItem.unitPrice;
                 // Quantity is a floating value cast to decimal, so fractional quantities carry
                 // into the total, e.g. 12.50 × 1.5 gives 18.75.
-                deliveryOrderItem.OrderItemTotalPrice = orderItem.unitPrice * (decimal)orderItem.quantity;
-                deliveryOrderItem.OrderItemQuantity = (decimal)orderItem.quantity;
+                deliveryOrderItem.OrderItemTotalPrice = orderItem.unitPrice * orderItem.quantity;
+                deliveryOrderItem.OrderItemQuantity = orderItem.quantity;
                 deliveryOrderItem.OrderItemObservations = orderItem.observations;
                 deliveryOrderItem.OrderItemExternalCodePartner = orderItem.externalCode;
 

@@ -53,7 +53,7 @@ namespace RalsaZo.Business.Partners.MMC
             if (!resp.IsSuccessful)
                 LogError(resp, "PostEventKnowledgment");
 
-            logger.WriteMessage("MeuMercadoEmCasaAPI - PostEventKnowledgment", request.Resource + ": " + (object)resp.Data, MethodInfo.GetCurrentMethod(), new long?());
+            logger.WriteMessage("MeuMercadoEmCasaAPI - PostEventKnowledgment", request.Resource + ": " + resp.Data, MethodInfo.GetCurrentMethod(), new long?());
             return resp.Data;
         }
 
@@ -91,7 +91,7 @@ namespace RalsaZo.Business.Partners.MMC
             var resp = restClient.Execute<Order>(request);
             if (!resp.IsSuccessful)
                 LogError(resp, "GetOrderById");
-            logger.WriteMessage("MeuMercadoEmCasaAPI - GetOrderById", request.Resource + ": " + (object)resp.Data, MethodInfo.GetCurrentMethod(), new long?());
+            logger.WriteMessage("MeuMercadoEmCasaAPI - GetOrderById", request.Resource + ": " + resp.Data, MethodInfo.GetCurrentMethod(), new long?());
             return resp.Data;
         }
 

@@ -144,7 +144,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                 {
                     Id = response.Data.id,
                     DeviceId = response.Data.device_id,
-                    Amount = (decimal)response.Data.amount / 100,
+                    Amount = response.Data.amount / 100,
                     Description = response.Data.description,
                     Status = status,
                     PaymentId = response.Data.payment?.id
@@ -256,7 +256,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
                     payment = new PaymentInfo()
                     {
                         type = (payment == PaymentTypeEnum.DebitCard) ? "debit_card" : ((payment == PaymentTypeEnum.CreditCard) ? "credit_card" : /*voucher*/ "voucher_card"),
-                        installments = payment == PaymentTypeEnum.CreditCard ? installments : (int?) null,
+                        installments = payment == PaymentTypeEnum.CreditCard ? installments : null,
                         installments_cost = payment == PaymentTypeEnum.CreditCard ? (installmentCostPayer == InstallmentCostPayer.Buyer ? "buyer" : "seller") : null,
                         voucher_type = payment == PaymentTypeEnum.VoucherCard ? (voucherType == VoucherType.Alelo ? "alelo" : "sodexo") : null
                     },

@@ -834,7 +834,7 @@ namespace RalsaZo.Business.Partners.SuperTroco
         }
         public override bool CheckExistsPointsToCoupon(RalsaZo.Models.Pos.Coupon coupon, out decimal merchantPoints)
         {
-            decimal points = (decimal)CreateSalePostRequest(coupon, "0").points;
+            decimal points = CreateSalePostRequest(coupon, "0").points;
             merchantPoints = MerchantPoints();
             // Returns true when the coupon's points do not exceed the balance, and always reports
             // the balance through merchantPoints.

@@ -145,7 +145,7 @@ namespace RalsaZo.Business.Partners.TecBan
                 paymentCondition.IsCashCondition = false;
                 paymentCondition.IsPreDefined = true;
                 paymentCondition.IsActivePurchase = false;
-                paymentCondition.PercentInterest = (double)5;
+                paymentCondition.PercentInterest = 5;
                 paymentCondition.IntervalDays = 1;
                 paymentType.PaymentConditions.Add(paymentCondition);
             }
@@ -155,7 +155,7 @@ namespace RalsaZo.Business.Partners.TecBan
             paymentCondition.IsCashCondition = false;
             paymentCondition.IsPreDefined = true;
             paymentCondition.IsActivePurchase = false;
-            paymentCondition.PercentInterest = (double)5;
+            paymentCondition.PercentInterest = 5;
             paymentCondition.IntervalDays = 1;
 
             return paymentTypeBusiness.Save(paymentType);

@@ -411,7 +411,7 @@ namespace RalsaZo.Business.Report.Financial
 
                 header.CreateCell(cellIndex++).SetCellValue(item.Name);
                 header.CreateCell(cellIndex++).SetCellValue(item.LastSaleDate.ToString("dd/MM/yyyy"));
-                header.CreateCell(cellIndex++).SetCellValue((double)item.Quantity);
+                header.CreateCell(cellIndex++).SetCellValue(item.Quantity);
                 header.CreateCell(cellIndex++).SetCellValue((double)item.AverageSale);
                 header.CreateCell(cellIndex++).SetCellValue((double)item.Total);
                 header.CreateCell(cellIndex++).SetCellValue((double)item.Paid);

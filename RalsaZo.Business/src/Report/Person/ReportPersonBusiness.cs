@@ -288,7 +288,7 @@ namespace RalsaZo.Business.Report.Person
                 int cellIndex = 0;
                 // Reads ClientID.Value directly, so a record without a client id throws here and
                 // aborts the whole export.
-                row.CreateCell(cellIndex++).SetCellValue((double)client.ClientID.Value);
+                row.CreateCell(cellIndex++).SetCellValue(client.ClientID.Value);
                 row.CreateCell(cellIndex++).SetCellValue(client.OfficialName);
                 row.CreateCell(cellIndex++).SetCellValue(client.Name);
                 // Shows the CPF when present, falling back to the CNPJ.
