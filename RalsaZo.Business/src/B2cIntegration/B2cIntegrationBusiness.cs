@@ -1478,7 +1478,7 @@ namespace RalsaZo.Business.B2cIntegration
             {
                 this.logger.WriteMessage(logMessage, $"Importar dados do produto do e-Commerce [{userQueue.SourceData.B2cPlatformId}] [{userQueue.SourceData.SourceDescription}]", mb);
 
-                B2cData b2cData = null;
+                B2cData b2cData = this.ItemListSync();
                 logSubMessage = $"{userQueue.SourceData.SourceDescription} [{userQueue.SourceData.B2cPlatformId}] - {b2cData.B2cItemList.Count()} produtos importados";
 
                 userQueueDataIntegration.IsSuccess = true;

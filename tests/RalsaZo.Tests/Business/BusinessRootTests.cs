@@ -12,7 +12,7 @@ namespace RalsaZo.Tests.Business
 {
     public class BusinessRootTests
     {
-        private class SettingsLogger : ILogger
+        internal class SettingsLogger : ILogger
         {
             public string ApplicationName { get; set; }
             public IRequestInfo RequestInfo { get; set; }
