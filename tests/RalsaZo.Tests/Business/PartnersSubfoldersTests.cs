@@ -1,11 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.Serialization;
+using RalsaZo.Business.Partners.DeliveryApps;
 using RalsaZo.Business.Partners.Marka;
 using RalsaZo.Business.Partners.PagaLeve;
 using RalsaZo.Models.Common;
+using RalsaZo.Models.Partners.DeliveryApps;
 using RalsaZo.Models.Sale;
 using Xunit;
+using OpenDelivery = RalsaZo.Models.Partners.DeliveryApps.OpenDelivery;
 
 namespace RalsaZo.Tests.Business
 {
@@ -52,6 +56,20 @@ namespace RalsaZo.Tests.Business
             var items = (List<RalsaZo.Models.Partners.PagaLeve.Item>)build.Invoke(new PagaleveBusiness(InstallAttributes.CreateFake(7), null), new object[] { saleItems });
 
             Assert.Equal((1234m, 2), (items[0].Price, items[0].Quantity));
+        }
+
+        [Fact]
+        public void OpenDeliveryPrepaidMethodTakesAccountPaymentTypeAndPendingOneIsLookedUp()
+        {
+            // The constructor reads the partner config from the database, so only what this step uses is set.
+            var business = (OpenDeliveryBusiness)FormatterServices.GetUninitializedObject(typeof(OpenDeliveryBusiness));
+            foreach (var (name, value) in new (string, object)[] { ("_account", new DeliveryAppsPartnerAccount { PaymentTypeID = 9 }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()) })
+                typeof(DeliveryAppsIntegrationBusiness).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(business, value);
+            var payments = new OpenDelivery.Payments { prepaid = 30m, methods = new List<OpenDelivery.Method> { new OpenDelivery.Method { method = "CASH", value = 30m } } };
+
+            Assert.Equal("9", business.AddDeliveryAppsOrderPayment(payments)[0].Code);
+            payments.prepaid = 0m; payments.pending = 30m;
+            Assert.Contains("DeliveryAppsPaymentTypeListByPartner", Assert.Throws<InvalidOperationException>(() => business.AddDeliveryAppsOrderPayment(payments)).Message);
         }
     }
 }

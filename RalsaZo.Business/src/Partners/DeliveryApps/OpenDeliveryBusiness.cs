@@ -1053,9 +1053,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 paymentOrder.Transaction = null;
                 paymentOrder.Issuer = null;
                 paymentOrder.AuthorizationCode = null;
-                // The code reads payment types only when this condition is false. When it is true,
-                // every method gets the account's payment type id.
-                if (!string.IsNullOrEmpty(payments.prepaid.ToString()))
+                // A prepaid method gets the account's payment type id. Only the others read the
+                // payment types.
+                if (paymentOrder.PrePaid)
                 {
                     paymentOrder.Code = _account.PaymentTypeID.ToString();
                     orderPayments.Add(paymentOrder);
@@ -1069,7 +1069,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
                 // regard to case. If nothing matches, the code falls back to "1".
                 DeliveryAppsPaymentType deliveryAppsPaymentType = paymentTypes.FirstOrDefault((DeliveryAppsPaymentType pt) => pt.PartnerPaymentTypeID?.Equals(paymentOrder.Name, StringComparison.CurrentCultureIgnoreCase) ?? false);
                 paymentOrder.Code = ((deliveryAppsPaymentType == null) ? "1" : deliveryAppsPaymentType.PaymentTypeID.ToString());
-                paymentOrder.Name = deliveryAppsPaymentType.PartnerPaymentTypeName?.ToUpper();
+                paymentOrder.Name = deliveryAppsPaymentType?.PartnerPaymentTypeName?.ToUpper();
                 orderPayments.Add(paymentOrder);
             }
             return orderPayments;
