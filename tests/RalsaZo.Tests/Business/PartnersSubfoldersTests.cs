@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Reflection;
 using System.Runtime.Serialization;
 using RalsaZo.Business.Partners.DeliveryApps;
+using RalsaZo.Business.Partners.FitBank;
 using RalsaZo.Business.Partners.Marka;
 using RalsaZo.Business.Partners.PagaLeve;
 using RalsaZo.Models.Common;
@@ -70,6 +72,13 @@ namespace RalsaZo.Tests.Business
             Assert.Equal("9", business.AddDeliveryAppsOrderPayment(payments)[0].Code);
             payments.prepaid = 0m; payments.pending = 30m;
             Assert.Contains("DeliveryAppsPaymentTypeListByPartner", Assert.Throws<InvalidOperationException>(() => business.AddDeliveryAppsOrderPayment(payments)).Message);
+        }
+
+        [Fact]
+        public void FitBankProxyFromLoggerAndConfigCreatesItsClient()
+        {
+            // The client reads the FitBank settings, which the tests leave out.
+            Assert.Contains("FitBank:ApiUrl", Assert.Throws<ConfigurationErrorsException>(() => new FitBankApiProxy(null, new RalsaZo.Models.Partners.FitBank.UserConfig())).Message);
         }
     }
 }

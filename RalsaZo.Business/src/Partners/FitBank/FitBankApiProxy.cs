@@ -23,8 +23,7 @@ namespace RalsaZo.Business.Partners.FitBank
         private readonly FitBankApiClient apiClient;
 
         /// <summary>
-        /// Only this constructor creates apiClient, and every forwarding method below calls it, so
-        /// instances that send requests come from here.
+        /// Both constructors create apiClient, which every forwarding method below calls.
         /// </summary>
         public FitBankApiProxy(InstallAttributes installAttributes, ILogger logger, UserConfig userData)
         {
@@ -35,12 +34,13 @@ namespace RalsaZo.Business.Partners.FitBank
         }
 
         /// <summary>
-        /// Sets only logger and useConfig; installAttributes, userData and apiClient keep their
+        /// Sets logger, apiClient and useConfig; installAttributes and userData keep their
         /// defaults.
         /// </summary>
         public FitBankApiProxy(ILogger logger, UserConfig useConfig)
         {
             this.logger = logger;
+            this.apiClient = new FitBankApiClient(this.logger);
             this.useConfig = useConfig;
         }
 
