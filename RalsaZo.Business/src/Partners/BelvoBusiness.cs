@@ -178,7 +178,7 @@ namespace RalsaZo.Business.Partners
                             (!string.IsNullOrEmpty(b.OpenFinancePersonLink) && b.OpenFinancePersonLink.IndexOf(openFinancePrefix) == 0)).ToList();
         }
 
-        private void ClearDataAsync(List<string> links, List<int> accounts)
+        private void ClearDataAsync(List<string> links, List<int> accounts, List<int> receivableAccounts = null)
         {
             // This is fire-and-forget. ConfigureAwait on a task nobody awaits has no effect, and
             // the lambda reads apiClient, which is null when the integration is inactive.
@@ -188,6 +188,14 @@ namespace RalsaZo.Business.Partners
                 // Calls SetOpenFinanceLink with only the account id, so the link is stored as
                 // null. This is how an account is unlinked locally.
                 accounts?.ForEach(a => { SetOpenFinanceLink(a); });
+                // A receivable account is unlinked by saving it back with a null link.
+                receivableAccounts?.ForEach(r =>
+                {
+                    var receivableBusiness = new FinancialReceivableAccountBusiness(installAttributes, logger);
+                    var receivableAccount = receivableBusiness.Get(r);
+                    receivableAccount.OpenFinanceLink = null;
+                    receivableBusiness.Save(receivableAccount);
+                });
             }).ConfigureAwait(false);
         }
         private List<Link> GetLinks(int installId)
@@ -726,7 +734,7 @@ namespace RalsaZo.Business.Partners
                 financialReceivableAccount.InstitutionReceivableAccount = institutionList.FirstOrDefault(b => b.InstitutionAccountID == financialReceivableAccount.InstitutionAccountID);
             });
 
-            ClearDataAsync(linksToDelete, accountsToClear);
+            ClearDataAsync(linksToDelete, null, accountsToClear);
 
             return financialReceivableAccountList;
         }
