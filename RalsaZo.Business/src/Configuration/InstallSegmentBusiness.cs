@@ -23,13 +23,14 @@ namespace RalsaZo.Business.Configuration
             return new InstallSegmentDataAccess(installAttributes, logger).List();
         }
         /// <summary>
-        /// The cnpj argument is not used; the lookup receives an empty segment with an empty CNAE
-        /// list.
+        /// The lookup receives the CNAE list found for the cnpj; it stays empty when no CNPJ
+        /// service answers.
         /// </summary>
         public InstallSegment GetSegmentByCnae(string cnpj)
         {
             InstallSegment installSegment = new InstallSegment();
             installSegment.InstallCnaeList = new List<InstallCnae>();
+            new General.CnpjServiceBusiness(logger).GetCnpjData(cnpj)?.CnaeList?.ForEach(c => installSegment.InstallCnaeList.Add(new InstallCnae { Code = c.Code, Description = c.Description, IsMain = c.IsMain }));
             return installSegment = new InstallSegmentDataAccess(installAttributes, logger).GetSegmentByCnae(installSegment);
         }
         public InstallSegment Update(InstallSegment installSegment)
