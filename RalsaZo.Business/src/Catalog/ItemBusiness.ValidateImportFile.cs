@@ -498,7 +498,7 @@ namespace RalsaZo.Business.Catalog
                 if (!string.IsNullOrEmpty(recordsList[i].CfopCode))
                 {
                     recordsList[i].Cfop = cfopList.FirstOrDefault((TaxCfop x) => x.Code == recordsList[i].CfopCode);
-                    var taxCfop = transactionNature.CfopList.FirstOrDefault((TransactionNatureCfop p) => p.TaxCfopID == recordsList[i].Cfop.TaxCfopID);
+                    var taxCfop = transactionNature.CfopList.FirstOrDefault((TransactionNatureCfop p) => p.TaxCfopID == recordsList[i].Cfop?.TaxCfopID);
                     if(taxCfop != null)
                     {
                         var itemCfop = new TransactionNatureCfopItem();
