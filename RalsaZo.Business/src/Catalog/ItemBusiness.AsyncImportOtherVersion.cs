@@ -617,10 +617,9 @@ namespace RalsaZo.Business.Catalog
                                 // method.
                                 var checkIcmsCst = taxCSTList.Where(x => x.Code == icmsCST && x.TaxTributeID == 1).ToList().Count > 0;
 
-                                // When the CST is found in the table it takes the error branch
-                                // below, and when it is missing it runs the regime check. The
-                                // messages may not match which case actually happened.
-                                if (!checkIcmsCst)
+                                // A CST found in the table goes on to the regime check; a
+                                // missing one is reported as nonexistent.
+                                if (checkIcmsCst)
                                 {
                                     // The regime is compared by enum name here, but parsed as a
                                     // number where PIS/COFINS are checked, so the two readings
@@ -692,7 +691,7 @@ namespace RalsaZo.Business.Catalog
                                 var regimesSTFICMS = new string[] { ((int)TaxRegime.SimplifiedStateRegimen).ToString(),
                                     ((int)TaxRegime.SimplifiedPisCofinsStateRegimen).ToString()};
 
-                                if (!checkIcmsSTCst)
+                                if (checkIcmsSTCst)
                                 {
                                     switch (regime)
                                     {
