@@ -592,13 +592,13 @@ namespace RalsaZo.Business.Fiscal
                             pay.PaymentTypeID = (int)PaymentTypeEnum.Cash;
                             break;
                         case 2:
-                            pay.PaymentTypeID = (int)PaymentTypeEnum.CreditCard;
+                            pay.PaymentTypeID = (int)PaymentTypeEnum.Cheque;
                             break;
                         case 3:
-                            pay.PaymentTypeID = (int)PaymentTypeEnum.DebitCard;
+                            pay.PaymentTypeID = (int)PaymentTypeEnum.CreditCard;
                             break;
                         case 4:
-                            pay.PaymentTypeID = (int)PaymentTypeEnum.StoreCredit;
+                            pay.PaymentTypeID = (int)PaymentTypeEnum.DebitCard;
                             break;
                         case 10:
                         case 11:
