@@ -19,9 +19,9 @@ namespace RalsaZo.Business.Fiscal
         /// <summary>
         /// Treats the stream as a zip archive and parses every entry whose name contains ".xml".
         /// When several match, each is parsed in turn and the last one's result replaces the
-        /// earlier ones.
+        /// earlier ones; that result is returned.
         /// </summary>
-        public void Read(FileStream xml)
+        public Invoice Read(FileStream xml)
         {
             var invoice = new Invoice();
 
@@ -66,6 +66,8 @@ namespace RalsaZo.Business.Fiscal
                 // kept as the inner exception.
                 throw new ModelException("Erro ao ler XML");
             }
+
+            return invoice;
         }
 
         /// <summary>
