@@ -441,10 +441,11 @@ namespace RalsaZo.Business.Fiscal
 
             stopWatch = Stopwatch.StartNew();
 
-            // These fields are set on the loaded object only. No save call follows in this method.
+            // These fields are set on the loaded disagreement, which is then saved.
             invoiceDisagreement.XmlUrl = response.SentXmlUrl;
             invoiceDisagreement.IssueDate = installAttributes.GetNow();
             invoiceDisagreement.Justification = justification;
+            invoiceBusiness.SaveInvoiceDisagreement(invoiceDisagreement);
 
             return invoiceDisagreement.InvoiceDisagreementControl;
         }
