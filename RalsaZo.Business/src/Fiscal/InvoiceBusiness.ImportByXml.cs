@@ -37,13 +37,19 @@ namespace RalsaZo.Business.Fiscal
 
             if (trySingleImport)
             {
+                bool isZip = false;
                 try
                 {
-                    // The unzip attempt only serves as a probe. If the stream opens as a zip of up
-                    // to 50 entries, processing falls through to the queue path. Any failure is
-                    // taken to mean the upload is a single XML document.
-                    CompressionHelper.UnZipFile(stream, maxCountFiles: 50);
+                    // The unzip attempt only serves as a probe, run on a copy because the unzip
+                    // reads its stream to the end and closes it. If the copy opens as a zip of up
+                    // to 50 entries, processing falls through to the queue path with the stream
+                    // itself. Any failure is taken to mean the upload is a single XML document.
+                    var probe = new MemoryStream();
+                    stream.CopyTo(probe);
+                    probe.Position = stream.Position = 0;
+                    CompressionHelper.UnZipFile(probe, maxCountFiles: 50);
                     //Aqui ele pode continuar o processamento pela fila (Arquivo é um Zip válido)
+                    isZip = true;
                 }
                 catch
                 {
@@ -88,9 +94,10 @@ namespace RalsaZo.Business.Fiscal
                 }
                 finally
                 {
-                    // This runs whether the single import succeeds or throws, so the caller must
-                    // not reuse the stream after this call.
-                    stream?.Dispose();
+                    // The single import disposes the stream whether it succeeds or throws, so the
+                    // caller must not reuse it after this call; a zip keeps it for the queue.
+                    if (!isZip)
+                        stream?.Dispose();
                 }
             }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -107,6 +108,18 @@ namespace RalsaZo.Tests.Business
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        class ReadCount : MemoryStream { public long Reads; public ReadCount(byte[] b) : base(b) { } public override int Read(byte[] b, int o, int c) { int n = base.Read(b, o, c); Reads += n; return n; } }
+
+        [Fact]
+        public void SingleImportOfAZipSendsTheWholeArchiveOnToTheQueue()
+        {
+            var zip = new ReadCount(RalsaZo.Utils.CompressionHelper.ZipByteArrays(new Dictionary<string, byte[]> { { Guid.NewGuid() + ".xml", System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><a/>") } }));
+
+            Assert.True(new InvoiceBusiness(Install, null).PrepareAndEnqueueFilesToImport(zip, true).IsImportByQueue);
+            // The probe unzips a copy; the queue step then reads the archive whole (its upload fails here: no storage)
+            Assert.True(zip.CanRead && zip.Reads > zip.Length);
         }
     }
 }
