@@ -170,7 +170,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     Cpf = row["RecipientCnpjCpf"].ToString().Length == 11 ? row["RecipientCnpjCpf"].ToString() : string.Empty,
                     Cnpj = row["RecipientCnpjCpf"].ToString().Length == 14 ? row["RecipientCnpjCpf"].ToString() : string.Empty,
-                    IcmsContributorTypeID = ToInt(row["RecipientCnpjCpf"]),
+                    IcmsContributorTypeID = ToInt(row["RecipientIcmsType"]),
                     OfficialName = row["RecipientName"].ToString(),
                     Phone = row["RecipientPhone"].ToString(),
                     PersonInvoiceAddressList = new List<PersonInvoiceAddress>

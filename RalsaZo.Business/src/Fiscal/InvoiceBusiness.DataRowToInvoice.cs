@@ -430,7 +430,7 @@ namespace RalsaZo.Business.Fiscal
                 {
                     Cpf = info["RecipientCnpjCpf"].ToString().Length == 11 ? info["RecipientCnpjCpf"].ToString() : string.Empty,
                     Cnpj = info["RecipientCnpjCpf"].ToString().Length == 14 ? info["RecipientCnpjCpf"].ToString() : string.Empty,
-                    IcmsContributorTypeID = ToInt(info["RecipientCnpjCpf"]),
+                    IcmsContributorTypeID = ToInt(info["RecipientIcmsType"]),
                     OfficialName = info["RecipientName"].ToString(),
                     Phone = info["RecipientPhone"].ToString(),
                     PersonInvoiceAddressList = new List<PersonInvoiceAddress>

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -10,6 +11,7 @@ using RalsaZo.Business.Sync;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Sync;
+using RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal;
 using Xunit;
 using Order = RalsaZo.Models.ZenvoVo.Order;
 
@@ -120,6 +122,25 @@ namespace RalsaZo.Tests.Business
             Assert.True(new InvoiceBusiness(Install, null).PrepareAndEnqueueFilesToImport(zip, true).IsImportByQueue);
             // The probe unzips a copy; the queue step then reads the archive whole (its upload fails here: no storage)
             Assert.True(zip.CanRead && zip.Reads > zip.Length);
+        }
+
+        [Fact]
+        public void CteSheetRowGivesTheRecipientItsIcmsTypeNotItsDocument()
+        {
+            // The sheet's columns are named after AutonomousCTe's properties, plus the item's tax columns
+            var table = new DataTable();
+            foreach (var name in typeof(AutonomousCTe).GetProperties().Select(p => p.Name).Concat("Cst Bc TotalTax Aliq Tax IcmsSTRet AliqSTRet IcmsCred ReductionPercentual".Split(' ')).Distinct(StringComparer.OrdinalIgnoreCase))
+                table.Columns.Add(name);
+            table.Rows.Add(table.NewRow());
+            table.Rows[0]["RecipientCnpjCpf"] = "01234567890";
+            table.Rows[0]["RecipientIcmsType"] = "9";
+            var set = new DataSet();
+            set.Tables.Add("Rodo");
+            foreach (var method in new[] { "DatarowToCTe", "DatarowToInvoiceCTE" })
+            {
+                dynamic invoice = typeof(InvoiceBusiness).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new InvoiceBusiness(Install, null), new object[] { table.Rows[0], set, null });
+                Assert.Equal(9, (int?)invoice.PersonInvoice.IcmsContributorTypeID);
+            }
         }
     }
 }
