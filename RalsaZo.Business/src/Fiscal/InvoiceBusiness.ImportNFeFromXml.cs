@@ -91,7 +91,7 @@ namespace RalsaZo.Business.Fiscal
                     {
                         cUF = getvalueNode<int>(ide, "cUF"),
                         cNF = getvalueNode<string>(ide, "cNF"),
-                        natOp = getvalueNode<int>(ide, "natOp"),
+                        natOp = getvalueNode<string>(ide, "natOp"),
                         indPag = getvalueNode<string>(ide, "indPag"),
                         nNF = getvalueNode<long>(ide, "nNF"),
                         dhEmi = getvalueNode<DateTime>(ide, "dhEmi"),
@@ -633,14 +633,13 @@ namespace RalsaZo.Business.Fiscal
             // below; the entry returned by List is used only for its ID.
             invoice.TransactionNature = new TransactionNatureBusiness(installAttributes, logger).Get(invoice.TransactionNatureID);
 
-            // The operation code is found by comparing CFOP codes with natOp as read from ide,
-            // converted to text. If the nature has no matching CFOP, the matching tax CFOP is
-            // linked to it and saved. Importing can therefore write a new TransactionNatureCfop
-            // row as a side effect.
-            var objPartCfop = invoice.TransactionNature.CfopList.FirstOrDefault(x => x.TaxCfop.Code == objXml.Ide.natOp.ToString());
+            // The operation code is found by comparing CFOP codes with the first product's CFOP.
+            // If the nature has no matching CFOP, the matching tax CFOP is linked to it and saved.
+            // Importing can therefore write a new TransactionNatureCfop row as a side effect.
+            var objPartCfop = invoice.TransactionNature.CfopList.FirstOrDefault(x => x.Cfop?.Code == objXml.Prod[0].CFOP);
             if (objPartCfop == null)
             {
-                var objCfop = new TaxCfopBusiness(installAttributes, logger).List(null, null, null, false).FirstOrDefault(cfop => cfop.Code == objXml.Ide.natOp.ToString());
+                var objCfop = new TaxCfopBusiness(installAttributes, logger).List(null, null, null, false).FirstOrDefault(cfop => cfop.Code == objXml.Prod[0].CFOP);
                 if (objCfop != null)
                 {
                     var transactionNatureCfop = new TransactionNatureCfop()

@@ -142,5 +142,16 @@ namespace RalsaZo.Tests.Business
                 Assert.Equal(9, (int?)invoice.PersonInvoice.IcmsContributorTypeID);
             }
         }
+
+        [Fact]
+        public void NfeImportReadsTheNatureOfOperationAsText()
+        {
+            var xml = "<NFe><infNFe Id=\"NFe35261211222333000181550010000000071000000070\" versao=\"4.00\"><ide><natOp>Venda de mercadoria</natOp></ide><emit><enderEmit/></emit><dest><enderDest/></dest>"
+                + "<det nItem=\"1\"><prod><CFOP>5102</CFOP></prod><imposto/></det><total><ICMSTot/></total></infNFe></NFe>";
+
+            var error = Assert.ThrowsAny<Exception>(() => new InvoiceBusiness(Install, null).ImportInvoiceNFeFromXML(xml, InvoiceOriginEnum.XMLImport));
+            // Read whole, the XML takes the import on to the company record, the first read from the ERP database (not here)
+            Assert.Contains("CompanyConfigurationBusiness.Get", error.StackTrace);
+        }
     }
 }
