@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml.Linq;
@@ -9,6 +11,7 @@ using RalsaZo.Business.Sync;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Fiscal;
 using RalsaZo.Models.Sync;
+using RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal;
 using Xunit;
 using Order = RalsaZo.Models.ZenvoVo.Order;
 
@@ -107,6 +110,48 @@ namespace RalsaZo.Tests.Business
             {
                 CultureInfo.CurrentCulture = culture;
             }
+        }
+
+        class ReadCount : MemoryStream { public long Reads; public ReadCount(byte[] b) : base(b) { } public override int Read(byte[] b, int o, int c) { int n = base.Read(b, o, c); Reads += n; return n; } }
+
+        [Fact]
+        public void SingleImportOfAZipSendsTheWholeArchiveOnToTheQueue()
+        {
+            var zip = new ReadCount(RalsaZo.Utils.CompressionHelper.ZipByteArrays(new Dictionary<string, byte[]> { { Guid.NewGuid() + ".xml", System.Text.Encoding.UTF8.GetBytes("<?xml version=\"1.0\"?><a/>") } }));
+
+            Assert.True(new InvoiceBusiness(Install, null).PrepareAndEnqueueFilesToImport(zip, true).IsImportByQueue);
+            // The probe unzips a copy; the queue step then reads the archive whole (its upload fails here: no storage)
+            Assert.True(zip.CanRead && zip.Reads > zip.Length);
+        }
+
+        [Fact]
+        public void CteSheetRowGivesTheRecipientItsIcmsTypeNotItsDocument()
+        {
+            // The sheet's columns are named after AutonomousCTe's properties, plus the item's tax columns
+            var table = new DataTable();
+            foreach (var name in typeof(AutonomousCTe).GetProperties().Select(p => p.Name).Concat("Cst Bc TotalTax Aliq Tax IcmsSTRet AliqSTRet IcmsCred ReductionPercentual".Split(' ')).Distinct(StringComparer.OrdinalIgnoreCase))
+                table.Columns.Add(name);
+            table.Rows.Add(table.NewRow());
+            table.Rows[0]["RecipientCnpjCpf"] = "01234567890";
+            table.Rows[0]["RecipientIcmsType"] = "9";
+            var set = new DataSet();
+            set.Tables.Add("Rodo");
+            foreach (var method in new[] { "DatarowToCTe", "DatarowToInvoiceCTE" })
+            {
+                dynamic invoice = typeof(InvoiceBusiness).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new InvoiceBusiness(Install, null), new object[] { table.Rows[0], set, null });
+                Assert.Equal(9, (int?)invoice.PersonInvoice.IcmsContributorTypeID);
+            }
+        }
+
+        [Fact]
+        public void NfeImportReadsTheNatureOfOperationAsText()
+        {
+            var xml = "<NFe><infNFe Id=\"NFe35261211222333000181550010000000071000000070\" versao=\"4.00\"><ide><natOp>Venda de mercadoria</natOp></ide><emit><enderEmit/></emit><dest><enderDest/></dest>"
+                + "<det nItem=\"1\"><prod><CFOP>5102</CFOP></prod><imposto/></det><total><ICMSTot/></total></infNFe></NFe>";
+
+            var error = Assert.ThrowsAny<Exception>(() => new InvoiceBusiness(Install, null).ImportInvoiceNFeFromXML(xml, InvoiceOriginEnum.XMLImport));
+            // Read whole, the XML takes the import on to the company record, the first read from the ERP database (not here)
+            Assert.Contains("CompanyConfigurationBusiness.Get", error.StackTrace);
         }
     }
 }
