@@ -20,8 +20,8 @@ namespace RalsaZo.Business.Partners
         private readonly ILogger logger;
         private RestClient Client = null;
 
-        private readonly string ApplicationClientID = "YOUR_CLIENT_ID";
-        private readonly string ApplicationClientSecret = "YOUR_CLIENT_SECRET";
+        private readonly string ApplicationClientID = RalsaZo.Library.Configuration.GetString("ContaAzul:ApplicationClientID", "YOUR_CLIENT_ID");
+        private readonly string ApplicationClientSecret = RalsaZo.Library.Configuration.GetString("ContaAzul:ApplicationClientSecret", "YOUR_CLIENT_SECRET");
         private string RedirectURL = "https://partners.example/3thpart.html";
 
         public ContaAzulBusiness(InstallAttributes installAttributes, ILogger logger)
