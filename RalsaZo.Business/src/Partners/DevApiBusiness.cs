@@ -466,22 +466,22 @@ namespace RalsaZo.Business.Partners
             switch (partnerMarketplacePools.PartnerMarketplaceID)
             {
                 case PartnerMarketplaceEnum.B2W:
-                    jobsRequest.SetParamsB2W(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", devApiAccounts.B2W.User, devApiAccounts.B2W.Token);
+                    jobsRequest.SetParamsB2W(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", devApiAccounts.B2W.User, devApiAccounts.B2W.Token);
                     break;
                 case PartnerMarketplaceEnum.MercadoLivre:
-                    jobsRequest.SetParamsMercadoLivre(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", MercadoLivreApplicationClientID, MercadoLivreApplicationClientSecret, devApiAccounts.MercadoLivre.AccessToken);
+                    jobsRequest.SetParamsMercadoLivre(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", MercadoLivreApplicationClientID, MercadoLivreApplicationClientSecret, devApiAccounts.MercadoLivre.AccessToken);
                     break;
                 case PartnerMarketplaceEnum.MagazineLuiza:
-                    jobsRequest.SetParamsMagazineLuiza(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", this.GenerateTokenMagalu(devApiAccounts.MagazineLuiza.UserApi, devApiAccounts.MagazineLuiza.KeyApi));
+                    jobsRequest.SetParamsMagazineLuiza(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", this.GenerateTokenMagalu(devApiAccounts.MagazineLuiza.UserApi, devApiAccounts.MagazineLuiza.KeyApi));
                     break;
                 case PartnerMarketplaceEnum.ViaVarejo:
-                    jobsRequest.SetParamsViaVarejo(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", devApiAccounts.ViaVarejo.ClientID, devApiAccounts.ViaVarejo.ClientSecret);
+                    jobsRequest.SetParamsViaVarejo(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", devApiAccounts.ViaVarejo.ClientID, devApiAccounts.ViaVarejo.ClientSecret);
                     break;
                 case PartnerMarketplaceEnum.Bling:
-                    jobsRequest.SetParamsBling(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", devApiAccounts.Bling.KeyIntegration);
+                    jobsRequest.SetParamsBling(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", devApiAccounts.Bling.KeyIntegration);
                     break;
                 case PartnerMarketplaceEnum.ContaAzul:
-                    jobsRequest.SetParamsContaAzul(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Password), "1", devApiAccounts.ContaAzul.RefreshToken);
+                    jobsRequest.SetParamsContaAzul(installAttributes.Domain, RC4Helper.Decrypt(installAttributes.ClientId, devApiAccounts.User.Login), devApiAccounts.User.Password, "1", devApiAccounts.ContaAzul.RefreshToken);
                     break;
             }
 
