@@ -13,7 +13,7 @@ namespace RalsaZo.Tests.AuthorizationClient
     public class ClientTests
     {
         // Answers one request with the given status and body, and hands back the request's path.
-        private static Task<string> Serve(HttpListener listener, int status, string body)
+        internal static Task<string> Serve(HttpListener listener, int status, string body)
         {
             return Task.Run(() =>
             {
