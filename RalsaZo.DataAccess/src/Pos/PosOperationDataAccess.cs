@@ -41,13 +41,13 @@ namespace RalsaZo.DataAccess.Pos
 			if (posID != null)
 				parameters.Add("StatusID", posID);
 
-			// The operation type and the employee are both sent as ClientID, so when both are
-			// given the employee value, added later, replaces the type.
+			// The operation type is sent as ClientID and the employee as EmployeeID, so both
+			// filters apply when both are given.
 			if (posOperationTypeID != null)
 				parameters.Add("ClientID", posOperationTypeID);
 
 			if (employeeID != null)
-				parameters.Add("ClientID", employeeID);
+				parameters.Add("EmployeeID", employeeID);
 
 			if (issueDateFrom != null)
 				parameters.Add("IssueDateFrom", issueDateFrom);

@@ -9,6 +9,7 @@ using RalsaZo.DataAccess.Financial;
 using RalsaZo.DataAccess.General;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.DataAccess.Person;
+using RalsaZo.DataAccess.Pos;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
@@ -121,6 +122,16 @@ namespace RalsaZo.Tests.DataAccess
             Assert.Throws<InvalidOperationException>(() => new SellerCommissionDataAccess(InstallAttributes.CreateFake(7), logger).Export(commissionFrom: 10m, commissionTo: 50.5m));
 
             Assert.Equal("@installID=7, @CommissionFrom=10.0, @CommissionTo=50.5", logger.Details);
+        }
+
+        [Fact]
+        public void PosOperationExportSendsBothTypeAndEmployee()
+        {
+            var logger = new RecordingLogger();
+
+            Assert.Throws<InvalidOperationException>(() => new PosOperationDataAccess(InstallAttributes.CreateFake(7), logger).Export(posOperationTypeID: 2, employeeID: 5));
+
+            Assert.Equal("@installID=7, @ClientID=2, @EmployeeID=5", logger.Details);
         }
 
         [Fact]
