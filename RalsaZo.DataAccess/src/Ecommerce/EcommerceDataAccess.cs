@@ -36,8 +36,8 @@ namespace RalsaZo.DataAccess.Ecommerce
         }
 
         /// <summary>
-        /// Sends the authorization flag and token for the install. A null code is sent as a null
-        /// token.
+        /// Sends the authorization flag, token and public key for the install. A null code is sent
+        /// as a null token.
         /// </summary>
         public void UpdatePagSeguroAuthorization(int ok, string code = null, string publicKey = null)
         {
@@ -45,6 +45,7 @@ namespace RalsaZo.DataAccess.Ecommerce
             parameters.Add("id_omega", this.installAttributes.ClientId);
             parameters.Add("in_AuthorizedPagSeguro", ok);
             parameters.Add("ds_PagSeguroToken", code);
+            parameters.Add("ds_PagSeguroPublicKey", publicKey);
 
             Database.Execute("ec_sp_UpdatePagSeguroAuthorization", parameters, logger);
         }

@@ -10,6 +10,7 @@ using RalsaZo.DataAccess.General;
 using RalsaZo.DataAccess.Sale;
 using RalsaZo.DataAccess.Person;
 using RalsaZo.DataAccess.Pos;
+using RalsaZo.DataAccess.Ecommerce;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.Common;
 using RalsaZo.Models.Configuration;
@@ -132,6 +133,16 @@ namespace RalsaZo.Tests.DataAccess
             Assert.Throws<InvalidOperationException>(() => new PosOperationDataAccess(InstallAttributes.CreateFake(7), logger).Export(posOperationTypeID: 2, employeeID: 5));
 
             Assert.Equal("@installID=7, @ClientID=2, @EmployeeID=5", logger.Details);
+        }
+
+        [Fact]
+        public void PagSeguroAuthorizationSendsThePublicKey()
+        {
+            var logger = new RecordingLogger();
+
+            Assert.Throws<InvalidOperationException>(() => new EcommerceDataAccess(InstallAttributes.CreateFake(7), logger).UpdatePagSeguroAuthorization(1, "token", "chave-publica"));
+
+            Assert.Contains("\"chave-publica\"", logger.Details);
         }
 
         [Fact]
