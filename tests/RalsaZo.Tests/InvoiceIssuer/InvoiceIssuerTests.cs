@@ -92,6 +92,14 @@ namespace RalsaZo.Tests.InvoiceIssuer
         }
 
         [Fact]
+        public void NFe_validation_of_a_null_invoice_returns_its_message()
+        {
+            var result = new RalsaZo.InvoiceIssuer.Models.Validation.Fiscal.ValidationNFe(null).Invoice();
+
+            Assert.Equal(new[] { "Objeto invoice obrigatório" }, result.messages.Select(x => x.message));
+        }
+
+        [Fact]
         public void Expired_certificate_is_refused_before_sending()
         {
             var request = Request(NewInvoice(EnumInvoiceModel.NFCe));

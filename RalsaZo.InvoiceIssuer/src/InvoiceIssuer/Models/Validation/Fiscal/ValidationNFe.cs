@@ -30,7 +30,8 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
             ValidateInvoice();
 
             //Corrige pontuação do documento, exemplo: 11.222.333/0001-44 para 11222333000144
-            FixDocument();
+            if (_invoice != null)
+                FixDocument();
             // FixDocument adds a message when Company is null, and ValidateInvoice adds one when
             // the invoice is null. Returning here keeps the later steps from dereferencing either
             // object.
