@@ -25,6 +25,15 @@ namespace RalsaZo.Tests.LibraryTEF
         }
 
         [Fact]
+        public void AuthCodeIsReadApartFromTheNsu()
+        {
+            var data = new RalsaZo.Library.TEF.Models.Sitef.SitefData(new System.Collections.Generic.List<TEFSelectOption> { new TEFSelectOption { Label = "133", Value = "000042" }, new TEFSelectOption { Label = "135", Value = "A1B2C3" } });
+
+            Assert.Equal("000042", data.GetNSU());
+            Assert.Equal("A1B2C3", data.GetAuthCode());
+        }
+
+        [Fact]
         public void CommaDecimalAmountGivesCents()
         {
             Assert.Equal("1250", TEFUtils.FormatToTEFValue("12,50"));

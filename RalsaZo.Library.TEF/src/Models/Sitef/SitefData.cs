@@ -14,7 +14,7 @@ namespace RalsaZo.Library.TEF.Models.Sitef
         public SitefData(List<TEFSelectOption> parameterList) { this.SitefParameterList = parameterList; }
 
         /// <summary>
-        /// Field 133; GetAuthCode also reads 133 but keeps only the first space-separated token.
+        /// Field 133, the SiTef NSU; the authorization code is field 135.
         /// </summary>
         public override string GetNSU() { return this.SitefParameterList.FirstOrDefault(x => x.Label == "133")?.Value; }
         /// <summary>
@@ -34,7 +34,7 @@ namespace RalsaZo.Library.TEF.Models.Sitef
         public override System.DateTime GetTransactionDateTime() { return ReturnParsedDateTime(this.SitefParameterList.FirstOrDefault(x => x.Label == "105")?.Value, "yyyyMMddHHmmss"); }
 
         public override string GetMerchantID() { return this.SitefParameterList.FirstOrDefault(x => x.Label == "157")?.Value; }
-        public override string GetAuthCode() { return this.SitefParameterList.FirstOrDefault(x => x.Label == "133")?.Value?.Split(' ')[0]; }
+        public override string GetAuthCode() { return this.SitefParameterList.FirstOrDefault(x => x.Label == "135")?.Value?.Split(' ')[0]; }
         /// <summary>
         /// Only the first space-separated token of field 156 is kept.
         /// </summary>
