@@ -148,6 +148,14 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void LojaIntegradaPriceUpdateKeepsPromotionalCents()
+        {
+            var request = JsonConvert.DeserializeObject<RalsaZo.Models.B2cIntegration.LojaIntegrada.PriceUpdateRequest>("{\"cheio\":29.9,\"promocional\":19.9}");
+
+            Assert.Equal(19.9m, request.promocional);
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

@@ -259,10 +259,7 @@ namespace RalsaZo.Models.B2cIntegration.LojaIntegrada
         /// </summary>
         public decimal cheio { get; set; }
         public decimal custo { get; set; }
-        /// <summary>
-        /// An int, so any fractional promotional price cannot be sent through this request.
-        /// </summary>
-        public int promocional { get; set; }
+        public decimal promocional { get; set; }
     }
 
     [IgnoreAngularGenerator]
