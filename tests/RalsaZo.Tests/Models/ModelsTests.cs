@@ -156,6 +156,14 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void LoggiAddressKeepsFractionalCoordinates()
+        {
+            var address = JsonConvert.DeserializeObject<RalsaZo.Models.Carrier.Loggi.AddressObject>("{\"lat\":-23.5613,\"lng\":-46.6565}");
+
+            Assert.Equal(new[] { -23.5613, -46.6565 }, new double[] { address.Lat, address.Lng });
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

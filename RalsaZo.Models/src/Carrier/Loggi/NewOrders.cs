@@ -25,14 +25,11 @@ namespace RalsaZo.Models.Carrier.Loggi
     }
 
 
-    /// <summary>
-    /// Coordinates are Int64, so fractional latitude or longitude values cannot be read into them.
-    /// </summary>
     [Common.IgnoreAngularGenerator]
     public class AddressObject
     {
-        public Int64 Lat { get; set; }
-        public Int64 Lng { get; set; }
+        public Double Lat { get; set; }
+        public Double Lng { get; set; }
         public String Address { get; set; }
         public String Complement { get; set; }
     }
