@@ -164,6 +164,14 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void BrinksMateraTokenReadsStandardExpiryKey()
+        {
+            var token = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Brinks.BrinksMateraAuthResponse>("{\"access_token\":\"abc\",\"expires_in\":300,\"token_type\":\"Bearer\"}");
+
+            Assert.Contains("\"expires_in\":300", JsonConvert.SerializeObject(token));
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

@@ -8,7 +8,7 @@ namespace RalsaZo.Models.Partners.Brinks
         /// <summary>
         /// The name must match the JSON key for the value to be filled, otherwise it stays 0.
         /// </summary>
-        public int expire_in { get; set; }
+        public int expires_in { get; set; }
         public string access_token { get; set; }
         public int refresh_expires_in { get; set; }
         public string refresh_token { get; set; }
