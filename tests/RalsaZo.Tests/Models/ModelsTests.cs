@@ -172,6 +172,12 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void BoaVistaFormattedCpfFitsByItsDigits()
+        {
+            Assert.Equal("12345678909", RalsaZo.Models.Partners.BoaVista.Utils.formatToIntegerOnly("CPF", "123.456.789-09", 11, true));
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

@@ -7,7 +7,7 @@ namespace RalsaZo.Models.Partners.BoaVista
     {
         /// <summary>
         /// Strips every non-digit from fieldValue, so "123.456-78" becomes "12345678". Throws when
-        /// a required value is empty or the input is longer than returnLength.
+        /// a required value is empty or the digits are more than returnLength.
         /// </summary>
         public static string formatToIntegerOnly(string fieldName, string fieldValue, int returnLength, bool isRequired)
         {
@@ -21,7 +21,7 @@ namespace RalsaZo.Models.Partners.BoaVista
                 throw new Exception("Erro ao formatar o campo " + fieldName + ". O campo é obrigatório mas o valor informado não existe.");
             }
 
-            if (returnLength < fieldValue.Length)
+            if (returnLength < returnValue.Length)
             {
                 throw new Exception("Erro ao formatar o campo " + fieldName + ". o valor informado excede o tamanho de " + returnLength.ToString() + " posições.");
             }
