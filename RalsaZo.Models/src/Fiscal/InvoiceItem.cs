@@ -637,10 +637,10 @@ namespace RalsaZo.Models.Fiscal
             Discount = orderItem.Discount;
 
             // Used when no barcode and no internal code were given. The null-conditional keeps a
-            // missing CFOP code from throwing. The constructor has not assigned TaxCfopCode by
-            // this point, so the result here is "CFOP".
+            // missing CFOP code from throwing. The CFOP is the order line's, since the constructor
+            // does not assign TaxCfopCode.
             if (string.IsNullOrEmpty(InternalCode))
-                InternalCode = $"CFOP{TaxCfopCode?.Trim()}";
+                InternalCode = $"CFOP{orderItem.TaxCfopCode?.Trim()}";
 
             // Purchase order, IPI return, dimensions and construction fields are copied as given,
             // with no defaults.

@@ -178,6 +178,14 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void InvoiceItemWithoutCodesTakesTheOrderLineCfop()
+        {
+            var item = new RalsaZo.Models.Fiscal.InvoiceItem(new RalsaZo.Models.ZenvoVo.OrderItem { Item = new RalsaZo.Models.Catalog.Item(), TaxCfopCode = "5102" });
+
+            Assert.Equal("CFOP5102", item.InternalCode);
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent
