@@ -186,6 +186,28 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void CnabReturnFilesKeepTheirOwnHeaderAndSlips()
+        {
+            Func<string, char, char, string> line = (bank, type, segment) =>
+            {
+                var record = new string('0', 240).ToCharArray();
+                bank.CopyTo(0, record, 0, 3);
+                record[7] = type;
+                record[13] = segment;
+                "01012024".CopyTo(0, record, 127, 8);
+                "    ".CopyTo(0, record, 225, 4);
+                return new string(record);
+            };
+            Func<string, int, Stream> file = (bank, slips) => new MemoryStream(Encoding.UTF8.GetBytes(
+                string.Join("\n", new[] { line(bank, '0', ' ') }.Concat(Enumerable.Repeat(line(bank, '3', 'B'), slips)))));
+
+            var first = new RalsaZo.Models.Financial.Cnab.FileReturn(file("341", 1));
+            new RalsaZo.Models.Financial.Cnab.FileReturn(file("001", 2));
+
+            Assert.Equal((341, 1), (first.Bank, first.Billets.Count));
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

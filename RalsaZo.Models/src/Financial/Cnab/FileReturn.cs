@@ -12,12 +12,12 @@ namespace RalsaZo.Models.Financial.Cnab
     public class FileReturn
     {
         /// <summary>
-        /// Header values are static, so every FileReturn shares them; reading a new file replaces
-        /// them for all instances.
+        /// Header values of this instance's file; a later header line in the same file replaces
+        /// them.
         /// </summary>
-        public static string _Name { get; set; }
-        public static int _Bank { get; set; }
-        public static CheckingAccount _CheckingAccount { get; set; }
+        public string _Name { get; set; }
+        public int _Bank { get; set; }
+        public CheckingAccount _CheckingAccount { get; set; }
 
         public string Name => _Name;
         public int Bank => _Bank;
@@ -28,10 +28,9 @@ namespace RalsaZo.Models.Financial.Cnab
         public int BilletErrors { get; set; }
 
         /// <summary>
-        /// Static list, reset by each constructor call; Billets on an older instance then shows the
-        /// newer file's slips.
+        /// Slips of this instance's file, filled by the constructor.
         /// </summary>
-        private static List<Billet> _billets { get; set; }
+        private List<Billet> _billets { get; set; }
         public List<Billet> Billets => _billets;
 
         public FileReturn(Stream file)
@@ -64,7 +63,7 @@ namespace RalsaZo.Models.Financial.Cnab
         /// Sends a line by its record type at column 8 and its segment at column 14; other kinds
         /// are ignored.
         /// </summary>
-        private static void ReadFileLineReturnCNAB(string record)
+        private void ReadFileLineReturnCNAB(string record)
         {
             string registerType = record[7].ToString();
             string detailType = record[13].ToString();
@@ -95,7 +94,7 @@ namespace RalsaZo.Models.Financial.Cnab
         /// <summary>
         /// Reads bank, agency, account and name from a header line.
         /// </summary>
-        private static void ReadHeaderReturnCNAB(string record)
+        private void ReadHeaderReturnCNAB(string record)
         {
             _Name = record.Substring(72, 30).Trim();
             // The first three columns are the bank code; Convert throws on non-digits.
