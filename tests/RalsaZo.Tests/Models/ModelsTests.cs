@@ -148,6 +148,66 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void LojaIntegradaPriceUpdateKeepsPromotionalCents()
+        {
+            var request = JsonConvert.DeserializeObject<RalsaZo.Models.B2cIntegration.LojaIntegrada.PriceUpdateRequest>("{\"cheio\":29.9,\"promocional\":19.9}");
+
+            Assert.Equal(19.9m, request.promocional);
+        }
+
+        [Fact]
+        public void LoggiAddressKeepsFractionalCoordinates()
+        {
+            var address = JsonConvert.DeserializeObject<RalsaZo.Models.Carrier.Loggi.AddressObject>("{\"lat\":-23.5613,\"lng\":-46.6565}");
+
+            Assert.Equal(new[] { -23.5613, -46.6565 }, new double[] { address.Lat, address.Lng });
+        }
+
+        [Fact]
+        public void BrinksMateraTokenReadsStandardExpiryKey()
+        {
+            var token = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Brinks.BrinksMateraAuthResponse>("{\"access_token\":\"abc\",\"expires_in\":300,\"token_type\":\"Bearer\"}");
+
+            Assert.Contains("\"expires_in\":300", JsonConvert.SerializeObject(token));
+        }
+
+        [Fact]
+        public void BoaVistaFormattedCpfFitsByItsDigits()
+        {
+            Assert.Equal("12345678909", RalsaZo.Models.Partners.BoaVista.Utils.formatToIntegerOnly("CPF", "123.456.789-09", 11, true));
+        }
+
+        [Fact]
+        public void InvoiceItemWithoutCodesTakesTheOrderLineCfop()
+        {
+            var item = new RalsaZo.Models.Fiscal.InvoiceItem(new RalsaZo.Models.ZenvoVo.OrderItem { Item = new RalsaZo.Models.Catalog.Item(), TaxCfopCode = "5102" });
+
+            Assert.Equal("CFOP5102", item.InternalCode);
+        }
+
+        [Fact]
+        public void CnabReturnFilesKeepTheirOwnHeaderAndSlips()
+        {
+            Func<string, char, char, string> line = (bank, type, segment) =>
+            {
+                var record = new string('0', 240).ToCharArray();
+                bank.CopyTo(0, record, 0, 3);
+                record[7] = type;
+                record[13] = segment;
+                "01012024".CopyTo(0, record, 127, 8);
+                "    ".CopyTo(0, record, 225, 4);
+                return new string(record);
+            };
+            Func<string, int, Stream> file = (bank, slips) => new MemoryStream(Encoding.UTF8.GetBytes(
+                string.Join("\n", new[] { line(bank, '0', ' ') }.Concat(Enumerable.Repeat(line(bank, '3', 'B'), slips)))));
+
+            var first = new RalsaZo.Models.Financial.Cnab.FileReturn(file("341", 1));
+            new RalsaZo.Models.Financial.Cnab.FileReturn(file("001", 2));
+
+            Assert.Equal((341, 1), (first.Bank, first.Billets.Count));
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent
