@@ -901,7 +901,7 @@ namespace RalsaZo.Business.Person
                             {
                                 supplierWithSameDocument = supplierDatabase.Where(a => a.SupplierID != supplierDb.SupplierID && !String.IsNullOrEmpty(a.OfficialName)
                                            && String.IsNullOrEmpty(a.Cpf) && String.IsNullOrEmpty(a.Cnpj)
-                                           && Library.Text.GetNumericCharacters(a.OfficialName).Equals(Library.Text.GetNumericCharacters(supplierImport.OfficialName))).FirstOrDefault();
+                                           && a.OfficialName.Trim().Equals(supplierImport.OfficialName, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault();
 
                                 if (supplierWithSameDocument != null)
                                 {
