@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using RalsaZo.Business;
+using RalsaZo.Business.Report.Person;
 using RalsaZo.Erp.Interfaces.Logging;
 using RalsaZo.Models.AccumulatedIndex;
 using RalsaZo.Models.Common;
@@ -43,6 +44,16 @@ namespace RalsaZo.Tests.Business
             Assert.Equal(5, id.Invoke(business, new object[] { "Bills" }));
             Assert.Equal(4, id.Invoke(business, new object[] { "Person" }));
             Assert.Equal(0, id.Invoke(business, new object[] { "catalog" }));
+        }
+
+        [Fact]
+        public void BirthdayListByDefaultAsksForTheMonthsBirthdays()
+        {
+            var logger = new SettingsLogger { AppSettings = new Dictionary<string, string> { { "Environment", "Development" } } };
+
+            // No ERP database here: the call fails naming the stored procedure it ran
+            var error = Assert.Throws<InvalidOperationException>(() => new ReportPersonBusiness(InstallAttributes.CreateFake(7), logger).ListReportPersonBirthday(3));
+            Assert.Contains("ReportPersonBirthdayList", error.Message);
         }
 
         [Fact]

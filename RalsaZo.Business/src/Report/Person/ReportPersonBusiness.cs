@@ -28,10 +28,11 @@ namespace RalsaZo.Business.Report.Person
         }
 
         /// <summary>
-        /// Only when simpleReport is true is the month used. By default it returns the general
-        /// person list and ignores the month.
+        /// Only when simpleReport is true is the month used. By default it returns the month's
+        /// birthdays, as the export does; with simpleReport false it returns the general person
+        /// list and ignores the month.
         /// </summary>
-        public List<ReportPersonBirthday> ListReportPersonBirthday(int month, bool simpleReport = false)
+        public List<ReportPersonBirthday> ListReportPersonBirthday(int month, bool simpleReport = true)
         {
             if (simpleReport) {
                 var reportDataAccess = new ReportPersonDataAccess(installAttributes, logger);
@@ -43,8 +44,7 @@ namespace RalsaZo.Business.Report.Person
         }
 
         /// <summary>
-        /// The export always filters by month, unlike the list method's default path, so the two
-        /// can return different people for the same month.
+        /// The export always filters by month, like the list method's default path.
         /// </summary>
         public byte[] ExportReportPersonBirthday(DownloadFileInfo downloadFileInfo, int month)
         {
