@@ -103,10 +103,8 @@ namespace RalsaZo.Business.Report.Supplier
                 row.CreateCell(cellIndex++).SetCellValue(supplier.Name);
                 // The CPF is shown when present; otherwise the CNPJ is used.
                 row.CreateCell(cellIndex++).SetCellValue(supplier.Cpf ?? supplier.Cnpj);
-                // Phone is written under the Celular header and Mobile under Telefone, so the
-                // values are swapped relative to the column labels.
-                row.CreateCell(cellIndex++).SetCellValue(supplier.Phone);
                 row.CreateCell(cellIndex++).SetCellValue(supplier.Mobile);
+                row.CreateCell(cellIndex++).SetCellValue(supplier.Phone);
                 row.CreateCell(cellIndex++).SetCellValue(supplier.Email);
                 row.CreateCell(cellIndex++).SetCellValue(supplier.Site);
                 // The count equals the number of data rows, one per supplier entry in the report
