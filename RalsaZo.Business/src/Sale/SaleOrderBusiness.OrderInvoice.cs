@@ -27,9 +27,9 @@ namespace RalsaZo.Business.Sale
 
             try
             {
-                // Any exception from the storage lookup is swallowed, so a missing file or a
-                // storage error never stops the invoice record from being built.
-                xmlDownloadUrl = AmazonHelper.DownloadText(AmazonHelper.S3Places.Invoice, installAttributes.ClientId, xmlName);
+                // Any exception from the storage lookup is swallowed, so a storage configuration
+                // error never stops the invoice record from being built.
+                xmlDownloadUrl = AmazonHelper.GetUrlItem(AmazonHelper.S3Places.Invoice, installAttributes.ClientId, xmlName);
             }
             catch
             {
