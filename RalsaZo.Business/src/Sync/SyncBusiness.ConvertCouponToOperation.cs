@@ -46,10 +46,9 @@ namespace RalsaZo.Business.Sync
                     ibpt = new NcmBusiness(this.installAttributes, this.logger).AutocompleteWithIBPT(searchTerm: item.TaxNcmCodeID.ToString(), top: yearToSearch);
                 }
 
-                // ibpt is declared outside the loop, so an item whose TaxNcmCodeID is null reuses
-                // the result of the previous item and adds that same first entry again. Only the
-                // very first items, before any lookup, are skipped.
-                if (ibpt.Any())
+                // ibpt is declared outside the loop, so an item whose TaxNcmCodeID is null would
+                // still hold the previous item's result; such an item adds no entry.
+                if (item.TaxNcmCodeID != null && ibpt.Any())
                 {
                     RalsaZo.Models.Tax.Ncm ibptResponse = ibpt.FirstOrDefault();
 
