@@ -135,16 +135,16 @@ namespace RalsaZo.Business.Sync
 
                 List<CEST> cestCodes = ListCESTCodesWithCacheFilterByItems();
 
-                if (lastSync != null)
-                {
-                    cestCodes = cestCodes.Where(a => a.LastChange.GetTimestamp() > lastSync.Value.GetTimestamp()).ToList();
-                }
-
-                // This ID list is taken after the date filter, so it holds only the codes that
-                // changed.
+                // As with the NCM codes, the ID list is taken before the date filter, so it names
+                // every valid code and not only the changed ones.
                 if (lastSync != null)
                 {
                     syncData.CESTCodesIdsList = cestCodes.Select(a => a.ID).ToList();
+                }
+
+                if (lastSync != null)
+                {
+                    cestCodes = cestCodes.Where(a => a.LastChange.GetTimestamp() > lastSync.Value.GetTimestamp()).ToList();
                 }
 
                 syncData.CESTCodes = cestCodes;

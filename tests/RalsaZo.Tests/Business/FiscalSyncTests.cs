@@ -82,6 +82,21 @@ namespace RalsaZo.Tests.Business
         }
 
         [Fact]
+        public void IncrementalSyncNamesEveryValidCestCodeAndSendsOnlyTheChangedOnes()
+        {
+            var business = new SyncBusiness(Install, null);
+            var lastSync = new DateTime(2026, 12, 1);
+            typeof(SyncBusiness).GetField("cachedCESTCodeList", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(business,
+                new List<CEST> { new CEST { ID = 1, Code = "0100100", LastChange = lastSync.AddDays(-5) }, new CEST { ID = 2, Code = "0100200", LastChange = lastSync.AddDays(1) } });
+            var syncData = new SyncData();
+
+            typeof(SyncBusiness).GetMethod("FillSyncDataCESTCodes", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(business, new object[] { syncData, (DateTime?)lastSync, true });
+
+            Assert.Equal(new long[] { 1, 2 }, syncData.CESTCodesIdsList);
+            Assert.Equal(2, syncData.CESTCodes.Single().ID);
+        }
+
+        [Fact]
         public void BuildInvoiceAutonomusMakesTheNfceOfTheCouponWithItsCfopAndTaxes()
         {
             var business = new InvoiceBusiness(Install, null);
