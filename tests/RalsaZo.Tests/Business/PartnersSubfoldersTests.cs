@@ -1,15 +1,26 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
+using System.IO;
+using System.Net;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
+using RalsaZo.Business.Partners;
 using RalsaZo.Business.Partners.DeliveryApps;
 using RalsaZo.Business.Partners.FitBank;
 using RalsaZo.Business.Partners.Marka;
+using RalsaZo.Business.Partners.MMC;
+using RalsaZo.Business.Partners.Migrate;
+using RalsaZo.Business.Partners.OpenFinance.Pluggy;
 using RalsaZo.Business.Partners.PagaLeve;
+using RalsaZo.Business.Partners.Vindi;
 using RalsaZo.Models.Common;
+using RalsaZo.Models.Partners;
 using RalsaZo.Models.Partners.DeliveryApps;
+using RalsaZo.Models.Partners.Migrate;
 using RalsaZo.Models.Sale;
+using RalsaZo.Tests.AuthorizationClient;
 using Xunit;
 using OpenDelivery = RalsaZo.Models.Partners.DeliveryApps.OpenDelivery;
 
@@ -79,6 +90,64 @@ namespace RalsaZo.Tests.Business
         {
             // The client reads the FitBank settings, which the tests leave out.
             Assert.Contains("FitBank:ApiUrl", Assert.Throws<ConfigurationErrorsException>(() => new FitBankApiProxy(null, new RalsaZo.Models.Partners.FitBank.UserConfig())).Message);
+        }
+
+        // Saves the partner settings nowhere: the tests have no database.
+        class UnsavedPartnersBusiness : PartnersBusiness
+        {
+            public UnsavedPartnersBusiness() : base(InstallAttributes.CreateFake(7), null) { }
+            public override CompanyPartnerConfig CompanyPartnerConfigSave(PartnersEnum partnerID, string configJson, string credentialJson = null, bool active = true) => null;
+        }
+
+        // An object built without its constructor (which reads settings or the database), with the given private fields set.
+        static T Uninitialized<T>(params (string, object)[] fields)
+        {
+            var instance = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            foreach (var (name, value) in fields)
+                typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(instance, value);
+            return instance;
+        }
+
+        // Answers one request with status 200 and no body, and hands back the request's path and body.
+        static Task<string> ServeRequest(HttpListener listener)
+        {
+            return Task.Run(() =>
+            {
+                var context = listener.GetContext();
+                string request = context.Request.Url.AbsolutePath + " " + new StreamReader(context.Request.InputStream).ReadToEnd();
+                context.Response.Close();
+                return request;
+            });
+        }
+
+        static HttpListener Listen(int port)
+        {
+            var listener = new HttpListener();
+            listener.Prefixes.Add($"http://127.0.0.1:{port}/");
+            listener.Start();
+            return listener;
+        }
+
+        [Fact]
+        public void MeuMercadoEmCasaLeadCarriesAnElevenDigitMobileNumber()
+        {
+            // The marketplace address is the test setting DeliveryApp:MMC:ApiUrl.
+            var listener = Listen(19471);
+            try
+            {
+                var posted = ServeRequest(listener);
+                var business = new MeuMercadoEmCasaBusiness(InstallAttributes.CreateFake(7), new BusinessRootTests.SettingsLogger(), new UnsavedPartnersBusiness());
+
+                // The partner transaction is saved last, to the database the tests lack.
+                Record.Exception(() => business.RequestNewCompanyRegistration(new RalsaZo.Models.Partners.MMC.CompanyRegistration { CorporateName = "Mercado", Phone = "11987654321" }));
+
+                Assert.StartsWith("/v1/lead/add ", posted.Result);
+                Assert.Contains("\"fone\":11987654321", posted.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
         }
     }
 }

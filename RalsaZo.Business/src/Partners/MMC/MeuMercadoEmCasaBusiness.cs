@@ -49,8 +49,8 @@ namespace RalsaZo.Business.Partners.MMC
             meuMercadoEmCasaMUPapi = new MeuMercadoEmCasaMUPapi(mmcPartnerConfig.ApiUrl, mmcPartnerConfig.Token, logger);
 
             // A phone that is not a plain integer, for example one with punctuation or too many
-            // digits for an int, is sent as 0.
-            if (!int.TryParse(companyRegistration.Phone, out var teleWhats))
+            // digits for a long, is sent as 0.
+            if (!long.TryParse(companyRegistration.Phone, out var teleWhats))
                 teleWhats = 0;
 
             var lead = new Lead

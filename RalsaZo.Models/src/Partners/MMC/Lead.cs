@@ -4,7 +4,7 @@ namespace RalsaZo.Models.Partners.MMC
     {
         public string id { get; set; }
         public string razaosocial { get; set; }
-        public int fone { get; set; }
+        public long fone { get; set; }
         public string contato { get; set; }
         public string email { get; set; }
         public string cidade { get; set; }
