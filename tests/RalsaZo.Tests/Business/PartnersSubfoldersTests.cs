@@ -149,5 +149,15 @@ namespace RalsaZo.Tests.Business
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void MigrateSavedConfigurationIsTheOneThisInstanceReturns()
+        {
+            var business = Uninitialized<MigrateBusiness>(("partnersBusiness", new UnsavedPartnersBusiness()), ("migrateClientConfiguration", new MigrateClientConfiguration { AccessToken = "old" }));
+
+            business.SaveClientConfiguration(new MigrateClientConfiguration { AccessToken = "new" });
+
+            Assert.Equal("new", business.GetToken());
+        }
     }
 }

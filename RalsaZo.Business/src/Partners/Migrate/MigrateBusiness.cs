@@ -8,8 +8,8 @@ using RalsaZo.Utils;
 namespace RalsaZo.Business.Partners.Migrate
 {
     /// <summary>
-    /// Holds the partner settings for one instance; nothing here refreshes them after they are
-    /// first loaded.
+    /// Holds the partner settings for one instance; after they are first loaded only a save through
+    /// this instance changes them.
     /// </summary>
     public class MigrateBusiness
     {
@@ -67,9 +67,10 @@ namespace RalsaZo.Business.Partners.Migrate
         }
         public MigrateClientConfiguration SaveClientConfiguration(MigrateClientConfiguration clientConfiguration)
         {
-            // Saving does not update the cached configuration, so GetClientConfiguration keeps
-            // returning the earlier value on this instance.
+            // The saved configuration becomes the cached one, so GetClientConfiguration and GetToken
+            // return it on this instance.
             partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Migrate, JsonHelper.Serialize(clientConfiguration, false, false, false), null, true);
+            migrateClientConfiguration = clientConfiguration;
             return clientConfiguration;
         }
         public string GetToken()
