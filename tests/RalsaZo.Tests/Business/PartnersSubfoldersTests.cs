@@ -159,5 +159,24 @@ namespace RalsaZo.Tests.Business
 
             Assert.Equal("new", business.GetToken());
         }
+
+        [Fact]
+        public void PluggyTransactionListReadsEveryPageOfTheRange()
+        {
+            var listener = Listen(19472);
+            try
+            {
+                ClientTests.Serve(listener, 200, "{\"total\":3,\"totalPages\":2,\"page\":1,\"results\":[{\"id\":\"a\"},{\"id\":\"b\"}]}").ContinueWith(t => ClientTests.Serve(listener, 200, "{\"total\":3,\"totalPages\":2,\"page\":2,\"results\":[{\"id\":\"c\"}]}").Wait());
+                var client = Uninitialized<PluggyApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19472")), ("logger", new BusinessRootTests.SettingsLogger()));
+
+                var transactions = client.TransactionList("key", "acc", new DateTime(2024, 3, 1), new DateTime(2024, 3, 31));
+
+                Assert.Equal(new[] { "a", "b", "c" }, transactions.ConvertAll(t => t.Id));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

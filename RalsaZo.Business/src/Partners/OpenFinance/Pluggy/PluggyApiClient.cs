@@ -169,9 +169,10 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
         /// <summary>
         /// Dates are sent as yyyy-MM-dd, so any time-of-day part is dropped; an absent bound leaves
         /// the parameter out so the server default applies. For example 2024-03-15 17:40 is sent as
-        /// from=2024-03-15.
+        /// from=2024-03-15. The API answers one page at a time; the pages after the given one are read
+        /// the same way and their transactions appended.
         /// </summary>
-        public List<Transaction> TransactionList(string apiKey, string openFinanceAccountID, DateTime? dateFrom = null, DateTime? dateTo = null)
+        public List<Transaction> TransactionList(string apiKey, string openFinanceAccountID, DateTime? dateFrom = null, DateTime? dateTo = null, int page = 1)
         {
             string apiResourceName = string.Format("/transactions");
             RestRequest request = new RestRequest(apiResourceName, Method.Get);
@@ -190,6 +191,11 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
                 request.AddQueryParameter("to", dateTo.HasValue ? dateTo.Value.ToString("yyyy-MM-dd") : null);
             }
 
+            if (page > 1)
+            {
+                request.AddQueryParameter("page", page.ToString());
+            }
+
             logger.WriteEvent(requestInfo + " -- Request", "Content: " + openFinanceAccountID);
 
             Stopwatch watch = Stopwatch.StartNew();
@@ -202,6 +208,8 @@ namespace RalsaZo.Business.Partners.OpenFinance.Pluggy
             }
             logger.WriteEvent(requestInfo + " -- OK", $"StatusCode: {response.StatusCode}; Content: {response.Content}", MethodBase.GetCurrentMethod(), watch.ElapsedMilliseconds);
 
+            if (page < response.Data.TotalPages)
+                response.Data.Results.AddRange(TransactionList(apiKey, openFinanceAccountID, dateFrom, dateTo, page + 1));
             return response.Data.Results;
         }
 
