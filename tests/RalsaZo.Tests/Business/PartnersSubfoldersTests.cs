@@ -178,5 +178,23 @@ namespace RalsaZo.Tests.Business
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void VindiPeriodUsageListAsksForThePeriodsUsages()
+        {
+            var listener = Listen(19473);
+            try
+            {
+                var served = ClientTests.Serve(listener, 200, "{\"usages\":[]}");
+                var client = Uninitialized<VindiApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19473")), ("logger", new BusinessRootTests.SettingsLogger()));
+
+                Assert.Empty(client.PeriodUsageList(12).usages);
+                Assert.Equal("/v1/periods/12/usages", served.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

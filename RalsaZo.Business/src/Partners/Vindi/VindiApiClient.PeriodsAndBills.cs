@@ -193,11 +193,11 @@ namespace RalsaZo.Business.Partners.Vindi
         }
 
         /// <summary>
-        /// The argument is put into the "/v1/plans/{0}/plan_items" path exactly as given.
+        /// The argument is put into the "/v1/periods/{0}/usages" path exactly as given.
         /// </summary>
         public PeriodUsageListResponse PeriodUsageList(int periodID)
         {
-            var endPoint = string.Format("/v1/plans/{0}/plan_items", periodID.ToString());
+            var endPoint = string.Format("/v1/periods/{0}/usages", periodID.ToString());
             var request = new RestRequest(endPoint, Method.Get);
 
             var debugInfo = string.Format("Vindi -- {0} -- {1}", endPoint, request.Method.ToString());
