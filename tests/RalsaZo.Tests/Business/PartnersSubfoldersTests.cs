@@ -196,5 +196,24 @@ namespace RalsaZo.Tests.Business
                 listener.Stop();
             }
         }
+
+        [Fact]
+        public void VindiInvoiceCreatePostsTheInvoice()
+        {
+            var listener = Listen(19474);
+            try
+            {
+                var posted = ServeRequest(listener);
+                var client = Uninitialized<VindiApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19474")), ("logger", new BusinessRootTests.SettingsLogger()));
+
+                client.InvoiceCreate(new RalsaZo.Models.Partners.Vindi.Invoice { id = 5 });
+
+                Assert.Equal("/v1/invoices {\"id\":5}", posted.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
     }
 }

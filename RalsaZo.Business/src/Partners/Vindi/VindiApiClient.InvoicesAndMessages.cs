@@ -101,7 +101,7 @@ namespace RalsaZo.Business.Partners.Vindi
         /// e a liquidação aconteceria apenas na conclusão da fatura, uma vez que, sem ela, ainda não se sabe se o serviço foi executado ou não.
         /// </summary>
         /// <param name="request">Parâmetros</param>
-        public InvoiceResponse InvoiceCreate(Customer request)
+        public InvoiceResponse InvoiceCreate(Invoice request)
         {
             // This posts the serialized request object as the invoice body, following the same
             // pattern as the other create calls.
