@@ -120,7 +120,7 @@ namespace RalsaZo.Business.Partners.Vindi
 			return restResponse.Data;
 		}
 
-		public MerchantUserResponse MerchantUserUpdate(Customer request)
+		public MerchantUserResponse MerchantUserUpdate(MerchantUser request)
 		{
 			// The id comes from the request body itself, so the same object both picks the target
 			// user and supplies the update fields.
