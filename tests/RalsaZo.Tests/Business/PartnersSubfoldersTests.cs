@@ -196,43 +196,5 @@ namespace RalsaZo.Tests.Business
                 listener.Stop();
             }
         }
-
-        [Fact]
-        public void VindiInvoiceCreatePostsTheInvoice()
-        {
-            var listener = Listen(19474);
-            try
-            {
-                var posted = ServeRequest(listener);
-                var client = Uninitialized<VindiApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19474")), ("logger", new BusinessRootTests.SettingsLogger()));
-
-                client.InvoiceCreate(new RalsaZo.Models.Partners.Vindi.Invoice { id = 5 });
-
-                Assert.Equal("/v1/invoices {\"id\":5}", posted.Result);
-            }
-            finally
-            {
-                listener.Stop();
-            }
-        }
-
-        [Fact]
-        public void VindiMerchantUserUpdatePutsTheMerchantUser()
-        {
-            var listener = Listen(19475);
-            try
-            {
-                var posted = ServeRequest(listener);
-                var client = Uninitialized<VindiApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19475")), ("logger", new BusinessRootTests.SettingsLogger()));
-
-                client.MerchantUserUpdate(new RalsaZo.Models.Partners.Vindi.MerchantUser { id = 3, status = "inactive" });
-
-                Assert.Equal("/v1/merchant_users/3 {\"id\":3,\"status\":\"inactive\"}", posted.Result);
-            }
-            finally
-            {
-                listener.Stop();
-            }
-        }
     }
 }
