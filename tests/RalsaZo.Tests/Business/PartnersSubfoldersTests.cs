@@ -100,7 +100,7 @@ namespace RalsaZo.Tests.Business
         }
 
         // An object built without its constructor (which reads settings or the database), with the given private fields set.
-        static T Uninitialized<T>(params (string, object)[] fields)
+        internal static T Uninitialized<T>(params (string, object)[] fields)
         {
             var instance = (T)FormatterServices.GetUninitializedObject(typeof(T));
             foreach (var (name, value) in fields)
@@ -120,7 +120,7 @@ namespace RalsaZo.Tests.Business
             });
         }
 
-        static HttpListener Listen(int port)
+        internal static HttpListener Listen(int port)
         {
             var listener = new HttpListener();
             listener.Prefixes.Add($"http://127.0.0.1:{port}/");
