@@ -3,8 +3,7 @@ using System;
 namespace RalsaZo.Models.Partners.Bs2
 {
     /// <summary>
-    /// BS2 reply to a TED request. valor is an int here, while the request sends a double, so any
-    /// fractional part cannot round-trip.
+    /// BS2 reply to a TED request. valor is a double, as in the request, so the cents round-trip.
     /// </summary>
     public class Bs2TedResponse
     {
@@ -17,7 +16,7 @@ namespace RalsaZo.Models.Partners.Bs2
         public string dataTransacao { get; set; }
         public favorecidoTed favorecido { get; set; }
         public bool mesmaTitularidade { get; set; }
-        public int valor { get; set; }
+        public double valor { get; set; }
 
     }
 
