@@ -3,13 +3,12 @@ using System;
 namespace RalsaZo.Models.Partners.LetsBank
 {
     /// <summary>
-    /// Received Pix movement. Money arrives as an int in documentValue, so any fraction is lost
-    /// when the value is bound here.
+    /// Received Pix movement. documentValue is a decimal, so an amount with cents is kept.
     /// </summary>
     public class Receivedmovementpix
     {
         public string additionalInformations { get; set; }
-        public int documentValue { get; set; }
+        public decimal documentValue { get; set; }
         public string identifier { get; set; }
         public string payerAccount { get; set; }
         public string payerAgency { get; set; }
