@@ -55,9 +55,9 @@ namespace RalsaZo.Models.Partners.Marka
         public string cpf { get; set; }
         public string rg { get; set; }
         /// <summary>
-        /// Typed as int while cpf is a string, so leading zeros are not kept here.
+        /// A string like cpf, so all fourteen digits and leading zeros are kept.
         /// </summary>
-        public int cnpj { get; set; }
+        public string cnpj { get; set; }
         public string nomeportador { get; set; }
         public string sexo { get; set; }
         public string grupo { get; set; }
