@@ -958,7 +958,7 @@ namespace RalsaZo.Utils
 				case AmazonHelper.S3Places.WelvanorBucket:
 					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_WelvanorBucket_Bucket"), Configuration.GetString("S3_WelvanorBucket_Url"), string.Empty);
 				case AmazonHelper.S3Places.GarneRo:
-					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("GarneRo:S3Bucket"), Configuration.GetString("GarneRo:S3Bucket"), string.Empty);
+					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("GarneRo:S3Bucket"), Configuration.GetString("S3_GarneRoBucket_Url"), string.Empty);
 				case AmazonHelper.S3Places.DanfeInvoice:
 					return new AmazonHelper.S3Config(s3Place, Configuration.GetString("S3_CDN_Bucket"), Configuration.GetString("S3_CDN_Url"), string.Format("files/{0}/danfeInvoice", installID));
 				case AmazonHelper.S3Places.Valrolio:
