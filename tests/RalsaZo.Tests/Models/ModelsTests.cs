@@ -164,6 +164,30 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void Bs2TedReplyKeepsTheCentsOfTheAmount()
+        {
+            var reply = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Bs2.Bs2TedResponse>("{\"id\":\"t1\",\"valor\":150.75}");
+
+            Assert.Equal(150.75, reply.valor);
+        }
+
+        [Fact]
+        public void LetsBankReceivedPixKeepsTheCentsOfTheAmount()
+        {
+            var detail = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.LetsBank.Pix.PixTransactionDetailResponse>("{\"receivedMovementPix\":{\"documentValue\":25.9}}");
+
+            Assert.Equal(25.9m, detail.receivedMovementPix.documentValue);
+        }
+
+        [Fact]
+        public void MarkaRegistrationUpdateKeepsAFourteenDigitCnpj()
+        {
+            var update = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Marka.atualizaCadastro>("{\"cnpj\":\"11222333000181\"}");
+
+            Assert.Contains("\"cnpj\":\"11222333000181\"", JsonConvert.SerializeObject(update));
+        }
+
+        [Fact]
         public void BrinksMateraTokenReadsStandardExpiryKey()
         {
             var token = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Brinks.BrinksMateraAuthResponse>("{\"access_token\":\"abc\",\"expires_in\":300,\"token_type\":\"Bearer\"}");

@@ -103,6 +103,14 @@ namespace RalsaZo.Tests.Utils
         }
 
         [Fact]
+        public void GarneRoPlaceWithoutLoggerSettingsTakesItsUrlSetting()
+        {
+            var config = AmazonHelper.GetS3Config(AmazonHelper.S3Places.GarneRo, 7);
+
+            Assert.Equal(("garnero-bucket", "https://garnero.example"), (config.BucketName, config.BucketUrl));
+        }
+
+        [Fact]
         public void DateUtilsSkipsWeekends()
         {
             Assert.Equal(new DateTime(2024, 3, 11), DateUtils.GetNextDaysUseful(new DateTime(2024, 3, 8), 1));
