@@ -65,6 +65,14 @@ namespace RalsaZo.DataAccess.Tax
             {
                 parameters.Add("SearchTerm", searchTerm);
             }
+            if (taxClassID != null)
+            {
+                parameters.Add("TaxClassID", taxClassID);
+            }
+            if (taxTributeID != null)
+            {
+                parameters.Add("TaxTributeID", taxTributeID);
+            }
             if (invoiceModelID != null)
             {
                 parameters.Add("InvoiceModelID", invoiceModelID);
@@ -76,6 +84,14 @@ namespace RalsaZo.DataAccess.Tax
             if (aliquoteFim != null)
             {
                 parameters.Add("AliquoteFim", aliquoteFim);
+            }
+            if (!string.IsNullOrEmpty(activityCodeName))
+            {
+                parameters.Add("ActivityCodeName", activityCodeName);
+            }
+            if (!string.IsNullOrEmpty(taxationCode))
+            {
+                parameters.Add("TaxationCode", taxationCode);
             }
             // A value of 0 is sent as an explicit null rather than being left out.
             if (invoiceUFID != null)

@@ -223,5 +223,15 @@ namespace RalsaZo.Tests.DataAccess
 
             Assert.Contains("@ConsignorCnpjCpf=\"12345678909\"", logger.Details);
         }
+
+        [Fact]
+        public void TaxMatrixPagedListSendsTheTaxAndActivityFilters()
+        {
+            var logger = new RecordingLogger();
+
+            Assert.Throws<InvalidOperationException>(() => new RalsaZo.DataAccess.Tax.TaxMatrixDataAccess(InstallAttributes.CreateFake(7), logger).GetPagedList(taxClassID: 2, taxTributeID: 1, activityCodeName: "0107", taxationCode: "01"));
+
+            Assert.Equal("@installID=7, @Page=1, @PageSize=20, @TaxClassID=2, @TaxTributeID=1, @ActivityCodeName=\"0107\", @TaxationCode=\"01\"", logger.Details);
+        }
     }
 }
