@@ -529,7 +529,22 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
         {
             get
             {
-                List<InvoicePayment> exchangePayments = _invoice.Payments.Where(payment => payment.Value < 0.0).ToList();
+                // Copies, so flipping the sign below leaves the stored payments negative.
+                List<InvoicePayment> exchangePayments = _invoice.Payments.Where(payment => payment.Value < 0.0).Select(payment => new InvoicePayment
+                {
+                    InvoicePaymentID = payment.InvoicePaymentID,
+                    Name = payment.Name,
+                    InvoiceID = payment.InvoiceID,
+                    PaymentTypeID = payment.PaymentTypeID,
+                    Value = payment.Value,
+                    PaymentCode = payment.PaymentCode,
+                    IntegrationType = payment.IntegrationType,
+                    CardBrandCode = payment.CardBrandCode,
+                    TerminalID = payment.TerminalID,
+                    AcquirerCnpj = payment.AcquirerCnpj,
+                    PaymentEstablishmentCnpj = payment.PaymentEstablishmentCnpj,
+                    PaymentEstablishmentUF = payment.PaymentEstablishmentUF
+                }).ToList();
                 if (exchangePayments == null || exchangePayments.Count() == 0)
                 {
                     return new List<InvoicePayment>();
@@ -537,7 +552,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
 
                 foreach (InvoicePayment payment in exchangePayments)
                 {
-                    // This negates Value on the stored payment objects themselves, not on copies.
+                    // This negates Value on the copies, so change prints as a positive amount.
                     payment.Value *= -1.0;
                 }
 
