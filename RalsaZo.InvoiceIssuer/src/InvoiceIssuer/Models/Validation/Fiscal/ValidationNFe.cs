@@ -422,7 +422,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
                 // so "123" becomes "00000000123".
                 var cnpjCpf = string.IsNullOrEmpty(_invoice.PersonInvoice.Cnpj) ? _invoice.PersonInvoice.Cpf?.PadLeft(11, '0') : _invoice.PersonInvoice.Cnpj.PadLeft(14, '0');
 
-                if (_invoice.InvoiceModel == EnumInvoiceModel.NFe && !_invoice.IsExterior && string.IsNullOrEmpty(cnpjCpf)) {
+                if (_invoice.InvoiceModel == EnumInvoiceModel.NFe && !_invoice.IsExterior) {
                     _validationResult.AssertArgumentNotNullEmpty(cnpjCpf, "Documento CNPJ/CPF do destinatário obrigatório");
                     if (cnpjCpf != null && !ValidationTools.IsCnpj(cnpjCpf) && !ValidationTools.IsCpf(cnpjCpf)) {
                         _validationResult.AddMessage("Documento CNPJ/CPF do destinatário inválido");
