@@ -100,6 +100,30 @@ namespace RalsaZo.Tests.InvoiceIssuer
         }
 
         [Fact]
+        public void NFe_validation_reports_an_invalid_recipient_document()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFe);
+            invoice.PersonInvoice.Cpf = "52998224700";
+
+            var response = Business().CalcAndSendAsync(null, Request(invoice), 0).Result;
+
+            Assert.False(response.success);
+            Assert.Contains(response.errors, x => x.message == "Documento CNPJ/CPF do destinatário inválido");
+        }
+
+        [Fact]
+        public void SAT_change_is_printed_positive_and_stays_change()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.CFe);
+            invoice.Payments = new List<InvoicePayment> { new InvoicePayment { PaymentTypeID = 1, Value = 20, Name = "Dinheiro" }, new InvoicePayment { PaymentTypeID = 1, Value = -0.5, Name = "Troco" } };
+            var sat = new RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal.AutonomousSAT(invoice, null);
+
+            Assert.Equal(0.5, sat.exchangePayments.Single().Value);
+            Assert.Equal(new[] { 20.0 }, sat.payments.Select(x => x.Value));
+            Assert.Equal(0.5, sat.exchangePayments.Single().Value);
+        }
+
+        [Fact]
         public void Expired_certificate_is_refused_before_sending()
         {
             var request = Request(NewInvoice(EnumInvoiceModel.NFCe));
