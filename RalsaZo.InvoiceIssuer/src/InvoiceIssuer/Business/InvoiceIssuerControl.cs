@@ -15,7 +15,7 @@ namespace RalsaZo.InvoiceIssuer.Business
 
         #region Contructors
 
-        public InvoiceIssuerControl(IAmazonS3 amazonS3 = null)
+        public InvoiceIssuerControl(IAmazonS3 amazonS3)
         {
             this.amazons3 = amazonS3;
         }
@@ -58,7 +58,6 @@ namespace RalsaZo.InvoiceIssuer.Business
                     fileName = fileName + "_Invoice";
                     break;
             }
-            // The client may be null when the default constructor argument is used.
             return await this.amazons3.UploadXmlInvoiceAsync(requestInfoFennovio, installID, fileName, content);
         }
 
