@@ -308,7 +308,7 @@ namespace RalsaZo.Business.Tax
                 taxCalcList = new List<TaxCalc>();
             }
 
-            if (taxTributeID > (int)Models.Tax.EnumTaxTribute.II || (taxTributeID > (int)Models.Tax.EnumTaxTribute.COFINS && taxMatrix.IPICstID == 0 && taxMatrix.InII == false))
+            if (taxTributeID > (int)Models.Tax.EnumTaxTribute.II || (taxTributeID > (int)Models.Tax.EnumTaxTribute.COFINS && taxMatrix.IPICstID == 0 && taxMatrix.InII == false) || (taxTributeID == (int)Models.Tax.EnumTaxTribute.II && taxMatrix.InII == false))
                 return;
 
             if (taxTributeID == (int)Models.Tax.EnumTaxTribute.IPI && taxMatrix.IPICstID == 0 && taxMatrix.InII == true)

@@ -35,5 +35,21 @@ namespace RalsaZo.Tests.Business
             Assert.Equal(new (int?, int?)[] { (35, 1), (35, 2), (33, 1), (33, 2) }, icms);
             Assert.All(rules.Where(x => x.TaxTributeID == (int)EnumTaxTribute.COFINS), x => Assert.Equal(7.6, x.Aliquote));
         }
+
+        [Fact]
+        public void IpiCstWithImportTaxOffAddsNoImportTaxRule()
+        {
+            var matrix = new TaxMatrix
+            {
+                InNfe = true,
+                IPICstID = 50,
+                TaxMatrixRuleList = new List<TaxMatrixRule> { new TaxMatrixRule { TaxMatrixRuleTypeID = TaxMatrixRuleTypeEnum.State, TaxMatrixRuleValueID = 35 } }
+            };
+
+            var rules = new TaxMatrixBusiness(InstallAttributes.CreateFake(7), null).CreateTaxCalcList(matrix);
+
+            // ICMS, PIS, COFINS and IPI for the one state; InII is false, so no II rule.
+            Assert.Equal(new[] { 1, 2, 3, 4 }, rules.Select(x => x.TaxTributeID));
+        }
     }
 }
