@@ -421,9 +421,9 @@ namespace RalsaZo.Business.Partners
             entryData.Add(new Entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
             entryData.Add(new Entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
             entryData.Add(new Entry("TITULO.ESPECIE", billetConfig.DocumentType));
-            // Removing every non-digit turns the decimal into cents only when the value carries
-            // two decimal places. For example, 150.50 gives "15050", but 150.5 gives "1505".
-            entryData.Add(new Entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
+            // The value is rounded to two decimal places and sent in cents, so 150.5 gives
+            // "15050" and 150 gives "15000".
+            entryData.Add(new Entry("TITULO.VL-NOMINAL", Convert.ToInt32(decimal.Round(billet.Value, 2) * 100).ToString()));
             entryData.Add(new Entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
             entryData.Add(new Entry("TITULO.TP-DESC", "0"));
             entryData.Add(new Entry("TITULO.QT-PARCIAIS", "10"));
@@ -442,7 +442,7 @@ namespace RalsaZo.Business.Partners
                 entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", "0"));
 
             if (installment.PaymentCondition.PercentFines.HasValue)
-                entryData.Add(new Entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
+                entryData.Add(new Entry("TITULO.PC-MULTA", Convert.ToInt32(Math.Round(installment.PaymentCondition.PercentFines.Value, 2) * 100).ToString()));
 
             return entryData;
         }
@@ -471,7 +471,7 @@ namespace RalsaZo.Business.Partners
             entryData.Add(new Entry("TITULO.DT-EMISSAO", DateTime.Now.ToString("ddMMyyyy")));
             entryData.Add(new Entry("TITULO.DT-VENCTO", billet.ExpireDate.ToString("ddMMyyyy")));
             entryData.Add(new Entry("TITULO.ESPECIE", billetConfig.DocumentType));
-            entryData.Add(new Entry("TITULO.VL-NOMINAL", Regex.Replace(billet.Value.ToString(), @"[^\d]", "")));
+            entryData.Add(new Entry("TITULO.VL-NOMINAL", Convert.ToInt32(decimal.Round(billet.Value, 2) * 100).ToString()));
             entryData.Add(new Entry("TITULO.TP-PAGAMENTO", billetConfig.BilletPaymentType));
             entryData.Add(new Entry("TITULO.TP-DESC", "0"));
             entryData.Add(new Entry("TITULO.QT-PARCIAIS", "10"));
@@ -488,7 +488,7 @@ namespace RalsaZo.Business.Partners
                 entryData.Add(new Entry("TITULO.QT-DIAS-MULTA", "0"));
 
             if (installment.PaymentCondition.PercentFines.HasValue)
-                entryData.Add(new Entry("TITULO.PC-MULTA", Regex.Replace(installment.PaymentCondition.PercentFines.ToString(), @"[^\d]", "")));
+                entryData.Add(new Entry("TITULO.PC-MULTA", Convert.ToInt32(Math.Round(installment.PaymentCondition.PercentFines.Value, 2) * 100).ToString()));
 
             return entryData;
         }
