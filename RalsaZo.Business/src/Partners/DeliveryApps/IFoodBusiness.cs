@@ -205,10 +205,9 @@ namespace RalsaZo.Business.Partners.DeliveryApps
             // The pause is a fixed one-hour window starting now.
             Interruption interruption = new Interruption { id = _account.MerchantId, description = "Pausa de 1 hora" };
             {
-                // The "Z" in the pattern is a literal character, so the install-local time is sent
-                // labelled as UTC without any conversion.
-                interruption.start = installAttributes.GetNow().ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
-                interruption.end = installAttributes.GetNow().AddHours(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                // The "Z" in the pattern is a literal character, so the times are taken in UTC.
+                interruption.start = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+                interruption.end = DateTime.UtcNow.AddHours(1).ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
             };
 
             GetResponseAPI<bool, Interruption>($"merchant/v1.0/merchants/{_account.MerchantId}/interruptions", Method.Post, interruption,
