@@ -58,7 +58,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
             var restRequest = new RestRequest(urlMethod, Method.Post);
             restRequest.AddHeader("Content-Type", "application/json");
             restRequest.AddHeader("Idempotency-Key", Guid.NewGuid());
-            restRequest.AddHeader("Subsidiary-Id", Guid.NewGuid());
+            restRequest.AddHeader("Subsidiary-Id", Configuration.GetString("PagaLeve:SubsidiaryId"));
             string trace = $"PagaLeve -- {urlMethod} -- {restRequest.Method.ToString()}";
 
             var authenticator = new RestSharp.Authenticators.JwtAuthenticator(token);
