@@ -92,7 +92,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 JsonResponse = body,
                 IsPayed = true,
                 PartnerID = PartnersEnum.PagaLeve,
-                SaleOrderPaymentID = paymentTypeID
+                SaleOrderPaymentID = GetSaleOrderInstallmentID(transaction.OrderReference)
             };
             partnerTransactionBusiness.Save(partnerTransaction);
         }
@@ -126,7 +126,7 @@ namespace RalsaZo.Business.Partners.PagaLeve
                 JsonResponse = body,
                 IsPayed = isPayed,
                 PartnerID = PartnersEnum.PagaLeve,
-                SaleOrderPaymentID = paymentTypeID
+                SaleOrderPaymentID = GetSaleOrderInstallmentID(transaction.OrderReference)
             };
             partnerTransactionBusiness.Save(partnerTransaction);
         }
@@ -139,6 +139,9 @@ namespace RalsaZo.Business.Partners.PagaLeve
 
         private int GetPaymentTypeID(string reference)
             => int.Parse(reference.Split('-')[2]);
+
+        private int GetSaleOrderInstallmentID(string reference)
+            => int.Parse(reference.Split('-')[3]);
 
         public string CreateCheckout(SaleOrder saleOrder)
         {
@@ -173,12 +176,13 @@ namespace RalsaZo.Business.Partners.PagaLeve
         {
             int eventID = saleOrder.Installments.First().EventID;
             int entryTpeID = saleOrder.Installments.First().PaymentTypeID;
+            int saleOrderInstallmentID = saleOrder.Installments.First().SaleOrderInstallmentID;
 
             return new Order()
             {
                 Amount = saleOrder.Total * 100,
                 Description = $"Pedido de Venda - {saleOrder.SaleOrderID}",
-                Reference = $"{saleOrder.SaleOrderID}-{eventID}-{entryTpeID}",
+                Reference = $"{saleOrder.SaleOrderID}-{eventID}-{entryTpeID}-{saleOrderInstallmentID}",
                 Type = "ORDINARY",
                 Items = CreateOrderItemList(saleOrder.Items)
             };
