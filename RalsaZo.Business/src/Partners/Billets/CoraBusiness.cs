@@ -461,9 +461,9 @@ namespace RalsaZo.Business.Partners.Billets
 
                 var emailSubject = $"[{Application.GetApplicationName(this.installAttributes.SourceId)}] Contato RalsaZo - Cora";
 
-                // The registration details are stored under the same Cora config key that
-                // AccountSave uses.
-                partnersBusiness.CompanyPartnerConfigSave(PartnersEnum.Cora, JsonHelper.Serialize(register));
+                // The form goes out by e-mail only: the Cora config key holds the account that
+                // AccountSave writes, with its URLs and tokens.
+                Application.SendEmail(logger, emailConfig, emailSubject, emailBody, true, emailAttachments);
             }
             catch (Exception ex)
             {
