@@ -72,6 +72,28 @@ namespace RalsaZo.Tests.Business
         }
 
         [Fact]
+        public void PagaLeveCheckoutCarriesTheConfiguredSubsidiary()
+        {
+            var listener = Listen(19492);
+            try
+            {
+                var subsidiary = Task.Run(() => { var context = listener.GetContext(); context.Response.Close(); return context.Request.Headers["Subsidiary-Id"]; });
+                var client = Uninitialized<PagaLeveApiClient>(("restClient", new RestSharp.RestClient("http://127.0.0.1:19492")), ("logger", new BusinessRootTests.SettingsLogger()));
+                var create = typeof(PagaLeveApiClient).GetMethod("CreateCheckout", BindingFlags.NonPublic | BindingFlags.Instance);
+
+                // The empty reply carries no checkout URL to read.
+                Record.Exception(() => create.Invoke(client, new[] { Activator.CreateInstance(create.GetParameters()[0].ParameterType, true), "token" }));
+
+                // The test setting PagaLeve:SubsidiaryId.
+                Assert.Equal("filial-7", subsidiary.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
         public void OpenDeliveryPrepaidMethodTakesAccountPaymentTypeAndPendingOneIsLookedUp()
         {
             // The constructor reads the partner config from the database, so only what this step uses is set.
@@ -143,6 +165,32 @@ namespace RalsaZo.Tests.Business
 
                 Assert.StartsWith("/v1/lead/add ", posted.Result);
                 Assert.Contains("\"fone\":11987654321", posted.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void IFoodPauseStartsNowInUtc()
+        {
+            var listener = Listen(19491);
+            try
+            {
+                // The pause, then the status read back.
+                var posted = ServeRequest(listener).ContinueWith(t => { ClientTests.Serve(listener, 200, "[]").Wait(); return t.Result; });
+                // The class is internal, so it is built by name; its constructor reads the partner config from the database.
+                var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
+                var business = (DeliveryAppsIntegrationBusiness)FormatterServices.GetUninitializedObject(type);
+                foreach (var (name, value) in new (string, object)[] { ("_apiUrl", "http://127.0.0.1:19491"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()) })
+                    type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(business, value);
+
+                business.MerchantInterrupt();
+
+                // The fake install is in America/Sao_Paulo.
+                var start = DateTime.ParseExact(System.Text.RegularExpressions.Regex.Match(posted.Result, "\"start\":\"([^\"]+)\"").Groups[1].Value, "yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
+                Assert.InRange(start, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
             }
             finally
             {
