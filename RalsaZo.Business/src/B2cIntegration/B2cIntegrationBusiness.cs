@@ -504,8 +504,10 @@ namespace RalsaZo.Business.B2cIntegration
 
                 item.SaleOrder = saleOrder;
 
-                // Finished and canceled orders are not checked again on the store.
-                if (saleOrder.Status != SaleOrderStatusEnum.Finalizado
+                // Finished and canceled orders are not checked again on the store, nor an order
+                // whose import just failed (null): the next sync tries it again.
+                if (saleOrder != null
+                    && saleOrder.Status != SaleOrderStatusEnum.Finalizado
                     && saleOrder.Status != SaleOrderStatusEnum.Cancelado)
                 {
                     var b2cSaleOrderStatus = this._platformBusiness.SaleOrderStatusFromECommerceAndPrepare(item.OrderEcommerceID.ToString());
