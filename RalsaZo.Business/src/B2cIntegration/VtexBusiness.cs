@@ -772,9 +772,9 @@ namespace RalsaZo.Business.B2cIntegration
         /// <returns>Retorno da notificação httpResponse.StatusCode == HttpStatusCode.OK</returns>
         private bool SendSKUReviewSuggestionAPI(string b2cItemRef, string message)
         {
-            // The review body is a one-field JSON object whose key and value are both the denial
-            // message. It is built by hand with no escaping.
-            return GetResponseAPI<bool, string>($"suggestions/seller/{this.sellerID}/item/{b2cItemRef}/review", Method.Put, "{\"" + message + "\":\"" + message + "\"}", "Erro ao enviar revisão de produto para Vtex", VtexUrl.VTex);
+            // The review body is a one-field JSON object, {"message": denial message}, written
+            // once by the serializer, so quotes in the message are escaped.
+            return GetResponseAPI<bool, object>($"suggestions/seller/{this.sellerID}/item/{b2cItemRef}/review", Method.Put, new { message }, "Erro ao enviar revisão de produto para Vtex", VtexUrl.VTex);
         }
 
         /// <summary>
