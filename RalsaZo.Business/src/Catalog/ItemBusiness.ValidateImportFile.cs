@@ -177,26 +177,28 @@ namespace RalsaZo.Business.Catalog
                         var innerFields = str.Split(';').ToList();
                         if (innerFields != null && innerFields.Count > 0)
                         {
+                            // Too many tags fail this row only; the rows after it are still read.
                             if (innerFields.Count > 10)
                             {
                                 item.Error = "As Tags informadas não devem ultrapassar o máximo de 10 por produto";
-                                break;
                             }
-
-                            foreach (var innerStr in innerFields)
+                            else
                             {
-                                if (String.IsNullOrEmpty(innerStr?.Trim())) continue;
-                                if (innerStr.Length < 3)
+                                foreach (var innerStr in innerFields)
                                 {
-                                    item.Error = "A Tag informada deve possuir pelo menos 3 characteres. -- Valor Informado: " + str;
-                                    break;
+                                    if (String.IsNullOrEmpty(innerStr?.Trim())) continue;
+                                    if (innerStr.Length < 3)
+                                    {
+                                        item.Error = "A Tag informada deve possuir pelo menos 3 characteres. -- Valor Informado: " + str;
+                                        break;
+                                    }
+                                    if (innerStr.Length > 50)
+                                    {
+                                        item.Error = "A Tag informada deve possuir no máximo 50 characteres. -- Valor Informado: " + str;
+                                        break;
+                                    }
+                                    item.Tags.Add(new Tag { Name = innerStr, IsActive = true});
                                 }
-                                if (innerStr.Length > 50)
-                                {
-                                    item.Error = "A Tag informada deve possuir no máximo 50 characteres. -- Valor Informado: " + str;
-                                    break;
-                                }
-                                item.Tags.Add(new Tag { Name = innerStr, IsActive = true});
                             }
                         }
                     }

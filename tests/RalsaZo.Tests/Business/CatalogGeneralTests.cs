@@ -1,5 +1,8 @@
 using System.Collections.Generic;
+using System.Data;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using NPOI.HSSF.UserModel;
 using RalsaZo.Business.Catalog;
 using RalsaZo.Business.Financial;
@@ -51,6 +54,28 @@ namespace RalsaZo.Tests.Business
 
             Assert.Equal("Formato do arquivo inválido.", Assert.ThrowsAny<System.FormatException>(() => cnab.ReadFileReturn(new MemoryStream(), "retorno.TXT")).Message);
             Assert.ThrowsAny<System.FormatException>(() => cnab.ReadFileReturn(new MemoryStream(), "retorno.csv"));
+        }
+
+        [Fact]
+        public void ImportValidationGoesOnReadingRowsAfterARowWithTooManyTags()
+        {
+            var business = new ItemBusiness(InstallAttributes.CreateFake(7), null);
+            var columns = business.ListFileColumns();
+            var table = new DataTable();
+            columns.ForEach(c => table.Columns.Add(c.Name));
+            table.Rows.Add()[columns.Single(c => c.ColumnType == ItemFileColumnTypes.Tag).Name] = string.Join(";", Enumerable.Range(1, 11).Select(n => "tag" + n));
+            // Row 2's cost is in the pt-BR form, which the Brabedor import's invariant read refuses, failing the file at that row
+            table.Rows.Add()[columns.Single(c => c.ColumnType == ItemFileColumnTypes.Cost).Name] = "1.234,5";
+            var culture = CultureInfo.CurrentCulture;
+            try
+            {
+                CultureInfo.CurrentCulture = new CultureInfo("pt-BR");
+                Assert.StartsWith("Erro ao processar a linha 2", Assert.ThrowsAny<System.Exception>(() => business.ValidateImportFile(table, false, true)).Message);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }
