@@ -535,7 +535,9 @@ namespace RalsaZo.Business.Fiscal
                     if (invoiceItem.ItemID <= 0)
                     {
                         ItemXls itemSimilar = null;
-                        itemSimilar = new ItemDataAccess(installAttributes, logger).Export().FirstOrDefault(x => x.SimilarityQuantity >= 80);
+                        // The catalog is searched by this product's name, so only its matches are
+                        // candidates.
+                        itemSimilar = new ItemDataAccess(installAttributes, logger).Export(item.xProd).FirstOrDefault(x => x.SimilarityQuantity >= 80);
 
                         if (itemSimilar != null)
                         {
