@@ -252,7 +252,8 @@ new
                     indPag = getInt(x.Elements(), "indPag"),
                     tPag = getString(x.Elements(), "tPag"),
                     vPag = Convert.ToDouble(getString(x.Elements(), "vPag"), System.Globalization.CultureInfo.InvariantCulture),
-                    vTroco = getDouble(x.Elements(), "vTroco")
+                    // The change (vTroco) sits in pag, beside the detPag lines
+                    vTroco = getDouble(x.Parent.Elements(), "vTroco")
                 }
     ).ToList(),
                 infAdic = XDocument.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(xmlEncoded))).Descendants().Where(x => !(x.Parent == null) && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "infAdic").Select(x =>
@@ -478,17 +479,6 @@ new
             {
                 var payment = new InvoicePayment();
                 payment.Value = paymentXml.vPag;
-                // For the consumer model (2) with change given, the payment is replaced rather
-                // than adjusted. Its value becomes the negated change, for example vTroco 5.00
-                // gives -5.00, and the original vPag is dropped.
-                if (paymentXml.vTroco > 0)
-                {
-                    if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
-                    {
-                        payment = new InvoicePayment();
-                        payment.Value = paymentXml.vTroco * -1;
-                    }
-                }
                 // Payment codes map onto local payment type IDs. Any code not listed, including 05
                 // and other numbers, falls back to type 1. A non-numeric tPag makes Int32.Parse
                 // throw.
@@ -517,6 +507,16 @@ new
                         break;
                 }
                 invoice.Payments.Add(payment);
+                // For the consumer model (2) with change given, the negated change follows the
+                // first payment as an entry of its own, typed by the same tPag: vPag 20.00 with
+                // vTroco 5.00 gives 20.00 and -5.00.
+                if (paymentXml.vTroco > 0 && paymentXml == objXml.detPag[0])
+                {
+                    if (invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
+                    {
+                        invoice.Payments.Add(new InvoicePayment { Value = paymentXml.vTroco * -1, PaymentTypeID = payment.PaymentTypeID });
+                    }
+                }
             }
             invoice.Duplicates = new List<InvoiceDuplicate>();
             invoice.Danfe = objXml.Key;

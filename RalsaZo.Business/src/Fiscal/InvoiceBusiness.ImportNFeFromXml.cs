@@ -434,7 +434,8 @@ namespace RalsaZo.Business.Fiscal
                             {
                                 tBand = getvalueNode<string>(card, "tBand")
                             }).FirstOrDefault(),
-                         vTroco = getvalueNode<double>(detail, "vTroco")
+                         // The change (vTroco) sits in pag, beside the detPag lines
+                         vTroco = getvalueNode<double>(detail.Parent, "vTroco")
                      }).ToList(),
 
                 infAdic = xDocument.Descendants().Where(x => x.Parent != null && x.Parent.Name.LocalName == "infNFe" && x.Name.LocalName == "infAdic")
@@ -872,12 +873,14 @@ namespace RalsaZo.Business.Fiscal
                 var payment = new InvoicePayment();
                 payment.Value = p.vPag;
 
-                // For NFC-e only, a detPag line carrying change (vTroco > 0) is replaced by a
-                // fresh payment worth minus the change, and that line's vPag is dropped. For
-                // example, vPag 50 with vTroco 5 is stored as a single payment of -5, not 50. For
-                // NF-e the change is ignored and vPag is kept.
-                if (p.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe)
+                // For NFC-e only, with change (vTroco > 0) the first detPag line keeps its vPag and
+                // is followed by a second entry worth minus the change. For example, vPag 50 with
+                // vTroco 5 is stored as 50 and -5. For NF-e the change is ignored and vPag is
+                // kept.
+                if (p.vTroco > 0 && invoice.InvoiceModel == (int)InvoiceModelEnum.NFCe && p == objXml.detPag[0])
                 {
+                    payment.PaymentTypeID = objTypePayment.PaymentTypeID;
+                    invoice.Payments.Add(payment);
                     payment = new InvoicePayment();
                     payment.Value = p.vTroco * -1;
                 }

@@ -249,7 +249,8 @@ namespace RalsaZo.Business.Fiscal
                       indPag = getInt((IEnumerable<XElement>)x.Elements(), "indPag"),
                       tPag = getString((IEnumerable<XElement>)x.Elements(), "tPag"),
                       vPag = getFloat((IEnumerable<XElement>)x.Elements(), "vPag"),
-                      vTroco = getFloat((IEnumerable<XElement>)x.Elements(), "vTroco")
+                      // The change (vTroco) sits in pag, beside the detPag lines
+                      vTroco = getFloat((IEnumerable<XElement>)x.Parent.Elements(), "vTroco")
                   }).ToList(),
                 infAdic = xDoc.Descendants().Where(x => (x.Parent != null && x.Parent.Name.LocalName == "infNFe") && x.Name.LocalName == "infAdic").Select(x =>
                   new {
@@ -575,14 +576,6 @@ namespace RalsaZo.Business.Fiscal
                 {
                     var pay = new InvoicePayment();
                     pay.Value = detPag.vPag;
-                    // On an NFC-e with change, the payment is replaced by one holding only the
-                    // negated change. Example: vPag 50 with vTroco 10 yields a single payment of
-                    // -10, typed by the same tPag.
-                    if (detPag.vTroco > 0 && invoice.InvoiceModel == (int) RalsaZo.Models.Fiscal.InvoiceModelEnum.NFCe)
-                    {
-                        pay = new InvoicePayment();
-                        pay.Value = detPag.vTroco * -1;
-                    }
                     // tPag must be numeric, or Int32.Parse throws FormatException. Codes 1 to 4
                     // map to specific types, 10 to 13 map to Other, and any other code falls back
                     // to Cash.
@@ -611,6 +604,13 @@ namespace RalsaZo.Business.Fiscal
                             break;
                     }
                     invoice.Payments.Add(pay);
+                    // On an NFC-e with change, the negated change follows the first payment as an
+                    // entry of its own, typed by the same tPag. Example: vPag 50 with vTroco 10
+                    // yields a payment of 50 and a change entry of -10.
+                    if (detPag.vTroco > 0 && invoice.InvoiceModel == (int) RalsaZo.Models.Fiscal.InvoiceModelEnum.NFCe && detPag == nfe.detPag[0])
+                    {
+                        invoice.Payments.Add(new InvoicePayment { Value = detPag.vTroco * -1, PaymentTypeID = pay.PaymentTypeID });
+                    }
                 }
             }
             invoice.Duplicates = new List<InvoiceDuplicate>();
