@@ -471,8 +471,10 @@ namespace RalsaZo.Business.Fiscal
 
             var storedCEST = Get<Cest>(x => cestCodes.Contains(x.CestCode));
 
-            // Pairs items and invoice.Items by position, so invoice.Items must hold at least
-            // items.Count entries in the same order.
+            // One invoice item per parsed product, in the same order; the loop below pairs them by
+            // position.
+            invoice.Items = items.Select(x => new InvoiceItem()).ToList();
+
             for (var i = 0; i < items.Count(); i++)
             {
                 var item = items.ToArray()[i];
