@@ -177,28 +177,27 @@ namespace RalsaZo.Business.Catalog
                         var innerFields = str.Split(';').ToList();
                         if (innerFields != null && innerFields.Count > 0)
                         {
-                            // Too many tags fail this row only; the rows after it are still read.
                             if (innerFields.Count > 10)
                             {
                                 item.Error = "As Tags informadas não devem ultrapassar o máximo de 10 por produto";
+                                // No tag of this row is read; the rows after it still are.
+                                innerFields.Clear();
                             }
-                            else
+
+                            foreach (var innerStr in innerFields)
                             {
-                                foreach (var innerStr in innerFields)
+                                if (String.IsNullOrEmpty(innerStr?.Trim())) continue;
+                                if (innerStr.Length < 3)
                                 {
-                                    if (String.IsNullOrEmpty(innerStr?.Trim())) continue;
-                                    if (innerStr.Length < 3)
-                                    {
-                                        item.Error = "A Tag informada deve possuir pelo menos 3 characteres. -- Valor Informado: " + str;
-                                        break;
-                                    }
-                                    if (innerStr.Length > 50)
-                                    {
-                                        item.Error = "A Tag informada deve possuir no máximo 50 characteres. -- Valor Informado: " + str;
-                                        break;
-                                    }
-                                    item.Tags.Add(new Tag { Name = innerStr, IsActive = true});
+                                    item.Error = "A Tag informada deve possuir pelo menos 3 characteres. -- Valor Informado: " + str;
+                                    break;
                                 }
+                                if (innerStr.Length > 50)
+                                {
+                                    item.Error = "A Tag informada deve possuir no máximo 50 characteres. -- Valor Informado: " + str;
+                                    break;
+                                }
+                                item.Tags.Add(new Tag { Name = innerStr, IsActive = true});
                             }
                         }
                     }
