@@ -180,7 +180,8 @@ namespace RalsaZo.Business.Catalog
                             if (innerFields.Count > 10)
                             {
                                 item.Error = "As Tags informadas não devem ultrapassar o máximo de 10 por produto";
-                                break;
+                                // No tag of this row is read; the rows after it still are.
+                                innerFields.Clear();
                             }
 
                             foreach (var innerStr in innerFields)
