@@ -327,7 +327,7 @@ namespace RalsaZo.Utils
                 case S3Places.WelvanorBucket:
                     return new S3Config(s3Place, configurationFennovio.GetString("S3_WelvanorBucket_Bucket", null, true), configurationFennovio.GetString("S3_WelvanorBucket_Url", null, true), string.Empty);
                 case S3Places.GarneRo:
-                    return new S3Config(s3Place, configurationFennovio.GetString("GarneRo:S3Bucket", null, true), configurationFennovio.GetString("GarneRo:S3Bucket", null, true), string.Empty);
+                    return new S3Config(s3Place, configurationFennovio.GetString("GarneRo:S3Bucket", null, true), configurationFennovio.GetString("S3_GarneRoBucket_Url", null, true), string.Empty);
                 case S3Places.DanfeInvoice:
                     return new S3Config(s3Place, configurationFennovio.GetString("S3_CDN_Bucket", null, true), configurationFennovio.GetString("S3_CDN_Url", null, true), string.Format("files/{0}/danfeInvoice", clientId));
                 case S3Places.Valrolio:
