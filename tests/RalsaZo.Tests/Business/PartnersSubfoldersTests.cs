@@ -97,9 +97,7 @@ namespace RalsaZo.Tests.Business
         public void OpenDeliveryPrepaidMethodTakesAccountPaymentTypeAndPendingOneIsLookedUp()
         {
             // The constructor reads the partner config from the database, so only what this step uses is set.
-            var business = (OpenDeliveryBusiness)FormatterServices.GetUninitializedObject(typeof(OpenDeliveryBusiness));
-            foreach (var (name, value) in new (string, object)[] { ("_account", new DeliveryAppsPartnerAccount { PaymentTypeID = 9 }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()) })
-                typeof(DeliveryAppsIntegrationBusiness).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(business, value);
+            var business = Uninitialized<OpenDeliveryBusiness>(("_account", new DeliveryAppsPartnerAccount { PaymentTypeID = 9 }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
             var payments = new OpenDelivery.Payments { prepaid = 30m, methods = new List<OpenDelivery.Method> { new OpenDelivery.Method { method = "CASH", value = 30m } } };
 
             Assert.Equal("9", business.AddDeliveryAppsOrderPayment(payments)[0].Code);
@@ -122,11 +120,13 @@ namespace RalsaZo.Tests.Business
         }
 
         // An object built without its constructor (which reads settings or the database), with the given private fields set.
-        internal static T Uninitialized<T>(params (string, object)[] fields)
+        internal static T Uninitialized<T>(params (string, object)[] fields) => (T)Uninitialized(typeof(T), fields);
+
+        static object Uninitialized(Type type, params (string, object)[] fields)
         {
-            var instance = (T)FormatterServices.GetUninitializedObject(typeof(T));
+            var instance = FormatterServices.GetUninitializedObject(type);
             foreach (var (name, value) in fields)
-                typeof(T).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(instance, value);
+                type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(instance, value);
             return instance;
         }
 
@@ -182,9 +182,7 @@ namespace RalsaZo.Tests.Business
                 var posted = ServeRequest(listener).ContinueWith(t => { ClientTests.Serve(listener, 200, "[]").Wait(); return t.Result; });
                 // The class is internal, so it is built by name; its constructor reads the partner config from the database.
                 var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
-                var business = (DeliveryAppsIntegrationBusiness)FormatterServices.GetUninitializedObject(type);
-                foreach (var (name, value) in new (string, object)[] { ("_apiUrl", "http://127.0.0.1:19491"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()) })
-                    type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(business, value);
+                var business = (DeliveryAppsIntegrationBusiness)Uninitialized(type, ("_apiUrl", "http://127.0.0.1:19491"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
 
                 business.MerchantInterrupt();
 
