@@ -1684,7 +1684,7 @@ namespace RalsaZo.Business.Partners.DeliveryApps
 
             // Request para contratar o service da Lalamove
             this.GetResponseAPI<bool, string>($"order/v1.0/orders/{status.OrderExternalCode}/requestDriver", 
-                Method.Get, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_REQUEST);
+                Method.Post, null, DeliveryAppsIntegrationBusiness.ERROR_DELIVERY_REQUEST);
         }
 
         public override void DeliveryTracking(DeliveryAppsOrderStatus status)
