@@ -166,11 +166,11 @@ namespace RalsaZo.Business.Partners
       private string GetExternalCode(string id, string prefix)
       {
          string clientId = this.installAttributes.ClientId.ToString();
-         // Codes are capped at 25 characters: client id, the literal "FENNOVIO" (the 3), id, prefix,
+         // Codes are capped at 25 characters: client id, the literal "FENNOVIO" (the 8), id, prefix,
          // then as many trailing tick digits as fit. With client id "1234", id "56" and prefix
-         // "CT", 25 - 4 - 2 - 2 - 3 = 14, so only the last 14 tick digits are kept. If the parts
+         // "CT", 25 - 4 - 2 - 2 - 8 = 9, so only the last 9 tick digits are kept. If the parts
          // already exceed 25, the count goes negative and Substring throws.
-         int maxLenghtString = 25 - clientId.Trim().Length - id.Trim().Length - prefix.Trim().Length - 3;
+         int maxLenghtString = 25 - clientId.Trim().Length - id.Trim().Length - prefix.Trim().Length - 8;
          // Waiting a millisecond makes back-to-back calls read different tick values, so codes
          // made in one pass do not share the same time suffix.
          Thread.Sleep(1);
