@@ -32,7 +32,7 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
 		/// refundKey is passed on with each refund request.
 		/// </summary>
 		ServiceResult<PaymentRefund> RequestPaymentRefund(long paymentId, decimal value, string refundKey, ApiConfig apiConfig);
-		ServiceResult<PaymentRefund> GetPaymentRefundList(long paymentId, ApiConfig apiConfig);
+		ServiceResult<List<PaymentRefund>> GetPaymentRefundList(long paymentId, ApiConfig apiConfig);
 		ServiceResult<PaymentRefund> GetPaymentRefund(long refundId, long paymentId, ApiConfig apiConfig);
 		/// <summary>
 		/// pageSize and page are nullable so either can be left out.

@@ -421,37 +421,37 @@ namespace RalsaZo.Business.Partners.MercadoPagoPoint
             }
         }
 
-        public ServiceResult<PaymentRefund> GetPaymentRefundList(long paymentId, ApiConfig apiConfig)
+        public ServiceResult<List<PaymentRefund>> GetPaymentRefundList(long paymentId, ApiConfig apiConfig)
         {
             try
             {
                 var request = new RestRequest(string.Format("/v1/payments/{0}/refunds", paymentId), Method.Get);
                 var client = BuildRestClient(apiConfig.ApiUrl, apiConfig.ApiToken.AccessToken, apiConfig.IsTestToken);
-                var response = client.Execute<PaymentRefundResponse>(request);
+                var response = client.Execute<List<PaymentRefundResponse>>(request);
                 var resultJson = BuildJsonResult(null, response.Content);
 
                 if (!response.IsSuccessful)
                 {
                     var responseString = LogError(response, "GetPaymentRefundList", JsonHelper.Serialize(request), System.Reflection.MethodBase.GetCurrentMethod());
-                    return ServiceResult<PaymentRefund>.BuildFail(responseString);
+                    return ServiceResult<List<PaymentRefund>>.BuildFail(responseString);
                 }
 
                 // Same second parsing attempt as in GetPayment, here for the refund list body.
                 if (response.Data == null)
-                    response.Data = TryDeserialize<PaymentRefundResponse>(response.Content, nameof(GetPaymentRefundList));
+                    response.Data = TryDeserialize<List<PaymentRefundResponse>>(response.Content, nameof(GetPaymentRefundList));
 
                 if (response.Data == null)
                 {
                     var responseString = LogError(response, "GetPaymentRefundList - Invalid Content: " + response.Content, JsonHelper.Serialize(request), System.Reflection.MethodBase.GetCurrentMethod());
-                    return ServiceResult<PaymentRefund>.BuildFail(responseString);
+                    return ServiceResult<List<PaymentRefund>>.BuildFail(responseString);
                 }
 
-                return ServiceResult<PaymentRefund>.BuildSuccess(response.Data.BuildPaymentRefund(), resultJson);
+                return ServiceResult<List<PaymentRefund>>.BuildSuccess(response.Data.ConvertAll(refund => refund.BuildPaymentRefund()), resultJson);
             }
             catch (Exception ex)
             {
                 var responseString = LogError(null, "Exception in GetPaymentRefundList", null, System.Reflection.MethodBase.GetCurrentMethod(), ex);
-                return ServiceResult<PaymentRefund>.BuildFail(responseString);
+                return ServiceResult<List<PaymentRefund>>.BuildFail(responseString);
             }
         }
 
