@@ -10,6 +10,7 @@ using RalsaZo.Business.Partners;
 using RalsaZo.Business.Partners.DeliveryApps;
 using RalsaZo.Business.Partners.FitBank;
 using RalsaZo.Business.Partners.Marka;
+using RalsaZo.Business.Partners.MercadoPagoPoint;
 using RalsaZo.Business.Partners.MMC;
 using RalsaZo.Business.Partners.Migrate;
 using RalsaZo.Business.Partners.OpenFinance.Pluggy;
@@ -189,6 +190,46 @@ namespace RalsaZo.Tests.Business
                 // The fake install is in America/Sao_Paulo.
                 var start = DateTime.ParseExact(System.Text.RegularExpressions.Regex.Match(posted.Result, "\"start\":\"([^\"]+)\"").Groups[1].Value, "yyyy-MM-ddTHH:mm:ss.fffZ", System.Globalization.CultureInfo.InvariantCulture);
                 Assert.InRange(start, DateTime.UtcNow.AddMinutes(-1), DateTime.UtcNow);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void IFoodDriverIsRequestedWithAPost()
+        {
+            var listener = Listen(19493);
+            try
+            {
+                var sent = Task.Run(() => { var context = listener.GetContext(); context.Response.Close(); return context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath; });
+                var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
+                var business = (DeliveryAppsIntegrationBusiness)Uninitialized(type, ("_apiUrl", "http://127.0.0.1:19493"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
+
+                business.DeliveryRequestDriver(new DeliveryAppsOrderStatus { OrderExternalCode = "o1" });
+
+                Assert.Equal("POST /order/v1.0/orders/o1/requestDriver", sent.Result);
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+
+        [Fact]
+        public void MercadoPagoPointRefundListReadsEveryRefundOfThePayment()
+        {
+            var listener = Listen(19494);
+            try
+            {
+                ClientTests.Serve(listener, 200, "[{\"id\":1,\"payment_id\":7,\"status\":\"approved\"},{\"id\":2,\"payment_id\":7,\"status\":\"approved\"}]");
+                var client = new MercadoPagoPointApiClient(new BusinessRootTests.SettingsLogger());
+
+                var refunds = client.GetPaymentRefundList(7, new RalsaZo.Models.Partners.MercadoPagoPoint.ApiConfig("http://127.0.0.1:19494", null, null, null, false, new RalsaZo.Models.Partners.MercadoPagoPoint.ApiToken { AccessToken = "t" }));
+
+                Assert.True(refunds.Success, refunds.ErrorMessage);
+                Assert.Equal(new long[] { 1, 2 }, refunds.Result.ConvertAll(refund => refund.Id));
             }
             finally
             {
