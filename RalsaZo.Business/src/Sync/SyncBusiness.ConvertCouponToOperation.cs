@@ -192,10 +192,9 @@ namespace RalsaZo.Business.Sync
             {
                 if (item.Item != null && (item.InternalCode != null || item.Item.BarCode != null))
                 {
-                    // When the invoice item has no barcode, the predicate is true for every
-                    // element, so the first coupon item is taken. Otherwise a match on either
-                    // barcode or internal code is accepted.
-                    CouponItem pdvItem = coupon.Items.FirstOrDefault(f => item.Item.BarCode == null || f.Item.BarCode == item.Item.BarCode || f.Item.InternalCode == item.InternalCode);
+                    // A match on either barcode or internal code is accepted; a code the
+                    // invoice item lacks matches nothing.
+                    CouponItem pdvItem = coupon.Items.FirstOrDefault(f => (item.Item.BarCode != null && f.Item.BarCode == item.Item.BarCode) || (item.InternalCode != null && f.Item.InternalCode == item.InternalCode));
                     if (pdvItem != null)
                     {
                         item.ItemID = item.Item.ItemID = pdvItem.ItemID;

@@ -97,6 +97,20 @@ namespace RalsaZo.Tests.Business
         }
 
         [Fact]
+        public void NfceItemWithOnlyAnInternalCodeTakesTheItemOfTheCouponLineWithThatCode()
+        {
+            var coupon = new RalsaZo.Models.Pos.Coupon { Items = new List<RalsaZo.Models.Pos.CouponItem> {
+                new RalsaZo.Models.Pos.CouponItem { ItemID = 1, Item = new RalsaZo.Models.Catalog.Item { BarCode = "7890000000017", InternalCode = "CAFE" } },
+                new RalsaZo.Models.Pos.CouponItem { ItemID = 2, Item = new RalsaZo.Models.Catalog.Item { InternalCode = "PAO" } } } };
+            var item = new RalsaZo.Models.Fiscal.InvoiceItem { InternalCode = "PAO", Item = new RalsaZo.Models.Catalog.Item() };
+            var invoice = new RalsaZo.Models.Fiscal.Invoice { InvoiceModel = (int)InvoiceModelEnum.NFCe, Items = new List<RalsaZo.Models.Fiscal.InvoiceItem> { item } };
+
+            typeof(SyncBusiness).GetMethod("UpdateInvoiceItemIds", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new SyncBusiness(Install, null), new object[] { invoice, coupon });
+
+            Assert.Equal((2, 2), (item.ItemID, item.Item.ItemID));
+        }
+
+        [Fact]
         public void BuildInvoiceAutonomusMakesTheNfceOfTheCouponWithItsCfopAndTaxes()
         {
             var business = new InvoiceBusiness(Install, null);
