@@ -1366,7 +1366,8 @@ namespace RalsaZo.Business.B2cIntegration
                     B2cItem b2cItemCurrent = this._b2cIntegrationDataAccess.B2cItemGet(b2cItem.B2cItemRefId);
 
                     // For an existing link, the existing B2C IDs are reused so the save updates
-                    // rather than inserts. Variations are matched by ItemGridID.
+                    // rather than inserts. Variations are matched by ItemGridID; one with no
+                    // stored match keeps its own ID.
                     if (b2cItemCurrent != null)
                     {
                         b2cItem.B2cItemID = b2cItemCurrent.B2cItemID;
@@ -1378,7 +1379,7 @@ namespace RalsaZo.Business.B2cIntegration
                             {
                                 b2cItemGrid.B2cItemGridID = b2cItemCurrent.B2cItemGridList
                                     .FirstOrDefault(aa => aa.ItemGridID == b2cItemGrid.ItemGridID)
-                                    .B2cItemGridID;
+                                    ?.B2cItemGridID ?? b2cItemGrid.B2cItemGridID;
                                 this.logger.WriteMessage(logMessage, $"Atualizar dados da variação do produto na tabela B2CItemGrid [{b2cItemGrid.B2cItemGridID}]", mb);
                             }
                         }

@@ -138,10 +138,11 @@ namespace RalsaZo.Business.B2cIntegration
                 {
                     foreach (var itemGrid in b2cItemGridList)
                     {
-                        // Assumes every sent SKU already exists on a stored record; an unmatched
-                        // code gives null and throws. The matched entry is also added again to the
-                        // same list.
-                        var b2cItemGridErpExists = b2cItemErp.B2cItemGridList.FirstOrDefault(aa => aa.B2cItemGridRefId == itemGrid.B2cItemGridRefId);
+                        // A sent SKU with no stored record (a variation added since) gets a new
+                        // one of this item. The matched entry is also added again to the same
+                        // list.
+                        var b2cItemGridErpExists = b2cItemErp.B2cItemGridList.FirstOrDefault(aa => aa.B2cItemGridRefId == itemGrid.B2cItemGridRefId)
+                            ?? new B2cItemGrid { B2cItemID = b2cItemErp.B2cItemID };
                         b2cItemGridErpExists.ItemGridID = itemGrid.ItemGridID;
                         b2cItemGridErpExists.B2cItemGridRefId = itemGrid.B2cItemGridRefId;
                         b2cItemGridErpExists.ItemGridB2cName = itemGrid.ItemGridB2cName;
