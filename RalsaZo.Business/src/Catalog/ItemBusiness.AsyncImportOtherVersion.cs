@@ -819,7 +819,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     record.Error = "CST incompatível com o Regime Tributário -- PIS CST:" + record.PisCST;
                                 }
-                                else if ((taxCSTList.Where(x => x.Code == int.Parse(record.PisCST) && x.TaxTributeID == 2 && x.TaxRegimeID.Contains("*") || x.TaxRegimeID.Contains(taxRegime.ToString())).ToList().Count <= 0))
+                                else if ((taxCSTList.Where(x => x.Code == int.Parse(record.PisCST) && x.TaxTributeID == 2 && (x.TaxRegimeID.Contains("*") || x.TaxRegimeID.Contains(taxRegime.ToString()))).ToList().Count <= 0))
                                 {
                                     record.Error = string.Format("Regime Tributário do cliente selecionado: -- CST({0}) do item selecionado não é válido, insira um CST válido para este Regime Tributário de Pis.", record.PisCST);
                                 }
@@ -832,7 +832,7 @@ namespace RalsaZo.Business.Catalog
                                 {
                                     record.Error = "CST incompatível com o Regime Tributário -- PIS CST:" + record.CofinsCST;
                                 }
-                                else if ((taxCSTList.Where(x => x.Code == int.Parse(record.CofinsCST) && x.TaxTributeID == 3 && x.TaxRegimeID.Contains("*") || x.TaxRegimeID.Contains(taxRegime.ToString())).ToList().Count <= 0))
+                                else if ((taxCSTList.Where(x => x.Code == int.Parse(record.CofinsCST) && x.TaxTributeID == 3 && (x.TaxRegimeID.Contains("*") || x.TaxRegimeID.Contains(taxRegime.ToString()))).ToList().Count <= 0))
                                 {
                                     record.Error = string.Format("Regime Tributário do cliente selecionado: -- CST({0}) do item selecionado não é válido, insira um CST válido para este Regime Tributário de Cofins.", record.CofinsCST);
                                 }
