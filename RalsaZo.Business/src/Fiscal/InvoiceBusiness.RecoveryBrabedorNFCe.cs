@@ -450,7 +450,7 @@ namespace RalsaZo.Business.Fiscal
                         IsActive = true,
                         InBalance = false,
                         TaxItemTypeID = (int) TaxTribute.ICMS,
-                        CstID = i < nfe.imposto.Count ? nfe.imposto[i].ICMS.orig : 0,
+                        CstID = i < nfe.imposto.Count && nfe.imposto[i].ICMS != null ? nfe.imposto[i].ICMS.orig : 0,
                         NcmID = ncm?.NcmID,
                         CestID = cest?.CestID,
                         InStock = company.ImportXmlInStockMoves,
