@@ -343,13 +343,14 @@ namespace RalsaZo.Business.Fiscal
         #endregion Parse CTe
 
         /// <summary>
-        /// The object name depends only on the client id. Each upload replaces the previous archive
-        /// for that client, so the queued job reads whatever file is stored when it runs.
+        /// The object name is the client id and a new Guid on each read, so each upload keeps its
+        /// own archive until its queued job reads it.
         /// </summary>
-        private string S3Filename => $"EmissorBrabedor_{installAttributes.ClientId}.zip";
+        private string S3Filename => $"EmissorBrabedor_{installAttributes.ClientId}_{Guid.NewGuid():N}.zip";
 
         public string PrepareAndEnqueueFilesToImportBrabedor(System.IO.Stream stream, int userId = 1)
         {
+            string s3Filename = S3Filename;
             using (var ms = new MemoryStream())
             {
                 // The whole upload is buffered in memory before being sent, so the source stream
@@ -357,7 +358,7 @@ namespace RalsaZo.Business.Fiscal
                 stream.CopyTo(ms);
 
                 AmazonHelper.UploadStream(AmazonHelper.S3Places.InvoiceBrabedor,
-                    installAttributes.ClientId, S3Filename, ms, logger);
+                    installAttributes.ClientId, s3Filename, ms, logger);
             }
 
             // Only the file name travels in the queue payload; the background process retrieves
@@ -367,7 +368,7 @@ namespace RalsaZo.Business.Fiscal
                 BackgroundProcessType = QueueBackgroundProcessTypeEnum.BrabedorInvoice,
                 BackgroundProcessRequestJson = JsonConvert.SerializeObject(new
                 {
-                    FileName = S3Filename
+                    FileName = s3Filename
                 })
             };
 
