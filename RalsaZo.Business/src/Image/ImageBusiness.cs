@@ -63,8 +63,9 @@ namespace RalsaZo.Business.Image
             //Resize the image
             if (img != null)
             {
-                // Images at least 1000 pixels wide get a 'z'-prefixed name; the resized image is
-                // uploaded and then overwritten under the same name by the redrawn bitmap.
+                // Images at least 1000 pixels wide get a 'z'-prefixed name for the zoom, under
+                // which the resized image is uploaded; the redrawn bitmap is the main image, under
+                // the name without the 'z'.
                 if (img.Width >= 1000)
                 {
                     System.Drawing.Image resizedImg = img.ResizeImage(new System.Drawing.Size(w, h), System.Drawing.Color.White, VerticalAlignment.Top, HorizontalAlignment.Center);
@@ -72,7 +73,7 @@ namespace RalsaZo.Business.Image
                     file_name = 'z' + file_name + "." + format;
                     file_name = file_name.ToLower();
 
-                    AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, resizedImg, format, null);
+                    response.Zoom = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, resizedImg, format, null);
 
                     //create a blank bitmap of the target size
                     outputImage = new Bitmap(w, h);
@@ -84,7 +85,7 @@ namespace RalsaZo.Business.Image
                         graphics.DrawImage(resizedImg, 0, 0, w, h);
                     }
 
-                    imageUrl = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, outputImage, format, null);
+                    imageUrl = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name.Substring(1), outputImage, format, null);
                     response.Image = imageUrl;
 
                     //Obter a imagem com medida menor agora
