@@ -549,7 +549,7 @@ namespace RalsaZo.Business.Sale
                         Quantity = (decimal)xml.products[i].Quantity,
                         Value = (decimal)(xml.products[i].CostValue + Math.Round(ipiValue / xml.products[i].Quantity, 4)),
                         Discount = (decimal)xml.products[i].DiscountValue,
-                        Subtotal = (decimal)(xml.products[i].CostValue + xml.products[i].DiscountValue + ipiValue),
+                        Subtotal = (decimal)(xml.products[i].TotalValue + ipiValue),
                         CstID = i < xml.fiscal.Count ? xml.fiscal[i].Origin : 0,
                         NcmID = ncm?.NcmID,
                         CestID = cest?.CestID,
