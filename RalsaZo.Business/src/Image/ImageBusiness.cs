@@ -100,7 +100,7 @@ namespace RalsaZo.Business.Image
 
                     // The thumbnail reuses the main name with a 't' prefix, so both share one
                     // GUID.
-                    file_name = 't' + file_name;
+                    file_name = 't' + file_name.Substring(1);
                     thumbUrl = AmazonHelper.UploadImage(S3Places.ImgSync, installAttributes.ClientId, file_name, outputThumbImage, format, null);
                     response.Thumb = thumbUrl;
                     outputThumbImage.Dispose();
