@@ -58,7 +58,7 @@ namespace RalsaZo.Tests.Interoperability
 
     public class CURLClientTests
     {
-        const string Server = @"import ssl,signal,http.server
+        internal const string Server = @"import ssl,signal,http.server
 signal.alarm(60)
 class H(http.server.BaseHTTPRequestHandler):
     def log_message(self,*a): pass

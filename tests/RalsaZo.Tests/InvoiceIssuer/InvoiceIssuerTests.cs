@@ -3,8 +3,11 @@ using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
 using RalsaZo.InvoiceIssuer.Models.Security.Certificates;
+using RalsaZo.InvoiceIssuer.Models.ViewModel;
+using RalsaZo.Tests.Interoperability;
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
@@ -211,6 +214,27 @@ namespace RalsaZo.Tests.InvoiceIssuer
             var xml = NFeXmlWithIcms("10", icms => { icms.AliquoteSubstitution = 18; icms.AliquoteMode = 40; icms.NfTaxIcmsSTModeID = 5; });
 
             Assert.Contains("<vBC>19.50</vBC><vICMS>3.51</vICMS><vBCST>27.30</vBCST><vST>1.40</vST>", xml);
+        }
+
+        [Fact]
+        public void Redundant_client_falls_back_to_CURL_when_RestSharp_cannot_connect()
+        {
+            // The test server's certificate comes from a CA that RestSharp does not trust, while CURL posts without checking it.
+            using (var pki = new Pki())
+            using (var server = Process.Start(new ProcessStartInfo("python3", "-c \"" + CURLClientTests.Server + "\"") { WorkingDirectory = pki.Dir, UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                try
+                {
+                    // The client certificate again, in the ciphers that Mono reads too.
+                    pki.Run("openssl", "pkcs12 -export -in client.crt -inkey client.key -out client-3des.p12 -passout pass:1234 -keypbe PBE-SHA1-3DES -certpbe PBE-SHA1-3DES -macalg sha1");
+                    var request = new RedundantRequest("https://127.0.0.1:" + server.StandardOutput.ReadLine() + "/");
+                    request.addCertificate(new PKCS12Certificate { CertificatePath = pki.PathOf("client-3des.p12"), Password = "1234", X509Certificate = new X509Certificate2(pki.PathOf("client-3des.p12"), "1234") });
+                    request.addSoapBody("<xMun>Sao Paulo</xMun>", "application/soap+xml");
+
+                    Assert.Equal("client got <xMun>Sao Paulo</xMun>", request.post(null, string.Empty));
+                }
+                finally { server.Kill(); }
+            }
         }
 
         // An NFe of a normal-regime company whose ICMS rule has the given CST, an 18% rate and mode 4, calculated and

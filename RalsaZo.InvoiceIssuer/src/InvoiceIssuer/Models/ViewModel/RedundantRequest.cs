@@ -65,6 +65,22 @@ namespace RalsaZo.InvoiceIssuer.Models.ViewModel
                 var response = _requestEnumerator.Current.post(requestInfoFennovio, urlPath, body);
                 LastTransportTimedOut = _requestEnumerator.Current.LastTransportTimedOut;
                 LastResponseDetails = _requestEnumerator.Current.LastResponseDetails;
+                // A provider that cannot connect answers with the handshake marker instead of
+                // throwing, so the next provider is tried for it too. When that one fails as well,
+                // the caller gets the marker with the transport details of the provider that gave it.
+                var markerProvider = _requestEnumerator.Current;
+                if (SoapResponseMarkers.InvalidHandShake.Equals(response) && _requestEnumerator.MoveNext())
+                {
+                    try
+                    {
+                        return post(requestInfoFennovio, urlPath, body);
+                    }
+                    catch (Exception)
+                    {
+                        LastTransportTimedOut = markerProvider.LastTransportTimedOut;
+                        LastResponseDetails = markerProvider.LastResponseDetails;
+                    }
+                }
                 return response;
             }
             catch (Exception ex)
