@@ -86,6 +86,15 @@ namespace RalsaZo.Tests.Utils
         }
 
         [Fact]
+        public void IsCertificateRefusesAFileThatIsNoCertificateButTakesAPfxThatNeedsItsPassword()
+        {
+            var pfx = new SefazTls.CertificateAuthority("/tmp/ralsazo-invoiceissuer-ca").Issue("EMPRESA TESTE LTDA:11222333000181", "1234", 3650, false);
+
+            Assert.False(CertificateHelper.IsCertificate(new MemoryStream(Encoding.UTF8.GetBytes("numero;serie\n1;1"))));
+            Assert.True(CertificateHelper.IsCertificate(new MemoryStream(File.ReadAllBytes(pfx))));
+        }
+
+        [Fact]
         public void ValidUtilsChecksEan()
         {
             Assert.True(ValidUtils.IsEanValid("7891000315507"));

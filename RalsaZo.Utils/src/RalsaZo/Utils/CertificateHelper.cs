@@ -16,19 +16,27 @@ namespace RalsaZo.Utils
 
         public static bool IsCertificate(Stream stream)
         {
+            byte[] bytes = null;
             try
             {
-                byte[] bytes = new byte[stream.Length];
+                bytes = new byte[stream.Length];
                 stream.Read(bytes, 0, bytes.Length);
 
                 new X509Certificate2(bytes);
             }
-            catch (System.Security.Cryptography.CryptographicException ex)
+            catch (System.Security.Cryptography.CryptographicException)
             {
-                if (ex.Message.Contains("O objeto necessário não foi encontrado"))
+                // A PFX that needs its password does not open here but still reads as a PFX; any
+                // other content that does not open is no certificate. The content type is asked,
+                // not the exception's message, whose text follows the runtime's language.
+                try
+                {
+                    return X509Certificate2.GetCertContentType(bytes) == X509ContentType.Pfx;
+                }
+                catch (Exception)
+                {
                     return false;
-                else
-                    return true;
+                }
             }
             catch (Exception)
             {
