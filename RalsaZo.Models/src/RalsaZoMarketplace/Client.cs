@@ -158,7 +158,7 @@ namespace RalsaZo.Models.RalsaZoMarketplace
 
             if (!string.IsNullOrWhiteSpace(this.Message))
             {
-                this.Message = this.Message.Substring(0, Math.Min(this.Message.Length, 1000));
+                this.Message = this.Message.Substring(0, Math.Min(this.Message.Length, MAX_LENGTH_MESSAGE));
             }
             else
             {

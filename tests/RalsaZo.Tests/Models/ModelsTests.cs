@@ -81,6 +81,16 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void MarketplaceClientMessageIsCutToItsMaximumLength()
+        {
+            var client = new RalsaZo.Models.RalsaZoMarketplace.Client(1, "Loja", "Ana", "Silva", null, null, null, null, null, true, new string('a', 150), 1, 1, null);
+
+            client.Sanitaze();
+
+            Assert.Equal(new string('a', 100), client.Message);
+        }
+
+        [Fact]
         public void ScannTechPromotionKeepsProductNamesWithY()
         {
             var promotion = new RalsaZo.Models.Partners.ScannTech.Api.ScannTechPromotion(new RalsaZo.Models.Partners.ScannTech.Api.GetPromotionsResult
