@@ -115,6 +115,19 @@ namespace RalsaZo.Tests.InvoiceIssuer
         }
 
         [Fact]
+        public void NFe_validation_reports_an_exit_hour_before_the_issue()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFe);
+            invoice.UseInputOutputHour = true;
+            invoice.InputOutputDate = invoice.IssueDate.Value.AddDays(-1);
+
+            var response = Business().CalcAndSendAsync(null, Request(invoice), 0).Result;
+
+            Assert.False(response.success);
+            Assert.Contains(response.errors, x => x.message == "Data de entrega não pode ser anterior a data de emissão");
+        }
+
+        [Fact]
         public void SAT_change_is_printed_positive_and_stays_change()
         {
             var invoice = NewInvoice(EnumInvoiceModel.CFe);

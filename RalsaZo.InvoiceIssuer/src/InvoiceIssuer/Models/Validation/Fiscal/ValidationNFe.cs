@@ -224,8 +224,11 @@ namespace RalsaZo.InvoiceIssuer.Models.Validation.Fiscal {
                 _validationResult.AssertArgumentRange(_invoice.InputOutputDate.Value, DateTime.MinValue, DateTime.MaxValue, "Data de entrega inválido");
             }
 
-            if (_invoice.IssueDate > _invoice.InputOutputDate) {
-                _validationResult.AssertArgumentRange(_invoice.InputOutputDate.Value, DateTime.MinValue, DateTime.MaxValue, "Data de entrega não pode ser anterior a data de emissão");
+            // The entry/exit date is sent only with its hour, on an NFe that is not simplified type 2
+            // (AutonomousNFe.setIde); there it may not come before the issue date. Otherwise it
+            // is not sent, and a coupon or work order puts its own earlier date in it.
+            if (_invoice.UseInputOutputHour && _invoice.InvoiceModel != EnumInvoiceModel.NFCe && !_invoice.IsDanfeSimplifiedType2() && _invoice.IssueDate > _invoice.InputOutputDate) {
+                _validationResult.AssertArgumentRange(_invoice.InputOutputDate.Value, _invoice.IssueDate.Value, DateTime.MaxValue, "Data de entrega não pode ser anterior a data de emissão");
             }
         }
 
