@@ -232,6 +232,19 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void CnabReturnSegmentAKeepsItsRecordTypeAndSegment()
+        {
+            var record = new string('0', 240).ToCharArray();
+            "34100013".CopyTo(0, record, 0, 8);
+            record[13] = 'A';
+            "07032024".CopyTo(0, record, 93, 8);
+
+            var billet = new RalsaZo.Models.Financial.Cnab.FileReturn(new MemoryStream(Encoding.UTF8.GetBytes(new string(record)))).Billets.Single();
+
+            Assert.Equal((3, "A", 0), (billet.Controle.Registro, billet.Servico.Segmento, billet.Servico.Movimento.Tipo));
+        }
+
+        [Fact]
         public void BrivatoContractBuildsForClientWithoutAddress()
         {
             var financialEvent = new RalsaZo.Models.Financial.FinancialEvent

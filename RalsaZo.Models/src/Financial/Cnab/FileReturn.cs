@@ -123,14 +123,12 @@ namespace RalsaZo.Models.Financial.Cnab
             Billet billet = new Billet();
             billet.Controle.Banco = Convert.ToInt32(record.Substring(0, 3));
             billet.Controle.Lote = Convert.ToInt32(record.Substring(3, 4));
-            // Convert.ToInt32 of a char gives its character code, not its digit: '3' gives 51.
-            billet.Controle.Registro = Convert.ToInt32(record[7]);
+            billet.Controle.Registro = Convert.ToInt32(record.Substring(7, 1));
 
             billet.Servico.Registro = Convert.ToInt32(record.Substring(8, 5));
-            // Reads the same index as the record type's start of the service field; the segment
-            // letter sits at column 14.
-            billet.Servico.Segmento = record[8].ToString();
-            billet.Servico.Movimento.Tipo = Convert.ToInt32(record[13]);
+            // The segment letter sits at column 14 and the movement type at column 15.
+            billet.Servico.Segmento = record[13].ToString();
+            billet.Servico.Movimento.Tipo = Convert.ToInt32(record.Substring(14, 1));
             billet.Servico.Movimento.Codigo = Convert.ToInt32(record.Substring(15, 2));
 
 
@@ -192,10 +190,10 @@ namespace RalsaZo.Models.Financial.Cnab
             Billet billet = new Billet();
             billet.Controle.Banco = Convert.ToInt32(record.Substring(0, 3));
             billet.Controle.Lote = Convert.ToInt32(record.Substring(3, 4));
-            billet.Controle.Registro = Convert.ToInt32(record[7]);
+            billet.Controle.Registro = Convert.ToInt32(record.Substring(7, 1));
 
             billet.Servico.Registro = Convert.ToInt32(record.Substring(8, 5));
-            billet.Servico.Segmento = record[8].ToString();
+            billet.Servico.Segmento = record[13].ToString();
             billet.Servico.Movimento.Tipo = Convert.ToInt32(record[13]);
 
             billet.Favorecido = new Favored
