@@ -238,10 +238,11 @@ namespace RalsaZo.Tests.Models
             "34100013".CopyTo(0, record, 0, 8);
             record[13] = 'A';
             "07032024".CopyTo(0, record, 93, 8);
+            "000000000015050".CopyTo(0, record, 119, 15);
 
             var billet = new RalsaZo.Models.Financial.Cnab.FileReturn(new MemoryStream(Encoding.UTF8.GetBytes(new string(record)))).Billets.Single();
 
-            Assert.Equal((3, "A", 0), (billet.Controle.Registro, billet.Servico.Segmento, billet.Servico.Movimento.Tipo));
+            Assert.Equal((3, "A", 0, 150.5), (billet.Controle.Registro, billet.Servico.Segmento, billet.Servico.Movimento.Tipo, billet.Credito.ValorPagamento));
         }
 
         [Fact]

@@ -160,11 +160,11 @@ namespace RalsaZo.Models.Financial.Cnab
                 Moeda = new Currency()
                 {
                     Tipo = record.Substring(101, 3),
-                    Quantidade = Convert.ToDecimal(record.Substring(104, 10) + "," + record.Substring(114, 5))
+                    Quantidade = Convert.ToDecimal(record.Substring(104, 10) + "." + record.Substring(114, 5), CultureInfo.InvariantCulture)
                 },
-                ValorPagamento = Convert.ToDouble(record.Substring(119, 13) + "," + record.Substring(132, 2)),
+                ValorPagamento = Convert.ToDouble(record.Substring(119, 13) + "." + record.Substring(132, 2), CultureInfo.InvariantCulture),
                 NossoNumero = record.Substring(134, 20),
-                ValorReal = Convert.ToDouble(record.Substring(162, 13) + "," + record.Substring(175, 2))
+                ValorReal = Convert.ToDouble(record.Substring(162, 13) + "." + record.Substring(175, 2), CultureInfo.InvariantCulture)
             };
             // All zeros means no real date; DataReal then keeps its default.
             if (record.Substring(154, 8) != "00000000")
