@@ -215,13 +215,13 @@ namespace RalsaZo.Models.Financial.Cnab
 
             // Due date in ddMMyyyy; a blank or zero date makes ParseExact throw.
             billet.DataVencimento = DateTime.ParseExact(record.Substring(127, 8), "ddMMyyyy", CultureInfo.InvariantCulture).Date;
-            // Substring of fixed length is never empty, so the zero branch is never taken; the 13
-            // digits are read with no implied decimal places.
-            billet.ValorDocumento = !string.IsNullOrEmpty(record.Substring(135, 13)) ? (float)Convert.ToDecimal(record.Substring(135, 13)) : 0;
-            billet.ValorAbatimento = !string.IsNullOrEmpty(record.Substring(150, 13)) ? (float)Convert.ToDecimal(record.Substring(150, 13)) : 0;
-            billet.ValorDesconto = !string.IsNullOrEmpty(record.Substring(165, 13)) ? (float)Convert.ToDecimal(record.Substring(165, 13)) : 0;
-            billet.ValorMora = !string.IsNullOrEmpty(record.Substring(180, 13)) ? (float)Convert.ToDecimal(record.Substring(180, 13)) : 0;
-            billet.ValorMulta = !string.IsNullOrEmpty(record.Substring(195, 13)) ? (float)Convert.ToDecimal(record.Substring(195, 13)) : 0;
+            // Substring of fixed length is never empty, so the zero branch is never taken; each
+            // amount is 13 digits and 2 implied decimal places.
+            billet.ValorDocumento = !string.IsNullOrEmpty(record.Substring(135, 13)) ? (float)Convert.ToDecimal(record.Substring(135, 13) + "." + record.Substring(148, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorAbatimento = !string.IsNullOrEmpty(record.Substring(150, 13)) ? (float)Convert.ToDecimal(record.Substring(150, 13) + "." + record.Substring(163, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorDesconto = !string.IsNullOrEmpty(record.Substring(165, 13)) ? (float)Convert.ToDecimal(record.Substring(165, 13) + "." + record.Substring(178, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorMora = !string.IsNullOrEmpty(record.Substring(180, 13)) ? (float)Convert.ToDecimal(record.Substring(180, 13) + "." + record.Substring(193, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorMulta = !string.IsNullOrEmpty(record.Substring(195, 13)) ? (float)Convert.ToDecimal(record.Substring(195, 13) + "." + record.Substring(208, 2), CultureInfo.InvariantCulture) : 0;
             // All zeros means no time was given; Horario keeps its default.
             if (record.Substring(210, 4) != "0000")
             {
