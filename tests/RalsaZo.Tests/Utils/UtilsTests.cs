@@ -138,7 +138,7 @@ namespace RalsaZo.Tests.Utils
             batch.Payment.HeaderControl.InscricaoNumero = "11222333000181";
             batch.Payment.HeaderControl.TipoInscricao = "2";
             lines.Add(Cnab.CnabExport(batch));
-            foreach (var (registro, cpf, value) in new[] { (1, "529.982.247-25", 1234.50m), (3, "111.444.777-35", 10.00m) })
+            foreach (var (registro, cpf, value) in new[] { (1, "529.982.247-25", 1234.50m), (3, "111.444.777-35", 10m) })
             {
                 var paymentSegmentA = new Cnab();
                 paymentSegmentA.Payment.BodyControl.Controle.Registro = 3;

@@ -918,12 +918,10 @@ namespace RalsaZo.Utils.CnabUtils
                 return padded.Length > limit ? padded.Substring(0, limit) : padded;
             }
             /// <summary>
-            /// Decimal, double and float values lose every comma and dot before padding, so the
-            /// digits run together with no separator. For example, 1234.50m becomes "123450", and
-            /// with length 15 and '0' it becomes "000000000123450". The digits written depend on
-            /// the scale the value carries: 1234.5m gives "12345", not "123450". The separator
-            /// comes from ToString() under the current culture, and both "," and "." are removed,
-            /// which also strips group separators if a format adds them.
+            /// Decimal, double and float values are written with exactly two decimal places and no
+            /// separator, so the digits are the amount in cents whatever scale the value carries.
+            /// For example, 1234.5m and 1234.50m both become "123450", and with length 15 and '0'
+            /// "000000000123450"; 10m becomes "1000".
             /// </summary>
             public static string WriteStringPadLeft(object str, int length, char complete)
             {
@@ -933,7 +931,7 @@ namespace RalsaZo.Utils.CnabUtils
                 }
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 // PadLeft never shortens. A value longer than length comes back whole, and the
@@ -948,7 +946,7 @@ namespace RalsaZo.Utils.CnabUtils
                 }
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 return str.ToString().PadRight(length, complete);
