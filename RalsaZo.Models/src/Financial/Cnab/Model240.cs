@@ -729,9 +729,8 @@ namespace RalsaZo.Models.Financial.Cnab
                 // positions aligned.
                 builder.Append(Utils.WriteStringLimit(Currency.Tipo, 3));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Currency.Quantidade, 15, '0'), 15));
-                // Decimal and floating values lose their separators before padding. For example,
-                // 1234.50m becomes "123450" and then "000000000123450". The scale of the value
-                // decides how many digits appear: 10m gives "10", while 10.00m gives "1000".
+                // Decimal and floating values are written in cents before padding. For example,
+                // 1234.5m becomes "123450" and then "000000000123450", and 10m gives "1000".
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Currency.ValorPagamento, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Credit.DocumentoBanco, 20, ' '), 20));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(string.Format(CultureInfo.InvariantCulture, "{0:ddMMyyyy}", Credit.DataReal), 8, '0'), 8));
@@ -771,8 +770,8 @@ namespace RalsaZo.Models.Financial.Cnab
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Utils.OnlyNumbers(Address?.CEP), 8, ' '), 8));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Address.Estado, 2, ' '), 2));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(DataVencimento.ToString("ddMMyyyy", CultureInfo.InvariantCulture), 8, '0'), 8));
-                // Left-padded with blanks rather than zeros. Separators are removed first, as for
-                // the other amounts.
+                // Left-padded with blanks rather than zeros. Written in cents, as the other
+                // amounts.
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorDocumento, 15, ' '), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorAbatimento, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorDesconto, 15, '0'), 15));
@@ -1070,11 +1069,11 @@ namespace RalsaZo.Models.Financial.Cnab
                     str = string.Empty;
                 }
 
-                // For decimal, double and float values, both "," and "." are stripped, so the
-                // digits are the same under any culture's decimal separator.
+                // Decimal, double and float values are written with two decimal places and no
+                // separator, so the digits are the amount in cents under any culture and scale.
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 // PadLeft never shortens, so longer values come back unchanged; WriteStringLimit
@@ -1088,10 +1087,10 @@ namespace RalsaZo.Models.Financial.Cnab
                     str = string.Empty;
                 }
 
-                // Same separator removal as the left-padded variant.
+                // Same two-decimal writing as the left-padded variant.
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 return str.ToString().PadRight(length, complete);
