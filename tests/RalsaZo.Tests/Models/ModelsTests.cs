@@ -180,6 +180,14 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void BtgBalanceInTheMillionsKeepsItsCents()
+        {
+            var balance = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Btg.AccountBalance>("{\"available\":{\"amount\":1234567.89}}");
+
+            Assert.Equal(1234567.89m, (decimal)balance.available.amount);
+        }
+
+        [Fact]
         public void MarkaRegistrationUpdateKeepsAFourteenDigitCnpj()
         {
             var update = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Marka.atualizaCadastro>("{\"cnpj\":\"11222333000181\"}");

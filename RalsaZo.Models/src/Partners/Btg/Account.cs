@@ -33,9 +33,9 @@ namespace RalsaZo.Models.Partners.Btg
     public class Available
     {
         /// <summary>
-        /// Balances are float, so cents can round. The webhook amount is decimal instead.
+        /// Balances are decimal, like the webhook amount, so the cents of a large balance are kept.
         /// </summary>
-        public float amount { get; set; }
+        public decimal amount { get; set; }
         public string currency { get; set; }
     }
 
@@ -45,7 +45,7 @@ namespace RalsaZo.Models.Partners.Btg
         /// Non-nullable DateTime, so an absent date becomes DateTime.MinValue.
         /// </summary>
         public DateTime date { get; set; }
-        public float amount { get; set; }
+        public decimal amount { get; set; }
         public string currency { get; set; }
     }
 
@@ -66,7 +66,7 @@ namespace RalsaZo.Models.Partners.Btg
         public string type { get; set; }
         public string description { get; set; }
         public RelatedParty relatedParty { get; set; }
-        public float amount { get; set; }
+        public decimal amount { get; set; }
         public string currency { get; set; }
         public Tags tags { get; set; }
     }
