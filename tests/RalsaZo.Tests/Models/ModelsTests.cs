@@ -180,6 +180,15 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void LetsBankSentPixKeepsTheCentsOfTheAmount()
+        {
+            var sent = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.LetsBank.Pix.PixTransactionDetailResponse>(
+                "{\"sentMovementPix\":{\"documentValue\":25.9,\"movementVoucher\":{\"documentValue\":25.9,\"originalTransfer\":{\"documentValue\":25.9}}}}").sentMovementPix;
+
+            Assert.Equal(new[] { 25.9m, 25.9m, 25.9m }, new[] { sent.documentValue, sent.movementVoucher.documentValue, sent.movementVoucher.originalTransfer.documentValue });
+        }
+
+        [Fact]
         public void BtgBalanceInTheMillionsKeepsItsCents()
         {
             var balance = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Btg.AccountBalance>("{\"available\":{\"amount\":1234567.89}}");

@@ -10,7 +10,7 @@ namespace RalsaZo.Models.Partners.LetsBank
     {
         public string additionalInformations { get; set; }
         public Debtorinformation debtorInformation { get; set; }
-        public int documentValue { get; set; }
+        public decimal documentValue { get; set; }
         public string identifier { get; set; }
         public string keyText { get; set; }
         public Originaltransfer originalTransfer { get; set; }

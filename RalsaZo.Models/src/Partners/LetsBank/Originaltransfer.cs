@@ -8,9 +8,9 @@ namespace RalsaZo.Models.Partners.LetsBank
     public class Originaltransfer
     {
         /// <summary>
-        /// An int, so any fractional amount is cut off when the value is bound.
+        /// A decimal, so the cents of the amount are kept when the value is bound.
         /// </summary>
-        public int documentValue { get; set; }
+        public decimal documentValue { get; set; }
         /// <summary>
         /// Identificador gerado pelo owner_account
         /// </summary>

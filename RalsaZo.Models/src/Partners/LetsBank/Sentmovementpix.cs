@@ -10,9 +10,9 @@ namespace RalsaZo.Models.Partners.LetsBank
     {
         public string additionalInformations { get; set; }
         /// <summary>
-        /// An int, like the received side, while the transfer requests send decimal values.
+        /// A decimal, like the received side and the transfer requests, so the cents are kept.
         /// </summary>
-        public int documentValue { get; set; }
+        public decimal documentValue { get; set; }
         public string identifier { get; set; }
         /// <summary>
         /// Can be null when the payload has no voucher object.
