@@ -800,7 +800,7 @@ namespace RalsaZo.Models.Partners.FitBank.Api
         /// <summary>
         /// Valor.
         /// </summary>
-        public int Value { get; set; }
+        public decimal Value { get; set; }
         /// <summary>
         /// Subtipo.
         /// </summary>
