@@ -818,11 +818,12 @@ namespace RalsaZo.Models.Financial.Cnab
                 }
                 Currency.Tipo = txt.Substring(101, 3);
                 // Quantity and both credit values must parse as numbers; otherwise reading throws.
-                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
-                Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento : throw new ArgumentNullException("O campo ValorPagamento está vazio");
+                // They carry two implied decimal places, as they are written.
+                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade / 100 : throw new ArgumentNullException("O campo Quantidade está vazio");
+                Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento / 100 : throw new ArgumentNullException("O campo ValorPagamento está vazio");
                 Currency.ValorPagamento = (decimal)Credit.ValorPagamento;
                 Credit.DocumentoBanco = txt.Substring(134, 20);
-                Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal : throw new ArgumentNullException("O campo ValorReal está vazio");
+                Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal / 100 : throw new ArgumentNullException("O campo ValorReal está vazio");
                 if (DateTime.TryParseExact(txt.Substring(154, 8), "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dataReal))
                 {
                     Credit.DataReal = dataReal;
@@ -858,13 +859,13 @@ namespace RalsaZo.Models.Financial.Cnab
                 {
                     DataVencimento = dataVenc;
                 }
-                // All five amounts must parse as decimals, or reading throws. They are taken as
-                // written, with no implied decimal places applied.
-                ValorDocumento = decimal.TryParse(txt.Substring(135, 15), out decimal valorDocumento) ? valorDocumento : throw new ArgumentNullException("O campo ValorDocumento está vazio");
-                ValorAbatimento = decimal.TryParse(txt.Substring(150, 15), out decimal valorAbatimento) ? valorAbatimento : throw new ArgumentNullException("O campo ValorAbatimento está vazio");
-                ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out decimal valorDesconto) ? valorDesconto : throw new ArgumentNullException("O campo ValorDesconto está vazio");
-                ValorMora = decimal.TryParse(txt.Substring(180, 15), out decimal valorMora) ? valorMora : throw new ArgumentNullException("O campo ValorMora está vazio");
-                ValorMulta = decimal.TryParse(txt.Substring(195, 15), out decimal valorMulta) ? valorMulta : throw new ArgumentNullException("O campo ValorMulta está vazio");
+                // All five amounts must parse as decimals, or reading throws. They carry two
+                // implied decimal places, as they are written.
+                ValorDocumento = decimal.TryParse(txt.Substring(135, 15), out decimal valorDocumento) ? valorDocumento / 100 : throw new ArgumentNullException("O campo ValorDocumento está vazio");
+                ValorAbatimento = decimal.TryParse(txt.Substring(150, 15), out decimal valorAbatimento) ? valorAbatimento / 100 : throw new ArgumentNullException("O campo ValorAbatimento está vazio");
+                ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out decimal valorDesconto) ? valorDesconto / 100 : throw new ArgumentNullException("O campo ValorDesconto está vazio");
+                ValorMora = decimal.TryParse(txt.Substring(180, 15), out decimal valorMora) ? valorMora / 100 : throw new ArgumentNullException("O campo ValorMora está vazio");
+                ValorMulta = decimal.TryParse(txt.Substring(195, 15), out decimal valorMulta) ? valorMulta / 100 : throw new ArgumentNullException("O campo ValorMulta está vazio");
                 if (DateTime.TryParseExact(txt.Substring(210, 4), "HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                 {
                     Horario = date;
