@@ -718,7 +718,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.Banco, 3, '0'), 3));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Agency.Codigo, 5, '0'), 5));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Agency.DV, 1, ' '), 1));
-                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.ContaCorrente, 12, '0'), 12));
+                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.ContaCorrente?.Conta?.Codigo, 12, '0'), 12));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.DV, 1, ' '), 1));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(CheckingAccount.DV, 1, ' '), 1));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadRight(Favored.Nome, 30, ' '), 30));
