@@ -108,7 +108,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 },
                 Conta = new Account
                 {
-                    Codigo = Convert.ToInt64(record.Substring(58, 13)),
+                    Codigo = Convert.ToInt64(record.Substring(58, 12)),
                     DV = record.Substring(57, 1)
                 },
                 DV = record.Substring(57, 1)
