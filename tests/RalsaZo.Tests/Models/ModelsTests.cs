@@ -190,6 +190,23 @@ namespace RalsaZo.Tests.Models
         }
 
         [Fact]
+        public void LetsBankSentPixKeepsTheCentsOfTheAmount()
+        {
+            var sent = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.LetsBank.Pix.PixTransactionDetailResponse>(
+                "{\"sentMovementPix\":{\"documentValue\":25.9,\"movementVoucher\":{\"documentValue\":25.9,\"originalTransfer\":{\"documentValue\":25.9}}}}").sentMovementPix;
+
+            Assert.Equal(new[] { 25.9m, 25.9m, 25.9m }, new[] { sent.documentValue, sent.movementVoucher.documentValue, sent.movementVoucher.originalTransfer.documentValue });
+        }
+
+        [Fact]
+        public void BtgBalanceInTheMillionsKeepsItsCents()
+        {
+            var balance = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Btg.AccountBalance>("{\"available\":{\"amount\":1234567.89}}");
+
+            Assert.Equal(1234567.89m, (decimal)balance.available.amount);
+        }
+
+        [Fact]
         public void MarkaRegistrationUpdateKeepsAFourteenDigitCnpj()
         {
             var update = JsonConvert.DeserializeObject<RalsaZo.Models.Partners.Marka.atualizaCadastro>("{\"cnpj\":\"11222333000181\"}");
@@ -239,6 +256,20 @@ namespace RalsaZo.Tests.Models
             new RalsaZo.Models.Financial.Cnab.FileReturn(file("001", 2));
 
             Assert.Equal((341, 1), (first.Bank, first.Billets.Count));
+        }
+
+        [Fact]
+        public void CnabReturnSegmentAKeepsItsRecordTypeAndSegment()
+        {
+            var record = new string('0', 240).ToCharArray();
+            "34100013".CopyTo(0, record, 0, 8);
+            record[13] = 'A';
+            "07032024".CopyTo(0, record, 93, 8);
+            "000000000015050".CopyTo(0, record, 119, 15);
+
+            var billet = new RalsaZo.Models.Financial.Cnab.FileReturn(new MemoryStream(Encoding.UTF8.GetBytes(new string(record)))).Billets.Single();
+
+            Assert.Equal((3, "A", 0, 150.5), (billet.Controle.Registro, billet.Servico.Segmento, billet.Servico.Movimento.Tipo, billet.Credito.ValorPagamento));
         }
 
         [Fact]

@@ -108,7 +108,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 },
                 Conta = new Account
                 {
-                    Codigo = Convert.ToInt64(record.Substring(58, 13)),
+                    Codigo = Convert.ToInt64(record.Substring(58, 12)),
                     DV = record.Substring(57, 1)
                 },
                 DV = record.Substring(57, 1)
@@ -123,14 +123,12 @@ namespace RalsaZo.Models.Financial.Cnab
             Billet billet = new Billet();
             billet.Controle.Banco = Convert.ToInt32(record.Substring(0, 3));
             billet.Controle.Lote = Convert.ToInt32(record.Substring(3, 4));
-            // Convert.ToInt32 of a char gives its character code, not its digit: '3' gives 51.
-            billet.Controle.Registro = Convert.ToInt32(record[7]);
+            billet.Controle.Registro = Convert.ToInt32(record.Substring(7, 1));
 
             billet.Servico.Registro = Convert.ToInt32(record.Substring(8, 5));
-            // Reads the same index as the record type's start of the service field; the segment
-            // letter sits at column 14.
-            billet.Servico.Segmento = record[8].ToString();
-            billet.Servico.Movimento.Tipo = Convert.ToInt32(record[13]);
+            // The segment letter sits at column 14 and the movement type at column 15.
+            billet.Servico.Segmento = record[13].ToString();
+            billet.Servico.Movimento.Tipo = Convert.ToInt32(record.Substring(14, 1));
             billet.Servico.Movimento.Codigo = Convert.ToInt32(record.Substring(15, 2));
 
 
@@ -162,11 +160,11 @@ namespace RalsaZo.Models.Financial.Cnab
                 Moeda = new Currency()
                 {
                     Tipo = record.Substring(101, 3),
-                    Quantidade = Convert.ToDecimal(record.Substring(104, 10) + "," + record.Substring(114, 5))
+                    Quantidade = Convert.ToDecimal(record.Substring(104, 10) + "." + record.Substring(114, 5), CultureInfo.InvariantCulture)
                 },
-                ValorPagamento = Convert.ToDouble(record.Substring(119, 13) + "," + record.Substring(132, 2)),
+                ValorPagamento = Convert.ToDouble(record.Substring(119, 13) + "." + record.Substring(132, 2), CultureInfo.InvariantCulture),
                 NossoNumero = record.Substring(134, 20),
-                ValorReal = Convert.ToDouble(record.Substring(162, 13) + "," + record.Substring(175, 2))
+                ValorReal = Convert.ToDouble(record.Substring(162, 13) + "." + record.Substring(175, 2), CultureInfo.InvariantCulture)
             };
             // All zeros means no real date; DataReal then keeps its default.
             if (record.Substring(154, 8) != "00000000")
@@ -192,10 +190,10 @@ namespace RalsaZo.Models.Financial.Cnab
             Billet billet = new Billet();
             billet.Controle.Banco = Convert.ToInt32(record.Substring(0, 3));
             billet.Controle.Lote = Convert.ToInt32(record.Substring(3, 4));
-            billet.Controle.Registro = Convert.ToInt32(record[7]);
+            billet.Controle.Registro = Convert.ToInt32(record.Substring(7, 1));
 
             billet.Servico.Registro = Convert.ToInt32(record.Substring(8, 5));
-            billet.Servico.Segmento = record[8].ToString();
+            billet.Servico.Segmento = record[13].ToString();
             billet.Servico.Movimento.Tipo = Convert.ToInt32(record[13]);
 
             billet.Favorecido = new Favored
@@ -217,13 +215,13 @@ namespace RalsaZo.Models.Financial.Cnab
 
             // Due date in ddMMyyyy; a blank or zero date makes ParseExact throw.
             billet.DataVencimento = DateTime.ParseExact(record.Substring(127, 8), "ddMMyyyy", CultureInfo.InvariantCulture).Date;
-            // Substring of fixed length is never empty, so the zero branch is never taken; the 13
-            // digits are read with no implied decimal places.
-            billet.ValorDocumento = !string.IsNullOrEmpty(record.Substring(135, 13)) ? (float)Convert.ToDecimal(record.Substring(135, 13)) : 0;
-            billet.ValorAbatimento = !string.IsNullOrEmpty(record.Substring(150, 13)) ? (float)Convert.ToDecimal(record.Substring(150, 13)) : 0;
-            billet.ValorDesconto = !string.IsNullOrEmpty(record.Substring(165, 13)) ? (float)Convert.ToDecimal(record.Substring(165, 13)) : 0;
-            billet.ValorMora = !string.IsNullOrEmpty(record.Substring(180, 13)) ? (float)Convert.ToDecimal(record.Substring(180, 13)) : 0;
-            billet.ValorMulta = !string.IsNullOrEmpty(record.Substring(195, 13)) ? (float)Convert.ToDecimal(record.Substring(195, 13)) : 0;
+            // Substring of fixed length is never empty, so the zero branch is never taken; each
+            // amount is 13 digits and 2 implied decimal places.
+            billet.ValorDocumento = !string.IsNullOrEmpty(record.Substring(135, 13)) ? (float)Convert.ToDecimal(record.Substring(135, 13) + "." + record.Substring(148, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorAbatimento = !string.IsNullOrEmpty(record.Substring(150, 13)) ? (float)Convert.ToDecimal(record.Substring(150, 13) + "." + record.Substring(163, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorDesconto = !string.IsNullOrEmpty(record.Substring(165, 13)) ? (float)Convert.ToDecimal(record.Substring(165, 13) + "." + record.Substring(178, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorMora = !string.IsNullOrEmpty(record.Substring(180, 13)) ? (float)Convert.ToDecimal(record.Substring(180, 13) + "." + record.Substring(193, 2), CultureInfo.InvariantCulture) : 0;
+            billet.ValorMulta = !string.IsNullOrEmpty(record.Substring(195, 13)) ? (float)Convert.ToDecimal(record.Substring(195, 13) + "." + record.Substring(208, 2), CultureInfo.InvariantCulture) : 0;
             // All zeros means no time was given; Horario keeps its default.
             if (record.Substring(210, 4) != "0000")
             {

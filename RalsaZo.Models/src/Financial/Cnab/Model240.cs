@@ -718,7 +718,7 @@ namespace RalsaZo.Models.Financial.Cnab
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.Banco, 3, '0'), 3));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Agency.Codigo, 5, '0'), 5));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Agency.DV, 1, ' '), 1));
-                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.ContaCorrente, 12, '0'), 12));
+                builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.ContaCorrente?.Conta?.Codigo, 12, '0'), 12));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Favored.DV, 1, ' '), 1));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(CheckingAccount.DV, 1, ' '), 1));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadRight(Favored.Nome, 30, ' '), 30));
@@ -729,9 +729,8 @@ namespace RalsaZo.Models.Financial.Cnab
                 // positions aligned.
                 builder.Append(Utils.WriteStringLimit(Currency.Tipo, 3));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Currency.Quantidade, 15, '0'), 15));
-                // Decimal and floating values lose their separators before padding. For example,
-                // 1234.50m becomes "123450" and then "000000000123450". The scale of the value
-                // decides how many digits appear: 10m gives "10", while 10.00m gives "1000".
+                // Decimal and floating values are written in cents before padding. For example,
+                // 1234.5m becomes "123450" and then "000000000123450", and 10m gives "1000".
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Currency.ValorPagamento, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Credit.DocumentoBanco, 20, ' '), 20));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(string.Format(CultureInfo.InvariantCulture, "{0:ddMMyyyy}", Credit.DataReal), 8, '0'), 8));
@@ -771,8 +770,8 @@ namespace RalsaZo.Models.Financial.Cnab
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Utils.OnlyNumbers(Address?.CEP), 8, ' '), 8));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(Address.Estado, 2, ' '), 2));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(DataVencimento.ToString("ddMMyyyy", CultureInfo.InvariantCulture), 8, '0'), 8));
-                // Left-padded with blanks rather than zeros. Separators are removed first, as for
-                // the other amounts.
+                // Left-padded with blanks rather than zeros. Written in cents, as the other
+                // amounts.
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorDocumento, 15, ' '), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorAbatimento, 15, '0'), 15));
                 builder.Append(Utils.WriteStringLimit(Utils.WriteStringPadLeft(ValorDesconto, 15, '0'), 15));
@@ -819,11 +818,12 @@ namespace RalsaZo.Models.Financial.Cnab
                 }
                 Currency.Tipo = txt.Substring(101, 3);
                 // Quantity and both credit values must parse as numbers; otherwise reading throws.
-                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade : throw new ArgumentNullException("O campo Quantidade está vazio");
-                Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento : throw new ArgumentNullException("O campo ValorPagamento está vazio");
+                // They carry two implied decimal places, as they are written.
+                Currency.Quantidade = decimal.TryParse(txt.Substring(104, 15), out decimal Quantidade) ? Quantidade / 100 : throw new ArgumentNullException("O campo Quantidade está vazio");
+                Credit.ValorPagamento = double.TryParse(txt.Substring(119, 15), out double valorPagamento) ? valorPagamento / 100 : throw new ArgumentNullException("O campo ValorPagamento está vazio");
                 Currency.ValorPagamento = (decimal)Credit.ValorPagamento;
                 Credit.DocumentoBanco = txt.Substring(134, 20);
-                Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal : throw new ArgumentNullException("O campo ValorReal está vazio");
+                Credit.ValorReal = double.TryParse(txt.Substring(162, 15), out double valorReal) ? valorReal / 100 : throw new ArgumentNullException("O campo ValorReal está vazio");
                 if (DateTime.TryParseExact(txt.Substring(154, 8), "ddMMyyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime dataReal))
                 {
                     Credit.DataReal = dataReal;
@@ -859,13 +859,13 @@ namespace RalsaZo.Models.Financial.Cnab
                 {
                     DataVencimento = dataVenc;
                 }
-                // All five amounts must parse as decimals, or reading throws. They are taken as
-                // written, with no implied decimal places applied.
-                ValorDocumento = decimal.TryParse(txt.Substring(135, 15), out decimal valorDocumento) ? valorDocumento : throw new ArgumentNullException("O campo ValorDocumento está vazio");
-                ValorAbatimento = decimal.TryParse(txt.Substring(150, 15), out decimal valorAbatimento) ? valorAbatimento : throw new ArgumentNullException("O campo ValorAbatimento está vazio");
-                ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out decimal valorDesconto) ? valorDesconto : throw new ArgumentNullException("O campo ValorDesconto está vazio");
-                ValorMora = decimal.TryParse(txt.Substring(180, 15), out decimal valorMora) ? valorMora : throw new ArgumentNullException("O campo ValorMora está vazio");
-                ValorMulta = decimal.TryParse(txt.Substring(195, 15), out decimal valorMulta) ? valorMulta : throw new ArgumentNullException("O campo ValorMulta está vazio");
+                // All five amounts must parse as decimals, or reading throws. They carry two
+                // implied decimal places, as they are written.
+                ValorDocumento = decimal.TryParse(txt.Substring(135, 15), out decimal valorDocumento) ? valorDocumento / 100 : throw new ArgumentNullException("O campo ValorDocumento está vazio");
+                ValorAbatimento = decimal.TryParse(txt.Substring(150, 15), out decimal valorAbatimento) ? valorAbatimento / 100 : throw new ArgumentNullException("O campo ValorAbatimento está vazio");
+                ValorDesconto = decimal.TryParse(txt.Substring(165, 15), out decimal valorDesconto) ? valorDesconto / 100 : throw new ArgumentNullException("O campo ValorDesconto está vazio");
+                ValorMora = decimal.TryParse(txt.Substring(180, 15), out decimal valorMora) ? valorMora / 100 : throw new ArgumentNullException("O campo ValorMora está vazio");
+                ValorMulta = decimal.TryParse(txt.Substring(195, 15), out decimal valorMulta) ? valorMulta / 100 : throw new ArgumentNullException("O campo ValorMulta está vazio");
                 if (DateTime.TryParseExact(txt.Substring(210, 4), "HHmm", CultureInfo.InvariantCulture, DateTimeStyles.None, out DateTime date))
                 {
                     Horario = date;
@@ -1070,11 +1070,11 @@ namespace RalsaZo.Models.Financial.Cnab
                     str = string.Empty;
                 }
 
-                // For decimal, double and float values, both "," and "." are stripped, so the
-                // digits are the same under any culture's decimal separator.
+                // Decimal, double and float values are written with two decimal places and no
+                // separator, so the digits are the amount in cents under any culture and scale.
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 // PadLeft never shortens, so longer values come back unchanged; WriteStringLimit
@@ -1088,10 +1088,10 @@ namespace RalsaZo.Models.Financial.Cnab
                     str = string.Empty;
                 }
 
-                // Same separator removal as the left-padded variant.
+                // Same two-decimal writing as the left-padded variant.
                 if (str.GetType() == typeof(decimal) || str.GetType() == typeof(double) || str.GetType() == typeof(float))
                 {
-                    str = str.ToString().Replace(",", "").Replace(".", "");
+                    str = string.Format(CultureInfo.InvariantCulture, "{0:0.00}", str).Replace(".", "");
                 }
 
                 return str.ToString().PadRight(length, complete);
