@@ -171,6 +171,21 @@ namespace RalsaZo.Tests.InvoiceIssuer
         }
 
         [Fact]
+        public void NFCe_paid_two_ways_carries_each_payment_value()
+        {
+            var invoice = NewInvoice(EnumInvoiceModel.NFCe);
+            invoice.Payments = new List<InvoicePayment> { new InvoicePayment { PaymentTypeID = 1, Value = 10, Name = "Dinheiro" }, new InvoicePayment { PaymentTypeID = 1, Value = 9.5, Name = "Dinheiro" } };
+
+            var request = Request(invoice);
+            request.invoice.ContingencyReason = "Sem acesso a internet no estabelecimento";
+
+            var contingency = Business().GenerateContingencyAsync(null, request).Result;
+
+            Assert.True(contingency.success, contingency.description);
+            Assert.Contains("<vPag>10.00</vPag></detPag><detPag><tPag>01</tPag><vPag>9.50</vPag>", contingency.invoice.Xml);
+        }
+
+        [Fact]
         public void NFSe_of_Sao_Paulo_is_built_signed_and_sent()
         {
             var invoice = NewInvoice(EnumInvoiceModel.NFSe);

@@ -272,7 +272,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
                     {
                         PaymentTypeId = p.paymentType.ToString("00"),
                         PaymentTypeDescription = p.paymentType == 99 ? p.Name : string.Empty,
-                        StandardPaymentValue = NumericTools.FormatDecimalEN(_invoice.Total + this.icmsTotvII + this.icmsTotvIPI + this.icmsTotvST, 15, 2),
+                        StandardPaymentValue = p.Value.FormatDecimalEN(15, 2),
                         PaymentValue = p.Value.FormatDecimalEN(15, 2),
                         CardBrandCode = !string.IsNullOrEmpty(p.CardBrandCode) ? p.CardBrandCode.PadLeft(2, '0') : null,
                         CardAccreditationIdentifier = !string.IsNullOrEmpty(p.TerminalID) ? p.TerminalID.FormatMaxLength(40, true) : string.Empty,
