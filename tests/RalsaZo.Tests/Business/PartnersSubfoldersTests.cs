@@ -181,9 +181,7 @@ namespace RalsaZo.Tests.Business
             {
                 // The pause, then the status read back.
                 var posted = ServeRequest(listener).ContinueWith(t => { ClientTests.Serve(listener, 200, "[]").Wait(); return t.Result; });
-                // The class is internal, so it is built by name; its constructor reads the partner config from the database.
-                var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
-                var business = (DeliveryAppsIntegrationBusiness)Uninitialized(type, ("_apiUrl", "http://127.0.0.1:19491"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
+                var business = IFood(19491);
 
                 business.MerchantInterrupt();
 
@@ -204,8 +202,7 @@ namespace RalsaZo.Tests.Business
             try
             {
                 var sent = Task.Run(() => { var context = listener.GetContext(); context.Response.Close(); return context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath; });
-                var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
-                var business = (DeliveryAppsIntegrationBusiness)Uninitialized(type, ("_apiUrl", "http://127.0.0.1:19493"), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
+                var business = IFood(19493);
 
                 business.DeliveryRequestDriver(new DeliveryAppsOrderStatus { OrderExternalCode = "o1" });
 
@@ -215,6 +212,14 @@ namespace RalsaZo.Tests.Business
             {
                 listener.Stop();
             }
+        }
+
+        // The iFood business of a signed-in merchant, sending to this machine's port. The class is internal, so it is
+        // built by name; its constructor reads the partner config from the database.
+        private static DeliveryAppsIntegrationBusiness IFood(int port)
+        {
+            var type = typeof(DeliveryAppsIntegrationBusiness).Assembly.GetType("RalsaZo.Business.Partners.DeliveryApps.IFoodBusiness");
+            return (DeliveryAppsIntegrationBusiness)Uninitialized(type, ("_apiUrl", "http://127.0.0.1:" + port), ("_account", new DeliveryAppsPartnerAccount { IsActive = true, Token = "Bearer t", ExpiredToken = DateTime.Now.AddHours(1), MerchantId = "m" }), ("installAttributes", InstallAttributes.CreateFake(7)), ("logger", new BusinessRootTests.SettingsLogger()));
         }
 
         [Fact]
