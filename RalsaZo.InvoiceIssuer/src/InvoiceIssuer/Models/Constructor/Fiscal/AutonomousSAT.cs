@@ -3,6 +3,7 @@ using RalsaZo.InvoiceIssuer.Models.Constructor.Base;
 using RalsaZo.InvoiceIssuer.Models.Enumeration.Configuration;
 using RalsaZo.InvoiceIssuer.Models.Fiscal;
 using RalsaZo.InvoiceIssuer.Utility.Tools;
+using RalsaZo.Utils;
 using Microsoft.Extensions.Configuration;
 using System;
 using System.Collections.Generic;
@@ -530,21 +531,7 @@ namespace RalsaZo.InvoiceIssuer.Models.Constructor.Fiscal
             get
             {
                 // Copies, so flipping the sign below leaves the stored payments negative.
-                List<InvoicePayment> exchangePayments = _invoice.Payments.Where(payment => payment.Value < 0.0).Select(payment => new InvoicePayment
-                {
-                    InvoicePaymentID = payment.InvoicePaymentID,
-                    Name = payment.Name,
-                    InvoiceID = payment.InvoiceID,
-                    PaymentTypeID = payment.PaymentTypeID,
-                    Value = payment.Value,
-                    PaymentCode = payment.PaymentCode,
-                    IntegrationType = payment.IntegrationType,
-                    CardBrandCode = payment.CardBrandCode,
-                    TerminalID = payment.TerminalID,
-                    AcquirerCnpj = payment.AcquirerCnpj,
-                    PaymentEstablishmentCnpj = payment.PaymentEstablishmentCnpj,
-                    PaymentEstablishmentUF = payment.PaymentEstablishmentUF
-                }).ToList();
+                List<InvoicePayment> exchangePayments = _invoice.Payments.Where(payment => payment.Value < 0.0).Select(JsonHelper.CloneObject).ToList();
                 if (exchangePayments == null || exchangePayments.Count() == 0)
                 {
                     return new List<InvoicePayment>();
